@@ -1,0 +1,10 @@
+namespace JaltaLio.DataAccess
+{
+	/// <summary>
+	/// Carries only a receipt token string.
+	/// </summary>
+	public class BillingReceiptToken
+	{
+		public string Token { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Size entries are cached lookup values; Insert returns the new id, which the tracing
+    /// attribute records.
+    /// </summary>
+    public interface IChiefComplaintSize : IDataAccessObject, IDataAccessCacheObject
+    {
+        [TracingParameterSet(TracingParameter.ChiefComplaintSizeId)]
+        int Insert(string strSize, bool bDisable);
+    }
+}

@@ -1,0 +1,27 @@
+using JaltaLio.Tracing;
+using System.Data;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// A care team row links one provider to one patient.
+    /// </summary>
+    public interface IClinicalCareTeam : IDataAccessObject
+    {
+        DataSet GetByPatientForListView(int nPatientId);
+        DataRow GetById(int Id);
+
+        [TracingParameterSet(TracingParameter.ClinicalCareTeamId)]
+        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        int Insert(int PatientId, int ProviderId);
+
+        /// <summary>
+        /// Update changes only the provider; the patient link is fixed at insert.
+        /// </summary>
+        [TracingParameterReplace(TracingParameter.ClinicalCareTeamId, "Id")]
+        void Update(int Id, int ProviderId);
+
+        [TracingParameterReplace(TracingParameter.ClinicalCareTeamId, "Id")]
+        void Delete(int Id);
+    }
+}

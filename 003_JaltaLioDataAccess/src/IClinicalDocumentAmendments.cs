@@ -1,0 +1,26 @@
+using JaltaLio.Tracing;
+using System.Data;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// An amendment belongs to one clinical document and one patient; Insert and Update also take a
+    /// comment for the audit log.
+    /// </summary>
+    public interface IClinicalDocumentAmendments : IDataAccessObject
+    {
+        [TracingParameterSet(TracingParameter.ClinicalDocumentAmendmentId)]
+        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        int Insert(int nPatientId, int nCDocumentId, string strRequestor, string strRequestDetail, string strChangeRequested, string strStatus, string strComments, string strAuditLogComments);
+
+        [TracingParameterReplace(TracingParameter.ClinicalDocumentAmendmentId, "nClinicalDocumentAmendmentId")]
+        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        void Update(int nPatientId, int nCDocumentId, int nClinicalDocumentAmendmentId, string strRequestor, string strRequestDetail, string strChangeRequested, string strStatus, string strComments, string strAuditLogComments);
+        /// <summary>
+        /// Returns one row, so one amendment is looked up per document.
+        /// </summary>
+        DataRow GetByDocumentId(int nCDocumentId);
+    }
+}

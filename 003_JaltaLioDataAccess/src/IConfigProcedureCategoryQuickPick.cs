@@ -1,0 +1,26 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Quick-pick codes per procedure category. Every write records the machine name passed in.
+    /// </summary>
+    public interface IConfigProcedureCategoryQuickPick : IDataAccessObject, IDataAccessCacheObject
+    {
+
+        [TracingParameterSet(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK)]
+        [TracingParameterReplace(TracingParameter.PATIENT_ID, "parentId")]
+        int Insert(int procedureCategoryId, int systemCodeTypeId, string code, string codeDescription, string codeShortDescription, int parentId, string strMachineName);
+
+        /// <summary>
+        /// Copy traces both the source and the target category. maxId is passed through to the
+        /// copy.
+        /// </summary>
+        [TracingParameterReplace(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK, "procedureCategoryIdFrom")]
+        [TracingParameterReplace(TracingParameter.CONFIG_PROCEDURE_CATEGORY_QUICK_PICK_PROCEDURECATEGORYIDTO, "procedureCategoryIdTo")]
+        int Copy(int procedureCategoryIdFrom, int procedureCategoryIdTo, int maxId, string strMachineName);
+
+        [TracingParameterReplace(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK, "id")]
+        void Delete(int id, string strMachineName);
+    }
+}

@@ -1,0 +1,22 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Country reference list. Inserts set the audit marker, while update and delete replace it
+    /// with nCountryId.
+    /// </summary>
+    public interface ICountries : IDataAccessObject, IDataAccessCacheObject
+    {
+
+        [TracingParameterSet(TracingParameter.AUDIT_CCOUNTRIES)]
+        int Insert(string strCountry, string strExternalId, string strISONumber, string strISOAlpha2, string strISO3166_1, bool bDisabled);
+
+        [TracingParameterReplace(TracingParameter.AUDIT_CCOUNTRIES, "nCountryId")]
+        void Update(int nCountryId, string strCountry, string strExternalId, string strISONumber, string strISOAlpha2, string strISO3166_1, bool bDisabled);
+
+        [TracingParameterReplace(TracingParameter.AUDIT_CCOUNTRIES, "nCountryId")]
+        void Delete(int nCountryId);
+
+    }
+}

@@ -1,0 +1,33 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Culture reference list. Each entry carries phone and date format strings, and writes are
+    /// audited.
+    /// </summary>
+    public interface ICultures : IDataAccessObject, IDataAccessCacheObject
+    {
+
+        [TracingParameterSet(TracingParameter.AUDIT_CCULTURE)]
+        int Insert
+        (
+            string strName,
+            string strCode,
+            bool bDisabled,
+            string strPhoneFormat,
+            string strDateFormat
+        );
+
+        [TracingParameterReplace(TracingParameter.AUDIT_CCULTURE, "nCultureID")]
+        void Update
+        (
+            int nCultureID,
+            string strName,
+            string strCode,
+            bool bDisabled,
+            string strPhoneFormat,
+            string strDateFormat
+        );
+    }
+}

@@ -1,0 +1,28 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Service facilities where an event type may be booked, linked by pairs of ids.
+    /// </summary>
+    public interface IEventTypeServiceFacilities : IDataAccessObject, IDataAccessCacheObject
+    {
+        /// <summary>
+        /// Traces the new link id together with both ids of the pair.
+        /// </summary>
+        [TracingParameterSet(TracingParameter.EventTypeServiceFacilityId)]
+        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.ServiceFacilityId, "nServiceFacilityId")]
+        int Insert(
+            int nEventTypeId,
+            int nServiceFacilityId
+        );
+
+        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.ServiceFacilityId, "nServiceFacilityId")]
+        void Delete(
+            int nEventTypeId,
+            int nServiceFacilityId
+        );        
+    }
+}

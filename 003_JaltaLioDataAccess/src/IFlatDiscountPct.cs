@@ -1,0 +1,25 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Flat discount percentages, stored as doubles.
+    /// </summary>
+    public interface IFlatDiscountPct : IDataAccessObject, IDataAccessCacheObject
+    {
+        /// <summary>
+        /// The returned id is traced as FlatDiscountPctId.
+        /// </summary>
+        [TracingParameterSet(TracingParameter.FlatDiscountPctId)]
+        int Insert(
+            double dDiscountPct,
+            bool bDisabled
+        );
+        [TracingParameterReplace(TracingParameter.FlatDiscountPctId, "nFlatDiscountPctId")]
+        void Update(
+            int nFlatDiscountPctId,
+            double dDiscountPct,
+            bool bDisabled
+        );
+    }
+}

@@ -1,0 +1,10 @@
+using System.Data;
+
+namespace JaltaLio.DataAccess
+{
+    public interface IHL7MessageServerOutgoingMessages : IDataAccessObject
+    {
+        DataRow GetById(int nOutgoingMessageId);
+        DataSet GetPelraToMessages();
+    }
+}

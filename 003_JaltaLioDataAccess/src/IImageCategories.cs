@@ -1,0 +1,18 @@
+using JaltaLio.Tracing;
+
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Categories for images.
+    /// </summary>
+    public interface IImageCategories : IDataAccessObject, IDataAccessCacheObject
+    {
+        /// <summary>
+        /// Insert returns the new category id; Update takes that id first.
+        /// </summary>
+        [TracingParameterSetAttribute(TracingParameter.nImageCategoryId)]
+        int Insert(string strName, bool bDisabled);
+        [TracingParameterReplaceAttribute(TracingParameter.nImageCategoryId, "nImageCategoryId")]
+        void Update(int nImageCategoryId, string strName, bool bDisabled);
+    }
+}

@@ -1,0 +1,13 @@
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Row groups of the marketing report.
+    /// </summary>
+    public enum Marketing_Items
+    {
+        None = 0,
+        New = 1,
+        Active = 2,
+        Total = 3
+    }
+}

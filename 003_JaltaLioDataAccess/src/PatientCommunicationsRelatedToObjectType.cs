@@ -1,0 +1,11 @@
+namespace JaltaLio.DataAccess
+{
+    /// <summary>
+    /// Type of object that a patient communication refers to.
+    /// </summary>
+    public enum PatientCommunicationsRelatedToObjectType
+    {
+        None = 0,
+        PatientBillReceipt = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace JaltaLio.DataAccess.Patients.Add
+{
+    /// <summary>
+    /// Carries the id of the added patient.
+    /// </summary>
+    public class AddResponse
+    {
+        public int PatientId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using JaltaLio.DataAccess.Database.Common.Interface;
+
+namespace JaltaLio.DataAccess.Database
+{
+  public class Cities : DataAccessObject, ICities
+  {
+    public System.Data.DataSet Get()
+    {
+      // The table name carries a shared-tables prefix placeholder that the client resolves.
+      return Client.GetDataSetByName("{SharedTablesPrefix}Cities");
+    }
+  }
+}

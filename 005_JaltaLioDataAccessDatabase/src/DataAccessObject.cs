@@ -1,0 +1,28 @@
+namespace JaltaLio.DataAccess.Database
+{
+    using NLog;
+
+    
+    /// <summary>
+    /// Base for the per-table data objects; all database access goes through the assigned Client.
+    /// </summary>
+    public class DataAccessObject : IDataAccessObject
+    {
+        #region Public Properties
+
+        public DataAccessClient Client { get; internal set; }
+
+        IDataAccessClient IDataAccessObject.Client => this.Client;
+
+        #endregion
+
+        #region Internal Properties
+
+        /// <summary>
+        /// Reading this before Client is assigned throws a NullReferenceException.
+        /// </summary>
+        internal Logger logger => this.Client.logger;
+
+        #endregion
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Data;
+
+namespace JaltaLio.DataAccess.Database
+{
+    /// <summary>
+    /// Reads the status list from the shared tables, which use the prefix placeholder.
+    /// </summary>
+    public class Ingenix_Status : DataAccessObject, IIngenix_Status
+    {
+        public DataSet Get()
+        {
+            return Client.GetDataSetByName("{SharedTablesPrefix}" + nameof(Ingenix_Status));
+        }
+
+        /// <summary>
+        /// Selects Code, not a description, for the given code.
+        /// </summary>
+        public string GetDescriptionsByCode(string strCode)
+        {
+            string query = @"SELECT Code 
+                            FROM {SharedTablesPrefix}Ingenix_Status
+                            WHERE code = ?strCode";
+
+            Dictionary<string, object> parameters = new Dictionary<string, object> {
+                { "?strCode", strCode }
+            };
+
+            return Client.GetValue<string>(query, parameters);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace JaltaLio.DataAccess.Database
+{
+    internal partial class PayrixInterface : DataAccessObject
+    {
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Data.SqlClient;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using JaltaLio.Client;
+using JaltaLio.Common.GlobalObjects;
+using JaltaLio.DataAccess.Communication;
+using JaltaLio.Extensions;
+using JaltaLio.Log;
+using System.Net.Http;
+using System.Net.Http.Formatting;
+using WelcomeInfo = JaltaLio.DataAccess.Communication.WelcomeInfo;
+using CommunicationLogAutoApi = JaltaLio.DataAccess.Communication.CommunicationLogAutoApi;
+using CommunicationLogAutoApiEvent = JaltaLio.DataAccess.Communication.CommunicationLogAutoApiEvent;
+using SendVideoCallReturnUrlsSender = JaltaLio.DataAccess.Communication.SendVideoCallReturnUrlsSender;
+using JaltaLio.DataAccess.Database.Common.Dto;
+using JaltaLio.DataAccess.Database.Common.Dto.Request;
+using JaltaLio.DataAccess.Database.Common.Dto.Response;
+using JaltaLio.DataAccess.Database;
+using JaltaLio.DataAccess.Document;
+using ePDFCreator;
+using JaltaLio.DataAccess.Common;
+using JaltaLio.DataAccess.Audit;
+
+namespace JaltaLio.DataAccess.Database
+{
+    internal partial class WalnutApi : DataAccessObject
+    {
+        /// <summary>
+        /// Parses a date string from the payment service into a UTC value and the same instant in
+        /// the logged-in practice's time zone.
+        /// </summary>
+        private void ParseDateTimeField(string value, out DateTime? dateTimeUTC, out DateTime? dateTimePracticeTimeZone)
+        {
+
+            // Both outputs stay null when the value is null or empty, or when parsing or
+            // conversion throws.
+            dateTimeUTC = null;
+            dateTimePracticeTimeZone = null;
+
+            if (!string.IsNullOrEmpty(value))
+            {
+                try
+                {
+                    dateTimeUTC = DateTime.Parse(value);
+                    dateTimePracticeTimeZone = Client.JaltaLioClock.GetDateTimeFromUniversalTime(dateTimeUTC.Value, Client.LoggedPracticeTimeZone);
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using JaltaLio.DataAccess.Interfaces;
+using JaltaLio.DataAccess.Web.Common;
+using System.ServiceModel;
+using JaltaLio.Data;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Has no members of its own; everything comes from DataAccessObject.
+    /// </summary>
+    public class BookerSync : DataAccessObject, IBookerSync
+    {
+
+    }
+}

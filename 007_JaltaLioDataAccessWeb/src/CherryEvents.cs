@@ -1,0 +1,12 @@
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Adds no members and takes all its behaviour from DataAccessObject.
+    /// </summary>
+    public class CherryEvents : DataAccessObject, ICherryEvents
+    {
+
+    }
+}

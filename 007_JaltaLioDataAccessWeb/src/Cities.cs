@@ -1,0 +1,21 @@
+using JaltaLio.DataAccess.Web;
+using JaltaLio.DataAccess.Web.Common;
+using System.Data;
+using System.Net.Http;
+using JaltaLio.DataAccess;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Read-only access; only Get is defined.
+    /// </summary>
+    public class Cities : DataAccessObject, ICities
+    {
+        public DataSet Get()
+        {
+            DataSet Output = null;
+            Output = this.Client.GetDataSetByName("Cities");
+            return Output;
+        }
+    }
+}

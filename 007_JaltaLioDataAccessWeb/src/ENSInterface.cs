@@ -1,0 +1,9 @@
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// No members; only carries the client and the interface.
+    /// </summary>
+    public class ENSInterface: DataAccessObject, IENSInterface
+    {
+    }
+}

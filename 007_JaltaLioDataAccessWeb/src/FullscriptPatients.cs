@@ -1,0 +1,11 @@
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Adds no members and takes all its behaviour from DataAccessObject.
+    /// </summary>
+    public class FullscriptPatients : DataAccessObject, IFullscriptPatients
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Has no members of its own. Any behaviour comes from DataAccessObject.
+    /// </summary>
+    public class HL7MessageServersSendADTBeforeDFT : DataAccessObject, IHL7MessageServersSendADTBeforeDFT
+    {
+    }
+}

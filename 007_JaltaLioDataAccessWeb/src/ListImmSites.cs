@@ -1,0 +1,15 @@
+using System.Data;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Read-only lookup fetched by its resource name through the shared client.
+    /// </summary>
+    public class ListImmSites : DataAccessObject, IListImmSites
+    {
+        public DataSet Get()
+        {
+            return Client.GetDataSetByName("ListImmSites");
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Data;
+using System.Data.OleDb;
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Read-only lookup; the resource name passed to GetDataSetByName matches the class name
+    /// exactly.
+    /// </summary>
+    public class ListMedicareSecondaryIndicators : DataAccessObject, IListMedicareSecondaryIndicators
+    {
+        public DataSet Get()
+        {
+            return Client.GetDataSetByName("ListMedicareSecondaryIndicators");
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// This type declares no members; it only ties the interface to DataAccessObject.
+    /// </summary>
+    public interface ITextPageUnsuscribed
+	{
+	}
+
+	public class TextPageUnsuscribed : DataAccessObject, ITextPageUnsuscribed
+	{
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Data;
+using System.Collections.Generic;
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Thin relay to the remote service: each method builds a name-keyed parameter set and sends it
+    /// to one route and verb.
+    /// </summary>
+    public class PatientApptResources : DataAccessObject, IPatientApptResources
+    {
+        public DataSet GetByApptId(int nApptId)
+        {
+            var lstParameters = new Dictionary<string, Object>();
+
+            lstParameters.Add("nApptId", nApptId);
+
+            return Client.GetDataSet("PatientApptResources/GetByApptId", "GET", lstParameters);
+        }
+    }
+}

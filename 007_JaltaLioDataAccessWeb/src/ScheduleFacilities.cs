@@ -1,0 +1,19 @@
+using System.Data;
+using JaltaLio.Tracing;
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+	/// <summary>
+	/// Read-only access to schedule facility links. Schedule clears this cache by name.
+	/// </summary>
+	public class ScheduleFacilities : DataAccessObject,IScheduleFacilities
+	{
+		public DataSet Get()
+		{
+			var dataSet = Client.GetDataSetByName(GetType().Name);
+
+			return dataSet;
+		}
+  	}
+}

@@ -1,0 +1,20 @@
+using System.Data;
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// Read-only cached list fetched by name; nothing in this class clears it.
+    /// </summary>
+    public class SystemCodeType : DataAccessObject, ISystemCodeType, IDataAccessCacheObject
+    {
+        /// <summary>
+        /// Gets SystemCodeType.
+        /// </summary>
+        /// <returns></returns>
+        public DataSet Get()
+        {
+            return this.Client.GetDataSetByName("SystemCodeType");
+        }
+    }
+}

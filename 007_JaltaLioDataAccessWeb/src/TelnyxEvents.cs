@@ -1,0 +1,17 @@
+using JaltaLio.DataAccess;
+using JaltaLio.DataAccess.Web.Common;
+
+namespace JaltaLio.DataAccess.Web
+{
+    /// <summary>
+    /// This type declares no members; it only ties the interface to DataAccessObject.
+    /// </summary>
+    public interface ITelnyxEvents
+	{
+	}
+
+	public class TelnyxEvents : DataAccessObject, ITelnyxEvents
+	{
+	}
+
+}

@@ -1,0 +1,10 @@
+namespace JaltaLio.Storage
+{
+    /// <summary>
+    /// Path of the created thumbnail.
+    /// </summary>
+    public class CreateImageThumbnailResponse
+    {
+        public string Path { get; set; }
+    }
+}

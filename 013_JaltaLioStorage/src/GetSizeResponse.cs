@@ -1,0 +1,10 @@
+namespace JaltaLio.Storage
+{
+    /// <summary>
+    /// Size in bytes, held as an int.
+    /// </summary>
+    public class GetSizeResponse
+    {
+        public int Size { get; set; }
+    }
+}
