@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JaltaLio.Example
+{
+    /// <summary>
+    /// The start: runs one job of the suite, named by the first argument, on the input given after it.
+    /// Each part joins its jobs to the table below.
+    /// </summary>
+    static partial class Program
+    {
+        static readonly Dictionary<String, Tuple<String, Func<String[], Int32>>> jobs = new Dictionary<String, Tuple<String, Func<String[], Int32>>>();
+
+        static void Job(String name, String usage, Func<String[], Int32> run) => jobs[name] = Tuple.Create(usage, run);
+
+        static Int32 Main(String[] args)
+        {
+            foreach (var register in typeof(Program).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(m => m.Name.StartsWith("Register")))
+                register.Invoke(null, null);
+
+            if (args.Length == 0 || !jobs.ContainsKey(args[0]))
+            {
+                Console.WriteLine("usage: JaltaLio.Example.exe JOB [ARGS...]");
+                foreach (var job in jobs.OrderBy(j => j.Key)) Console.WriteLine("  " + job.Key + " " + job.Value.Item1);
+                return 1;
+            }
+            return jobs[args[0]].Item2(args.Skip(1).ToArray());
+        }
+    }
+}

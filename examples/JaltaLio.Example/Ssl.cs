@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using CalvoTia.SSL;
+
+namespace JaltaLio.Example
+{
+    static partial class Program
+    {
+        // Job 16, 017's debug print helpers: StcDiskPrintf appends a stamped line to its log file.
+        static void RegisterSsl()
+        {
+            Job("debug-print", "TEXT...   (017: append TEXT to the debug log file)", args =>
+            {
+                if (!Ssl.StcDiskPrintf(args)) return 1;
+                Console.WriteLine("written to " + Path.GetFullPath("c:\\temp\\wpn.log"));
+                return 0;
+            });
+        }
+    }
+}
