@@ -17,6 +17,15 @@ namespace JaltaLio.HL7
         /// Initializes a new instance of the <see cref="HL7FormatAttribute"/> class.
         /// </summary>
         /// <param name="format">The format to be used when serializing.</param>
+        public HL7FormatAttribute(string format)
+        {
+            Format = format;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="HL7FormatAttribute"/> class.
+        /// </summary>
+        /// <param name="format">The format to be used when serializing.</param>
         /// <param name="defaultValue">
         /// If the value is not present in the string, this value will be used when deserializing.
         /// </param>
@@ -57,7 +66,7 @@ namespace JaltaLio.HL7
         /// Format to be used when serializing a DateTime or Enum. 
         /// </summary>
         /// <example>yyyyMMddHHmmss</example>
-        public string Format { get; private set; }
+        public string Format { get; set; }
 
         /// <summary>
         /// Value to be used when serializing a True boolean member.
@@ -83,5 +92,17 @@ namespace JaltaLio.HL7
         /// Default value to be used when serializing a null member.
         /// </summary>
         public string BlankValue { get; private set; }
+
+        /// <summary>
+        /// Value always written when serializing, whatever the member holds.
+        /// </summary>
+        /// <example>ADT</example>
+        public object ConstValue { get; set; }
+
+        /// <summary>
+        /// Text written when serializing a member that gives no text (null, empty, or a date never set).
+        /// </summary>
+        /// <example>2.3</example>
+        public string FillTextRight { get; set; }
     }
 }

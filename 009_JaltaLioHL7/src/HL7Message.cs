@@ -190,7 +190,10 @@ namespace JaltaLio.HL7
             string falseValue = formatAttribute != null ? formatAttribute.FalseValue : null;
             string blankValue = formatAttribute != null ? formatAttribute.BlankValue : null;
             object defaultValue = formatAttribute != null ? formatAttribute.DefaultValue : null;
-            var url = propertyValue ?? defaultValue;
+            // A constant is written whatever the member holds.
+            object constValue = formatAttribute != null ? formatAttribute.ConstValue : null;
+            string fillTextRight = formatAttribute != null ? formatAttribute.FillTextRight : null;
+            var url = constValue ?? propertyValue ?? defaultValue;
 
             string attributeText = null;
 
@@ -234,6 +237,11 @@ namespace JaltaLio.HL7
                         attributeText = ((dynamic)url).ToString(format);
                     }
                 }
+            }
+            // A member that gives no text, or a date never set, is written as FillTextRight.
+            if (fillTextRight != null && (string.IsNullOrEmpty(attributeText) || (url is DateTime && (DateTime)url == default(DateTime))))
+            {
+                attributeText = fillTextRight;
             }
             // A null value leaves the field untouched unless BlankValue is "Y". In that case an
             // empty field is still written, which also creates the missing delimiters.

@@ -146,7 +146,7 @@ namespace JaltaLio.HL7.LabsBioRef
         public string Status { get; set; }
 
         [HL7Data("ORC", 9, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime TransactionDate { get; set; }
 
         [HL7Data("ORC", 12, 1, 0)]
@@ -196,11 +196,11 @@ namespace JaltaLio.HL7.LabsBioRef
         /// minute and second.
         /// </summary>
         [HL7Data("OBR", 7, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ObservationDate { get; set; }
 
         [HL7Data("OBR", 14, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ReceivedDate { get; set; }
 
         [HL7Data("OBR", 16, 1, 0)]
@@ -333,7 +333,7 @@ namespace JaltaLio.HL7.LabsBioRef
         /// Twelve digits with no seconds, unlike the fourteen-digit timestamp in the CPL header.
         /// </summary>
         [HL7Data("MSH", 7, 0, 0)]
-        [HL7Format("yyyyMMddHHmm", null)]
+        [HL7Format("yyyyMMddHHmm")]
         public DateTime Timestamp { get; set; }
 
         [HL7Data("MSH", 9, 1, 0)]
@@ -376,7 +376,7 @@ namespace JaltaLio.HL7.LabsBioRef
         /// The format carries "19000101" as a second value alongside the eight-digit pattern.
         /// </summary>
         [HL7Data("PID", 7, 0, 0)]
-        [HL7Format("yyyyMMdd", "19000101")]
+        [HL7Format(format: "yyyyMMdd", defaultValue: "19000101")]
         public DateTime DateOfBirth { get; set; }
 
         [HL7Data("PID", 8, 0, 0)]

@@ -23,7 +23,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string Prioirity { get; set; }
 
         [HL7Data("ORC", 9, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime TransactionDate { get; set; }
 
         [HL7Data("ORC", 12, 1, 0)]
@@ -68,7 +68,7 @@ namespace JaltaLio.HL7.LabsCPL
         /// minute and second.
         /// </summary>
         [HL7Data("OBR", 7, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ObservationDate { get; set; }
 
         [HL7Data("OBR", 11, 0, 0)]
@@ -76,7 +76,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string SpecimanActionCode { get; set; }
 
         [HL7Data("OBR", 14, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ReceivedDate { get; set; }
 
         [HL7Data("OBR", 16, 1, 0)]
@@ -207,7 +207,7 @@ namespace JaltaLio.HL7.LabsCPL
         /// Fourteen digits with seconds, unlike the twelve-digit BioRef timestamp.
         /// </summary>
         [HL7Data("MSH", 7, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime Timestamp { get; set; }
 
         [HL7Data("MSH", 9, 1, 0)]
@@ -252,7 +252,7 @@ namespace JaltaLio.HL7.LabsCPL
         /// The format carries "19000101" as a second value alongside the eight-digit pattern.
         /// </summary>
         [HL7Data("PID", 7, 0, 0)]
-        [HL7Format("yyyyMMdd", "19000101")]
+        [HL7Format(format: "yyyyMMdd", defaultValue: "19000101")]
         public DateTime DateOfBirth { get; set; }
 
         [HL7Data("PID", 8, 0, 0)]
@@ -276,7 +276,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string Prioirity { get; set; }
 
         [HL7Data("ORC", 9, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime TransactionDate { get; set; }
 
         [HL7Data("ORC", 12, 1, 0)]
@@ -306,7 +306,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string TestCodeName { get; set; }            // (62209-7)^Test Battery^LN
 
         [HL7Data("OBR", 7, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ObservationDate { get; set; }
 
         [HL7Data("OBR", 11, 0, 0)]
@@ -314,7 +314,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string SpecimanActionCode { get; set; }
 
         [HL7Data("OBR", 14, 0, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime ReceivedDate { get; set; }
 
         [HL7Data("OBR", 16, 1, 0)]

@@ -58,7 +58,7 @@ namespace JaltaLio.HL7.LabsLabCorp
         /// Written as twelve digits down to the minute, so 2024-03-05 14:07 becomes 202403051407;
         /// seconds are dropped.
         /// </summary>
-        [HL7Data("SPM", 17, 0, 0)][HL7Format("yyyyMMddHHmm", null)]
+        [HL7Data("SPM", 17, 0, 0)][HL7Format("yyyyMMddHHmm")]
         public DateTime CollectionDate { get; set; }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace JaltaLio.HL7.LabsLabCorp
         /// <summary>
         /// The only date in this segment, written as eight digits, so 2024-03-05 becomes 20240305.
         /// </summary>
-        [HL7Data("ZCY", 12, 0, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZCY", 12, 0, 0)][HL7Format("yyyyMMdd")]
         public DateTime LMPDemoDate { get; set; }
 
         [HL7Data("ZCY", 13, 0, 0)][HL7Format(null, null, "XDefault", null)]
@@ -391,7 +391,7 @@ namespace JaltaLio.HL7.LabsLabCorp
         [HL7Data("ZSA", 2, 3, 0)]
         public string GestationalAgeDecimal { get; set; }
 
-        [HL7Data("ZSA", 2, 4, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZSA", 2, 4, 0)][HL7Format("yyyyMMdd")]
         public DateTime GestationalAgeDate { get; set; }
 
         /// <summary>
@@ -401,19 +401,19 @@ namespace JaltaLio.HL7.LabsLabCorp
         [HL7Data("ZSA", 3, 1, 0)]
         public string GACalculationMethodLMP { get; set; }
 
-        [HL7Data("ZSA", 3, 2, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZSA", 3, 2, 0)][HL7Format("yyyyMMdd")]
         public DateTime LMPDate { get; set; }
 
         [HL7Data("ZSA", 4, 1, 0)]
         public string GACalculationMethodUltraSound { get; set; }
 
-        [HL7Data("ZSA", 4, 2, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZSA", 4, 2, 0)][HL7Format("yyyyMMdd")]
         public DateTime UltraSoundDate { get; set; }
 
         [HL7Data("ZSA", 5, 1, 0)]
         public string GACalculationMethodEddEcc { get; set; }
 
-        [HL7Data("ZSA", 5, 2, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZSA", 5, 2, 0)][HL7Format("yyyyMMdd")]
         public DateTime EddEccDate { get; set; }
 
         [HL7Data("ZSA", 6, 0, 0)]
@@ -455,7 +455,7 @@ namespace JaltaLio.HL7.LabsLabCorp
         /// <summary>
         /// Unlike the length components around it, this date has a format string and no "Y" flag.
         /// </summary>
-        [HL7Data("ZSA", 17, 2, 0)][HL7Format("yyyyMMdd", null)]
+        [HL7Data("ZSA", 17, 2, 0)][HL7Format("yyyyMMdd")]
         public DateTime UltraSoundMeasumentCrownRumpDate { get; set; }
 
         [HL7Data("ZSA", 17, 3, 0)][HL7Format(null, null, null, "Y")]

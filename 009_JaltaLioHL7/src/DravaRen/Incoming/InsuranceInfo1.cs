@@ -60,7 +60,7 @@ namespace JaltaLio.HL7.DravaRen.Incoming
         /// here, unlike the outgoing date fields.
         /// </summary>
         [HL7Data("IN1", 12, 0)]
-        [HL7Format("yyyyMMdd", null)]
+        [HL7Format("yyyyMMdd")]
         public DateTime EffectiveDate  { get; set; }
 
         /// <summary>

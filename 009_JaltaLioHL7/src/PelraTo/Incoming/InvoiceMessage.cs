@@ -43,7 +43,7 @@ namespace JaltaLio.HL7.PelraTo.Incoming
         public string RecevingFacility { get; set; }
 
         [HL7Data("MSH", 7, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime Timestamp { get; set; }
 
         [HL7Data("MSH", 9, 1)]

@@ -52,11 +52,11 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         /// becoming DateTime.MinValue.
         /// </summary>
         [HL7Data("IN1", 12, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime? EffectiveDate { get; set; }
 
         [HL7Data("IN1", 13, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime? ExpiresDate { get; set; }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         public string iRelationship { get; set; }
 
         [HL7Data("IN1", 18, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime? iDateOfBirth { get; set; }
 
         [HL7Data("IN1", 19, 1, 0)]

@@ -46,7 +46,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         public string RecevingFacility { get; set; }
 
         [HL7Data("MSH", 7, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime Timestamp { get; set; }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         /// from the next default in component 2.
         /// </summary>
         [HL7Data("EVN", 2, 1)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime Timestamp { get; set; }
 
         [HL7Data("EVN", 2, 2)]
@@ -136,7 +136,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         /// unlike GT1-8 which adds the time.
         /// </summary>
         [HL7Data("PID", 7, 0)]
-        [HL7Format("yyyyMMdd", null)]
+        [HL7Format("yyyyMMdd")]
         public DateTime? DateOfBirth { get; set; }
 
         [HL7Data("PID", 8, 0)]
@@ -201,7 +201,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         /// Nullable so that a patient with no prior visit can be left without a date.
         /// </summary>
         [HL7Data("PV1", 25, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime? LastVisitDate { get; set; }
     }
 
@@ -248,7 +248,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         /// Uses the full timestamp format, unlike PID-7 which is date only.
         /// </summary>
         [HL7Data("GT1", 8, 0)]
-        [HL7Format("yyyyMMddHHmmss", null)]
+        [HL7Format("yyyyMMddHHmmss")]
         public DateTime? DateOfBirth { get; set; }
 
         [HL7Data("GT1", 9, 0)]
