@@ -227,12 +227,14 @@ namespace JaltaLio.DataAccess.Web.Common {
 
                     switch (executeType) {
                         case WebExecuteType.GetFromPreSignedURL:
+                        case WebExecuteType.AwsDownload:
                             // A pre-signed URL is used as given: no base URL, no token, no
                             // compression setting and no timeout override.
                             request = (HttpWebRequest)WebRequest.Create(url);
                             request.Method = method;
                         break;
                         case WebExecuteType.Default:
+                        default:
                             if (method == "GET") {
                                 AddParametersToUrl(ref requestUrl, parameters);
                             }
@@ -263,6 +265,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                             AddParametersToForm(request, parameters);
                         break;
                         case WebExecuteType.Content:    
+                        case WebExecuteType.Stream:
+                        case WebExecuteType.Request:
                             AddParametersToUrl(ref requestUrl, parameters, true);
                             request = (HttpWebRequest)WebRequest.Create(versionedBaseUrl + requestUrl);
                             request.Method = method;
@@ -292,6 +296,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                             parametersToLog = null;
                             break;
                             case WebExecuteType.Content:
+                            case WebExecuteType.Stream:
+                            case WebExecuteType.Request:
                             // A copy, so the caller's dictionary keeps its content stream while
                             // only the trace entry leaves it out.
                             parametersToLog = new Dictionary<string, object>(parameters);
@@ -308,7 +314,7 @@ namespace JaltaLio.DataAccess.Web.Common {
                         var downloadedContentLength = Convert.ToInt32(response.Headers["Content-Length"] ?? "-1");
                         var downloadedByteCount = 0;
                         var downloadedPNContentLength = Convert.ToInt32(response.Headers["PN-Content-Length"] ?? "-1");
-                        if (executeType == WebExecuteType.GetFromPreSignedURL) {
+                        if (executeType == WebExecuteType.GetFromPreSignedURL || executeType == WebExecuteType.AwsDownload) {
                             // Pre-signed responses carry no PN-Content-Length, so the plain
                             // Content-Length serves as the progress maximum.
                             downloadedPNContentLength = downloadedContentLength;
@@ -470,6 +476,7 @@ namespace JaltaLio.DataAccess.Web.Common {
 
                     switch (executeType) {
                         case WebExecuteType.Default:
+                        default:
                             if (method == "GET") {
                                 AddParametersToUrl(ref requestUrl, parameters);
                             }
@@ -496,6 +503,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                             AddParametersToForm(request, parameters);
                         break;
                         case WebExecuteType.Content:
+                        case WebExecuteType.Stream:
+                        case WebExecuteType.Request:
                             AddParametersToUrl(ref requestUrl, parameters, true);
                             request = (HttpWebRequest)WebRequest.Create(baseUrl + requestUrl);
                             request.Method = method;
@@ -508,6 +517,7 @@ namespace JaltaLio.DataAccess.Web.Common {
                             AddParametersToBodyContent(request, parameters, progress, cancellationTokenSource);
                         break;
                         case WebExecuteType.GetFromPreSignedURL:
+                        case WebExecuteType.AwsDownload:
                             request = (HttpWebRequest)WebRequest.Create(url);
                             request.Method = method;
                         break;
@@ -524,6 +534,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                             loggedParameters = null;
                             break;
                             case WebExecuteType.Content:
+                            case WebExecuteType.Stream:
+                            case WebExecuteType.Request:
                             loggedParameters = new Dictionary<string, object>(parameters);
                             loggedParameters.Remove("Request.Content");
                             break;
@@ -536,7 +548,7 @@ namespace JaltaLio.DataAccess.Web.Common {
                         var responseContentLength = Convert.ToInt32(response.Headers["Content-Length"] ?? "-1");
                         var receivedBytes = 0;
                         var responsePNContentLength = Convert.ToInt32(response.Headers["PN-Content-Length"] ?? "-1");
-                        if (executeType == WebExecuteType.GetFromPreSignedURL) {
+                        if (executeType == WebExecuteType.GetFromPreSignedURL || executeType == WebExecuteType.AwsDownload) {
                             responsePNContentLength = responseContentLength;
                         }
 
@@ -946,9 +958,13 @@ namespace JaltaLio.DataAccess.Web.Common {
 
         private string getOperatingSystemName() {
             // Asks WMI for the Windows caption. "Unknown" is sent when no row or caption comes
-            // back.
-            return new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem").Get().
-                Cast<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault()?.ToString() ?? "Unknown";
+            // back; where there is no WMI (Mono), the runtime's OS version string is sent.
+            try {
+                return new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem").Get().
+                    Cast<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault()?.ToString() ?? "Unknown";
+            } catch (Exception) {
+                return Environment.OSVersion.VersionString;
+            }
         }
 
         /// <summary>
