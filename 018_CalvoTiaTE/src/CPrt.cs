@@ -3,12 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Resources;
 using System.Runtime.InteropServices;
-using TNS.CrossPlatform;
-using WINDOWS=CalvoTia.Windows;
-using tc=TNS.Clt;
-using tcdr=TNS.CltDoc;
-using tcw=TNS.CltWin;
-using tw=TNS.Win;
 
 internal partial class CPrt: COp {
 
