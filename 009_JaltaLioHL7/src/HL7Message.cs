@@ -425,7 +425,8 @@ namespace JaltaLio.HL7
                 }
                 else
                 {
-                    value = defaultValue;
+                    // An empty field takes DefaultValue, read with the same format.
+                    value = defaultValue != null ? DateTime.ParseExact((string)defaultValue, dateFormat, null) : null;
                 }
             }
             else if (type == typeof(TimeSpan) || type == typeof(TimeSpan?))

@@ -249,7 +249,7 @@ namespace JaltaLio.HL7.LabsCPL
         public string MiddleName { get; set; }
 
         /// <summary>
-        /// The format carries "19000101" as a second value alongside the eight-digit pattern.
+        /// An empty date of birth reads as 19000101.
         /// </summary>
         [HL7Data("PID", 7, 0, 0)]
         [HL7Format(format: "yyyyMMdd", defaultValue: "19000101")]
