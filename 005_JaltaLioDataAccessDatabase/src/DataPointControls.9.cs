@@ -3,7 +3,6 @@ using Ionic.Zip;
 using System;
 using System.Data;
 using System.Linq;
-using JaltaLio.Cda.XcaCda;
 using JaltaLio.NodaTime;
 using JaltaLio.Cda;
 

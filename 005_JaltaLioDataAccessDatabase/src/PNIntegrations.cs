@@ -1,5 +1,4 @@
 using MySql.Data.MySqlClient;
-using JaltaLio.Cda.Access;
 using JaltaLio.DataAccess.Database;
 using System;
 using System.Collections.Generic;

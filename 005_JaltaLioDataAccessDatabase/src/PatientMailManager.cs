@@ -17,7 +17,6 @@ using JaltaLio.Log;
 using JaltaLio.MailExtension;
 using MsgReader.Outlook;
 using JaltaLio.Tracing;
-using JaltaLio.Cda.Mapping;
 using tern;
 using JaltaLio.Mail;
 using static JaltaLio.DataAccess.Database.DiagnosticResultQMemberPrivate;
