@@ -102,7 +102,9 @@ namespace JaltaLio.Cda
     /// Ids of the clinical summary sections a practice selects; the rows of the DataSet handed to
     /// CdaDocument.GetXml point at them through id and ParentId. The numbers are those of
     /// JaltaLio.DataAccess.ClinicalSummaryType (1 to 3, demographics, provider and facility, are
-    /// read as plain numbers); Encounters to Goals follow it.
+    /// read as plain numbers). Encounters, ProblemsAndConcerns, Assessments and Goals hold the care
+    /// plan rows that getCarePlan reads as diagnostic tests pending, future appointments, referrals
+    /// to other providers and future scheduled tests.
     /// </summary>
     public enum CommonClinicalSummaryTypes
     {
@@ -118,10 +120,10 @@ namespace JaltaLio.Cda
         Immunizations = 13,
         CarePlans = 14,
         ClinicalInstructions = 15,
+        Encounters = 16,
+        Goals = 17,
+        ProblemsAndConcerns = 18,
+        Assessments = 19,
         CognitiveFunctioningStatus = 21,
-        Encounters = 22,
-        ProblemsAndConcerns = 23,
-        Assessments = 24,
-        Goals = 25,
     }
 }
