@@ -263,9 +263,9 @@ namespace CalvoTia.Pdf
         internal bool SetRef()
         {
             misc = Context.misc;
-            Flow = Context.dfl;
-            Encoder = Context.enc;
-            Objects = Context.pdo;
+            Flow = Context.Flow;
+            Encoder = Context.Encoder;
+            Objects = Context.Objects;
 
             return true;
         }

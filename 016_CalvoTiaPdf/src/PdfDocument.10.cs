@@ -1,6 +1,4 @@
 using System;
-using sscommon;
-using sscommon.Win32;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using win = CalvoTia.Pdf.DrawingOperations.Win32;

@@ -507,11 +507,11 @@ namespace CalvoTia.Pdf
         public int PdcSetFlags( bool set, int flags )
         {
             if (set)
-                this.e.PdcFlags |= flags;
+                this.Context.PdcFlags |= flags;
             else
-                this.e.PdcFlags = PdfConverter.ResetUintFlag( ref this.e.PdcFlags, flags );
+                this.Context.PdcFlags = PdfConverter.ResetUintFlag( ref this.Context.PdcFlags, flags );
 
-            return this.e.PdcFlags;
+            return this.Context.PdcFlags;
         }
 
         internal int ToInt( string txt )
@@ -711,24 +711,24 @@ namespace CalvoTia.Pdf
         ///</summary>
         internal bool DrawEval()
         {
-            if (!this.e.eval)
+            if (!this.Context.eval)
                 return true;
             // InDrawEval stops re-entry while the message box is open or the server message is
             // being set.
-            if (this.e.InDrawEval)
+            if (this.Context.InDrawEval)
                 return true;
 
-            if (!this.e.expired)
+            if (!this.Context.expired)
             {
                 // Until the counter is reset, each call passes through here; if the session has
                 // expired, the counter is skipped and the message is always shown.
-                e.EvalCounter++;
-                if (e.EvalCounter < 1)
+                Context.EvalCounter++;
+                if (Context.EvalCounter < 1)
                     return true;
-                e.EvalCounter = 0;
+                Context.EvalCounter = 0;
             }
 
-            e.InDrawEval = true;
+            Context.InDrawEval = true;
             string msg = "";
             msg += "License key not set! WinPDF Converter (v15) is now running in the demo mode.\n\n";
             msg += "Please visit our web site: www.pdfconverter.example to purchase the product.\n";
@@ -743,31 +743,31 @@ namespace CalvoTia.Pdf
 
             // In server mode no dialog is shown, and only an expired state is reported, through
             // LastError 32 and LastMsgText.
-            if (this.e.InServer)
+            if (this.Context.InServer)
             {
-                if (e.expired)
+                if (Context.expired)
                 {
-                    e.LastError = 32;
-                    if (this.e.LicenseYYMM != 0)
-                        e.LastMsgText = "License Expired!";
+                    Context.LastError = 32;
+                    if (this.Context.LicenseYYMM != 0)
+                        Context.LastMsgText = "License Expired!";
                     else
-                        e.LastMsgText = "EVALUATION EXPIRED!";
+                        Context.LastMsgText = "EVALUATION EXPIRED!";
                 }
             }
             else
             {
                 // LicenseYYMM packs the year offset and month as YYMM; 2000 + YYMM / 100 is the
                 // year and YYMM % 100 is the month.
-                if (e.expired && this.e.LicenseYYMM != 0)
-                    ShowMessage(msg, "License Expiired on year: " + (2000 + e.LicenseYYMM / 100).ToString() + ", month: " + (e.LicenseYYMM % 100).ToString(), MessageBoxButtons.OK);
+                if (Context.expired && this.Context.LicenseYYMM != 0)
+                    ShowMessage(msg, "License Expiired on year: " + (2000 + Context.LicenseYYMM / 100).ToString() + ", month: " + (Context.LicenseYYMM % 100).ToString(), MessageBoxButtons.OK);
                 else
-                    ShowMessage(msg, e.expired ? "Evaluation Session Expired!" : "Evaluation Message", MessageBoxButtons.OK);
+                    ShowMessage(msg, Context.expired ? "Evaluation Session Expired!" : "Evaluation Message", MessageBoxButtons.OK);
             }
 
-            e.InDrawEval = false;
+            Context.InDrawEval = false;
 
             // False tells the caller that the evaluation has expired.
-            return e.expired ? false : true;
+            return Context.expired ? false : true;
         }
 
         internal DialogResult ShowMessage(string msg1, string msg2, MessageBoxButtons buttons)
@@ -782,12 +782,12 @@ namespace CalvoTia.Pdf
 
             // Bit 1 of PdcFlags or server mode stores the text in LastMsgText instead of showing a
             // dialog.
-            if ((e.PdcFlags & 1) != 0 || e.InServer)
+            if ((Context.PdcFlags & 1) != 0 || Context.InServer)
                 minVerbose = true;
 
-            e.LastError    = code;
+            Context.LastError    = code;
             if (minVerbose)
-                e.LastMsgText = desc;
+                Context.LastMsgText = desc;
             else
                 MessageBox.Show(desc, "Error", MessageBoxButtons.OK);
 
@@ -799,14 +799,14 @@ namespace CalvoTia.Pdf
             bool    fileHack = false;
 
 
-            if (!e.eval)
+            if (!Context.eval)
                 return true;
             // An empty key counts as no key, whatever the caller passed.
             if (key == null || key.Length == 0)
                 KeyProvided = false;
             if (!KeyProvided)
             {
-                if (!e.InIE)
+                if (!Context.InIE)
                 {
                     string      FileNetName = @"k:\pdn\key.txt";
                     if (File.Exists(FileNetName))
@@ -819,41 +819,41 @@ namespace CalvoTia.Pdf
                             fp.Close();
                             // The text read from the file is cut to the expected key length, so a
                             // trailing newline doesn't count.
-                            if (key.Length > e.LicKey.Length)
-                                key = key.Substring(0, e.LicKey.Length);
+                            if (key.Length > Context.LicKey.Length)
+                                key = key.Substring(0, Context.LicKey.Length);
                             fileHack = true;
                         }
                     }
                 }
             }
-            if (key != null && key.Length >= e.LicKey.Length)      // 20, 21 or 23
+            if (key != null && key.Length >= Context.LicKey.Length)      // 20, 21 or 23
             {
                 // Only the characters at positions 0-3, 5-9 and 11-15 are compared; positions 4
                 // and 10 are skipped.
-                if (key.Substring(0, 4) == e.LicKey.Substring(0, 4) &&
-                    key.Substring(5, 5) == e.LicKey.Substring(5, 5) &&
-                    key.Substring(11, 5) == e.LicKey.Substring(11, 5))
+                if (key.Substring(0, 4) == Context.LicKey.Substring(0, 4) &&
+                    key.Substring(5, 5) == Context.LicKey.Substring(5, 5) &&
+                    key.Substring(11, 5) == Context.LicKey.Substring(11, 5))
                 {
-                    e.LicenseYYMM = 0;
+                    Context.LicenseYYMM = 0;
                     // Only a key from the caller with at least 23 characters and no 'Z' at index
                     // 16 is checked through SslLicValid. If that check fails, the evaluation is
                     // marked as expired.
                     if (!fileHack && key[16] != 'Z' && key.Length >= 20+3)
                     {
-                        if (!Ssl.SslLicValid(key, ref e.LicenseYYMM))
+                        if (!Ssl.SslLicValid(key, ref Context.LicenseYYMM))
                         {
-                            e.eval    = e.expired = true;
+                            Context.eval    = Context.expired = true;
                             return false;
                         }
                     }
-                    e.eval    = false;
-                    e.expired = false;
+                    Context.eval    = false;
+                    Context.expired = false;
                     return true;
                 }
             }
 
              // check registry key for evaluation...
-            if (e.InIE)
+            if (Context.InIE)
                 return false;
 
             string          RegKey = "Software\\CalvoTia\\Pdn15\\Eval";
@@ -883,11 +883,11 @@ namespace CalvoTia.Pdf
             }
             hsk.Close();
 
-            e.EvalDaysUsed      = (DateTime.Today - dt).Days;
+            Context.EvalDaysUsed      = (DateTime.Today - dt).Days;
             // The evaluation lasts 15 days. For example, 15 days used leaves 0 remaining, which
             // counts as expired.
-            e.EvalDaysRemaining = 15 - e.EvalDaysUsed;
-            e.expired           = (e.EvalDaysRemaining > 0) ? false : true;
+            Context.EvalDaysRemaining = 15 - Context.EvalDaysUsed;
+            Context.expired           = (Context.EvalDaysRemaining > 0) ? false : true;
 
             return false;
         }
@@ -899,10 +899,10 @@ namespace CalvoTia.Pdf
 
             // A non-empty key that leaves evaluation mode on shows an error dialog. An empty key
             // only returns false.
-            if (e.eval && key != "")
+            if (Context.eval && key != "")
                 MessageBox.Show("Invalid Product License Key!");
 
-            return !e.eval;
+            return !Context.eval;
         }
 	}
 }

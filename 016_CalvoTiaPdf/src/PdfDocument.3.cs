@@ -155,19 +155,19 @@ namespace CalvoTia.Pdf {
 				if (OutLen > 0) {
 					pp.pField = rr; pp.FieldLen = OutLen;
 					// set the stream length
-					pstr = string.Format("/Filter /FlateDecode /Length {0}>>", Encryptor.AesLen(pp.FieldLen));
+					pstr = string.Format("/Filter /FlateDecode /Length {0}>>", Encoder.AesLen(pp.FieldLen));
 				}
 				else Compress = false;
 			}
 			if (!Compress)
-				pstr = string.Format("/Length {0}>>", Encryptor.AesLen(pp.FieldLen));
+				pstr = string.Format("/Length {0}>>", Encoder.AesLen(pp.FieldLen));
 			WritePdfText(pp, pstr, true);
 			WritePdfTextCrLf(pp, "stream", true);
 			PdfConverter.ResetUintFlag(ref pp.flags, 1);
 			pp.indents += 2;
 			if (encrypt && pp.FieldLen > 0) {
 				if(UseAes) pp.pField = ReAlloc(pp.pField, pp.FieldLen + 32 + 1);
-				Encryptor.EncryptString(pp.pField, ref pp.FieldLen, obj, 0);
+				Encoder.EncryptString(pp.pField, ref pp.FieldLen, obj, 0);
 			}
 			FlushPdfField(pp); pp.indents -= 2;
 			int indents2 = pp.indents; pp.indents = 0;

@@ -25,8 +25,8 @@ namespace CalvoTia.Pdf
             int ErrorFlag = 0;
             int FontFileIdx;
 
-            PdfObjectBase.LOGFONT LFont;
-            PdfObjectBase.TEXTMETRIC TM;
+            DrawingOperations.LOGFONT LFont;
+            DrawingOperations.TEXTMETRIC TM;
             IntPtr hFont, hfontOld;
             int[] abc = new int[256];
             int wmax = 0;
@@ -57,12 +57,12 @@ namespace CalvoTia.Pdf
             }
 
             hfontOld = SelectObject(hDC, hFont);
-            PdfObjectBase.Win32.GetTextMetrics(hDC, out TM);
+            DrawingOperations.Win32.GetTextMetrics(hDC, out TM);
 
             // Widths are read for codes 0 to 255, but only codes from FirstCharIdx upward are
             // written. The font dictionary's /FirstChar and /LastChar must match that range, so
             // change both together.
-            PdfObjectBase.Win32.GetCharWidth(hDC, 0, 255, abc); // ASCII width
+            DrawingOperations.Win32.GetCharWidth(hDC, 0, 255, abc); // ASCII width
             if (!IsUnicode)
             {
                 // CharWidth
@@ -115,7 +115,7 @@ namespace CalvoTia.Pdf
                 // Converts the kept face name to the multibyte code page of the charset and stores
                 // each byte as one char, so FStr carries the native byte sequence rather than
                 // UTF-16. The output is capped at 100 bytes, the size of MbsBuf.
-                int nWrite = (int)PdfObjectBase.Win32.WideCharToMultiByte(
+                int nWrite = (int)DrawingOperations.Win32.WideCharToMultiByte(
                     MultiCP, 0, sLFont, channel, MbsBuf,
                     100, IntPtr.Zero, IntPtr.Zero);
                 for (ch = 0; ch < nWrite; ch++)
@@ -251,7 +251,7 @@ namespace CalvoTia.Pdf
 
                 s = string.Format("/Filter /{0} /Length {1} /Length1 {2}",
                     strFilter,
-                    Encryptor.AesLen(pPdf.ResourceLen),
+                    Encoder.AesLen(pPdf.ResourceLen),
                     strLen);
                 WritePdfText(pPdf, s, false);
 
@@ -267,7 +267,7 @@ namespace CalvoTia.Pdf
                 {
                     if (UseAes == true) pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
 
-                    Encryptor.EncryptString(pPdf.pResource, ref pPdf.ResourceLen,
+                    Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen,
                         FontFileObjNbr, 0);
                 }
 
@@ -596,7 +596,7 @@ namespace CalvoTia.Pdf
                 {
                     pPdf.pResource = str;
                     pPdf.ResourceLen = n;
-                    s = string.Format("<</Filter /FlateDecode /Length {0}>>", Encryptor.AesLen(pPdf.ResourceLen));
+                    s = string.Format("<</Filter /FlateDecode /Length {0}>>", Encoder.AesLen(pPdf.ResourceLen));
                 }
                 else
                 {
@@ -606,7 +606,7 @@ namespace CalvoTia.Pdf
 
             if (enc == false)
             {
-                s = string.Format("<</Length {0}>>", Encryptor.AesLen(pPdf.ResourceLen));
+                s = string.Format("<</Length {0}>>", Encoder.AesLen(pPdf.ResourceLen));
             }
 
             WritePdfTextCrLf(pPdf, s, true);
@@ -617,7 +617,7 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
 
-                Encryptor.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, CMzObj, 0);
+                Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, CMzObj, 0);
             }
 
             FlushPdfResource(pPdf);
@@ -733,7 +733,7 @@ namespace CalvoTia.Pdf
             WritePdfText(pPdf, "<<", false);
 
             s = string.Format("/Filter /{0} /Length {1}",
-                                   strFilter, Encryptor.AesLen(pPdf.ResourceLen));
+                                   strFilter, Encoder.AesLen(pPdf.ResourceLen));
             WritePdfText(pPdf, s, false);
             WritePdfText(pPdf, ">>", true);
             WritePdfTextCrLf(pPdf, "stream", true);
@@ -743,7 +743,7 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
 
-                Encryptor.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, WriteObj, 0);
+                Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, WriteObj, 0);
             }
 
             FlushPdfResource(pPdf);
@@ -784,7 +784,7 @@ namespace CalvoTia.Pdf
                 // bytes are stored with no filter.
                 pdata = SsDeflate(EmbedFile[idx].pData, EmbedFile[idx].pData.Length, out length, false);
                 if (length > 0)
-                    str = string.Format("<</Filter /FlateDecode /Length {0} ", Encryptor.AesLen(length));
+                    str = string.Format("<</Filter /FlateDecode /Length {0} ", Encoder.AesLen(length));
                 else
                     enc = false;
             }
@@ -793,7 +793,7 @@ namespace CalvoTia.Pdf
             {
                 length = EmbedFile[idx].pData.Length;
                 pdata = EmbedFile[idx].pData;
-                str = string.Format("<</Length {0} ", Encryptor.AesLen(length));
+                str = string.Format("<</Length {0} ", Encoder.AesLen(length));
             }
 
            
@@ -833,7 +833,7 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pdata = ReAlloc(pdata, length + 32 + 1);
 
-                Encryptor.EncryptString(pdata, ref length, f_obj, 0);
+                Encoder.EncryptString(pdata, ref length, f_obj, 0);
             }
 
             // The bytes are widened to chars one to one, because PdfOut takes a char buffer.
@@ -960,7 +960,7 @@ namespace CalvoTia.Pdf
                 {
                     pPdf.pResource = str;
                     pPdf.ResourceLen = version;
-                    s = string.Format("<</Filter /FlateDecode /Length {0}", Encryptor.AesLen(pPdf.ResourceLen));
+                    s = string.Format("<</Filter /FlateDecode /Length {0}", Encoder.AesLen(pPdf.ResourceLen));
                 }
                 else
                 {
@@ -970,7 +970,7 @@ namespace CalvoTia.Pdf
 
             if (enc == false)
             {
-                s = string.Format("<</Length {0}", Encryptor.AesLen(pPdf.ResourceLen));
+                s = string.Format("<</Length {0}", Encoder.AesLen(pPdf.ResourceLen));
             }
 
             WritePdfText(pPdf, s, false);
@@ -982,7 +982,7 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
 
-                Encryptor.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, metadata, 0);
+                Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, metadata, 0);
             }
 
             FlushPdfResource(pPdf);

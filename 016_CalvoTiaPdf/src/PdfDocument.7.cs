@@ -48,7 +48,7 @@ namespace CalvoTia.Pdf
       pPdf.indents = 0;
       // The length is taken after the size adjustment that encryption adds, so /Length matches the
       // encrypted stream.
-      sz = string.Format("<</Length {0}", Encryptor.AesLen(pPdf.ResourceLen));
+      sz = string.Format("<</Length {0}", Encoder.AesLen(pPdf.ResourceLen));
       WritePdfText(pPdf, sz, false);
       sz = string.Format("/N 3 /Alternate /DeviceRGB /Filter /{0}>>", Filter);
       WritePdfText(pPdf, sz, true);
@@ -58,7 +58,7 @@ namespace CalvoTia.Pdf
       {
         if (UseAes)
           pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
-        Encryptor.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, obj, 0);
+        Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, obj, 0);
       }
       this.FlushPdfResource(pPdf);
       this.WritePdfText(pPdf, "\r\nendstream", true);

@@ -308,7 +308,7 @@ namespace CalvoTia.Pdf
             if (!pict[idx].encrypted && encrypt)
             {
                 if (UseAes) pict[idx].pStream = ReAlloc(pict[idx].pStream, pict[idx].len + 32);
-                Encryptor.EncryptString(pict[idx].pStream, ref pict[idx].len, objid, 0u);	/* encrypt */
+                Encoder.EncryptString(pict[idx].pStream, ref pict[idx].len, objid, 0u);	/* encrypt */
                 pict[idx].encrypted = true;
             }
 
@@ -334,7 +334,7 @@ namespace CalvoTia.Pdf
                         enc[off] = pict[idx].pColor[a].rgbGreen; off++;
                         enc[off] = pict[idx].pColor[a].rgbBlue; off++;
                     }
-                    Encryptor.EncryptString(enc, ref encsize, objid, 0u);	/* encrypt */
+                    Encoder.EncryptString(enc, ref encsize, objid, 0u);	/* encrypt */
 
                     WritePdfHexString(enc, encsize);
                 }

@@ -353,7 +353,7 @@ public partial class PdfDocument : DrawingOperations
         int k = i;
         while (k < TotalEmbedFiles)
         {
-          if (misc.strcmp(EmbedFile[k].FileName, EmbedFile[i].FileName) < 0)
+          if (misc.CompareStrings(EmbedFile[k].FileName, EmbedFile[i].FileName) < 0)
           {
             PdfConverter.ClsEmbedFile EmbedFilex;
 
@@ -484,7 +484,7 @@ public partial class PdfDocument : DrawingOperations
       ByteRangeLen1 = p.BufIndex;
       // This first call only measures the result length; the real hash is computed after the whole
       // file has been written.
-      hash = Encryptor.HashAndSign(p.buf, 0, ByteRangeLen1,
+      hash = Encoder.HashAndSign(p.buf, 0, ByteRangeLen1,
                       null, 0, 0, out HashLen, PdfField[i].CertName);
 
       if (hash != null)
@@ -637,7 +637,7 @@ public partial class PdfDocument : DrawingOperations
     InsertPdfString(pPdf, signature_position - backpatch, buf);
     i1 = signature_position;
 
-    if ((hash = Encryptor.HashAndSign(p.buf, 0, signature_position,
+    if ((hash = Encoder.HashAndSign(p.buf, 0, signature_position,
                     p.buf, two_hashes_length, total_length,
                     out HashLen, PdfField[j].CertName)) != null)
     {

@@ -57,14 +57,14 @@ namespace CalvoTia.Pdf
 			        pPdf.pContent = newbuf;
 			        pPdf.ContentLen = newlen;
                     // The /Length entry must give the byte count as written to the file, so it
-                    // goes through Encryptor.AesLen rather than the raw deflated length.
-                    str = string.Format("<</Filter /FlateDecode /Length {0}>>", Encryptor.AesLen(pPdf.ContentLen));
+                    // goes through Encoder.AesLen rather than the raw deflated length.
+                    str = string.Format("<</Filter /FlateDecode /Length {0}>>", Encoder.AesLen(pPdf.ContentLen));
 		        }
 		        else
 			        DoCompressText = false;
 	        }
 	        if (!DoCompressText)
-                str = string.Format("<</Length {0}>>", Encryptor.AesLen(pPdf.ContentLen));
+                str = string.Format("<</Length {0}>>", Encoder.AesLen(pPdf.ContentLen));
             WritePdfText(pPdf, str, true);
 
             WritePdfTextCrLf(pPdf, "stream", true);
@@ -78,7 +78,7 @@ namespace CalvoTia.Pdf
 		        if (UseAes)
 			        pPdf.pContent = ReAlloc(pPdf.pContent, pPdf.ContentLen + 32 + 1);   //  Reallocate more mem for AES encryption
 
-		        Encryptor.EncryptString( pPdf.pContent, ref pPdf.ContentLen, ObjContent, 0);
+		        Encoder.EncryptString( pPdf.pContent, ref pPdf.ContentLen, ObjContent, 0);
 	        }
 			FlushPdfContent(pPdf);         //  Output content via encryption if needed
             pPdf.indents -= 2;

@@ -38,13 +38,13 @@ namespace CalvoTia.Pdf
 
 			Md5State md = MdBegin();
 			int i;
-			for (i = 0; i < e.EncKeyLen; i++) MdPass(md,e.EncKey[i]);
+			for (i = 0; i < Context.EncKeyLen; i++) MdPass(md,Context.EncKey[i]);
 			MdPass(md,(byte)(obj       &0xFF));
 			MdPass(md,(byte)((obj>> 8) &0xFF));
 			MdPass(md,(byte)((obj>>16) &0xFF));
 			MdPass(md,(byte)(rev       &0xFF));
 			MdPass(md,(byte)((rev>> 8) &0xFF));
-			if (e.UseAes) 
+			if (Context.UseAes) 
 			{
 				MdPass(md,0x73);
 				MdPass(md,0x41);
@@ -52,24 +52,24 @@ namespace CalvoTia.Pdf
 				MdPass(md,0x54);
 			}
 			MdEnd(md,key);
-			if (e.UseAes) EncryptAes(str,ref StrLen,key, e.EncKeyLen);
-			else RC4(str,StrLen,key,e.EncKeyLen >= 16 ? 16 : 10);
+			if (Context.UseAes) EncryptAes(str,ref StrLen,key, Context.EncKeyLen);
+			else RC4(str,StrLen,key,Context.EncKeyLen >= 16 ? 16 : 10);
 		}
 
 		internal void SetPasswordStrings(string OwnPass, string UserPass)
 		{
-			GetOwnerStr(OwnPass,UserPass,e.OwnerString,e.UseAes,e.EncKeyLen);
-			GetUserStr(UserPass,e.PermFlagsOrg,e.OwnerString,e.FileId,16,e.UserString,e.EncKey,e.UseAes,e.EncKeyLen);
+			GetOwnerStr(OwnPass,UserPass,Context.OwnerString,Context.UseAes,Context.EncKeyLen);
+			GetUserStr(UserPass,Context.PermFlagsOrg,Context.OwnerString,Context.FileId,16,Context.UserString,Context.EncKey,Context.UseAes,Context.EncKeyLen);
 		}
 
 		internal void SetFileId()
 		{
 			Md5State md = MdBegin();
 			int i;
-			for (i = 0; i < e.OutFile.Length;i++) MdPass(md,(byte)e.OutFile[i]);
+			for (i = 0; i < Context.OutFile.Length;i++) MdPass(md,(byte)Context.OutFile[i]);
             string ticks = DateTime.Now.Ticks.ToString();
 			for(i = 0; i < ticks.Length;i++) MdPass(md,(byte)ticks[i]);
-			MdEnd(md,e.FileId);
+			MdEnd(md,Context.FileId);
 		}
 
 		internal void GetOwnerStr(string OwnPass, string UserPass,byte[] OwnStr,bool aes, int KeyLen)
@@ -406,7 +406,7 @@ namespace CalvoTia.Pdf
 			{
 				if(!Win32.CryptImportKey(hProv,ref KeyData,28,IntPtr.Zero,0,out hKey))
 				{
-					e.OurPrintf("key retrieval error: ",hex((int)Win32.GetLastError()));
+					Context.OurPrintf("key retrieval error: ",hex((int)Win32.GetLastError()));
 				}
 				else if (hKey != IntPtr.Zero)
 				{
@@ -419,7 +419,7 @@ namespace CalvoTia.Pdf
 						Array.Copy(text,0,temp,0,TextLen);
 						if(!Win32.CryptEncrypt(hKey, IntPtr.Zero, true,0, temp, ref TextLen, TextLen + 16))
 						{
-							e.OurPrintf("key retrieval error: ",hex((int)Win32.GetLastError()));
+							Context.OurPrintf("key retrieval error: ",hex((int)Win32.GetLastError()));
 						}
 						else
 						{
@@ -440,7 +440,7 @@ namespace CalvoTia.Pdf
 
 		internal int AesLen(int len)
 		{
-			if(e.UseAes)
+			if(Context.UseAes)
 			{
 				int rnd16		= len / 16;
 				return (rnd16+2)*16;

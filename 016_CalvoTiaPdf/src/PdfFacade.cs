@@ -1,4 +1,3 @@
-using Ssops;
 using System.Windows.Forms;
 namespace CalvoTia.Pdf
 {
@@ -46,6 +45,7 @@ public class PdfFacade:PdfConverter
 	/// an explicit len, so only that many bytes are written.
 	/// </summary>
 	internal bool WritePdfText(PdfConverter.ClsPdfOut pdf,string text,bool flush) {return(Objects.WritePdfText(pdf,text,flush));}
+	internal bool WritePdfText(PdfConverter.ClsPdfOut pdf,string text) {return(Objects.WritePdfText(pdf,text,true));}
 	internal bool WritePdfText2(PdfConverter.ClsPdfOut pdf,string text,bool flush,int StreamType) {return(Objects.WritePdfText2(pdf,text,flush,StreamType));}
 	internal bool PutPdfSpecChar(PdfConverter.ClsPdfOut pdf,char CurChar) {return(Objects.PutPdfSpecChar(pdf,CurChar));}
 	internal bool PutPdfHexChar(PdfConverter.ClsPdfOut pdf,char ChrCurChar) {return(Objects.PutPdfHexChar(pdf,ChrCurChar));}

@@ -52,7 +52,8 @@ namespace CalvoTia.SSL
 			}
 
 			fname += ".htm";
-			url = "http://www.licensing.example/lic_exp/";
+			// the licence address is a setting (CALVOTIA_LICENSE_URL), so a run can point it elsewhere
+			url = Environment.GetEnvironmentVariable("CALVOTIA_LICENSE_URL") ?? "http://www.licensing.example/lic_exp/";
 			url += fname;
 
 			WebClient client = new WebClient ();
