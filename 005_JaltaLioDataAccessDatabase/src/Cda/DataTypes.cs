@@ -230,7 +230,7 @@ namespace JaltaLio.Cda
     [XmlType(Namespace = Hl7.Namespace)]
     public class INT : QTY
     {
-        [XmlAttribute(DataType = "integer")]
+        [XmlAttribute]
         public string value;
     }
 

@@ -25,7 +25,7 @@ namespace JaltaLio.Cda
         [XmlText]
         public string[] Text;
 
-        [XmlAttribute(DataType = "ID")]
+        [XmlAttribute]
         public string ID;
     }
 
