@@ -4,10 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using CalvoTia.TE;
-using CalvoTia.TX;
-using edit;
-using hc;
-using tern;
+using static CalvoTia.HT.hc;
 
 
 namespace CalvoTia.HT

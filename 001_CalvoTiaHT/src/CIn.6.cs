@@ -3,15 +3,12 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
 
-using hc = CalvoTia.HtmlConstants;
 using HT = CalvoTia.HT;
 using d = System.Diagnostics.Debug;
 using System.Runtime.CompilerServices;
 
 using static System.Math;
 
-using static SCore.SCore;
-using df = SCore.DebugFile;
 
 using tc = CalvoTia.TE.tc;
 

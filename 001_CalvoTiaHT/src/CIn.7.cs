@@ -1,19 +1,9 @@
 namespace CalvoTia.HT {
 	using System;
 	using System.Windows.Forms;
-	using tern.classes;
     
-    using htmtypes = tern.classes.generic.htmtypes;
-    using CT = tern.classes.ClsTable;
-    using GT = tern.global.GlobalTools;
-    using e = tern.global.ssGlobal;
-    using hf = fv.ClsHelp;
-    using sc = tern.classes.SuperClass;
-    using ss = tern.classes.ClsSpell;
-    using GHV = tern.global.GlobalHTVar;
-    using hc = tern.TernHTML;
 
-    internal class CIn : COp {
+    internal partial class CIn : COp {
         internal bool GetHtmlWord(hc.ClsHtml html) {
             char ch = '\0';
             char oldch = '\0';

@@ -12,7 +12,7 @@ namespace CalvoTia.HT {
     // In
     //---------------------------
 
-    internal class CIn : COp {
+    internal partial class CIn : COp {
 
         internal const int MaxArgStrings = 30;
         internal string AttrArgs = "";
@@ -40,7 +40,7 @@ namespace CalvoTia.HT {
         // In
         public bool HtsReadFromTer(bool FromFile, string InFile, string data, string key) {
             bool OneTime, r;
-            StrTerField fld;
+            tc.StrTerField fld;
             int OldLinkStyle=0;
             Color OldLinkColor=Color.Blue;
 
@@ -80,7 +80,7 @@ namespace CalvoTia.HT {
 
         //In
         public bool HtsNewFile() {
-            StrTerField fld;
+            tc.StrTerField fld;
             string fname;
             DialogResult c;
 
@@ -142,7 +142,7 @@ namespace CalvoTia.HT {
             case 1:
                 html=CurGroup.html;
                 tern.TerSetFlags8(true, 256);
-                StrTerField fld;
+                tc.StrTerField fld;
                 tern.GetTerFields(out fld);
                 if(fld.TotalLines==1 && fld.LineLen==1)
                     tern.TerSetLine(0, "", null);
@@ -391,7 +391,7 @@ namespace CalvoTia.HT {
 
         //Cvt
         internal bool DelLastSpace(ClsHtml html) {
-            StrTerField fld;
+            tc.StrTerField fld;
             int LineNo;
             string text;
             int len;
@@ -418,7 +418,7 @@ namespace CalvoTia.HT {
 
         //Cvt
         internal bool DelLastBreak(ClsHtml html, char BreakChar) {
-            StrTerField fld;
+            tc.StrTerField fld;
             int LineNo;
             string text;
             int len;
@@ -475,7 +475,7 @@ namespace CalvoTia.HT {
 
                 if(x<=255) {
                     if(x>0x7f && (html.IsUTF8 || !html.CharSetFound))
-                        html.CurCharSet = ANSI_CHARSET;
+                        html.CurCharSet = TerHeader.ANSI_CHARSET;
                 }
                 else {
                     CurSet=html.CurCharSet;
@@ -489,21 +489,21 @@ namespace CalvoTia.HT {
 
                     // south korean
                     else if(x>=0xac00 && x<=0xd7af)
-                        CurSet = HANGEUL_CHARSET;
+                        CurSet = TerHeader.HANGEUL_CHARSET;
 
                     // arabic
                     else if(x>=0x600 && x<=0x6ff)
-                        CurSet=ARABIC_CHARSET;
+                        CurSet=TerHeader.ARABIC_CHARSET;
                     else if(x>=0x750 && x<=0x76d)
-                        CurSet=ARABIC_CHARSET;
+                        CurSet=TerHeader.ARABIC_CHARSET;
 
                     // Hebrew
                     else if(x>=0x591 && x<=0x5c7)
-                        CurSet=HEBREW_CHARSET;
+                        CurSet=TerHeader.HEBREW_CHARSET;
                     else if(x>=0x5d0 && x<=0x5ea)
-                        CurSet=HEBREW_CHARSET;
+                        CurSet=TerHeader.HEBREW_CHARSET;
                     else if(x>=0x5f0 && x<=0x5f4)
-                        CurSet=HEBREW_CHARSET;
+                        CurSet=TerHeader.HEBREW_CHARSET;
 
 
                     if(CurSet!=html.CurCharSet) {
@@ -519,7 +519,7 @@ namespace CalvoTia.HT {
         
         //Cvt
         internal bool LineBreakToPara(ClsHtml html) {
-            StrTerField fld;
+            tc.StrTerField fld;
             int LineNo;
             string text;
             int len;

@@ -4,13 +4,10 @@ using CalvoTia.TE;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using RK.Resources;
 
 using htmfile = System.IO.StreamReader;
 using ternFile = System.IO.Stream;
 using htmchar = System.Char;
-using hc = CalvoTia.HT.tc;
-using e = CalvoTia.EditControl;
 
 /**********************************************************************/
 /*
@@ -124,7 +121,7 @@ hc.ClsHtmlTable tbl = GetTablePtr (html);
     if (!tbl.NewRow && tbl.InCell) {
         if (html.ParaEnded)
             DelLastBreak (html, e.ParaChar);
-        if (!SendMarker (html, e.CellChar, true))
+        if (!SendMarker (html, tern.CellChar, true))
             return false;
         // Undoes the group level opened for the previous cell, so the new cell's properties are
         // set on the enclosing group.
@@ -234,7 +231,7 @@ hc.ClsHtmlTable tbl = GetTablePtr (html);
     grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
                                 CellFlags.PFA_ALIGN);
     if (True (tbl.cell.CellAlign))
-        grp[GrpLvl].ParaFlags |= (uint) tbl.cell.CellAlign;
+        grp[GrpLvl].ParaFlags |= (int) tbl.cell.CellAlign;
     else if (OurCmp (html.CurWord, "th"))
         grp[GrpLvl].ParaFlags |= CellFlags.PFA_CJUST;
 
@@ -243,7 +240,7 @@ hc.ClsHtmlTable tbl = GetTablePtr (html);
     if (True(tbl.cell.CellAlign)) {
         grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
                                     CellFlags.PFA_ALIGN);
-        grp[GrpLvl].ParaFlags |= (uint) tbl.cell.CellAlign;
+        grp[GrpLvl].ParaFlags |= (int) tbl.cell.CellAlign;
         }
     else if (ExtractHtmlAttrib (html.CtrlArgs, "ALIGN", out e.TempString)) {
         grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
@@ -692,7 +689,7 @@ hc.ClsHtmlTable tbl = GetTablePtr(html);
 
         if (!SetCellId(html))
             return false;
-        if (!SendMarker (html, e.CellChar, true))
+        if (!SendMarker (html, tern.CellChar, true))
             return false;
 
         // The count of remaining rows is reduced. When it reaches zero, the control is told this
@@ -1001,12 +998,12 @@ hc.ClsHtmlTable tbl = GetTablePtr(html);
 
     html.DivEnding = false;
 
-    if (MarkerChar == e.CellChar) {
+    if (MarkerChar == tern.CellChar) {
         // Ending a cell leaves the row open. Ending a row closes it.
         GetTablePtr(html).InCell = false;
         tbl.InRow = true;
         }
-    if (MarkerChar == e.RowChar)
+    if (MarkerChar == tern.RowChar)
         GetTablePtr(html).InRow = false;
 
     // The bullet's colour, size and style are applied only while the marker is sent, and restored

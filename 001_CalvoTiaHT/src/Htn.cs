@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using CalvoTia.TE;
-using hc;
+using static CalvoTia.HT.hc;
 
 namespace CalvoTia.HT
 {

@@ -1,12 +1,11 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using hc = CalvoTia.HtmlConsts;
 using CalvoTia.TE;
 
 namespace CalvoTia.HT
 {
-internal class CIn:COp /* also has CNavOp, CParseCtrl */
+internal partial class CIn:COp /* also has CNavOp, CParseCtrl */
 {
 /////////////////////////////////////////////////
 internal bool SaveGroupProps (hc.ClsHtml html, int CurGroup, bool save)

@@ -4,7 +4,6 @@ namespace CalvoTia.HT
 	using System.Windows.Forms;
 	using System.Drawing;
 	using static hc;
-	using tern;
 	internal partial class CIn:COp
 	{
 		/// <summary>
@@ -95,7 +94,7 @@ namespace CalvoTia.HT
 			   }
 
 
-			if (fld.type==FO_TEXT)
+			if (fld.type==FTYPE_TEXT)
 			   {
 				TextBox txtbox;
 
@@ -103,7 +102,7 @@ namespace CalvoTia.HT
 				fld.CtlName="TextBox";
 				fld.ctl=txtbox;
 
-				if (True (group.StyPropUsed & GrpStyWidth))
+				if (True (group.StyPropUsed & SPROP_WIDTH))
 				   txtbox.Width=TwipsToScrX (group.sty.width);
 				else
 				   txtbox.Width=e.SysCharWidth*(fld.size+3);
@@ -112,12 +111,12 @@ namespace CalvoTia.HT
 				if (nWidth>0)
 				   txtbox.Width=nWidth;
 
-				if (True (group.ParaFlags & CenterJustify))
+				if (True (group.ParaFlags & (int)PF.CENTER))
 				   txtbox.TextAlign=HorizontalAlignment.Center;
-				else if (True (group.ParaFlags & RightJustify))
+				else if (True (group.ParaFlags & (int)PF.RIGHT))
 				   txtbox.TextAlign=HorizontalAlignment.Right;
 
-				if (True (group.StyPropUsed & GrpStyHeight))
+				if (True (group.StyPropUsed & SPROP_HEIGHT))
 				   txtbox.Height=TwipsToScrY (group.sty.height);
 				else
 				   txtbox.Height=e.SysCharHeight*7/4;
@@ -136,7 +135,7 @@ namespace CalvoTia.HT
 				InitControl (fld);
 			   } // TEXT
 
-			else if (fld.type==FO_RADIO)
+			else if (fld.type==FTYPE_RADIO)
 			   {
 				int i;
 				RadioButton rdobut;
@@ -148,7 +147,7 @@ namespace CalvoTia.HT
 					{
 					if (e.InField [i].FormId!=html.CurForm)
 					   continue;
-					if (e.InField [i].type==FO_RADIO &&
+					if (e.InField [i].type==FTYPE_RADIO &&
 					    OurCmp (e.InField [i].name,fld.name))
 						{
 						if (True (fld.iData) && True (e.InField [i].iData))
@@ -178,7 +177,7 @@ namespace CalvoTia.HT
 				rdobut.CheckedChanged+=new EventHandler (RadioButtonCheckedChanged);
 			   } // RADIO
 
-			else if (fld.type==FO_CHECK)
+			else if (fld.type==FTYPE_CHECKBOX)
 			   {
 				CheckBox chkbox;
 				chkbox=new CheckBox ();
@@ -191,7 +190,7 @@ namespace CalvoTia.HT
 				InitControl (fld);
 			   } // CHECK
 
-			else if (fld.type==FO_SUBMIT || fld.type==FO_RESET)
+			else if (fld.type==FTYPE_SUBMIT || fld.type==FTYPE_RESET)
 			   {
 				int CharCount=4;
 				Button button;
@@ -205,9 +204,9 @@ namespace CalvoTia.HT
 				// writes.
 				if (True (fld.pData))
 				   CharCount=fld.pData.Length+3;
-				else if (fld.type==FO_SUBMIT)
+				else if (fld.type==FTYPE_SUBMIT)
 				   CharCount="Submit".Length+3;
-				else if (fld.type==FO_RESET)
+				else if (fld.type==FTYPE_RESET)
 				   CharCount="Reset".Length+3;
 
 				button.Width=e.SysCharWidth*CharCount;
@@ -219,7 +218,7 @@ namespace CalvoTia.HT
 				button.Click+=new EventHandler (ButtonClick);
 			   } // SUBMIT / RESET
 
-			else if (fld.type==FO_TEXTAREA)
+			else if (fld.type==FTYPE_TEXTAREA)
 			   {
 				TextBox txtbox;
 				int oldHeight;
@@ -228,7 +227,7 @@ namespace CalvoTia.HT
 				fld.CtlName="TextBox";
 				fld.ctl=txtbox;
 
-				if (True (group.StyPropUsed & GrpStyWidth))
+				if (True (group.StyPropUsed & SPROP_WIDTH))
 				   txtbox.Width=TwipsToScrX (group.sty.width);
 				else
 				   txtbox.Width=e.SysCharWidth*(fld.cols+3);
@@ -236,7 +235,7 @@ namespace CalvoTia.HT
 				if (nWidth>0)
 				   txtbox.Width=nWidth;
 
-				if (True (group.StyPropUsed & GrpStyHeight))
+				if (True (group.StyPropUsed & SPROP_HEIGHT))
 				   txtbox.Height=TwipsToScrY (group.sty.height);
 				else
 				   txtbox.Height=e.SysCharHeight*(fld.rows+1);
@@ -261,7 +260,7 @@ namespace CalvoTia.HT
 				   }
 			   }
 
-			else if (fld.type==FO_PASSWORD)
+			else if (fld.type==FTYPE_PASSWORD)
 			   {
 				TextBox txtbox;
 
@@ -279,7 +278,7 @@ namespace CalvoTia.HT
 				InitControl (fld);
 			   } // PASSWORD
 
-			else if (fld.type==FO_IMAGE)
+			else if (fld.type==FTYPE_IMAGE)
 			   {
 				// Image fields go through picture import as a link anchor and get no placeholder
 				// character below.
@@ -288,7 +287,7 @@ namespace CalvoTia.HT
 				   return false;
 			   }
 
-			else if (fld.type==FO_SELECT)
+			else if (fld.type==FTYPE_SELECT)
 			   {
 				pict=CreateListBox (group);
 			   }
@@ -298,7 +297,7 @@ namespace CalvoTia.HT
 
 			fld.pict=pict;
 
-			if (fld.type!=FO_IMAGE)
+			if (fld.type!=FTYPE_IMAGE)
 			{
 				// A single control character stands in the text for the inserted control object
 				// identified by pict.
@@ -343,7 +342,7 @@ namespace CalvoTia.HT
 			fld=e.InField [i];
 			// Reset reinitializes every field of the same form, except reset buttons, from the
 			// values stored at import.
-			if (fld.type==FO_RESET)
+			if (fld.type==FTYPE_RESET)
 				{
 				i=0;
 				while (i<e.TotalFields)
@@ -353,13 +352,13 @@ namespace CalvoTia.HT
 						i++;
 						continue;
 						}
-					if (e.InField [i].type!=FO_RESET)
+					if (e.InField [i].type!=FTYPE_RESET)
 						InitControl (e.InField [i]);
 					i++;
 					}
 				}
 
-			else if (fld.type==FO_SUBMIT)
+			else if (fld.type==FTYPE_SUBMIT)
 				{
 				SendFormData (fld.FormId);
 				}
@@ -392,7 +391,7 @@ namespace CalvoTia.HT
 					continue;
 					}
 				if (e.InField [i].name!=name ||
-					e.InField [i].type!=FO_RADIO)
+					e.InField [i].type!=FTYPE_RADIO)
 					{
 					i++;
 					continue;
@@ -509,9 +508,9 @@ namespace CalvoTia.HT
 		/// </summary>
 		internal bool InitControl (ClsField fld)
 		   {
-			if (fld.type==FO_TEXT ||
-				fld.type==FO_TEXTAREA ||
-				fld.type==FO_PASSWORD)
+			if (fld.type==FTYPE_TEXT ||
+				fld.type==FTYPE_TEXTAREA ||
+				fld.type==FTYPE_PASSWORD)
 			   {
 				int FontSize=10;
 				TextBox txtbox=(TextBox) fld.ctl;
@@ -530,7 +529,7 @@ namespace CalvoTia.HT
 				else
 				   txtbox.Text="";
 
-				if (fld.type==FO_TEXTAREA)
+				if (fld.type==FTYPE_TEXTAREA)
 					{
 					System.Drawing.Font f = new System.Drawing.Font ("Courier New",(float) FontSize);
 					txtbox.Font=f;
@@ -550,7 +549,7 @@ namespace CalvoTia.HT
 					}
 			   } // TEXT / TEXTAREA
 
-			else if (fld.type==FO_RADIO)
+			else if (fld.type==FTYPE_RADIO)
 			   {
 				RadioButton rdo=(RadioButton) fld.ctl;
 
@@ -558,7 +557,7 @@ namespace CalvoTia.HT
 				rdo.Checked=True (fld.iData);
 			   }
 
-			else if (fld.type==FO_CHECK)
+			else if (fld.type==FTYPE_CHECKBOX)
 			   {
 				CheckBox box=(CheckBox) fld.ctl;
 
@@ -566,7 +565,7 @@ namespace CalvoTia.HT
 				box.Checked=True (fld.iData);
 			   }
 
-			else if (fld.type==FO_SUBMIT)
+			else if (fld.type==FTYPE_SUBMIT)
 			   {
 				Button button=(Button) fld.ctl;
 
@@ -576,7 +575,7 @@ namespace CalvoTia.HT
 				   button.Text="Submit";
 			   } // SUBMIT
 
-			else if (fld.type==FO_RESET)
+			else if (fld.type==FTYPE_RESET)
 			   {
 				Button button=(Button) fld.ctl;
 
@@ -586,7 +585,7 @@ namespace CalvoTia.HT
 				   button.Text="Reset";
 			   } // RESET
 
-			else if (fld.type==FO_SELECT)
+			else if (fld.type==FTYPE_SELECT)
 				{
 				ClsSelectItem [] item;
 				int i;
@@ -1244,7 +1243,7 @@ Win32.DeleteDC (MasterDC);
 
 			// border
 			ResetUintFlag (ref html.group [html.GroupLevel].ParaFlags,
-						   ParaBorderTop+ParaBorderBottom+ParaBorderLeft+ParaBorderRight+0x10000);
+						   (int)PF.BORDER_TOP+(int)PF.BORDER_BOT+(int)PF.BORDER_LEFT+(int)PF.BORDER_RIGHT+0x10000);
 
 
 			if (ExtractSpanStyleAttrib (style,"border",out tag))
@@ -1259,7 +1258,7 @@ Win32.DeleteDC (MasterDC);
 				// width is 0.
 				if (BorderWidth>0)
 					{
-					html.group [html.GroupLevel].ParaFlags|=ParaBorderTop+ParaBorderBottom+ParaBorderLeft+ParaBorderRight+0x10000;
+					html.group [html.GroupLevel].ParaFlags|=(int)PF.BORDER_TOP+(int)PF.BORDER_BOT+(int)PF.BORDER_LEFT+(int)PF.BORDER_RIGHT+0x10000;
 					}
 				if (ColorFound)
 					html.group [html.GroupLevel].ParaBorderColor=color;
@@ -1273,7 +1272,7 @@ Win32.DeleteDC (MasterDC);
 				Color color;
 				GetStyBorder (html,tag,out BorderFound,out BorderWidth,out ColorFound,out color);
 				if (BorderWidth>0)
-					html.group [html.GroupLevel].ParaFlags|=ParaBorderTop;
+					html.group [html.GroupLevel].ParaFlags|=(int)PF.BORDER_TOP;
 				if (ColorFound)
 					html.group [html.GroupLevel].ParaBorderColor=color;
 				}
@@ -1286,7 +1285,7 @@ Win32.DeleteDC (MasterDC);
 				Color color;
 				GetStyBorder (html,tag,out BorderFound,out BorderWidth,out ColorFound,out color);
 				if (BorderWidth>0)
-					html.group [html.GroupLevel].ParaFlags|=ParaBorderBottom;
+					html.group [html.GroupLevel].ParaFlags|=(int)PF.BORDER_BOT;
 				if (ColorFound)
 					html.group [html.GroupLevel].ParaBorderColor=color;
 				}
@@ -1299,7 +1298,7 @@ Win32.DeleteDC (MasterDC);
 				Color color;
 				GetStyBorder (html,tag,out BorderFound,out BorderWidth,out ColorFound,out color);
 				if (BorderWidth>0)
-					html.group [html.GroupLevel].ParaFlags|=ParaBorderLeft;
+					html.group [html.GroupLevel].ParaFlags|=(int)PF.BORDER_LEFT;
 				if (ColorFound)
 					html.group [html.GroupLevel].ParaBorderColor=color;
 				}
@@ -1312,7 +1311,7 @@ Win32.DeleteDC (MasterDC);
 				Color color;
 				GetStyBorder (html,tag,out BorderFound,out BorderWidth,out ColorFound,out color);
 				if (BorderWidth>0)
-					html.group [html.GroupLevel].ParaFlags|=ParaBorderRight;
+					html.group [html.GroupLevel].ParaFlags|=(int)PF.BORDER_RIGHT;
 				if (ColorFound)
 					html.group [html.GroupLevel].ParaBorderColor=color;
 				}

@@ -8,7 +8,7 @@ using static CalvoTia.HT.Htn;
 
 namespace CalvoTia.HT
 {
-	public class hc
+	public partial class hc
 	{
 		public const int FONT_TEXT = 0;
 		public const int FONT_H1 = 1;
@@ -1535,7 +1535,7 @@ namespace CalvoTia.HT
 			}
 		}
 
-		internal class ClsHtsStyle
+		internal partial class ClsHtsStyle
 		{
 			internal string element;
 			internal string parent;

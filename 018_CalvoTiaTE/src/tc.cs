@@ -66,6 +66,18 @@ namespace CalvoTia.TE
             public int FrameSpaceWidth;
         }
 
+        // The control's state and the current input field, as GetTerFields hands them out.
+        public class StrTerField
+        {
+            public int TotalLines, TotalFonts, CurLine, CurCol, LineLen, pfmt, ParaCellId;
+            public int[] font = new int[0];
+            public int HilightType, HilightBegRow, HilightBegCol, HilightEndRow, HilightEndCol, MouseX, MouseY;
+            public int LinkStyle, ParaSpaceBefore, ParaSpaceAfter, ParaSpaceBetween;
+            public bool modified, HtmlMode, LinkDblClick, ModifyProtectColor, ShowProtectCaret, ShowTableGridLines, ShowHiddenText, ShowParaMark;
+            public Color LinkColor = Color.Blue, TextBkColor = Color.White;
+            public Rectangle TerWinRect;
+        }
+
         public class StrHyperlink
         {
             public string code;
