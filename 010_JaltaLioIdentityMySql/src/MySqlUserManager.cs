@@ -53,7 +53,7 @@ namespace JaltaLio.Identity.MySql
         /// Looks up the old name. If that name is not found, an account is created under the new
         /// name, so renaming a missing user becomes an add.
         /// </summary>
-        public void AddOrEditIdentityUser(string strPracticeName, string strOldUserName, string strNewUserName, string strPassword, string strEmail)
+        public void AddOrEditIdentityUser(string strPracticeName, string strOldUserName, string strNewUserName, string strPassword, string strEmail = null)
         {
             string strOldIdentityUserName = GetIdentityUserName(strPracticeName, strOldUserName);
             string strNewIdentityUserName = GetIdentityUserName(strPracticeName, strNewUserName);
