@@ -42,7 +42,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             return GetDataSet(table, "GET", null);
         }
 
-        public DataSet GetDataSet(string url, string method, Dictionary<string, object> parameters) {
+        public DataSet GetDataSet(string url, string method = "GET", Dictionary<string, object> parameters = null) {
             return this.Execute<DataSet>(url, method, parameters, WebExecuteType.Default);
         }
 
@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             return this.Execute<DataSet[]>(url, method, parameters, WebExecuteType.Default);
         }
 
-        public DataTable GetDataTable(string url, string method, Dictionary<string, object> parameters) {
+        public DataTable GetDataTable(string url, string method = "GET", Dictionary<string, object> parameters = null) {
             DataSet ds = GetDataSet(url, method, parameters);
             if (ds != null && ds.Tables.Count > 0) {
                 return ds.Tables[0];
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             return null;
         }
 
-        public DataRow GetDataRow(string url, string method, Dictionary<string, object> parameters) {
+        public DataRow GetDataRow(string url, string method = "GET", Dictionary<string, object> parameters = null) {
             DataTable dt = GetDataTable(url, method, parameters);
             if (dt != null && dt.Rows.Count > 0) {
                 return dt.Rows[0];
@@ -131,7 +131,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             }
         }
 
-        public object Execute(string url, string method, Dictionary<string, object> parameters, WebExecuteType executeType=WebExecuteType.Default) {
+        public object Execute(string url, string method = "GET", Dictionary<string, object> parameters = null, WebExecuteType executeType=WebExecuteType.Default) {
             try {
                 return Execute<object>(url, method, parameters, executeType);
             } catch (AggregateException ex) {
@@ -140,7 +140,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             }
         }
 
-        public T Execute<T>(string url, string method, Dictionary<string, object> parameters, WebExecuteType executeType=WebExecuteType.Default) {
+        public T Execute<T>(string url, string method = "GET", Dictionary<string, object> parameters = null, WebExecuteType executeType=WebExecuteType.Default) {
             try {
                 return Execute<T>(url, method, parameters, executeType, null, null);
             } catch (AggregateException ex) {
