@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Returns the new resource id, which is then tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.ApptResourceID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentApptResourceId)]
 		int InsertDetail(string strName, string strDescription, int nResourceType, 
 			string strExternalID, string strEmail, string strColor, bool bDisabled, 
 			int nOrderNum, string strScheduleBackgroundColor, int nServiceFacilityId);
@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess
 		/// Takes the previous facility id as well as the new one, so a move between facilities can
 		/// be told apart from an edit that keeps the facility.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.ApptResourceID, "nApptResourceId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentApptResourceId, "nApptResourceId")]
 		void Update(int nApptResourceId, string strName, string strDescription, int nResourceType, 
 			string strExternalID, string strEmail, string strColor, bool bDisabled,
 			int nOrderNum, string strScheduleBackgroundColor, int nServiceFacilityId, int nOldServiceFacilityId);

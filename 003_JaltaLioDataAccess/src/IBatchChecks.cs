@@ -13,21 +13,21 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// The check number is passed as a string, not a number. Returns the new batch check id.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BatchCheckID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBatchCheckId)]
 		int Insert(int nInsurancePlanId, System.DateTime dtCheckDate,
 			double dCheckAmount, string nCheckNumber);
 
 		/// <summary>
 		/// Replaces every field of the check.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.BatchCheckID, "nBatchCheckId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentBatchCheckId, "nBatchCheckId")]
 		void Update(int nBatchCheckId, int nInsurancePlanId, 
 			System.DateTime dtCheckDate, double dCheckAmount, string nCheckNumber);
 
 		/// <summary>
 		/// The id is tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.BatchCheckID, "nBatchCheckId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentBatchCheckId, "nBatchCheckId")]
 		void Delete(int nBatchCheckId);
 
 		DataRow GetById(int nBatchCheckId);

@@ -24,13 +24,13 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Returns the new batch id, which is then tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BatchMessageId)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBatchMessageId)]
 		int Insert(System.DateTime dtStart, string strSubject, int nTemplateId, string strTemplateName, bool bType);
 
 		/// <summary>
 		/// The id is tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.BatchMessageId, "nBatchMessageId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentBatchMessageId, "nBatchMessageId")]
 		void Cancel(int nBatchMessageId);
 	}
 }

@@ -9,7 +9,7 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Returns the new price id, which is then tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BillingPriceID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBillingPriceId)]
 		int Insert(string cpthcpcs_code, string strCPTHCPCSDescription, string DM1, string DM2, string DM3, string DM4, 
 			string procname, string laymanterms, string consentformsID, string DPrice, string multiplier,
 			string expecthours, string GLCode, int nDefaulPrice, bool disabled, bool bIsCopay, bool bInternalUse,
@@ -36,8 +36,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Both the price id and the mode are tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.BillingPriceID, "nBillingPriceId")]
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.BillingPriceMode, "nBillingPriceMode")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentBillingPriceId, "nBillingPriceId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentBillingPriceModeId, "nBillingPriceMode")]
 		void UpdateBillingPriceMode(int nBillingPriceId, int nBillingPriceMode);
 	}
 }

@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess
 	/// </summary>
 	public interface IBookerEmployees : IDataAccessObject, IDataAccessCacheObject
 	{
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BookerEmployeeID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBookerEmployeeId)]
 		int Insert(int nApptResourceId, DataTable dataTable);
 		/// <summary>
 		/// Points all the listed rows at one resource.

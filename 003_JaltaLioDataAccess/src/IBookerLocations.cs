@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess
 	/// </summary>
 	public interface IBookerLocations : IDataAccessObject, IDataAccessCacheObject
 	{
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BookerLocationID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBookerLocationId)]
 		int Insert(int nServiceFacilityId, DataTable dataTable);
 		/// <summary>
 		/// Points all the listed rows at one facility.

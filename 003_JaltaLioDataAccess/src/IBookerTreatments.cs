@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess
 	/// </summary>
 	public interface IBookerTreatments : IDataAccessObject, IDataAccessCacheObject
 	{
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.BookerTreatmentID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentBookerTreatmentId)]
 		int Insert(int nApptTypeId, DataTable dataTable);
 		/// <summary>
 		/// Points all the listed rows at one appointment type.

@@ -8,8 +8,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Search order sets where the clause sits; each field has two range values.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.CDSRuleDetailID)]
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CDSRuleID, "nCDSRuleId")]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentCDSRuleDetailId)]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentCDSRuleId, "nCDSRuleId")]
 		int Insert(int nCDSRuleId, int nOpenParen, int nSearchField, int nCompareType, 
 			string strRangeField1String, string strRangeField1String2, 
 			string strRangeField2String, string strRangeField2String2, 
@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Removes all clauses of the rule.
 		/// </summary>
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CDSRuleID, "nCDSRuleId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentCDSRuleId, "nCDSRuleId")]
 		void Delete(int nCDSRuleId);
 	}
 }

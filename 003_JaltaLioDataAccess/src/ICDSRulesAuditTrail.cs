@@ -7,8 +7,8 @@ namespace JaltaLio.DataAccess
 	/// </summary>
 	public interface ICDSRulesAuditTrail : IDataAccessObject
 	{
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.CDSRuleAuditTrailID)]
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CDSRuleID, "nCDSRuleId")]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentCDSRulesAuditTrailId)]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentCDSRuleId, "nCDSRuleId")]
 		int Insert(int nCDSRuleId, int nActionType, string strComments);
 
 		/// <summary>

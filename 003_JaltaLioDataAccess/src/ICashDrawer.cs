@@ -17,10 +17,10 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Amounts are passed as strings. Returns the new id, which is then tagged for tracing.
 		/// </summary>
-		[Tracing.TracingParameterSet(Tracing.TracingParameter.CashDrawerID)]
+		[Tracing.TracingParameterSet(Tracing.TracingParameter.CurrentCashDrawerId)]
 		int Insert(string strCashOpen, string strMachineName);
 
-		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CashDrawerID, "nCashDrawerId")]
+		[Tracing.TracingParameterReplace(Tracing.TracingParameter.CurrentCashDrawerId, "nCashDrawerId")]
 		void UpdateClose(int nCashDrawerId, string strCloseAmount, string strAdjustAmount);
 	}
 }

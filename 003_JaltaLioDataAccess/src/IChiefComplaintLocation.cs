@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IChiefComplaintLocation : IDataAccessObject, IDataAccessCacheObject
     {
-        [TracingParameterSet(TracingParameter.ChiefComplaintLocationId)]
+        [TracingParameterSet(TracingParameter.CurrentChiefComplaintLocationId)]
         int Insert(string strLocation, bool bDisable);
     }
 }

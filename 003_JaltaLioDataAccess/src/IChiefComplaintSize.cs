@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IChiefComplaintSize : IDataAccessObject, IDataAccessCacheObject
     {
-        [TracingParameterSet(TracingParameter.ChiefComplaintSizeId)]
+        [TracingParameterSet(TracingParameter.CurrentChiefComplaintSizeId)]
         int Insert(string strSize, bool bDisable);
     }
 }

@@ -19,16 +19,16 @@ namespace JaltaLio.DataAccess
         /// Insert overloads return the new allergy id, which TracingParameterSet records; the
         /// patient id is taken from nPatientId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId);
 
         /// <summary>
         /// This overload also carries the clinical reminder fields, applied with the allergy when
         /// bClinicalReminderChanged is true.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId,
             bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus);
 
@@ -36,58 +36,58 @@ namespace JaltaLio.DataAccess
         /// InsertNNMA, InsertNKDA and InsertUpToDate take only the patient id and return the id of
         /// the row they add.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int InsertNNMA(int nPatientId);
 
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int InsertNKDA(int nPatientId);
 
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int InsertUpToDate(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalAllergiesId, "nCAllergyID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalAllergyId, "nCAllergyID")]
         void Update(int nPatientId, int nCAllergyID, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId,
             bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalAllergiesId, "nCAllergyID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalAllergyId, "nCAllergyID")]
         void UpdateNKDA(int nPatientId, int nCAllergyID, DateTime dtEntryDate);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalAllergiesId, "nCAllergyID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalAllergyId, "nCAllergyID")]
         void UpdateNNMA(int nPatientId, int nCAllergyID, DateTime dtEntryDate);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalAllergiesId, "nCAllergyID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalAllergyId, "nCAllergyID")]
         void UpdateActive(int nPatientId, int nCAllergyID, bool bActive);
 
         /// <summary>
         /// Unlike the other updates, this one traces only the patient id, not nCAllergyID.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateUpToDate(int nPatientId, int nCAllergyID, DateTime dtEntryDate);
 
         /// <summary>
         /// Delete takes bRestore, so the same call both removes and restores an allergy row.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalAllergiesId, "nCAllergyID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalAllergyId, "nCAllergyID")]
         void Delete(int nPatientId, int nCAllergyID, bool bRestore = false);
 
         /// <summary>
         /// The overloads ending in strDrugDBTypeId also record which drug database the allergy
         /// comes from.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId, string strDrugDBTypeId);
 
-        [TracingParameterSet(TracingParameter.ClinicalAllergiesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalAllergyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId,
             bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus, string strDrugDBTypeId);
     }

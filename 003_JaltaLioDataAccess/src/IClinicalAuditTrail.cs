@@ -14,13 +14,13 @@ namespace JaltaLio.DataAccess
         /// The replace attribute names "PatientId", which differs in case from the parameter
         /// nPatientId.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         void Insert(int nPatientId, int nTableId, int nRecordId, int nActionType, string strComments = "");
 
         /// <summary>
         /// This overload logs one action against a list of record ids in a single call.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         void Insert(int nPatientId, int nTableId, List<int> lstRecordId, int nActionType, string strComments = "");
         DataSet GetForListView(int nPatientId, int nTableId, int nRecordId);
     }

@@ -12,17 +12,17 @@ namespace JaltaLio.DataAccess
         DataSet GetByPatientForListView(int nPatientId);
         DataRow GetById(int Id);
 
-        [TracingParameterSet(TracingParameter.ClinicalCarePlansId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalCarePlanId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         int Insert(int PatientId, DateTime Date, string Goal, string Instruccions, string SNOMEDCode);
 
         /// <summary>
         /// Update and Delete trace only the care plan id, so their traces carry no patient id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalCarePlansId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCarePlanId, "Id")]
         void Update(int Id, DateTime Date, string Goal, string Instruccions, string SNOMED);
 
-        [TracingParameterReplace(TracingParameter.ClinicalCarePlansId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCarePlanId, "Id")]
         void Delete(int Id);
     }
 }

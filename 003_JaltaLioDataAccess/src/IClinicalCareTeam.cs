@@ -11,17 +11,17 @@ namespace JaltaLio.DataAccess
         DataSet GetByPatientForListView(int nPatientId);
         DataRow GetById(int Id);
 
-        [TracingParameterSet(TracingParameter.ClinicalCareTeamId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalCareTeamId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         int Insert(int PatientId, int ProviderId);
 
         /// <summary>
         /// Update changes only the provider; the patient link is fixed at insert.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalCareTeamId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCareTeamId, "Id")]
         void Update(int Id, int ProviderId);
 
-        [TracingParameterReplace(TracingParameter.ClinicalCareTeamId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCareTeamId, "Id")]
         void Delete(int Id);
     }
 }

@@ -30,35 +30,35 @@ namespace JaltaLio.DataAccess
         /// Insert stores complaint, size, location and pathology fields together and returns the
         /// new row id.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalChiefComplaintId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalChiefComplaintId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntry, int nChiefComplaintId, string strComments ,int nChiefComplaintSizeId,int nChiefComplaintLocationId ,DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId);
 
-        [TracingParameterReplace(TracingParameter.ClinicalChiefComplaintId, "nCChiefComplaintID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalChiefComplaintId, "nCChiefComplaintID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCChiefComplaintID, DateTime dtEntry, int nChiefComplaintId, string strComments, int nChiefComplaintSizeId, int nChiefComplaintLocationId, DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId);
 
         /// <summary>
         /// HPI and ROS text are saved separately from the main record, each as plain text and as
         /// RTF.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalChiefComplaintId, "nCChiefComplaintID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalChiefComplaintId, "nCChiefComplaintID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateHPI(int nPatientId, int nCChiefComplaintID, int nHPITemplateId, bool bHasHPI, string strHPIText, string strHpiTextRtf);
 
-        [TracingParameterReplace(TracingParameter.ClinicalChiefComplaintId, "nCChiefComplaintID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalChiefComplaintId, "nCChiefComplaintID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateROS(int nPatientId, int nCChiefComplaintID, bool bHasROS, string strROSText, string strROSTextRtf);
 
         /// <summary>
         /// Pathology fields can be changed without touching the complaint itself.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalChiefComplaintId, "nCChiefComplaintID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalChiefComplaintId, "nCChiefComplaintID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdatePathologyInfo(int nPatientId, int nCChiefComplaintID, int nchiefcomplaintsizeid, int chiefcomplaintlocationid, DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId);
 
-        [TracingParameterReplace(TracingParameter.ClinicalChiefComplaintId, "nCChiefComplaintID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalChiefComplaintId, "nCChiefComplaintID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCChiefComplaintID);
     }
 }

@@ -16,14 +16,14 @@ namespace JaltaLio.DataAccess
         /// The tracing parameter name is spelled ClinicalCognitveFunctioningStatusId and must match
         /// that member as written.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalCognitveFunctioningStatusId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalCognitiveFunctioningStatusId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         int Insert(int PatientId, DateTime Date, bool NoImpairment, string Seeing, string Hearing, string Walking, string Remembering, string SelfCare, string Communicating);
 
-        [TracingParameterReplace(TracingParameter.ClinicalCognitveFunctioningStatusId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCognitiveFunctioningStatusId, "Id")]
         void Update(int Id, DateTime Date, bool NoImpairment, string Seeing, string Hearing, string Walking, string Remembering, string SelfCare, string Communicating);
 
-        [TracingParameterReplace(TracingParameter.ClinicalCognitveFunctioningStatusId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalCognitiveFunctioningStatusId, "Id")]
         void Delete(int Id);
     }
 }

@@ -12,17 +12,17 @@ namespace JaltaLio.DataAccess
         DataSet GetByPatientForListView(int nPatientId);
         DataRow GetById(int Id);
 
-        [TracingParameterSet(TracingParameter.ClinicalDiagTestsPendingId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagTestsPendingId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         int Insert(int PatientId, DateTime Date, string Loinc, string Description);
 
         /// <summary>
         /// Update and Delete trace only the row id, not the patient id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDiagTestsPendingId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagTestsPendingId, "Id")]
         void Update(int Id, DateTime Date, string Loinc, string Description);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDiagTestsPendingId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagTestsPendingId, "Id")]
         void Delete(int Id);
     }
 }

@@ -31,66 +31,66 @@ namespace JaltaLio.DataAccess
         /// </summary>
         int GetCountByPatientIdAndCurrentDate(int nPatientId, string strDiagCode, int IcdVersion);
 
-        [TracingParameterSet(TracingParameter.ClinicalDiagnosesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagnosisId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtEntry, string strDiagCode, string strDescription, bool bIsDefault, DateTime dtEnd, bool bLongTerm, bool bactive, string strComments, int nHealthStatusId, int diagCodeIcdVersion);
 
         /// <summary>
         /// Adds every row of dtDiagnoses with the same shared dates, flags and comments.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalDiagnosesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagnosisId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Insert(int nPatientId, DateTime dtEntry, DataTable dtDiagnoses, bool bIsDefault, DateTime dtEnd, bool bLongTerm, bool bactive, string strComments, int nHealthStatusId);
 
         /// <summary>
         /// The three arrays are read in step, one diagnosis per index, and codes already on the
         /// patient are checked for.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalDiagnosesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagnosisId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertAndValidateIfAdded(int nPatientId, string[] strDiagCode, string[] strDescription, int[] diagCodeIcdVersion);
 
         /// <summary>
         /// InsertUpToDate and InsertNoneIndicated add marker rows rather than coded diagnoses.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalDiagnosesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagnosisId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertUpToDate(int nPatientId);
 
-        [TracingParameterSet(TracingParameter.ClinicalDiagnosesId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDiagnosisId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertNoneIndicated(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalDiagnosesId, "nCDiagnosisID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagnosisId, "nCDiagnosisID")]
         void UpdateActive(int nPatientId, int nCDiagnosisID, bool bActive);
 
         /// <summary>
         /// Changes the active flag on the patient's up-to-date marker row.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateUpToDateActive(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateNoneIndicated(int nPatientId, int nCDiagnosisID, DateTime dtEntry);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalDiagnosesId, "nCDiagnosisID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagnosisId, "nCDiagnosisID")]
         void UpdateUpToDate(int nPatientId, int nCDiagnosisID, DateTime dtEntry);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalDiagnosesId, "nCDiagnosisID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagnosisId, "nCDiagnosisID")]
         void Update(int nPatientId, int nCDiagnosisID, DateTime dtEntry, string strDiagCode, string strDescription,
             bool bIsDefault, DateTime dtEnd, bool bLongTerm, bool bActive, string strComments, int nHealthStatusId);
 
         /// <summary>
         /// Changes the active flag on the patient's none-indicated marker row.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateNoneIndicatedActive(int nPatientId, bool bActive);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.ClinicalDiagnosesId, "nCDiagnosisID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDiagnosisId, "nCDiagnosisID")]
         void Delete(int nPatientId, int nCDiagnosisID);
 
         /// <summary>

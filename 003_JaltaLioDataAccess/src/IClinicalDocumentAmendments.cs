@@ -9,14 +9,14 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IClinicalDocumentAmendments : IDataAccessObject
     {
-        [TracingParameterSet(TracingParameter.ClinicalDocumentAmendmentId)]
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDocumentAmendmentId)]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nCDocumentId, string strRequestor, string strRequestDetail, string strChangeRequested, string strStatus, string strComments, string strAuditLogComments);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentAmendmentId, "nClinicalDocumentAmendmentId")]
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentAmendmentId, "nClinicalDocumentAmendmentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCDocumentId, int nClinicalDocumentAmendmentId, string strRequestor, string strRequestDetail, string strChangeRequested, string strStatus, string strComments, string strAuditLogComments);
         /// <summary>
         /// Returns one row, so one amendment is looked up per document.

@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IClinicalDocumentTags : IDataAccessObject
     {
-        [TracingParameterSet(TracingParameter.ClinicalDocumentTagsId)]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDocumentTagId)]
         int Insert(int nClinicalDocumentId, string Tag, string Value, double NumericValue, DateTime DateValue);
         DataSet GetByClinicalDocumentId(int nClinicalDocumentId);
         List<string> GetTagByClinicalDocumentId(int nClinicalDocumentId);
@@ -19,14 +19,14 @@ namespace JaltaLio.DataAccess
         /// Copy traces the source document id under the tags id and the target under the tag
         /// parameter.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentTagsId, "nClinicalDocumentIdFrom")]
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentTag, "nClinicalDocumentIdTo")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentTagId, "nClinicalDocumentIdFrom")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentTagId, "nClinicalDocumentIdTo")]
         void Copy(int nClinicalDocumentIdFrom, int nClinicalDocumentIdTo);
 
         /// <summary>
         /// Delete removes tags by document id, not by tag id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentTagsId, "nClinicalDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentTagId, "nClinicalDocumentId")]
         void Delete(int nClinicalDocumentId);
     }
 }

@@ -39,49 +39,49 @@ namespace JaltaLio.DataAccess
         /// Returns the inserted row, not just the id. The optional flags control storage id
         /// generation, audit logging for lstCDocumentIds, and insertion already marked as deleted.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalDocumentsId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDocumentId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         DataRow Insert(int nPatientId, string strDocType, string strTabName, string strDescription, DateTime dtDocument, int nExternalDocId, string strExternalId2 = "", int nPrescriptionDetailId = 0, int nDocumentTemplateId = 0, int nApptId = 0
             , int nActionType = 0, bool bAllRecordsIncluded = false, bool bTransitionOfCare = false, bool bInsertTabName = false, bool bGenerateStorageId = true, bool bInsertClinicalAuditTrail = false, int nTableId = 0, List<int> lstCDocumentIds = null, string strCommentsClinicalAuditTrail = "", bool bInsertAsDeleted = false, int nUserId = 0);
 
         /// <summary>
         /// Same as Insert, plus strGmailEmailId to store with the document.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ClinicalDocumentsId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDocumentId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         DataRow Insert2(int nPatientId, string strDocType, string strTabName, string strDescription, DateTime dtDocument, int nExternalDocId, string strExternalId2 = "", int nPrescriptionDetailId = 0, int nDocumentTemplateId = 0, int nApptId = 0
             , int nActionType = 0, bool bAllRecordsIncluded = false, bool bTransitionOfCare = false, bool bInsertTabName = false, bool bGenerateStorageId = true, bool bInsertClinicalAuditTrail = false, int nTableId = 0, List<int> lstCDocumentIds = null, string strCommentsClinicalAuditTrail = "", bool bInsertAsDeleted = false, int nUserId = 0, string strGmailEmailId = "");
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCDocumentId, int nDocumentTypeId, DateTime dtDocument, string strTabName, string strDescription);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
         void UpdateDescription(int nCDocumentId, string strDescription);
 
         /// <summary>
         /// Changes the description and logs an audit entry for nPatientId with the given action and
         /// comments.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
         void UpdateDescriptionAndActionType(int nCDocumentId, string strDescription, int nAction, int nPatientId, string strCommentsClinicalAuditTrail);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
         void UpdateHeader(int nCDocumentId, string strHeader);
 
         /// <summary>
         /// The attribute names nPatientId, but the method takes only the document id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsViewed(int nCDocumentId);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
         void UpdateStickyNotes(int nCDocumentId, string strStickyNotes);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.UserId, "nUserId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.LoggedUserId, "nUserId")]
         void Assign(int nPatientId, int nCDocumentId, int nAssignedUserId, string strTaskDesc, int nUserId);
 
         /// <summary>
@@ -90,27 +90,27 @@ namespace JaltaLio.DataAccess
         /// </summary>
         void AssignList(List<int> nDocumentIds, int nAssignedUserId, string strTaskDesc);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Copy(int nPatientId, int nCDocumentId);
 
         /// <summary>
         /// bPermanently picks a hard delete instead of a soft one; the attribute names nPatientId,
         /// which this method does not take.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nCDocumentId, bool bPermanently);
 
         /// <summary>
         /// bUndeleteAllPages restores the document's pages along with the document.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Undelete(int nCDocumentId, bool bUndeleteAllPages);
 
-        [TracingParameterReplace(TracingParameter.ClinicalDocumentsId, "nCDocumentId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentId, "nCDocumentId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void ClearDeletedUserId(int nCDocumentId);
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace JaltaLio.DataAccess
         /// The trace value nId is set from the returned new page id, so the audit entry refers to
         /// the created row.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nId)]
+        [TracingParameterSet(TracingParameter.CurrentClinicalDocumentsPageId)]
         int Insert(int nCDocumentId, int nPageNumber, System.DateTime dtCreatedDateTime, string strExtension);
         /// <summary>
         /// Copies the pages of one document onto another; neither document id is recorded in the
@@ -66,9 +66,9 @@ namespace JaltaLio.DataAccess
         /// The trace takes its nId from the argument named "nId"; renaming that parameter breaks
         /// the mapping.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nId, "nId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentsPageId, "nId")]
         void Delete(int nId);
-        [TracingParameterReplace(TracingParameter.nId, "nId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalDocumentsPageId, "nId")]
         void Undelete(int nId);
     }
 }

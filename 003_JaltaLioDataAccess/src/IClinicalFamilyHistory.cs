@@ -16,23 +16,23 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned new id is recorded as nFamilyHistoryId in the trace.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nFamilyHistoryId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalFamilyHistoryId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, int nFamilyHistoryDescriptionId, string strRelationship, string strComments);
-        [TracingParameterReplace(TracingParameter.nFamilyHistoryId, "nFamilyHistoryId")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalFamilyHistoryId, "nFamilyHistoryId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nFamilyHistoryId, int nFamilyHistoryDescriptionId, string strRelationship, string strComments, System.DateTime dtEntry);
         /// <summary>
         /// Changes only the entry date, leaving the other fields as they are.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nFamilyHistoryId, "nFamilyHistoryId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalFamilyHistoryId, "nFamilyHistoryId")]
         void UpdateEntryDate(int nFamilyHistoryId, System.DateTime dtDate);
         /// <summary>
         /// The trace reads its history id from "nClinicalfamilyhistoryid", the exact spelling of
         /// the parameter below; both must change together.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nFamilyHistoryId, "nClinicalfamilyhistoryid")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalFamilyHistoryId, "nClinicalfamilyhistoryid")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nClinicalfamilyhistoryid);
     }
 }

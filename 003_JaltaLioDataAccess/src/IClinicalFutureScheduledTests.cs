@@ -17,15 +17,15 @@ namespace JaltaLio.DataAccess
         /// The trace takes the patient from "PatientId" here, not from "nPatientId" as in the
         /// sibling contracts.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nFutureScheduledTestId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalFutureScheduledTestId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         Int32 Insert(Int32 PatientId, System.DateTime Date, string TestName, string Snomed, string Loinc, string Cpt);
         /// <summary>
         /// Update and Delete trace only the test id, since they take no patient id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nFutureScheduledTestId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalFutureScheduledTestId, "Id")]
         void Update(Int32 Id, System.DateTime Date, string TestName, string Snomed, string Loinc, string Cpt);
-        [TracingParameterReplace(TracingParameter.nFutureScheduledTestId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalFutureScheduledTestId, "Id")]
         void Delete(Int32 Id);
     }
 }

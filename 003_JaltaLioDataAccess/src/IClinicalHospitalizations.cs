@@ -16,23 +16,23 @@ namespace JaltaLio.DataAccess
         /// </summary>
         DataSet GetByPatientId(int nPatientId, bool bOrderByDesc = true);
         DataRow GetById(int nHospitalizationId);
-        [TracingParameterSet(TracingParameter.nHospitalizationId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalHospitalizationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, string strType, bool bMultiCare, string strName, string strAddress, string strCity, string strState, string strZipCode, string strOther, string strPhone, string strFax, System.DateTime dtStart, System.DateTime dtEnd, string strReason, string strComment);
         /// <summary>
         /// The record id comes last in this parameter list, unlike Insert, so check every call site
         /// when reordering.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nHospitalizationId, "nHospitalizationId")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalHospitalizationId, "nHospitalizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, string strType, bool bMultiCare, string strName, string strAddress, string strCity, string strState, string strZipCode, string strOther, string strPhone, string strFax, System.DateTime dtStart, System.DateTime dtEnd, string strReason, string strComment, int nHospitalizationId);
         /// <summary>
         /// Changes only the start date; other fields are left unchanged.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nHospitalizationId, "nHospitalizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalHospitalizationId, "nHospitalizationId")]
         void UpdateStartDate(int nHospitalizationId, System.DateTime dtStartDate);
-        [TracingParameterReplace(TracingParameter.nHospitalizationId, "nHospitalizationId")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalHospitalizationId, "nHospitalizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nHospitalizationId);
     }
 }

@@ -34,8 +34,8 @@ namespace JaltaLio.DataAccess
         /// The full insert. Vaccine information statements are passed as three fixed slots, each
         /// with its own published date and presented date.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nCImmunizationId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalImmunizationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtExpirationDate, int nImmunization, int VaccineId, DateTime VaccineStartDate,
                             string AdministeredAmount, string AdministeredUnit, string VaccineLotNumber, string ManufacturerName, string ManufacturerCode,
                             bool Active, System.DateTime dtOrderDate, int nOrderProviderId, string strAdminStatus,
@@ -50,8 +50,8 @@ namespace JaltaLio.DataAccess
         /// A reduced insert that takes three bare dates and no provider, registry or funding
         /// fields. It traces the same ids as Insert.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nCImmunizationId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalImmunizationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int InsertInfo(int nPatientId, System.DateTime dtDate1, System.DateTime dtDate2, System.DateTime dtDate3, int nImmunization, int VaccineId, DateTime VaccineStartDate,
                             string AdministeredAmount, string AdministeredUnit, string VaccineLotNumber, string ManufacturerName, string ManufacturerCode,
                             bool Active, System.DateTime dtpOrderDate);
@@ -60,8 +60,8 @@ namespace JaltaLio.DataAccess
         /// Update takes two ids: nCImmunizationId is the record and is traced, while
         /// nImmunizationId is not traced.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCImmunizationId, "nCImmunizationId")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalImmunizationId, "nCImmunizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, System.DateTime dtExpirationDate, int nCImmunizationId, int nImmunizationId, int VaccineId, DateTime VaccineStartDate,
                             string AdministeredAmount, string AdministeredUnit, string VaccineLotNumber, string ManufacturerName, string ManufacturerCode,
                             bool Active, System.DateTime dtOrderDate, int nOrderProviderId, string strAdminStatus,
@@ -71,14 +71,14 @@ namespace JaltaLio.DataAccess
                                 int VaccineInfoStatement1, System.DateTime PublishedDate1, System.DateTime PresentedDate1,
                                 int VaccineInfoStatement2, System.DateTime PublishedDate2, System.DateTime PresentedDate2,
                                 int VaccineInfoStatement3, System.DateTime PublishedDate3, System.DateTime PresentedDate3);
-        [TracingParameterReplace(TracingParameter.nCImmunizationId, "nCImmunizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalImmunizationId, "nCImmunizationId")]
         void UpdateStartDate(int nCImmunizationId, System.DateTime dtDate);
         /// <summary>
         /// In Delete the traced record id is read from "nImmunizationId", which here names the
         /// record itself.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCImmunizationId, "nImmunizationId")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalImmunizationId, "nImmunizationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nImmunizationId);
     }
 }

@@ -17,19 +17,19 @@ namespace JaltaLio.DataAccess
         DataSet GetByPatientForComboBox(int nPatientId, int nCInjectableID);
         DataRow GetById(int nCInjectableLotID);
 
-        [TracingParameterSet(TracingParameter.nCInjectableLotID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalInjectableLotId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nCInjectableID, string strLotNumber, System.DateTime dtExpiration, string strDilution);
 
         /// <summary>
         /// The lot id comes first here, while Delete takes the patient id first.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCInjectableLotID, "nCInjectableLotID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableLotId, "nCInjectableLotID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nCInjectableLotID, int nPatientId, int nCInjectableID, string strLotNumber, System.DateTime dtExpiration, string strDilution);
 
-        [TracingParameterReplace(TracingParameter.nCInjectableLotID, "nCInjectableLotID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableLotId, "nCInjectableLotID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCInjectableLotID);
     }
 }

@@ -23,29 +23,29 @@ namespace JaltaLio.DataAccess
         /// </summary>
         DataSet GetLotsAndInjectionSitesByPatientForListViews(int nPatientId, int nCInjectableID);
 
-        [TracingParameterSet(TracingParameter.nCInjectableID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalInjectableId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, string strInjectable, int nImageId);
 
-        [TracingParameterReplace(TracingParameter.nCInjectableID, "nCInjectableID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableId, "nCInjectableID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCInjectableID, System.DateTime dtEntry, string strInjectable);
 
         /// <summary>
         /// Stores which drawing tool was used last, so it can be restored when the record is opened
         /// again.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCInjectableID, "nCInjectableID")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableId, "nCInjectableID")]
         void UpdateLastToolUsed(int nCInjectableID, int nLastToolUsed);
 
         /// <summary>
         /// Marks the record so its image is not resized. The call takes no size argument.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCInjectableID, "nCInjectableID")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableId, "nCInjectableID")]
         void UpdateNotResize(int nCInjectableID);
 
-        [TracingParameterReplace(TracingParameter.nCInjectableID, "nCInjectableID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectableId, "nCInjectableID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCInjectableID);
     }
 }

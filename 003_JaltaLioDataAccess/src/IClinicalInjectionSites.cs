@@ -14,19 +14,19 @@ namespace JaltaLio.DataAccess
         DataRow GetById(int nCInjectionSiteID);
         int GetLastIdByPatientId(int nPatientId, int nCInjectableID);
 
-        [TracingParameterSet(TracingParameter.nCInjectionSiteID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalInjectionSiteId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nCInjectableID, int nCInjectableLotID, string strSite, double dUnits, string strComments);
         
-        [TracingParameterReplace(TracingParameter.nCInjectionSiteID, "nCInjectionSiteID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectionSiteId, "nCInjectionSiteID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nCInjectionSiteID, int nPatientId, int nCInjectableID, int nCInjectableLotID, string strSite, double dUnits, string strComments);
         
         /// <summary>
         /// Delete also takes the parent injectable id, but that id is not traced.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCInjectionSiteID, "nCInjectionSiteID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInjectionSiteId, "nCInjectionSiteID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCInjectionSiteID, int nCInjectableID);
     }
 }

@@ -15,15 +15,15 @@ namespace JaltaLio.DataAccess
         /// The trace is keyed from "PatientId" and "Id" without the n prefix, and the text
         /// parameter is spelled "ClinicalInstruccion".
         /// </summary>
-        [TracingParameterSet(TracingParameter.nClinicalInstructionId)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "PatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalInstructionId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "PatientId")]
         int Insert(int PatientId, System.DateTime Date, string ClinicalInstruccion);
         /// <summary>
         /// Update and Delete trace only the record id, because they take no patient id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nClinicalInstructionId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInstructionId, "Id")]
         void Update(int Id, System.DateTime Date, string ClinicalInstruccion);
-        [TracingParameterReplace(TracingParameter.nClinicalInstructionId, "Id")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalInstructionId, "Id")]
         void Delete(int Id);        
     }
 }

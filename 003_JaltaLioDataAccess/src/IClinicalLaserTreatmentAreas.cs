@@ -17,19 +17,19 @@ namespace JaltaLio.DataAccess
         DataSet GetByPatientId(int nPatientId, int nCLaserTreatmentID);
         DataRow GetById(int nCLaserTreatmentAreaID);
 
-        [TracingParameterSet(TracingParameter.nCLaserTreatmentAreaID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalLaserTreatmentAreaId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nCLaserTreatmentID, string strArea, string strTreatmentNumber, string strJcm2, string strMSec, string strHtz, int nSpots, string strSpotSize, double dPulse, string strEyeWearWorn, string strErythema, int nDiscomfortLevel, string strComments, string strFollowUp, bool bComplications);
 
         /// <summary>
         /// The area id comes first in Update, while Delete puts the patient id first.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCLaserTreatmentAreaID, "nCLaserTreatmentAreaID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalLaserTreatmentAreaId, "nCLaserTreatmentAreaID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nCLaserTreatmentAreaID, int nPatientId, int nCLaserTreatmentID, string strArea, string strTreatmentNumber, string strJcm2, string strMSec, string strHtz, int nSpots, string strSpotSize, double dPulse, string strEyeWearWorn, string strErythema, int nDiscomfortLevel, string strComments, string strFollowUp, bool bComplications);
 
-        [TracingParameterReplace(TracingParameter.nCLaserTreatmentAreaID, "nCLaserTreatmentAreaID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalLaserTreatmentAreaId, "nCLaserTreatmentAreaID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCLaserTreatmentAreaID);
     }
 }

@@ -25,16 +25,16 @@ namespace JaltaLio.DataAccess
         /// The measurements are taken as doubles, and the fat and water percentages come last.
         /// Insert and Update list their numeric parameters in the same order, so keep them matched.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nCLipoMeasurementID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalLipoMeasurementId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, bool bPreOp, System.DateTime dtEntry, double dLowerAb, double dWaist, double dUpperAb, double dRightThigh, double dLeftThigh, double dRightKnee, double dLeftKnee, double dRightArm, double dLeftArm, double dWeight, double dBreast, double dChest, double dHip, double dLeftCalf, double dRightCalf, double dLeftAnkle, double dRightAnkle, double dUmbilical, string strComments, double dpercentoffat, double dpercentofwater);
 
-        [TracingParameterReplace(TracingParameter.nCLipoMeasurementID, "nCLipoMeasurementID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalLipoMeasurementId, "nCLipoMeasurementID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nCLipoMeasurementID, int nPatientId, bool bPreOp, System.DateTime dtEntry, double dLowerAb, double dWaist, double dUpperAb, double dRightThigh, double dLeftThigh, double dRightKnee, double dLeftKnee, double dRightArm, double dLeftArm, double dWeight, double dBreast, double dChest, double dHip, double dLeftCalf, double dRightCalf, double dLeftAnkle, double dRightAnkle, double dUmbilical, string strComments, double dpercentoffat, double dpercentofwater);
 
-        [TracingParameterReplace(TracingParameter.nCLipoMeasurementID, "nCLipoMeasurementID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalLipoMeasurementId, "nCLipoMeasurementID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCLipoMeasurementID);
     }
 }

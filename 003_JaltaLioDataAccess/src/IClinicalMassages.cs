@@ -16,19 +16,19 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned new id becomes nCMassageID in the trace.
         /// </summary>
-        [TracingParameterSet(TracingParameter.nCMassageID)]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalMassageId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, bool bRecentSurgery, bool bRecentInjury, string strMassageFrequency, string strAreasOfFocus, string strMassageType, string strAromaTherapy, string strMusicPreference, string strComments);
 
         /// <summary>
         /// Both traced ids are matched to their arguments by name.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.nCMassageID, "nCMassageID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalMassageId, "nCMassageID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCMassageID, System.DateTime dtEntry, bool bRecentSurgery, bool bRecentInjury, string strMassageFrequency, string strAreasOfFocus, string strMassageType, string strAromaTherapy, string strMusicPreference, string strComments);
 
-        [TracingParameterReplace(TracingParameter.nCMassageID, "nCMassageID")]
-        [TracingParameterReplace(TracingParameter.nPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalMassageId, "nCMassageID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCMassageID);
     }
 }

@@ -33,8 +33,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalmedition to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int InsertInfo
         (
             int nPatientId,
@@ -55,8 +55,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalmedition to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -82,8 +82,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new none indicated clinical medication to a patient
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int InsertNoneIndicated
         (
             int nPatientId
@@ -92,8 +92,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new up-to-date clinical medication to a patient
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int InsertUpToDate
         (
             int nPatientId
@@ -102,8 +102,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient clinical medition.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Update
         (
             int nPatientId,
@@ -129,8 +129,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the active field of a patient clinical medition.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationId" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateActive
         (
             int nPatientId,
@@ -141,8 +141,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the RxNorm Code field of a patient clinical medication.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationId" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateRxNormCode
         (
             int nPatientId,
@@ -153,8 +153,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of an up-to-date clinical medication.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateUpToDate
         (
             int nPatientId,
@@ -166,8 +166,8 @@ namespace JaltaLio.DataAccess
         /// Update the information of the None Indicated clinical medication for 
         /// a patient.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateNoneIndicated
         (
             int nPatientId,
@@ -178,8 +178,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical medition.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalMedication, "nCMedicationID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalMedicationId, "nCMedicationID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Delete
         (
             int nPatientId, 
@@ -190,8 +190,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalmedition to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int InsertInfo
         (
             int nPatientId,
@@ -212,8 +212,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalmedition to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalMedication )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalMedicationId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,

@@ -27,8 +27,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Inserts a new clinicalmicroderm to a patient.
 		/// </summary>
-		[TracingParameterSet( TracingParameter.pClinicalMicroderm )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterSet( TracingParameter.CurrentClinicalMicrodermId )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		int Insert
 		(
 			int nPatientId,
@@ -43,8 +43,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
 		/// Updates the information of a patient microderm.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalMicroderm, "nCMicrodermID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalMicrodermId, "nCMicrodermID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Update
 		(
 			int nPatientId,
@@ -60,8 +60,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Deletes a clinical microderm.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalMicroderm, "nCMicrodermID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalMicrodermId, "nCMicrodermID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Delete
 		(
 			int nPatientId, 

@@ -55,8 +55,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Inserts a new clinicalotherprovider to a patient.
 		/// </summary>
-		[TracingParameterSet( TracingParameter.pClinicalOtherProvider )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterSet( TracingParameter.CurrentClinicalOtherProviderId )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		int Insert
 		(
 			int nPatientId,
@@ -69,8 +69,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
 		/// Updates the information of a patient clinical other provider.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalOtherProvider, "nCOtherProviderID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalOtherProviderId, "nCOtherProviderID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Update
 		(
 			int nPatientId,
@@ -84,8 +84,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Deletes a clinical other providers.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalOtherProvider, "nCOtherProviderID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalOtherProviderId, "nCOtherProviderID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Delete
 		(
 			int nPatientId, 

@@ -32,8 +32,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new Clinical Past Surgery.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalPastSurgery )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalPastSurgerieId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -56,8 +56,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient past surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalPastSurgery, "nPastSurgeryId" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalPastSurgerieId, "nPastSurgeryId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Update
         (
             int nPatientId,
@@ -81,14 +81,14 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the fields start and end of a patient past surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalPastSurgery, "nPastSurgeryId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalPastSurgerieId, "nPastSurgeryId" )]
         void UpdateDates( int nPastSurgeryId, DateTime dt );
 
         /// <summary>
         /// Deletes a patient past surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalPastSurgery, "nPastSurgeryId" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalPastSurgerieId, "nPastSurgeryId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Delete
         (
             int nPatientId,

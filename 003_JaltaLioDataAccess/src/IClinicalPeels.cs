@@ -27,8 +27,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinical peel to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalPeel )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalPeelId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -40,8 +40,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient peel.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalPeel, "nCPeelID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalPeelId, "nCPeelID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Update
         (
             int nPatientId,
@@ -54,8 +54,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical peel.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalPeel, "nCPeelID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalPeelId, "nCPeelID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Delete
         (
             int nPatientId, 

@@ -52,8 +52,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalproblem to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProblem )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProblemId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -91,8 +91,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient problem.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
-        [TracingParameterReplace( TracingParameter.pClinicalProblem, "nCProblemID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProblemId, "nCProblemID" )]
         void Update
         (
             int nPatientId,
@@ -132,21 +132,21 @@ namespace JaltaLio.DataAccess
         /// Updates the information of the Clinical Problems
         /// by patient key for sync
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateSync( int nPatientId );
 
         /// <summary>
         /// Updates the Clinical Problems injury date
         /// using patient key and clinical problem key 
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
-        [TracingParameterReplace( TracingParameter.pClinicalProblem, "nCProblemID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProblemId, "nCProblemID" )]
         void UpdateInjuryDate( int nPatientId, int nCProblemID, DateTime dtInjury );
 
         /// <summary>
         /// Updates the information of a patient clinical problem entry Date
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalProblem, "nCProblemID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProblemId, "nCProblemID" )]
         void UpdateEntryDate
         (
             int nCProblemID,
@@ -158,14 +158,14 @@ namespace JaltaLio.DataAccess
         /// </summary>
         /// <param name="nPatientId">Patient key id</param>
         /// <param name="bActive">active (true or false)</param>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void UpdateActiveProblemByPatientId( int nPatientId, bool bActive );
 
         /// <summary>
         /// Deletes a clinical problem.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
-        [TracingParameterReplace( TracingParameter.pClinicalProblem, "nCProblemID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProblemId, "nCProblemID" )]
         void Delete
         (
             int nPatientId, 

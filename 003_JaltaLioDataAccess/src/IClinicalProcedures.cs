@@ -88,8 +88,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalprocedure to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProcedure )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProcedureId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -111,8 +111,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalprocedure to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProcedure )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProcedureId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         DataRow Insert
         (
             int nPatientId,
@@ -131,8 +131,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient clinical procedure.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
-        [TracingParameterReplace( TracingParameter.pClinicalProcedure, "nCProcedureID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProcedureId, "nCProcedureID" )]
         DataRow Update
         (
             int nPatientId,
@@ -155,7 +155,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the modifiers of a patient clinical procedure.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalProcedure, "nCProcedureID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProcedureId, "nCProcedureID" )]
         void UpdateModifiers
         (
             int nCProcedureID,
@@ -169,7 +169,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient clinical procedure entry Date
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalProcedure, "nCProcedureID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProcedureId, "nCProcedureID" )]
         void UpdateEntryDate
         (
             int nCProcedureID,
@@ -179,8 +179,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical procedure.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
-        [TracingParameterReplace( TracingParameter.pClinicalProcedure, "nCProcedureID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProcedureId, "nCProcedureID" )]
         void Delete
         (
             int nPatientId, 

@@ -24,8 +24,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts the diagnosis codes of a clinical procedure.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProcedureICD9cm )]
-        [TracingParameterReplace( TracingParameter.pClinicalProcedure, "nCProcedureId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProceduresICD9cm_codeId )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProcedureId, "nCProcedureId" )]
         void Insert
         (
             int nCProcedureId,

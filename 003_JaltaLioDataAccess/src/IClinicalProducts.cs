@@ -33,8 +33,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new ClinicalProduct to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProduct )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProductId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -51,8 +51,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new ClinicalProduct to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalProduct )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalProductId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int InsertFromProductPackage
         (
             int nPatientId,
@@ -63,8 +63,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient ClinicalProducts.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalProduct, "nCProductID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProductId, "nCProductID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Update
         (
             int nPatientId,
@@ -80,8 +80,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical product.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalProduct, "nCProductID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalProductId, "nCProductID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Delete
         (
             int nPatientId, 

@@ -28,8 +28,8 @@ namespace JaltaLio.DataAccess
 		/// Inserts a new patient clinical referral to
         /// other providers
 		/// </summary>
-		[TracingParameterSet( TracingParameter.pClinicalReferralsOtherProviders )]
-		[TracingParameterReplace( TracingParameter.PatientId, "PatientId" )]
+		[TracingParameterSet( TracingParameter.CurrentClinicalReferralsOtherProviderId )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "PatientId" )]
 		int Insert
 		(
 			int PatientId,
@@ -47,7 +47,7 @@ namespace JaltaLio.DataAccess
 		/// Updates the information of a patient clinical referral
         /// to other providers
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalReferralsOtherProviders, "Id" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalReferralsOtherProviderId, "Id" )]
 		void Update
 		(
 			int Id,
@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Deletes a patient clinical referral to other providers
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalReferralsOtherProviders, "Id" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalReferralsOtherProviderId, "Id" )]
 		void Delete( int Id );
 
 		#endregion

@@ -14,8 +14,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalreminder to the application.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalReminder )]
-        [TracingParameterReplace( TracingParameter.UserId, "UserId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalReminderId )]
+        [TracingParameterReplace( TracingParameter.LoggedUserId, "UserId" )]
         int Insert
         (
             string Name,
@@ -33,8 +33,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of the clinicalreminder selected.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalReminder, "ClinicalReminderId" )]
-        [TracingParameterReplace( TracingParameter.UserId, "UserId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalReminderId, "ClinicalReminderId" )]
+        [TracingParameterReplace( TracingParameter.LoggedUserId, "UserId" )]
         void Update
         (
             int ClinicalReminderId,

@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalreminderdetails to the application.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalReminderDetail )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalRemindersDetailId )]
         int Insert
         (
             int ClinicalReminderId,
@@ -33,7 +33,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinicalreminderdetails.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalReminderDetail, "nClinicalReminderId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalRemindersDetailId, "nClinicalReminderId" )]
         void Delete( int nClinicalReminderId );
 
         #endregion

@@ -43,8 +43,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Inserts a new Clinical Social History.
 		/// </summary>
-		[TracingParameterSet( TracingParameter.pClinicalSocialHistory )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterSet( TracingParameter.CurrentClinicalSocialHistoryId )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		int Insert
 		(
 			int nPatientId,
@@ -57,8 +57,8 @@ namespace JaltaLio.DataAccess
 		/// <summary>
         /// Updates the information of a patient clinical social history.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalSocialHistory, "nSocialHistoryId" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalSocialHistoryId, "nSocialHistoryId" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Update
 		(
 			int nPatientId,
@@ -72,14 +72,14 @@ namespace JaltaLio.DataAccess
 		/// <summary>
         /// Updates the information of the clinical social history date.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalSocialHistory, "nSocialHistoryId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalSocialHistoryId, "nSocialHistoryId" )]
 		void UpdateEntryDate( int nSocialHistoryId, DateTime dt );
 
 		/// <summary>
 		/// Deletes a patient clinical social history.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalSocialHistory, "nClinicalSocialHistoryId" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalSocialHistoryId, "nClinicalSocialHistoryId" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Delete
 		(
 			int nPatientId,

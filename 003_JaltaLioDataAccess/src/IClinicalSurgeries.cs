@@ -56,8 +56,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalsurgery to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalReminderDetail )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalRemindersDetailId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -78,8 +78,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the information of a patient clinical surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalSurgery, "nCSurgeryID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalSurgerieId, "nCSurgeryID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Update
         (
             int nPatientId,
@@ -101,7 +101,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Updates the related key identifiers of a clinical surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalSurgery, "nCSurgeryID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalSurgerieId, "nCSurgeryID" )]
         void UpdateIds
         (
             int nCSurgeryID,
@@ -115,8 +115,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical surgery.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalSurgery, "nCSurgeryID" )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalSurgerieId, "nCSurgeryID" )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         void Delete
         (
             int nPatientId, 

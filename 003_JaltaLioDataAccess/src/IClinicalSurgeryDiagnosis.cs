@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicaldiagnosis to a surgery.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalSurgeryDiagnosis )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalSurgeryDiagnosiId )]
         int Insert
         (
             int nCSurgeryID,
@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical surgery's diagnosis.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalSurgery, "nCSurgeryID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalSurgerieId, "nCSurgeryID" )]
         void Delete
         (
             int nCSurgeryID

@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinical procedure to a surgery.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalSurgeryProcedure )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalSurgeryProcedureId )]
         int Insert
         (
             int nCSurgeryID,
@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes a clinical surgery's procedures.
         /// </summary>
-        [TracingParameterReplace( TracingParameter.pClinicalSurgery, "nCSurgeryID" )]
+        [TracingParameterReplace( TracingParameter.CurrentClinicalSurgerieId, "nCSurgeryID" )]
         void Delete
         (
             int nCSurgeryID

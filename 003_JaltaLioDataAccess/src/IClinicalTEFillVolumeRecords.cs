@@ -49,8 +49,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinical fill volume to a tissue expander record.
         /// </summary>
-        [TracingParameterSet( TracingParameter.pClinicalTissueExpanderFillVolume )]
-        [TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalTEFillVolumeRecordId )]
+        [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (
             int nPatientId,
@@ -64,8 +64,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
 		/// Updates the information of a clinical fill volume to a tissue expander.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalTissueExpanderFillVolume, "nCTEFillVoluumeID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalTEFillVolumeRecordId, "nCTEFillVoluumeID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Update
 		(
             int nCTEFillVoluumeID,
@@ -80,8 +80,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
 		/// Deletes a clinical fill volume to a tissue expander.
 		/// </summary>
-		[TracingParameterReplace( TracingParameter.pClinicalTissueExpanderFillVolume, "nCTEFillVoluumeID" )]
-		[TracingParameterReplace( TracingParameter.PatientId, "nPatientId" )]
+		[TracingParameterReplace( TracingParameter.CurrentClinicalTEFillVolumeRecordId, "nCTEFillVoluumeID" )]
+		[TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
 		void Delete
 		(
             int nPatientId,

@@ -15,28 +15,28 @@ namespace JaltaLio.DataAccess
 
         DataRow GetById(int nCTissueExpanderID);
 
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTTISSUEEXPANDERS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalTissueExpanderId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, string strSide, string strManufacturer, string strProduct, string strStyle, string strSize, string strCatalogNumber, string strLotNumber, string strSerialNumber, int nProductId);
 
         /// <summary>
         /// Writes one pair from a single set of product details. Only the serial number differs
         /// between the right and left entries.
         /// </summary>
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTTISSUEEXPANDERS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalTissueExpanderId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertRightAndLeft(int nPatientId, System.DateTime dtEntry, string strManufacturer, string strProduct, string strStyle, string strSize, string strCatalogNumber, string strLotNumber, string strSerialNumberRight, string strSerialNumberLeft, int nProductId);
 
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTTISSUEEXPANDERS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalTissueExpanderId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsRightAndLeft(int nPatientId, System.DateTime dtEntry, string strManufacturer, string strProduct, string strStyle, string strSize, string strCatalogNumber, string strLotNumber, string strSerialNumberRight, string strSerialNumberLeft, int nProductId, int nCTissueExpanderID);
 
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTTISSUEEXPANDERS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalTissueExpanderId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, System.DateTime dtEntry, string strSide, string strManufacturer, string strProduct, string strStyle, string strSize, string strCatalogNumber, string strLotNumber, string strSerialNumber, int nProductId, int nCTissueExpanderID);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CPATIENTTISSUEEXPANDERS, "nCTissueExpanderID")]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalTissueExpanderId, "nCTissueExpanderID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCTissueExpanderID);
         DataSet GetByPatientForListViews(int nPatientId);
     }

@@ -24,8 +24,8 @@ namespace JaltaLio.DataAccess
 
         DataSet GetByPatientId(int nPatientId);
 
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTVITALSIGNS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalVitalSignId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, int nHeight, double dWeight, int nBPSystolic, int nBPDiastolic, int nPulse, int nRespiratory, double dTemp, string strTempMethod, double dBMI, double dBSA, double dHemoglobine, double dHeightCm, double dWeightKg, double dBFPercent, int ageYears, int ageInMonths, double head, double waist, double ph, int nSkinTypeId, double dOSPercent);
 
         /// <summary>
@@ -34,12 +34,12 @@ namespace JaltaLio.DataAccess
         /// </summary>
         bool WasBloodPressureTaken(int iPatientID, DateTime dtCheck);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CPATIENTVITALSIGNS, "nCVitalSignID")]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalVitalSignId, "nCVitalSignID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCVitalSignID, System.DateTime dtEntry, int nHeight, double dWeight, int nBPSystolic, int nBPDiastolic, int nPulse, int nRespiratory, double dTemp, string strTempMethod, double dBMI, double dBSA, double dHemoglobine, double dHeightCm, double dWeightKg, double dBFPercent, int ageYears, int ageInMonths, double head, double waist, double ph, int nSkinTypeId, double dOSPercent);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CPATIENTVITALSIGNS, "nCVitalSignID")]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalVitalSignId, "nCVitalSignID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCVitalSignID);
     }
 }

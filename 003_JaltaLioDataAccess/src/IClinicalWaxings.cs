@@ -15,20 +15,20 @@ namespace JaltaLio.DataAccess
 
         DataRow GetById(int nCWaxingID);
 
-        [TracingParameterSet(TracingParameter.AUDIT_CPATIENTWAXINGS)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentClinicalWaxingId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, System.DateTime dtEntry, string strAreasOfFocus, string strComments);
 
         /// <summary>
         /// The parameter names nCWaxingID and nPatientId are referenced by string in the
         /// attributes, so renaming them breaks tracing.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.AUDIT_CPATIENTWAXINGS, "nCWaxingID")]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalWaxingId, "nCWaxingID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCWaxingID, System.DateTime dtEntry, string strAreasOfFocus, string strComments);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CPATIENTWAXINGS, "nCWaxingID")]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentClinicalWaxingId, "nCWaxingID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCWaxingID);
     }
 }

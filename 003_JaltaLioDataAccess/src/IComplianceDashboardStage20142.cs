@@ -34,5 +34,7 @@ namespace JaltaLio.DataAccess
             string strProvidersIds,
             string strServiceFacilitiesIds
         );
+        bool ExistsItem(int nItem, string strProvidersIds, string strServiceFacilitiesIds);
+        int Insert(int nItem, bool bAttest, bool bEnable, bool bExclusion, string strProvidersIds, string strServiceFacilitiesIds);
     }
 }

@@ -8,19 +8,19 @@ namespace JaltaLio.DataAccess
     public interface IConfigProcedureCategoryQuickPick : IDataAccessObject, IDataAccessCacheObject
     {
 
-        [TracingParameterSet(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK)]
-        [TracingParameterReplace(TracingParameter.PATIENT_ID, "parentId")]
+        [TracingParameterSet(TracingParameter.CurrentConfigProcedureCategoryQuickPickId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "parentId")]
         int Insert(int procedureCategoryId, int systemCodeTypeId, string code, string codeDescription, string codeShortDescription, int parentId, string strMachineName);
 
         /// <summary>
         /// Copy traces both the source and the target category. maxId is passed through to the
         /// copy.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK, "procedureCategoryIdFrom")]
-        [TracingParameterReplace(TracingParameter.CONFIG_PROCEDURE_CATEGORY_QUICK_PICK_PROCEDURECATEGORYIDTO, "procedureCategoryIdTo")]
+        [TracingParameterReplace(TracingParameter.CurrentConfigProcedureCategoryQuickPickId, "procedureCategoryIdFrom")]
+        [TracingParameterReplace(TracingParameter.CurrentConfigProcedureCategoryQuickPickIdTo, "procedureCategoryIdTo")]
         int Copy(int procedureCategoryIdFrom, int procedureCategoryIdTo, int maxId, string strMachineName);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CONFIGPROCEDURECATEGORYQUICKPICK, "id")]
+        [TracingParameterReplace(TracingParameter.CurrentConfigProcedureCategoryQuickPickId, "id")]
         void Delete(int id, string strMachineName);
     }
 }

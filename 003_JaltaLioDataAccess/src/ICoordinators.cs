@@ -7,7 +7,7 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface ICoordinators : IDataAccessObject, IDataAccessCacheObject
     {
-        [TracingParameterSet(TracingParameter.AUDIT_CCOORDINATOR)]
+        [TracingParameterSet(TracingParameter.CurrentCoordinatorId)]
         int Insert
         (
             string strSuffix,
@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess
         /// Update replaces the audit marker with nCoordinatorID so the trace names the edited
         /// coordinator.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.AUDIT_CCOORDINATOR, "nCoordinatorID")]
+        [TracingParameterReplace(TracingParameter.CurrentCoordinatorId, "nCoordinatorID")]
         void Update
         (
             int nCoordinatorID,
@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess
         /// Takes every field that Update takes, plus strNotes. Callers must resend all fields, not
         /// just the notes.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.AUDIT_CCOORDINATOR, "nCoordinatorID")]
+        [TracingParameterReplace(TracingParameter.CurrentCoordinatorId, "nCoordinatorID")]
         void UpdateNotes
         (
             int nCoordinatorID,

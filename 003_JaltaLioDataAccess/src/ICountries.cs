@@ -9,13 +9,13 @@ namespace JaltaLio.DataAccess
     public interface ICountries : IDataAccessObject, IDataAccessCacheObject
     {
 
-        [TracingParameterSet(TracingParameter.AUDIT_CCOUNTRIES)]
+        [TracingParameterSet(TracingParameter.CurrentCountrieId)]
         int Insert(string strCountry, string strExternalId, string strISONumber, string strISOAlpha2, string strISO3166_1, bool bDisabled);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CCOUNTRIES, "nCountryId")]
+        [TracingParameterReplace(TracingParameter.CurrentCountrieId, "nCountryId")]
         void Update(int nCountryId, string strCountry, string strExternalId, string strISONumber, string strISOAlpha2, string strISO3166_1, bool bDisabled);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CCOUNTRIES, "nCountryId")]
+        [TracingParameterReplace(TracingParameter.CurrentCountrieId, "nCountryId")]
         void Delete(int nCountryId);
 
     }

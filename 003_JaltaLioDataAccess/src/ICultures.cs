@@ -9,7 +9,7 @@ namespace JaltaLio.DataAccess
     public interface ICultures : IDataAccessObject, IDataAccessCacheObject
     {
 
-        [TracingParameterSet(TracingParameter.AUDIT_CCULTURE)]
+        [TracingParameterSet(TracingParameter.CurrentCultureId)]
         int Insert
         (
             string strName,
@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess
             string strDateFormat
         );
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CCULTURE, "nCultureID")]
+        [TracingParameterReplace(TracingParameter.CurrentCultureId, "nCultureID")]
         void Update
         (
             int nCultureID,

@@ -9,10 +9,10 @@ namespace JaltaLio.DataAccess
     public interface ICustomCpts : IDataAccessObject, IDataAccessCacheObject
     {
 
-        [TracingParameterSet(TracingParameter.AUDIT_CCUSTOMCPT)]
+        [TracingParameterSet(TracingParameter.CurrentCustomCptId)]
         int Insert(string strCustomCPT, string strLongDescription, string strFullDescription, bool bDisabled);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CCUSTOMCPT, "nCustomCPTCodeID")]
+        [TracingParameterReplace(TracingParameter.CurrentCustomCptId, "nCustomCPTCodeID")]
         void Update(int nCustomCPTCodeID, string strCustomCPT, string strLongDescription, string strFullDescription, bool bDisabled);
 
     }

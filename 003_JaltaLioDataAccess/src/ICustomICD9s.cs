@@ -9,10 +9,10 @@ namespace JaltaLio.DataAccess
     public interface ICustomICD9s : IDataAccessObject, IDataAccessCacheObject
     {
 
-        [TracingParameterSet(TracingParameter.AUDIT_CCUSTOMICD9)]
+        [TracingParameterSet(TracingParameter.CurrentCustomICD9Id)]
         int Insert(string strCustomICD9, string strLongDescription, string strFullDescription, bool bDisabled);
 
-        [TracingParameterReplace(TracingParameter.AUDIT_CCUSTOMICD9, "nCustomICD9CodeID")]
+        [TracingParameterReplace(TracingParameter.CurrentCustomICD9Id, "nCustomICD9CodeID")]
         void Update(int nCustomICD9CodeID, string strCustomCPT, string strLongDescription, string strFullDescription, bool bDisabled);
 
     }

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new right's id becomes the DataPointRightId on the trace for this write.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DataPointRightId)]
+        [TracingParameterSet(TracingParameter.CurrentDataPointRightId)]
         int Insert(
             int nObjectType,
             int nObjectId,

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as DeletedPhotoId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DeletedPhotoId)]
+        [TracingParameterSet(TracingParameter.CurrentDeletedPhotoId)]
         int Insert(
             string strExtension
         );

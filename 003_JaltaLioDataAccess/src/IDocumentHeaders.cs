@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new header's id is traced as DocumentHeaderId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentHeaderId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentHeaderId)]
         int Insert(
             string strDocName,
             bool bDisabled

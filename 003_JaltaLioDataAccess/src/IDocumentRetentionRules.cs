@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as DocumentRetentionRuleId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentRetentionRuleId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentRetentionRuleId)]
         int Insert(
             string strDocumentRetentionRuleName,
             string strDocumentRetentionRuleDesc,
@@ -22,7 +22,7 @@ namespace JaltaLio.DataAccess
         /// The trace takes DocumentRetentionRuleId from the argument named
         /// nDocumentRetentionRuleID. That string must match the parameter name exactly.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentRetentionRuleId, "nDocumentRetentionRuleID")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentRetentionRuleId, "nDocumentRetentionRuleID")]
         void Update(
             int nDocumentRetentionRuleID,
             string strDocumentRetentionRuleName,

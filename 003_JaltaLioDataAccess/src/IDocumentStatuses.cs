@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new status id is traced as DocumentStatusId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentStatusId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentStatuseId)]
         int Insert(
             string strDocumentStatus,
             bool bDisabled
@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess
         /// The string names the argument the trace id is read from, so renaming the parameter
         /// breaks the tracing.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentStatusId, "nDocumentStatusID")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentStatuseId, "nDocumentStatusID")]
         void Update(
             int nDocumentStatusID,
             string strDocumentStatus,

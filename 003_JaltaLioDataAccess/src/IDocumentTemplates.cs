@@ -29,7 +29,7 @@ namespace JaltaLio.DataAccess
         /// The new template id is traced as DocumentTemplateId. nTemplateType is set only here and
         /// later changed through UpdateTemplateType.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentTemplateId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentTemplateId)]
         int Insert(
             int nTemplateType,
             string strTemplateName,
@@ -59,7 +59,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Update takes no template type. Use UpdateTemplateType to change it.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTemplateId, "nDocumentTemplateID")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTemplateId, "nDocumentTemplateID")]
         void Update(
             int nDocumentTemplateID,
             string strTemplateName,
@@ -82,7 +82,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Changes only the type, leaving all other fields as they are.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTemplateId, "nDocumentTemplateID")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTemplateId, "nDocumentTemplateID")]
         void UpdateTemplateType(
             int nDocumentTemplateID,
             int nTemplateType
@@ -91,14 +91,14 @@ namespace JaltaLio.DataAccess
         /// Flags the template as uploaded. The trace takes its id from nDocumentTemplateId, spelled
         /// with a lower-case d.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTemplateId, "nDocumentTemplateId")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTemplateId, "nDocumentTemplateId")]
         void UpdateUploadedToMyJaltaLio(
             int nDocumentTemplateId
         );
         /// <summary>
         /// Sets the sync wish and whether a sync is still required as two independent flags.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTemplateId, "nDocumentTemplateId")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTemplateId, "nDocumentTemplateId")]
         void UpdateSyncToMyJaltaLio(
             int nDocumentTemplateId,
             bool bSyncToMyPN,

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as DocumentTypeId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentTypeId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentTypeId)]
         int Insert(
             string strDocumentTypeName,
             string strDocumentTypeDesc,
@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess
         /// Update carries every field, so callers must pass current values for fields they do not
         /// mean to change.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTypeId, "nDocumentTypeID")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTypeId, "nDocumentTypeID")]
         void Update(
             int nDocumentTypeID,
             string strDocumentTypeName,

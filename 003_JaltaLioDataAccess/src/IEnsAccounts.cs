@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The trace uses the DocumentTypeId slot for this write.
         /// </summary>
-        [TracingParameterSet(TracingParameter.DocumentTypeId)]
+        [TracingParameterSet(TracingParameter.CurrentDocumentTypeId)]
         int Insert(
             string strName,
             string strOrganization,
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess
         /// The trace reads its id from an argument named CurrentEnsAccountId, which does not match
         /// this method's parameter, nENSAccountID.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.DocumentTypeId, "CurrentEnsAccountId")]
+        [TracingParameterReplace(TracingParameter.CurrentDocumentTypeId, "CurrentEnsAccountId")]
         void Update(
             int nENSAccountID,
             string strName,

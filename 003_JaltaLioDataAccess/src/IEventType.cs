@@ -14,7 +14,7 @@ namespace JaltaLio.DataAccess
         /// The returned id is traced as EventTypeId. The bool named nEmailNotification turns e-mail
         /// notification on or off.
         /// </summary>
-        [TracingParameterSet(TracingParameter.EventTypeId)]
+        [TracingParameterSet(TracingParameter.CurrentEventTypeId)]
         int Insert(
             string strCode,
             string strName,
@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess
         /// Update takes exactly the same fields as Insert, preceded by the id, so both signatures
         /// must change together.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
         void Update(
             int nEventTypeId,
             string strCode,

@@ -11,9 +11,9 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Traces the new link id together with both ids of the pair.
         /// </summary>
-        [TracingParameterSet(TracingParameter.EventTypeAutobookId)]
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ApptResourceId, "nApptResourceId")]
+        [TracingParameterSet(TracingParameter.CurrentEventTypeAutobookId)]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentApptResourceId, "nApptResourceId")]
         int Insert(
             int nEventTypeId,
             int nApptResourceId
@@ -22,8 +22,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Deletes by the pair of ids, not by link id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ApptResourceId, "nApptResourceId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentApptResourceId, "nApptResourceId")]
         void Delete(
             int nEventTypeId,
             int nApptResourceId

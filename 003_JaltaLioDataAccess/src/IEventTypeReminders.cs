@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 using JaltaLio.Tracing;
 
 namespace JaltaLio.DataAccess
@@ -11,8 +13,8 @@ namespace JaltaLio.DataAccess
         /// nOrder sets the reminder's position. Only the name is set here, and the other settings
         /// are written through Update.
         /// </summary>
-        [TracingParameterSet(TracingParameter.EventTypeReminderId)]
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
+        [TracingParameterSet(TracingParameter.CurrentEventTypeReminderId)]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
         int Insert(
             int nEventTypeId,
             int nOrder,
@@ -22,8 +24,8 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The trace reads EventTypeId from nEventTypeId, which is not a parameter of this method.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.EventTypeReminderId, "nId")]
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeReminderId, "nId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
         void Update(
             int nId,
             bool bEnabled,
@@ -56,5 +58,7 @@ namespace JaltaLio.DataAccess
             int nEmailDocumentTemplatePackageId,
             string strTextComments
         );
+        DataTable GetEnableWhereEventTypeId(int nEventTypeId);
+        int GetCountByEventTypeId(int nEventTypeId);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 using JaltaLio.Tracing;
 
 namespace JaltaLio.DataAccess
@@ -10,16 +12,16 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Traces the new id together with the event type and resource ids.
         /// </summary>
-        [TracingParameterSet(TracingParameter.EventTypeResourceId)]
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ApptResourceId, "nApptResourceId")]
+        [TracingParameterSet(TracingParameter.CurrentEventTypeResourceId)]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentApptResourceId, "nApptResourceId")]
         int Insert(
             int nEventTypeId,
             int nApptResourceId
         );
 
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ApptResourceId, "nApptResourceId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentApptResourceId, "nApptResourceId")]
         void Delete(
             int nEventTypeId,
             int nApptResourceId
@@ -28,12 +30,19 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Changes only the required flag of an existing pair.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ApptResourceId, "nApptResourceId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentApptResourceId, "nApptResourceId")]
         void UpdateRequired(
             int nEventTypeId,
             int nApptResourceId,
             bool bRequired
         );
+        bool Exists(int nEventTypeId, int nApptResourceId);
+        List<int> GetByEventTypeId(int nEventTypeId);
+        List<int> GetByEventTypeIdAndTypeId(int EventTypeId, int ResourceType);
+        DataSet GetByEventTypeIdAndServiceFacilityId(int nEventTypeId, int nServiceFacilityId);
+        void BookingUpdate(int nEventTypeId = 0);
+        DataTable GetInfoByEventTypeId(int nEventTypeId);
+        DataTable GetNotInFacility(int nServiceFacilityId);
     }
 }

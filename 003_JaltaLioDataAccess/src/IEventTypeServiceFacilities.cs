@@ -10,16 +10,16 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Traces the new link id together with both ids of the pair.
         /// </summary>
-        [TracingParameterSet(TracingParameter.EventTypeServiceFacilityId)]
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ServiceFacilityId, "nServiceFacilityId")]
+        [TracingParameterSet(TracingParameter.CurrentEventTypeServiceFacilityId)]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentServiceFacilityId, "nServiceFacilityId")]
         int Insert(
             int nEventTypeId,
             int nServiceFacilityId
         );
 
-        [TracingParameterReplace(TracingParameter.EventTypeId, "nEventTypeId")]
-        [TracingParameterReplace(TracingParameter.ServiceFacilityId, "nServiceFacilityId")]
+        [TracingParameterReplace(TracingParameter.CurrentEventTypeId, "nEventTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentServiceFacilityId, "nServiceFacilityId")]
         void Delete(
             int nEventTypeId,
             int nServiceFacilityId

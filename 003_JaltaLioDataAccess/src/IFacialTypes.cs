@@ -10,12 +10,12 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as FacialTypeId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.FacialTypeId)]
+        [TracingParameterSet(TracingParameter.CurrentFacialTypeId)]
         int Insert(
             string strLabel,
             bool bDisabled
         );
-        [TracingParameterReplace(TracingParameter.FacialTypeId, "nFacialTypeId")]
+        [TracingParameterReplace(TracingParameter.CurrentFacialTypeId, "nFacialTypeId")]
         void Update(
             int nFacialTypeId,
             string strLabel,

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 using JaltaLio.Tracing;
 
 namespace JaltaLio.DataAccess
@@ -10,7 +12,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as FamilyHistoryDescriptionId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.FamilyHistoryDescriptionId)]
+        [TracingParameterSet(TracingParameter.CurrentFamilyHistoryDescriptionId)]
         int Insert(
             string strDescription,
             bool bDisabled,
@@ -21,7 +23,7 @@ namespace JaltaLio.DataAccess
         /// The trace reads its id from the lower-case argument name, so that string must follow the
         /// parameter spelling exactly.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.FamilyHistoryDescriptionId, "nfamilyhistorydescriptionid")]
+        [TracingParameterReplace(TracingParameter.CurrentFamilyHistoryDescriptionId, "nfamilyhistorydescriptionid")]
         void Update(
             int nfamilyhistorydescriptionid,
             string strlabel,
@@ -32,9 +34,15 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Unlike most lookups here, this one can be deleted outright.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.FamilyHistoryDescriptionId, "nFamilyHistoryDescriptionId")]
+        [TracingParameterReplace(TracingParameter.CurrentFamilyHistoryDescriptionId, "nFamilyHistoryDescriptionId")]
         void Delete(
             int nFamilyHistoryDescriptionId
         );
+        DataRow GetById(int id);
+        bool ExistsById(int id);
+        string GetDescriptionById(int id);
+        int GetIdByDescription(string strDescription);
+        void Update(int nfamilyhistorydescriptionid, string strlabel, bool bDisabled, bool bSyncToMPN);
+        int GetFamilyHistoryDescriptionIdByDescription(string strDescription);
     }
 }

@@ -14,7 +14,7 @@ namespace JaltaLio.DataAccess
         /// Stores the fax row with the provider's transaction id and returns the id traced as
         /// FaxId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.FaxId)]
+        [TracingParameterSet(TracingParameter.CurrentFaxId)]
         int Insert(
             string strTransactionId,
             string strTable,
@@ -25,23 +25,23 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Replaces the transaction id and fax id, for example after the fax is resent.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.FaxId, "nFaxId")]
+        [TracingParameterReplace(TracingParameter.CurrentFaxId, "nFaxId")]
         void UpdateTransactionId(
             int nFaxId,
             string strTransactionId,
             string strFax_Id
         );
-        [TracingParameterReplace(TracingParameter.FaxId, "nFaxId")]
+        [TracingParameterReplace(TracingParameter.CurrentFaxId, "nFaxId")]
         void UpdateAsSent(
             int nFaxId,
             DateTime dtSentDate
         );
-        [TracingParameterReplace(TracingParameter.FaxId, "nFaxId")]
+        [TracingParameterReplace(TracingParameter.CurrentFaxId, "nFaxId")]
         void UpdateAsError(
             int nFaxId,
             string strReturnMessage
         );
-        [TracingParameterReplace(TracingParameter.FaxId, "nFaxId")]
+        [TracingParameterReplace(TracingParameter.CurrentFaxId, "nFaxId")]
         void UpdateAsCancelled(
             int nFaxId
         );

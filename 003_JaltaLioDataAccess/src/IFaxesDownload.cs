@@ -12,10 +12,10 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// FaxId is the provider's string id. The returned int id is traced as FaxDownloadId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.FaxDownloadId)]
-        [TracingParameterReplace(TracingParameter.FaxId, "FaxId")]
+        [TracingParameterSet(TracingParameter.CurrentFaxesDownloadId)]
+        [TracingParameterReplace(TracingParameter.CurrentFaxId, "FaxId")]
         int Insert(string FaxId, DateTime ReceivedDate, string SendingFax);
-        [TracingParameterReplace(TracingParameter.FaxDownloadId, "FaxDownloadId")]
+        [TracingParameterReplace(TracingParameter.CurrentFaxesDownloadId, "FaxDownloadId")]
         void Update(int FaxDownloadId, string FileName, Boolean Downloaded);
         void UpdateProcessed(int nFaxDownloadId, bool bProcessed);
         DataSet GetPending();

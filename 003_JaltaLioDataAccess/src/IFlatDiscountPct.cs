@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 using JaltaLio.Tracing;
 
 namespace JaltaLio.DataAccess
@@ -10,16 +12,17 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id is traced as FlatDiscountPctId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.FlatDiscountPctId)]
+        [TracingParameterSet(TracingParameter.CurrentFlatDiscountPctId)]
         int Insert(
             double dDiscountPct,
             bool bDisabled
         );
-        [TracingParameterReplace(TracingParameter.FlatDiscountPctId, "nFlatDiscountPctId")]
+        [TracingParameterReplace(TracingParameter.CurrentFlatDiscountPctId, "nFlatDiscountPctId")]
         void Update(
             int nFlatDiscountPctId,
             double dDiscountPct,
             bool bDisabled
         );
+        double GetDiscountById(int id);
     }
 }

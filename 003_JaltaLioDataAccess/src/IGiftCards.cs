@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess
         /// Re-assigns a card to a patient. nHistoryAction is passed along with the change, and the
         /// new patient id is traced.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdatePatientId(string strMoneyGiftCertificateId, int nPatientId, int nHistoryAction);
         double GetBalanceByPatientBillId(int nPatientBillId);
         /// <summary>

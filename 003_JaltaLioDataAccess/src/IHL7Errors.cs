@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Marks every message id in the list as processed in a single call.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.lstMsgId, "nMsgId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7ErrorId, "nMsgId")]
         void UpdateProcessed(List<int> lstMsgId);
         DataSet GetUnProcessed(int nSeletedCredential);
         string GetErrorTextFullByMsgId(int nMsgId);

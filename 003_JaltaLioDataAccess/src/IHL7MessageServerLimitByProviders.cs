@@ -11,10 +11,10 @@ namespace JaltaLio.DataAccess
         /// Insert adds one provider at a time. Delete takes only the server id, so it is not
         /// limited to one provider.
         /// </summary>
-        [TracingParameterSetAttribute(TracingParameter.Id)]
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "hl7messageserverid")]
+        [TracingParameterSetAttribute(TracingParameter.CurrentHL7MessageServerLimitByProviderId)]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "hl7messageserverid")]
         int Insert(int hl7messageserverid, int Providerid);
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "hl7messageserverid")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "hl7messageserverid")]
         void Delete(int hl7messageserverid);
     }
 }

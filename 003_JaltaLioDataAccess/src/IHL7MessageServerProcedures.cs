@@ -8,12 +8,12 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IHL7MessageServerProcedures : IDataAccessObject, IDataAccessCacheObject
     {
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "nHL7MessageServerId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "nHL7MessageServerId")]
         int Insert(int hl7messageserverid, int procedureid, int consentdocumenttemplateid, int consentpackageid, int treatmentplanid);
         /// <summary>
         /// Deletes by server id alone, with no procedure id given.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "nHL7MessageServerId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "nHL7MessageServerId")]
         void Delete(int hl7messageserverid);
     }
 }

@@ -10,12 +10,12 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Each row pairs a source with an item of that source.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "hl7messageserverid")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "hl7messageserverid")]
         int Insert(int hl7messageserverid, int RefSourceId, int RefSourceItemId);
         /// <summary>
         /// Deletes by server id alone, with no source id given.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.nHL7MessageServerId, "hl7messageserverid")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentHL7MessageServerId, "hl7messageserverid")]
         void Delete(int hl7messageserverid);
     }
 }

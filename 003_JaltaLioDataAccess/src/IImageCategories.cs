@@ -10,9 +10,9 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Insert returns the new category id; Update takes that id first.
         /// </summary>
-        [TracingParameterSetAttribute(TracingParameter.nImageCategoryId)]
+        [TracingParameterSetAttribute(TracingParameter.CurrentImageCategorieId)]
         int Insert(string strName, bool bDisabled);
-        [TracingParameterReplaceAttribute(TracingParameter.nImageCategoryId, "nImageCategoryId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentImageCategorieId, "nImageCategoryId")]
         void Update(int nImageCategoryId, string strName, bool bDisabled);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 namespace JaltaLio.DataAccess
 {
     public interface IPackageProducts : IDataAccessObject, IDataAccessCacheObject
@@ -6,5 +8,6 @@ namespace JaltaLio.DataAccess
         /// Returns the package's products for a list view.
         /// </summary>
         System.Data.DataSet GetForListView(int nPackageId);
+        void DeleteByPackageId(int nPackageID);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 namespace JaltaLio.DataAccess
 {
     public interface IPackages : IDataAccessObject, IDataAccessCacheObject
@@ -8,5 +10,8 @@ namespace JaltaLio.DataAccess
         int Insert(int nPackageType, string strPackageName);
         void Update(int nPackageId, string strName, string strDescription);
         void Delete(int nPackageID);
+        void UpdateUsePackageCosts(int nPackageId, string strName, string strDescription, bool bUsePackageCosts);
+        void UpdateDetails(int nPackageId, string strName, string strDescription, bool bUsePackageCosts, double dORCost, double dAnesthesiaCost, bool bUseORCosts, bool bUseAnesthesiaCosts, int iPackageClass, double dProcedureCost, int proceduresInPackage);
+        string GetPackageNameById(int nId);
     }
 }

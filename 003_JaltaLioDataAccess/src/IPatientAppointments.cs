@@ -105,8 +105,8 @@ namespace JaltaLio.DataAccess
         /// The Set attribute tags the trace with the new appointment id this overload returns. The
         /// Replace attribute takes the patient id from the nPatientId argument.
         /// </summary>
-        [TracingParameterSetAttribute(TracingParameter.PatientAppointmentId)]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSetAttribute(TracingParameter.CurrentPatientAppointmentId)]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId,
                           string strExternalApptId, DateTime dtAppt,
                           int nDuration, string strProvider,
@@ -134,8 +134,8 @@ namespace JaltaLio.DataAccess
         /// The tracing Replace attributes name parameters by string. Renaming nApptId or nPatientId
         /// in this signature breaks the match unless the strings are changed too.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nApptId, DateTime dtAppt,
                            int nDuration, string strProvider,
                            string strReason, bool bApproved,
@@ -154,41 +154,41 @@ namespace JaltaLio.DataAccess
 
         void UpdateFacilityName(string strFacilityNewName, string strFacilityOldName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void UpdateConfirmed(int nApptId, int nReasonId, string strComputerName, string strUserName, int nPatientId = 0, DateTime? dtApptDate = null);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void UpdateClearConfirmed(int nApptId, string strComputerName, string strUserName);
 
         /// <summary>
         /// The attribute string "nPatientID" matches this parameter's casing, not the "nPatientId"
         /// used elsewhere. Keep the two in step if either is renamed.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientId, "nPatientID")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientId, "nPatientID")]
         void UpdateSelectCorrectPatient(int nApptId, int nPatientID, string strComputerName, string strUserName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void UpdateFlow(int nApptId, string strApptFlow, string strComputerName, string strUserName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void UpdatePayment(int nApptId, double dAmountCollected, string strCollectionMethod, string strTransactionId, int nPaymentType);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void CheckOut(int nApptId, string strComputerName, string strUserName, int nPatientId, DateTime? dtApptDate = null);
 
         /// <summary>
         /// Returns a DataRow rather than void, so callers can read back the checked-in state.
         /// nSelectedPatientId is passed alongside nPatientId and may differ from it.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientId, "nPatientId")]
         DataRow CheckIn(int nPatientId, int nApptId, string strApptFlow, string strComputerName, string strUserName, int nSelectedPatientId, int nPatientCommunicationControl_nTreatmentPlanID, Dictionary<int, Tuple<int, string>> dictionary);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearRemindersSent(int nApptId);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearCheckedOutFlag(int nApptId, string strComputerName, string strUserName);
 
         /// <summary>
@@ -198,20 +198,20 @@ namespace JaltaLio.DataAccess
         /// </summary>
         void ClearCancelledFlag(int nApptId, string strComputerName, string strUserName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearCancelledFlag(int nApptId, string strComputerName, string strUserName,bool IsTelehealthEnabled,bool IsEventTypeTelehealth);
 
         void ClearNoShowFlag(int nApptId, string strComputerName, string strUserName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearNoShowFlag(int nApptId, string strComputerName, string strUserName,bool IsTelehealthEnabled,bool IsEventTypeTelehealth);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearCheckedInFlag(int nApptId, string strComputerName, string strUserName);
 
         void ClearDeletedUserIdFlag(int nApptId, string strComputerName, string strUserName);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void ClearDeletedUserIdFlag(int nApptId, string strComputerName, string strUserName,bool IsTelehealthEnabled,bool IsEventTypeTelehealth);
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace JaltaLio.DataAccess
                            string strComputerName, string strUserName,
                            int nPatientId, DateTime? dtApptDate = null);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         bool Cancel(int nApptId, bool bNoShow, int nReasonApptCancelID, bool bRescheduled,
                            string strComputerName, string strUserName,
                            int nPatientId, bool IsTelehealthEnabled,bool IsEventTypeTelehealth, DateTime? dtApptDate = null);
@@ -233,7 +233,7 @@ namespace JaltaLio.DataAccess
         void Delete(int nApptId, string strComputerName, string strUserName,
             int nPatientId = 0, DateTime? dtApptDate = null);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientAppointmentId, "nApptId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientAppointmentId, "nApptId")]
         void Delete(int nApptId, string strComputerName, string strUserName,bool IsTelehealthEnabled,bool IsEventTypeTelehealth,
             int nPatientId = 0, DateTime? dtApptDate = null);
 

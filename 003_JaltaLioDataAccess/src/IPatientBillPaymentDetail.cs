@@ -32,12 +32,12 @@ namespace JaltaLio.DataAccess
         /// Version1 also takes nPatientInsuranceId. Both overloads take the full detail table in
         /// one call, keyed by payment and bill.
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.PatientBillPaymentId, "nPatientBillPaymentId")]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientBillId, "nPatientBillId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientBillPaymentId, "nPatientBillPaymentId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateByPatientBillPaymentIdVersion1(int nPatientBillPaymentId, int nPatientBillId, DataTable dtPatientBillPaymentDetails, int nPatientInsuranceId);
 
-        [TracingParameterReplaceAttribute(TracingParameter.PatientBillPaymentId, "nPatientBillPaymentId")]
-        [TracingParameterReplaceAttribute(TracingParameter.PatientBillId, "nPatientBillId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientBillPaymentId, "nPatientBillPaymentId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateByPatientBillPaymentId(int nPatientBillPaymentId,
                                                  int nPatientBillId,
                                                  DataTable dtPatientBillPaymentDetails);

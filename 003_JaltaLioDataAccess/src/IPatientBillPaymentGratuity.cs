@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Update
         /// </summary>
-        [TracingParameterReplaceAttribute(TracingParameter.PatientBillPaymentId, "nPatientBillPaymentId")]
+        [TracingParameterReplaceAttribute(TracingParameter.CurrentPatientBillPaymentId, "nPatientBillPaymentId")]
         void Update(int nPatientBillPaymentId, DataTable dtGratuityDetails);
 
         #endregion

@@ -23,12 +23,12 @@ namespace JaltaLio.DataAccess
         DataRow GetMessagesBeforeInsert(int nPatientId, int nSalesPackageId, DateTime dtDate, int nInvoiceType, int nPatientAppointmentId);
         DataSet GetToInsert(int nPatientId, DateTime dtDate, int nPatientAppointmentId);
         /// <summary>
-        /// Tracing records every parameter except the SQL text, and the returned id is logged under
-        /// the name nPatientId. Parameters after nGiftCardFor are optional, and a null leaves that
+        /// Tracing takes the returned id as the current bill and the patient from nPatientId.
+        /// Parameters after nGiftCardFor are optional, and a null leaves that
         /// field unset.
         /// </summary>
-        [TracingParameterSet(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql))]
-        [TracingParameterReplace(TracingParameter.Result, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientBillId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtInvoiceDate, string strInvoiceName, int nInvoiceType, int nSalesPackageId, int nPatientTreatmentPlanId, int nSellerId,
             int nPatientAppointmentId, bool bAwardPointsForInsuranceInvoices, bool bAddPromotionalDiscounts, string strComputerName, string strComputerUserName, 
             bool bAddGiftCard, string strGiftCardId, double dGiftCardAmount, int nGiftCardFor, int? nProviderId = null, int? nLocationId = null, int? nProductLocationId = null,
@@ -51,10 +51,9 @@ namespace JaltaLio.DataAccess
         int InsertFromPrecertification(int nPreCertificationId, DateTime dtInvoiceDate, string strInvoiceName, int nInvoiceType,
             int nPatientTreatmentPlanId, int nIncomeFacilityId, int nProviderId, bool bAwardPointsForInsuranceInvoices);
         /// <summary>
-        /// Tracing of the update-style members in this contract is keyed by nPatientBillId and
-        /// leaves out the SQL text.
+        /// Tracing of the update-style members in this contract is keyed by nPatientBillId.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UnlockById(int nPatientBillId, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
         DataRow GetById(int nPatientBillId);
         /// <summary>
@@ -67,7 +66,7 @@ namespace JaltaLio.DataAccess
         /// after it was read.
         /// </summary>
         int GetVersionById(int nPatientBillId);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateBillToPatientById(int nPatientBillId, bool bBillToPatient, bool bAwardPointsForInsuranceInvoices);
         DataRow GetPatientBalancesByPatientId(int nPatientId, bool bCalculateAwardPoints, bool bAwardPointsForInsuranceInvoices);
         /// <summary>
@@ -78,41 +77,41 @@ namespace JaltaLio.DataAccess
         DataRow GetPatientHyperTensionDiagnosesFromInvoiceData(int iPatientID, int iProvider, DateTime dtApptDate);
         DataSet GetInitialPatientPopulationByInvoice(int nProviderId, DateTime dtStart, DateTime dtEnd, int iAgeMin, int iAgeMax);
         bool HadCervicalCancerScreening(int iPatientID, int iProvider, DateTime dtApptDate);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateTotals(int nPatientBillId, int nBillQuoteFlag);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateDuesById(int nPatientBillId, double dBalanceDue, double dPatientDue, double dInsuranceDue);
         /// <summary>
         /// The returned date is logged under the name nPatientId.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Result, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         DateTime GetEarliestBillDateByPtientId(int nPatientId);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void DeleteById(int nPatientBillId, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
         int GetInvoiceTypeById(int nPatientBillId);
-        [TracingParameterSet(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql))]
+        [TracingParameterSet(TracingParameter.CurrentPatientBillId)]
         int InsertFromBill(string strBillName, DateTime dtBill, int nPatientBillId, int nBillQuoteFlag);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         DataRow GetMessagesBeforeUpdate(int nPatientBillId);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void Update(int nPatientBillId, string strBillName, DateTime dtInvoiceDate, int nTreatmentPlanId, string strComments,
             int nProviderProcedureId, int nProductLocationId, int nORLocationId, int nAnesthesiologistId, int nRecoveryLocationId, int nAssistantId,
             int nRecoveryFacilityNights, double dDeposit, int nInvoiceType, int nIncomeFacilityId, int nENSAccountId,
             int nPatientInsuranceId, int nPatientInsuranceId2, DateTime dtAdmissionDate, int nENSAccountId2,
             int nClaimFrequencyId1, int nClaimFrequencyId2, int nSellerId, DateTime? dtProjectedIncomeDate, double? dProjectedIncomeAmount, 
             bool bUpdatePromotionalDiscounts, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateLockedPatientBill(int nPatientBillId, int nPatientId, bool bCalculateAwardPoints, bool bAwardPointsForInsuranceInvoices, int nPatientTreatmentPlanId1,
             string strComments, int nENSAccountId, int nPatientInsuranceId, int nPatientInsuranceId2, DateTime dtAdmissionDate, int nENSAccountId2, 
             int nClaimFrequencyId1, int nClaimFrequencyId2, DateTime? dtProjectedIncomeDate, double? dProjectedIncomeAmount);
         DataRow GetDiagnosesById(int nPatientBillId);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateClaimDetails(int nPatientBillId, bool EmergencyBasis, int PatientPrecertificationId, bool AcceptAssignment, bool HappenedAtWork,
             DateTime HappenedAtWorkDate, int CProblemId, bool AccidentAuto, int AccidentAutoStateId, bool AccidentOther,
             int ReferringProviderCOtherProviderId, int AttendingPhysicianCOtherProviderId, int OrderingPhysicianCOtherProviderId,
             int UsePhysicianForCMS1500, DateTime AccidentDate, bool bOutsideLab, double dOutsideLabCharges,
             DateTime dtHospitalizationDateFrom, DateTime dtHospitalizationDateTo, bool bHospitalization, bool bForTrackingPurposesOnly);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void UpdateClaimDetails2(int nPatientBillId, bool EmergencyBasis, int PatientPrecertificationId, 
             int ReferringProviderCOtherProviderId, int AttendingPhysicianCOtherProviderId, int OrderingPhysicianCOtherProviderId,
             int UsePhysicianForCMS1500, bool bOutsideLab, double dOutsideLabCharges,
@@ -137,11 +136,11 @@ namespace JaltaLio.DataAccess
         /// Logged under both nPatientBillId and nPatientId. bSetItemsAsUnreceived controls whether
         /// the invoice items are queued for GetUnreceivedItems.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
-        [TracingParameterReplace(TracingParameter.Result, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void LockInvoiceProcess(int nPatientId, int nPatientBillId, int nInvoiceType, DateTime dtInvoiceDate,
             bool bUpdateAwardPoints, string strComputerName, string strUserName, bool bAwardPointsForInsuranceInvoices, bool bSetItemsAsUnreceived);
-        [TracingParameterReplace(TracingParameter.All & ~(TracingParameter.Psql | TracingParameter.Sql), "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void ClosePatientBillOnComputer(int nPatientBillId, string strComputerName);
         /// <summary>
         /// Locks a batch of bills. The bool result reports the outcome for the whole batch, not for

@@ -15,28 +15,28 @@ namespace JaltaLio.DataAccess
         /// The replace attribute names a parameter the method does not declare; its only int id is
         /// nPatientBillId.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillQuoteId")]
         void InsertGiftCard(int nPatientBillId, DateTime dtDate, string strGiftCardId, double dGiftCardAmount, int nGiftCardPatientIdFor, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
         /// bCalculateInvoice is an explicit choice, so callers that batch several edits can pass
         /// false and recalculate once afterwards.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateGiftCard(int nPatientChargeDetailId, string strGiftCardId, double dTotalPrice, int nPatientIdFor, bool bCalculateInvoice, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
         /// The traced parameter names a bill id, but this method takes only a list of charge detail
         /// ids and no bill id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         void DeleteInvoiceItems(List<int> lstPatientChargeDetails, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
         /// bExcludeTradedItems leaves traded lines in place when a sales package is removed from an
         /// invoice.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         void DeleteInvoiceSalesPackage(int nPatientBillId, int nSalesPackageId, int nGroupedSalesPackageId, bool bExcludeTradedItems, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         DataRow GetById(int nPatientChargeDetailId);
@@ -78,10 +78,10 @@ namespace JaltaLio.DataAccess
         /// Procedures and diagnoses arrive as tables and are written in one call, so each
         /// procedure's diagnosis links can resolve against the diagnoses inserted with it.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillId, "nPatientBillId")]
         void InsertInsuranceInvoiceProceduresAndDiagnoses(int nPatientBillId, DataTable dtProcedures, DataTable dtDiagnoses, DateTime dtStartDate, DateTime dtEndDate, bool bApplyInvoiceUnearnedIncomeToProcedures, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateInsuranceInvoiceProcedure(int nPatientChargeDetailId, string strProcCode, string strDescription, string strModifier1, string strModifier2, string strModifier3, string strModifier4, int nDiagCode, double dUnits, double dPrice, DateTime dtStart, DateTime dtEnd, string strShortDescription, DataTable dtDiagnoses, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
@@ -94,11 +94,11 @@ namespace JaltaLio.DataAccess
         /// The set attribute traces the returned id as the new charge detail; the replace attribute
         /// traces the bill.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PATIENT_CHARGE_DETAIL)]
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientChargeDetailId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         int InsertInvoiceProcedure(int nPatientBillId, int nProcedureId, double dQuantity, double dExpNumHours, double dPriceEach, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nDiagCode, int nIncomeUserId, int nIncomeFacilityId, DateTime dtStart, DateTime dtEnd, int nSellerUserId, string strManualDescription, bool bUpdateAsFixed, DataTable dtNewRelatedDiagnosis, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bCalculateInvoice, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateInvoiceProcedure(int nPatientChargeDetailId, int nProcedureId, double dQuantity, double dExpNumHours, double dPriceEach, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nDiagCode, int nIncomeUserId, int nIncomeFacilityId, int nSellerUserId, DateTime dtStart, DateTime dtEnd, string strManualDescription, int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId, bool bUpdateAsFixed, bool bFeesChanged, DataTable dtNewRelatedDiagnosis, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
@@ -106,17 +106,17 @@ namespace JaltaLio.DataAccess
         /// answer; nCurrentPatientChargeDetailId lets an edited line be left out of its own
         /// quantity check.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         DataRow CanProductBeAddedToInvoice(int nProductId, int nPatientBillId, int nFacilityId, int nDefaultFacilityId, double dQuantity, int nCurrentPatientChargeDetailId);
 
         /// <summary>
         /// lstInventoryByConsignmentIds is read with bIsConsignment to choose which consigned stock
         /// the product is drawn from.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         int InsertInvoiceProduct(int nPatientBillId, int nProductId, double dQuantity, double dPriceEach, double dCost, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nIncomeUserId, int nIncomeFacilityId, DateTime dtStart, DateTime dtEnd, int nSellerUserId, string strManualDescription, bool bIsConsignment, List<int> lstInventoryByConsignmentIds, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bCalculateInvoice, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateInvoiceProduct(int nPatientChargeDetailId, int nProductId, double dQuantity, double dPriceEach, double dCost, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nIncomeUserId, int nIncomeFacilityId, int nSellerUserId, DateTime dtStart, DateTime dtEnd, string strManualDescription,
             int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId, int nInventoryByConsignmentId, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
@@ -124,8 +124,8 @@ namespace JaltaLio.DataAccess
         /// The replace attribute names nPatientBill, which is the spelling this method's parameter
         /// uses.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PATIENT_CHARGE_DETAIL)]
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBill")]
+        [TracingParameterSet(TracingParameter.CurrentPatientChargeDetailId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBill")]
         int InsertInvoiceCostByChargeType(int nPatientBill, int nChargeType, double dTotalPrice, double dTotalDiscount, double dTotalFee,
             bool bTax1, bool bTax2, DateTime dtStart, DateTime dtEnd, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
@@ -133,7 +133,7 @@ namespace JaltaLio.DataAccess
 
         DataSet GetInvoiceItemsByPatientBillId(int nPatientBillId);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateForInvoice(int nPatientChargeDetailId, DateTime dtStartDate, DateTime dtEndDate, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         void DeleteQuoteItemsByIds(List<int> nPatientChargeDetailIds, bool bDeletePatientDiscountsSkipped, bool bCalculateQuote, string strComputerName, string strComputerUserName);
@@ -143,38 +143,38 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Returns the id of the new quote; nQuoteTypeMembership sets the copy's quote type.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillQuoteId")]
         int CopyQuoteFromQuote(int nPatientBillQuoteId, int nBillQuoteFlag, string strQuoteName, DateTime dtQuote, int nQuoteTypeMembership);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         int InsertQuoteProcedure(int nPatientQuoteId, int nProcedureId, double dQuantity, double dExpNumHours, double dPriceEach, double dTotalPrice,
             double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, string strManualDescription,
             int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId, int nIncomeUserId,
             int nIncomeFacilityId, int nSellerUserId, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateQuoteProcedure(int nPatientChargeDetailId, int nProcedureId, double dQuantity, double dExpNumHours, double dPriceEach, double dTotalPrice, double dTotalDiscount, double dTotalFee,
             bool bTax1, bool bTax2, string strManualDescription, int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId,
              int nIncomeUserId, int nIncomeFacilityId, int nSellerUserId, bool bUpdateAsFixed, bool bFeesChanged, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         int InsertQuoteProduct(int nPatientQuoteId, int nProductId, double dQuantity, double dPriceEach, double dCost, double dTotalPrice, double dTotalDiscount, double dTotalFee,
             bool bTax1, bool bTax2, string strManualDescription, int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId,
             int nIncomeUserId, int nIncomeFacilityId, int nSellerUserId, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateQuoteProduct(int nPatientChargeDetailId, int nProductId, double dQuantity, double dPriceEach, double dCost, double dTotalPrice, double dTotalDiscount, double dTotalFee,
             bool bTax1, bool bTax2, string strManualDescription, int nSalesPackageId, int nSalesPackageDetailId, int nGroupedSalesPackageId,
             int nIncomeUserId, int nIncomeFacilityId, int nSellerUserId, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
-        [TracingParameterSet(TracingParameter.PATIENT_CHARGE_DETAIL)]
-        [TracingParameterReplace(TracingParameter.PATIENT_BILL_QUOTE, "nPatientBillQuoteId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientChargeDetailId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillQuoteId")]
         int InsertCostQuoteItem(int nPatientBillQuoteId, int nBillQuoteFlag, int nChargeType,
             double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
         DataSet GetQuoteItemsForSalesPackages(int nPatientBillQuoteId, int nBillQuoteFlag);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UpdateQuoteCostsById(int nPatientChargeDetailId, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, string strComputerName, string strComputerUserName);
 
         DataSet GetPaymentDetailsForListView(int nPatientBillQuoteId, int nBillQuoteFlag, int nPatientBillPaymentId);
@@ -187,19 +187,19 @@ namespace JaltaLio.DataAccess
         /// Replaces an existing line, nPatientChargeDetailIdTraded, with a new one under a
         /// membership plan; returns the new line's id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL_TRADED, "nPatientChargeDetailIdTraded")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailIdTraded, "nPatientChargeDetailIdTraded")]
         int TradeInvoiceProcedure(int nPatientMembershipPlanId, int nPatientChargeDetailIdTraded, int nPatientBillId, int nProcedureId, double dQuantity, double dExpNumHours, double dPriceEach, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nDiagCode, int nIncomeUserId, int nIncomeFacilityId, DateTime dtStart, DateTime dtEnd, int nSellerUserId, string strManualDescription, bool bUpdateAsFixed, DataTable dtNewRelatedDiagnosis, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL_TRADED, "nPatientChargeDetailIdTraded")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailIdTraded, "nPatientChargeDetailIdTraded")]
         int TradeInvoiceProduct(int nPatientMembershipPlanId, int nPatientChargeDetailIdTraded, int nPatientBillId, int nProductId, double dQuantity, double dPriceEach, double dCost, double dTotalPrice, double dTotalDiscount, double dTotalFee, bool bTax1, bool bTax2, int nIncomeUserId, int nIncomeFacilityId, DateTime dtStart, DateTime dtEnd, int nSellerUserId, string strManualDescription, bool bIsConsignment, List<int> lstInventoryByConsignmentIds, DataTable dtDiscounts, List<int> lstBillQuoteDiscountsToSkip, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>
         /// bUserEntry records whether the forfeit was entered by hand; UndoForfeitById reverses it.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void ForfeitById(int nPatientChargeDetailId, bool bUserEntry, DateTime dtDate, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_CHARGE_DETAIL, "nPatientChargeDetailId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientChargeDetailId, "nPatientChargeDetailId")]
         void UndoForfeitById(int nPatientChargeDetailId, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>

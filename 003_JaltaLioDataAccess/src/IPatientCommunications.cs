@@ -10,16 +10,16 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IPatientCommunications : IDataAccessObject
     {
-        [TracingParameterReplace(TracingParameter.PATIENT_COMMUNICATION, "nCommunicationId")]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsCompleted(int nPatientId, int nCommunicationId);
 
         /// <summary>
         /// Two ids are traced, but the method takes only nCommunicationId, so there is nothing to
         /// fill the patient id from.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PATIENT_COMMUNICATION, "nCommunicationId")]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsViewed(int nCommunicationId);
 
         /// <summary>
@@ -28,8 +28,8 @@ namespace JaltaLio.DataAccess
         /// </summary>
         bool HasWarning(int nPatientId, int nCommunicationTypeIdAlert, int nCommunicationTypeIdSevereAlert);
 
-        [TracingParameterSet(TracingParameter.PATIENT_COMMUNICATION)]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientCommunicationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtCommunication, string strCommunications, int nCommunicationMethodId, string strCommunicationMethod, int nCommunicationTypeId,
             string strSubject, int nAssignedTo, int nClinicalDocumentId = 0);
 
@@ -37,19 +37,19 @@ namespace JaltaLio.DataAccess
         /// This overload ties the message to a related object and an SMS message;
         /// nRelatedToObjectId is null when there is no related object.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PATIENT_COMMUNICATION)]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientCommunicationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtCommunication, string strCommunications, int nCommunicationMethodId, string strCommunicationMethod, int nCommunicationTypeId,
             string strSubject, int nAssignedTo, int nClinicalDocumentId, PatientCommunicationsRelatedToObjectType eRelatedToObjectType, int? nRelatedToObjectId, int nSmsMessageId);
 
 
-        [TracingParameterReplace(TracingParameter.PATIENT_COMMUNICATION, "nCommunicationId")]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nCommunicationId, DateTime dtCommunication, string strCommunications, int nCommunicationMethodId, string strCommunicationMethod, int nCommunicationTypeId,
             string strSubject, int nAssignedTo);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_COMMUNICATION, "nCommunicationId")]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nCommunicationId);
 
         DataRow GetById(int nCommunicationId);
@@ -58,8 +58,8 @@ namespace JaltaLio.DataAccess
 
         DataSet GetByPatientForMessageListBox(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.PATIENT_COMMUNICATION, "nCommunicationId")]
-        [TracingParameterReplace(TracingParameter.PATIENT, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAssignedTo(int nPatientId, int nCommunicationId, int nAssignedUserId);
     }
 }

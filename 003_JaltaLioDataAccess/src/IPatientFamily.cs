@@ -9,17 +9,17 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned family member id is traced, and nPatientId is traced as the patient id.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientFamilyId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientFamilyId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, string strFamilyMember, DateTime dtDOB, string strRelationship, bool bReleaseResults, string strComments);
 
         /// <summary>
         /// nFamilyMemberId is traced as the family member id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientFamilyId, "nFamilyMemberId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientFamilyId, "nFamilyMemberId")]
         void Update(int nFamilyMemberId, string strFamilyMember, DateTime dtDOB, string strRelationship, bool bReleaseResults, string strComments);
 
-        [TracingParameterReplace(TracingParameter.PatientFamilyId, "nFamilyMemberId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientFamilyId, "nFamilyMemberId")]
         void Delete(int nFamilyMemberId);
 
         DataRow GetById(int nFamilyMemberId);

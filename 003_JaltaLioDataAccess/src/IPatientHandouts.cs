@@ -13,26 +13,26 @@ namespace JaltaLio.DataAccess
         /// The handout id is traced under PatientProductId, and the new record comes back as a row,
         /// not an id.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientProductId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientHandoutId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         DataRow Insert(int nPatientId, DateTime dtEntry, int nDocumentTemplateId, string strDocType, string strTabName, string strDescription, DateTime dtCreated, DateTime dtDocument
             , bool bInsertTabName);
 
         /// <summary>
         /// nHandoutID is traced under PatientProductId, the same key Insert sets.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientProductId, "nHandoutID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientHandoutId, "nHandoutID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nHandoutID, DateTime dtEntry, int nProductId);
 
         /// <summary>
         /// Links an existing handout to a clinical document.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientProductId, "nHandoutID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientHandoutId, "nHandoutID")]
         void UpdateClinicalDocument(int nHandoutID, int ClinicalDocumentId);
 
-        [TracingParameterReplace(TracingParameter.PatientProductId, "nHandoutID")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientHandoutId, "nHandoutID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nHandoutID);
     }
 }

@@ -34,16 +34,16 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new patient insurance id is traced, and nPatientId is traced as the patient.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientInsurance)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientInsuranceId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nInsuredType, string strCompany, int nInsuranceId);
 
         /// <summary>
         /// Parameters prefixed INB and ONB hold two separate benefit sets with identical fields;
         /// keep their order matched when adding fields.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientInsurance, "nPatientInsuranceId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceId, "nPatientInsuranceId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateInsurance(int nPatientId, int nPatientInsuranceId, int nType, string strCompany, string strCode, string strPolicy, string strGroup, string strAddress, string strCity
             , string strState, string strZip, string strZip4, string strPhone, string strFax, DateTime dtEffective, DateTime dtExpires, string strExtension, int nInsuredType
             , int nInsuranceId, string strNotes, int nMedicareSecondaryIndicatorId, int nSecondaryIDTypeId, string strGroupName, int visitsallowed, string strReferralNumber
@@ -57,13 +57,13 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Links an insurance to a stored verification from IPatientInsuranceVerifications.Insert.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientInsurance, "PatientInsuranceId")]
-        [TracingParameterReplace(TracingParameter.PatientInsuranceVerification, "PatientInsuranceVerificationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceId, "PatientInsuranceId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceVerificationId, "PatientInsuranceVerificationId")]
         void UpdateVerificationId(int PatientInsuranceId, int PatientInsuranceVerificationId);
 
 
-        [TracingParameterReplace(TracingParameter.PatientInsurance, "PatientInsuranceId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceId, "PatientInsuranceId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nPatientInsuranceId);
     }
 }

@@ -11,13 +11,13 @@ namespace JaltaLio.DataAccess
         /// Stores the raw request and response. The returned id is traced and can then be linked
         /// with IPatientInsurance.UpdateVerificationId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientInsuranceVerification)]
+        [TracingParameterSet(TracingParameter.CurrentPatientInsuranceVerificationId)]
         int Insert(string Request, string Response);
 
         /// <summary>
         /// Records the outcome of a verification that was already inserted.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientInsuranceVerification, "PatientInsuranceVerificationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceVerificationId, "PatientInsuranceVerificationId")]
         void Update(int PatientInsuranceVerificationId, string Result, string ErrorMessage);
     }
 }

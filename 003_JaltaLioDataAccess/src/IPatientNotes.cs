@@ -9,16 +9,16 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new note id is traced, and nPatientId is traced as the patient.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientNoteId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientNoteId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtNote, string strNotes, int nCommunicationTypeId, int nImportId, string strExternalId, int nPatientTreatmentPlanId);
 
-        [TracingParameterReplace(TracingParameter.PatientNoteId, "nNoteId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientNoteId, "nNoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nNoteId, DateTime dtNote, string strNotes, int nCommunicationTypeId, int nPatientTreatmentPlanId);
 
-        [TracingParameterReplace(TracingParameter.PatientNoteId, "nNoteId")]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientNoteId, "nNoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nNoteId);
 
         DataRow GetById(int nNoteId);

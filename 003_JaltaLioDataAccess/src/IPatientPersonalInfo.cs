@@ -36,55 +36,55 @@ namespace JaltaLio.DataAccess
         /// Fills in the details of a patient who was just created. bInternalChartId and
         /// bMedSoftChartId select which chart id system strChartId belongs to.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateNewPatient(int nPatientId, string strMiddleInitial, string strNickName, string strEmail, string strSex, int phoneType, string strPhone, string strPatientNumber
             , string strChartId, bool bInternalChartId, bool bMedSoftChartId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateSex(int nPatientId, string strSex);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateMiddleInitial(int nPatientId, string strMiddleInitial);
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateEmail(int nPatientId, string strEmail);
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateRace(int nPatientId, string strRace);
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateSSN(int nPatientId, string strSSN);
 
         /// <summary>
         /// strPharmacyGuid is the pharmacy id as supplied by the prescribe service.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdatePharmacyFromPrescribeService(int nPatientId, string strPharmacyGuid);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateMainProviderId(int nPatientId, int nMainProviderId);
 
         /// <summary>
         /// The other provider id is passed as nCOtherProviderId, the same name the
         /// UpdateInfoChanged overloads use.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateOtherProvider(int nPatientId, int nCOtherProviderId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateCanfieldId(int nPatientId, string strCanfieldId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateTransitionOfCare(int nPatientId, bool bTransitionOfCare);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateUniPatientID(int nPatientId, string uniPatientID);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateCareCreditStatus(int nPatientId, string strCareCreditStatus);
 
         /// <summary>
         /// Writes only the fields marked in changed, whose order follows these parameters. The two
         /// chart id flags work as in UpdateNewPatient.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateChanged(int nPatientId, string strMiddleInitial, string strNickName, string strEmail, string strPatientNum, string strSSN, string strSex, string strRace, string strMaritalStatus,
             string strReligion, string strChurch, string strLanguage, bool bInterpreterRequired, string strChartId, bool bTransGender, string strPatientType, string strFormerName, int nPharmacy, string strTitle,
             string strEthnicity, bool bTransitionOfCare, bool[] changed, bool bInternalChartId, bool bMedSoftChartId);
@@ -95,7 +95,7 @@ namespace JaltaLio.DataAccess
         /// which fields to write. The referral detail object id has its own flag,
         /// bchangedValuesReferralDetailObjId, outside that array.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateInfoChanged(int nPatientId, string strMiddleInitial, string strNickName, string strEmail, string strPatientNum, string strSSN, string strSex, string strMaritalStatus,
             string strReligion, string strChurch, string strLanguage, bool bInterpreterRequired, string strChartId, string strOldChartId, bool bTransGender, string strPatientType, string strFormerName, int nPharmacy, string strTitle,
             string strEthnicity, int nReferralSourceId, string strReferralDetail, string strPharmacyGuid, string strMotherMaidenName, bool[] changedValues, bool bInternalChartId, bool bMedSoftChartId,
@@ -107,7 +107,7 @@ namespace JaltaLio.DataAccess
         /// groups are written. changed covers the name and date fields, and changedValues covers
         /// the rest.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateInfoChanged(string strLastName, string strFirstName, System.DateTime dtDOB, System.DateTime dtDeathDate, bool[] changed, string strOldLastName, string strOldFirstName, System.DateTime dtOldDOB, bool bUpdateNamesAndDates, bool bUpdatePatientType,
             int nPatientId, string strMiddleInitial, string strNickName, string strEmail, string strPatientNum, string strSSN, string strSex, string strMaritalStatus,
             string strReligion, string strChurch, string strLanguage, bool bInterpreterRequired, string strChartId, string strOldChartId, bool bTransGender, string strPatientType, string strFormerName, int nPharmacy, string strTitle,
@@ -119,7 +119,7 @@ namespace JaltaLio.DataAccess
         /// has its own changed array, in the parameter order of that group. strEmail comes last,
         /// outside every group.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateContactInfo(int nPatientId, string strAddress, string strApt, string strCity, string strState, string strZip, string strZip4, string strHomePhone, string strCell,
             string strCountry, string strHomePhoneIntl, string strCellIntl, int carrier, bool[] changedPresendAddress, string strPermAddress, string strPermApt, string strPermCity, string strPermState, string strPermZip, string strPermZip4,
             string strPermPhone, string strAltPhone, string strPermCountry, string strPermPhoneIntl, string strAltPhoneIntl, bool[] changedPermAddress, string strEmployer, string strEmployerAddress, string strEmployerCity, string strEmployerState, string strEmployerZip, string strEmployerZip4, string strEmployerPhone, string strEmployerFax, string strEmployerOccupation, string strEmployerExtension,
@@ -131,7 +131,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Call before any single field update when the patient may have no personal info row.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertIfNotExits(int nPatientId);
     }
 }

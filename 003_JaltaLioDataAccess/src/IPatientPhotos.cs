@@ -14,10 +14,10 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Creates the photo record for a patient.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertByPatientId(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void DeleteByPatientId(int nPatientId);
     }
 }

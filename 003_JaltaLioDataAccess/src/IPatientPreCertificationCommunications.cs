@@ -15,17 +15,17 @@ namespace JaltaLio.DataAccess
         /// Returns the new communication id, which is traced. The record is tied to the
         /// pre-certification, not to a patient id.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientPreCertificationCommunicationId)]
-        [TracingParameterReplace(TracingParameter.PatientId, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientPreCertificationCommunicationId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(DateTime communitacionDate, string conversation, string spokeWith, string phoneNumber, int nPatientPreCertificationId);
 
         /// <summary>
         /// The communication id comes last here, unlike Delete, where it is the only parameter.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientPreCertificationCommunicationId, "nPatientPreCertificationCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationCommunicationId, "nPatientPreCertificationCommunicationId")]
         void Update(DateTime communitacionDate, string conversation, string spokeWith, string phoneNumber, int nPatientPreCertificationCommunicationId);
 
-        [TracingParameterReplace(TracingParameter.PatientPreCertificationCommunicationId, "nCommunicationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationCommunicationId, "nCommunicationId")]
         void Delete(int nCommunicationId);
 
         #endregion

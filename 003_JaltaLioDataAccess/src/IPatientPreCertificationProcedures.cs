@@ -15,13 +15,13 @@ namespace JaltaLio.DataAccess
         /// listPrecertificationProceduresIds and dtDiagnoses are saved together with the procedure
         /// fields in one update.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientPreCertificationProcedureId, "nPatientPreCertificationProcedureId")]
-        [TracingParameterReplace(TracingParameter.PatientPreCertificationId, "nPatientPreCertificationId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationProcedureId, "nPatientPreCertificationProcedureId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationId, "nPatientPreCertificationId")]
         void Update(int nPatientPreCertificationProcedureId, int nPatientPreCertificationId, string strProcCode, int nDiagCode, string strDescription, string strModifier1,
             string strModifier2, string strModifier3, string strModifier4, double dUnits, string strShortDescription, List<int> listPrecertificationProceduresIds,
             DataTable dtDiagnoses);
 
-        [TracingParameterReplace(TracingParameter.PatientPreCertificationProcedureId, "nPatientPreCertificationProcedureId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationProcedureId, "nPatientPreCertificationProcedureId")]
         void Delete(int nPatientPreCertificationProcedureId);
 
         /// <summary>

@@ -14,44 +14,44 @@ namespace JaltaLio.DataAccess
 
         string GetPatientCellNumber(int nPatientId, bool formatted);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, string strAddress, string strApt, string strCity, string strState, string strZip, string strZip4, string strHomePhone, string strCell, string strCountry, string strHomePhoneIntl, string strCellIntl);
 
         /// <summary>
         /// The changed array flags which of the passed fields to write; callers must keep its order
         /// in step with the parameter list.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateChanged(int nPatientId, string strAddress, string strApt, string strCity, string strState, string strZip, string strZip4, string strHomePhone, string strCell, string strCountry, string strHomePhoneIntl, string strCellIntl, int carrier, bool[] changed);
 
         /// <summary>
         /// Unlike Update, this overload carries no country or international phone fields.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateInfo(int nPatientId, string strAddress, string strApt, string strCity, string strState, string strZip, string strZip4, string strHomePhone, string strCell);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAddress(int nPatientId, string strAddress);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateApt(int nPatientId, string strApt);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateCell(int nPatientId, string strCell);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateHomePhone(int nPatientId, string strHomePhone);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateCity(int nPatientId, string strCity);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateState(int nPatientId, string strState);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateZip(int nPatientId, string strZip);
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateCarrier(int nPatientId, int nCarrierId);
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace JaltaLio.DataAccess
         /// Creates an address row only when the patient has none, so it can be called before any
         /// single-field update.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void InsertIfNotExits(int nPatientId);
 
     }

@@ -10,15 +10,15 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The returned id becomes the traced printout, tied to the patient.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PrintOuts)]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientPrintOutId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nDocumentTemplateId, int nTemplateType, int nRelatedObjectId);
 
         /// <summary>
         /// Both the printout and its patient are traced for the audit entry.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PrintOuts, "nPrintOutId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPrintOutId, "nPrintOutId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nPrintOutId);
 
         DataRow GetById(int nPrintoutId);

@@ -11,14 +11,14 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// The new row's id is traced as the procedure of interest, tied to the patient.
         /// </summary>
-        [TracingParameterSet(TracingParameter.ProceduresOfInterest)]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientProceduresOfInterest2Id)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nProcedureCategoryId);
 
         /// <summary>
         /// The row is identified by patient and category together, not by its own id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nProcedureCategoryId);
 
         DataSet GetForListView();

@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Quote changes are traced by the quote id as a generic item, not by patient.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         void Delete(int nPatientQuoteId);
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace JaltaLio.DataAccess
         /// Traced like an update even though it only reads, so the read is logged against the
         /// quote.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         DataRow GetMessagesBeforeUpdate(int nPatientQuoteId);
 
         
@@ -34,10 +34,10 @@ namespace JaltaLio.DataAccess
         /// Returns a row rather than void, so the caller can read back the result of the update;
         /// computer and user names are passed for the record.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         DataRow Update(int nPatientQuoteId, int nTreatmentPlanId, string strQuoteName, DateTime dtQuoteExpires, DateTime dtLastChanged, int nProviderProcedureId, int nProductLocationId, int nORLocationId, int nAnesthesiologistId, int nRecoveryLocationId, int nRecoveryFacilityNights, double dConsultCredit, double dDeposit, double dOther, int nAssistantId, string strComments, int nIncomeFacilityId, int nSellerId, int nQuoteType, bool bUpdatePromotionalDiscounts, string strComputerName, string strComputerUserName);
 
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         void UpdateCommentsById(int nPatientQuoteId, string strComments);
 
         DataSet GetByPatientIdForListView(int nPatientId);
@@ -47,7 +47,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Unlike the other quote writes, Insert traces the patient, since no quote id exists yet.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, int nPatientAppointmentId, DateTime dtQuoteDate, int nPatientTreatmentPlanId, string strQuoteName, QuoteTypes eQuoteType, int nRecoveryFacilityNights, int nSalesPackageId, int nMembershipPlanId, MembershipPlanPaymentPlan eMembershipPlanPaymentPlan, string strComputerName, string strComputerUserName);
 
         DataRow GetById(int nPatientQuoteId);
@@ -60,10 +60,10 @@ namespace JaltaLio.DataAccess
 
         DataSet GetByPatientIdForPrint(int nPatientId);
 
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         void UpdateDiscountReasonById(int nPatientQuoteId, int nDiscountReasonId, string strDiscountNote);
 
-        [TracingParameterReplace(TracingParameter.ItemId, "nPatientQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientQuoteId")]
         void UpdateQuoteActiveById(int nPatientQuoteId, bool bValue);
 
         DataRow GetDiscountReasonIdAndCommentsById(int nPatientQuoteId);

@@ -14,9 +14,9 @@ namespace JaltaLio.DataAccess
         /// Traces the new referral id, the patient and the treatment plan, so the referral can be
         /// found from either.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientReferrals)]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientReferralId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
         int Insert(int nPatientReferredId, int nPatientId, int nPatientTreatmentPlanId);
     }
 }

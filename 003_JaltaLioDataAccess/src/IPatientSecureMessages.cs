@@ -12,20 +12,20 @@ namespace JaltaLio.DataAccess
         /// Records direction by bFromPatient and bFromPractice, and traces the new message id for
         /// the patient.
         /// </summary>
-        [TracingParameterSet(TracingParameter.SecureMessages)]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentPatientSecureMessageId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, DateTime dtDateSecureMessage, string strSubject, string strSecureMessage, bool bFromPatient, bool bFromPractice, int nMessageUserId, string strUserName);
 
         /// <summary>
         /// Status changes trace only the message id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.SecureMessages, "nSecureMessageId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientSecureMessageId, "nSecureMessageId")]
         void UpdateAsViewed(int nSecureMessageId);
 
-        [TracingParameterReplace(TracingParameter.SecureMessages, "nSecureMessageId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientSecureMessageId, "nSecureMessageId")]
         void UpdateAsCompleted(int nSecureMessageId);
 
-        [TracingParameterReplace(TracingParameter.SecureMessages, "nSecureMessageId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientSecureMessageId, "nSecureMessageId")]
         void UpdateAssignedUser(int nSecureMessageId, int nAssignedUserId);
 
         DataRow GetById(int nSecureMessageId);

@@ -16,11 +16,11 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Update and Delete both trace the patient, since notes have no id of their own.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, string strStickyNotes);
 
 
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId);
     }
 }

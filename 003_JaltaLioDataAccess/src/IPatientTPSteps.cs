@@ -27,32 +27,32 @@ namespace JaltaLio.DataAccess
         /// The traced name nPatientTreatmentPlanID differs in case from the parameter
         /// nPatientTreatmentPlanId.
         /// </summary>
-        [TracingParameterSet(TracingParameter.PatientTreatmentPlan)]
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlanId, "nPatientTreatmentPlanID")]
+        [TracingParameterSet(TracingParameter.CurrentPatientTreatmentPlanId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanID")]
         int Insert(int nPatientTreatmentPlanId, int nTreatmentStepId, int nAssignedUserId, DateTime dtAction);
 
 
         /// <summary>
         /// Traced by step id under the treatment-plan category.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlan, "nPatientTPStepID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTPStepID")]
         void Update(int nPatientTPStepID, int nStatus);
 
 
         /// <summary>
         /// Steps are addressed by plan and treatment step, not by step row id.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
         void UpdateOrder(int nPatientTreatmentPlanId, int nTreatmentStepId, int nOrderNum);
 
 
         /// <summary>
         /// Applies to the whole plan, not one step.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlanId, "nPatientTreatmentPlanID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanID")]
         void UpdateCleared(int nPatientTreatmentPlanId);
 
-        [TracingParameterReplace(TracingParameter.PatientTreatmentPlan, "nPatientTPStepID")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTPStepID")]
         void UpdateAssignedToUserId(int nPatientTPStepID, int nAssignedToUserId);
     }
 }

@@ -48,8 +48,8 @@ namespace JaltaLio.DataAccess
 		/// TracingParameterSet marks Param51 as being set from the returned new plan id, and Param2
 		/// is replaced by nPatientId, so trace entries carry both ids.
 		/// </summary>
-		[TracingParameterSet(TracingParameter.Param51)]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterSet(TracingParameter.CurrentPatientTreatmentPlanId)]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		int Insert(int nPatientId, DateTime dtEntry, int nTreatmentPlanId, string strExternalId, string strComputerName, string strUserName, string srtTreatmentPlanName = "", int nCoordinatorId = 0, bool bUpdateRefSourceObjId = false, int nReferralDetailObjId = 0, int nUserId = 0);
 		#endregion
 
@@ -58,37 +58,37 @@ namespace JaltaLio.DataAccess
 		/// The three referral source slots each come as an id, detail text, an "updated" flag and
 		/// an object id; keep the groups aligned when adding or reordering parameters.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateDetail(int nPatientId, int nPatientTreatmentPlanId, int nProviderId, int nAnesthId, int nNurseId, int nCoordinatorId, int nFacilityId, int nProcFacilityId, int nRecoveryFacilityId, int nTreatmentStageId, int nReferralSourceId, int nNextAppointmentDateId, int nProcedureDateId, string strReferralSourceDetail, int nReferralSourceId2, string strReferralSourceDetail2, int nReferralSourceId3, string strReferralSourceDetail3, string srtTreatmentPlanName, bool bReferralDetailUpdated, int nReferralDetailObjId, bool bReferralDetailUpdated2,  int nReferralDetailObjId2, bool bReferralDetailUpdated3, int nReferralDetailObjId3, bool bReferralDetailUpdatedPersonalInfo, bool bChangeStage, int nCancelReasonId, string strCancelComment, string strComputerName, string strUserName);
 		/// <summary>
 		/// The tracing name here is spelled nPatientTreatmentPlanID with a capital D and must match
 		/// the parameter name exactly.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanID")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanID")]
 		void UpdatePrintSettings(int nPatientTreatmentPlanID, string strPrinterName, string strPrinterTry);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanID")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanID")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateStatus(int nPatientId, int nPatientTreatmentPlanID, int nStatus);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanID")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanID")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateEntryAndTemplateName(int nPatientId, int nPatientTreatmentPlanID, DateTime dtEntry, int nTreatmentPlanId, string strTreatmentPlanName, bool bMarkAsSkipped, int nTreatmentStageId, string strComputerName, string strUserName);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
 		void UpdateNextActionDate(int nPatientTreatmentPlanId, int nTPStepId, DateTime dtNextAction);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateRefSourceObjId(int nPatientId, int nPatientTreatmentPlanId, int nRefSourceObjId, bool bInsertPatientReferral = false);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateRefSourceObjId2(int nPatientId, int nPatientTreatmentPlanId, int nRefSourceObjId, bool bInsertPatientReferral = false);
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateRefSourceObjId3(int nPatientId, int nPatientTreatmentPlanId, int nRefSourceObjId, bool bInsertPatientReferral = false);
 		#endregion
 
 		#region Delete Methods
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void Delete(int nPatientId, int nPatientTreatmentPlanId);
 		#endregion
 
@@ -96,16 +96,16 @@ namespace JaltaLio.DataAccess
 		/// Shorter overload of Insert; it also sets Param51 from the returned id, and since both
 		/// overloads share a name, keep their parameter types distinct.
 		/// </summary>
-		[TracingParameterSet(TracingParameter.Param51)]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterSet(TracingParameter.CurrentPatientTreatmentPlanId)]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		int Insert(int nPatientId, int nTreatmentPlanId, int nProviderId, int nFacilityId, int nCoordinatorId, string strComputerName, string strUserName);
 
 		/// <summary>
 		/// The dictionary and the trailing flags are optional; callers that leave them out get
 		/// null, 0 and false.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param51, "nPatientTreatmentPlanId")]
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTreatmentPlanId, "nPatientTreatmentPlanId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void ChangePatientTreatmentStage(int nPatientId, int nPatientTreatmentPlanId, int nTreatmentStageId, bool bRecordStageChange, bool bAskCancelReason, string strComputerName, string strUserName, System.Collections.Generic.Dictionary<int, Tuple<int, string>> dictionary = null, int nApptId = 0, bool bAvoidSkipOnAdd = false);
 
 		/// <summary>

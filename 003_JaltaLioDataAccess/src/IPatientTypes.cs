@@ -14,7 +14,7 @@ namespace JaltaLio.DataAccess
 		/// Param68 is set from the new patient type id, which Update and Delete then trace under
 		/// nPatientTypeId.
 		/// </summary>
-		[TracingParameterSet(TracingParameter.Param68)]
+		[TracingParameterSet(TracingParameter.CurrentPatientTypeId)]
 		int Insert(string strLabel, bool bDisabled, bool bMedicationReconciliation, string strExternalID);
 		#endregion
 
@@ -22,12 +22,12 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Carries no external id, so the value given on Insert is not changed here.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param68, "nPatientTypeId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTypeId, "nPatientTypeId")]
 		void Update(int nPatientTypeId, string strLabel, bool bDisabled, bool bMedicationReconciliation);
 		#endregion
 
 		#region Delete Methods
-		[TracingParameterReplace(TracingParameter.Param68, "nPatientTypeId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientTypeId, "nPatientTypeId")]
 		void Delete(int nPatientTypeId);
 		#endregion
 

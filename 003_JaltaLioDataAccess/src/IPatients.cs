@@ -85,26 +85,26 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// Param2 is set from the new patient id, and every update below traces under nPatientId.
 		/// </summary>
-		[TracingParameterSet(TracingParameter.Param2)]
+		[TracingParameterSet(TracingParameter.CurrentPatientId)]
 		int Insert(string strLastName, string strFirstName, DateTime dtDOB, bool bInternalChartId, bool bMedSoftChartId);
 		#endregion
 
 		#region Update Methods
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void Update(int nPatientId, string strLastName, string strFirstName, DateTime dtDOB);
 		/// <summary>
 		/// changed is a bool array that says which of the given fields to apply; its positions must
 		/// match the order the implementation expects.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateChanged(int nPatientId, string strLastName, string strFirstName, DateTime dtDOB, DateTime dtDeathDate, bool[] changed);
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateUndeleted(int nPatientId);
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateLastUpdated(int nPatientId);
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateMyJaltaLioId(int nPatientId, int iMyJaltaLioID);
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateAlertById(int nPatientId, int nCheck);
 		DataRow GetPatientsMergeValidations(int nFromPatientId, int nToPatientId);
 		/// <summary>
@@ -116,12 +116,12 @@ namespace JaltaLio.DataAccess
 		/// The old name and DOB values are optional and default to null; they go with
 		/// bAddClinicalAuditTrail.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void UpdateNamesAndDates(int nPatientId, string strLastName, string strFirstName, DateTime dtDOB, DateTime dtDeathDate, bool[] changed, bool bAddClinicalAuditTrail = false, string strOldLastName = null, string strOldFirstName = null, DateTime? dtOldDOB = null);
 		#endregion
 
 		#region Delete Methods
-		[TracingParameterReplace(TracingParameter.Param2, "nPatientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
 		void Delete(int nPatientId);
 		#endregion
 

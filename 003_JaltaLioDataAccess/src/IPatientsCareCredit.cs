@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess
 		/// <summary>
 		/// The tracing name is the lowercase patientId and must match the parameter name exactly.
 		/// </summary>
-		[TracingParameterReplace(TracingParameter.Param2, "patientId")]
+		[TracingParameterReplace(TracingParameter.CurrentPatientId, "patientId")]
 		void Insert(int patientId, string accountNumber, double creditLimit, double currentBalance, double openTuBuy);
 		#endregion
 

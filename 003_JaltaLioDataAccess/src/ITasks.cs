@@ -15,8 +15,8 @@ namespace JaltaLio.DataAccess
         /// Inserts a new record into Tasks table
         /// </summary>
         /// <returns>new unique id</returns>
-        [TracingParameterSet(TracingParameter.Task)]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterSet(TracingParameter.CurrentTaskId)]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         int Insert(int nPatientId, string strCategory, string strMethod, int nPriority, string strNotes,
             int nAssignedTo, DateTime dtStart, DateTime dtDeadline, string strEnteredBy, int nApptId, bool bMarkAsCompleted);
 
@@ -24,8 +24,8 @@ namespace JaltaLio.DataAccess
         /// Updates a record into Tasks table
         /// </summary>
         /// <param name="nTaskId">unique id</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Update(int nPatientId, int nTaskId, string strCategory, string strMethod, int nPriority, string strNotes,
             int nAssignedTo, DateTime dtStart, DateTime dtDeadline, string strEnteredBy);
 
@@ -33,8 +33,8 @@ namespace JaltaLio.DataAccess
         /// Deletes a record by using the specified taskid from Tasks table
         /// </summary>
         /// <param name="nTaskId">unique id</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nTaskId);
 
         /// <summary>
@@ -48,47 +48,47 @@ namespace JaltaLio.DataAccess
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
         /// <param name="nPriority">the priority to be assigned.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
         void UpdatePriorityDeadline(int nTaskId, int nPriority, DateTime dtDeadline, int nFaxId);
 
         /// <summary>
         /// Marks the specified Task as viewed
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsViewed(int nTaskId);
 
         /// <summary>
         /// Marks the specified Task as completed
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsCompleted(int nPatientId, int nTaskId);
 
         /// <summary>
         /// Marks the fax of the specified Task as failed
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateFaxFailed(int nPatientId, int nTaskId);
 
         /// <summary>
         /// Marks the fax of the specified Task as canceled
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateFaxCanceled(int nPatientId, int nTaskId);
 
         /// <summary>
         /// Marks the specified Task as cleared
         /// </summary>
         /// <param name="nTaskId">The id of the task to be updated.</param>
-        [TracingParameterReplace(TracingParameter.Task, "nTaskId")]
-        [TracingParameterReplace(TracingParameter.Patient, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentTaskId, "nTaskId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void UpdateAsCleared(int nPatientId, int nTaskId);
 
         /// <summary>

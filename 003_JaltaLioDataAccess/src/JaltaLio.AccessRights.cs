@@ -7,7 +7,7 @@ namespace JaltaLio.DataAccess
     /// </summary>
     public interface IAccessRights : IDataAccessObject, IDataAccessCacheObject
     {
-        [TracingParameterSet(TracingParameter.AccessRightId)]
+        [TracingParameterSet(TracingParameter.CurrentAccessRightsId)]
         int Insert(int nObjectType, int nObjectId, string strRightName, int nRightValue);
 
         /// <summary>
@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess
         /// </summary>
         void UpdateAllRightValuesByObjectId(int nObjectType, int nObjectId, int nRightValue);
 
-        [TracingParameterReplace(TracingParameter.RoleId, "nRoleId")]
+        [TracingParameterReplace(TracingParameter.CurrentRoleId, "nRoleId")]
         void DeleteByRoleId(int nRoleId);
     }
 }

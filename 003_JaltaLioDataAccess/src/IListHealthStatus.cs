@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace JaltaLio.DataAccess
+{
+    public interface IListHealthStatus : IDataAccessObject, IDataAccessCacheObject
+    {
+    }
+}

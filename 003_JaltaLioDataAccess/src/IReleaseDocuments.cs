@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace JaltaLio.DataAccess
+{
+    public interface IReleaseDocuments : IDataAccessObject
+    {
+        DataTable GetForListViewByReleaseHistoryId(int nReleaseHistoryId);
+    }
+}

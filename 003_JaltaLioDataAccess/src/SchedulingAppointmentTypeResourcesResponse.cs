@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace JaltaLio.DataAccess
+{
+	public class SchedulingAppointmentTypeResourcesResponse
+	{
+		public int Id { get; set; }
+		public string Name { get; set; }
+		public int Type { get; set; }
+		public bool Required { get; set; }
+		public bool Disabled { get; set; }
+		public string DownloadPhotoUrl { get; set; }
+	}
+}
