@@ -58,7 +58,9 @@ namespace CalvoTia.HT
                 else if (CellId <= 0 && CurRowCell >= 0) { html.Append("</tr>\r\n</table>\r\n"); CurRowCell = -1; }
                 if (list != null && OpenList == null) { html.Append("<" + list + ">\r\n"); OpenList = list; }
 
-                string body = WriteRuns(text, fonts);
+                string body = WriteRuns(text, fonts, HdrLevel > 0);
+                // a line that holds only the row end marker writes nothing of its own
+                if (CellId > 0 && body.Length == 0 && text.IndexOf(tern.RowChar) >= 0) { line++; continue; }
                 if (CellId > 0) html.Append("<td>" + body + "</td>");
                 else if (list != null) html.Append("<li>" + body + "</li>\r\n");
                 else if (HdrLevel > 0) html.Append("<h" + HdrLevel + ">" + body + "</h" + HdrLevel + ">\r\n");
@@ -75,7 +77,7 @@ namespace CalvoTia.HT
         }
 
         // The characters of one line, with the style and link of each run of one font.
-        private string WriteRuns(string text, int[] fonts)
+        private string WriteRuns(string text, int[] fonts, bool heading)
         {
             StringBuilder s = new StringBuilder();
             int i = 0;
@@ -84,17 +86,23 @@ namespace CalvoTia.HT
                 int font = fonts != null && i < fonts.Length ? fonts[i] : 0;
                 int j = i;
                 while (j < text.Length && (fonts == null || j >= fonts.Length ? 0 : fonts[j]) == font) j++;
-                string run = WebUtility.HtmlEncode(text.Substring(i, j - i).Replace(tern.CellChar.ToString(), "").Replace("\r", "").Replace("\n", ""));
+                StringBuilder chars = new StringBuilder();
+                foreach (char c in text.Substring(i, j - i))
+                    if (c >= ' ') chars.Append(c);
+                string run = WebUtility.HtmlEncode(chars.ToString());
+                i = j;
+                if (run.Length == 0) continue;
                 string face; int size, style;
                 tern.GetFontInfo(font, out face, out size, out style);
-                if (True(style & (int)MYF.BOLD)) run = "<b>" + run + "</b>";
+                if (True(style & (int)MYF.BOLD) && !heading) run = "<b>" + run + "</b>";
                 if (True(style & (int)MYF.ITALIC)) run = "<i>" + run + "</i>";
                 if (True(style & (int)MYF.UNDERLINE) && False(style & (int)MYF.LINK)) run = "<u>" + run + "</u>";
                 string code;
-                if (tern.TerGetFontFieldCode(font, out code) && code != null && code.Length > 0)
-                    run = "<a href=\"" + WebUtility.HtmlEncode(code) + "\">" + run + "</a>";
+                // the field code of a link is the anchor's attribute text, as the reader took it
+                string href;
+                if (tern.TerGetFontFieldCode(font, out code) && code != null && ExtractHtmlAttrib(code, "href", out href))
+                    run = "<a href=\"" + WebUtility.HtmlEncode(href) + "\">" + run + "</a>";
                 s.Append(run);
-                i = j;
             }
             return s.ToString();
         }

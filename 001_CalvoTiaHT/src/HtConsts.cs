@@ -14,14 +14,14 @@ namespace CalvoTia.HT
         BORDERS = 0x000100F0, SHADING = 0x200, DIRMASK = 0x3000, ADDRESS = 0x4000, LIST1_NP = 0x8000,
     }
 
-    // character style bits of a group (ClsHtmlGroup.style) and of the editor's fonts
-    [Flags]
+    // character style bits of a group (ClsHtmlGroup.style, as the other files set them by value)
+    // and the font kinds of a group (ClsHtmlGroup.font: the hc FONT_ index)
     internal enum MYF
     {
-        UNDERLINE = 0x1, BOLD = 0x2, ITALIC = 0x4, STRIKE = 0x8, SUP = 0x10, SUB = 0x20, HIDDEN = 0x40,
-        LINK = 0x80, PRE = 0x100, CODE = 0x200, TTY = 0x400, KBD = 0x800, SAMP = 0x1000, VAR = 0x2000,
-        ADDRESS = 0x4000, BLOCKQUOTE = 0x8000, CAPS = 0x10000, SCAPS = 0x20000, MENU = 0x40000, DIR = 0x80000, HV = 0x100000,
-        H1 = 0x200000, H2 = 0x400000, H3 = 0x800000, H4 = 0x1000000, H5 = 0x2000000, H6 = 0x4000000, H7 = 0x8000000,
+        UNDERLINE = 0x1, BOLD = 0x2, ITALIC = 0x4, STRIKE = 0x8, SUP = 0x10, SUB = 0x20, HIDDEN = 0x40, LINK = 16384,
+        H1 = hc.FONT_H1, H2 = hc.FONT_H2, H3 = hc.FONT_H3, H4 = hc.FONT_H4, H5 = hc.FONT_H5, H6 = hc.FONT_H6, H7 = hc.FONT_H7,
+        ADDRESS = hc.FONT_ADDRESS, BLOCKQUOTE = hc.FONT_QUOTE, MENU = hc.FONT_MENU, DIR = hc.FONT_DIR, PRE = hc.FONT_PRE,
+        CODE = hc.FONT_EXAMPLE, VAR = hc.FONT_VAR, KBD = hc.FONT_KBD, SAMP = hc.FONT_SAMP, HV = hc.FONT_HV, TTY = hc.FONT_TT,
     }
 
     internal enum eLIST { NONE = hc.PARA_LIST_NONE, DECIMAL = hc.PARA_LIST_OL, BULLET = hc.PARA_LIST_UL, MENU = hc.PARA_LIST_MENU, DIR = hc.PARA_LIST_DIR, DEFINITION = hc.PARA_LIST_DL }
@@ -56,7 +56,7 @@ namespace CalvoTia.HT
     }
     internal enum eST { TAB_LIMIT = hc.MAX_TABLE_LEVELS, COL_LIMIT = hc.MAX_COLS, TABLES = hc.USF_TABLE_LEVEL_N, SCRIPT = hc.USF_SCRIPT }
     // marker characters the reader sends to the editor
-    internal enum eKey { LINE = 0xA, FTC = 0xE, FTM = 0xF, FTR = 0x10, FIELD = 0x1F, FF = 0xC }
+    internal enum eKey { LINE = 0xB, FF = 0xC, FTM = 0x11, FTR = 0x12, FTC = 0x13, FIELD = 0x1F }
     internal enum eCHR { SPC_NBRK = 0xA0 }
     internal enum ePARAGRAPH { PICTURE = 0x10000, FORM_ELE = 0x20000 }
     internal enum eHTS { HEB_LIST = 0x1000, NO_CSS1 = 0x2000, UTF8_ESC = 0x4000 }

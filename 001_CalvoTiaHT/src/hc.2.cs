@@ -67,7 +67,7 @@ namespace CalvoTia.HT
             internal const int LIST_TYPE = SPROP2_LIST_STYLE_TYPE;
             // FontStyles bits: the group style bits
             internal const int UNDERLINE = (int)MYF.UNDERLINE, BOLD = (int)MYF.BOLD, ITALIC = (int)MYF.ITALIC, STRIKEOUT = (int)MYF.STRIKE;
-            internal const int SUPERSCRIPT = (int)MYF.SUP, SUBSCRIPT = (int)MYF.SUB, HIDDEN = (int)MYF.HIDDEN, CAPITALIZE = (int)MYF.CAPS, SMALLCAPS = (int)MYF.SCAPS;
+            internal const int SUPERSCRIPT = (int)MYF.SUP, SUBSCRIPT = (int)MYF.SUB, HIDDEN = (int)MYF.HIDDEN, CAPITALIZE = 0x10000, SMALLCAPS = 0x20000;
             // text direction (flow)
             internal const int NORMAL = 0, RIGHT2LEFT = 2;
             // alignment values

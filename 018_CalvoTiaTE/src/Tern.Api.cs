@@ -56,7 +56,6 @@ namespace CalvoTia.TE
         public bool TerGetBulletInfo(int p0, int p1, out bool p2, out int p3, out int p4, out int p5, out int p6) { p2 = false; p3 = 0; p4 = 0; p5 = 0; p6 = 0; return true; }
         public int TerGetBulletInfo2(int p0, int p1, out bool p2, out int p3, out int p4, out int p5, out int p6, out int p7) { p2 = false; p3 = 0; p4 = 0; p5 = 0; p6 = 0; p7 = 0; return -1; }
         public int TerGetEffectiveFont() { return -1; }
-        public int TerGetFieldFont(int p0, int p1, string p2) { return -1; }
         public int TerGetFlowFont(int p0, int p1) { return -1; }
         public int TerGetFontAux1Id(int p0) { return -1; }
         public int TerGetFontParam(int p0, int p1) { return -1; }

@@ -13,7 +13,7 @@ namespace CalvoTia.TE
 {
     public partial class Tern
     {
-        public char ParaChar = '\n';
+        public char ParaChar = '\u0015';
         public delegate void EventHypertext(object sender, ref tc.StrHyperlink link);
         public event EventHypertext Hypertext;
 
@@ -223,6 +223,15 @@ namespace CalvoTia.TE
         {
             code = font >= 0 && font < FontField.Count ? FontField[font] : null;
             return code != null;
+        }
+        // the font FontId with a field (a hyperlink) on it: a copy of the font that carries the field
+        public int TerGetFieldFont(int FontId, int FieldId, string code)
+        {
+            if (FieldId <= 0 && string.IsNullOrEmpty(code)) return FontId;
+            FontRec f = TerFont[Math.Max(0, Math.Min(FontId, TotalFonts - 1))];
+            int id = TerCreateFont3(-1, true, f.TypeFace, f.TwipsSize / 20, f.style, f.TextColor, f.TextBkColor, FieldId, f.AuxId, f.Aux1Id, f.CharStyId, 0, f.CharSet);
+            TerSetFontField(id, FieldId, code);
+            return id;
         }
         public int TerGetFontFieldId(int font) { return font >= 0 && font < FontFieldId.Count ? FontFieldId[font] : 0; }
 

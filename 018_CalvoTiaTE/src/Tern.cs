@@ -128,7 +128,7 @@ namespace CalvoTia.TE
         internal bool EnableTransparent, FramesSorted, InDragDrop, OnWmPaint, RtfInTable, RulerPending, ScrRtl, StretchHilight, TrackChanges, UseWin = true, repaginating, transparent, HtmlMode;
         internal Color CommentBkColor = Color.LightYellow, FrameBkColor = Color.White, ParaBoxColor = Color.Black, PrtTextBkColor = Color.White, StatusColor = Color.Black;
         internal Color StatusBkColor = SystemColors.Control, TextBorderColor = Color.White, TextDefBkColor = Color.White;
-        public char CellChar = (char)0x7, RowChar = (char)0xB;
+        public char CellChar = (char)0x13, RowChar = (char)0x12;
         internal Graphics TerGr, BufGr, PrtGr;
         internal Bitmap BufBM, ScrollBM;
         internal Region CurClipRgn;
