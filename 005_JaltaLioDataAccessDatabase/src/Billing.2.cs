@@ -544,7 +544,7 @@ namespace JaltaLio.DataAccess.Database
                           WHERE Disabled = 0
                           ORDER BY Name";
 
-            return Client.GetDataSet(sql: sql);
+            return Client.GetDataSet(query: sql);
         }
 
         public BillingItemsResponse GetItems(string nameFilter, string itemType, List<string> categories, int locationId, int providerId, int page, int limit, int? invoiceId = null)
@@ -727,7 +727,7 @@ namespace JaltaLio.DataAccess.Database
                 parameters.Add("?ChargeTypeProcedure", ChargeTypes.Procedure);
                 parameters.Add("?ChargeTypeProduct", ChargeTypes.Product);
             }
-            return Client.GetValue<int>(sql: sql, parameters: parameters);
+            return Client.GetValue<int>(query: sql, parameters: parameters);
         }
     }
 }

@@ -502,7 +502,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PracticeId", PracticeId }
             };
 
-            return Client.GetDataRow(query, dic, usesMasterConnection: true);
+            return Client.GetDataRow(query, dic, pointToMain: true);
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Disabled", false }
             };
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         private void UpdateUser(DataRow drUser, string CalendarName, string GoogleAddress)
@@ -565,7 +565,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?GoogleCalendarId", GoogleCalendarId }
             };
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         private DataRow GetAppointment(int UserId, int PracticeId, int PatientAppointmentId, int OfficeAppointmentId)
@@ -578,7 +578,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?OfficeAppointmentId", OfficeAppointmentId }
             };
 
-            return Client.GetDataRow(query, dic, usesMasterConnection: true);
+            return Client.GetDataRow(query, dic, pointToMain: true);
         }
 
         private DataTable GetAppointments(int UserId, int PracticeId)
@@ -589,7 +589,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PracticeId", PracticeId }
             };
 
-            return Client.GetDataTable(query, dic, usesMasterConnection: true);
+            return Client.GetDataTable(query, dic, pointToMain: true);
         }
 
         private int AddAppointment(int UserId, int PracticeId, int PatientAppointmentId, int OfficeAppointmentId, string GoogleAppointmentId)
@@ -603,7 +603,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?GoogleAppointmentId", GoogleAppointmentId }
             };
 
-            return Client.Execute(query, dic, usesMasterConnection: true);
+            return Client.Execute(query, dic, pointToMain: true);
         }
 
         private void UpdateAppointmentGoogleAppointmentId(int Id, string GoogleAppointmentId)
@@ -614,7 +614,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Id", Id }
             };
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         private void DeleteAppointment(int Id)
@@ -624,7 +624,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Id", Id }
             };
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         private void DeleteAppointments(List<int> lstIds)
@@ -636,7 +636,7 @@ namespace JaltaLio.DataAccess.Database
                 { "??Id", lstIds }
             };
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         private void DeleteAllAppointments(int UserId, int PracticeId)
@@ -648,7 +648,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
 
-            Client.Execute(query, dic, usesMasterConnection: true);
+            Client.Execute(query, dic, pointToMain: true);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?membershipUserName", membershipUserName }
             };
 
-            return Client.GetValue<int>(query, dic, usesMasterConnection: true);
+            return Client.GetValue<int>(query, dic, pointToMain: true);
         }
 
         /// <summary>

@@ -283,8 +283,7 @@ namespace JaltaLio.DataAccess.Database
             // the caller. Both depend on Execute returning the new row's id.
             int nId = this.Client.Execute(
                 sql,
-                parameters,
-                hasOutputParameters: false);
+                parameters);
 
             // The audit entry is written only after the insert succeeds. If it throws, the
             // measurement row already exists without an audit record, because no transaction spans
@@ -385,8 +384,7 @@ namespace JaltaLio.DataAccess.Database
             // to the audit trail.
             this.Client.Execute(
                 sql,
-                parameters,
-                hasOutputParameters: false);
+                parameters);
 
             // The audit entry is tied to the caller's nPatientId, not to the PatientId stored on
             // the row, so a mismatched pair is recorded as given.
@@ -413,7 +411,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             // Deleting an already-deleted id overwrites the earlier stamp and audits again.
-            this.Client.Execute(sql, parameters, hasOutputParameters: false);
+            this.Client.Execute(sql, parameters);
             // The audit entry comes after the update with no transaction around them. A failure
             // here leaves the row deleted but unaudited.
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalLipoMeasurements, nCLipoMeasurementID, (int)EClinicalDataOperation.Delete);

@@ -162,8 +162,7 @@ namespace JaltaLio.DataAccess.Database
             // The returned id feeds both the audit entry and the return value.
             int nId = this.Client.Execute(
                 sql,
-                parameters,
-                hasOutputParameters: false);
+                parameters);
             // The audit entry is written after the insert without a transaction, so a failure here
             // leaves an unaudited row.
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nId, (int)EClinicalDataOperation.Add);
@@ -219,8 +218,7 @@ namespace JaltaLio.DataAccess.Database
             // entry.
             this.Client.Execute(
                 sql,
-                parameters,
-                hasOutputParameters: false);
+                parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nCMassageID, (int)EClinicalDataOperation.Edit);
 
@@ -245,7 +243,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The update and the audit entry are separate calls. If the audit insert fails, the
             // deletion stands without an audit record.
-            this.Client.Execute(sql, parameters, hasOutputParameters: false);
+            this.Client.Execute(sql, parameters);
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nCMassageID, (int)EClinicalDataOperation.Delete);
         }
         #endregion

@@ -44,9 +44,9 @@ namespace JaltaLio.DataAccess.Database
             // The result table is named "Microderms", so callers bind to that name and not to the
             // default table name.
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters,
-                timeout: 30,
+                commandTimeout: 30,
                 tableNames: new string[] { "Microderms" });
         }
 
@@ -68,9 +68,9 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters,
-                timeout: 30);
+                commandTimeout: 30);
         }
 
 
@@ -91,7 +91,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -112,7 +112,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetValue<int>(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -148,7 +148,7 @@ namespace JaltaLio.DataAccess.Database
             // The value returned by Execute is taken as the new row id and is used for both the
             // audit entry and the return value.
             int nMicroDermId = Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             // The audit entry is written only after the insert has run, so if the insert throws,
@@ -187,7 +187,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.Microderms, nCMicrodermID, (int)AuditTrailAccessType.Update);
@@ -211,7 +211,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.Microderms, nCMicrodermID, (int)AuditTrailAccessType.Delete);

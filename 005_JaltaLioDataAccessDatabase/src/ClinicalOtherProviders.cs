@@ -30,9 +30,9 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters,
-                timeout: 30);
+                commandTimeout: 30);
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters,
-                timeout: 30);
+                commandTimeout: 30);
         }
 
         /// <summary>
@@ -90,9 +90,9 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters,
-                timeout: 30);
+                commandTimeout: 30);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetList<int>(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -171,7 +171,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -192,7 +192,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -211,7 +211,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetValue<string>(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -244,7 +244,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -310,7 +310,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The result is 0 when the patient has no row for this doctor.
             DataRow dr = Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             if (dr != null)
@@ -369,7 +369,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             DataRow dr = Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             if (dr != null)
@@ -417,7 +417,7 @@ namespace JaltaLio.DataAccess.Database
             // The value returned by Execute is taken as the new COtherProviderId and is used for
             // the audit entry.
             int nClinicalOtherProviderId = Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nClinicalOtherProviderId, (int)AuditTrailAccessType.Insert);
@@ -450,7 +450,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Update);
@@ -474,7 +474,7 @@ namespace JaltaLio.DataAccess.Database
 
             // This is logged as an Update in the audit trail, the same as a full Update.
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Update);
@@ -498,7 +498,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Delete);

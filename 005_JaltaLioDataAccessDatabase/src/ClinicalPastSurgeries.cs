@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataRow(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -95,7 +95,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetDataSet(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return Client.GetValue<int>(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -166,7 +166,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The value returned by Execute is taken as the new surgery id.
             int nPastSurgeryId = Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             // The audit entry is written before the HL7 messages are created, so if message
@@ -225,7 +225,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.PastSurgery, nPastSurgeryId, (int)AuditTrailAccessType.Update);
@@ -252,7 +252,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -271,7 +271,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
         }
 
@@ -295,7 +295,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(
-                sql: sql,
+                query: sql,
                 parameters: parameters);
 
             Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.PastSurgery, nPastSurgeryId, (int)AuditTrailAccessType.Delete);

@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?receiver", receiver }
             };
 
-            var dtResults = Client.GetDataTable(sCommand, oParameters, isSharedDatabase: true);
+            var dtResults = Client.GetDataTable(sCommand, oParameters, pointToMain: true);
 
             var result = new PatientCorrespondenceConsent();
 
@@ -85,7 +85,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?receiver", receiver }
             };
 
-            var dtResults = Client.GetDataTable(sCommand, oParameters, isSharedDatabase: true);
+            var dtResults = Client.GetDataTable(sCommand, oParameters, pointToMain: true);
 
             var result = new PatientMarketingConsent();
 

@@ -8,6 +8,10 @@ namespace JaltaLio.DataAccess.Database
     /// </summary>
     public class DataAccessObject : IDataAccessObject
     {
+        /// <summary>Command timeouts in seconds: the default of the base client, and the one used for long bulk work.</summary>
+        public const int DEFAULT_TIMEOUT = 30;
+        public const int DEFAULT_TIMEOUT_LONG = 1800;
+
         #region Public Properties
 
         public DataAccessClient Client { get; internal set; }

@@ -315,7 +315,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientId", nPatientId }
             };
 
-            DataSet dataSet = this.Client.GetDataSet(strSql, oParameters, tables: "Prescriptions");
+            DataSet dataSet = this.Client.GetDataSet(strSql, oParameters, tableNames: "Prescriptions");
             if (dataSet != null && dataSet.Tables.Count > 0 && dataSet.Tables[0].Rows.Count > 0)
             {
                 List<int> prescriptionIds = dataSet.Tables[0].AsEnumerable().

@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // The new token is written without an audit trail entry, like every query in this
                 // class.
-                Client.Execute(strSQL, args, skipAuditTrail: true);
+                Client.Execute(strSQL, args);
             }
 
             return TokenId;
@@ -86,7 +86,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?lastConfirmationId", lastConfirmationId }
             };
 
-            return Client.GetDataSet(strSQL, args, skipAuditTrail: true);
+            return Client.GetDataSet(strSQL, args);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?lastReferToFriendId", lastReferToFriendId }
             };
 
-            return Client.GetDataSet(strSQL, args, skipAuditTrail: true);
+            return Client.GetDataSet(strSQL, args);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             // A 1800-second timeout allows long bulk deletes.
-            Client.Execute(strSQL, args, dbTimeout: 1800, skipAuditTrail: true);
+            Client.Execute(strSQL, args, commandTimeout: 1800);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Days", nDays }
             };
 
-            Client.Execute(strSQL, args, dbTimeout: 1800, skipAuditTrail: true);
+            Client.Execute(strSQL, args, commandTimeout: 1800);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Days", nDays }
             };
 
-            Client.Execute(strSQL, args, dbTimeout: 1800, skipAuditTrail: true);
+            Client.Execute(strSQL, args, commandTimeout: 1800);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?membershipUserName", membershipUserName }
             };
 
-            return Client.GetValue<int>(strSQL, args, skipAuditTrail: true);
+            return Client.GetValue<int>(strSQL, args);
         }
 
         private string GetTokenIdByPracticeIdAndAppointmentId(int nPracticeId, int nAppointmentId)
@@ -183,7 +183,7 @@ namespace JaltaLio.DataAccess.Database
 
             // An empty or null result means no token exists yet; CreateToken treats both as not
             // found.
-            return Client.GetValue<string>(strSQL, args, skipAuditTrail: true);
+            return Client.GetValue<string>(strSQL, args);
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?appointmentId", nAppointmentId }
             };
 
-            Client.Execute(strSQL, args, skipAuditTrail: true);
+            Client.Execute(strSQL, args);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Database
                     ALTER TABLE tmp_PatientChargeDetailDescriptions 
                         ADD INDEX Index_patientchargedetailid(patientchargedetailid);";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Database
                         ADD INDEX Index_PatientChargeDetailId(PatientChargeDetailId),
                         ADD INDEX Index_ChargeTypeId(ChargeTypeId)";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshInsuranceActivityDetailAll()
@@ -47,7 +47,7 @@ namespace JaltaLio.DataAccess.Database
                     SELECT * FROM vInsuranceActivityDetailAll;
                     ALTER TABLE tmp_InsuranceActivityDetailAll ADD INDEX Index_PatientChargeDetailId(PatientChargeDetailId);";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshPatientChargeDetailPeopleAndLocations()
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
                     SELECT * FROM vPatientChargeDetailPeopleAndLocations;
                     ALTER TABLE tmp_PatientChargeDetailPeopleAndLocations ADD INDEX Index_PatientChargeDetailId(PatientChargeDetailId);";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace JaltaLio.DataAccess.Database
             // Create a temporary table for proc and service facility data
             //
             sSQL = "DROP TABLE IF EXISTS tmp_PatientChargeDetailProcedureAndFacility";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = "CREATE TABLE tmp_PatientChargeDetailProcedureAndFacility SELECT * FROM vPatientChargeDetailProcedureAndFacility";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = @"
                 ALTER TABLE tmp_PatientChargeDetailProcedureAndFacility
@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Database
                     ADD INDEX Index_ProviderId(ProviderId),
                     ADD INDEX Index_ServiceFacilityId(ServiceFacilityId)";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshPatientBillInsuranceDiags2()
@@ -94,7 +94,7 @@ namespace JaltaLio.DataAccess.Database
                 CREATE TABLE tmp_PatientBillInsuranceDiags2 SELECT * FROM vPatientBillInsuranceDiags2;
                 ALTER TABLE tmp_PatientBillInsuranceDiags2 ADD INDEX Index_PatientChargeDetailId(PatientChargeDetailId);";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshDiagnosisPatientbills()
@@ -104,7 +104,7 @@ namespace JaltaLio.DataAccess.Database
                 CREATE TABLE tmp_diagnosispatientbills SELECT * FROM vdiagnosispatientbills;
                 ALTER TABLE tmp_diagnosispatientbills ADD INDEX Index_patientbillid(patientbillid);";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
 
@@ -126,14 +126,14 @@ namespace JaltaLio.DataAccess.Database
             // CLEAR OUT ANY OLD DATA FROM PRIOR CONVERSION RUNS
             //
             sSQL = "DELETE FROM treferralsourcedata WHERE userid = ?userid";
-            Client.Execute(sSQL, dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, dctParamBindings, commandTimeout: nCommandTimeout);
 
 
             //
             // PUT NEW DATA FROM REFERRALS (direct doctor assigned, referral source, and referral sources from wizard) INTO REFERRAL SOURCE DATA CACHE FOR LATER LOOKUPS
             //
             sSQL = @"INSERT INTO treferralsourcedata(userid,patienttreatmentplanid, refsourceid, refobjectid, refsourcedetail) SELECT ?userid, patienttreatmentplanid, refsourceid, refobjectid, refsourcedetail FROM vReferralSourceData";
-            Client.Execute(sSQL, dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, dctParamBindings, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshConversionTemporaryTableConsults(bool bExcludeCancelledAppointments, DateTime dtStart, DateTime dtEnd)
@@ -194,7 +194,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?End", dtEnd.Date }
             };
 
-            Client.Execute(sSQL, parameters: dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, parameters: dctParamBindings, commandTimeout: nCommandTimeout);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?End", dtEnd.Date }
             };
 
-            Client.Execute(sSQL, parameters: dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, parameters: dctParamBindings, commandTimeout: nCommandTimeout);
         }
 
 
@@ -300,7 +300,7 @@ namespace JaltaLio.DataAccess.Database
                 ALTER TABLE tmp_PathwaysInquiryToConsult ADD INDEX Index_PatientTreatmentPlanId (PatientTreatmentPlanId), ADD INDEX Index_ApptId (ApptId);
                 ";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Create a temporary table to separate sql logic per biz rule of consult / surgery.  
             sSQL = "DROP TABLE IF EXISTS tmp_ScheduleConsultToSurgeryAll";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             // The LEFT JOIN makes one row per consult and later surgery with the same patient and
             // provider. A consult with no later surgery still gets a row, with 0 ids and an empty
@@ -372,7 +372,7 @@ namespace JaltaLio.DataAccess.Database
                         PtApptCon.PatientId, PtApptCon.Provider, PtApptCon.ApptDate, PtApptCon.ApptId, PtApptSur.ApptDate, PtApptSur.ApptId
                 ) AS tmp_ScheduleConsultToSurgeryAll
                 ";
-            Client.Execute(sSQL, dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, dctParamBindings, commandTimeout: nCommandTimeout);
 
             sSQL = @"ALTER TABLE tmp_ScheduleConsultToSurgeryAll
                         ADD INDEX Index_ConsultAppointmentPatientId(ConsultAppointmentPatientId),
@@ -380,11 +380,11 @@ namespace JaltaLio.DataAccess.Database
                         ADD INDEX Index_SurgeryAppointmentPatientId(SurgeryAppointmentPatientId),
                         ADD INDEX Index_SurgeryAppointmentId(SurgeryAppointmentId)";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             // Create a temporary table to separate sql logic per biz rule of consult / surgery.  
             sSQL = "DROP TABLE IF EXISTS tmp_ScheduleConsultToSurgery";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             // For each consult ID, find the surgery that was created latest
             sSQL = @"
@@ -436,13 +436,13 @@ namespace JaltaLio.DataAccess.Database
                 GROUP BY ConsultAppointmentId
                 ORDER BY ConsultAppointmentId, SurgeryAppointmentId DESC
                 ";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = @"ALTER TABLE tmp_ScheduleConsultToSurgery
                         ADD INDEX Index_ConsultAppointmentId(ConsultAppointmentId),
                         ADD INDEX Index_SurgeryAppointmentId(SurgeryAppointmentId)";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
 
         }
@@ -470,7 +470,7 @@ namespace JaltaLio.DataAccess.Database
             //
 
             sSQL = "DROP TABLE IF EXISTS tmp_ScheduleTreatmentRetention";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = @"
                 CREATE TABLE tmp_ScheduleTreatmentRetention
@@ -511,13 +511,13 @@ namespace JaltaLio.DataAccess.Database
                 GROUP BY PatientId
                 ";
 
-            Client.Execute(sSQL, dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, dctParamBindings, commandTimeout: nCommandTimeout);
 
             sSQL = @"ALTER TABLE tmp_ScheduleTreatmentRetention
                         ADD INDEX Index_OriginalApptId(OriginalApptId),
                         ADD INDEX Index_ReTreatmentApptId(ReTreatmentApptId)";
 
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
         #endregion Refresh
 
@@ -529,10 +529,10 @@ namespace JaltaLio.DataAccess.Database
 
             // TRUNCATE the destination and load in the current version of vInsuranceActivityDetail 
             sSQL = "TRUNCATE TABLE tInsuranceActivityDetail";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = "INSERT INTO tInsuranceActivityDetail SELECT * FROM vInsuranceActivityDetail";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         public void RefreshInsuranceDebtors()
@@ -541,10 +541,10 @@ namespace JaltaLio.DataAccess.Database
 
             // TRUNCATE the destination and load in the current version of vInsuranceDebtors
             sSQL = "TRUNCATE TABLE tInsuranceDebtors";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = "INSERT INTO tInsuranceDebtors SELECT * FROM vInsuranceDebtors";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
         }
 
         /// <summary>
@@ -562,10 +562,10 @@ namespace JaltaLio.DataAccess.Database
 
             // TRUNCATE the destination and load in the current version of vInsuranceActivityDetailBills
             sSQL = "TRUNCATE TABLE tInsuranceActivityDetailBills";
-            Client.Execute(sSQL, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, commandTimeout: nCommandTimeout);
 
             sSQL = @"INSERT INTO tInsuranceActivityDetailBills SELECT patientbillid FROM tInsuranceActivityDetail WHERE DATE(DetailDate) <= DATE(?dtDate) AND ModifiesBalance = 1 GROUP BY patientbillid HAVING ROUND(SUM(Amount), 2) != 0";
-            Client.Execute(sSQL, dctParamBindings, command_timeout: nCommandTimeout);
+            Client.Execute(sSQL, dctParamBindings, commandTimeout: nCommandTimeout);
         }
 
         #endregion

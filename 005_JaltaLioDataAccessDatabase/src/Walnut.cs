@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Database
             // bill.
             string strQuery = "SELECT * FROM Walnut.Settings WHERE Id = 1";
 
-            return Client.GetDataRow(strQuery, useReplica: true);
+            return Client.GetDataRow(strQuery, readOnly: true);
         }
 
         /// <SUMMary>
@@ -54,7 +54,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?JaltaLioPracticeId", Client.LoggedPracticeId }
             };
 
-            return Client.GetDataRow(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataRow(strQuery, dicParameters, readOnly: true);
         }
 
         /// <SUMMary>
@@ -83,7 +83,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?PracticeId", Client.LoggedPracticeId }
             };
 
-            return Client.GetDataTable(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataTable(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?ExpiresIn", expiresIn }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace JaltaLio.DataAccess.Database
             // empty and a new token is requested anyway, so the value is never used in the
             // comparison.
             DateTime dtTokenExpirationDateTime = DateTime.Now;
-            DataRow drToken = Client.GetDataRow(strQuery, useReplica: true);
+            DataRow drToken = Client.GetDataRow(strQuery, readOnly: true);
             if (drToken != null)
             {
                 strToken = Convert.ToString(drToken["Token"]);
@@ -370,7 +370,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?strPublicKey", strPublicKey }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nCreatedJaltaLioUserId", Client.LoggedUserId }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -418,7 +418,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?strSecretKey", strSecretKey }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Id", id }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
         #endregion
 
@@ -455,7 +455,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?strWalnutId", strWalnutId }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         private int InsertProviderLocation(int nProviderId, string strWalnutId, string strName)
@@ -469,7 +469,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?strName", strName }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         private void UpdateProviderLocation(int nId, string strName)
@@ -482,7 +482,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?strName", strName }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         private void DeleteProvidersLocationsNotIn(int nProviderId, List<string> strWalnutIds)
@@ -503,7 +503,7 @@ namespace JaltaLio.DataAccess.Database
                 {"??strWalnutIds", strWalnutIds }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
         #endregion
 
@@ -520,7 +520,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nPracticeId", Client.LoggedPracticeId }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -539,7 +539,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nUserId", Client.LoggedUserId }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         private void DeleteProviderJaltaLioPractice()
@@ -554,7 +554,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nUserId", Client.LoggedUserId }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
         #endregion
 
@@ -571,7 +571,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nProvidersLocationsId", nProviderLocationId }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         private int InsertProviderLocationJaltaLioMapping(int nProviderLocationId, int nServiceFacilityId)
@@ -585,7 +585,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nServiceFacilityId", nServiceFacilityId }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         private void UpdateProviderLocationJaltaLioMapping(int nProviderLocationId, int nServiceFacilityId)
@@ -599,7 +599,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nServiceFacilityId", nServiceFacilityId }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -629,7 +629,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?ServiceFacilityId", serviceFacilityId }
             };
 
-            return Client.GetDataRow(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataRow(strQuery, dicParameters, readOnly: true);
         }
         #endregion
 
@@ -664,7 +664,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             // Get
-            DataRow drProvider = Client.GetDataRow(strQuery, dicParameters, useReplica: true);
+            DataRow drProvider = Client.GetDataRow(strQuery, dicParameters, readOnly: true);
             // Only an active (Deleted = 0) link between this practice and a provider yields a
             // token. After Disconnect, every token request for the practice throws here.
             if(drProvider == null)
@@ -870,7 +870,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?WalnutId", walnutId }
             };
 
-            return Client.GetDataRow(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataRow(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -887,7 +887,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?walnutId", walnutId }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -911,7 +911,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?JaltaLioPracticeId", Client.LoggedPracticeId }
             };
 
-            return Client.GetDataRow(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataRow(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -958,7 +958,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?JaltaLioPatientBillId", jaltaLioPatientBillId }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -978,7 +978,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Id", id }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -998,7 +998,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Id", id }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -1020,7 +1020,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Id", id }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -1050,7 +1050,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Confirming", ApplicationConstants.WalnutBill.Status.Confirming }
             };
 
-            return Client.GetDataSet(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataSet(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -1077,7 +1077,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Confirming", ApplicationConstants.WalnutBill.Status.Confirming }
             };
 
-            return Client.GetDataSet(strQuery, dicParameters, useReplica: true);
+            return Client.GetDataSet(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -1103,7 +1103,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Confirming", ApplicationConstants.WalnutBill.Status.Confirming }
             };
 
-            return Client.GetValue<int>(strQuery, dicParameters, useReplica: true);
+            return Client.GetValue<int>(strQuery, dicParameters, readOnly: true);
         }
 
         /// <summary>
@@ -1365,7 +1365,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?RequestContent", requestContent }
             };
 
-            return Client.Execute(strQuery, dicParameters: dicParameters);
+            return Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>
@@ -1387,7 +1387,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?Id", id }
             };
 
-            Client.Execute(strQuery, dicParameters: dicParameters);
+            Client.Execute(strQuery, parameters: dicParameters);
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Database.Common
             return GetDataSet(query, null, 30, readOnly, pointToMain);
         }
 
-        public DataSet GetDataSet(String query, Dictionary<String, Object> parameters, Int32 commandTimeout = 30, Boolean? readOnly = null, Boolean? pointToMain = null, params String[] tableNames)
+        public DataSet GetDataSet(String query, Dictionary<String, Object> parameters = null, Int32 commandTimeout = 30, Boolean? readOnly = null, Boolean? pointToMain = null, params String[] tableNames)
         {
             var retry = 0;
             while (true)
@@ -169,7 +169,7 @@ namespace JaltaLio.DataAccess.Database.Common
             }
         }
 
-        public DataTable GetDataTable(String query, Dictionary<String, Object> parameters, Boolean? readOnly = null, Boolean? pointToMain = null)
+        public DataTable GetDataTable(String query, Dictionary<String, Object> parameters = null, Boolean? readOnly = null, Boolean? pointToMain = null)
         {
             var dataSet = this.GetDataSet(query, parameters, 30, readOnly, pointToMain);
 
@@ -180,7 +180,7 @@ namespace JaltaLio.DataAccess.Database.Common
             return null;
         }
 
-        public DataRow GetDataRow(String query, Dictionary<String, Object> parameters, Boolean? readOnly = null, Boolean? pointToMain = null)
+        public DataRow GetDataRow(String query, Dictionary<String, Object> parameters = null, Boolean? readOnly = null, Boolean? pointToMain = null)
         {
             var dataTable = this.GetDataTable(query, parameters, readOnly, pointToMain);
             if (dataTable != null && dataTable.Rows.Count > 0) return dataTable.Rows[0];
@@ -188,7 +188,7 @@ namespace JaltaLio.DataAccess.Database.Common
             return null;
         }
 
-        public T GetValue<T>(String query, Dictionary<String, Object> parameters, Boolean? readOnly = null, Boolean? pointToMain = null)
+        public T GetValue<T>(String query, Dictionary<String, Object> parameters = null, Boolean? readOnly = null, Boolean? pointToMain = null)
         {
             var dataRow = this.GetDataRow(query, parameters, readOnly, pointToMain);
             if (dataRow == null) return default(T);
@@ -199,7 +199,7 @@ namespace JaltaLio.DataAccess.Database.Common
             return default(T);
         }
 
-        public List<T> GetList<T>(String query, Dictionary<String, Object> parameters, Boolean? readOnly = null, Boolean? pointToMain = null)
+        public List<T> GetList<T>(String query, Dictionary<String, Object> parameters = null, Boolean? readOnly = null, Boolean? pointToMain = null)
         {
             var list = new List<T>();
             var dataTable = this.GetDataTable(query, parameters, readOnly, pointToMain);
@@ -215,7 +215,7 @@ namespace JaltaLio.DataAccess.Database.Common
             return list;
         }
 
-        public Int32 Execute(String query, Dictionary<String, Object> parameters, Int32 commandTimeout = 30, Boolean keepPrefixes = false, Boolean? readOnly = null, Boolean? pointToMain = null)
+        public Int32 Execute(String query, Dictionary<String, Object> parameters = null, Int32 commandTimeout = 30, Boolean keepPrefixes = false, Boolean? readOnly = null, Boolean? pointToMain = null)
         {
             Int32 affectedRecords;
             return this.Execute(query, parameters, out affectedRecords, commandTimeout, keepPrefixes, readOnly, pointToMain);
