@@ -7,20 +7,6 @@ namespace JaltaLio.DataAccess.Database.NewCropUpdate1
 {
 [System.Serializable()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
-[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
-public enum AllergySeverityType
-{
-    Unspecified,
-
-    Mild,
-
-    Moderate,
-
-    Severe,
-}
-
-[System.Serializable()]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
 [System.Xml.Serialization.XmlTypeAttribute(Namespace="https://secure.newcropaccounts.com/V7/webservices")]
 public enum CancelResponseCodeDetailV2Type
 {
@@ -166,24 +152,6 @@ public enum DigitalSigningYesNoType
 
 [System.Serializable()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
-[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
-public enum DrugDatabaseType
-{
-    FDA,
-
-    FDB,
-
-    RXNORM,
-
-    Z,
-
-    Y,
-
-    MULTUM,
-}
-
-[System.Serializable()]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
 [System.Xml.Serialization.XmlTypeAttribute(Namespace="https://secure.newcropaccounts.com/V7/webservices")]
 public enum DrugHistoryDxType
 {
@@ -232,28 +200,6 @@ public enum DrugScheduleDrugConceptType
     Multum,
 
     NDC,
-}
-
-[System.Serializable()]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
-[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
-public enum DrugSubstitutionType
-{
-    DispenseAsWritten,
-
-    SubstitutionAllowed,
-}
-
-[System.Serializable()]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
-[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
-public enum GenderType
-{
-    M,
-
-    F,
-
-    U,
 }
 
 [System.Serializable()]
@@ -870,5 +816,63 @@ public enum RxFillTransactionType
     Renewal,
 
     Change,
+}
+}
+
+// Enums of the NCScript schema that the request builders in the parent namespace use as well.
+namespace JaltaLio.DataAccess.Database
+{
+[System.Serializable()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
+public enum AllergySeverityType
+{
+    Unspecified,
+
+    Mild,
+
+    Moderate,
+
+    Severe,
+}
+
+[System.Serializable()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
+public enum DrugDatabaseType
+{
+    FDA,
+
+    FDB,
+
+    RXNORM,
+
+    Z,
+
+    Y,
+
+    MULTUM,
+}
+
+[System.Serializable()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
+public enum DrugSubstitutionType
+{
+    DispenseAsWritten,
+
+    SubstitutionAllowed,
+}
+
+[System.Serializable()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.3752.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
+public enum GenderType
+{
+    M,
+
+    F,
+
+    U,
 }
 }
