@@ -49,7 +49,7 @@ namespace CalvoTia.HT
                 int ParaId = tern.LineParaId(line);
                 int CellId = tern.LineCellId(line);
                 int ListType = tern.ParaListType(ParaId);
-                int HdrLevel = tern.ParaHeadingLevel(ParaId);
+                int HdrLevel = tern.LineHeadingLevel(line);
 
                 string list = ListType == hc.PARA_LIST_OL ? "ol" : ListType == hc.PARA_LIST_UL ? "ul" : null;
                 if (OpenList != null && OpenList != list) { html.Append("</" + OpenList + ">\r\n"); OpenList = null; }

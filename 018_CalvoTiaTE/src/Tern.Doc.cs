@@ -43,16 +43,12 @@ namespace CalvoTia.TE
         public int LineCellId(int line) { return line >= 0 && line < TotalLines ? text[line].cid : 0; }
         public int LineParaFlags(int line) { return PfmtId[LineParaId(line)].flags; }
         public int CellRow(int CellId) { return CellId > 0 && CellId < TotalCells ? cell[CellId].row : 0; }
-        // heading level of a paragraph: the HTML font kind (1-6 for h1-h6) its first character has
-        public int ParaHeadingLevel(int ParaId)
+        // heading level of a line: the HTML font kind (1-6 for h1-h6) its first character has
+        public int LineHeadingLevel(int line)
         {
-            for (int line = 0; line < TotalLines; line++)
-                if (text[line].pfmt == ParaId && text[line].len > 0)
-                {
-                    int aux = TerFont[text[line].fontList[0]].Aux1Id;
-                    return aux >= 1 && aux <= 6 ? aux : 0;
-                }
-            return 0;
+            if (line < 0 || line >= TotalLines || text[line].len == 0) return 0;
+            int aux = TerFont[text[line].fontList[0]].Aux1Id;
+            return aux >= 1 && aux <= 6 ? aux : 0;
         }
         // 1 = numbered list, 2 = bullet list, 0 = none
         public int ParaListType(int ParaId)

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using CalvoTia.HT;
+using CalvoTia.TE;
+
+namespace JaltaLio.Example
+{
+    static partial class Program
+    {
+        // Job 17, 001 on 018: a window with the editor control, an HTML file read into it and what it holds saved as HTML.
+        static void RegisterHtml()
+        {
+            Job("html-edit", "IN.html OUT.html   (001 on 018: load IN into the editor window, save it to OUT)", args =>
+            {
+                if (args.Length < 2) return 1;
+                var tern = new Tern();
+                // The window: a Form holding the editor. This project has no System.Windows.Forms reference of its
+                // own, so the form is made through the assembly the editor control comes from.
+                Type formType = typeof(Tern).BaseType.Assembly.GetType("System.Windows.Forms.Form");
+                object form = Activator.CreateInstance(formType);
+                formType.GetProperty("Text").SetValue(form, "HTML editor");
+                formType.GetProperty("ClientSize").SetValue(form, new System.Drawing.Size(800, 600));
+                typeof(Tern).GetProperty("Dock").SetValue(tern, Enum.Parse(typeof(Tern).GetProperty("Dock").PropertyType, "Fill"));
+                object controls = formType.GetProperty("Controls").GetValue(form);
+                controls.GetType().GetMethod("Add").Invoke(controls, new object[] { tern });
+                formType.GetMethod("Show", Type.EmptyTypes).Invoke(form, null);
+                string step = "Htn";
+                try
+                {
+                    var htn = new Htn(tern, false);
+                    step = "HtsRead";
+                    if (!htn.HtsRead(0, Path.GetFullPath(args[0]), null, "")) { Console.WriteLine(step + " failed"); return 1; }
+                    step = "HtsSave";
+                    string html;
+                    if (!htn.HtsSave(0, args[1], out html)) { Console.WriteLine(step + " failed"); return 1; }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("stopped in " + step + ": " + e.GetType().Name + ": " + e.Message);
+                    return 2;
+                }
+                Console.WriteLine("written " + Path.GetFullPath(args[1]));
+                return 0;
+            });
+        }
+    }
+}
