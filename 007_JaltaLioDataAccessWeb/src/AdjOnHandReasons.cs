@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using JaltaLio.DataAccess.Interfaces;
 using System.ServiceModel;
 using JaltaLio.DataAccess.Web.Common;
 

@@ -1,5 +1,4 @@
 using JaltaLio.DataAccess;
-using JaltaLio.DataAccess.Interfaces;
 using System.ServiceModel;
 using JaltaLio.DataAccess.Web.Common;
 using System.Collections.Generic;

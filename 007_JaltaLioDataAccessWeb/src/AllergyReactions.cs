@@ -1,5 +1,4 @@
 using System.Data;
-using JaltaLio.DataAccess.Interfaces;
 using System.ServiceModel;
 using JaltaLio.DataAccess.Web.Common;
 

@@ -4,44 +4,6 @@ using JaltaLio.DataAccess.Web.Common;
 
 namespace JaltaLio.DataAccess.Web
 {
-    /// <summary>
-    /// Each call takes the practice membership user name and the acting user first; both are always
-    /// sent as the first two request fields.
-    /// </summary>
-    public interface IScheduling
-	{
-		List<SchedulingResourcesResponse> GetResources (string practiceMembershipUserName, string user);
-        List<SchedulingAppointmentsResponse> GetByDatesAndResourceAndLocation (string practiceMembershipUserName, string user, System.DateTime StartDate, System.DateTime EndDate, bool ShowKeepApptCancel, bool ShowKeepApptDeleted, List<int> ApptResourceIds, List<int> LocationIds);
-        List<SchedulingApptResourceSchedule> GetByRange (string practiceMembershipUserName, string user, System.DateTime StartDate, System.DateTime EndDate, List<int> ApptResourceIds, List<int> LocationIds);
-        List<SchedulingAppointmentTypesResponse> GetAppointmentTypes (string practiceMembershipUserName, string user, int LocationId, List<int> Types, List<int> ApptResourceIds);
-        List<SchedulingAppointmentCategoriesResponse> GetAppointmentCategories (string practiceMembershipUserName, string user, string Substring, int? Type, int LocationId, List<int> ApptResourceIds);
-        List<SchedulingAppointmentTypeProvidersResponse> GetAppointmentTypeProviders (string practiceMembershipUserName, string user, int AppointmentTypeId);
-        List<SchedulingAppointmentTypeResourcesResponse> GetAppointmentTypeResources (string practiceMembershipUserName, string user, int AppointmentTypeId, List<int> Types);
-        List<SchedulingLocationsResponse> GetLocations (string practiceMembershipUserName, string user);
-        int InsertPatientAppointment (string practiceMembershipUserName, string user, int PatientId, System.DateTime AppointmentDate, int Duration, bool Approved, string CreateSystem, string Comments, int AppointmentTypeId, int PatientTreatmentPlanId, System.DateTime ConfirmedDate, int ReasonId, int LocationId, int ConfirmedUserId, string ComputerName, string ComputerUserName, int ProviderId, int CoordinatorId, bool SettingProcAppt, int OldCoordinatorId, List<int> AssignedPersonIds, List<int> AssignedRoomIds, List<int> AssignedEquipmentIds, List<int> ProcedureCategoryIds, int FormPatientTreatmentPlanId, int NextAppointmentId, bool IsEventTypeTelehealth, bool OverrideSchedulingConflicts);
-        void UpdatePatientAppointment (string practiceMembershipUserName, string user, int ApptId, int PatientId, System.DateTime AppointmentDate, int Duration, bool Approved, string CreateSystem, string Comments, int AppointmentTypeId, int PatientTreatmentPlanId, System.DateTime ConfirmedDate, int ReasonId, int LocationId, int ConfirmedUserId, string ComputerName, string ComputerUserName, int ProviderId, int CoordinatorId, bool SettingProcAppt, int OldCoordinatorId, List<int> AssignedPersonIds, List<int> AssignedRoomIds, List<int> AssignedEquipmentIds, List<int> ProcedureCategoryIds, int FormPatientTreatmentPlanId, int NextAppointmentId, bool IsEventTypeTelehealth, bool OverrideSchedulingConflicts);
-        void DeletePatientAppointment (string practiceMembershipUserName, string user, int ApptId, string ComputerName, string ComputerUserName);
-        SchedulingAppointmentResponse GetPatientAppointmentById (string practiceMembershipUserName, string user, int ApptId);
-        List<SchedulingPatientSearchResponse> GetPatientSearch(string practiceMembershipUserName, string user, string Search);
-        List<SchedulingReasonApptCancelResponse> GetReasonApptCancel(string practiceMembershipUserName, string user);
-        List<SchedulingReasonApptConfirmsResponse> GetReasonApptConfirms(string practiceMembershipUserName, string user);
-        List<SchedulingAppointmentTypeResourcesAvailabilityResponse> GetAppointmentTypeResourcesAvailability(string practiceMembershipUserName, string user, int AppointmentTypeId, List<int> Types, DateTime Date, int Duration, int LocationId);
-        int InsertOfficeAppointment(string practiceMembershipUserName, string user, DateTime AppointmentDate, int Duration, string CreateSystem, string Comments, int AppointmentTypeId, int LocationId, string ComputerName, string ComputerUserName, List<int> AssignedPersonIds, List<int> AssignedRoomIds, List<int> AssignedEquipmentIds);
-        void UpdateOfficeAppointment(string practiceMembershipUserName, string user, int AppointmentId, DateTime AppointmentDate, int Duration, string Comments, int AppointmentTypeId, int LocationId, string ComputerName, string ComputerUserName, List<int> AssignedPersonIds, List<int> AssignedRoomIds, List<int> AssignedEquipmentIds);
-        void DeleteOfficeAppointments(string practiceMembershipUserName, string user, int AppointmentId);
-        SchedulingOfficeAppointmentResponse GetOfficeAppointmentById(string practiceMembershipUserName, string user, int AppointmentId);
-        SchedulingRecentAppointmentsResponse GetRecentAppointments(string practiceMembershipUserName, string user, int PatientId, int Page, int PageSize, bool IncludePastAppointments);
-        List<SchedulingPatientAppointmentChangesResponse> GetPatientAppointmentChanges(string practiceMembershipUserName, string user, int AppointmentId);
-        void UpdatePatientAppointmentStatus(string practiceMembershipUserName, string user, int AppointmentId, string ComputerName, string ComputerUserName, PatientAppointmentChangeStatus Status, int ValueId);
-        List<SchedulingOfficeAppointmentsResponse> GetOfficeAppointmentsByDatesAndResourceAndLocation(string practiceMembershipUserName, string user, DateTime dtStart, DateTime dtEnd, List<int> ApptResourceIds, List<int> LocationIds);
-        DateTime GetServerDateTime(string practiceMembershipUserName, string user);
-        System.Collections.Generic.List<SchedulingDailyAppointmentsResponse> GetDailyPatientAppointments(string practiceMembershipUserName, string user, System.DateTime Day, int LocationId, bool ShowAll);
-        List<SchedulingAppointmentTypeProvidersResponse> GetProviders(string practiceMembershipUserName, string user);
-        SchedulingPatientAppointmentsHistoryWidgetsResponse GetPatientAppointmentsHistoryWidgets(string practiceMembershipUserName, string user, int PatientId);
-        List<PatientAppointment> GetPatientAppointments(string practiceMembershipUserName, string user, int patientId, System.DateTime appointmentDate);
-        List<AppointmentsResourcesResponse> GetAppointmentsResources(string practiceMembershipUserName, string user, GetAppointmentsResourcesRequest request);
-    }
-
 	/// <summary>
 	/// Every method builds a name-keyed input dictionary and posts it to a "Scheduling/..." route
 	/// through the inherited Client with WebExecuteType.BLL. The dictionary keys are the wire

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JaltaLio.DataAccess.Interfaces;
 using System.ServiceModel;
 using JaltaLio.DataAccess.Web.Common;
 

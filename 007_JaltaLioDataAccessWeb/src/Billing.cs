@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
                 practiceMembershipUserName = practiceMembershipUserName
             });
 
-            var response = Client.Execute<BillingLocationsResponse>("Billing/GetLocations", "POST", data: data);
+            var response = Client.Execute<BillingLocationsResponse>("Billing/GetLocations", "POST", data);
             return response;
         }
 
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
                 allOtherPatientsPage = allOtherPatientsPage,
                 allOtherPatientsLimit = allOtherPatientsLimit
             };
-            var response = Client.Execute<BillingPatientsResponse>("Billing/GetPatients", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientsResponse>("Billing/GetPatients", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Web
                 showAll = showAll,
                 patientId = patientId
             };
-            var response = Client.Execute<BillingPatientResponse>("Billing/GetPatient", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientResponse>("Billing/GetPatient", "POST", this.GenerateDictionaryFromSource(data));
             return response;
 
         }
@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 patientId = patientId
             };
-            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/GetPatientCardOnFile", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/GetPatientCardOnFile", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -110,7 +110,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // The reply has the same type as GetPatientCardOnFile, so a caller can refresh its
             // view of the stored card from this result.
-            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/SetPatientCardOnFile", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/SetPatientCardOnFile", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -127,7 +127,7 @@ namespace JaltaLio.DataAccess.Web
                 patientId = patientId
             });
 
-            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/RemovePatientCardOnFile", "POST", data: data);
+            var response = Client.Execute<BillingPatientCardOnFileResponse>("Billing/RemovePatientCardOnFile", "POST", data);
             return response;
         }
 
@@ -146,7 +146,7 @@ namespace JaltaLio.DataAccess.Web
                 showAll = showAll
             });
 
-            var response = Client.Execute<BillingPatientAppointmentsResponse>("Billing/GetPatientAppointments", "POST", data: data);
+            var response = Client.Execute<BillingPatientAppointmentsResponse>("Billing/GetPatientAppointments", "POST", data);
             return response;
         }
 
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Web
                 setAsOpenedOnComputer = setAsOpenedOnComputer,
                 computerName = computerName
             };
-            var response = Client.Execute<BillingAddInvoiceResponse>("Billing/AddInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingAddInvoiceResponse>("Billing/AddInvoice", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -192,7 +192,7 @@ namespace JaltaLio.DataAccess.Web
                 invoiceName = invoiceName,
                 providerId = providerId
             };
-            var response = Client.Execute<BillingAddInvoiceResponse>("Billing/AddInvoice2", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingAddInvoiceResponse>("Billing/AddInvoice2", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -207,7 +207,7 @@ namespace JaltaLio.DataAccess.Web
                 practiceMembershipUserName = practiceMembershipUserName,
                 id = id
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/GetInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/GetInvoice", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -229,7 +229,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoice", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -252,7 +252,7 @@ namespace JaltaLio.DataAccess.Web
                 computerUserName = computerUserName,
                 invoiceType = invoiceType
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoice2", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoice2", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -270,7 +270,7 @@ namespace JaltaLio.DataAccess.Web
                 invoiceType = invoiceType
             };
 
-            Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceType", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceType", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace JaltaLio.DataAccess.Web
                 itemsIdsToCopy = itemsIdsToCopy
             };
 
-            var response = Client.Execute<BillingInvoiceCopyResponse>("Billing/CopyInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceCopyResponse>("Billing/CopyInvoice", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -308,7 +308,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            Client.Execute("Billing/LockInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/LockInvoice", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         public void UnlockInvoice(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
@@ -321,7 +321,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            Client.Execute("Billing/UnlockInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/UnlockInvoice", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace JaltaLio.DataAccess.Web
                 computerUserName = request.ComputerUserName
             };
 
-            Client.Execute("Billing/UndoInvoiceItemsRedeemed", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/UndoInvoiceItemsRedeemed", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -357,7 +357,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            Client.Execute("Billing/SaveInvoiceForLater", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/SaveInvoiceForLater", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         public void DeleteInvoice(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
@@ -370,7 +370,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            Client.Execute("Billing/DeleteInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/DeleteInvoice", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 id = invoiceId
             };
-            var response = Client.Execute<BillingInvoiceOpenedOnComputerResponse>("Billing/IsInvoiceOpenOnAnyComputer", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceOpenedOnComputerResponse>("Billing/IsInvoiceOpenOnAnyComputer", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -403,7 +403,7 @@ namespace JaltaLio.DataAccess.Web
                 id = invoiceId,
                 computerName = computerName
             };
-            var response = Client.Execute<BillingInvoiceOpenedOnComputerResponse>("Billing/GetInvoiceOnComputer", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceOpenedOnComputerResponse>("Billing/GetInvoiceOnComputer", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -420,7 +420,7 @@ namespace JaltaLio.DataAccess.Web
                 id = invoiceId,
                 computerName = computerName
             };
-            Client.Execute<BillingSaveInvoiceComputerByIdResponse>("Billing/OpenInvoiceOnComputer", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute<BillingSaveInvoiceComputerByIdResponse>("Billing/OpenInvoiceOnComputer", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace JaltaLio.DataAccess.Web
                 id = id,
                 computerName = computerName
             };
-            Client.Execute("Billing/CloseInvoiceOnComputer", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/CloseInvoiceOnComputer", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 computerName = computerName
             };
-            Client.Execute("Billing/CloseAllOpenedInvoicesOnComputer", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/CloseAllOpenedInvoicesOnComputer", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         public BillingItemCategoriesResponse GetItemCategories(string practiceMembershipUserName)
@@ -461,7 +461,7 @@ namespace JaltaLio.DataAccess.Web
                 practiceMembershipUserName = practiceMembershipUserName
             });
 
-            var response = Client.Execute<BillingItemCategoriesResponse>("Billing/GetItemCategories", "POST", data: data);
+            var response = Client.Execute<BillingItemCategoriesResponse>("Billing/GetItemCategories", "POST", data);
             return response;
         }
 
@@ -483,7 +483,7 @@ namespace JaltaLio.DataAccess.Web
                 page = page,
                 limit = limit
             };
-            var response = Client.Execute<BillingItemsResponse>("Billing/GetItems", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingItemsResponse>("Billing/GetItems", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -505,7 +505,7 @@ namespace JaltaLio.DataAccess.Web
                 limit = limit,
                 invoiceId = invoiceId
             };
-            var response = Client.Execute<BillingItemsResponse>("Billing/GetItems2", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingItemsResponse>("Billing/GetItems2", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -516,7 +516,7 @@ namespace JaltaLio.DataAccess.Web
                 practiceMembershipUserName = practiceMembershipUserName
             });
 
-            var response = Client.Execute<BillingUsersResponse>("Billing/GetUsers", "POST", data: data);
+            var response = Client.Execute<BillingUsersResponse>("Billing/GetUsers", "POST", data);
             return response;
         }
 
@@ -527,7 +527,7 @@ namespace JaltaLio.DataAccess.Web
                 practiceMembershipUserName = practiceMembershipUserName
             });
 
-            var response = Client.Execute<BillingProvidersResponse>("Billing/GetProviders", "POST", data: data);
+            var response = Client.Execute<BillingProvidersResponse>("Billing/GetProviders", "POST", data);
             return response;
         }
 
@@ -552,7 +552,7 @@ namespace JaltaLio.DataAccess.Web
                 incomeFacilityId = incomeFacilityId,
                 sellerUserId = sellerUserId
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceProduct", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceProduct", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -577,7 +577,7 @@ namespace JaltaLio.DataAccess.Web
                 incomeFacilityId = incomeFacilityId,
                 sellerUserId = sellerUserId
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceService", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceService", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -595,7 +595,7 @@ namespace JaltaLio.DataAccess.Web
                 packageId = packageId,
                 itemList = itemsList
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoicePackage", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoicePackage", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -612,7 +612,7 @@ namespace JaltaLio.DataAccess.Web
                 invoiceId = invoiceId,
                 itemList = itemsList
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoicePackage", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoicePackage", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -632,7 +632,7 @@ namespace JaltaLio.DataAccess.Web
                 endDate = endDate,
                 price = price
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceFee", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceFee", "POST", this.GenerateDictionaryFromSource(data));
             return response;
 
         }
@@ -657,7 +657,7 @@ namespace JaltaLio.DataAccess.Web
                 incomeFacilityId = incomeFacilityId,
                 sellerUserId = sellerUserId
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceProduct", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceProduct", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -682,7 +682,7 @@ namespace JaltaLio.DataAccess.Web
                 incomeFacilityId = incomeFacilityId,
                 sellerUserId = sellerUserId
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceService", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceService", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -701,7 +701,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoiceItem", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoiceItem", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -717,7 +717,7 @@ namespace JaltaLio.DataAccess.Web
                 request = request,
             };
 
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoicePrepaidItem", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoicePrepaidItem", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -731,7 +731,7 @@ namespace JaltaLio.DataAccess.Web
                 request = request,
             };
 
-            Client.Execute("Billing/RemoveInvoicePrepaidItem", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/RemoveInvoicePrepaidItem", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -744,7 +744,7 @@ namespace JaltaLio.DataAccess.Web
                 request = request,
             };
 
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/UpdateInvoicePrepaidItem", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/UpdateInvoicePrepaidItem", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -754,7 +754,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 practiceMembershipUserName = practiceMembershipUserName
             });
-            var response = Client.Execute<BillingDiscountReasonsResponse>("Billing/GetDiscountReasons", "POST", data: data);
+            var response = Client.Execute<BillingDiscountReasonsResponse>("Billing/GetDiscountReasons", "POST", data);
             return response;
         }
 
@@ -776,7 +776,7 @@ namespace JaltaLio.DataAccess.Web
                 note = note,
                 ids = ids
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceItemsDiscounts", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/AddInvoiceItemsDiscounts", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -798,7 +798,7 @@ namespace JaltaLio.DataAccess.Web
                 discountReasonId = discountReasonId,
                 note = note
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceItemDiscount", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceItemDiscount", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -816,7 +816,7 @@ namespace JaltaLio.DataAccess.Web
                 itemId = itemId,
                 id = id
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoiceItemDiscount", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoiceItemDiscount", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -831,7 +831,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 invoiceId = invoiceId
             };
-            var response = Client.Execute<BillingInvoiceItemsAvailableToRedeem>("Billing/GetShoppingCartItems", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsAvailableToRedeem>("Billing/GetShoppingCartItems", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -848,7 +848,7 @@ namespace JaltaLio.DataAccess.Web
                 invoiceId = invoiceId,
                 patientId = patientId
             };
-            var response = Client.Execute<BillingPaymentMethodsResponse>("Billing/GetPaymentMethods", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPaymentMethodsResponse>("Billing/GetPaymentMethods", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -878,7 +878,7 @@ namespace JaltaLio.DataAccess.Web
                 computerUserName = computerUserName,
                 payrixTransactionId = payrixTransactionId
             };
-            var response = Client.Execute<BillingAddInvoicePaymentResponse>("Billing/AddInvoicePayment", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingAddInvoicePaymentResponse>("Billing/AddInvoicePayment", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -895,7 +895,7 @@ namespace JaltaLio.DataAccess.Web
                 paymentId = paymentId,
                 includePaymentMethodsForEdit = includePaymentMethodsForEdit
             };
-            var response = Client.Execute<BillingPaymentResponse>("Billing/GetPayment", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPaymentResponse>("Billing/GetPayment", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -914,7 +914,7 @@ namespace JaltaLio.DataAccess.Web
                 terminal = terminal,
                 amount = amount
             };
-            var response = Client.Execute<BillingPayrixCardInHandPaymentRequestResponse>("Billing/RequestPayrixCardInHandPayment", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPayrixCardInHandPaymentRequestResponse>("Billing/RequestPayrixCardInHandPayment", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -930,7 +930,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 payrixTransactionId = payrixTransactionId
             };
-            var response = Client.Execute<BillingPayrixCardInHandPaymentStatusResponse>("Billing/GetPayrixCardInHandPaymentStatus", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPayrixCardInHandPaymentStatusResponse>("Billing/GetPayrixCardInHandPaymentStatus", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -954,7 +954,7 @@ namespace JaltaLio.DataAccess.Web
                 notes = notes,
                 machineName = machineName
             };
-            Client.Execute<BillingAddInvoicePaymentResponse>("Billing/EditPayment", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute<BillingAddInvoicePaymentResponse>("Billing/EditPayment", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -968,7 +968,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 paymentId = paymentId
             };
-            var response = Client.Execute<BillingPaymentDataForRefundResponse>("Billing/GetPaymentForRefund", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPaymentDataForRefundResponse>("Billing/GetPaymentForRefund", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -992,7 +992,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName = computerUserName
             };
-            Client.Execute<BillingPaymentDataForRefundResponse>("Billing/AddRefund", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute<BillingPaymentDataForRefundResponse>("Billing/AddRefund", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -1006,7 +1006,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 invoiceId = invoiceId
             };
-            var response = Client.Execute<BillingPaymentsResponse>("Billing/GetInvoicePayments", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPaymentsResponse>("Billing/GetInvoicePayments", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1024,7 +1024,7 @@ namespace JaltaLio.DataAccess.Web
                 patientId = patientId,
                 providersGratuity = providersGratuity
             };
-            Client.Execute("Billing/AssignInvoiceGratuity", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/AssignInvoiceGratuity", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -1039,7 +1039,7 @@ namespace JaltaLio.DataAccess.Web
                 patientBillId = patientBillId,
                 providersGratuity = providersGratuity
             };
-            Client.Execute("Billing/AssignPaymentGratuity", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/AssignPaymentGratuity", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -1055,7 +1055,7 @@ namespace JaltaLio.DataAccess.Web
                 invoiceId = invoiceId,
                 patientId = patientId
             };
-            var response = Client.Execute<BillingGetReceiptTokenResponse>("Billing/GetReceiptToken", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingGetReceiptTokenResponse>("Billing/GetReceiptToken", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1076,7 +1076,7 @@ namespace JaltaLio.DataAccess.Web
                 message = message,
                 patientCommunicationText = patientCommunicationText
             };
-            Client.Execute("Billing/SendReceiptByText", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute("Billing/SendReceiptByText", "POST", this.GenerateDictionaryFromSource(data));
         }
 
         /// <summary>
@@ -1100,7 +1100,7 @@ namespace JaltaLio.DataAccess.Web
                 serviceFacilityId = serviceFacilityIds,
                 providerId = providerIds
             };
-            var response = Client.Execute<BillingPatientFinancialHistoryTransactionsResponse>("Billing/GetBillingPatientFinancialHistoryTransactions", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientFinancialHistoryTransactionsResponse>("Billing/GetBillingPatientFinancialHistoryTransactions", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1122,7 +1122,7 @@ namespace JaltaLio.DataAccess.Web
                 serviceFacilityId = serviceFacilityIds,
                 providerId = providerIds
             };
-            var response = Client.Execute<BillingPatientFinancialHistoryTransactionsResponse>("Billing/GetPatientFinancialHistoryTransactionsByTransactionTypes", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientFinancialHistoryTransactionsResponse>("Billing/GetPatientFinancialHistoryTransactionsByTransactionTypes", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1138,7 +1138,7 @@ namespace JaltaLio.DataAccess.Web
                 patientId = patientId,
                 limitForRecentItemsPurchases = limitForRecentItemsPurchases
             };
-            var response = Client.Execute<BillingGetPatientFinancialHistoryTotalsResponse>("Billing/GetPatientFinancialHistoryTotals", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingGetPatientFinancialHistoryTotalsResponse>("Billing/GetPatientFinancialHistoryTotals", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1150,7 +1150,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 invoiceId = invoiceId
             };
-            var response = Client.Execute<BillingGetInvoiceDetailsResponse>("Billing/GetInvoiceDetails", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingGetInvoiceDetailsResponse>("Billing/GetInvoiceDetails", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1165,7 +1165,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 invoiceId = invoiceId
             };
-            var response = Client.Execute<GetInvoiceGratuityByProviderResponse>("Billing/GetInvoiceGratuity", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<GetInvoiceGratuityByProviderResponse>("Billing/GetInvoiceGratuity", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1177,7 +1177,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 quoteId = quoteId
             };
-            var response = Client.Execute<BillingGetQuoteDetailsResponse>("Billing/GetQuoteDetails", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingGetQuoteDetailsResponse>("Billing/GetQuoteDetails", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1193,7 +1193,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 quoteId = quoteId
             };
-            var response = Client.Execute<BillingQuoteToInvoiceResponse>("Billing/ConvertQuoteToInvoice", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingQuoteToInvoiceResponse>("Billing/ConvertQuoteToInvoice", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1208,7 +1208,7 @@ namespace JaltaLio.DataAccess.Web
                 request = request,
             };
 
-            var response = Client.Execute<BillingPatientPrepaidItemsResponse>("Billing/GetPatientPrepaidItems", "GET", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPatientPrepaidItemsResponse>("Billing/GetPatientPrepaidItems", "GET", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1229,7 +1229,7 @@ namespace JaltaLio.DataAccess.Web
                 computerName = computerName,
                 computerUserName
             };
-            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoicePackage", "DELETE", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/RemoveInvoicePackage", "DELETE", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1241,7 +1241,7 @@ namespace JaltaLio.DataAccess.Web
                 user = user,
                 packageId = packageId
             };
-            var response = Client.Execute<BillingPackageItemsResponse>("Billing/GetPackageItems", "POST", data: this.GenerateDictionaryFromSource(data));
+            var response = Client.Execute<BillingPackageItemsResponse>("Billing/GetPackageItems", "POST", this.GenerateDictionaryFromSource(data));
             return response;
         }
 
@@ -1254,7 +1254,26 @@ namespace JaltaLio.DataAccess.Web
             {
                 request = request,
             };
-            Client.Execute<bool>("Billing/AddInvoiceItemsToWallet", "POST", data: this.GenerateDictionaryFromSource(data));
+            Client.Execute<bool>("Billing/AddInvoiceItemsToWallet", "POST", this.GenerateDictionaryFromSource(data));
+        }
+
+        /// <summary>
+        /// The request-object forms post the request's properties as the dictionary, under the
+        /// route named after the method.
+        /// </summary>
+        public void UnlockInvoice2(BillingUnlockInvoiceRequest request)
+        {
+            Client.Execute("Billing/UnlockInvoice2", "POST", this.GenerateDictionaryFromSource(request));
+        }
+
+        public BillingItemsResponse GetItems3(BillingGetItemsRequest request)
+        {
+            return Client.Execute<BillingItemsResponse>("Billing/GetItems3", "POST", this.GenerateDictionaryFromSource(request));
+        }
+
+        public BillingInvoiceItemsTotalsResponse EditInvoiceProduct2(BillingEditInvoiceProductRequest request)
+        {
+            return Client.Execute<BillingInvoiceItemsTotalsResponse>("Billing/EditInvoiceProduct2", "POST", this.GenerateDictionaryFromSource(request));
         }
     }
 }

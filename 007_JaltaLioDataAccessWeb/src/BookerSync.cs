@@ -1,7 +1,5 @@
-using JaltaLio.DataAccess.Interfaces;
 using JaltaLio.DataAccess.Web.Common;
 using System.ServiceModel;
-using JaltaLio.Data;
 
 namespace JaltaLio.DataAccess.Web
 {

@@ -22,7 +22,7 @@ namespace JaltaLio.DataAccess.Web
                 { "UserId", UserId }
             };
             // Returns whether the service reports this user as active.
-            return Client.Execute<bool>(WebUrl.Action("IsActiveUser"), WebRequestType.GET, requestDictionary);
+            return Client.Execute<bool>(WebUrl.Action("IsActiveUser"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace JaltaLio.DataAccess.Web
                 { "GoogleTimeZoneAsUserTimeZoneInfoId", GoogleTimeZoneAsUserTimeZoneInfoId }
             };
             // No result is read back.
-            Client.Execute(WebUrl.Action("AddUpdateUser"), WebRequestType.POST, requestDictionary);
+            Client.Execute(WebUrl.Action("AddUpdateUser"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace JaltaLio.DataAccess.Web
                 { "UserId", UserId }
             };
             // Returns the user's appointments as a DataSet.
-            return Client.GetDataSet(WebUrl.Action("GetAppointments"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("GetAppointments"), HttpMethods.GET, requestDictionary);
         }
 
 
@@ -72,7 +72,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Returns the DataSet the service sends back, not the one that was passed in.
-            return Client.GetDataSet(WebUrl.Action("SyncAppointments"), WebRequestType.POST, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("SyncAppointments"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace JaltaLio.DataAccess.Web
                 { "UserId", UserId }
             };
             // Returns the service's boolean result.
-            return Client.Execute<bool>(WebUrl.Action("ClearAppointments"), WebRequestType.GET, requestDictionary);
+            return Client.Execute<bool>(WebUrl.Action("ClearAppointments"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace JaltaLio.DataAccess.Web
                 { "dtAppointmentsToRemove", dtAppointmentsToRemove }
             };
             // Returns the DataSet the service sends back.
-            return Client.GetDataSet(WebUrl.Action("RemoveAppointments"), WebRequestType.POST, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("RemoveAppointments"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace JaltaLio.DataAccess.Web
                 { "dtAppointments", dtAppointments }
             };
             // Returns the DataSet the service sends back.
-            return Client.GetDataSet(WebUrl.Action("DeleteAppointments"), WebRequestType.POST, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("DeleteAppointments"), HttpMethods.POST, requestDictionary);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
                 { "dtStartDate", dtStartDate }, { "dtEndDate", dtEndDate }
             };
             // Returns a DataTable, not a DataSet.
-            return Client.GetDataTable(WebUrl.Action("GetForUltraGrid"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataTable(WebUrl.Action("GetForUltraGrid"), HttpMethods.GET, requestDictionary);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess.Web
         public DataSet GetConfiguration()
         {
             // No arguments are sent. Returns the configuration as a DataSet.
-            return Client.GetDataSet(WebUrl.Action("GetConfiguration"), WebRequestType.GET);
+            return Client.GetDataSet(WebUrl.Action("GetConfiguration"), HttpMethods.GET);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId }
             };
             // Returns the int the service produces for the insert.
-            return Client.Execute<int>(WebUrl.Action("InsertCherryPatient"), WebRequestType.POST, requestDictionary);
+            return Client.Execute<int>(WebUrl.Action("InsertCherryPatient"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId }
             };
             // No result is read back.
-            Client.Execute(WebUrl.Action("DeleteCherryPatient"), WebRequestType.POST, requestDictionary);
+            Client.Execute(WebUrl.Action("DeleteCherryPatient"), HttpMethods.POST, requestDictionary);
         }
     }
 }

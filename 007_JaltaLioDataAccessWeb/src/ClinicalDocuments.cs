@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the whole DataSet as the service sends it, so callers depend on the table
             // order and column names chosen on the service side.
-            return Client.GetDataSet("ClinicalDocuments/GetByPatientId", WebRequestMethods.POST, parameters);
+            return Client.GetDataSet("ClinicalDocuments/GetByPatientId", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Web
 
             // GET with a single scalar parameter, in the same pattern as the other single-Id
             // lookups in this class.
-            return Client.GetDataSet("ClinicalDocuments/GetByAssignedUserId", WebRequestMethods.GET, parameters);
+            return Client.GetDataSet("ClinicalDocuments/GetByAssignedUserId", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // Passes null instead of an empty dictionary because the call takes no filter; which
             // patients come back is decided by the service for the calling user.
-            return Client.GetDataSet("ClinicalDocuments/GetDocumentMaintenance", WebRequestMethods.GET, null);
+            return Client.GetDataSet("ClinicalDocuments/GetDocumentMaintenance", HttpMethods.GET, null);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Web
             // Uses the bare resource route with GET; Insert posts to this same route and Update
             // and Delete reuse it with PUT and DELETE, so the HTTP verb alone selects the
             // operation.
-            return Client.GetDataRow("ClinicalDocuments", WebRequestMethods.GET, parameters);
+            return Client.GetDataRow("ClinicalDocuments", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Unlike GetById, this goes to its own sub-route and carries the audit flags along
             // with the Id.
-            return Client.GetDataRow("ClinicalDocuments/GetDetailsById", WebRequestMethods.GET, parameters);
+            return Client.GetDataRow("ClinicalDocuments/GetDetailsById", HttpMethods.GET, parameters);
         }
 
 
@@ -123,7 +123,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nCDocumentId", nCDocumentId }
             };
 
-            return Client.GetDataSet("ClinicalDocuments/GetDetailsAndDocumentsPagesById", WebRequestMethods.GET, parameters);
+            return Client.GetDataSet("ClinicalDocuments/GetDetailsAndDocumentsPagesById", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns one table with one row per requested document; an empty list simply yields
             // whatever the service returns for no Ids.
-            return Client.GetDataTable("ClinicalDocuments/GetForListViewItemById", WebRequestMethods.POST, parameters);
+            return Client.GetDataTable("ClinicalDocuments/GetForListViewItemById", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace JaltaLio.DataAccess.Web
             // When no row matches, the int that comes back depends on how Client converts the
             // service response.
             return Client.Execute<int>("ClinicalDocuments/GetPatientIdById",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace JaltaLio.DataAccess.Web
             // Looks up a document by the pair of external Id and document type, returning a single
             // scalar through GetOne.
             return Client.Execute<int>("ClinicalDocuments/GetDocumentIDbyExternalID2",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace JaltaLio.DataAccess.Web
             // Returns one value through GetOne, in the same way as the other Id lookups in this
             // class.
             return Client.Execute<int>("ClinicalDocuments/GetFileStorageIdById",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the notes as a string scalar.
             return Client.Execute<string>("ClinicalDocuments/GetStickyNotes",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the header as a string scalar.
             return Client.Execute<string>("ClinicalDocuments/GetHeaderById",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
         #endregion
 
@@ -290,7 +290,7 @@ namespace JaltaLio.DataAccess.Web
 
             // POST to the bare resource route creates the document and returns the new row, so
             // callers read the generated Id from it.
-            return Client.GetDataRow("ClinicalDocuments", WebRequestMethods.POST, parameters);
+            return Client.GetDataRow("ClinicalDocuments", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Returns the inserted row, like Insert.
-            return Client.GetDataRow("ClinicalDocuments/Insert2", WebRequestMethods.POST, parameters);
+            return Client.GetDataRow("ClinicalDocuments/Insert2", HttpMethods.POST, parameters);
         }
         #endregion
 
@@ -365,7 +365,7 @@ namespace JaltaLio.DataAccess.Web
 
             // PUT to the bare route updates the record; nothing comes back, so errors surface only
             // through Client.
-            Client.Execute("ClinicalDocuments", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // PUT on a dedicated route, leaving the remaining columns untouched.
-            Client.Execute("ClinicalDocuments/UpdateDescription", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/UpdateDescription", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // One PUT carries all of them, so there is no separate audit call to keep in step.
-            Client.Execute("ClinicalDocuments/UpdateDescriptionAndActionType", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/UpdateDescriptionAndActionType", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // No return value; the header is replaced with the given string.
-            Client.Execute("ClinicalDocuments/UpdateHeader", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/UpdateHeader", HttpMethods.PUT, parameters);
         }
 
 
@@ -437,7 +437,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // PUT on a dedicated route with no response body.
-            Client.Execute("ClinicalDocuments/UpdateAsViewed", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/UpdateAsViewed", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -455,7 +455,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Counterpart of GetStickyNotesById.
-            Client.Execute("ClinicalDocuments/UpdateStickyNotes", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/UpdateStickyNotes", HttpMethods.PUT, parameters);
         }
         #endregion
 
@@ -480,7 +480,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // PUT with no result; task creation, if any, is up to the service.
-            Client.Execute("ClinicalDocuments/Assign", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/Assign", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // One request for the whole list, so the service handles the batch in one call.
-            Client.Execute("ClinicalDocuments/AssignList", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/AssignList", HttpMethods.PUT, parameters);
         }
         #endregion
 
@@ -524,7 +524,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the new document's Id; pages are copied through ClinicalDocumentsPages.Copy
             // with these two Ids.
-            return Client.Execute<int>("ClinicalDocuments/Copy", WebRequestMethods.POST, parameters, WebExecuteType.GetOne);
+            return Client.Execute<int>("ClinicalDocuments/Copy", HttpMethods.POST, parameters, WebExecuteType.GetOne);
         }
         #endregion
 
@@ -544,7 +544,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // HTTP DELETE on the bare resource route, with the flag sent alongside the Id.
-            Client.Execute("ClinicalDocuments", WebRequestMethods.DELETE, parameters);
+            Client.Execute("ClinicalDocuments", HttpMethods.DELETE, parameters);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // PUT rather than DELETE or POST, because the existing record is being changed.
-            Client.Execute("ClinicalDocuments/Undelete", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/Undelete", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -577,7 +577,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // PUT on its own route, separate from Undelete.
-            Client.Execute("ClinicalDocuments/ClearDeletedUserId", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/ClearDeletedUserId", HttpMethods.PUT, parameters);
         }
         #endregion
 
@@ -598,7 +598,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // The signature is applied by the service; the client sends only the Id and the flag.
-            Client.Execute("ClinicalDocuments/ApplySignatureById", WebRequestMethods.PUT, parameters);
+            Client.Execute("ClinicalDocuments/ApplySignatureById", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -616,7 +616,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns whether sending succeeded; false comes back as a value, not as an exception.
             return Client.Execute<bool>("ClinicalDocuments/SendEmailById",
-                    WebRequestMethods.POST, parameters, WebExecuteType.GetOne);
+                    HttpMethods.POST, parameters, WebExecuteType.GetOne);
         }
         #endregion
 
@@ -633,7 +633,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The HTML comes back as a single scalar through GetOne.
             return Client.Execute<string>("ClinicalDocuments/GetClinicalSummaryAsHtmlById",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         #endregion

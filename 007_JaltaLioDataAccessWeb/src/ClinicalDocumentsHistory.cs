@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns a DataSet shaped by the service.
             return Client.GetDataSet("ClinicalDocumentsHistory/GetByClinicalDocumentId",
-                WebRequestMethods.GET, parameters);
+                HttpMethods.GET, parameters);
         }
         #endregion
 
@@ -54,7 +54,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Unlike most scalar calls here, this omits WebExecuteType, so how the int is read
             // depends on Client's default for Execute<int>.
-            return Client.Execute<int>("ClinicalDocumentsHistory", WebRequestMethods.POST, parameters);
+            return Client.Execute<int>("ClinicalDocumentsHistory", HttpMethods.POST, parameters);
         }
         #endregion
 
@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Web
             // Gives the storage Id of the file as it was before the edit, so the earlier version
             // can be opened.
             return Client.Execute<int>("ClinicalDocumentsHistory/GetBeforeEditFileStorageId",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         public int GetNewVersionFileStorageId(int nId)
@@ -88,7 +88,7 @@ namespace JaltaLio.DataAccess.Web
             // Gives the storage Id of the file written by the edit; together with the before value
             // it brackets one change.
             return Client.Execute<int>("ClinicalDocumentsHistory/GetNewVersionFileStorageId",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
         #endregion
     }

@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // POST so the Id list is not limited by URL length.
-            return Client.GetDataSet("ClinicalDocumentsPages/GetByIds", WebRequestMethods.POST, parameters);
+            return Client.GetDataSet("ClinicalDocumentsPages/GetByIds", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // GET with scalar parameters only.
-            return Client.GetDataSet("ClinicalDocumentsPages/GetByClinicalDocumentId", WebRequestMethods.GET, parameters);
+            return Client.GetDataSet("ClinicalDocumentsPages/GetByClinicalDocumentId", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The result holds one page of rows; pair it with CountByPatientId to work out the
             // number of pages.
-            return Client.GetDataSet("ClinicalDocumentsPages/GetByPatientId", WebRequestMethods.GET, parameters); ;
+            return Client.GetDataSet("ClinicalDocumentsPages/GetByPatientId", HttpMethods.GET, parameters); ;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Sent as GET, so all these values go in the request; the string filters are passed
             // through as the caller gives them.
-            return Client.GetDataSet("ClinicalDocumentsPages/GetBySearch", WebRequestMethods.GET, parameters); 
+            return Client.GetDataSet("ClinicalDocumentsPages/GetBySearch", HttpMethods.GET, parameters); 
         }
         /// <summary>
         /// Query the document pages by id.
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Returns a single page row.
-            return Client.GetDataRow("ClinicalDocumentsPages/GetById", WebRequestMethods.GET, parameters);
+            return Client.GetDataRow("ClinicalDocumentsPages/GetById", HttpMethods.GET, parameters);
 
         }
 
@@ -226,7 +226,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns one int through GetOne.
             return Client.Execute<int>("ClinicalDocumentsPages/GetClinicalDocumentIdById",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns one int through GetOne.
             return Client.Execute<int>("ClinicalDocumentsPages/GetPageStorageId",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the total number of matching pages.
             return Client.Execute<int>("ClinicalDocumentsPages/CountByPatientId",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns one int through GetOne.
             return Client.Execute<int>("ClinicalDocumentsPages/CountBySearch",
-                WebRequestMethods.GET, parameters, WebExecuteType.GetOne);
+                HttpMethods.GET, parameters, WebExecuteType.GetOne);
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace JaltaLio.DataAccess.Web
 
             // POST so the list travels in the body; the result is a single bool.
             return Client.Execute<bool>("ClinicalDocumentsPages/HaveSamePatientIdByIds", 
-                WebRequestMethods.POST, parameters, WebExecuteType.GetOne);
+                HttpMethods.POST, parameters, WebExecuteType.GetOne);
         }
         /// <summary>
         /// Inserts a new page in the clinical documents pages database table.
@@ -408,7 +408,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Omits WebExecuteType, so the returned page Id is read by Client's default for
             // Execute<int>.
-            return Client.Execute<int>("ClinicalDocumentsPages", WebRequestMethods.POST, parameters);
+            return Client.Execute<int>("ClinicalDocumentsPages", HttpMethods.POST, parameters);
         }
         #endregion
 
@@ -430,7 +430,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // No result comes back, so the new page Ids must be fetched afterwards.
-            Client.Execute("ClinicalDocumentsPages/Copy", WebRequestMethods.POST, parameters);
+            Client.Execute("ClinicalDocumentsPages/Copy", HttpMethods.POST, parameters);
         }
         #endregion
 
@@ -448,7 +448,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // DELETE on the bare route; this method has no flag to choose a recoverable delete.
-            Client.Execute("ClinicalDocumentsPages", WebRequestMethods.DELETE, parameters);
+            Client.Execute("ClinicalDocumentsPages", HttpMethods.DELETE, parameters);
         }
 
         /// <summary>
@@ -463,7 +463,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // POST on the Undelete route with no result.
-            Client.Execute("ClinicalDocumentsPages/Undelete", WebRequestMethods.POST, parameters);
+            Client.Execute("ClinicalDocumentsPages/Undelete", HttpMethods.POST, parameters);
         }
         #endregion
 

@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nId", nId }
             };
             // Returns a single DataRow from the service.
-            return Client.GetDataRow(WebUrl.Action("GetById"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataRow(WebUrl.Action("GetById"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId }
             };
             // Returns the list-view data as a DataSet.
-            return Client.GetDataSet(WebUrl.Action("GetByPatientIdForListView"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("GetByPatientIdForListView"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId }, { "bActiveOnly", bActiveOnly }, { "bIncludeNoneIndicated", bIncludeNoneIndicated }
             };
             // Returns the filtered rows as a DataSet.
-            return Client.GetDataSet(WebUrl.Action("GetByPatientId"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("GetByPatientId"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nFullscriptQuantityRecommended", nFullscriptQuantityRecommended }
             };
             // Returns the int the service produces for the new row.
-            return Client.Execute<int>(WebUrl.Action("Insert"), WebRequestType.POST, requestDictionary);
+            return Client.Execute<int>(WebUrl.Action("Insert"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId }
             };
             // Returns the int the service produces.
-            return Client.Execute<int>(WebUrl.Action("InsertNoneIndicated"), WebRequestType.POST, requestDictionary);
+            return Client.Execute<int>(WebUrl.Action("InsertNoneIndicated"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId }
             };
             // Returns the int the service produces.
-            return Client.Execute<int>(WebUrl.Action("InsertUpToDate"), WebRequestType.POST, requestDictionary);
+            return Client.Execute<int>(WebUrl.Action("InsertUpToDate"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nFullscriptQuantityRecommended", nFullscriptQuantityRecommended }
             };
             // Sent as a PUT request. No result is read back.
-            Client.Execute(WebUrl.Action("Update"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("Update"), HttpMethods.PUT, requestDictionary);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace JaltaLio.DataAccess.Web
                 { "dtEntryDate", dtEntryDate }
             };
             // Sent as a PUT request.
-            Client.Execute(WebUrl.Action("UpdateNoneIndicated"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateNoneIndicated"), HttpMethods.PUT, requestDictionary);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace JaltaLio.DataAccess.Web
                 { "dtEntryDate", dtEntryDate }
             };
             // Sent as a PUT request.
-            Client.Execute(WebUrl.Action("UpdateUpToDate"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateUpToDate"), HttpMethods.PUT, requestDictionary);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nId", nId }, { "nPatientId", nPatientId }
             };
             // Sent as a DELETE request.
-            Client.Execute(WebUrl.Action("Delete"), WebRequestType.DELETE, requestDictionary);
+            Client.Execute(WebUrl.Action("Delete"), HttpMethods.DELETE, requestDictionary);
         }
 
     }

@@ -69,5 +69,29 @@ namespace JaltaLio.DataAccess.Web
 			Client.Execute("ComplianceDashboardStage20142", "PUT", parameters); 			
 		} // End Update 
 
+		public bool ExistsItem(int nItem, string strProvidersIds, string strServiceFacilitiesIds)
+		{
+			var args = new Dictionary<string, object>
+			{
+				{ "nItem", nItem },
+				{ "strProvidersIds", strProvidersIds },
+				{ "strServiceFacilitiesIds", strServiceFacilitiesIds }
+			};
+			return this.Client.Execute<bool>("ComplianceDashboardStage20142/ExistsItem", HttpMethods.GET, args);
+		}
+
+		public int Insert(int nItem, bool bAttest, bool bEnable, bool bExclusion, string strProvidersIds, string strServiceFacilitiesIds)
+		{
+			var args = new Dictionary<string, object>
+			{
+				{ "nItem", nItem },
+				{ "bAttest", bAttest },
+				{ "bEnable", bEnable },
+				{ "bExclusion", bExclusion },
+				{ "strProvidersIds", strProvidersIds },
+				{ "strServiceFacilitiesIds", strServiceFacilitiesIds }
+			};
+			return this.Client.Execute<int>("ComplianceDashboardStage20142", HttpMethods.POST, args, WebExecuteType.INSERT_OR_UPDATE_OR_DELETE);
+		}
 	}	// End ComplianceDashboardStage20142 class
 } // End JaltaLio namespace

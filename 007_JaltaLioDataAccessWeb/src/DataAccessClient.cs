@@ -44,7 +44,8 @@ namespace JaltaLio.DataAccess.Web
             // the TimeZoneConverter mapping, which picks the primary IANA zone for that Windows
             // id. The value depends on the machine this runs on, not on the practice. The
             // practice's own zone arrives separately in LoggedPracticeTimeZone.
-            TimeZone = TZConvert.WindowsToIana(TimeZoneInfo.Local.Id, "001");
+            // Under Mono the local id is already an IANA name and is sent as it is.
+            TimeZone = TZConvert.TryWindowsToIana(TimeZoneInfo.Local.Id, "001", out var ianaTimeZone) ? ianaTimeZone : TimeZoneInfo.Local.Id;
             // Tracing is optional. When no tracing client is attached, Login still proceeds.
             if (TracingClient != null)
             {
@@ -1217,6 +1218,17 @@ namespace JaltaLio.DataAccess.Web
             PatientsConfiguration = new PatientsConfiguration { Client = this };
             ConfigurationSync = new ConfigurationSync { Client = this };
             Notifications = new Notifications { Client = this };
+            SmsMessages = new SmsMessages { Client = this };
+            Communications = new Communications { Client = this };
+        }
+
+        /// <summary>
+        /// The entity (table) name behind an area class: its class name, which is also its route
+        /// and its cache key.
+        /// </summary>
+        public string GetEntityNameFromType(Type type)
+        {
+            return type.Name;
         }
 
         /// <summary>

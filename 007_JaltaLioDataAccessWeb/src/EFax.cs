@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess.Web
         DataRow IEFax.GetConfiguration()
         {
             // No arguments are sent. Returns a single configuration row.
-            return Client.GetDataRow(WebUrl.Action("GetConfiguration"), WebRequestType.GET);
+            return Client.GetDataRow(WebUrl.Action("GetConfiguration"), HttpMethods.GET);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
         public DataRow GetApiCredentials()
         {
             // Returns the credentials as a single DataRow.
-            return Client.GetDataRow(WebUrl.Action("GetApiCredentials"), WebRequestType.GET);
+            return Client.GetDataRow(WebUrl.Action("GetApiCredentials"), HttpMethods.GET);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace JaltaLio.DataAccess.Web
                 { "bMyFaxEnabled", bMyFaxEnabled }
             };
             // Sent as a PUT request.
-            Client.Execute(WebUrl.Action("UpdateConfiguration"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateConfiguration"), HttpMethods.PUT, requestDictionary);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace JaltaLio.DataAccess.Web
         public void UpdateMyFaxInactiveAccount()
         {
             // No request body is passed, since the action takes no arguments.
-            Client.Execute(WebUrl.Action("UpdateMyFaxInactiveAccount"), WebRequestType.PUT, null);
+            Client.Execute(WebUrl.Action("UpdateMyFaxInactiveAccount"), HttpMethods.PUT, null);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web
                 { "practice", practice }
             };
             // The result comes back as a DataSet rather than typed objects.
-            return Client.GetDataSet(WebUrl.Action("GetTabs"), WebRequestType.POST, requestDictionary);
+            return Client.GetDataSet(WebUrl.Action("GetTabs"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace JaltaLio.DataAccess.Web
                 { "practice", practice }, { "templateIds", templateIds }
             };
             // Returns the service's boolean for the whole array.
-            return Client.Execute<bool>(WebUrl.Action("GetTemplateUsage"), WebRequestType.POST, requestDictionary);
+            return Client.Execute<bool>(WebUrl.Action("GetTemplateUsage"), HttpMethods.POST, requestDictionary);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Web
                 { "practice", practice }
             };
             // This call does not read a result.
-            Client.Execute(WebUrl.Action("UpdateTemplates"), WebRequestType.POST, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateTemplates"), HttpMethods.POST, requestDictionary);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Web
         public DataRow GetGmailAccountData()
         {
             // Returns a single DataRow.
-            return Client.GetDataRow(WebUrl.Action("GetGmailAccountData"), WebRequestType.GET);
+            return Client.GetDataRow(WebUrl.Action("GetGmailAccountData"), HttpMethods.GET);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Web
         public DataRow GetMicrosoftAccountData()
         {
             // Returns a single DataRow.
-            return Client.GetDataRow(WebUrl.Action("GetMicrosoftAccountData"), WebRequestType.GET);
+            return Client.GetDataRow(WebUrl.Action("GetMicrosoftAccountData"), HttpMethods.GET);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Web
                 { "account", account }, { "jsonToken", jsonToken }, { "nUserId", nUserId }
             };
             // The id is captured before the cache is cleared, so it can be returned afterwards.
-            var nId = Client.Execute<int>(WebUrl.Action("InsertOrUpdate"), WebRequestType.POST, requestDictionary);
+            var nId = Client.Execute<int>(WebUrl.Action("InsertOrUpdate"), HttpMethods.POST, requestDictionary);
 
             // Cleared only after the write returns, so Get reloads the changed rows. The
             // null-conditional call skips this when no cache client is set.
@@ -77,7 +77,7 @@ namespace JaltaLio.DataAccess.Web
                 { "id", id }
             };
             // Returns the token JSON as a string.
-            return Client.Execute<string>(WebUrl.Action("GetJsonTokenById"), WebRequestType.GET, requestDictionary);
+            return Client.Execute<string>(WebUrl.Action("GetJsonTokenById"), HttpMethods.GET, requestDictionary);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace JaltaLio.DataAccess.Web
                 { "id", id }, { "jsonToken", jsonToken }
             };
             // Sent as a PUT request.
-            Client.Execute(WebUrl.Action("UpdateJsonTokenById"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateJsonTokenById"), HttpMethods.PUT, requestDictionary);
 
             // The cached server list is cleared so the next Get reloads it.
             Client.CacheClient?.ClearCache("EmailServers");
@@ -108,7 +108,7 @@ namespace JaltaLio.DataAccess.Web
                 { "id", id }, { "account", account }
             };
             // Sent as a PUT request.
-            Client.Execute(WebUrl.Action("UpdateAccountById"), WebRequestType.PUT, requestDictionary);
+            Client.Execute(WebUrl.Action("UpdateAccountById"), HttpMethods.PUT, requestDictionary);
 
             // The cached server list is cleared so the next Get reloads it.
             Client.CacheClient?.ClearCache("EmailServers");
@@ -125,7 +125,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId }, { "emailServerType", emailServerType }, { "account", account}
             };
             // Sent as a PUT request.
-            var nId = Client.Execute<int>(WebUrl.Action("UpdateAccountByUserId"), WebRequestType.PUT, requestDictionary);
+            var nId = Client.Execute<int>(WebUrl.Action("UpdateAccountByUserId"), HttpMethods.PUT, requestDictionary);
 
             // The cached server list is cleared so the next Get reloads it.
             Client.CacheClient?.ClearCache("EmailServers");
@@ -144,7 +144,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId }, { "emailServerType", emailServerType }, { "jsonToken", jsonToken }
             };
             // Sent as a PUT request.
-            var nId = Client.Execute<int>(WebUrl.Action("UpdateJsonTokenByUserId"), WebRequestType.PUT, requestDictionary);
+            var nId = Client.Execute<int>(WebUrl.Action("UpdateJsonTokenByUserId"), HttpMethods.PUT, requestDictionary);
 
             // Three cache entries are cleared here, not only "EmailServers", because this change
             // affects cached global settings and users too.
@@ -168,7 +168,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId }
             };
             // Sent as a DELETE request.
-            Client.Execute(WebUrl.Action("ClearByUserId"), WebRequestType.DELETE, requestDictionary);
+            Client.Execute(WebUrl.Action("ClearByUserId"), HttpMethods.DELETE, requestDictionary);
 
             // Clears the same three cache entries as UpdateJsonTokenByUserId.
             Client.CacheClient?.ClearCache("GlobalSettings");
@@ -189,7 +189,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId }
             };
             // Returns a single DataRow.
-            return Client.GetDataRow(WebUrl.Action("GetByUserId"), WebRequestType.GET, requestDictionary);
+            return Client.GetDataRow(WebUrl.Action("GetByUserId"), HttpMethods.GET, requestDictionary);
         }
     }
 }

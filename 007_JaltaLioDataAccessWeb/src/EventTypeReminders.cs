@@ -118,5 +118,22 @@ namespace JaltaLio.DataAccess.Web
 
         #endregion
 
+        public DataTable GetEnableWhereEventTypeId(int nEventTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId }
+            };
+            return this.Client.GetDataTable("EventTypeReminders/GetEnableWhereEventTypeId", HttpMethods.GET, args);
+        }
+
+        public int GetCountByEventTypeId(int nEventTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId }
+            };
+            return this.Client.Execute<int>("EventTypeReminders/GetCountByEventTypeId", HttpMethods.GET, args);
+        }
     }
 }

@@ -70,5 +70,71 @@ namespace JaltaLio.DataAccess.Web
         }
         
         #endregion
+
+        public bool Exists(int nEventTypeId, int nApptResourceId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId },
+                { "nApptResourceId", nApptResourceId }
+            };
+            return this.Client.Execute<bool>("EventTypeResources/Exists", HttpMethods.GET, args);
+        }
+
+        public List<int> GetByEventTypeId(int nEventTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId }
+            };
+            return this.Client.Execute<List<int>>("EventTypeResources/GetByEventTypeId", HttpMethods.GET, args);
+        }
+
+        public List<int> GetByEventTypeIdAndTypeId(int EventTypeId, int ResourceType)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "EventTypeId", EventTypeId },
+                { "ResourceType", ResourceType }
+            };
+            return this.Client.Execute<List<int>>("EventTypeResources/GetByEventTypeIdAndTypeId", HttpMethods.GET, args);
+        }
+
+        public DataSet GetByEventTypeIdAndServiceFacilityId(int nEventTypeId, int nServiceFacilityId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId },
+                { "nServiceFacilityId", nServiceFacilityId }
+            };
+            return this.Client.GetDataSet("EventTypeResources/GetByEventTypeIdAndServiceFacilityId", HttpMethods.GET, args);
+        }
+
+        public void BookingUpdate(int nEventTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId }
+            };
+            this.Client.Execute("EventTypeResources/BookingUpdate", HttpMethods.POST, args);
+        }
+
+        public DataTable GetInfoByEventTypeId(int nEventTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nEventTypeId", nEventTypeId }
+            };
+            return this.Client.GetDataTable("EventTypeResources/GetInfoByEventTypeId", HttpMethods.GET, args);
+        }
+
+        public DataTable GetNotInFacility(int nServiceFacilityId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nServiceFacilityId", nServiceFacilityId }
+            };
+            return this.Client.GetDataTable("EventTypeResources/GetNotInFacility", HttpMethods.GET, args);
+        }
     }
 }

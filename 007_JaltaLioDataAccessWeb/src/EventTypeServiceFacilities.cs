@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // The server call runs before the cache is cleared, so a failed insert throws and
             // leaves the cache as it was.
-            int Result = Client.Execute<int>("EventTypeServiceFacilities", WebMethod.POST, parameters);
+            int Result = Client.Execute<int>("EventTypeServiceFacilities", HttpMethods.POST, parameters);
 
             // The cache client is optional, so with none configured only the server write happens.
             Client.CacheClient?.ClearCache("EventTypeServiceFacilities");
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nEventTypeId", nEventTypeId },
                 { "nServiceFacilityId", nServiceFacilityId }
             };
-            Client.Execute("EventTypeServiceFacilities", WebMethod.DELETE, parameters);
+            Client.Execute("EventTypeServiceFacilities", HttpMethods.DELETE, parameters);
 
             Client.CacheClient?.ClearCache("EventTypeServiceFacilities");
         }

@@ -67,5 +67,63 @@ namespace JaltaLio.DataAccess.Web
             Client.Execute("FamilyHistoryDescription", "DELETE", webParams);
             Client.CacheClient?.ClearCache("FamilyHistoryDescription");
         }
+
+        public DataRow GetById(int id)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "id", id }
+            };
+            return this.Client.GetDataRow("FamilyHistoryDescription", HttpMethods.GET, args);
+        }
+
+        public bool ExistsById(int id)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "id", id }
+            };
+            return this.Client.Execute<bool>("FamilyHistoryDescription/ExistsById", HttpMethods.GET, args);
+        }
+
+        public string GetDescriptionById(int id)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "id", id }
+            };
+            return this.Client.Execute<string>("FamilyHistoryDescription/GetDescriptionById", HttpMethods.GET, args);
+        }
+
+        public int GetIdByDescription(string strDescription)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "strDescription", strDescription }
+            };
+            return this.Client.Execute<int>("FamilyHistoryDescription/GetIdByDescription", HttpMethods.GET, args);
+        }
+
+        public void Update(int nfamilyhistorydescriptionid, string strlabel, bool bDisabled, bool bSyncToMPN)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nfamilyhistorydescriptionid", nfamilyhistorydescriptionid },
+                { "strlabel", strlabel },
+                { "bDisabled", bDisabled },
+                { "bSyncToMPN", bSyncToMPN }
+            };
+            this.Client.Execute("FamilyHistoryDescription", HttpMethods.PUT, args, WebExecuteType.INSERT_OR_UPDATE_OR_DELETE);
+            Client.CacheClient?.ClearCache("FamilyHistoryDescription");
+        }
+
+        public int GetFamilyHistoryDescriptionIdByDescription(string strDescription)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "strDescription", strDescription }
+            };
+            return this.Client.Execute<int>("FamilyHistoryDescription/GetFamilyHistoryDescriptionIdByDescription", HttpMethods.GET, args);
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Sent as POST even though it only reads.
-            return Client.GetDataSet("FinancialReconciliations/GetForListViews", WebMethod.POST, parameters);
+            return Client.GetDataSet("FinancialReconciliations/GetForListViews", HttpMethods.POST, parameters);
         }
     }
 }

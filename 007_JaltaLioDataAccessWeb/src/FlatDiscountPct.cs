@@ -43,5 +43,14 @@ namespace JaltaLio.DataAccess.Web
             Client.Execute("FlatDiscountPct", "PUT", inputs);
             Client.CacheClient?.ClearCache("FlatDiscountPct");
         }
+
+        public double GetDiscountById(int id)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "id", id }
+            };
+            return this.Client.Execute<double>("FlatDiscountPct/GetDiscountById", HttpMethods.GET, args);
+        }
     }
 }

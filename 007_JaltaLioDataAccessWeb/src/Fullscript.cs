@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Web
     public class Fullscript : DataAccessObject, IFullscript
     {
         public DataRow GetAuthorizationUrls()
-            => Client.GetDataRow("Fullscript/GetAuthorizationUrls", WebMethod.GET);
+            => Client.GetDataRow("Fullscript/GetAuthorizationUrls", HttpMethods.GET);
         /// <summary>
         /// The access code is posted as given. The server works out which user it belongs to.
         /// </summary>
@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "strAccessCode", strAccessCode }
             };
-            return Client.GetDataRow("Fullscript/AuthorizeByLoggedUserId", WebMethod.POST, parameters);
+            return Client.GetDataRow("Fullscript/AuthorizeByLoggedUserId", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Unlike AuthorizeByLoggedUserId, this names the target user explicitly.
@@ -33,25 +33,25 @@ namespace JaltaLio.DataAccess.Web
                 { "nUserId", nUserId },
                 { "strAccessCode", strAccessCode }
             };
-            return Client.GetDataRow("Fullscript/AuthorizeByUserId", WebMethod.POST, parameters);
+            return Client.GetDataRow("Fullscript/AuthorizeByUserId", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Sends a POST with no parameters, so the server decides which user to revoke.
         /// </summary>
         public void RevokeByLoggedUserId()
-            => Client.Execute("Fullscript/RevokeByLoggedUserId", WebMethod.POST);
+            => Client.Execute("Fullscript/RevokeByLoggedUserId", HttpMethods.POST);
         public void RevokeByUserId(int nUserId)
         {
             var parameters = new Dictionary<string, object>
             {
                 { "nUserId", nUserId }
             };
-            Client.Execute("Fullscript/RevokeByUserId", WebMethod.POST, parameters);
+            Client.Execute("Fullscript/RevokeByUserId", HttpMethods.POST, parameters);
         }
         public DataRow GetAccount()
-            => Client.GetDataRow("Fullscript/GetAccount", WebMethod.GET);
+            => Client.GetDataRow("Fullscript/GetAccount", HttpMethods.GET);
         public DataSet GetPractitioners()
-            => Client.GetDataSet("Fullscript/GetPractitioners", WebMethod.GET);
+            => Client.GetDataSet("Fullscript/GetPractitioners", HttpMethods.GET);
         /// <summary>
         /// The practitioner id is the Fullscript-side id as a string, not a local integer id.
         /// </summary>
@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nPatientId", nPatientId },
                 { "strFullscriptPractitionerId", strFullscriptPractitionerId }
             };
-            return Client.Execute<string>("Fullscript/GetTreatmentPlanLink", WebMethod.GET, parameters);
+            return Client.Execute<string>("Fullscript/GetTreatmentPlanLink", HttpMethods.GET, parameters);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Data;
-using JaltaLio.DataAccess.Caching;
 
 namespace JaltaLio.DataAccess.Web
 {

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Web
     public class HL7 : DataAccessObject, IHL7
     {
         public DataTable GetPelraToIds()
-            => Client.GetDataTable("HL7/GetPelraToIds", WebMethod.GET);
+            => Client.GetDataTable("HL7/GetPelraToIds", HttpMethods.GET);
         /// <summary>
         /// Both dates are sent as DateTime values, and how the range bounds are treated is left to
         /// the server.
@@ -24,21 +24,21 @@ namespace JaltaLio.DataAccess.Web
                 { "?dtEndDate", dtEndDate },
                 { "?strThirdPartyId", strThirdPartyId }
             };
-            return Client.GetDataSet("HL7/GetSentMessagesByThirdParty", WebMethod.GET, parameters);
+            return Client.GetDataSet("HL7/GetSentMessagesByThirdParty", HttpMethods.GET, parameters);
         }
         public DataRow GetMessage(int nMessageId)
         {
             var parameters = new Dictionary<string, object> {
                 { "?nMessageId", nMessageId }
             };
-            return Client.GetDataRow("HL7/GetMessage", WebMethod.GET, parameters);
+            return Client.GetDataRow("HL7/GetMessage", HttpMethods.GET, parameters);
         }
         public DataRow GetMessageReceived(int nMessageId)
         {
             var parameters = new Dictionary<string, object> {
                 { "?nMessageId", nMessageId }
             };
-            return Client.GetDataRow("HL7/GetMessageReceived", WebMethod.GET, parameters);
+            return Client.GetDataRow("HL7/GetMessageReceived", HttpMethods.GET, parameters);
         }
         /// <summary>
         /// Uses POST, so an id array of any length goes in the body instead of the query string.
@@ -48,7 +48,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, object> {
                 { "?MessageIds", MessageIds }
             };
-            return Client.GetDataSet("HL7/GetMessagesReceived", WebMethod.POST, parameters);
+            return Client.GetDataSet("HL7/GetMessagesReceived", HttpMethods.POST, parameters);
         }
     }
 }

@@ -5,10 +5,6 @@ namespace JaltaLio.DataAccess.Web
     /// <summary>
     /// This type declares no members; it only ties the interface to DataAccessObject.
     /// </summary>
-    public interface ITextPageUnsuscribed
-	{
-	}
-
 	public class TextPageUnsuscribed : DataAccessObject, ITextPageUnsuscribed
 	{
 	}

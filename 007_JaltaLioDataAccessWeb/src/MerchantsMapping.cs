@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Web
                 { "bIsPayrixEnabled", bIsPayrixEnabled },
                 { "bIsCareCreditEnabled", bIsCareCreditEnabled }
             };
-            return Client.GetDataSet("MerchantsMapping/GetForListView", WebMethod.GET, parameters);
+            return Client.GetDataSet("MerchantsMapping/GetForListView", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nFacilityId", nFacilityId },
                 { "nProviderId", nProviderId }
             };
-            return Client.Execute<int>("MerchantsMapping/Insert", WebMethod.POST, parameters);
+            return Client.Execute<int>("MerchantsMapping/Insert", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Replaces every mapped field of mapping nId, including the platform.
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nProviderId", nProviderId },
                 { "nId", nId }
             };
-            Client.Execute("MerchantsMapping/Update", WebMethod.PUT, parameters);
+            Client.Execute("MerchantsMapping/Update", HttpMethods.PUT, parameters);
         }
         /// <summary>
         /// Changes only facility and provider and leaves merchant and platform as they are.
@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess.Web
                 { "nProviderId", nProviderId },
                 { "nId", nId }
             };
-            Client.Execute("MerchantsMapping/UpdateFaciltyAndProvider", WebMethod.PUT, parameters);
+            Client.Execute("MerchantsMapping/UpdateFaciltyAndProvider", HttpMethods.PUT, parameters);
         }
         /// <summary>
         /// Removes all listed ids in a single request. Handling of an empty list is left to the
@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "lstIds", lstIds }
             };
-            Client.Execute("MerchantsMapping/Delete", WebMethod.DELETE, parameters);
+            Client.Execute("MerchantsMapping/Delete", HttpMethods.DELETE, parameters);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // execute the request
-            return Client.Execute<MergeTagsData>(WebUrl.Action("Get"), WebRequestType.GET, requestDictionary);
+            return Client.Execute<MergeTagsData>(WebUrl.Action("Get"), HttpMethods.GET, requestDictionary);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "strFax", strFax } };
             // The cache is cleared only after Execute returns. If the call throws, the old cached
             // list stays in place, which is consistent with nothing having changed.
-            var result = Client.Execute<int>(nameof(Nurses), RequestMethod.POST.ToString(), parameters);
+            var result = Client.Execute<int>(nameof(Nurses), HttpMethods.POST, parameters);
             // The null-conditional makes clearing optional: with no cache client the write still
             // succeeds and there is simply nothing to invalidate.
             Client.CacheClient?.ClearCache($"{nameof(Nurses)}");
@@ -95,7 +95,7 @@ namespace JaltaLio.DataAccess.Web {
                                                               { "strFax", strFax } };
             // This uses the non-generic Execute, so no id comes back; callers already know the
             // nurse id.
-            Client.Execute(nameof(Nurses), RequestMethod.PUT.ToString(), parameters);
+            Client.Execute(nameof(Nurses), HttpMethods.PUT, parameters);
             Client.CacheClient?.ClearCache($"{nameof(Nurses)}");
         }
 
@@ -133,7 +133,7 @@ namespace JaltaLio.DataAccess.Web {
                                                               { "strNotes", strNotes },};
             // The sub-route "Nurses/UpdateDetails" selects this variant. The cache key stays plain
             // "Nurses", because cache entries are keyed by the base name.
-            Client.Execute($"{nameof(Nurses)}/UpdateDetails", RequestMethod.PUT.ToString(), parameters);
+            Client.Execute($"{nameof(Nurses)}/UpdateDetails", HttpMethods.PUT, parameters);
             Client.CacheClient?.ClearCache($"{nameof(Nurses)}");
         }
     }

@@ -66,7 +66,7 @@ namespace JaltaLio.DataAccess.Web {
                                                               { "dH10", dH10 } };
             // There is no Update here. A changed cost table can only be written as a new row,
             // optionally after deleting the old one.
-            var result = Client.Execute<int>($"{nameof(ORCost)}", RequestMethod.POST.ToString(), parameters);
+            var result = Client.Execute<int>($"{nameof(ORCost)}", HttpMethods.POST, parameters);
             // The cache is cleared only after a successful insert. A thrown exception skips it.
             Client.CacheClient?.ClearCache($"{nameof(ORCost)}");
             return result;
@@ -77,7 +77,7 @@ namespace JaltaLio.DataAccess.Web {
         /// </summary>
         public void Delete(int nORCostId) {
             var parameters = new Dictionary<string, object> { { "nORCostId", nORCostId } };
-            Client.Execute($"{nameof(ORCost)}", RequestMethod.DELETE.ToString(), parameters);
+            Client.Execute($"{nameof(ORCost)}", HttpMethods.DELETE, parameters);
             Client.CacheClient?.ClearCache($"{nameof(ORCost)}");
         }
     }

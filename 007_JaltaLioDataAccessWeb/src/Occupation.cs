@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web {
         public int Insert(string strDescription, bool bDisabled) {
             var parameters = new Dictionary<string, object> { { "strDescription", strDescription },
                                                                { "bDisabled", bDisabled } };
-            var result = Client.Execute<int>($"{nameof(Occupation)}", RequestMethod.POST.ToString(), parameters);
+            var result = Client.Execute<int>($"{nameof(Occupation)}", HttpMethods.POST, parameters);
             Client.CacheClient?.ClearCache($"{nameof(Occupation)}");
             return result;
         }
@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Web {
             var parameters = new Dictionary<string, object> { { "nOccupationId", nOccupationId },
                                                                { "strDescription", strDescription },
                                                                { "bDisabled", bDisabled } };
-            Client.Execute($"{nameof(Occupation)}", RequestMethod.PUT.ToString(), parameters);
+            Client.Execute($"{nameof(Occupation)}", HttpMethods.PUT, parameters);
             Client.CacheClient?.ClearCache($"{nameof(Occupation)}");
         }
 
@@ -40,7 +40,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "bDisabled", bDisabled } };
             // The cache is cleared after the delete as well, so a Get made afterwards does not
             // return the removed entry.
-            Client.Execute($"{nameof(Occupation)}", RequestMethod.DELETE.ToString(), parameters);
+            Client.Execute($"{nameof(Occupation)}", HttpMethods.DELETE, parameters);
             Client.CacheClient?.ClearCache($"{nameof(Occupation)}");
         }
     }

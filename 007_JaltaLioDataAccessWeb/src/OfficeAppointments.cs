@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // Returns the int the service sends back for the new appointment.
-            return Client.Execute<int>($"{nameof(OfficeAppointments)}", RequestMethod.POST.ToString(), parameters);
+            return Client.Execute<int>($"{nameof(OfficeAppointments)}", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -92,14 +92,14 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // The PUT goes to the same route as Insert's POST, and the verb selects the operation.
-            Client.Execute($"{nameof(OfficeAppointments)}", RequestMethod.PUT.ToString(), parameters);
+            Client.Execute($"{nameof(OfficeAppointments)}", HttpMethods.PUT, parameters);
         }
 
         public void Delete(int nApptId) {
             var parameters = new Dictionary<string, object> { { "nApptId", nApptId },
             };
 
-            Client.Execute($"{nameof(OfficeAppointments)}", RequestMethod.DELETE.ToString(), parameters);
+            Client.Execute($"{nameof(OfficeAppointments)}", HttpMethods.DELETE, parameters);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "strUserName", strUserName }
             };
 
-            Client.Execute($"{nameof(OfficeAppointments)}/DeleteSeries", RequestMethod.DELETE.ToString(), parameters);
+            Client.Execute($"{nameof(OfficeAppointments)}/DeleteSeries", HttpMethods.DELETE, parameters);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace JaltaLio.DataAccess.Web {
             var parameters = new Dictionary<string, object> { { "nApptId", nApptId },
             };
 
-            return Client.GetDataSet($"{nameof(OfficeAppointments)}", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(OfficeAppointments)}", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "dtEnd", dtEnd },
             };
 
-            return Client.GetDataSet($"{nameof(OfficeAppointments)}/GetByRange", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(OfficeAppointments)}/GetByRange", HttpMethods.GET, parameters);
         }
     }
 }

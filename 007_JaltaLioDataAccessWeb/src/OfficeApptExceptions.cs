@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // Returns the int the service sends back for the inserted exception.
-            return Client.Execute<int>($"{nameof(OfficeApptExceptions)}", RequestMethod.POST.ToString(), parameters);
+            return Client.Execute<int>($"{nameof(OfficeApptExceptions)}", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Web {
                                                               { "bAdditionalDate", bAdditionalDate }
             };
 
-            return Client.GetDataTable($"{nameof(OfficeApptExceptions)}/GetByOfficeApptIdAdittionalDate", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataTable($"{nameof(OfficeApptExceptions)}/GetByOfficeApptIdAdittionalDate", HttpMethods.GET, parameters);
         }
     }
 }

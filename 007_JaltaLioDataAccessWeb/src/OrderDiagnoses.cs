@@ -9,7 +9,7 @@ namespace JaltaLio.DataAccess.Web {
     public class OrderDiagnoses : DataAccessObject, IOrderDiagnoses {
         public DataSet GetByOrderId(int nOrderId) {
             var parameters = new Dictionary<string, object> { { "nOrderId", nOrderId } };
-            return Client.GetDataSet($"{nameof(OrderDiagnoses)}", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(OrderDiagnoses)}", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web {
         /// </summary>
         public DataSet GetByOrderIdForListview(int nOrderId) {
             var parameters = new Dictionary<string, object> { { "nOrderId", nOrderId } };
-            return Client.GetDataSet($"{nameof(OrderDiagnoses)}/GetByIdForListview", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(OrderDiagnoses)}/GetByIdForListview", HttpMethods.GET, parameters);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace JaltaLio.DataAccess.Web {
     public class OrderHistology : DataAccessObject, IOrderHistology {
         public DataSet GetByOrderId(int nOrderId) {
             var parameters = new Dictionary<string, object> { { "nOrderId", nOrderId } };
-            return Client.GetDataSet($"{nameof(OrderHistology)}", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(OrderHistology)}", HttpMethods.GET, parameters);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "strHl7FileContent", strHl7FileContent},
                                                                { "strHl7MessageControlId", strHl7MessageControlId}
             };
-            Client.Execute($"{nameof(Orders)}", RequestMethod.PUT.ToString(), parameters);
+            Client.Execute($"{nameof(Orders)}", HttpMethods.PUT, parameters);
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Web {
             // Any exception from the call is caught and not rethrown, so the caller gets no signal
             // that the update failed.
             try {
-                Client.Execute($"{nameof(Orders)}/UpdateOrderRequisition", RequestMethod.POST.ToString(), parameters);
+                Client.Execute($"{nameof(Orders)}/UpdateOrderRequisition", HttpMethods.POST, parameters);
             } catch (Exception ex) {
                 string exceptionMsg = ex.Message;
             }
@@ -43,7 +43,7 @@ namespace JaltaLio.DataAccess.Web {
         public DataRow GetById(int nOrderId) {
             var parameters = new Dictionary<string, object> { { "nOrderId", nOrderId } };
 
-            return Client.GetDataRow($"{nameof(Orders)}", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataRow($"{nameof(Orders)}", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Web {
         /// </summary>
         public int GetLastIdByPatientId(int nPatientId) {
             var parameters = new Dictionary<string, object> { { "nPatientId", nPatientId } };
-            return Client.Execute<int>($"{nameof(Orders)}/GetLastIdByPatientId", RequestMethod.GET.ToString(), parameters);
+            return Client.Execute<int>($"{nameof(Orders)}/GetLastIdByPatientId", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -62,12 +62,12 @@ namespace JaltaLio.DataAccess.Web {
             var parameters = new Dictionary<string, object> { { "nPatientId", nPatientId },
                                                                { "nOrderTemplateId", nOrderTemplateId}};
 
-            return Client.GetDataSet($"{nameof(Orders)}/GetForOrderRequisitionControl", RequestMethod.POST.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(Orders)}/GetForOrderRequisitionControl", HttpMethods.POST, parameters);
         }
 
         public DataSet GetForCreateChangedRTF(int nOrderId, int nDocumentTemplateId) {
             var parameters = new Dictionary<string, object> { { "nOrderId", nOrderId }, { "nDocumentTemplateId", nDocumentTemplateId } };
-            return Client.GetDataSet($"{nameof(Orders)}/GetForCreateChangedRTF", RequestMethod.GET.ToString(), parameters);
+            return Client.GetDataSet($"{nameof(Orders)}/GetForCreateChangedRTF", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "nCReminderUserId", nCReminderUserId },
                                                                { "strCommentsCReminders", strCommentsCReminders}};
 
-            return Client.Execute<int>($"{nameof(Orders)}/InsertFileOrderAsCompleted", RequestMethod.POST.ToString(), parameters);
+            return Client.Execute<int>($"{nameof(Orders)}/InsertFileOrderAsCompleted", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace JaltaLio.DataAccess.Web {
                                                                { "strClinicalDiagnosisAndHistory", strClinicalDiagnosisAndHistory },
                                                                { "strSignsAndSymptoms",  strSignsAndSymptoms }};
 
-            return Client.Execute<int>($"{nameof(Orders)}/InsertSaveOrder", RequestMethod.POST.ToString(), parameters);
+            return Client.Execute<int>($"{nameof(Orders)}/InsertSaveOrder", HttpMethods.POST, parameters);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Web
                 { "membershipUserName", membershipUserName },
                 { "practiceName", practiceName }
             };
-            return Client.Execute<PracticeExport>("PNExports/GetPractice", WebMethod.POST, parameters);
+            return Client.Execute<PracticeExport>("PNExports/GetPractice", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// The query text goes to the server unchanged, and the result comes back as one table.
@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Web
                 { "membershipUserName", membershipUserName },
                 { "query", query }
             };
-            return Client.GetDataTable("PNExports/RunQuery", WebMethod.POST, parameters);
+            return Client.GetDataTable("PNExports/RunQuery", HttpMethods.POST, parameters);
         }
     }
 }

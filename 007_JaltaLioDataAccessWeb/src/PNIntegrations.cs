@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "membershipUserName", membershipUserName}, { "practiceName", practiceName }
             };
-            var response = Client.Execute<Practice>(WebUrl.Action("GetPractice"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<Practice>(WebUrl.Action("GetPractice"), HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "membershipUserName", membershipUserName}
             };
-            var response = Client.Execute<int>(WebUrl.Action("GetMaxPatientId"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<int>(WebUrl.Action("GetMaxPatientId"), HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -47,7 +47,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "membershipUserName", membershipUserName}, { "thirdPartyId", thirdPartyId }, { "startPatientId", startPatientId }, { "endPatientId", endPatientId }
             };
-            var response = Client.Execute<List<PatientOut>>(WebUrl.Action("GetPatients"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<List<PatientOut>>(WebUrl.Action("GetPatients"), HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "membershipUserName", membershipUserName}, { "thirdPartyId", thirdPartyId }, { "patientId", patientId }
             };
-            var response = Client.Execute<PatientOut>(WebUrl.Action("GetPatient"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<PatientOut>(WebUrl.Action("GetPatient"), HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "membershipUserName", membershipUserName}, { "thirdPartyId", thirdPartyId }, { "patientId", patientId }, { "appointmentId", appointmentId }
             };
-            var response = Client.Execute<PatientOut>(WebUrl.Action("GetPatientAppoinment"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<PatientOut>(WebUrl.Action("GetPatientAppoinment"), HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -89,7 +89,7 @@ namespace JaltaLio.DataAccess.Web
             };
 
             // Nothing is returned to the caller.
-            Client.Execute<PatientOut>(WebUrl.Action("UpdatePatient"), WebRequestType.POST, requestDictionary);
+            Client.Execute<PatientOut>(WebUrl.Action("UpdatePatient"), HttpMethods.POST, requestDictionary);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // The action name must match the server endpoint. The result is passed straight back
             // to the caller without any local filtering.
-            var response = Client.Execute<List<string>>(WebUrl.Action("GetUserRightNames"), WebRequestType.POST, requestDictionary);
+            var response = Client.Execute<List<string>>(WebUrl.Action("GetUserRightNames"), HttpMethods.POST, requestDictionary);
             return response;
         }
     }

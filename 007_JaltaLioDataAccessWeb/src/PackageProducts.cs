@@ -30,5 +30,15 @@ namespace JaltaLio.DataAccess.Web
         }
 
         #endregion
+
+        public void DeleteByPackageId(int nPackageID)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nPackageID", nPackageID }
+            };
+            this.Client.Execute("PackageProducts/DeleteByPackageId", HttpMethods.DELETE, args, WebExecuteType.INSERT_OR_UPDATE_OR_DELETE);
+            Client.CacheClient?.ClearCache("PackageProducts");
+        }
     }
 }

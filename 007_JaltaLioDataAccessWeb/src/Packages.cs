@@ -62,5 +62,47 @@ namespace JaltaLio.DataAccess.Web
         }
 
         #endregion
+
+        public void UpdateUsePackageCosts(int nPackageId, string strName, string strDescription, bool bUsePackageCosts)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nPackageId", nPackageId },
+                { "strName", strName },
+                { "strDescription", strDescription },
+                { "bUsePackageCosts", bUsePackageCosts }
+            };
+            this.Client.Execute("Packages/UpdateUsePackageCosts", HttpMethods.PUT, args, WebExecuteType.INSERT_OR_UPDATE_OR_DELETE);
+            Client.CacheClient?.ClearCache("Packages");
+        }
+
+        public void UpdateDetails(int nPackageId, string strName, string strDescription, bool bUsePackageCosts, double dORCost, double dAnesthesiaCost, bool bUseORCosts, bool bUseAnesthesiaCosts, int iPackageClass, double dProcedureCost, int proceduresInPackage)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nPackageId", nPackageId },
+                { "strName", strName },
+                { "strDescription", strDescription },
+                { "bUsePackageCosts", bUsePackageCosts },
+                { "dORCost", dORCost },
+                { "dAnesthesiaCost", dAnesthesiaCost },
+                { "bUseORCosts", bUseORCosts },
+                { "bUseAnesthesiaCosts", bUseAnesthesiaCosts },
+                { "iPackageClass", iPackageClass },
+                { "dProcedureCost", dProcedureCost },
+                { "proceduresInPackage", proceduresInPackage }
+            };
+            this.Client.Execute("Packages/UpdateDetails", HttpMethods.PUT, args, WebExecuteType.INSERT_OR_UPDATE_OR_DELETE);
+            Client.CacheClient?.ClearCache("Packages");
+        }
+
+        public string GetPackageNameById(int nId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "nId", nId }
+            };
+            return this.Client.Execute<string>("Packages/GetPackageNameById", HttpMethods.GET, args);
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, object> {
                 { "nPatientAppointmentId", nPatientAppointmentId }
             };
-            return Client.GetDataRow("PatientAppointmentTelehealth/GetByPatientAppointmentId", WebMethod.GET, parameters);
+            return Client.GetDataRow("PatientAppointmentTelehealth/GetByPatientAppointmentId", HttpMethods.GET, parameters);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, object> {
                 { "nPatientAppointmentId", nPatientAppointmentId }
             };
-            return Client.GetDataRow("PatientAppointmentTelehealth/StartByPatientAppointmentId", WebMethod.GET, parameters);
+            return Client.GetDataRow("PatientAppointmentTelehealth/StartByPatientAppointmentId", HttpMethods.GET, parameters);
         }
     }
 }

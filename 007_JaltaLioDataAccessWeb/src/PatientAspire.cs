@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "nPatientId", nPatientId }
             };
-            return Client.GetDataSet("PatientAspire/Enroll", WebMethod.POST, parameters);
+            return Client.GetDataSet("PatientAspire/Enroll", HttpMethods.POST, parameters);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bLimitFacilities", bLimitFacilities }
             };
 
-            return Client.GetDataSet("PatientBills/GetOpenInvoices", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetOpenInvoices", "GET", queryParameters);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bLimitFacilities", bLimitFacilities }
             };
 
-            return Client.GetDataSet("PatientBills/GetInvoicesBalanceDue", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetInvoicesBalanceDue", "GET", queryParameters);
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices }
             };
 
-            return Client.GetDataSet("PatientBills/GetByPatientId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetByPatientId", "GET", queryParameters);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nBillFlag", nBillFlag }
             };
 
-            return Client.GetDataTable("PatientBills/GetOpenInvoicesForDeletePatientWarning", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataTable("PatientBills/GetOpenInvoicesForDeletePatientWarning", "GET", queryParameters);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientId", nPatientId }
             };
 
-            return Client.GetDataTable("PatientBills/GetClosedInvoicesForDeletePatientWarning", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataTable("PatientBills/GetClosedInvoicesForDeletePatientWarning", "GET", queryParameters);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientId", nPatientId }
             };
 
-            return Client.GetDataSet("PatientBills/GetTotalsByPatientId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetTotalsByPatientId", "GET", queryParameters);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientPrecertificationId", nPatientPrecertificationId }
             };
 
-            return Client.GetDataSet("PatientBills/GetPrecertification", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetPrecertification", "GET", queryParameters);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.Execute<int>("PatientBills/GetPatientIdById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/GetPatientIdById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientAppointmentId", nPatientAppointmentId }
             };
 
-            return Client.GetDataRow("PatientBills/GetMessagesBeforeInsert", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetMessagesBeforeInsert", "GET", queryParameters);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientAppointmentId", nPatientAppointmentId }
             };
 
-            return Client.GetDataSet("PatientBills/GetToInsert", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetToInsert", "GET", queryParameters);
         }
 
         public int Insert(
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Web {
             // This overload posts to "Insert4", not "Insert". The route suffix is chosen here, so
             // reordering or merging the Insert overloads must keep each one bound to its own
             // route.
-            return Client.Execute<int>("PatientBills/Insert4", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/Insert4", "POST", queryParameters);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace JaltaLio.DataAccess.Web {
             // overload's "Insert4". The eight diagnosis slots each travel as a code, an ICD
             // version and a description under numbered keys 1 to 8, so adding a slot means adding
             // all three keys.
-            return Client.Execute<int>("PatientBills/Insert2", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/Insert2", "POST", queryParameters);
         }
 
         public int InsertFromQuote(int nPatientQuoteId, DateTime dtInvoiceDate, string strInvoiceName, int nInvoiceType, int nPatientTreatmentPlanId, int nIncomeFacilityId, int nProviderId, bool bAwardPointsForInsuranceInvoices, int? nMembershipPlanId = null, MembershipPlanPaymentPlan eMembershipPlanPaymentPlan = MembershipPlanPaymentPlan.None, DateTime? dtMembershipStartDate = null, int? nMembershipNumber = null, int? nMembershipTotalNumber = null, int? nMembershipChargeMonthDay = null) {
@@ -296,7 +296,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nMembershipChargeMonthDay", nMembershipChargeMonthDay }
             };
 
-            return Client.Execute<int>("PatientBills/InsertFromQuote", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/InsertFromQuote", "POST", queryParameters);
         }
 
         public int InsertFromPrecertification(int nPreCertificationId, DateTime dtInvoiceDate, string strInvoiceName, int nInvoiceType, int nPatientTreatmentPlanId, int nIncomeFacilityId, int nProviderId, bool bAwardPointsForInsuranceInvoices) {
@@ -315,7 +315,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Returns the int the service produces for the new invoice, as the other Insert routes
             // do.
-            return Client.Execute<int>("PatientBills/InsertFromPrecertification", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/InsertFromPrecertification", "POST", queryParameters);
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "strComputerUserName", strComputerUserName }
             };
 
-            Client.Execute("PatientBills/UnlockById", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UnlockById", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataRow("PatientBills/GetById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -357,7 +357,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "strComputerName", strComputerName }
             };
 
-            return Client.GetDataSet("PatientBills/GetForSelectionById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetForSelectionById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.Execute<int>("PatientBills/GetVersionById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/GetVersionById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -381,7 +381,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices }
             };
 
-            Client.Execute("PatientBills/UpdateBillToPatientById", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateBillToPatientById", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices }
             };
 
-            return Client.GetDataRow("PatientBills/GetPatientBalancesByPatientId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetPatientBalancesByPatientId", "GET", queryParameters);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // The route spelling "Counceling" and the keys iPatientID and iProvider are matched as
             // text. This group of methods uses the "i…ID" key style instead of "nPatientId".
-            return Client.GetDataRow("PatientBills/GetPatientWeightCounceling", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetPatientWeightCounceling", "GET", queryParameters);
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "dtApptDate", dtApptDate }
             };
 
-            return Client.GetDataRow("PatientBills/GetPatientHyperTensionDiagnosesFromInvoiceData", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetPatientHyperTensionDiagnosesFromInvoiceData", "GET", queryParameters);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "iAgeMax", iAgeMax }
             };
 
-            return Client.GetDataSet("PatientBills/GetInitialPatientPopulationByInvoice", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetInitialPatientPopulationByInvoice", "GET", queryParameters);
         }
 
         public bool HadCervicalCancerScreening(int iPatientID, int iProvider, DateTime dtApptDate) {
@@ -450,7 +450,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // The answer comes back as a bool through Execute<bool>.
-            return Client.Execute<bool>("PatientBills/HadCervicalCancerScreening", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<bool>("PatientBills/HadCervicalCancerScreening", "GET", queryParameters);
         }
 
         public void UpdateTotals(int nPatientBillId, int nBillQuoteFlag) {
@@ -461,7 +461,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // UpdateTotals sends only the id and flag, so any totals are worked out on the service
             // side, unlike UpdateDuesById, which supplies the amounts itself.
-            Client.Execute("PatientBills/UpdateTotals", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateTotals", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -476,7 +476,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "dInsuranceDue", dInsuranceDue }
             };
 
-            Client.Execute("PatientBills/UpdateDuesById", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateDuesById", "PUT", queryParameters);
         }
 
         public void UpdateProjectedIncomeData(int nPatientBillId) {
@@ -486,7 +486,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Only the bill id is sent. Projected-income values are sent by Update and
             // UpdateLockedPatientBill, not by this route.
-            Client.Execute("PatientBills/UpdateProjectedIncomeData", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateProjectedIncomeData", "PUT", queryParameters);
         }
 
         public DateTime GetEarliestBillDateByPtientId(int nPatientId) {
@@ -497,7 +497,7 @@ namespace JaltaLio.DataAccess.Web {
             // "Ptient" in the route is part of the matched route text and must stay as written.
             // The result is read as a DateTime, so the service must return a value convertible to
             // DateTime.
-            return Client.Execute<DateTime>("PatientBills/GetEarliestBillDateByPtientId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<DateTime>("PatientBills/GetEarliestBillDateByPtientId", "GET", queryParameters);
         }
 
         public void Delete(int nPatientBillId, int nUserId) {
@@ -509,7 +509,7 @@ namespace JaltaLio.DataAccess.Web {
             // Uses the bare "PatientBills" route with the DELETE verb. The path is distinct from
             // DeleteById, which sends other keys (award-point flag and computer identity) and no
             // user id.
-            Client.Execute("PatientBills", restUrl: "DELETE", queryParameters: queryParameters);
+            Client.Execute("PatientBills", "DELETE", queryParameters);
         }
 
         public void DeleteById(int nPatientBillId, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName) {
@@ -522,7 +522,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // DeleteById and Delete are separate service routes with different key sets. They are
             // not aliases of each other.
-            Client.Execute("PatientBills/DeleteById", restUrl: "DELETE", queryParameters: queryParameters);
+            Client.Execute("PatientBills/DeleteById", "DELETE", queryParameters);
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.Execute<int>("PatientBills/GetInvoiceTypeById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/GetInvoiceTypeById", "GET", queryParameters);
         }
 
         public int InsertFromBill(string strBillName, DateTime dtBill, int nPatientBillId, int nBillQuoteFlag) {
@@ -546,7 +546,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Creates a bill from an existing one identified by nPatientBillId. nBillQuoteFlag is
             // passed through unchanged.
-            return Client.Execute<int>("PatientBills/InsertFromBill", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/InsertFromBill", "POST", queryParameters);
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataRow("PatientBills/GetMessagesBeforeUpdate", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetMessagesBeforeUpdate", "GET", queryParameters);
         }
 
         public void Update(int nPatientBillId, string strBillName, DateTime dtInvoiceDate, int nTreatmentPlanId, string strComments, int nProviderProcedureId, int nProductLocationId, int nORLocationId, int nAnesthesiologistId, int nRecoveryLocationId, int nAssistantId, int nRecoveryFacilityNights, double dDeposit, int nInvoiceType, int nIncomeFacilityId, int nENSAccountId, int nPatientInsuranceId, int nPatientInsuranceId2, DateTime dtAdmissionDate, int nENSAccountId2, int nClaimFrequencyId1, int nClaimFrequencyId2, int nSellerId, DateTime? dtProjectedIncomeDate, double? dProjectedIncomeAmount, bool bUpdatePromotionalDiscounts, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName) {
@@ -596,7 +596,7 @@ namespace JaltaLio.DataAccess.Web {
             // Update posts its fields to the "Update3" route. The key set here must match what
             // that route reads, including "nENSAccountId" with this capitalisation, which differs
             // from "nEnsAccountId" in Insert.
-            Client.Execute("PatientBills/Update3", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/Update3", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -624,7 +624,7 @@ namespace JaltaLio.DataAccess.Web {
             // The treatment-plan key here is "nPatientTreatmentPlanId1", not "nTreatmentPlanId" as
             // in Update. Only the fields listed are sent, so editing other invoice fields needs a
             // different route.
-            Client.Execute("PatientBills/UpdateLockedPatientBill", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateLockedPatientBill", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataRow("PatientBills/GetDiagnosesById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetDiagnosesById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -668,7 +668,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bForTrackingPurposesOnly", bForTrackingPurposesOnly }
             };
 
-            Client.Execute("PatientBills/UpdateClaimDetails", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateClaimDetails", "PUT", queryParameters);
         }
 
         public void UpdateClaimDetails2(int nPatientBillId, bool EmergencyBasis, int PatientPrecertificationId, int ReferringProviderCOtherProviderId, int AttendingPhysicianCOtherProviderId, int OrderingPhysicianCOtherProviderId, int UsePhysicianForCMS1500, bool bOutsideLab, double dOutsideLabCharges, DateTime dtHospitalizationDateFrom, DateTime dtHospitalizationDateTo, bool bHospitalization, string strClaimNote, bool bForTrackingPurposesOnly, int nDelayReasonCodeId, int nClaimNoteReferenceCodeId, string strClaimNumber1, string strClaimNumber2, int nPlaceOfServiceId) {
@@ -697,7 +697,7 @@ namespace JaltaLio.DataAccess.Web {
             // UpdateClaimDetails2 replaces the accident and work-injury fields of
             // UpdateClaimDetails with claim note, delay reason, claim numbers and place of
             // service. The two routes accept different key sets.
-            Client.Execute("PatientBills/UpdateClaimDetails2", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateClaimDetails2", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -709,7 +709,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientTreatmentPlanId", nPatientTreatmentPlanId }
             };
 
-            return Client.Execute<int>("PatientBills/GetMostRecentOpenInvoiceByPatientId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<int>("PatientBills/GetMostRecentOpenInvoiceByPatientId", "GET", queryParameters);
         }
 
         /// <summary>
@@ -722,13 +722,13 @@ namespace JaltaLio.DataAccess.Web {
                 { "dtEndIn", dtEndIn }
             };
 
-            return Client.GetDataSet("PatientBills/GetSentClaims", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetSentClaims", "GET", queryParameters);
         }
 
         public DataSet GetUnsentClaims() {
             // Passes null for queryParameters rather than an empty dictionary. GetErrorClaims does
             // the same.
-            return Client.GetDataSet("PatientBills/GetUnsentClaims", restUrl: "GET", queryParameters: null);
+            return Client.GetDataSet("PatientBills/GetUnsentClaims", "GET", null);
         }
 
         /// <summary>
@@ -741,11 +741,11 @@ namespace JaltaLio.DataAccess.Web {
 
             // The id list is sent as a single value under "lstPatientBillIds". An empty list is
             // passed through unchanged.
-            Client.Execute("PatientBills/MarkClaimAsSentByIds", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/MarkClaimAsSentByIds", "PUT", queryParameters);
         }
 
         public DataSet GetErrorClaims() {
-            return Client.GetDataSet("PatientBills/GetErrorClaims", restUrl: "GET", queryParameters: null);
+            return Client.GetDataSet("PatientBills/GetErrorClaims", "GET", null);
         }
 
         /// <summary>
@@ -758,7 +758,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Same key and value shape as MarkClaimAsSentByIds. The two methods differ only in the
             // route.
-            Client.Execute("PatientBills/MarkClaimAsProcessedByIds", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/MarkClaimAsProcessedByIds", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -771,7 +771,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "dtEnd", dtEnd }
             };
 
-            return Client.Execute<double>("PatientBills/GetTotalRevenue", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<double>("PatientBills/GetTotalRevenue", "GET", queryParameters);
         }
 
         /// <summary>
@@ -785,7 +785,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // The amount comes back as a double, like GetTotalRevenue.
-            return Client.Execute<double>("PatientBills/GetTotalRevenueBySalesPackageId", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<double>("PatientBills/GetTotalRevenueBySalesPackageId", "GET", queryParameters);
         }
 
         /// <summary>
@@ -808,7 +808,7 @@ namespace JaltaLio.DataAccess.Web {
             // This route reads the user name under "strUserName". Other routes such as UnlockById
             // use "strComputerUserName" for what callers pass as the same kind of value, so the
             // two keys are not interchangeable.
-            Client.Execute("PatientBills/LockInvoiceProcess", restUrl: "POST", queryParameters: queryParameters);
+            Client.Execute("PatientBills/LockInvoiceProcess", "POST", queryParameters);
         }
 
         public void ClosePatientBillOnComputer(int nPatientBillId, string strComputerName) {
@@ -819,7 +819,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Takes the same nPatientBillId and strComputerName pair that GetForSelectionById
             // receives when bAddComputerToOpenedOnComputers is true.
-            Client.Execute("PatientBills/ClosePatientBillOnComputer", restUrl: "POST", queryParameters: queryParameters);
+            Client.Execute("PatientBills/ClosePatientBillOnComputer", "POST", queryParameters);
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Uses POST while the related single-invoice lock check (CanBeLockedById) uses GET.
             // Keep each verb tied to its route.
-            return Client.Execute<bool>("PatientBills/LockInvoices", restUrl: "POST", queryParameters: queryParameters);
+            return Client.Execute<bool>("PatientBills/LockInvoices", "POST", queryParameters);
         }
 
         /// <summary>
@@ -852,7 +852,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "strComputerName", strComputerName }
             };
 
-            return Client.GetDataRow("PatientBills/CanBeLockedById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/CanBeLockedById", "GET", queryParameters);
         }
 
         public DataRow CanBeLockedById2(int nPatientBillId, string strComputerName) {
@@ -861,7 +861,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "strComputerName", strComputerName }
             };
 
-            return Client.GetDataRow("PatientBills/CanBeLockedById2", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/CanBeLockedById2", "GET", queryParameters);
         }
 
         /// <summary>
@@ -872,7 +872,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataRow("PatientBills/CanPrintClaimById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/CanPrintClaimById", "GET", queryParameters);
         }
 
         public void UpdateAsClaimPrintedById(int nPatientBillId, int nInsuranceType) {
@@ -883,7 +883,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // nInsuranceType travels with the id, so this single-bill route records against one
             // insurance type, while the batch MarkClaimsAsPrinted carries none.
-            Client.Execute("PatientBills/UpdateAsClaimPrintedById", restUrl: "POST", queryParameters: queryParameters);
+            Client.Execute("PatientBills/UpdateAsClaimPrintedById", "POST", queryParameters);
         }
 
         /// <summary>
@@ -899,7 +899,7 @@ namespace JaltaLio.DataAccess.Web {
             // This three-argument overload calls "CheckClaimStatus2", while the eight-argument
             // overload below calls plain "CheckClaimStatus". The route suffixes do not follow the
             // C# overload order.
-            return Client.GetDataSet("PatientBills/CheckClaimStatus2", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/CheckClaimStatus2", "GET", queryParameters);
         }
 
         /// <summary>
@@ -921,7 +921,7 @@ namespace JaltaLio.DataAccess.Web {
             // Sends to the unsuffixed "CheckClaimStatus" route. The key
             // "nPatientBilClaimProcessingId" must keep its exact spelling because it is matched as
             // text.
-            return Client.GetDataSet("PatientBills/CheckClaimStatus", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/CheckClaimStatus", "GET", queryParameters);
         }
 
         /// <summary>
@@ -940,7 +940,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // SendClaim is issued as a GET, while the batch SendClaims below is a POST. The verb
             // for each route is fixed here and is not derived from what the call does.
-            return Client.GetDataSet("PatientBills/SendClaim", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/SendClaim", "GET", queryParameters);
         }
 
         /// <summary>
@@ -960,7 +960,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // The list of bill ids travels as one dictionary value. nBillQuoteFlag,
             // bUpdateAwardPoints and the computer and user identity apply to every id in the list.
-            return Client.GetDataSet("PatientBills/SendClaims", restUrl: "POST", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/SendClaims", "POST", queryParameters);
         }
 
         /// <summary>
@@ -978,7 +978,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Returns a single DataTable, unlike SendClaims and PrintClaims, which return a
             // DataSet. Callers expecting several tables will not get them from this route.
-            return Client.GetDataTable("PatientBills/ResendClaims", restUrl: "POST", queryParameters: queryParameters);
+            return Client.GetDataTable("PatientBills/ResendClaims", "POST", queryParameters);
         }
 
         /// <summary>
@@ -995,7 +995,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // PrintClaims returns the print data. MarkClaimsAsPrinted is a separate route, so
             // printing through here and recording the claims as printed are two distinct calls.
-            return Client.GetDataSet("PatientBills/PrintClaims", restUrl: "POST", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/PrintClaims", "POST", queryParameters);
         }
 
         public void MarkClaimsAsPrinted(List<int> lstPatientBillIds) {
@@ -1004,7 +1004,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // Takes only the id list. Unlike UpdateAsClaimPrintedById it sends no insurance type.
-            Client.Execute("PatientBills/MarkClaimsAsPrinted", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/MarkClaimsAsPrinted", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -1022,7 +1022,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // Route without a suffix, with the same keys as AddSalesPackage2 minus
             // bAddPromotionalDiscounts.
-            Client.Execute("PatientBills/AddSalesPackage", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/AddSalesPackage", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -1033,7 +1033,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataRow("PatientBills/GetGiftCardsDataById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataRow("PatientBills/GetGiftCardsDataById", "GET", queryParameters);
         }
 
         /// <summary>
@@ -1044,7 +1044,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataSet("PatientBills/GetDataToPrintClaim", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetDataToPrintClaim", "GET", queryParameters);
         }
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "bIncludeInvoiceDelete", bIncludeInvoiceDelete }
             };
 
-            return Client.GetDataSet("PatientBills/GetPatientBillsByDateRange", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetPatientBillsByDateRange", "GET", queryParameters);
         }
 
         /// <summary>
@@ -1069,7 +1069,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientId", nPatientId }
             };
 
-            return Client.GetDataSet("PatientBills/GetUnreceivedItems", restUrl: "GET", queryParameters: queryParameters);
+            return Client.GetDataSet("PatientBills/GetUnreceivedItems", "GET", queryParameters);
         }
 
         /// <summary>
@@ -1083,7 +1083,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // The DataTable itself is placed in the parameter dictionary under "table". How it is
             // serialized is left to Client.
-            Client.Execute("PatientBills/SetReceivedItems", restUrl: "POST", queryParameters: queryParameters);
+            Client.Execute("PatientBills/SetReceivedItems", "POST", queryParameters);
         }
 
         public string GetReceiptToken(int nPatientBillId) {
@@ -1092,7 +1092,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // The token comes back as a string through Execute<string>.
-            return Client.Execute<string>("PatientBills/GetReceiptToken", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<string>("PatientBills/GetReceiptToken", "GET", queryParameters);
         }
 
         /// <summary>
@@ -1110,7 +1110,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "multiplier", multiplier }
             };
 
-            Client.Execute("PatientBills/AddSalesPackageWithMultiplier", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/AddSalesPackageWithMultiplier", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -1129,7 +1129,7 @@ namespace JaltaLio.DataAccess.Web {
 
             // The overload that carries bAddPromotionalDiscounts goes to "AddSalesPackage2". The
             // six-argument overload goes to "AddSalesPackage" and sends no discount flag at all.
-            Client.Execute("PatientBills/AddSalesPackage2", restUrl: "PUT", queryParameters: queryParameters);
+            Client.Execute("PatientBills/AddSalesPackage2", "PUT", queryParameters);
         }
 
         /// <summary>
@@ -1140,7 +1140,7 @@ namespace JaltaLio.DataAccess.Web {
                 { "nPatientBillId", nPatientBillId }
             };
 
-            return Client.Execute<double>("PatientBills/GetBalanceDueById", restUrl: "GET", queryParameters: queryParameters);
+            return Client.Execute<double>("PatientBills/GetBalanceDueById", "GET", queryParameters);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JaltaLio.DataAccess.Web.Common;
 
 using System.Web;
-using JaltaLio.DataAccessObject;
 using System.Data;
 
 namespace JaltaLio.DataAccess.Web

@@ -1,5 +1,4 @@
 using JaltaLio.DataAccess.Web.Common;
-using JaltaLio.DataAccess.Web.Accounting;
 using JaltaLio.Tracing;
 namespace JaltaLio.DataAccess.Web
 {

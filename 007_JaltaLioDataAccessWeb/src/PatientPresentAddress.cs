@@ -147,5 +147,11 @@ namespace JaltaLio.DataAccess.Web
             var dic = new Dictionary<string, object> { { "nPatientId", nPatientId } };
             Client.Execute("PatientPresentAddress/InsertIfNotExits", "POST", dic);
         }
+
+        public string GetPatientCellNumber(int nPatientId, bool formatted)
+        {
+            var dic = new Dictionary<string, object> { { "nPatientId", nPatientId }, { "formatted", formatted } };
+            return Client.Execute<string>("PatientPresentAddress/GetPatientCellNumber", "GET", dic);
+        }
     }
 }

@@ -703,5 +703,180 @@ namespace JaltaLio.DataAccess.Web
             // The array element type must match the service payload for OccupationStatus values.
             return this.Client.Execute<OccupationStatusResponse[]>($"PatientRecord/GetOccupationStatus", HttpMethods.POST, dictionaryParams);
         }
+
+        public int InsertFamilyConsent(string practiceMembershipUserName, string user, int nPatientId, string strFamilyMember, System.DateTime dtDOB, string strRelationship, bool bReleaseResults, string strComments)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nPatientId", nPatientId },
+                { "strFamilyMember", strFamilyMember },
+                { "dtDOB", dtDOB },
+                { "strRelationship", strRelationship },
+                { "bReleaseResults", bReleaseResults },
+                { "strComments", strComments }
+            };
+            return this.Client.Execute<int>("PatientRecord/InsertFamilyConsent", HttpMethods.POST, args);
+        }
+
+        public void UpdateFamilyConsent(string practiceMembershipUserName, string user, int nFamilyMemberId, string strFamilyMember, System.DateTime dtDOB, string strRelationship, bool bReleaseResults, string strComments)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nFamilyMemberId", nFamilyMemberId },
+                { "strFamilyMember", strFamilyMember },
+                { "dtDOB", dtDOB },
+                { "strRelationship", strRelationship },
+                { "bReleaseResults", bReleaseResults },
+                { "strComments", strComments }
+            };
+            this.Client.Execute("PatientRecord/UpdateFamilyConsent", HttpMethods.POST, args);
+        }
+
+        public void DeleteFamilyConsent(string practiceMembershipUserName, string user, int nFamilyMemberId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nFamilyMemberId", nFamilyMemberId }
+            };
+            this.Client.Execute("PatientRecord/DeleteFamilyConsent", HttpMethods.POST, args);
+        }
+
+        public DataSet GetFamilyConsents(string practiceMembershipUserName, string user, int nPatientId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nPatientId", nPatientId }
+            };
+            return this.Client.GetDataSet("PatientRecord/GetFamilyConsents", HttpMethods.POST, args);
+        }
+
+        public DataSet GetProceduresOfInterest(string practiceMembershipUserName, string user)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user }
+            };
+            return this.Client.GetDataSet("PatientRecord/GetProceduresOfInterest", HttpMethods.POST, args);
+        }
+
+        public DataSet GetPatientProceduresOfInterest(string practiceMembershipUserName, string user, int nPatientId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nPatientId", nPatientId }
+            };
+            return this.Client.GetDataSet("PatientRecord/GetPatientProceduresOfInterest", HttpMethods.POST, args);
+        }
+
+        public void UpdatePatientProceduresOfInterest(string practiceMembershipUserName, string user, List<int> nProcedureSelectedIds, int nPatientId, string strComputerName)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nProcedureSelectedIds", nProcedureSelectedIds },
+                { "nPatientId", nPatientId },
+                { "strComputerName", strComputerName }
+            };
+            this.Client.Execute("PatientRecord/UpdatePatientProceduresOfInterest", HttpMethods.POST, args);
+        }
+
+        public void DeletePatientProceduresOfInterest(string practiceMembershipUserName, string user, int nPatientId, int nProcedureCategoryId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "nPatientId", nPatientId },
+                { "nProcedureCategoryId", nProcedureCategoryId }
+            };
+            this.Client.Execute("PatientRecord/DeletePatientProceduresOfInterest", HttpMethods.POST, args);
+        }
+
+        public int InsertPatientType(string practiceMembershipUserName, string user, string label, bool disabled, bool medicationReconciliation, string externalID)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "label", label },
+                { "disabled", disabled },
+                { "medicationReconciliation", medicationReconciliation },
+                { "externalID", externalID }
+            };
+            return this.Client.Execute<int>("PatientRecord/InsertPatientType", HttpMethods.POST, args);
+        }
+
+        public void UpdatePatientType(string practiceMembershipUserName, string user, int patientTypeId, string label, bool disabled, bool medicationReconciliation)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "patientTypeId", patientTypeId },
+                { "label", label },
+                { "disabled", disabled },
+                { "medicationReconciliation", medicationReconciliation }
+            };
+            this.Client.Execute("PatientRecord/UpdatePatientType", HttpMethods.POST, args);
+        }
+
+        public void DeletePatientType(string practiceMembershipUserName, string user, int patientTypeId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "patientTypeId", patientTypeId }
+            };
+            this.Client.Execute("PatientRecord/DeletePatientType", HttpMethods.POST, args);
+        }
+
+        public DataSet GetReferralDetail(string practiceMembershipUserName, string user, int refSourceId, int type)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "refSourceId", refSourceId },
+                { "type", type }
+            };
+            return this.Client.GetDataSet("PatientRecord/GetReferralDetail", HttpMethods.POST, args);
+        }
+
+        public void PutUniqueIdentifier(string practiceMembershipUserName, string user, int patientId, string patientNumber, string chartId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "patientId", patientId },
+                { "patientNumber", patientNumber },
+                { "chartId", chartId }
+            };
+            this.Client.Execute("PatientRecord/PutUniqueIdentifier", HttpMethods.POST, args);
+        }
+
+        public DataSet GetPatientUniqueIdentifier(string practiceMembershipUserName, string user, int patientId)
+        {
+            var args = new Dictionary<string, object>
+            {
+                { "practiceMembershipUserName", practiceMembershipUserName },
+                { "user", user },
+                { "patientId", patientId }
+            };
+            return this.Client.GetDataSet("PatientRecord/GetPatientUniqueIdentifier", HttpMethods.POST, args);
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web
                 { "patientBillId", patientBillId },
                 { "paymentAmount", paymentAmount }
             };
-            return Client.GetDataRow("Payrix/CreatePayment", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreatePayment", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Refunds and voids are keyed by the bill payment id, not the bill id.
@@ -33,7 +33,7 @@ namespace JaltaLio.DataAccess.Web
                 { "patientBillPaymentId", patientBillPaymentId },
                 { "refundAmount", refundAmount }
             };
-            return Client.GetDataRow("Payrix/CreateRefund", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreateRefund", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// The void amount is sent separately, so the server may void less than the full payment.
@@ -45,7 +45,7 @@ namespace JaltaLio.DataAccess.Web
                 { "patientBillPaymentId", patientBillPaymentId },
                 { "voidAmount", voidAmount }
             };
-            return Client.GetDataRow("Payrix/CreateVoid", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreateVoid", HttpMethods.POST, parameters);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "patientBillId", patientBillId }
             };
-            return Client.GetDataTable("Payrix/GetTerminals", WebMethod.POST, parameters);
+            return Client.GetDataTable("Payrix/GetTerminals", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// The terminal string is one of the values from GetTerminals.
@@ -70,7 +70,7 @@ namespace JaltaLio.DataAccess.Web
                 { "terminal", terminal },
                 { "paymentAmount", paymentAmount }
             };
-            return Client.GetDataRow("Payrix/CreateTerminalPayment", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreateTerminalPayment", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Uses the Payrix transaction id to check a terminal payment, which can finish after this
@@ -82,7 +82,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "payrixTransactionId", payrixTransactionId }
             };
-            return Client.GetDataRow("Payrix/GetTerminalPayment", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/GetTerminalPayment", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// The terminal counterpart of CreateRefund, with the same keys.
@@ -94,7 +94,7 @@ namespace JaltaLio.DataAccess.Web
                 { "patientBillPaymentId", patientBillPaymentId },
                 { "refundAmount", refundAmount }
             };
-            return Client.GetDataRow("Payrix/CreateTerminalRefund", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreateTerminalRefund", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// The terminal counterpart of CreateVoid, with the same keys.
@@ -106,7 +106,7 @@ namespace JaltaLio.DataAccess.Web
                 { "patientBillPaymentId", patientBillPaymentId },
                 { "voidAmount", voidAmount }
             };
-            return Client.GetDataRow("Payrix/CreateTerminalVoid", WebMethod.POST, parameters);
+            return Client.GetDataRow("Payrix/CreateTerminalVoid", HttpMethods.POST, parameters);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, object> {
                 { "patientId", patientId }
             };
-            return Client.GetDataRow("PayrixCreditCards/Get", WebMethod.GET, parameters);
+            return Client.GetDataRow("PayrixCreditCards/Get", HttpMethods.GET, parameters);
         }
         /// <summary>
         /// The membership user name picks the practice in which the patient is looked up.
@@ -29,7 +29,7 @@ namespace JaltaLio.DataAccess.Web
                 { "practiceMembershipUserName", practiceMembershipUserName },
                 { "patientId", patientId }
             };
-            return Client.GetDataRow("PayrixCreditCards/GetByPracticeMembershipUserName", WebMethod.GET, parameters);
+            return Client.GetDataRow("PayrixCreditCards/GetByPracticeMembershipUserName", HttpMethods.GET, parameters);
         }
         /// <summary>
         /// Sends full card details, including number and CVV, as plain parameters. The returned row
@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Web
                 { "zipCode", zipCode },
                 { "nameOnCard", nameOnCard }
             };
-            return Client.GetDataRow("PayrixCreditCards/Update", WebMethod.PUT, parameters);
+            return Client.GetDataRow("PayrixCreditCards/Update", HttpMethods.PUT, parameters);
         }
         /// <summary>
         /// Same fields as Update plus the membership user name. Both parameter lists have to stay
@@ -72,7 +72,7 @@ namespace JaltaLio.DataAccess.Web
                 { "zipCode", zipCode },
                 { "nameOnCard", nameOnCard }
             };
-            return Client.GetDataRow("PayrixCreditCards/UpdateByPracticeMembershipUserName", WebMethod.PUT, parameters);
+            return Client.GetDataRow("PayrixCreditCards/UpdateByPracticeMembershipUserName", HttpMethods.PUT, parameters);
         }
         /// <summary>
         /// Removes the card for the patient and returns nothing.
@@ -82,7 +82,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, object> {
                 { "patientId", patientId }
             };
-            Client.Execute("PayrixCreditCards/Delete", WebMethod.DELETE, parameters);
+            Client.Execute("PayrixCreditCards/Delete", HttpMethods.DELETE, parameters);
         }
         /// <summary>
         /// Scoped delete, and the same membership user name rule as the other variants applies.
@@ -93,7 +93,7 @@ namespace JaltaLio.DataAccess.Web
                 { "practiceMembershipUserName", practiceMembershipUserName },
                 { "patientId", patientId }
             };
-            Client.Execute("PayrixCreditCards/DeleteByPracticeMembershipUserName", WebMethod.DELETE, parameters);
+            Client.Execute("PayrixCreditCards/DeleteByPracticeMembershipUserName", HttpMethods.DELETE, parameters);
         }
         /// <summary>
         /// Uses POST so a large list of patient ids goes in the body.
@@ -104,7 +104,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "lstPatientIds", lstPatientIds }
             };
-            return Client.GetDataSet("PayrixCreditCards/getByPatientIds", WebMethod.POST, parameters);
+            return Client.GetDataSet("PayrixCreditCards/getByPatientIds", HttpMethods.POST, parameters);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // An empty dictionary is passed, so the request carries no filters.
             var parameters = new Dictionary<string, object>();
-            return Client.GetDataSet("PayrixMerchants/GetForComboBox", WebMethod.GET, parameters);
+            return Client.GetDataSet("PayrixMerchants/GetForComboBox", HttpMethods.GET, parameters);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Data;
-using RestSharp.Extensions;
 using JaltaLio.DataAccess.Web.Common;
 
 namespace JaltaLio.DataAccess.Web

@@ -1,5 +1,4 @@
 using JaltaLio.DataAccess.Web.Common;
-using RestSharp.Extensions;
 using System.Data;
 
 namespace JaltaLio.DataAccess.Web

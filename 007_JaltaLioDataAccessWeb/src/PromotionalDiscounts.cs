@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using RestSharp.Extensions;
 using System.Collections.Generic;
 using JaltaLio.DataAccess.Web.Common;
 

@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "nProviderId", nProviderId }
             };
-            return Client.Execute<int>("ProviderPhotos/GetStorageIdByProviderId", WebMethod.GET, parameters);
+            return Client.Execute<int>("ProviderPhotos/GetStorageIdByProviderId", HttpMethods.GET, parameters);
         }
         /// <summary>
         /// Only the provider id is sent, and the server creates the storage record.
@@ -29,7 +29,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "nProviderId", nProviderId }
             };
-            Client.Execute("ProviderPhotos/InsertByProviderId", WebMethod.POST, parameters);
+            Client.Execute("ProviderPhotos/InsertByProviderId", HttpMethods.POST, parameters);
         }
         /// <summary>
         /// Deletes by provider, not by storage id.
@@ -40,7 +40,7 @@ namespace JaltaLio.DataAccess.Web
             {
                 { "nProviderId", nProviderId }
             };
-            Client.Execute("ProviderPhotos/DeleteByProviderId", WebMethod.DELETE, parameters);
+            Client.Execute("ProviderPhotos/DeleteByProviderId", HttpMethods.DELETE, parameters);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Web
             // The action name must match the server endpoint. The response object is returned
             // without checks.
             var response = Client.Execute<SearchPatientsResponse>(WebUrl.Action("SearchPatients"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -39,7 +39,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // Returns the service response unchanged.
             var response = Client.Execute<RetrievePatientsResponse>(WebUrl.Action("RetrievePatients"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -55,7 +55,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // Returns the service response unchanged.
             var response = Client.Execute<RetrieveMyProviderResponse>(WebUrl.Action("RetrieveMyProvider"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -71,7 +71,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // Returns the service response unchanged.
             var response = Client.Execute<RetrieveProviderResponse>(WebUrl.Action("RetrieveProvider"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // Returns the service response unchanged.
             var response = Client.Execute<RetrieveProvidersResponse>(WebUrl.Action("RetrieveProviders"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -102,7 +102,7 @@ namespace JaltaLio.DataAccess.Web
                 { "request", request }
             };
             var response = Client.Execute<GetDocumentUploadUrlResponse>(WebUrl.Action("GetDocumentUploadUrl"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
 
@@ -117,7 +117,7 @@ namespace JaltaLio.DataAccess.Web
                 { "request", request }
             };
             var response = Client.Execute<CreateDocumentResponse>(WebUrl.Action("CreateDocument"),
-                                                                                WebRequestType.POST, requestDictionary);
+                                                                                HttpMethods.POST, requestDictionary);
             return response;
         }
     }

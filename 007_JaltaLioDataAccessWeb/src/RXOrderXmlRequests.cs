@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using IRXOrderXmlRequests = JaltaLio.DataAccess.Web.Common.IRXOrderXmlRequests;
 
 namespace JaltaLio.DataAccess.Web
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Web.Http.Results;
 using JaltaLio.DataAccess.Web.Common;
 
 namespace JaltaLio.DataAccess.Web

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Web-service access to the recipients resource. Every write below runs the request first and

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Web-service access to referral sources. Writes clear the referral source cache.
@@ -16,7 +17,7 @@ namespace JaltaLio.DataAccess.Web {
                 { FIELD_REFSOURCE_NREFSOURCEID, nRefSourceId }
             };
 
-            return Client.GetDataRow(DB_SP_REFSOURCE, REQUEST_METHOD_GET, getParams);
+            return Client.GetDataRow(DB_SP_REFSOURCE, Common.HttpMethods.GET, getParams);
         }
         ///<summary>
         ///Insert record into RefSource DB table.
@@ -34,7 +35,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // Uses the shared POST method constant rather than a literal string.
-            int result = Client.Execute<int>(DB_SP_REFSOURCE, REQUEST_METHOD_POST, postData);
+            int result = Client.Execute<int>(DB_SP_REFSOURCE, Common.HttpMethods.POST, postData);
             Client.CacheClient?.ClearCache(DB_SP_REFSOURCE);
 
             return result;
@@ -59,7 +60,7 @@ namespace JaltaLio.DataAccess.Web {
                 { FIELD_REFSOURCE_BDISABLED, bDisabled }
             };
 
-            Client.Execute(DB_SP_REFSOURCE, REQUEST_METHOD_PUT, postData);
+            Client.Execute(DB_SP_REFSOURCE, Common.HttpMethods.PUT, postData);
             Client.CacheClient?.ClearCache(DB_SP_REFSOURCE);
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Web-service access to the items of a referral source. Writes clear the items cache.
@@ -19,7 +20,7 @@ namespace JaltaLio.DataAccess.Web {
                 { FIELD_REFSOURCEITEMS_NREFSOURCEITEMID, nRefSourceItemId }
             };
 
-            return Client.GetDataRow(DB_SP_REFSOURCEITEMS, REQUEST_METHOD_GET, getParams);
+            return Client.GetDataRow(DB_SP_REFSOURCEITEMS, Common.HttpMethods.GET, getParams);
         }
         ///<summary>
         ///Insert record into RefSourceItems DB table.
@@ -46,7 +47,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // The items cache is cleared before the new id is returned.
-            int result = Client.Execute<int>(DB_SP_REFSOURCEITEMS, REQUEST_METHOD_POST, postData);
+            int result = Client.Execute<int>(DB_SP_REFSOURCEITEMS, Common.HttpMethods.POST, postData);
             Client.CacheClient?.ClearCache(DB_SP_REFSOURCEITEMS);
             return result;
         }
@@ -75,7 +76,7 @@ namespace JaltaLio.DataAccess.Web {
                 { FIELD_REFSOURCEITEMS_CONVERSATION, conversation }
             };
 
-            Client.Execute(DB_SP_REFSOURCEITEMS, REQUEST_METHOD_PUT, postData);
+            Client.Execute(DB_SP_REFSOURCEITEMS, Common.HttpMethods.PUT, postData);
             Client.CacheClient?.ClearCache(DB_SP_REFSOURCEITEMS);
         }
     }

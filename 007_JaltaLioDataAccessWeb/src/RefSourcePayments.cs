@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Payment access. No cache is cleared here, because these results are never read through a

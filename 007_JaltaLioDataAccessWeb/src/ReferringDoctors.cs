@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Web-service access to referring doctors. Writes clear the referring doctors cache after the

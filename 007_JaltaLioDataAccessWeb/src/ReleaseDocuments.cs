@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using static JaltaLio.DataAccess.Web.Common.WebDataAccessUtility;
 namespace JaltaLio.DataAccess.Web {
     /// <summary>
     /// Read-only access to release documents.
@@ -16,7 +17,7 @@ namespace JaltaLio.DataAccess.Web {
             };
 
             // Returns a DataTable rather than a DataSet, unlike the other list views.
-            var result = Client.GetDataTable(DB_SP_RELEASEDOCUMENTS + "/GetForListViewByReleaseHistoryId", REQUEST_METHOD_GET, getParams);
+            var result = Client.GetDataTable(DB_SP_RELEASEDOCUMENTS + "/GetForListViewByReleaseHistoryId", Common.HttpMethods.GET, getParams);
             return result;
         }
     }

@@ -1,6 +1,5 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Web.Http.Results;
 using JaltaLio.DataAccess.Web.Common;
 
 namespace JaltaLio.DataAccess.Web

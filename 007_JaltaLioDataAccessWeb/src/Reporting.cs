@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The service result is returned as is. An empty list is passed through unchanged.
             var response = Client.Execute<List<ReportingReportsResponse>>(WebUrl.Action("GetReports"),
-                WebRequestType.POST, requestDictionary);
+                HttpMethods.POST, requestDictionary);
 
             return response;
         }
@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the payment method list exactly as the service sends it.
             var response = Client.Execute<List<ReportingPaymentMethodResponse>>(WebUrl.Action("GetPaymentMethods"),
-                WebRequestType.POST, requestDictionary);
+                HttpMethods.POST, requestDictionary);
 
             return response;
         }
@@ -78,7 +78,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the payment type list exactly as the service sends it.
             var response = Client.Execute<List<ReportingPaymentTypeResponse>>(WebUrl.Action("GetPaymentTypes"),
-                WebRequestType.POST, requestDictionary);
+                HttpMethods.POST, requestDictionary);
 
             return response;
         }
@@ -96,7 +96,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Returns the insurance plan list exactly as the service sends it.
             var response = Client.Execute<List<ReportingInsurancePlanResponse>>(WebUrl.Action("GetInsurancePlans"),
-                WebRequestType.POST, requestDictionary);
+                HttpMethods.POST, requestDictionary);
 
             return response;
         }

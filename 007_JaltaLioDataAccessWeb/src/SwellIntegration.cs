@@ -3,16 +3,6 @@ using JaltaLio.DataAccess.Web.Common;
 
 namespace JaltaLio.DataAccess.Web
 {
-    public interface ISwellIntegration
-    {
-        bool IsConnected ();
-        bool Connect (string ApiToken);
-        void SetConnected (bool Connected);
-        string GetApiToken ();
-        void SyncData ();
-        string GetSSOToken ();
-    }
-
     /// <summary>
     /// Calls that take no inputs pass null instead of an empty dictionary; reads use GET and state
     /// changes use POST.

@@ -6,10 +6,6 @@ namespace JaltaLio.DataAccess.Web
     /// <summary>
     /// This type declares no members; it only ties the interface to DataAccessObject.
     /// </summary>
-    public interface ITelnyxEvents
-	{
-	}
-
 	public class TelnyxEvents : DataAccessObject, ITelnyxEvents
 	{
 	}

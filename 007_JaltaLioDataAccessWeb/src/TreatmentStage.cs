@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Web.Common;
 using System.Net.Http;
-using Serilog;
-using Serilog.Core;
-using Serilog.Enrichers;
 using JaltaLio.Tracing;
 
 

@@ -2,9 +2,6 @@ using System.Data;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Web.Common;
 using System.Net.Http;
-using Serilog;
-using Serilog.Core;
-using Serilog.Enrichers;
 using JaltaLio.Tracing;
 
 

@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The call runs before the cache is cleared, so if it throws, the cache is left as it
             // was.
-            int nRow = this.Client.Execute<int>("UserWorkflowDocumentViews", WebMethod.POST, lstProperties, WebExecuteType.Secure);
+            int nRow = this.Client.Execute<int>("UserWorkflowDocumentViews", HttpMethods.POST, lstProperties, WebExecuteType.Secure);
             // The cache client may be absent; the null-conditional call skips clearing instead of
             // throwing.
             this.Client.CacheClient?.ClearCache("UserWorkflowDocumentViews");
@@ -43,7 +43,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("nWorkflowDocumentViewID", nWorkflowDocumentViewID);
             lstProperties.Add("nOrderNum", nOrderNum);
 
-            this.Client.Execute("UserWorkflowDocumentViews/UpdateMoveUp", WebMethod.PUT, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("UserWorkflowDocumentViews/UpdateMoveUp", HttpMethods.PUT, lstProperties, WebExecuteType.Secure);
             this.Client.CacheClient?.ClearCache("UserWorkflowDocumentViews");
         }
 
@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("nWorkflowDocumentViewID", nWorkflowDocumentViewID);
             lstProperties.Add("nOrderNum", nOrderNum);
 
-            this.Client.Execute("UserWorkflowDocumentViews/UpdateMoveDown", WebMethod.PUT, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("UserWorkflowDocumentViews/UpdateMoveDown", HttpMethods.PUT, lstProperties, WebExecuteType.Secure);
             this.Client.CacheClient?.ClearCache("UserWorkflowDocumentViews");
         }
 
@@ -72,7 +72,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("nWorkflowDocumentViewID", nWorkflowDocumentViewID);
             lstProperties.Add("nOrderNum", nOrderNum);
 
-            this.Client.Execute("UserWorkflowDocumentViews", WebMethod.DELETE, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("UserWorkflowDocumentViews", HttpMethods.DELETE, lstProperties, WebExecuteType.Secure);
             this.Client.CacheClient?.ClearCache("UserWorkflowDocumentViews");
         }
     }

@@ -13,27 +13,27 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataRow Get()
         {
-            return Client.GetDataRow("Versions", WebMethod.GET);
+            return Client.GetDataRow("Versions", HttpMethods.GET);
         }
 
         public string GetJaltaLio()
         {
-            return Client.Execute<string>("Versions/GetJaltaLio", WebMethod.GET, null, WebExecuteType.Secure);
+            return Client.Execute<string>("Versions/GetJaltaLio", HttpMethods.GET, null, WebExecuteType.Secure);
         }
 
         public string GetPNOutlookPlugin()
         {
-            return Client.Execute<string>("Versions/GetPNOutlookPlugin", WebMethod.GET, null, WebExecuteType.Secure);
+            return Client.Execute<string>("Versions/GetPNOutlookPlugin", HttpMethods.GET, null, WebExecuteType.Secure);
         }
 
         public string GetPNReminderService()
         {
-            return Client.Execute<string>("Versions/GetPNReminderService", WebMethod.GET, null, WebExecuteType.Secure);
+            return Client.Execute<string>("Versions/GetPNReminderService", HttpMethods.GET, null, WebExecuteType.Secure);
         }
 
         public string GetPNHl7messageservice2()
         {
-            return Client.Execute<string>("Versions/GetPNHl7messageservice2", WebMethod.GET, null, WebExecuteType.Secure);
+            return Client.Execute<string>("Versions/GetPNHl7messageservice2", HttpMethods.GET, null, WebExecuteType.Secure);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public bool ExistsTable()
         {
-            return Client.Execute<bool>("Versions/ExistsTable", WebMethod.GET, null, WebExecuteType.Secure);
+            return Client.Execute<bool>("Versions/ExistsTable", HttpMethods.GET, null, WebExecuteType.Secure);
         }
     }
 }

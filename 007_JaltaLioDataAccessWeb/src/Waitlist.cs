@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("nDuration", nDuration);
             lstProperties.Add("lApptResourceIds", lApptResourceIds);
 
-            return this.Client.Execute<int>("Waitlist", WebMethod.POST, lstProperties, WebExecuteType.Secure);
+            return this.Client.Execute<int>("Waitlist", HttpMethods.POST, lstProperties, WebExecuteType.Secure);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("dtFrom", dtFrom);
             lstProperties.Add("dtTo", dtTo);
 
-            return this.Client.GetDataSet("Waitlist/GetForListView", WebMethod.POST, lstProperties);
+            return this.Client.GetDataSet("Waitlist/GetForListView", HttpMethods.POST, lstProperties);
         }
 
         public DataRow GetById(int nWaitListId)
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("nWaitListId", nWaitListId);
 
             // Returns a single row for the given id.
-            return this.Client.GetDataRow("Waitlist", WebMethod.GET, lstProperties);
+            return this.Client.GetDataRow("Waitlist", HttpMethods.GET, lstProperties);
         }
 
         public DataRow GetForToolTip(int nWaitListId)
@@ -66,7 +66,7 @@ namespace JaltaLio.DataAccess.Web
             Dictionary<string, object> lstProperties = new Dictionary<string, object>();
             lstProperties.Add("nWaitListId", nWaitListId);
 
-            return this.Client.GetDataRow("Waitlist/GetForToolTip", WebMethod.GET, lstProperties);
+            return this.Client.GetDataRow("Waitlist/GetForToolTip", HttpMethods.GET, lstProperties);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace JaltaLio.DataAccess.Web
             Dictionary<string, object> lstProperties = new Dictionary<string, object>();
             lstProperties.Add("nWaitListId", nWaitListId);
 
-            this.Client.Execute("Waitlist", WebMethod.PUT, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("Waitlist", HttpMethods.PUT, lstProperties, WebExecuteType.Secure);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace JaltaLio.DataAccess.Web
             Dictionary<string, object> lstProperties = new Dictionary<string, object>();
             lstProperties.Add("nApptId", nApptId);
 
-            this.Client.Execute("Waitlist/UpdateByApptId", WebMethod.PUT, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("Waitlist/UpdateByApptId", HttpMethods.PUT, lstProperties, WebExecuteType.Secure);
         }
     }
 }

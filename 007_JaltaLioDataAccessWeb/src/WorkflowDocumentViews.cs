@@ -28,7 +28,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("strWorkflows", strWorkflows);
             lstProperties.Add("bDisabled", bDisabled);
 
-            int nRow = this.Client.Execute<int>("WorkflowDocumentViews", WebMethod.POST, lstProperties, WebExecuteType.Secure);
+            int nRow = this.Client.Execute<int>("WorkflowDocumentViews", HttpMethods.POST, lstProperties, WebExecuteType.Secure);
             this.Client.CacheClient?.ClearCache("WorkflowDocumentViews");
 
             return nRow;
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
             lstProperties.Add("strWorkflows", strWorkflows);
             lstProperties.Add("bDisabled", bDisabled);
 
-            this.Client.Execute("WorkflowDocumentViews", WebMethod.PUT, lstProperties, WebExecuteType.Secure);
+            this.Client.Execute("WorkflowDocumentViews", HttpMethods.PUT, lstProperties, WebExecuteType.Secure);
             this.Client.CacheClient?.ClearCache("WorkflowDocumentViews");
         }
     }

@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Web
             Dictionary<string, object> lstProperties = new Dictionary<string, object>();
             lstProperties.Add("zipCode", zipCode);
 
-            return this.Client.GetDataSet("ZipCodeValidator", WebMethod.GET, lstProperties);
+            return this.Client.GetDataSet("ZipCodeValidator", HttpMethods.GET, lstProperties);
         }
     }
 }
