@@ -55,10 +55,6 @@ namespace CalvoTia.TE
         public bool TerFlushUndo() { return true; }
         public bool TerGetBulletInfo(int p0, int p1, out bool p2, out int p3, out int p4, out int p5, out int p6) { p2 = false; p3 = 0; p4 = 0; p5 = 0; p6 = 0; return true; }
         public int TerGetBulletInfo2(int p0, int p1, out bool p2, out int p3, out int p4, out int p5, out int p6, out int p7) { p2 = false; p3 = 0; p4 = 0; p5 = 0; p6 = 0; p7 = 0; return -1; }
-        public int TerGetEffectiveFont() { return -1; }
-        public int TerGetFlowFont(int p0, int p1) { return -1; }
-        public int TerGetFontAux1Id(int p0) { return -1; }
-        public int TerGetFontParam(int p0, int p1) { return -1; }
         public bool TerGetHypertextEx(out string p0, out string p1, bool p2) { p0 = null; p1 = null; return true; }
         public bool TerGetImageMapRectInfo(int p0, int p1, out string p2, out string p3, out string p4, out int p5, out int p6, out int p7, out int p8) { p2 = null; p3 = null; p4 = null; p5 = 0; p6 = 0; p7 = 0; p8 = 0; return true; }
         public int TerGetInputFieldId(string p0) { return -1; }

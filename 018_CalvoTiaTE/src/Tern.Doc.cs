@@ -203,6 +203,11 @@ namespace CalvoTia.TE
             face = TerFont[font].TypeFace; PointSize = TerFont[font].TwipsSize / 20; style = TerFont[font].style;
             return true;
         }
+        public int TerGetEffectiveFont() { return GetCurFontId(); }
+        public int TerGetFontAux1Id(int font) { return font >= 0 && font < TotalFonts ? TerFont[font].Aux1Id : 0; }
+        // the stand-in keeps no text direction on its fonts, and no picture sizes
+        public int TerGetFlowFont(int font, int flow) { return font; }
+        public int TerGetFontParam(int font, int param) { return 0; }
         public bool TerGetTextColor(int font, out Color TextColor, out Color TextBkColor)
         {
             FontRec f = TerFont[Math.Max(0, Math.Min(font, TotalFonts - 1))];
