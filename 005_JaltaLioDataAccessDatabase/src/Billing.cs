@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
-using Common;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -1,4 +1,3 @@
-using JaltaLio.DataAccess.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using JaltaLio.NodaTime;
-using JaltaLio.NodaTime.TimeZones;
+using NodaTime;
+using NodaTime.TimeZones;
 
 namespace JaltaLio.DataAccess.Database
 {

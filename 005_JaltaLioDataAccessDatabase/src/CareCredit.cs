@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 
-using JaltaLio.Log.Extensions;
-using JaltaLio.Storage.Container.Model;
 
 namespace JaltaLio.DataAccess.Database
 {

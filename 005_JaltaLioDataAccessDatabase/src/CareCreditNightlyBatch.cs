@@ -5,7 +5,6 @@ using JaltaLio.Tracing;
 using NLogLogger = JaltaLio.Tracing.NLogLogger;
 using IF = JaltaLio.Tracing.InstrumentationFramework;
 
-using JaltaLio.DataAccess.Database.Common.Interface;
 
 namespace JaltaLio.DataAccess.Database
 {

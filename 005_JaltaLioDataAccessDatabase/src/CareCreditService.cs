@@ -4,8 +4,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Web.Script.Serialization;
 using System.Data;
-using JaltaLio.Log.Extensions;
-using JaltaLio.Storage.Container.Model;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Xml.Serialization;
-using DataAccess_Database;
 using JaltaLio.Cda;
 using static System.String;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Dynamic;
 using JaltaLio.DataAccess;
-using JaltaLio.DataAccess.Common;
 using JaltaLio.Log;
 
 namespace JaltaLio.DataAccess.Database

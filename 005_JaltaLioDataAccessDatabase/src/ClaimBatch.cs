@@ -1,6 +1,5 @@
 using IF = JaltaLio.Tracing.InstrumentationFramework;
 
-using JaltaLio.DataAccess.Database.Common.Interface;
 
 namespace JaltaLio.DataAccess.Database
 {

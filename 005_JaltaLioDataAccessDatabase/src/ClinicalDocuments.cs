@@ -1099,7 +1099,7 @@ namespace JaltaLio.DataAccess.Database
                     nPrescriptionDetailId, nDocumentTemplateId, nApptId, nActionType, bAllRecordsIncluded, 
                     bTransitionOfCare, bInsertAsDeleted, nUserId, strGmailEmailId);
 
-                this.Client.TracingClient?.SetParameter(TracingParameter.ClinicalDocument, nCDocumentId);
+                this.Client.TracingClient?.SetParameter(TracingParameter.CurrentClinicalDocumentId, nCDocumentId);
 
                 if (bGenerateStorageId)
                 {

@@ -5,8 +5,6 @@ using IO = System.IO;
 
 using IF = JaltaLio.Tracing.InstrumentationFramework;
 
-using JaltaLio.DataAccess.Database.Common.Interface;
-using JaltaLio.DataAccess.DataTypes;
 
 using JaltaLio.Log;
 

@@ -1,4 +1,3 @@
-using JaltaLio.DataAccess.Database.Common.Interface;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -1,5 +1,4 @@
 using System;
-using JaltaLio.DataAccess.Client.Interfaces;
 using JaltaLio.DataAccess.Database.Common;
 
 namespace JaltaLio.DataAccess.Database

@@ -3,13 +3,10 @@ namespace JaltaLio.DataAccess.Database
     using Newtonsoft.Json;
     using JaltaLio.Common;
     using JaltaLio.DataAccess.Database.Common;
-    using JaltaLio.Misc;
-    using JaltaLio.Resources;
-    using JaltaLio.Resources.Errors;
     using JaltaLio.Tracing;
     using System.Net.Http;
 
-    public class DataAccessClient : DataAccessBaseClient, IDataAccessClient
+    public partial class DataAccessClient : DataAccessBaseClient, IDataAccessClient
     {
         public CalvoTia.RP.Rpn GetCalvoTiaRpn()
         {

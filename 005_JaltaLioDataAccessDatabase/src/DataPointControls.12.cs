@@ -3,13 +3,8 @@ using System.Data;
 
 #if !SUTURESECURE
 using JaltaLio.Tracing;
-using ENSInterface;
 
 using System;
-using JaltaLio.DataAccess.Common;
-using EARcareCommon.Interfaces;
-using EarcareCommon;
-using JaltaLio.EarcareCommon;
 
 
 

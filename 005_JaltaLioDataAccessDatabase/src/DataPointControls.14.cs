@@ -370,7 +370,7 @@ namespace JaltaLio.DataAccess.Database
             return returnValue;
         }
 
-        public static String ReplaceString(string str, string oldValue, string newValue)
+        public String ReplaceString(string str, string oldValue, string newValue)
         {
             // An empty oldValue would match at every position and never advance, so the input is
             // returned unchanged. A null str still throws.

@@ -1,4 +1,3 @@
-using JaltaLio.DataAccess.Database.Common.Data.BusinessAccess.Client;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -93,8 +93,8 @@ namespace JaltaLio.DataAccess.Database
                     // text. "12345" with "6789" gives "12345-6789", while an empty Zip4 gives
                     // "12345".
                     fullTextControl.Replace("<quote.provider.zip>", dataRow["Zip"].ToString().Trim().Replace("-", "") + (dataRow["Zip4"].ToString().Trim().Length > 0 ? "-" + dataRow["Zip4"].ToString().Trim().Replace("-", "") : ""));
-                    fullTextControl.Replace("<quote.provider.phone>", DataPointControls.GetPhoneFromString(dataRow["Phone"].ToString()));
-                    fullTextControl.Replace("<quote.provider.fax>", DataPointControls.GetPhoneFromString(dataRow["Fax"].ToString()));
+                    fullTextControl.Replace("<quote.provider.phone>", this.GetPhoneFromString(dataRow["Phone"].ToString()));
+                    fullTextControl.Replace("<quote.provider.fax>", this.GetPhoneFromString(dataRow["Fax"].ToString()));
                 }
                 else
                 {
@@ -132,8 +132,8 @@ namespace JaltaLio.DataAccess.Database
                     fullTextControl.Replace("<quote.proclocation.city>", Convert.ToString(dataRow["city"]));
                     fullTextControl.Replace("<quote.proclocation.state>", Convert.ToString(dataRow["state"]));
                     fullTextControl.Replace("<quote.proclocation.zip>", Convert.ToString(dataRow["zip"]).Trim().Replace("-", "") + (Convert.ToString(dataRow["zip4"]).Trim().Length > 0 ? "-" + Convert.ToString(dataRow["zip4"]).Trim().Replace("-", "") : ""));
-                    fullTextControl.Replace("<quote.proclocation.phone>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
-                    fullTextControl.Replace("<quote.proclocation.fax>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
+                    fullTextControl.Replace("<quote.proclocation.phone>", this.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
+                    fullTextControl.Replace("<quote.proclocation.fax>", this.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
                 }
                 else
                 {
@@ -154,8 +154,8 @@ namespace JaltaLio.DataAccess.Database
                     fullTextControl.Replace("<quote.recoveryfacility.city>", Convert.ToString(dataRow["city"]));
                     fullTextControl.Replace("<quote.recoveryfacility.state>", Convert.ToString(dataRow["state"]));
                     fullTextControl.Replace("<quote.recoveryfacility.zip>", Convert.ToString(dataRow["zip"]).Trim().Replace("-", "") + (Convert.ToString(dataRow["zip4"]).Trim().Length > 0 ? "-" + Convert.ToString(dataRow["zip4"]).Trim().Replace("-", "") : ""));
-                    fullTextControl.Replace("<quote.recoveryfacility.phone>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
-                    fullTextControl.Replace("<quote.recoveryfacility.fax>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
+                    fullTextControl.Replace("<quote.recoveryfacility.phone>", this.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
+                    fullTextControl.Replace("<quote.recoveryfacility.fax>", this.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
                     // The nights tag takes the quote's value whether or not the recovery facility
                     // is found.
                     fullTextControl.Replace("<quote.recoveryfacility.nights>", nRNights.ToString() ?? "");
@@ -305,8 +305,8 @@ namespace JaltaLio.DataAccess.Database
                 fullTextControl.Replace("<invoice.provider.city>", dataRow["City"].ToString());
                 fullTextControl.Replace("<invoice.provider.state>", dataRow["State"].ToString());
                 fullTextControl.Replace("<invoice.provider.zip>", dataRow["Zip"].ToString().Trim().Replace("-", "") + (dataRow["Zip4"].ToString().Trim().Length > 0 ? "-" + dataRow["Zip4"].ToString().Trim().Replace("-", "") : ""));
-                fullTextControl.Replace("<invoice.provider.phone>", DataPointControls.GetPhoneFromString(dataRow["Phone"].ToString()));
-                fullTextControl.Replace("<invoice.provider.fax>", DataPointControls.GetPhoneFromString(dataRow["Fax"].ToString()));
+                fullTextControl.Replace("<invoice.provider.phone>", this.GetPhoneFromString(dataRow["Phone"].ToString()));
+                fullTextControl.Replace("<invoice.provider.fax>", this.GetPhoneFromString(dataRow["Fax"].ToString()));
             }
             else
             {
@@ -329,8 +329,8 @@ namespace JaltaLio.DataAccess.Database
                 fullTextControl.Replace("<invoice.proclocation.state>", Convert.ToString(dataRow["state"]));
                 // Uses the same zip joining as the provider zip above.
                 fullTextControl.Replace("<invoice.proclocation.zip>", Convert.ToString(dataRow["zip"]).Trim().Replace("-", "") + (Convert.ToString(dataRow["zip4"]).Trim().Length > 0 ? "-" + Convert.ToString(dataRow["zip4"]).Trim().Replace("-", "") : ""));
-                fullTextControl.Replace("<invoice.proclocation.phone>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
-                fullTextControl.Replace("<invoice.proclocation.fax>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
+                fullTextControl.Replace("<invoice.proclocation.phone>", this.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
+                fullTextControl.Replace("<invoice.proclocation.fax>", this.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
             }
             else
             {
@@ -351,8 +351,8 @@ namespace JaltaLio.DataAccess.Database
                 fullTextControl.Replace("<invoice.recoveryfacility.city>", Convert.ToString(dataRow["city"]));
                 fullTextControl.Replace("<invoice.recoveryfacility.state>", Convert.ToString(dataRow["state"]));
                 fullTextControl.Replace("<invoice.recoveryfacility.zip>", Convert.ToString(dataRow["zip"]).Trim().Replace("-", "") + (Convert.ToString(dataRow["zip4"]).Trim().Length > 0 ? "-" + Convert.ToString(dataRow["zip4"]).Trim().Replace("-", "") : ""));
-                fullTextControl.Replace("<invoice.recoveryfacility.phone>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
-                fullTextControl.Replace("<invoice.recoveryfacility.fax>", DataPointControls.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
+                fullTextControl.Replace("<invoice.recoveryfacility.phone>", this.GetPhoneFromString(Convert.ToString(dataRow["phone"])));
+                fullTextControl.Replace("<invoice.recoveryfacility.fax>", this.GetPhoneFromString(Convert.ToString(dataRow["fax"])));
                 fullTextControl.Replace("<invoice.recoveryfacility.nights>", nRNights.ToString() ?? "");
                 
                 

@@ -1,9 +1,7 @@
-using FullTextCtrl;
 using Ionic.Zip;
 using System;
 using System.Data;
 using System.Linq;
-using JaltaLio.NodaTime;
 using JaltaLio.Cda;
 
 namespace JaltaLio.DataAccess.Database

@@ -3,9 +3,6 @@ namespace JaltaLio.DataAccess.Database
     using Newtonsoft.Json;
     using NLog;
     using JaltaLio.Common;
-    using JaltaLio.Misc.Events;
-    using JaltaLio.Resources;
-    using JaltaLio.Resources.Errors;
     using System.Collections.Generic;
     using System.Data;
     using System.Text;

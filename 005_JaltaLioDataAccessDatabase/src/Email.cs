@@ -1,5 +1,3 @@
-using JaltaLio.CryptographyClient;
-using JaltaLio.CalvoTia.FullTextControl.Rx;
 using System;
 using System.Data;
 using System.Collections;
@@ -18,7 +16,6 @@ using JaltaLio.OAuthEmails;
 using MimeKit.Utils;
 using tern;
 using JaltaLio.MailExtension;
-using JaltaLio.CalvoTia.RP;
 
 namespace JaltaLio.DataAccess.Database
 {
@@ -61,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
             set;
         }
 
-        private EmailServerType emailServerType = EmailServerType.Smtp;
+        private EmailServerType emailServerType = EmailServerType.SMTP;
         private int nEmailServerId;
         private int nEmailServerUserId;
         private DataRow dataRowEmailServer;
@@ -102,7 +99,7 @@ namespace JaltaLio.DataAccess.Database
                 emailServerType = (EmailServerType)Convert.ToInt32(dataRowEmail["EmailServerType"]);
             }
 
-            if (emailServerType == EmailServerType.Smtp)
+            if (emailServerType == EmailServerType.SMTP)
             {
                 DataRow dr = Client.GlobalSettings.GetById();
                 if (dr != null)
@@ -129,7 +126,7 @@ namespace JaltaLio.DataAccess.Database
                 nEmailServerId = Convert.ToInt32(dataRowEmail["Id"]);
                 Convert.ToInt32(dataRowEmail["UserId"]);
             }
-            else if (emailServerType == EmailServerType.Outlook)
+            else if (emailServerType == EmailServerType.Microsoft)
             {
                 dataRowEmailServer = dataRowEmail;
                 EmailFrom = Convert.ToString(dataRowEmail["Account"]);
@@ -144,7 +141,7 @@ namespace JaltaLio.DataAccess.Database
         }
         private Boolean AreSettingsValid()
         {            
-            if (emailServerType == EmailServerType.Smtp)
+            if (emailServerType == EmailServerType.SMTP)
             {
                 if(SMTPUserName.Length > 0 && SMTPPassword.Length > 0 &&
                    SMTPServer.Length > 0 && SMTPPort > 0 && 
@@ -159,14 +156,14 @@ namespace JaltaLio.DataAccess.Database
                     return true;
                 }
             }
-            else if (emailServerType == EmailServerType.Outlook)
+            else if (emailServerType == EmailServerType.Microsoft)
             {
                 if (!string.IsNullOrEmpty(dataRowEmailServer["JsonToken"].ToString()))
                 {
                     return true;
                 }
             }
-            if (emailServerType == EmailServerType.Smtp)
+            if (emailServerType == EmailServerType.SMTP)
             {
                 throw new Exception("The SMTP parameters are not valid.");
             }
@@ -174,7 +171,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("The gmail account has not been enrolled.");
             }
-            else if (emailServerType == EmailServerType.Outlook)
+            else if (emailServerType == EmailServerType.Microsoft)
             {
                 throw new Exception("The microsoft account has not been enrolled.");
             }
@@ -378,11 +375,11 @@ namespace JaltaLio.DataAccess.Database
 
             switch (emailServerType)
             {
-                case EmailServerType.Smtp:
+                case EmailServerType.SMTP:
                     SendEmailBySmtp(SMTPEnableSSL, SMTPServer, SMTPPort, SMTPUserName, SMTPPassword, mailMessage);
                     break;
                 case EmailServerType.Gmail:
-                case EmailServerType.Outlook:
+                case EmailServerType.Microsoft:
                     strGmailEmailId = SendOAuthEmail(mailMessage);
                     break;
                 default:
@@ -646,11 +643,11 @@ namespace JaltaLio.DataAccess.Database
                 bool sendingStatus = false;
                 switch (emailServerType)
                 {
-                    case EmailServerType.Smtp:
+                    case EmailServerType.SMTP:
                         sendingStatus=SendEmailBySmtp(SMTPEnableSSL, SMTPServer, SMTPPort, SMTPUserName, SMTPPassword, mailMessage);
                         break;
                     case EmailServerType.Gmail:
-                    case EmailServerType.Outlook:
+                    case EmailServerType.Microsoft:
                         sendingStatus = !String.IsNullOrEmpty(SendOAuthEmail(mailMessage));
                         break;
                     default:

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using JaltaLio.CommonStructures;
 using JaltaLio.DataAccess.Database.Common;
-using JaltaLio.DataStructures;
 using JaltaLio.Tracing;
 using System.Collections.Generic;
 

@@ -22,7 +22,7 @@ using System.Web;
 using System.Web.Security;
 using Newtonsoft.Json;
 namespace JaltaLio.DataAccess.Database {
-	public class FullscriptEvents : DataAccessObject, IFullscriptEvents {
+	public partial class FullscriptEvents : DataAccessObject, IFullscriptEvents {
 		public DataTable GetPendingWithoutPracticeId()
 		{
 			string sql = "SELECT * FROM {PracticesPrefix}FullscriptEvents WHERE Processed = 0 AND PracticeId = 0;";

@@ -1,5 +1,4 @@
 using JaltaLio.Cryptography;
-using JaltaLio.DataContracts;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

@@ -12,7 +12,6 @@ using JaltaLio.HL7;
 using JaltaLio.HL7.Default.Incoming;
 
 using JaltaLio.Storage;
-using JaltaLio.Storage.Extensions;
 
 namespace JaltaLio.DataAccess.Database
 {

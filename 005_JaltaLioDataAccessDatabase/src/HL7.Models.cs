@@ -1,4 +1,3 @@
-using JaltaLio.DataAccess.Common;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -10,9 +10,7 @@ using JaltaLio.Tracing;
 
 using JaltaLio.Cda;
 using JaltaLio.HL7;
-using JaltaLio.HL7.Enumerators;
 
-using JaltaLio.Storage.Extensions;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -1,8 +1,6 @@
 using JaltaLio.Cda;
 using JaltaLio.Common;
-using JaltaLio.Common.Exceptions;
 using JaltaLio.Identity.MySql;
-using JaltaLio.NodaTime;
 using JaltaLio.Tracing;
 using System;
 using System.Linq;
@@ -308,14 +306,14 @@ namespace JaltaLio.DataAccess.Database
                 {
                     _dataAccessClient.ClinicalSocialHistory.DeleteByPatientId(nPatientId, "");
                     if (_dataAccessClient.TracingClient != null)
-                        _dataAccessClient.TracingClient.ResetParameter(TracingParameter.ClinicalSocialHistoryID);
+                        _dataAccessClient.TracingClient.ResetParameter(TracingParameter.CurrentClinicalSocialHistoryId);
                 }
                 else
                 {
                     // Stored rows whose ids are not in the incoming list are deleted before the
                     // remaining items are saved. The tracing parameter is reset after each delete.
                     _dataAccessClient.ClinicalSocialHistory.DeleteByPatientId(nPatientId, SocialHistory.getIDList());
-                    if (_dataAccessClient.TracingClient != null) _dataAccessClient.TracingClient.ResetParameter(TracingParameter.ClinicalSocialHistoryID);
+                    if (_dataAccessClient.TracingClient != null) _dataAccessClient.TracingClient.ResetParameter(TracingParameter.CurrentClinicalSocialHistoryId);
                     foreach (HL7ClinicalSocialHistorySegment item in SocialHistory)
                     {
                         if ((int)item.PatientId.Value != nPatientId)

@@ -257,7 +257,7 @@ namespace JaltaLio.DataAccess.Database
                             _dataAccessClient.ClinicalPastSurgeries.Delete(nPatientId, nCPastSurgeryId);
                             // Each delete resets the surgical history tracing parameter, when
                             // tracing is present.
-                            _dataAccessClient.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.GetSurgicalHistoryStatus);
+                            _dataAccessClient.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.CurrentClinicalPastSurgerieId);
                         }
                     }
                 }

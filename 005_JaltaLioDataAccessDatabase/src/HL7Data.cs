@@ -355,7 +355,7 @@ namespace JaltaLio.DataAccess.Database
 
                 if (dataAccessClient.TracingClient != null)
                 {
-                    dataAccessClient.TracingClient.SetParameter(JaltaLio.Tracing.TracingParameter.DocumentId, nCDocumentId);
+                    dataAccessClient.TracingClient.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentClinicalDocumentId, nCDocumentId);
                 }
             }
             catch (Exception)

@@ -3,10 +3,6 @@ using System.Data;
 using System.Net.Http;
 using System.Xml.Serialization;
 using MySql.Data.MySqlClient;
-using JaltaLio.Common.Helpers;
-using JaltaLio.DataAccess.Repository;
-using JaltaLio.Qrs.Entity;
-using JaltaLio.Framework.Exceptions;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -16,7 +16,6 @@ using Google.Apis.Services;
 
 using Newtonsoft.Json.Linq;
 
-using JaltaLio.DataAccess.Message;
 
 using JaltaLio.DataAccess.Database;
 

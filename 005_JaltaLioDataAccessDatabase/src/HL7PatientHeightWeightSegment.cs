@@ -155,7 +155,7 @@ namespace JaltaLio.DataAccess.Database
                         this.getPatientAge(nPatientId), this.getPatientAgeInMonths(nPatientId),
                         0, 0, 0, 0, 0);
 
-                    _dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.VITAL_SIGN_ID, nVitalId);
+                    _dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentClinicalVitalSignId, nVitalId);
                 }
             }
         }

@@ -407,7 +407,7 @@ namespace JaltaLio.DataAccess.Database
                 if (nCOtherProviderId < 1)
                 {
                     nCOtherProviderId = _dataAccessClient.ClinicalOtherProviders.Insert(nPatientId, nCOtherProviderReferringDoctorId, true, "", "");
-                    _dataAccessClient.TracingClient?.SetParameter(TracingParameter.ClinicalOtherProviderId, nCOtherProviderId);
+                    _dataAccessClient.TracingClient?.SetParameter(TracingParameter.CurrentClinicalOtherProviderId, nCOtherProviderId);
                 }
             }
             // Same find-or-create step for the primary provider. If both ids name the same doctor,
@@ -418,7 +418,7 @@ namespace JaltaLio.DataAccess.Database
                 if (nCPrimaryProviderId < 1)
                 {
                     nCPrimaryProviderId = _dataAccessClient.ClinicalOtherProviders.Insert(nPatientId, nCPrimaryProviderReferringDoctorId, true, "", "");
-                    _dataAccessClient.TracingClient?.SetParameter(TracingParameter.ClinicalOtherProviderId, nCPrimaryProviderId);
+                    _dataAccessClient.TracingClient?.SetParameter(TracingParameter.CurrentClinicalOtherProviderId, nCPrimaryProviderId);
                 }
             }
 
@@ -665,7 +665,7 @@ namespace JaltaLio.DataAccess.Database
                         // changes from a doctor id to a clinical provider id.
                         nReturn = _dataAccessClient.ReferringDoctors.Insert(strReferringDoctor, "", "", "", "", "", "", "", "", "", "", false, strFirstName, "", strLastName, "", "", "", "", "", "", false, 0, 0, 0);
                         nReturn = _dataAccessClient.ClinicalOtherProviders.Insert(id, nReturn, false, "", "");
-                        _dataAccessClient.TracingClient?.SetParameter(TracingParameter.ClinicalOtherProviderId, nReturn);
+                        _dataAccessClient.TracingClient?.SetParameter(TracingParameter.CurrentClinicalOtherProviderId, nReturn);
                     }
                     else
                     {
@@ -674,7 +674,7 @@ namespace JaltaLio.DataAccess.Database
                         if (_dataAccessClient.ClinicalOtherProviders.GetIdByReferringDoctorId(id, nReturn, true) < 1)
                         {
                             nReturn = _dataAccessClient.ClinicalOtherProviders.Insert(id, nReturn, false, "", "");
-                            _dataAccessClient.TracingClient?.SetParameter(TracingParameter.ClinicalOtherProviderId, nReturn);
+                            _dataAccessClient.TracingClient?.SetParameter(TracingParameter.CurrentClinicalOtherProviderId, nReturn);
                         }
                         else
                         {
@@ -688,7 +688,7 @@ namespace JaltaLio.DataAccess.Database
                     if (_dataAccessClient.ClinicalOtherProviders.GetIdByReferringDoctorId(id, nReturn, true) < 1)
                     {
                         nReturn = _dataAccessClient.ClinicalOtherProviders.Insert(id, nReturn, false, "", "");
-                        _dataAccessClient.TracingClient?.SetParameter(TracingParameter.ClinicalOtherProviderId, nReturn);
+                        _dataAccessClient.TracingClient?.SetParameter(TracingParameter.CurrentClinicalOtherProviderId, nReturn);
                     }
                     else
                     {

@@ -1166,7 +1166,7 @@ namespace JaltaLio.DataAccess.Database
                     strCreateSystem, strComments, strFacility, nServiceFacilityId);
 			
 			// The null-conditional call skips tracing when no TracingClient is set.
-			_dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.NewPatientAppointmentId, nResult);
+			_dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientAppointmentId, nResult);
             insertPatientAppointmentChange(nResult, false);
 
             return nResult;
@@ -1316,7 +1316,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 bool bExisted = _dataAccessClient.PatientTPSteps.Exists(nPatientId, nPatientTreatmentPlanId, nTreatmentStageId, nStepId);
                 int result = _dataAccessClient.PatientTPSteps.Insert(nPatientTreatmentPlanId, nStepId, nNext, nApptId);
-				_dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.NewPatientTPStepId, result);
+				_dataAccessClient.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientTPStepId, result);
                 // A step the patient already had in this stage is added again and given status 3,
                 // unless the caller asks to avoid that.
                 if (bExisted == true && !bAvoidSkipOnAdd) //Event appointments should always be added

@@ -81,10 +81,10 @@ namespace JaltaLio.DataAccess.Database
         public void MasterFileEdited(HL7.Config config, DataSet dataSet, int nTriggerId)
         {
             // Create message
-            var masterFileMessage = new HL7.TouchMD.Outgoing.MasterFileMessage();
+            var masterFileMessage = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileMessage();
             // The header timestamp and every master file date come from the first Triggers row's
             // CreatedDate, so all lists in one message share a single date.
-            masterFileMessage.Header = new HL7.TouchMD.Outgoing.HeaderInfo()
+            masterFileMessage.Header = new JaltaLio.HL7.TouchMD.Outgoing.HeaderInfo()
             {
                 SendingApplication = config.TouchMDApplicationId,
                 SendingFacilityName = config.TouchMDFacilityId,
@@ -99,9 +99,9 @@ namespace JaltaLio.DataAccess.Database
             // Each list becomes one master file section with a fixed id. getRecords yields an
             // empty section when its table is absent, so a partial dataset still produces a
             // message with all eleven sections.
-            masterFileMessage.MasterFile = new List<HL7.TouchMD.Outgoing.MasterFileInfo>
+            masterFileMessage.MasterFile = new List<JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo>
             {
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     // The table name passed to getRecords must match one of its switch cases
                     // exactly, including letter case. Otherwise each row becomes a record with no
@@ -109,87 +109,87 @@ namespace JaltaLio.DataAccess.Database
                     MasterFileId = "OMB",
                     MasterFileName = "Appointment Type",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "eventtype")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OME",
                     MasterFileName = "Procedure of Interest",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "ProcedureCategories")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "PRA",
                     MasterFileName = "Provider",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "providers")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMD",
                     MasterFileName = "Referring Providers",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "referringdoctors")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "LOC",
                     MasterFileName = "Service Facilities",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "servicefacilities")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMS",
                     MasterFileName = "Race",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "races")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OML",
                     MasterFileName = "Language",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "patientlanguages")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMM",
                     MasterFileName = "Marital Status",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "MaritalStatus")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMF",
                     MasterFileName = "Ethnicity",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "Ethnics")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMR",
                     MasterFileName = "Referral Source",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "refsource")
                 },
-                new HL7.TouchMD.Outgoing.MasterFileInfo()
+                new JaltaLio.HL7.TouchMD.Outgoing.MasterFileInfo()
                 {
                     MasterFileId = "OMP",
                     MasterFileName = "Photo Tags",
                     MessageDate = HL7.getDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0)),
-                    MasterFileEntry = new HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
+                    MasterFileEntry = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileEntryInfo(),
                     MasterFileRecords = getRecords(dataSet, "PhotoTags")
                 }
             };
@@ -247,12 +247,12 @@ namespace JaltaLio.DataAccess.Database
          * Returns a list of procedures of interest for a
          * dataset specified.
          **/
-        List<HL7.TouchMD.Outgoing.ProcedureOfInterestInfo> getProceduresOfInterest(DataSet dataSet)
+        List<JaltaLio.HL7.TouchMD.Outgoing.ProcedureOfInterestInfo> getProceduresOfInterest(DataSet dataSet)
         {
             // Returns an empty list, never null, when the dataset or the ProcedureCategories table
             // is missing.
-            List<HL7.TouchMD.Outgoing.ProcedureOfInterestInfo> procs = 
-                new List<HL7.TouchMD.Outgoing.ProcedureOfInterestInfo>();
+            List<JaltaLio.HL7.TouchMD.Outgoing.ProcedureOfInterestInfo> procs = 
+                new List<JaltaLio.HL7.TouchMD.Outgoing.ProcedureOfInterestInfo>();
             if (dataSet != null)
             {
                 DataTable tbProcs = dataSet.Tables["ProcedureCategories"];
@@ -260,7 +260,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     foreach (DataRow pRow in tbProcs.Rows)
                     {
-                        HL7.TouchMD.Outgoing.ProcedureOfInterestInfo proc = new HL7.TouchMD.Outgoing.ProcedureOfInterestInfo();
+                        JaltaLio.HL7.TouchMD.Outgoing.ProcedureOfInterestInfo proc = new JaltaLio.HL7.TouchMD.Outgoing.ProcedureOfInterestInfo();
                         proc.Id = Convert.ToString(pRow["procedurecategoryid"]);
                         proc.Description = Convert.ToString(pRow["name"]);
                         procs.Add(proc);
@@ -276,9 +276,9 @@ namespace JaltaLio.DataAccess.Database
         /// and referring doctors are keyed by NPI, not by their database id, and split their name
         /// into first, middle and last. An empty or missing table gives an empty list.
         /// </summary>
-        List<HL7.TouchMD.Outgoing.MasterFileRecordInfo> getRecords(DataSet dataSet, string table)
+        List<JaltaLio.HL7.TouchMD.Outgoing.MasterFileRecordInfo> getRecords(DataSet dataSet, string table)
         {
-            List<HL7.TouchMD.Outgoing.MasterFileRecordInfo> recs = new List<HL7.TouchMD.Outgoing.MasterFileRecordInfo>();
+            List<JaltaLio.HL7.TouchMD.Outgoing.MasterFileRecordInfo> recs = new List<JaltaLio.HL7.TouchMD.Outgoing.MasterFileRecordInfo>();
             if (dataSet != null)
             {
                 DataTable tbl = dataSet.Tables[table];
@@ -286,7 +286,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     foreach (DataRow pRow in tbl.Rows)
                     {
-                        HL7.TouchMD.Outgoing.MasterFileRecordInfo rec = new HL7.TouchMD.Outgoing.MasterFileRecordInfo();
+                        JaltaLio.HL7.TouchMD.Outgoing.MasterFileRecordInfo rec = new JaltaLio.HL7.TouchMD.Outgoing.MasterFileRecordInfo();
                         // A table name with no matching case still adds a record for every row,
                         // with all fields left unset.
                         switch (table)
@@ -355,9 +355,9 @@ namespace JaltaLio.DataAccess.Database
         private void patientProcessed(HL7.Config config, DataSet dataSet, string strEventType, bool includeProceduresOfInterest)
         {
             // Set HL7 message
-            var messagePatient = new HL7.TouchMD.Outgoing.PatientMessage()
+            var messagePatient = new JaltaLio.HL7.TouchMD.Outgoing.PatientMessage()
             {
-                Header = new HL7.TouchMD.Outgoing.HeaderInfo()
+                Header = new JaltaLio.HL7.TouchMD.Outgoing.HeaderInfo()
                 {
                     SendingApplication = config.TouchMDApplicationId,
                     SendingFacilityName = config.TouchMDFacilityId,
@@ -368,12 +368,12 @@ namespace JaltaLio.DataAccess.Database
                     EventType = strEventType,
                     MessageControl = Guid.NewGuid().ToString()
                 },
-                Event = new HL7.TouchMD.Outgoing.EventInfo()
+                Event = new JaltaLio.HL7.TouchMD.Outgoing.EventInfo()
                 {
                     EventType = strEventType,
                     Timestamp = Convert.ToDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0))
                 },
-                Patient = new HL7.TouchMD.Outgoing.PatientInfo()
+                Patient = new JaltaLio.HL7.TouchMD.Outgoing.PatientInfo()
                 {
                     ExternalId = HL7.getString(HL7.getValue(dataSet, "PatientPersonalInfo", "patientnumber", 0)),
                     InternalId = HL7.getString(HL7.getValue(dataSet, "Patients", "patientid", 0)),
@@ -391,9 +391,9 @@ namespace JaltaLio.DataAccess.Database
                     State = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "state", 0)),
                     Zip = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "zip", 0)),
                     Zip4 = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "zip4", 0)),
-                    PatientContact = new List<HL7.TouchMD.Outgoing.ContactInfo>
+                    PatientContact = new List<JaltaLio.HL7.TouchMD.Outgoing.ContactInfo>
                     {
-                        new HL7.TouchMD.Outgoing.PhoneInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.PhoneInfo()
                         {
                             // Home and cell phones are sent in the contact list. The work phone
                             // has its own field because it also carries an extension. Area codes
@@ -404,7 +404,7 @@ namespace JaltaLio.DataAccess.Database
                             AreaCode = null,
                             Number = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "homephone", 0))
                         },
-                        new HL7.TouchMD.Outgoing.PhoneInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.PhoneInfo()
                         {
                             Code = "PRS",   // Cell
                             Type = "CP",    // Cell phone
@@ -412,14 +412,14 @@ namespace JaltaLio.DataAccess.Database
                             AreaCode = null,
                             Number = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "cell", 0))
                         },
-                        new HL7.TouchMD.Outgoing.EmailInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.EmailInfo()
                         {
                             Code = "NET",   // Internet
                             Type = "Internet",
                             EmailAddress = HL7.getString(HL7.getValue(dataSet, "PatientPersonalInfo", "email", 0))
                         }
                     },
-                    PatientWorkPhone = new HL7.TouchMD.Outgoing.WorkPhoneInfo()
+                    PatientWorkPhone = new JaltaLio.HL7.TouchMD.Outgoing.WorkPhoneInfo()
                     {
                         Code = "WPN",   // Work
                         Type = "PH",        // Phone
@@ -443,7 +443,7 @@ namespace JaltaLio.DataAccess.Database
             // Appointment messages always include this block. Patient messages include it only
             // when the caller asks.
             if (includeProceduresOfInterest) {
-                messagePatient.ProceduresOfInterest = new HL7.TouchMD.Outgoing.ProceduresOfInterestInfo()
+                messagePatient.ProceduresOfInterest = new JaltaLio.HL7.TouchMD.Outgoing.ProceduresOfInterestInfo()
                 {
                     ProceduresOfInterest = getProceduresOfInterest(dataSet),
                     ReferralSourceId = HL7.getString(HL7.getValue(dataSet, "refsource", "refsourceid", 0)),
@@ -467,9 +467,9 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private void appointmentProcessed(HL7.Config config, DataSet dataSet, string strEventType)
         {
-            var messageAppt = new HL7.TouchMD.Outgoing.PatientMessage()
+            var messageAppt = new JaltaLio.HL7.TouchMD.Outgoing.PatientMessage()
             {
-                Header = new HL7.TouchMD.Outgoing.HeaderInfo()
+                Header = new JaltaLio.HL7.TouchMD.Outgoing.HeaderInfo()
                 {
                     SendingApplication = config.TouchMDApplicationId,
                     SendingFacilityName = config.TouchMDFacilityId,
@@ -480,12 +480,12 @@ namespace JaltaLio.DataAccess.Database
                     EventType = strEventType,
                     MessageControl = Guid.NewGuid().ToString()
                 },
-                Event = new HL7.TouchMD.Outgoing.EventInfo()
+                Event = new JaltaLio.HL7.TouchMD.Outgoing.EventInfo()
                 {
                     EventType = strEventType,
                     Timestamp = Convert.ToDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0))
                 },
-                Patient = new HL7.TouchMD.Outgoing.PatientInfo()
+                Patient = new JaltaLio.HL7.TouchMD.Outgoing.PatientInfo()
                 {
                     ExternalId = HL7.getString(HL7.getValue(dataSet, "PatientPersonalInfo", "patientnumber", 0)),
                     InternalId = HL7.getString(HL7.getValue(dataSet, "Patients", "patientid", 0)),
@@ -503,9 +503,9 @@ namespace JaltaLio.DataAccess.Database
                     State = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "state", 0)),
                     Zip = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "zip", 0)),
                     Zip4 = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "zip4", 0)),
-                    PatientContact = new List<HL7.TouchMD.Outgoing.ContactInfo>
+                    PatientContact = new List<JaltaLio.HL7.TouchMD.Outgoing.ContactInfo>
                     {
-                        new HL7.TouchMD.Outgoing.PhoneInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.PhoneInfo()
                         {
                             // These contact fields match patientProcessed field for field. A
                             // change in one builder needs the same change in the other, or patient
@@ -516,7 +516,7 @@ namespace JaltaLio.DataAccess.Database
                             AreaCode = null,
                             Number = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "homephone", 0))
                         },
-                        new HL7.TouchMD.Outgoing.PhoneInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.PhoneInfo()
                         {
                             Code = "PRS",   // Cell
                             Type = "CP",    // Cell phone
@@ -524,14 +524,14 @@ namespace JaltaLio.DataAccess.Database
                             AreaCode = null,
                             Number = HL7.getString(HL7.getValue(dataSet, "PatientPresentAddress", "cell", 0))
                         },
-                        new HL7.TouchMD.Outgoing.EmailInfo()
+                        new JaltaLio.HL7.TouchMD.Outgoing.EmailInfo()
                         {
                             Code = "NET",   // Internet
                             Type = "Internet",
                             EmailAddress = HL7.getString(HL7.getValue(dataSet, "PatientPersonalInfo", "email", 0))
                         }
                     },
-                    PatientWorkPhone = new HL7.TouchMD.Outgoing.WorkPhoneInfo()
+                    PatientWorkPhone = new JaltaLio.HL7.TouchMD.Outgoing.WorkPhoneInfo()
                     {
                         Code = "WPN",   // Work
                         Type = "PH",        // Phone
@@ -549,7 +549,7 @@ namespace JaltaLio.DataAccess.Database
                     DeathDate = HL7.getNullableDateTime(HL7.getValue(dataSet, "Patients", "DeathDate", 0)),
                     DeathDateIndicator = (HL7.getNullableDateTime(HL7.getValue(dataSet, "Patients", "DeathDate", 0)) != null ? true : false),
                 },
-                Appointment = new HL7.TouchMD.Outgoing.AppointmentInfo()
+                Appointment = new JaltaLio.HL7.TouchMD.Outgoing.AppointmentInfo()
                 {
                     ProviderNPI = HL7.getString(HL7.getValue(dataSet, "providers", "npi", 0)),
                     ProviderLastName = HL7.getString(HL7.getValue(dataSet, "providers", "lastname", 0)),
@@ -566,7 +566,7 @@ namespace JaltaLio.DataAccess.Database
                     ServiceFacilityName = HL7.getString(HL7.getValue(dataSet, "servicefacilities", "name", 0)),
                     AppointmentCheckInDate = HL7.getNullableDateTimeIf(HL7.getValue(dataSet, "patientappointments", "checkintime", 0), HL7.getBoolean(HL7.getValue(dataSet, "patientappointments", "checkedin", 0))),
                     AppointmentCheckOutDate = HL7.getNullableDateTimeIf(HL7.getValue(dataSet, "patientappointments", "checkouttime", 0), HL7.getBoolean(HL7.getValue(dataSet, "patientappointments", "checkedout", 0)))
-                }, ProceduresOfInterest = new HL7.TouchMD.Outgoing.ProceduresOfInterestInfo()
+                }, ProceduresOfInterest = new JaltaLio.HL7.TouchMD.Outgoing.ProceduresOfInterestInfo()
                 {
                     ProceduresOfInterest = getProceduresOfInterest(dataSet),
                     AppointmentReason = HL7.getString(HL7.getValue(dataSet, "patientappointments", "reason", 0)),
@@ -595,7 +595,7 @@ namespace JaltaLio.DataAccess.Database
          * This is the handler function for when a document is received from
          * T2M via the TouchMD interface.
          **/
-        public void DocumentReceived(HL7.Config config, HL7.TouchMD.Incoming.DocumentMessage messageData, out int nPatientId) {
+        public void DocumentReceived(HL7.Config config, JaltaLio.HL7.TouchMD.Incoming.DocumentMessage messageData, out int nPatientId) {
             bool isImageFile = false;
             string documentContent = messageData.Document.DocumentContent ?? "";
 

@@ -1,6 +1,5 @@
 namespace JaltaLio.DataAccess.Database
 {
-    using Database.Tables.MembershipPlanNotifications;
     using System.Collections.Generic;
     using System.Data;
 

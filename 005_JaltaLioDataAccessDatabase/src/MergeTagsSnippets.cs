@@ -41,7 +41,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetAllergies(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Allergy, ", ", true);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Allergies, ", ", true);
         }//end GetAllergies
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetDiagnoses(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Diagnosis, ",   ", true);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Diagnoses, ",   ", true);
         }//end GetDiagnoses
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetPostOpMeasurements(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.LipoPostOp, ", ", false);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.PostOpMeasurements, ", ", false);
         }//end GetPostOpMeasurements
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetPreOpMeasurements(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.LipoPreOp, ", ", false);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.PreOpMeasurements, ", ", false);
         }//end GetPreOpMeasurements
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetPrescriptions(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Prescription, ", ", false);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.Prescriptions, ", ", false);
 
         }//end GetPrescriptions
 
@@ -795,7 +795,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public StringBuilder GetTEFillVolumeRecords(string[] mergeTags, DataSet dataSet)
         {
-            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.TEFillVolume, ", ", false);
+            return GetDataPointMergeTagData(mergeTags, dataSet, DataPointSnippetObjectId.TEFillVolumeRecords, ", ", false);
         }//end GetTEFillVolumeRecords
 
         private void GetTEFillVolumeRecord(ref StringBuilder sbSnippet, DataRow dataRow)
@@ -973,28 +973,28 @@ namespace JaltaLio.DataAccess.Database
                         // An object id with no case here appends the template unfilled.
                         switch (eDataPointSnippetObjectId)
                         {
-                            case DataPointSnippetObjectId.Allergy:
+                            case DataPointSnippetObjectId.Allergies:
                                 GetAllergy(ref sbSnippet, row);
                                 break;
                             case DataPointSnippetObjectId.Appointment:
                                 GetAppointment(ref sbSnippet, row);
                                 break;
-                            case DataPointSnippetObjectId.Diagnosis:
+                            case DataPointSnippetObjectId.Diagnoses:
                                 GetDiagnosis(ref sbSnippet, row);
                                 break;
-                            case DataPointSnippetObjectId.LipoPostOp:
+                            case DataPointSnippetObjectId.PostOpMeasurements:
                                 GetPostOpMeasurement(ref sbSnippet, row);
                                 break;
-                            case DataPointSnippetObjectId.LipoPreOp:
+                            case DataPointSnippetObjectId.PreOpMeasurements:
                                 GetPreOpMeasurement(ref sbSnippet, row);
                                 break;
-                            case DataPointSnippetObjectId.Prescription:
+                            case DataPointSnippetObjectId.Prescriptions:
                                 GetPrescription(ref sbSnippet, row, dataSet);
                                 break;
                             case DataPointSnippetObjectId.Procedure:
                                 GetProcedure(ref sbSnippet, row);
                                 break;
-                            case DataPointSnippetObjectId.TEFillVolume:
+                            case DataPointSnippetObjectId.TEFillVolumeRecords:
                                 GetTEFillVolumeRecord(ref sbSnippet, row);
                                 break;
                             case DataPointSnippetObjectId.VitalSigns:
@@ -1047,25 +1047,25 @@ namespace JaltaLio.DataAccess.Database
                 snippetCategories.Add((int)DataPointSnippetObjectId.Appointment);
             //ALLERGIES
             if (mergeTags.Where(m => m.EndsWith("_allergies")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.Allergy);
+                snippetCategories.Add((int)DataPointSnippetObjectId.Allergies);
             //DIAGNOSIS
             if (mergeTags.Where(m => m.EndsWith("_diagnosis")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.Diagnosis);
+                snippetCategories.Add((int)DataPointSnippetObjectId.Diagnoses);
             //POST_OP_MEASUREMENTS
             if (mergeTags.Where(m => m.EndsWith("_postop_measurements")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.LipoPostOp);
+                snippetCategories.Add((int)DataPointSnippetObjectId.PostOpMeasurements);
             //PRE_OP_MEASUREMENTS
             if (mergeTags.Where(m => m.EndsWith("_preop_measurements")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.LipoPreOp);
+                snippetCategories.Add((int)DataPointSnippetObjectId.PreOpMeasurements);
             //PRESCRIPTION
             if (mergeTags.Where(m => m.EndsWith("_prescription")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.Prescription);
+                snippetCategories.Add((int)DataPointSnippetObjectId.Prescriptions);
             //PROCEDURE
             if (mergeTags.Where(m => m.EndsWith("_procedure")).Any() || mergeTags.Where(m => m.EndsWith("_procedures")).Any())
                 snippetCategories.Add((int)DataPointSnippetObjectId.Procedure);
             //TE_FILL_VOLUME
             if (mergeTags.Where(m => m.EndsWith("_left_te_fill_volume_records")).Any() || mergeTags.Where(m => m.EndsWith("_right_te_fill_volume_records")).Any())
-                snippetCategories.Add((int)DataPointSnippetObjectId.TEFillVolume);
+                snippetCategories.Add((int)DataPointSnippetObjectId.TEFillVolumeRecords);
             //VITAL_SIGNS
             if (mergeTags.Where(m => m.EndsWith("_vital_signs")).Any())
                 snippetCategories.Add((int)DataPointSnippetObjectId.VitalSigns);

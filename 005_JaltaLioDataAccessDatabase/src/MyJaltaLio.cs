@@ -1154,7 +1154,7 @@ namespace JaltaLio.DataAccess.Database
                 // Loop through every day
                 while (dtStartDate < dtEndDate)
                 {
-                    if (ScheduleManagement.IsValidDay(dtStartDate, MyJaltaLioDaysOfWeek.SUNDAY | MyJaltaLioDaysOfWeek.MONDAY | MyJaltaLioDaysOfWeek.TUESDAY | MyJaltaLioDaysOfWeek.WEDNESDAY | MyJaltaLioDaysOfWeek.THURSDAY | MyJaltaLioDaysOfWeek.FRIDAY | MyJaltaLioDaysOfWeek.SATURDAY))
+                    if (ScheduleManagement.IsValidDay(dtStartDate, MyJaltaLioDaysOfWeek.Sunday | MyJaltaLioDaysOfWeek.Monday | MyJaltaLioDaysOfWeek.Tuesday | MyJaltaLioDaysOfWeek.Wednesday | MyJaltaLioDaysOfWeek.Thursday | MyJaltaLioDaysOfWeek.Friday | MyJaltaLioDaysOfWeek.Saturday))
                     {
                         DateTime dtCallTime = Client.JaltaLioClock.GetServerDateTime();
 

@@ -78,9 +78,9 @@ namespace JaltaLio.DataAccess.Database
         {
             switch (nRangeLimit)
             {
-                case 0: { RangeLimit = RecurrenceRangeLimit.NoEndDate; break; }
-                case 1: { RangeLimit = RecurrenceRangeLimit.EndAfterXTimes; break; }
-                case 2: { RangeLimit = RecurrenceRangeLimit.EndAfterDate; break; }
+                case 0: { RangeLimit = RecurrenceRangeLimit.NoLimit; break; }
+                case 1: { RangeLimit = RecurrenceRangeLimit.LimitByNumberOfOccurrences; break; }
+                case 2: { RangeLimit = RecurrenceRangeLimit.LimitByDate; break; }
             }
         }
         public void setPatternFrequency(int nPatternFrequency)
@@ -157,11 +157,11 @@ namespace JaltaLio.DataAccess.Database
 
                 // With no end date, or with a count limit, the end date becomes a far-off bound.
                 // The count limit is then enforced inside each pattern check.
-                if (this.RangeLimit == RecurrenceRangeLimit.NoEndDate)
+                if (this.RangeLimit == RecurrenceRangeLimit.NoLimit)
                 {
                     this._dtRangeEndDate = this._dtRangeEndDate.AddYears(100); //an arbitrary number, like 100 years from now
                 }
-                else if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                else if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                 {
                     this._dtRangeEndDate = this._dtRangeEndDate.AddYears(100); //_nRangeMaxOccurrences limits the occurrences, so push the end date 100 years ahead to make it work
                 }
@@ -232,9 +232,9 @@ namespace JaltaLio.DataAccess.Database
             if (_nPatternInterval == 0)
                 _nPatternInterval = 1;
 
-            if (this.PatternDaysOfWeek == RecurrencePatternDaysOfWeek.Every)
+            if (this.PatternDaysOfWeek == RecurrencePatternDaysOfWeek.All)
             {
-                if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                 {
                     // Gives a 1-based day number from the range start. For example, with the start
                     // on the 1st, an interval of 2 and a limit of 3, the 7th gives (6+1)/2 = 3,
@@ -253,9 +253,9 @@ namespace JaltaLio.DataAccess.Database
 
                 return false;
             }
-            if (this.PatternDaysOfWeek == RecurrencePatternDaysOfWeek.Week_Days)
+            if (this.PatternDaysOfWeek == RecurrencePatternDaysOfWeek.AllWeekdays)
             {
-                if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                 {
                     // Counts weekdays before dtCompare. Once that count reaches the limit,
                     // dtCompare falls after the last allowed occurrence.
@@ -296,9 +296,9 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private bool ifInPatternDaysOfWeek(DayOfWeek dayOfWeek)
         {
-            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.Every) == RecurrencePatternDaysOfWeek.Every) return true;
+            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.All) == RecurrencePatternDaysOfWeek.All) return true;
 
-            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.Week_Days) == RecurrencePatternDaysOfWeek.Week_Days)
+            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.AllWeekdays) == RecurrencePatternDaysOfWeek.AllWeekdays)
                 if (dayOfWeek == DayOfWeek.Monday ||
                     dayOfWeek == DayOfWeek.Tuesday ||
                     dayOfWeek == DayOfWeek.Wednesday ||
@@ -307,7 +307,7 @@ namespace JaltaLio.DataAccess.Database
                     return true;
 
 
-            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.Weekend_Days) == RecurrencePatternDaysOfWeek.Weekend_Days)
+            if ((this.PatternDaysOfWeek & RecurrencePatternDaysOfWeek.AllWeekendDays) == RecurrencePatternDaysOfWeek.AllWeekendDays)
                 if (dayOfWeek == DayOfWeek.Sunday || dayOfWeek == DayOfWeek.Saturday)
                     return true;
 
@@ -358,7 +358,7 @@ namespace JaltaLio.DataAccess.Database
                 // count limit is checked before each candidate day.
                 if (nInterval == 0)
                 {
-                    if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                    if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                         if (nCount >= this._nRangeMaxOccurrences)
                             return false;
 
@@ -438,7 +438,7 @@ namespace JaltaLio.DataAccess.Database
 
                     if (nInterval == 0)
                     {
-                        if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                        if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                             if (nCount >= this._nRangeMaxOccurrences)
                                 return false;
 
@@ -478,7 +478,7 @@ namespace JaltaLio.DataAccess.Database
                         if (dtCalculatedDate.Month != dtCount.Month)
                             dtCalculatedDate = getCalculatedMonthlyDate(dtCount);
 
-                        if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+                        if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                             if (nCount >= this._nRangeMaxOccurrences)
                                 return false;
 
@@ -504,7 +504,7 @@ namespace JaltaLio.DataAccess.Database
             // Yearly limit check: whole 365-day spans since the start must stay below the max. For
             // example, a limit of 2 allows up to day 729.
             TimeSpan tsTemp = dtCompare - _dtRangeStartDate;
-            if (this.RangeLimit == RecurrenceRangeLimit.EndAfterXTimes)
+            if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                 if ((int)(tsTemp.TotalDays / 365) >= _nRangeMaxOccurrences)
                     return false;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using JaltaLio.Common;
 using System.Text;
 using System.Web;
-using JaltaLio.ExtensionMethods;
 using JaltaLio.Storage;
 
 namespace JaltaLio.DataAccess.Database

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using JaltaLio.Common.Extensions;
-using JaltaLio.DataAccess.DatabaseCommon;
 
 namespace JaltaLio.DataAccess.Database
 {

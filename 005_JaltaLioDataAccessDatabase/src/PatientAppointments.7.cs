@@ -463,7 +463,7 @@ namespace JaltaLio.DataAccess.Database
                 Client.PatientTreatmentPlans.RemoveNextAppointmentOrProcedure(nApptId);
 
                 // Clears the traced proposed-appointment id, if tracing is active.
-                Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.IdProposedAppointment);
+                Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientAppointmentId);
                 Client.PatientAppointmentChanges.Insert(nApptId, true, strComputerName, strUserName, false);
                 Client.AppointmentSync.UpdateLastModified(nApptId, SyncStatus.OUT_OF_SYNC);
             }
@@ -492,7 +492,7 @@ namespace JaltaLio.DataAccess.Database
                         Delete(Convert.ToInt32(dr["ApptId"]));
                         Client.PatientTreatmentPlans.RemoveNextAppointmentOrProcedure(Convert.ToInt32(dr["ApptId"]));
 
-                        Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.IdProposedAppointment);
+                        Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientAppointmentId);
                         Client.PatientAppointmentChanges.Insert(Convert.ToInt32(dr["ApptId"]), true, false, strComputerName, strUserName);
                         Client.AppointmentSync.UpdateLastModified(Convert.ToInt32(dr["ApptId"]), SyncStatus.OUT_OF_SYNC);
                     }

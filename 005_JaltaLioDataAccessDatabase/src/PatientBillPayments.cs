@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using JaltaLio.Identity.MySql;
-using JaltaLio.NodaTime;
 using JaltaLio.Log;
 using JaltaLio.DataAccess;
 using JaltaLio.Cryptography;

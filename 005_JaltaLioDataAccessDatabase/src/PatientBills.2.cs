@@ -2,8 +2,6 @@ using MySql.Data.MySqlClient;
 using MySql.Data.Types;
 using NodaTime;
 using JaltaLio.DataAccess;
-using JaltaLio.NodaTime;
-using JaltaLio.Shared;
 using System;
 using System.Collections.Generic;
 using System.Data;

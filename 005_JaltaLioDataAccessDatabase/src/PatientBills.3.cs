@@ -7,7 +7,6 @@ using JaltaLio.Identity;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using System.Web;
-using JaltaLio.Common.Object;
 
 #endregion
 

@@ -5,7 +5,6 @@ namespace JaltaLio.DataAccess.Database
     using System;
     using MySql.Data.MySqlClient;
     using System.Collections.Generic;
-    using JaltaLio.DataAccess.Database.Common.Extensions;
 
     public partial class PatientBills : DataAccessObject, IPatientBills
     {
@@ -531,35 +530,35 @@ namespace JaltaLio.DataAccess.Database
                 // matching slot.
                 if (strDiagCode == Convert.ToString(drInvoice["DiagCode1"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode1IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode1;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag1;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode2"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode2IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode2;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag2;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode3"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode3IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode3;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag3;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode4"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode4IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode4;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag4;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode5"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode5IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode5;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag5;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode6"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode6IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode6;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag6;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode7"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode7IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode7;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag7;
                 }
                 else if (strDiagCode == Convert.ToString(drInvoice["DiagCode8"]) && nIcdVersion == Convert.ToInt32(drInvoice["DiagCode8IcdVersion"]))
                 {
-                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.DiagCode8;
+                    eDiagCodeBitFlag = eDiagCodeBitFlag | DiagCodeBitFlag.Diag8;
                 }
             }
 

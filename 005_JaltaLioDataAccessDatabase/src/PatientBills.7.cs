@@ -1,6 +1,5 @@
 using MySql.Data.MySqlClient;
 using NLog;
-using JaltaLio.DataAccess.Base;
 using JaltaLio.Tracing;
 using System;
 using System.Collections.Generic;

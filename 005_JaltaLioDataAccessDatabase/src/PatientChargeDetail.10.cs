@@ -3,9 +3,7 @@ namespace JaltaLio.DataAccess.Database
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
-    using Abstractions;
     using DataAccess;
-    using Common.Constants;
 
     public partial class PatientChargeDetail : DataAccessObject, IPatientChargeDetail
     {

@@ -497,7 +497,7 @@ namespace JaltaLio.DataAccess.Database
 		public void InsertInsuranceInvoiceProceduresAndDiagnoses(int nPatientBillId, DataTable dtProcedures, DataTable dtDiagnoses, DateTime dtStartDate, DateTime dtEndDate, bool bApplyInvoiceUnearnedIncomeToProcedures, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName)
 		{
 			// With no diagnoses, every procedure is stored with the NONE diagnosis flag.
-			DiagCodeBitFlag ecDiagCodeBitFlag = DiagCodeBitFlag.NONE;
+			DiagCodeBitFlag ecDiagCodeBitFlag = DiagCodeBitFlag.DiagNone;
 			if (dtDiagnoses.Rows.Count > 0)
 			{
 				Client.PatientBills.AddDiagnosesById(nPatientBillId, dtDiagnoses);

@@ -281,7 +281,7 @@ namespace JaltaLio.DataAccess.Database
             var dTotalFee = dTotalPrice - dTotalDiscount;
 
             // A new line starts with no diagnosis links.
-            var nDiagCodesBitFlag = DiagCodeBitFlag.None;
+            var nDiagCodesBitFlag = DiagCodeBitFlag.DiagNone;
 
             // The item facility wins when it is positive. Otherwise the tax rules of the invoice
             // facility apply.
@@ -987,9 +987,9 @@ namespace JaltaLio.DataAccess.Database
         private DiagCodeBitFlag GetNewRelatedDiagnoses(DataRow drOldInvoiceDiagnoses, DataRow drNewInvoiceDiagnoses, DiagCodeBitFlag currentItemDiagCode)
         {
 
-            var nNewDiagCodesBitFlag = DiagCodeBitFlag.None;
+            var nNewDiagCodesBitFlag = DiagCodeBitFlag.DiagNone;
             // An item with no links always returns None.
-            if (currentItemDiagCode != DiagCodeBitFlag.None)
+            if (currentItemDiagCode != DiagCodeBitFlag.DiagNone)
             {
                 //Check if some of the codes is still present
                 var diagFieldCount = 8;

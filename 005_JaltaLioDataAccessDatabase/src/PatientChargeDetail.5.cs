@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using MySql.Data.MySqlClient;
 using JaltaLio.DataAccess.Database.Common;
-using JaltaLio.DataAccess.Database.Common.Impl;
 using JaltaLio.Tracing;
 
 namespace JaltaLio.DataAccess.Database

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using JaltaLio.DataAccess;
-using JaltaLio.DataAccess.DatabaseInterfaces;
-using JaltaLio.DataAccess.ModelData;
 
 namespace JaltaLio.DataAccess.Database
 {

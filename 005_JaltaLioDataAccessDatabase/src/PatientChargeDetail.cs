@@ -1,16 +1,8 @@
 using JaltaLio.Cda;
 using JaltaLio.Common;
-using JaltaLio.Common.Class;
 using JaltaLio.DataAccess;
-using JaltaLio.DataAccess.Conditions;
-using JaltaLio.DataAccess.Database.Base;
-using JaltaLio.DataAccess.Extensions.Database;
-using JaltaLio.DataAccess.Object;
 using JaltaLio.Identity.MySql;
 using JaltaLio.Log;
-using JaltaLio.Models.Database;
-using JaltaLio.NodaTime;
-using JaltaLio.Storage.Base;
 using JaltaLio.Tracing;
 using System;
 using System.Collections.Generic;

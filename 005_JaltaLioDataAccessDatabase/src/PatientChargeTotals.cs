@@ -1,4 +1,3 @@
-using JaltaLio.Query;
 using System.Collections.Generic;
 using System.Data;
 

@@ -250,9 +250,9 @@ namespace JaltaLio.DataAccess.Database
             // not a known type is passed through unchanged and is taken to be a scheme id already.
             switch (nDiscountType)
             {
-                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Amount; break;
+                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Flat; break;
                 case (int)PatientDiscountType.Percent: nDiscountType = (int)PatientDiscountScheme.Percent; break;
-                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.PerItem; break;
+                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.FlatEach; break;
             }
 
             string strSql = @"
@@ -285,9 +285,9 @@ namespace JaltaLio.DataAccess.Database
         {
             switch (nDiscountType)
             {
-                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Amount; break;
+                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Flat; break;
                 case (int)PatientDiscountType.Percent: nDiscountType = (int)PatientDiscountScheme.Percent; break;
-                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.PerItem; break;
+                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.FlatEach; break;
             }
 
             string strSql = @"
@@ -859,7 +859,7 @@ namespace JaltaLio.DataAccess.Database
                             dOriginalItemNewDiscountValue = dDiscountValue;
                             dOriginalItemNewTotalDiscount += Math.Round((dOriginalItemNewQuantity * dPriceEach) * (dDiscountValue * 1.0 / 100.0), 2);
                         }
-                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.Amount)
+                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.Flat)
                         {
                             // Dividir el valor del descuento entre la cantidad total del item original para obtener el valor del descuento por cada uno de los items.
                             // Al obtener el valor redondeando, la suma de estos valores podría no ser igual al total del descuento.
@@ -873,7 +873,7 @@ namespace JaltaLio.DataAccess.Database
                             dOriginalItemNewDiscountValue = Math.Round(dDiscountValue - dPartialItemDiscountValue, 2);
                             dOriginalItemNewTotalDiscount += dOriginalItemNewDiscountValue;
                         }
-                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.PerItem)
+                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.FlatEach)
                         {
                             // Agregar el valor del descuento al nuevo item
                             dPartialItemDiscountValue = dDiscountValue;
@@ -933,7 +933,7 @@ namespace JaltaLio.DataAccess.Database
                                 AddPatientDiscountValuesAsDataRowToDataTable((PatientDiscountScheme)nDiscountSchemeId, dDiscountValue, nDiscountReasonId, strDiscountNote, nIntegrationId, nSalesPackageId, nSalesPackageDetailId, nNewPatientBillId, nOldBillQuoteFlag, userEntry, nPatientMembershipPlanId, nPromotionalDiscountId, ref dtNewInvoiceDiscounts);
                             }
                         }
-                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.Amount)
+                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.Flat)
                         {
                             // Dividir el valor del descuento entre la cantidad total del item original para obtener el valor del descuento por cada uno de los items.
                             // Al obtener el valor redondeando, la suma de estos valores podría no ser igual al total del descuento.
@@ -1013,11 +1013,11 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private int GetDiscountTypeByDiscountSchemeId(PatientDiscountScheme eDiscountScheme)
         {
-            if (eDiscountScheme == PatientDiscountScheme.Amount)
+            if (eDiscountScheme == PatientDiscountScheme.Flat)
                 return (int)PatientDiscountType.Amount;
             else if (eDiscountScheme == PatientDiscountScheme.Percent)
                 return (int)PatientDiscountType.Percent;
-            else if (eDiscountScheme == PatientDiscountScheme.PerItem)
+            else if (eDiscountScheme == PatientDiscountScheme.FlatEach)
                 return (int)PatientDiscountType.PerItem;
 
             throw new Exception("Discount type not supported.");
@@ -1080,7 +1080,7 @@ namespace JaltaLio.DataAccess.Database
                         // Calcular el nuevo descuento con el nuevo sub total.
                         dOriginalItemNewTotalDiscount += Math.Round(dOriginalItemNewSubTotal * (nDiscountValue * 1.0 / 100.0), 2);
                     }
-                    else if (nDiscountSchemeId == (int)PatientDiscountScheme.Amount)
+                    else if (nDiscountSchemeId == (int)PatientDiscountScheme.Flat)
                     {
                         // Se le aumenta el valor del descuento con el que había quedado el item parcial.
                         nDiscountedPartialItemIncrement++;
@@ -1091,7 +1091,7 @@ namespace JaltaLio.DataAccess.Database
                         int nPartialItemPatientDiscountCurrentIncrement = 0;
                         for (int j = 0; j < dtPartialItemDiscounts.Rows.Count; j++)
                         {
-                            if (Convert.ToInt32(dtPartialItemDiscounts.Rows[j]["DiscountSchemeId"]) == (int)PatientDiscountScheme.Amount)
+                            if (Convert.ToInt32(dtPartialItemDiscounts.Rows[j]["DiscountSchemeId"]) == (int)PatientDiscountScheme.Flat)
                             {
                                 nPartialItemPatientDiscountCurrentIncrement++;
 
@@ -1116,7 +1116,7 @@ namespace JaltaLio.DataAccess.Database
                                         // Values are compared as doubles with exact equality. This
                                         // matches only because both sides were rounded to 2
                                         // decimals when stored.
-                                        if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.Amount && nPatientBillQuoteDiscountValue == nOriginalItemNewDiscountValue)
+                                        if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.Flat && nPatientBillQuoteDiscountValue == nOriginalItemNewDiscountValue)
                                         {
                                             int nPatientBillQuoteDiscountId = Convert.ToInt32(dtBillDiscounts.Rows[k]["PatientDiscountId"]);
 
@@ -1149,7 +1149,7 @@ namespace JaltaLio.DataAccess.Database
                         if (bOriginalItemPatientDiscountIsNowPartial)
                             continue;
                     }
-                    else if (nDiscountSchemeId == (int)PatientDiscountScheme.PerItem)
+                    else if (nDiscountSchemeId == (int)PatientDiscountScheme.FlatEach)
                     {
                         // Si el descuento es por item entonces el item original solo va a aumentar la cantidad con la que había empezado, por lo que el valor del descuento se mantiene.
                         nOriginalItemNewDiscountValue = nDiscountValue;
@@ -1181,7 +1181,7 @@ namespace JaltaLio.DataAccess.Database
                     {
                         dOriginalItemNewTotalDiscount += Math.Round(dOriginalItemNewSubTotal * (nPatientBillQuoteDiscountValue * 1.0 / 100.0), 2);
                     }
-                    else if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.Amount)
+                    else if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.Flat)
                     {
                         // An amount discount counts in full, whatever the quantity. The quantity
                         // and price are used only by the percent scheme.
@@ -1218,9 +1218,9 @@ namespace JaltaLio.DataAccess.Database
         {
             switch (nDiscountType)
             {
-                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Amount; break;
+                case (int)PatientDiscountType.Amount: nDiscountType = (int)PatientDiscountScheme.Flat; break;
                 case (int)PatientDiscountType.Percent: nDiscountType = (int)PatientDiscountScheme.Percent; break;
-                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.PerItem; break;
+                case (int)PatientDiscountType.PerItem: nDiscountType = (int)PatientDiscountScheme.FlatEach; break;
             }
 
             string strSql = @"UPDATE PatientDiscounts SET 

@@ -619,7 +619,7 @@ namespace JaltaLio.DataAccess.Database
                     {
                         int nPatientPrintOutId = Client.PatientPrintOuts.Insert(nPatientId, nDocumentTemplateId, nTemplateType, nPatientQuoteId);
                         // The ?. operator skips tracing when no tracing client is set.
-                        Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.PatientPrintOutID, nPatientPrintOutId);
+                        Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientPrintOutId, nPatientPrintOutId);
                         dataPointControls1.GetPatientPrintFields(nPatientId, nPatientPrintOutId, fullTextControl1);
                         dataPointControls1.GetPatientQuote(dataSetDataPoints, fullTextControl1);
                         dataPointControls1.GetPatientTreatmentPlan(dataSetDataPoints, true, fullTextControl1);  //Showall

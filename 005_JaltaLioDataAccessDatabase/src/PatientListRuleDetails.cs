@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
-using JaltaLio.Contracts;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
-using JaltaLio.Contracts;
 using JaltaLio.DataAccess.Database.Common;
 
 namespace JaltaLio.DataAccess.Database

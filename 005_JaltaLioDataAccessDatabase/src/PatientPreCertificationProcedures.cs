@@ -553,7 +553,7 @@ namespace JaltaLio.DataAccess.Database
                 // The mask and the 1 unit are shared by every inserted procedure.
                 int procedureId = Client.PatientPreCertificationProcedures.Insert(nPreCertificationId, drProcedures["Code"].ToString(), nDiagCode,
                     drProcedures["Description"].ToString(), drProcedures["Modifier1"].ToString(), drProcedures["Modifier2"].ToString(), drProcedures["Modifier3"].ToString(), drProcedures["Modifier4"].ToString(), dUnits, drProcedures["ShortDescription"].ToString());
-                Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.PatientPreCertificationProcedureId, procedureId);
+                Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientPreCertificationProcedureId, procedureId);
 
                 changes = true;
             }
@@ -670,7 +670,7 @@ namespace JaltaLio.DataAccess.Database
                                 // date.
                                 int diagnosisId = Client.ClinicalDiagnoses.Insert(nPatientId, dtPreCertificationDate, drDiagnoses["Code"].ToString().Trim(), drDiagnoses["Description"].ToString(), false, new DateTime(1900, 1, 1), true, true, "", 0, Convert.ToInt32(drDiagnoses["Version"]));
                                 
-                                Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.ClinicalDiagnosesId, diagnosisId);
+                                Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentClinicalDiagnosisId, diagnosisId);
                                 // Called after each insert so the patient's up-to-date flags take
                                 // in the new diagnosis.
                                 Client.ClinicalDiagnoses.UpdateUpToDateActive(nPatientId);

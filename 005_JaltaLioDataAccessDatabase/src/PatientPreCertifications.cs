@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using MySql.Data.MySqlClient;
-using ICD9cm;
 
 namespace JaltaLio.DataAccess.Database
 {

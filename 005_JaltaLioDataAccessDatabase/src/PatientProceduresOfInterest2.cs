@@ -319,7 +319,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     // The tracing treatment-plan parameter is reset once per removed category; a
                     // missing tracing client is skipped.
-                    Client.TracingClient.ResetParameter(TracingParameter.nTreatmentPlan);
+                    Client.TracingClient.ResetParameter(TracingParameter.CurrentPatientTreatmentPlanId);
                 }
             }
 

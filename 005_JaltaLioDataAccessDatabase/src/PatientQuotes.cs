@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq.Expressions;
-using JaltaLio.Common.Extensions;
-using JaltaLio.Common.Interfaces.DAO;
-using JaltaLio.Common.Interfaces.DTO.Identity;
-using JaltaLio.Extensions.MySql;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using Database.DatabaseManager;
-using Database.Log;
 
 
 namespace JaltaLio.DataAccess.Database

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Database.UI;
-using DataAccess;
-using Database.DatabaseManager;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Data;
 
-using Database.DatabaseManager;
 using JaltaLio.DataAccess;
 using JaltaLio.Storage;
-using Database.Log;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -7,8 +7,6 @@ using JaltaLio.DataAccess.Patients;
 using JaltaLio.DataAccess.Patients.Search;
 using JaltaLio.DataAccess.Patients.Duplicates;
 using JaltaLio.DataAccess.Patients.Add;
-using JaltaLio.DataAccess.Result;
-using JaltaLio.DataAccess.Notifications;
 
 namespace JaltaLio.DataAccess.Database
 {
@@ -3988,7 +3986,7 @@ namespace JaltaLio.DataAccess.Database
 			if (nPatientId <= 0)
 			{
 				nPatientId = Client.Patients.Insert(strLastName, strFirstName, dtDOB, bInternalChartId, bMedSoftChartId);
-				Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.PATIENT_ID, nPatientId);
+				Client.TracingClient?.SetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientId, nPatientId);
 			}
 
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 
-using Database.DatabaseManager;
-using Database.Log;
 
 namespace JaltaLio.DataAccess.Database
 {

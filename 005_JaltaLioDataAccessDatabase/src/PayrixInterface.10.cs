@@ -3,8 +3,6 @@ using System.Dynamic;
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
-using JaltaLio.Common.Helpers;
-using JaltaLio.DataAccess.Database.Helpers;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -5,7 +5,6 @@ namespace JaltaLio.DataAccess.Database
     using System.Net;
     using System.Net.Http;
     using Newtonsoft.Json;
-    using JaltaLio.DataAccess.Database.Client;
 
     internal partial class PayrixInterface : DataAccessObject
     {

@@ -5,7 +5,7 @@ using System.Net.Http;
 
 namespace JaltaLio.DataAccess.Database
 {
-    internal class PayrixInterface : DataAccessObject
+    internal partial class PayrixInterface : DataAccessObject
     {
         /// <summary>
         /// Returns the processor's payment id; tokenId is assigned only on success, so any

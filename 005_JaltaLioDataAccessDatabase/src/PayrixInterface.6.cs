@@ -7,7 +7,7 @@ using System.Net.Http;
 
 namespace JaltaLio.DataAccess.Database
 {
-    internal class PayrixInterface : DataAccessObject
+    internal partial class PayrixInterface : DataAccessObject
     {
         /// <summary>
         /// Logs a lookup row before calling the service and returns that row's id, not the original

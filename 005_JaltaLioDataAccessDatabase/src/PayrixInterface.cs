@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Dynamic;
 using System.Net.Http;
 using Newtonsoft.Json;
-using JaltaLio.DataAccess.Database.Common.Exceptions;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -8,7 +8,6 @@ using System.Drawing.Imaging;
 using System.Web.Script.Serialization;
 using MySql.Data.Common;
 using JaltaLio.Tracing;
-using JaltaLio.NodaTime;
 using JaltaLio.Cryptography;
 using JaltaLio.Log;
 

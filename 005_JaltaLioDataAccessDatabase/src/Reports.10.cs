@@ -3,7 +3,6 @@ using MySqlX.XDevAPI.Relational;
 using MySqlX.XDevAPI.Relational;
 using Newtonsoft.Json;
 using JaltaLio.Log;
-using JaltaLio.Objects;
 using JaltaLio.Tracing;
 using System;
 using System.Collections.Generic;
@@ -22,7 +21,6 @@ namespace JaltaLio.DataAccess.Database
     using System.Data.SqlTypes;
     using System.Diagnostics.CodeAnalysis;
     using JaltaLio.Common;
-    using JaltaLio.Objects;
     using JaltaLio.Tracing;
 
     public partial class Reports : DataAccessObject, IReports

@@ -1,8 +1,4 @@
-using CDS;
 using MySql.Data.MySqlClient;
-using DataAccess;
-using JaltaLio.Common.Model.Enums;
-using JaltaLio.DataAccess.Web.Reports;
 using JaltaLio.Tracing;
 using System;
 using System.Collections.Generic;

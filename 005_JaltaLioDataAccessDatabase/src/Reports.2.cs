@@ -358,26 +358,5 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, Object> parameters = new Dictionary<string, object>{ { "?dtStart", dtStart }, { "?dtEnd", dtEnd } };
             return base.Client.GetDataSet(strSql, parameters, this.nCommandTimeout);
         }
-
-        /// <summary>
-        /// Turns a comma-separated id string into digits-only text for an IN list.
-        /// </summary>
-        private static string SanitizeIdList(string strIds)
-        {
-            List<string> ids = new List<string>();
-            foreach (string strId in strIds.Split(','))
-            {
-                long nId;
-                // Each entry is trimmed and must parse as a long, so only digits and a sign reach
-                // the SQL text spliced into the IN list; anything else is skipped silently.
-                if (long.TryParse(strId.Trim(), out nId))
-                {
-                    ids.Add(nId.ToString());
-                }
-            }
-            // An input with no parseable id yields "NULL", so the IN list matches no row instead
-            // of producing invalid SQL or dropping the filter; "1, x, 2" becomes "1,2".
-            return ids.Count > 0 ? string.Join(",", ids) : "NULL";
-        }
     }
 }

@@ -492,24 +492,5 @@ namespace JaltaLio.DataAccess.Database
 
             return dsReport;
         }
-
-        /// <summary>
-        /// Keeps only the entries that parse as a long, after trimming spaces and single quotes.
-        /// For example, "'3', 7,x" becomes "3,7". If nothing is valid, it returns "NULL", and "IN
-        /// (NULL)" matches no row.
-        /// </summary>
-        private static string ToSafeIdList(string strIds)
-        {
-            List<string> lstIds = new List<string>();
-            foreach (string strId in strIds.Split(','))
-            {
-                long nId;
-                if (long.TryParse(strId.Trim().Trim('\''), out nId))
-                {
-                    lstIds.Add(nId.ToString());
-                }
-            }
-            return lstIds.Count > 0 ? string.Join(",", lstIds) : "NULL";
-        }
     }
 }

@@ -569,28 +569,5 @@ namespace JaltaLio.DataAccess.Database
 
             return ds;
         }
-
-        /// <summary>
-        /// Turns a comma-separated id list into digits and commas only, so it can be spliced into
-        /// an IN(...) clause. Each entry is trimmed and parsed as a long with the invariant
-        /// culture; entries that fail to parse, including empty ones from ",," or a trailing comma,
-        /// are dropped. Duplicates are kept. Example: " 12, abc,7," becomes "12,7".
-        /// </summary>
-        private static string SanitizeIdList(string strIds)
-        {
-            List<string> ids = new List<string>();
-            foreach (string strId in strIds.Split(','))
-            {
-                long nId;
-                if (long.TryParse(strId.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out nId))
-                {
-                    ids.Add(nId.ToString(CultureInfo.InvariantCulture));
-                }
-            }
-            // When no entry parses, "NULL" is returned, so the clause reads IN(NULL). That matches
-            // no row, so a filter with no usable ids yields an empty result rather than being
-            // ignored.
-            return ids.Count > 0 ? string.Join(",", ids) : "NULL";
-        }
     }
 }

@@ -98,7 +98,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 new
                 {
-                    Item = Schedule_Items.CONSULTS,
+                    Item = Schedule_Items.Consults,
                     Sched = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", consultItem) + sqlSched, dtStart, dtEnd),
                     CancelJust = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", consultItem) + sqlCancelJust, dtStart, dtEnd),
                     Check = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", consultItem) + sqlCheck, dtStart, dtEnd),
@@ -107,7 +107,7 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new
                 {
-                    Item = Schedule_Items.PROCS,
+                    Item = Schedule_Items.Procedures,
                     Sched = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", procItem) + sqlSched, dtStart, dtEnd),
                     CancelJust = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", procItem) + sqlCancelJust, dtStart, dtEnd),
                     Check = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", procItem) + sqlCheck, dtStart, dtEnd),
@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new
                 {
-                    Item = Schedule_Items.SURGERY,
+                    Item = Schedule_Items.Surgeries,
                     Sched = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", surgeryItem) + sqlSched, dtStart, dtEnd),
                     CancelJust = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", surgeryItem) + sqlCancelJust, dtStart, dtEnd),
                     Check = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", surgeryItem) + sqlCheck, dtStart, dtEnd),
@@ -125,7 +125,7 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new
                 {
-                    Item = Schedule_Items.OTHER,
+                    Item = Schedule_Items.All_Other_Appointments,
                     Sched = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", otherItem) + sqlSched, dtStart, dtEnd),
                     CancelJust = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", otherItem) + sqlCancelJust, dtStart, dtEnd),
                     Check = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", otherItem) + sqlCheck, dtStart, dtEnd),
@@ -134,7 +134,7 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new
                 {
-                    Item = Schedule_Items.TOTAL,
+                    Item = Schedule_Items.Total_Appointments,
                     Sched = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", totalItem) + sqlSched, dtStart, dtEnd),
                     CancelJust = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", totalItem) + sqlCancelJust, dtStart, dtEnd),
                     Check = (!bGeneratePracticeScoreCard) ? 0 : (int)GetQueryValue(sqlCommand.Replace("?Item", totalItem) + sqlCheck, dtStart, dtEnd),
@@ -209,19 +209,19 @@ namespace JaltaLio.DataAccess.Database
             string item = "";
             switch (scheduleItem)
             {
-                case Schedule_Items.CONSULTS:
+                case Schedule_Items.Consults:
                     item = "EventType.Consult = 1 AND";
                     break;
-                case Schedule_Items.PROCS:
+                case Schedule_Items.Procedures:
                     item = "EventType.Proc = 1 AND";
                     break;
-                case Schedule_Items.SURGERY:
+                case Schedule_Items.Surgeries:
                     item = "EventType.Surgery = 1 AND";
                     break;
-                case Schedule_Items.OTHER:
+                case Schedule_Items.All_Other_Appointments:
                     item = "((PatientAppointments.EventTypeId <= 0) OR(EventType.Consult = 0 AND EventType.Surgery = 0 AND EventType.Proc = 0) ) AND";
                     break;
-                case Schedule_Items.TOTAL:
+                case Schedule_Items.Total_Appointments:
                     item = "";
                     break;
             }
@@ -287,6 +287,9 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private static string SanitizeIdList(string ids)
         {
+            // Null or empty input is returned unchanged.
+            if (string.IsNullOrEmpty(ids))
+                return ids;
             List<string> validIds = new List<string>();
             foreach (string id in ids.Split(','))
             {

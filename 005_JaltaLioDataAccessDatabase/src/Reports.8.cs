@@ -927,34 +927,6 @@ namespace JaltaLio.DataAccess.Database
                 return dtblTotals;
             }
 
-            /// <summary>
-            /// Keeps only comma-separated entries that parse as long and rewrites each one
-            /// canonically. For example, " 7, x,012" becomes "7,12". An empty input is returned
-            /// unchanged, which means no filter is added.
-            /// </summary>
-            private static string ToSafeIdList( string strIds )
-            {
-                if ( string.IsNullOrEmpty( strIds ) )
-                {
-                    return strIds;
-                }
-
-                List<string> lstIds = new List<string>();
-
-                foreach ( string strId in strIds.Split( ',' ) )
-                {
-                    long lId;
-                    if ( long.TryParse( strId.Trim(), out lId ) )
-                    {
-                        lstIds.Add( lId.ToString() );
-                    }
-                }
-
-                // When text was given but no entry parsed, the result is "NULL". "IN (NULL)"
-                // matches no row, so the report comes back empty instead of unfiltered.
-                return lstIds.Count > 0 ? string.Join( ",", lstIds ) : "NULL";
-            }
-
         #endregion
     }
 }

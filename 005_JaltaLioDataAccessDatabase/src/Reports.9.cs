@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using JaltaLio.DataAccess.DatabaseCommon;
 using System;
 
 namespace JaltaLio.DataAccess.Database

@@ -137,8 +137,8 @@ namespace JaltaLio.DataAccess.Database
 
             //if proceduresofinterest is no empty add a filter for having at least 1 procedure of interest the patients
             string strProceduresOfInterestIds = SanitizeIdList(GetValue<string>(parameters, "ProceduresOfInterestIds"));
-            // An empty list after cleaning means no procedure filter at all, not a filter that
-            // matches nothing.
+            // An empty list means no procedure filter at all; a list with no numeric ids becomes
+            // NULL, a filter that matches nothing.
             if (!string.IsNullOrEmpty(strProceduresOfInterestIds))
             {
                 if (nPivotTableSubType == 3)
@@ -533,7 +533,7 @@ namespace JaltaLio.DataAccess.Database
                 ";
 
             // Ids are cleaned before they are put into the SQL text; a list with no numeric ids
-            // adds no filter.
+            // becomes NULL and matches no row.
             strProviderIds = SanitizeIdList(strProviderIds);
             if (strProviderIds.Length > 0)
             {
@@ -589,19 +589,6 @@ namespace JaltaLio.DataAccess.Database
             // value and an empty string gives one empty value.
             values.Add(current.ToString().Trim());
             return values;
-        }
-
-        //keeps only the numeric ids of a comma separated list
-        private static string SanitizeIdList(string ids)
-        {
-            // Null or empty input is returned unchanged.
-            if (string.IsNullOrEmpty(ids))
-                return ids;
-            int nId;
-            // Entries that do not parse as int after trimming spaces and single quotes are
-            // dropped. For example, "1, x,3" gives "1,3". Kept entries are trimmed but otherwise
-            // left as written.
-            return string.Join(",", ids.Split(',').Select(s => s.Trim()).Where(s => int.TryParse(s.Trim('\''), out nId)));
         }
     }
 }

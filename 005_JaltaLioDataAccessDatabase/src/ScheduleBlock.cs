@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaltaLio.DataAccess.Core;
 using System.Data;
 using System.Collections;
 
@@ -560,7 +559,7 @@ namespace JaltaLio.DataAccess.Database
                 // The pattern is tested with NoEndDate and no exception or added dates, so only
                 // the bare pattern counts. This also keeps isInDate from calling back into this
                 // method through its EndAfter branch.
-                if (this.isInDate(dtDay, dtStartDate, null, RecurrenceRangeLimit.NoEndDate, 
+                if (this.isInDate(dtDay, dtStartDate, null, RecurrenceRangeLimit.NoLimit, 
                             0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, 
                             nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, 
                             null, null))
@@ -599,7 +598,7 @@ namespace JaltaLio.DataAccess.Database
 
             // With EndAfter, the last occurrence is computed again on every call, a day-by-day
             // walk each time.
-            if (nRangeLimit == RecurrenceRangeLimit.EndAfter)
+            if (nRangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
             {
                 DateTime nCalculatedEndDate = this.getOcurrenceEndDate(dtStartDate, nRangeMaxOccurrences, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval);
                 if (dtDay.Date > nCalculatedEndDate.Date)
@@ -608,7 +607,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (nPatternFrequency == RecurrencePatternFrequency.Daily)
             {
-                if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.DailyOn)
+                if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.All)
                 {
                     // Interval 1 matches every day. Other intervals count whole days from the
                     // start, so interval 3 matches start + 0, 3, 6 days.
@@ -621,11 +620,11 @@ namespace JaltaLio.DataAccess.Database
                     if ((dtDay.Date - dtStartDate.Value.Date).Days % nPatternInterval == 0)
                         return true;
                 }
-                else if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.Weekday)
+                else if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.AllWeekdays)
                 {
                     // Weekday is used as a mask. A day matches if its flag is one of the bits in
                     // Weekday.
-                    if ((this.toRecurrencePatternDaysOfWeek(dtDay.DayOfWeek) & RecurrencePatternDaysOfWeek.Weekday) != 0)
+                    if ((this.toRecurrencePatternDaysOfWeek(dtDay.DayOfWeek) & RecurrencePatternDaysOfWeek.AllWeekdays) != 0)
                         return true;
                 }
                 else

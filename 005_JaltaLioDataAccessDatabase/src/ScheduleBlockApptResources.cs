@@ -6,7 +6,6 @@ using System.Data;
 using NLog;
 
 using JaltaLio.DataAccess;
-using JaltaLio.DataAccess.Database.Common.Helper;
 
 namespace JaltaLio.DataAccess.Database {
     /// <summary>

@@ -6,7 +6,6 @@ using System.Data;
 using System.Collections.Immutable;
 using System.Linq;
 using Newtonsoft.Json;
-using JaltaLio.Data;
 
 namespace JaltaLio.DataAccess.Database
 {
@@ -94,7 +93,7 @@ namespace JaltaLio.DataAccess.Database
 				nPatternInterval = 1;
 			}
 
-			return GetSchedule(nApptResourceId, nServiceFacilityId, dtDay, dtStartDate, dtEndDate, RecurrenceRangeLimit.NoEnd, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, bAllApptResources, strApptResourceIds, bAllFacilities, strFacilityIds, null, null);
+			return GetSchedule(nApptResourceId, nServiceFacilityId, dtDay, dtStartDate, dtEndDate, RecurrenceRangeLimit.NoLimit, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, bAllApptResources, strApptResourceIds, bAllFacilities, strFacilityIds, null, null);
 
 		}
 
@@ -198,7 +197,7 @@ namespace JaltaLio.DataAccess.Database
 
 			// Under EndAfter a day is rejected when it falls after the date of the last counted
 			// occurrence.
-			if (nRangeLimit == RecurrenceRangeLimit.EndAfter)
+			if (nRangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
 			{
 				DateTime dtOccurrenceEndDate = GetOcurrenceEndDate(dtStartDate, nRangeMaxOccurrences, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval);
 				if (dtDay.Date > dtOccurrenceEndDate.Date)
@@ -210,7 +209,7 @@ namespace JaltaLio.DataAccess.Database
 
 			if (nPatternFrequency == RecurrencePatternFrequency.Daily)
 			{
-				if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.DayEveryDay)
+				if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.All)
 				{
 					// An interval of 1 needs no reference date. Any larger interval counts days
 					// from the start date. For example, with an interval of 3 and a start on the
@@ -229,11 +228,11 @@ namespace JaltaLio.DataAccess.Database
 						return (true);
 					}
 				}
-				else if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.DayWeekday)
+				else if (nPatternDaysOfWeek == RecurrencePatternDaysOfWeek.AllWeekdays)
 				{
 					// This mask covers Monday to Friday, so a Weekday pattern matches regardless
 					// of the interval.
-					if ((ToRecurrencePatternDaysOfWeek(dtDay.DayOfWeek) & (RecurrencePatternDaysOfWeek.DayMonday | RecurrencePatternDaysOfWeek.DayTuesday | RecurrencePatternDaysOfWeek.DayWednesday | RecurrencePatternDaysOfWeek.DayThursday | RecurrencePatternDaysOfWeek.DayFriday)) != 0)
+					if ((ToRecurrencePatternDaysOfWeek(dtDay.DayOfWeek) & (RecurrencePatternDaysOfWeek.Monday | RecurrencePatternDaysOfWeek.Tuesday | RecurrencePatternDaysOfWeek.Wednesday | RecurrencePatternDaysOfWeek.Thursday | RecurrencePatternDaysOfWeek.Friday)) != 0)
 					{
 						return (true);
 					}
@@ -349,19 +348,19 @@ namespace JaltaLio.DataAccess.Database
 			switch (dayOfWeek)
 			{
 				case DayOfWeek.Sunday:
-					return (RecurrencePatternDaysOfWeek.DaySunday);
+					return (RecurrencePatternDaysOfWeek.Sunday);
 				case DayOfWeek.Monday:
-					return (RecurrencePatternDaysOfWeek.DayMonday);
+					return (RecurrencePatternDaysOfWeek.Monday);
 				case DayOfWeek.Tuesday:
-					return (RecurrencePatternDaysOfWeek.DayTuesday);
+					return (RecurrencePatternDaysOfWeek.Tuesday);
 				case DayOfWeek.Wednesday:
-					return (RecurrencePatternDaysOfWeek.DayWednesday);
+					return (RecurrencePatternDaysOfWeek.Wednesday);
 				case DayOfWeek.Thursday:
-					return (RecurrencePatternDaysOfWeek.DayThursday);
+					return (RecurrencePatternDaysOfWeek.Thursday);
 				case DayOfWeek.Friday:
-					return (RecurrencePatternDaysOfWeek.DayFriday);
+					return (RecurrencePatternDaysOfWeek.Friday);
 				case DayOfWeek.Saturday:
-					return (RecurrencePatternDaysOfWeek.DaySaturday);
+					return (RecurrencePatternDaysOfWeek.Saturday);
 				default:
 					return (0);
 			}
@@ -372,45 +371,45 @@ namespace JaltaLio.DataAccess.Database
 			RecurrencePatternDaysOfWeek recurrencePatternDaysOfWeek = (RecurrencePatternDaysOfWeek)0;
 			if ((nPatternDaysOfWeek & 1) == 1)
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayEveryDay;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.All;
 			}
 			if ((nPatternDaysOfWeek & 2) == 2)
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayWeekday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.AllWeekdays;
 			}
 			if ((nPatternDaysOfWeek & 4) == 4)
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayEveryWeekend;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.AllWeekendDays;
 			}
 
 			if ((nPatternDaysOfWeek & 8) == 8)
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayMonday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Monday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 2)) == (8 * 2))
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayTuesday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Tuesday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 4)) == (8 * 4))
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayWednesday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Wednesday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 8)) == (8 * 8))
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayThursday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Thursday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 16)) == (8 * 16))
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DayFriday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Friday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 32)) == (8 * 32))
 			{
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DaySaturday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Saturday;
 			}
 			if ((nPatternDaysOfWeek & (8 * 64)) == (8 * 64))
 			{
 
-				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.DaySunday;
+				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.Sunday;
 			}
 			return recurrencePatternDaysOfWeek;
 		}
@@ -564,7 +563,7 @@ namespace JaltaLio.DataAccess.Database
 			{
 
 				// NoEnd is passed here so that the count does not recurse back into this method.
-				if (IsInDate(dt, dtStartDate, null, RecurrenceRangeLimit.NoEnd, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, null, null))
+				if (IsInDate(dt, dtStartDate, null, RecurrenceRangeLimit.NoLimit, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, null, null))
 				{
 					nCounter++;
 				}
@@ -658,7 +657,7 @@ namespace JaltaLio.DataAccess.Database
 
 			// EndBy is passed with a maximum of 0. That skips the occurrence-count branch, so only
 			// the row's start and end dates bound the block.
-			return GetSchedule(nApptResourceId, nServiceFacilityId, dtDay, dtStartDate, dtEndDate, RecurrenceRangeLimit.EndBy, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, bAllApptResources, strApptResourceIds, bAllFacilities, strFacilityIds, null, null);
+			return GetSchedule(nApptResourceId, nServiceFacilityId, dtDay, dtStartDate, dtEndDate, RecurrenceRangeLimit.LimitByDate, 0, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval, bAllApptResources, strApptResourceIds, bAllFacilities, strFacilityIds, null, null);
 		}
 
 		public ArrayList GetScheduleTimeOffs()
@@ -1198,7 +1197,7 @@ namespace JaltaLio.DataAccess.Database
 				}
 				// Only an EndBy range keeps its end date. Under EndAfter the end comes from the
 				// occurrence count inside IsInDate, and under NoEnd there is no end.
-				if (nRangeLimit != RecurrenceRangeLimit.EndBy)
+				if (nRangeLimit != RecurrenceRangeLimit.LimitByDate)
 				{
 					dtEndDate = null;
 				}
@@ -1582,35 +1581,35 @@ namespace JaltaLio.DataAccess.Database
 			// previous boundary, including the start and excluding the end. time08am covers 00:00
 			// up to 08:00, and time08pm covers 18:00 up to midnight. A time is valid if any
 			// selected bucket contains it.
-			if ((MyJaltaLioTimesOfDay.time08am & timesOfDay) == MyJaltaLioTimesOfDay.time08am && dtCheck.TimeOfDay >= TimeSpan.Zero && dtCheck.TimeOfDay < new TimeSpan(8, 0, 0))
+			if ((MyJaltaLioTimesOfDay.Before8AM & timesOfDay) == MyJaltaLioTimesOfDay.Before8AM && dtCheck.TimeOfDay >= TimeSpan.Zero && dtCheck.TimeOfDay < new TimeSpan(8, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time10am & timesOfDay) == MyJaltaLioTimesOfDay.time10am && dtCheck.TimeOfDay >= new TimeSpan(8, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(10, 0, 0))
+			if ((MyJaltaLioTimesOfDay.From8to10AM & timesOfDay) == MyJaltaLioTimesOfDay.From8to10AM && dtCheck.TimeOfDay >= new TimeSpan(8, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(10, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time12pm & timesOfDay) == (MyJaltaLioTimesOfDay.time12pm) && dtCheck.TimeOfDay >= new TimeSpan(10, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(12, 0, 0))
+			if ((MyJaltaLioTimesOfDay.From10AMto12PM & timesOfDay) == (MyJaltaLioTimesOfDay.From10AMto12PM) && dtCheck.TimeOfDay >= new TimeSpan(10, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(12, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time02pm & timesOfDay) == (MyJaltaLioTimesOfDay.time02pm) && dtCheck.TimeOfDay >= new TimeSpan(12, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(14, 0, 0))
+			if ((MyJaltaLioTimesOfDay.From12PMto2PM & timesOfDay) == (MyJaltaLioTimesOfDay.From12PMto2PM) && dtCheck.TimeOfDay >= new TimeSpan(12, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(14, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time04pm & timesOfDay) == (MyJaltaLioTimesOfDay.time04pm) && dtCheck.TimeOfDay >= new TimeSpan(14, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(16, 0, 0))
+			if ((MyJaltaLioTimesOfDay.From2PMt4PM & timesOfDay) == (MyJaltaLioTimesOfDay.From2PMt4PM) && dtCheck.TimeOfDay >= new TimeSpan(14, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(16, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time06pm & timesOfDay) == (MyJaltaLioTimesOfDay.time06pm) && dtCheck.TimeOfDay >= new TimeSpan(16, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(18, 0, 0))
+			if ((MyJaltaLioTimesOfDay.From4PMto6PM & timesOfDay) == (MyJaltaLioTimesOfDay.From4PMto6PM) && dtCheck.TimeOfDay >= new TimeSpan(16, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(18, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.time08pm & timesOfDay) == (MyJaltaLioTimesOfDay.time08pm) && dtCheck.TimeOfDay >= new TimeSpan(18, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(24, 0, 0))
+			if ((MyJaltaLioTimesOfDay.After6PM & timesOfDay) == (MyJaltaLioTimesOfDay.After6PM) && dtCheck.TimeOfDay >= new TimeSpan(18, 0, 0) && dtCheck.TimeOfDay < new TimeSpan(24, 0, 0))
 			{
 				bIsValid = true;
 			}
-			if ((MyJaltaLioTimesOfDay.timeAllDay & timesOfDay) == MyJaltaLioTimesOfDay.timeAllDay)
+			if ((MyJaltaLioTimesOfDay.All & timesOfDay) == MyJaltaLioTimesOfDay.All)
 			{
 				bIsValid = true;
 			}
@@ -1630,29 +1629,29 @@ namespace JaltaLio.DataAccess.Database
 			// example, time12pm with dtFind at 09:10 and a 30-minute duration gives 09:30. The
 			// time08am bucket is never a target, and a time past every selected start is returned
 			// unchanged.
-			if (!((timesOfDay == MyJaltaLioTimesOfDay.timeAllDay) || (timesOfDay == MyJaltaLioTimesOfDay.timeNone)))
+			if (!((timesOfDay == MyJaltaLioTimesOfDay.All) || (timesOfDay == MyJaltaLioTimesOfDay.None)))
 			{
-				if ((MyJaltaLioTimesOfDay.time10am & timesOfDay) == MyJaltaLioTimesOfDay.time10am && dtFind.TimeOfDay < new TimeSpan(8, 0, 0))
+				if ((MyJaltaLioTimesOfDay.From8to10AM & timesOfDay) == MyJaltaLioTimesOfDay.From8to10AM && dtFind.TimeOfDay < new TimeSpan(8, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 8, 0, 0).AddMinutes(-duration);
 				}
-				else if ((MyJaltaLioTimesOfDay.time12pm & timesOfDay) == MyJaltaLioTimesOfDay.time12pm && dtFind.TimeOfDay < new TimeSpan(10, 0, 0))
+				else if ((MyJaltaLioTimesOfDay.From10AMto12PM & timesOfDay) == MyJaltaLioTimesOfDay.From10AMto12PM && dtFind.TimeOfDay < new TimeSpan(10, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 10, 0, 0).AddMinutes(-duration);
 				}
-				else if ((MyJaltaLioTimesOfDay.time02pm & timesOfDay) == (MyJaltaLioTimesOfDay.time02pm) && dtFind.TimeOfDay < new TimeSpan(12, 0, 0))
+				else if ((MyJaltaLioTimesOfDay.From12PMto2PM & timesOfDay) == (MyJaltaLioTimesOfDay.From12PMto2PM) && dtFind.TimeOfDay < new TimeSpan(12, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 12, 0, 0).AddMinutes(-duration);
 				}
-				else if ((MyJaltaLioTimesOfDay.time04pm & timesOfDay) == (MyJaltaLioTimesOfDay.time04pm) && dtFind.TimeOfDay < new TimeSpan(14, 0, 0))
+				else if ((MyJaltaLioTimesOfDay.From2PMt4PM & timesOfDay) == (MyJaltaLioTimesOfDay.From2PMt4PM) && dtFind.TimeOfDay < new TimeSpan(14, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 14, 0, 0).AddMinutes(-duration);
 				}
-				else if ((MyJaltaLioTimesOfDay.time06pm & timesOfDay) == (MyJaltaLioTimesOfDay.time06pm) && dtFind.TimeOfDay < new TimeSpan(16, 0, 0))
+				else if ((MyJaltaLioTimesOfDay.From4PMto6PM & timesOfDay) == (MyJaltaLioTimesOfDay.From4PMto6PM) && dtFind.TimeOfDay < new TimeSpan(16, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 16, 0, 0).AddMinutes(-duration);
 				}
-				else if ((MyJaltaLioTimesOfDay.time08pm & timesOfDay) == (MyJaltaLioTimesOfDay.time08pm) && dtFind.TimeOfDay < new TimeSpan(18, 0, 0))
+				else if ((MyJaltaLioTimesOfDay.After6PM & timesOfDay) == (MyJaltaLioTimesOfDay.After6PM) && dtFind.TimeOfDay < new TimeSpan(18, 0, 0))
 				{
 					dtTimeSlot = new DateTime(dtFind.Year, dtFind.Month, dtFind.Day, 18, 0, 0).AddMinutes(-duration);
 				}

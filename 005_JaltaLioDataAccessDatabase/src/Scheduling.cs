@@ -3185,19 +3185,19 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new BadRequestException("NotExists", string.Format("Patient Appointment Id {0} does not exist", AppointmentId));
             }
-            if (Status == PatientAppointmentChangeStatus.UnCancel && ValueId <= 0)
+            if (Status == PatientAppointmentChangeStatus.ClearCanceled && ValueId <= 0)
             {
                 throw new BadRequestException("InvalidId", "Cancel Reason Id must be bigger than 0");
             }
-            if (Status == PatientAppointmentChangeStatus.UnCancel && !Client.ReasonApptCancel.Exists(ValueId))
+            if (Status == PatientAppointmentChangeStatus.ClearCanceled && !Client.ReasonApptCancel.Exists(ValueId))
             {
                 throw new BadRequestException("NotExists", string.Format("Cancel Reason Id {0} does not exist", ValueId));
             }
-            if (Status == PatientAppointmentChangeStatus.UnConfirm && ValueId <= 0)
+            if (Status == PatientAppointmentChangeStatus.ClearConfirmed && ValueId <= 0)
             {
                 throw new BadRequestException("InvalidId", "Confirm Reason Id must be bigger than 0");
             }
-            if (Status == PatientAppointmentChangeStatus.UnConfirm && !Client.ReasonApptConfirms.Exists(ValueId))
+            if (Status == PatientAppointmentChangeStatus.ClearConfirmed && !Client.ReasonApptConfirms.Exists(ValueId))
             {
                 throw new BadRequestException("NotExists", string.Format("Confirm Reason Id {0} does not exist", ValueId));
             }
@@ -3209,16 +3209,16 @@ namespace JaltaLio.DataAccess.Database
 
             switch (Status)
             {
-                case PatientAppointmentChangeStatus.Cancel: // Update Appt = Cancelled
+                case PatientAppointmentChangeStatus.Canceled: // Update Appt = Cancelled
                     Client.PatientAppointments.Cancel(AppointmentId, true /* cancelled */, 0 /* ReasonApptCancelId */, false /* NoShow */, ComputerName, ComputerUserName, PatientId, null);
                     break;
-                case PatientAppointmentChangeStatus.Delete: // Update Appt = Delete
+                case PatientAppointmentChangeStatus.Deleted: // Update Appt = Delete
                     Client.PatientAppointments.Delete(AppointmentId, ComputerName, ComputerUserName, 0, null);
                     break;
-                case PatientAppointmentChangeStatus.Out:
+                case PatientAppointmentChangeStatus.CheckedOut:
                     Client.PatientAppointments.CheckOut(AppointmentId, ComputerName, ComputerUserName, 0, null);
                     break;
-                case PatientAppointmentChangeStatus.In: // Update Appt = Check In
+                case PatientAppointmentChangeStatus.CheckedIn: // Update Appt = Check In
 
                     // Get the default check in  appt flow id from the database
                     int apptFlowId = Client.GlobalSettings.GetDefaultCheckInApptFlowIdById();
@@ -3228,16 +3228,16 @@ namespace JaltaLio.DataAccess.Database
 
                     Client.PatientAppointments.CheckIn(PatientId, AppointmentId, apptFlowStatus, ComputerName, ComputerUserName, 0, 0, changedWorkflows);
                     break;
-                case PatientAppointmentChangeStatus.UnCancel: // Update Appt = Uncancelled
+                case PatientAppointmentChangeStatus.ClearCanceled: // Update Appt = Uncancelled
                     Client.PatientAppointments.Cancel(AppointmentId, false /* cancelled */, ValueId /* ReasonApptCancelId */, false /* NoShow */, ComputerName, ComputerUserName, 0, null);
                     break;
-                case PatientAppointmentChangeStatus.UnConfirm: // Update Appt = UnConfirmed
+                case PatientAppointmentChangeStatus.ClearConfirmed: // Update Appt = UnConfirmed
                     Client.PatientAppointments.UpdateConfirmed(AppointmentId, ValueId, ComputerName, ComputerUserName, 0, null);
                     break;
                 case PatientAppointmentChangeStatus.ClearNoShow: // Update Appt = ClearNoShow
                     Client.PatientAppointments.ClearNoShowFlag(AppointmentId, ComputerName, ComputerUserName);
                     break;
-                case PatientAppointmentChangeStatus.ClearDeletedUserId: // Update Appt = ClearDeletedUserId
+                case PatientAppointmentChangeStatus.ClearDeleted: // Update Appt = ClearDeletedUserId
                     Client.PatientAppointments.ClearDeletedUserIdFlag(AppointmentId, ComputerName, ComputerUserName);
                     break;
                 case PatientAppointmentChangeStatus.ClearCheckedOut: // Update Appt = ClearCheckedOut
@@ -3246,7 +3246,7 @@ namespace JaltaLio.DataAccess.Database
                 case PatientAppointmentChangeStatus.ClearCheckedIn: // Update Appt = ClearCheckedIn
                     Client.PatientAppointments.ClearCheckedInFlag(AppointmentId, ComputerName, ComputerUserName);
                     break;
-                case PatientAppointmentChangeStatus.ClearCancelled: // Update Appt = ClearCancelled
+                case PatientAppointmentChangeStatus.ClearCanceled: // Update Appt = ClearCancelled
                     Client.PatientAppointments.ClearCancelledFlag(AppointmentId, ComputerName, ComputerUserName);
                     break;
                 case PatientAppointmentChangeStatus.ClearConfirmed: // Update Appt = ClearConfirmed

@@ -7,7 +7,6 @@ using JaltaLio.DataAccess;
 using JaltaLio.Cda;
 using Telnyx;
 using JaltaLio.DataAccess.Database.Common;
-using JaltaLio.DataAccess.General;
 using JaltaLio.DataAccess.Database;
 
 namespace JaltaLio.DataAccess.Database

@@ -4,7 +4,6 @@ namespace JaltaLio.DataAccess.Database {
     using System.Data;
     using System.Text;
 
-    using JaltaLio.Common.Enums;
 
     /// <summary>
     /// Data access for the Snippets table; every write refreshes the cached "Snippets" data set and

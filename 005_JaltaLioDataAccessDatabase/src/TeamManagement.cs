@@ -1,6 +1,5 @@
 using JaltaLio.DataAccess.TeamManagement;
 using JaltaLio.Log;
-using JaltaLio.NodaTime;
 using JaltaLio.Storage;
 using System;
 using System.Collections.Generic;

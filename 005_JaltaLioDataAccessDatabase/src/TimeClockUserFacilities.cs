@@ -1,4 +1,3 @@
-using JaltaLio.DataAccess.Database.ExtensionMethods;
 using System.Collections.Generic;
 using System.Data;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using Syvaro.JaltaLio.Common;
-using Syvaro.JaltaLio.Common.Attributes;
 
 using JaltaLio.DataAccess.Database.Common;
 
@@ -101,11 +99,11 @@ namespace JaltaLio.DataAccess.Database
                         Client.HL7.PatientUndeleted(config, nId, nPatientId);
                         break;
 
-                    case TriggerType.AppointmentClearedConfirmation:
+                    case TriggerType.AppointmentClearConfirm:
                         Client.HL7.AppointmentClearConfirm(config, nId, nPatientId, nPatientApptId);
                         break;
 
-                    case TriggerType.AppointmentClearedCancellation:
+                    case TriggerType.AppointmentClearCancel:
                         Client.HL7.AppointmentClearCancel(config, nId, nPatientId, nPatientApptId);
                         break;
 
@@ -113,7 +111,7 @@ namespace JaltaLio.DataAccess.Database
                         Client.HL7.AppointmentNoShow(config, nId, nPatientId, nPatientApptId);
                         break;
 
-                    case TriggerType.AppointmentClearedNoShow:
+                    case TriggerType.AppointmentClearNoShow:
                         Client.HL7.AppointmentClearNoShow(config, nId, nPatientId, nPatientApptId);
                         break;
 
@@ -121,11 +119,11 @@ namespace JaltaLio.DataAccess.Database
                         Client.HL7.AppointmentUndeleted(config, nId, nPatientId, nPatientApptId);
                         break;
 
-                    case TriggerType.AppointmentClearedCheckedIn:
+                    case TriggerType.AppointmentClearCheckedIn:
                         Client.HL7.AppointmentClearCheckedIn(config, nId, nPatientId, nPatientApptId);
                         break;
 
-                    case TriggerType.AppointmentClearedCheckedOut:
+                    case TriggerType.AppointmentClearCheckedOut:
                         Client.HL7.AppointmentClearCheckedOut(config, nId, nPatientId, nPatientApptId);
                         break;
 
@@ -311,13 +309,13 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void AppointmentClearConfirm(int nPatientId, int nApptId)
         {
-            Insert(TriggerType.AppointmentClearedConfirmation, nPatientId, nApptId, 0, 0);
+            Insert(TriggerType.AppointmentClearConfirm, nPatientId, nApptId, 0, 0);
             Client.IntegrationsInterface.PostAppointment(nPatientId, nApptId, "Updated");
         }
 
         public void AppointmentClearCancel(int nPatientId, int nApptId)
         {
-            Insert(TriggerType.AppointmentClearedCancellation, nPatientId, nApptId, 0, 0);
+            Insert(TriggerType.AppointmentClearCancel, nPatientId, nApptId, 0, 0);
             Client.IntegrationsInterface.PostAppointment(nPatientId, nApptId, "Updated");
         }
 
@@ -329,7 +327,7 @@ namespace JaltaLio.DataAccess.Database
 
         public void AppointmentClearNoShow(int nPatientId, int nApptId)
         {
-            Insert(TriggerType.AppointmentClearedNoShow, nPatientId, nApptId, 0, 0);
+            Insert(TriggerType.AppointmentClearNoShow, nPatientId, nApptId, 0, 0);
             Client.IntegrationsInterface.PostAppointment(nPatientId, nApptId, "Updated");
         }
 
@@ -341,13 +339,13 @@ namespace JaltaLio.DataAccess.Database
 
         public void AppointmentClearCheckedIn(int nPatientId, int nApptId)
         {
-            Insert(TriggerType.AppointmentClearedCheckedIn, nPatientId, nApptId, 0, 0);
+            Insert(TriggerType.AppointmentClearCheckedIn, nPatientId, nApptId, 0, 0);
             Client.IntegrationsInterface.PostAppointment(nPatientId, nApptId, "Updated");
         }
 
         public void AppointmentClearCheckedOut(int nPatientId, int nApptId)
         {
-            Insert(TriggerType.AppointmentClearedCheckedOut, nPatientId, nApptId, 0, 0);
+            Insert(TriggerType.AppointmentClearCheckedOut, nPatientId, nApptId, 0, 0);
             Client.IntegrationsInterface.PostAppointment(nPatientId, nApptId, "Updated");
         }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using JaltaLio.DataAccess.Database.Common;
-using Syvaro.JaltaLio.Common.Attributes;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -3,7 +3,6 @@ using System.Net;
 using System.IO;
 using Twilio;
 using System.Configuration;
-using Syvaro.JaltaLio.Common.Attributes;
 using NLog;
 using System.Collections.Generic;
 

@@ -1860,7 +1860,7 @@ namespace JaltaLio.DataAccess.Database
                         {
                             strRefreshToken = drEmailServers["JsonToken"].ToString();
                         }
-                        else if (serverType == (int)EmailServerType.Outlook)
+                        else if (serverType == (int)EmailServerType.Microsoft)
                         {
                             strCredentials = drEmailServers["JsonToken"].ToString();
                         }

@@ -79,7 +79,7 @@ namespace JaltaLio.DataAccess.Database
 
             Dictionary<string, object> dicParameters = new Dictionary<string, object>()
             {
-                {"?PlatformWalnut", MerchantsMappingPlatform.WALNUT },
+                {"?PlatformWalnut", MerchantsMappingPlatform.Walnut },
                 {"?PracticeId", Client.LoggedPracticeId }
             };
 

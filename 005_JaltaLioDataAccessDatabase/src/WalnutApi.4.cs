@@ -2,10 +2,6 @@ using System;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using JaltaLio.Client;
-using JaltaLio.Common.GlobalObjects;
-using JaltaLio.DataAccess.Communication;
-using JaltaLio.Extensions;
 using JaltaLio.Log;
 using System.Net.Http;
 using System.Net.Http.Formatting;
@@ -13,14 +9,7 @@ using WelcomeInfo = JaltaLio.DataAccess.Communication.WelcomeInfo;
 using CommunicationLogAutoApi = JaltaLio.DataAccess.Communication.CommunicationLogAutoApi;
 using CommunicationLogAutoApiEvent = JaltaLio.DataAccess.Communication.CommunicationLogAutoApiEvent;
 using SendVideoCallReturnUrlsSender = JaltaLio.DataAccess.Communication.SendVideoCallReturnUrlsSender;
-using JaltaLio.DataAccess.Database.Common.Dto;
-using JaltaLio.DataAccess.Database.Common.Dto.Request;
-using JaltaLio.DataAccess.Database.Common.Dto.Response;
 using JaltaLio.DataAccess.Database;
-using JaltaLio.DataAccess.Document;
-using ePDFCreator;
-using JaltaLio.DataAccess.Common;
-using JaltaLio.DataAccess.Audit;
 
 namespace JaltaLio.DataAccess.Database
 {
