@@ -447,17 +447,26 @@ namespace JaltaLio.DataAccess.Database
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
     public enum DrugTakeAsNeededType
     {
+        Y,
+        N,
     }
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
     public enum DrugScheduleType
     {
+        None,
+        II,
+        III,
+        IV,
+        V,
     }
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://secure.newcropaccounts.com/interfaceV7:NCStandard")]
     public enum DrugOTCType
     {
+        Y,
+        N,
     }
 }

@@ -383,5 +383,7 @@ namespace JaltaLio.DataAccess.Database.NewCropUpdate1 {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="https://secure.newcropaccounts.com/V7/webservices")]
     public enum TimePeriodQueryType {
+        DateRange,
+        Quarter,
     }
 }
