@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using JaltaLio.DataAccess;
+using Xunit;
+
+namespace JaltaLio.Tests.DataAccess
+{
+    public class DataAccessCacheExtensionsTests
+    {
+        class Item
+        {
+            public int Id { get; set; }
+            public int? ParentId { get; set; }
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void ListBecomesTableWithNullableColumnsAndDBNull()
+        {
+            var table = new List<Item> { new Item { Id = 1, ParentId = 7, Name = "a" }, new Item { Id = 2 } }.ToDataTable();
+
+            Assert.Equal(new[] { "Id", "ParentId", "Name" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(typeof(int), table.Columns["ParentId"].DataType);
+            Assert.Equal(7, table.Rows[0]["ParentId"]);
+            Assert.Equal(DBNull.Value, table.Rows[1]["ParentId"]);
+            Assert.Equal(DBNull.Value, table.Rows[1]["Name"]);
+        }
+
+        [Fact]
+        public void SingleValueBecomesValueColumnRowInTheNamedTable()
+        {
+            var row = 42.ToDataRow("Result");
+
+            Assert.Equal("Result", row.Table.TableName);
+            Assert.Equal(42, row["Value"]);
+            Assert.Null(Enumerable.Empty<Item>().ToDataRow());
+        }
+
+        [Fact]
+        public void AddDataTablesMovesTablesNamedByPositionAndANullRowAddsAnEmptyTable()
+        {
+            var from = new DataSet();
+            from.Tables.Add("t0");
+            from.Tables.Add("t1");
+            var into = new DataSet();
+
+            into.AddDataTables(from, "First");
+            into.AddDataTables((DataRow)null, "None");
+
+            Assert.Empty(from.Tables);
+            Assert.Equal(new[] { "First", "t1", "None" }, into.Tables.Cast<DataTable>().Select(t => t.TableName));
+        }
+    }
+}
