@@ -34,6 +34,9 @@ namespace NewCropWebServices
         readonly ServiceHost host;
         readonly HttpListener page = new HttpListener();
 
+        /// <summary>The prescription networks a prescriber at a location is registered on, by mask.</summary>
+        public IDictionary<int, string> Networks { get; } = new Dictionary<int, string>();
+
         /// <summary>SOAP address of the Update1 service.</summary>
         public Uri Address { get; }
 
@@ -342,6 +345,38 @@ namespace NewCropWebServices
                     .Where(r => String.IsNullOrEmpty(licensedPrescriberId) || r.ExternalDoctorId == licensedPrescriberId).ToArray();
                 return new RenewalListDetailResultV4 { result = refused ?? Ok(), renewalListDetailArray = refused == null ? renewals : null };
             }
+        }
+
+        /// <summary>
+        /// Registers the script's licensed (or else mid-level) prescriber at its location on every
+        /// network, from now on: active when the prescriber has an NPI, inactive without one.
+        /// </summary>
+        public RegisterPrescriberDetailV2Result RegisterLicensedPrescriberV2(Credentials credentials, AccountRequest accountRequest, string xmlIn)
+        {
+            Result refused = Refused(credentials);
+            if (refused != null)
+            {
+                return new RegisterPrescriberDetailV2Result { result = refused };
+            }
+            XElement root = XDocument.Parse(xmlIn).Root;
+            XElement prescriber = root.Element(script + "LicensedPrescriber") ?? root.Element(script + "MidlevelPrescriber");
+            if (prescriber == null || root.Element(script + "Location") == null)
+            {
+                return new RegisterPrescriberDetailV2Result { result = new Result { Status = StatusType.Fail, Message = "The script names no prescriber or no location" } };
+            }
+            string status = String.IsNullOrEmpty((string)prescriber.Element(script + "npi")) ? "I" : "A";
+            return new RegisterPrescriberDetailV2Result
+            {
+                result = Ok(),
+                registerPrescriberDetailV2Array = Networks.Select(network => new RegisterPrescriberDetailV2
+                {
+                    NetworkMask = network.Key.ToString(),
+                    NetworkName = network.Value,
+                    RegistrationStatus = status,
+                    StartDateTime = DateTime.Now.ToString("s"),
+                    StopDateTime = "",
+                }).ToArray(),
+            };
         }
     }
 }

@@ -24,6 +24,10 @@ namespace NewCropWebServices
         [OperationContract(Action = Update1.Namespace + "/GetAllRenewalRequestsDetailV4", ReplyAction = "*")]
         [XmlSerializerFormat(SupportFaults = true)]
         RenewalListDetailResultV4 GetAllRenewalRequestsDetailV4(Credentials credentials, AccountRequest accountRequest, string locationId, string licensedPrescriberId, string renewalRequestDate);
+
+        [OperationContract(Action = Update1.Namespace + "/RegisterLicensedPrescriberV2", ReplyAction = "*")]
+        [XmlSerializerFormat(SupportFaults = true)]
+        RegisterPrescriberDetailV2Result RegisterLicensedPrescriberV2(Credentials credentials, AccountRequest accountRequest, string xmlIn);
     }
 
     [XmlType(Namespace = Update1.Namespace)]
@@ -130,5 +134,22 @@ namespace NewCropWebServices
         [XmlElement(Order = 12)] public string DrugInfo { get; set; }
         [XmlElement(Order = 13)] public string NumberOfRefills { get; set; }
         [XmlElement(Order = 14)] public string Quantity { get; set; }
+    }
+
+    [XmlType(Namespace = Update1.Namespace)]
+    public class RegisterPrescriberDetailV2Result
+    {
+        [XmlElement(Order = 0)] public Result result { get; set; }
+        [XmlArray(Order = 1)] public RegisterPrescriberDetailV2[] registerPrescriberDetailV2Array { get; set; }
+    }
+
+    [XmlType(Namespace = Update1.Namespace)]
+    public class RegisterPrescriberDetailV2
+    {
+        [XmlElement(Order = 0)] public string NetworkMask { get; set; }
+        [XmlElement(Order = 1)] public string NetworkName { get; set; }
+        [XmlElement(Order = 2)] public string RegistrationStatus { get; set; }
+        [XmlElement(Order = 3)] public string StartDateTime { get; set; }
+        [XmlElement(Order = 4)] public string StopDateTime { get; set; }
     }
 }
