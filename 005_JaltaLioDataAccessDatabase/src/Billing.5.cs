@@ -29,23 +29,23 @@ namespace JaltaLio.DataAccess.Database
 
             // Cash is in this list but in none of the action checks below, so cash allows every
             // action in BillingOverPaymentActions.Values, give-change included.
-            if (overPaymentAmount > 0 && method != BillingPaymentMethods.Value.Cash &&
-                method != BillingPaymentMethods.Value.Check &&
-                method != BillingPaymentMethods.Value.PayrixCardInHand &&
-                method != BillingPaymentMethods.Value.CreditCard &&
-                method != BillingPaymentMethods.Value.PayrixCardOnFile)
+            if (overPaymentAmount > 0 && method != BillingPaymentMethods.Cash &&
+                method != BillingPaymentMethods.Check &&
+                method != BillingPaymentMethods.PayrixCardInHand &&
+                method != BillingPaymentMethods.CreditCard &&
+                method != BillingPaymentMethods.PayrixCardOnFile)
             {
                 throw new Exception("Overpayment not supported for this payment method");
             }
             else if (overPaymentAmount > 0 && (
-                (method == BillingPaymentMethods.Value.Check || method == BillingPaymentMethods.Value.CreditCard) &&
-                (overPaymentAction != BillingOverPaymentActions.Value.Credit && overPaymentAction != BillingOverPaymentActions.Value.Gratuity)))
+                (method == BillingPaymentMethods.Check || method == BillingPaymentMethods.CreditCard) &&
+                (overPaymentAction != BillingOverPaymentActions.Credit && overPaymentAction != BillingOverPaymentActions.Gratuity)))
             {
                 throw new Exception("Overpayment action not supported for this payment method");
             }
             else if (overPaymentAmount > 0 && (
-                (method == BillingPaymentMethods.Value.PayrixCardInHand || method == BillingPaymentMethods.Value.PayrixCardOnFile) &&
-                (overPaymentAction != BillingOverPaymentActions.Value.Gratuity)))
+                (method == BillingPaymentMethods.PayrixCardInHand || method == BillingPaymentMethods.PayrixCardOnFile) &&
+                (overPaymentAction != BillingOverPaymentActions.Gratuity)))
             {
                 throw new Exception("Overpayment action not supported for this payment method");
             }
@@ -112,21 +112,21 @@ namespace JaltaLio.DataAccess.Database
         private int GetPaymentMethodId(string method, string subMethod, int nPaymentMethodCreditCardId, out string strPaymentMethod)
         {
             strPaymentMethod = method;
-            if (strPaymentMethod == BillingPaymentMethods.Value.Other)
+            if (strPaymentMethod == BillingPaymentMethods.Other)
             {
                 strPaymentMethod = subMethod;
             }
-            else if (strPaymentMethod == BillingPaymentMethods.Value.CreditCard)
+            else if (strPaymentMethod == BillingPaymentMethods.CreditCard)
             {
-                strPaymentMethod = BillingPaymentMethods.Label.CreditCard;
+                strPaymentMethod = BillingPaymentMethods.GetLabel(BillingPaymentMethods.CreditCard);
             }
-            else if (strPaymentMethod == BillingPaymentMethods.Value.PayrixCardInHand)
+            else if (strPaymentMethod == BillingPaymentMethods.PayrixCardInHand)
             {
-                strPaymentMethod = BillingPaymentMethods.Label.CreditCard;
+                strPaymentMethod = BillingPaymentMethods.GetLabel(BillingPaymentMethods.CreditCard);
             }
-            else if (strPaymentMethod == BillingPaymentMethods.Value.PayrixCardOnFile)
+            else if (strPaymentMethod == BillingPaymentMethods.PayrixCardOnFile)
             {
-                strPaymentMethod = BillingPaymentMethods.Label.PayrixCardOnFile;
+                strPaymentMethod = BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardOnFile);
             }
 
             int nPaymentMethodId = 0;
@@ -134,13 +134,13 @@ namespace JaltaLio.DataAccess.Database
             // instead of looking one up by the generic credit-card label. Every other method is
             // looked up by label, and a missing row is created, flagged as an Other method only
             // when the method is Other.
-            if (method == BillingPaymentMethods.Value.CreditCard)
+            if (method == BillingPaymentMethods.CreditCard)
             {
                 nPaymentMethodId = nPaymentMethodCreditCardId;
             }
             else
             {
-                nPaymentMethodId = Client.PaymentMethods.GetIdOrCreateByLabel(strPaymentMethod, strPaymentMethod, method == BillingPaymentMethods.Value.Other ? true : false);
+                nPaymentMethodId = Client.PaymentMethods.GetIdOrCreateByLabel(strPaymentMethod, strPaymentMethod, method == BillingPaymentMethods.Other ? true : false);
             }
 
             return nPaymentMethodId;
@@ -160,15 +160,15 @@ namespace JaltaLio.DataAccess.Database
             dtGratuityDetails = null;
             if (overPaymentAmount > 0)
             {
-                if (overPaymentAction == BillingOverPaymentActions.Value.GiveChange)
+                if (overPaymentAction == BillingOverPaymentActions.GiveChange)
                 {
                     dChangeGiven = overPaymentAmount;
                 }
-                else if (overPaymentAction == BillingOverPaymentActions.Value.Credit)
+                else if (overPaymentAction == BillingOverPaymentActions.Credit)
                 {
                     dUnearnedIncome = overPaymentAmount;
                 }
-                else if (overPaymentAction == BillingOverPaymentActions.Value.Gratuity)
+                else if (overPaymentAction == BillingOverPaymentActions.Gratuity)
                 {
                     dGratuity = overPaymentAmount;
                     dtGratuityDetails = new DataTable();
@@ -212,15 +212,15 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Amount must be greater than 0");
             }
-            if (method == BillingPaymentMethods.Value.CreditCard && string.IsNullOrEmpty(subMethod))
+            if (method == BillingPaymentMethods.CreditCard && string.IsNullOrEmpty(subMethod))
             {
                 throw new Exception("Credit card payment method is missing");
             }
-            else if (method == BillingPaymentMethods.Value.Other && string.IsNullOrEmpty(subMethod))
+            else if (method == BillingPaymentMethods.Other && string.IsNullOrEmpty(subMethod))
             {
                 throw new Exception("Other payment method is missing");
             }
-            else if (method == BillingPaymentMethods.Value.PayrixCardInHand && payrixTransactionId <= 0)
+            else if (method == BillingPaymentMethods.PayrixCardInHand && payrixTransactionId <= 0)
             {
                 throw new Exception("Payrix transaction id must be greater than 0");
             }
@@ -229,7 +229,7 @@ namespace JaltaLio.DataAccess.Database
             ValidateOverPayment(method, overPaymentAmount, overPaymentAction);
 
             //validate credits
-            if (method == BillingPaymentMethods.Value.Credit)
+            if (method == BillingPaymentMethods.Credit)
             {
                 // The balance is rounded to cents before comparing so float noise in the stored
                 // balance does not reject a payment equal to it.
@@ -240,7 +240,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             //validate payrix card on file
-            if (method == BillingPaymentMethods.Value.PayrixCardOnFile)
+            if (method == BillingPaymentMethods.PayrixCardOnFile)
             {
                 if (Client.PayrixCreditCards.Get(patientId) == null)
                 {
@@ -250,7 +250,7 @@ namespace JaltaLio.DataAccess.Database
 
             //validate payment method for credit card: if Credit Card selected, get the correct CreditCardPaymentMethodId
             int nPaymentMethodCreditCardId = 0;
-            if (method == BillingPaymentMethods.Value.CreditCard)
+            if (method == BillingPaymentMethods.CreditCard)
             {
                 nPaymentMethodCreditCardId = Client.PaymentMethods.GetCreditCardId(subMethod);
                 if (nPaymentMethodCreditCardId <= 0)
@@ -259,7 +259,7 @@ namespace JaltaLio.DataAccess.Database
                 }
             }
             //validate payment method for other: if Other selected, validate payment method id
-            else if (method == BillingPaymentMethods.Value.Other)
+            else if (method == BillingPaymentMethods.Other)
             {
                 if (!Client.PaymentMethods.ExistsOther(subMethod))
                 {
@@ -290,7 +290,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Invoice type not supported");
             }
-            else if (overPaymentAmount > 0 && overPaymentAction == BillingOverPaymentActions.Value.Gratuity &&
+            else if (overPaymentAmount > 0 && overPaymentAction == BillingOverPaymentActions.Gratuity &&
                 nInvoiceProviderId <= 0)
             {
                 throw new Exception("Invoice provider is missing");
@@ -307,7 +307,7 @@ namespace JaltaLio.DataAccess.Database
             // Terminal payments are marked by this comment status, which GetPayment later reads to
             // map the row back to PayrixCardInHand. The notes get the PaxCharge prefix, with any
             // user text after ": ".
-            if (method == BillingPaymentMethods.Value.PayrixCardInHand)
+            if (method == BillingPaymentMethods.PayrixCardInHand)
             {
                 nPcComment = (int)PCCommentStatus.PaxChargePAYRIX;
                 notes = string.IsNullOrEmpty(notes) ? PayrixTransactionComment.PaxCharge : $"{PayrixTransactionComment.PaxCharge}: {notes}";
@@ -323,13 +323,13 @@ namespace JaltaLio.DataAccess.Database
 
             //Get the credits to apply
             DataTable dtCredits = null;
-            if (method == BillingPaymentMethods.Value.Credit)
+            if (method == BillingPaymentMethods.Credit)
             {
                 dtCredits = GetCreditsToApply(patientId, nPatientBillId, amount);
             }
 
             // Make the Payrix Payment for the PayrixCardOnFile Method
-            if (method == BillingPaymentMethods.Value.PayrixCardOnFile)
+            if (method == BillingPaymentMethods.PayrixCardOnFile)
             {
                 string error;
                 if (!Client.Payrix.CreatePayment(nInvoiceProviderId, invoiceIncomeFacilityId, patientId, nPatientBillId, amount + gratuity, out payrixTransactionId, out error))
@@ -351,7 +351,7 @@ namespace JaltaLio.DataAccess.Database
             int nPatientBillPaymentId = 0;
             // A write-off is stored through its own insert, with no method, overpayment, credits
             // or terminal id.
-            if (method == BillingPaymentMethods.Value.WriteOff)
+            if (method == BillingPaymentMethods.WriteOff)
             {
                 nPatientBillPaymentId = Client.PatientBillPayments.InsertWriteOff(nPatientBillId, paymentDate, amount, notes, false, false, patientId, false, null);
             }
@@ -426,39 +426,39 @@ namespace JaltaLio.DataAccess.Database
             int payrixTransactionId = Convert.ToInt32(drPayment["PayrixTransactionId"]);
             if (paymentMethod == "Cash".ToLower())
             {
-                payment.MethodKey = BillingPaymentMethods.Value.Cash;
+                payment.MethodKey = BillingPaymentMethods.Cash;
             }
             else if (paymentMethod == "Check".ToLower())
             {
-                payment.MethodKey = BillingPaymentMethods.Value.Check;
+                payment.MethodKey = BillingPaymentMethods.Check;
             }
             else if (paymentMethod == "Credit".ToLower())
             {
-                payment.MethodKey = BillingPaymentMethods.Value.Credit;
+                payment.MethodKey = BillingPaymentMethods.Credit;
             }
             else if (paymentMethod == "Write-Off".ToLower())
             {
-                payment.MethodKey = BillingPaymentMethods.Value.WriteOff;
+                payment.MethodKey = BillingPaymentMethods.WriteOff;
             }
             else if (
                 // Added the 0<payrixTransactionId cause there might be transactions with PaymentMethod=SecurePayNOW that were not done with Payrix payments
-                (paymentMethod == BillingPaymentMethods.Label.PayrixCardOnFile.ToLower() && payrixTransactionId > 0)
+                (paymentMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardOnFile).ToLower() && payrixTransactionId > 0)
             )
             {
-                payment.MethodKey = BillingPaymentMethods.Value.PayrixCardOnFile;
+                payment.MethodKey = BillingPaymentMethods.PayrixCardOnFile;
             }
             else if (nPCCommentId == (int)PCCommentStatus.PaxChargePAYRIX)
             {
-                payment.MethodKey = BillingPaymentMethods.Value.PayrixCardInHand;
+                payment.MethodKey = BillingPaymentMethods.PayrixCardInHand;
             }
             else if (isCreditCardPaymentMethod)
             {
-                payment.MethodKey = BillingPaymentMethods.Value.CreditCard;
+                payment.MethodKey = BillingPaymentMethods.CreditCard;
                 payment.SubMethod = Convert.ToString(drPayment["PaymentMethod"]);
             }
             else if (isOtherPaymentMethod)
             {
-                payment.MethodKey = BillingPaymentMethods.Value.Other;
+                payment.MethodKey = BillingPaymentMethods.Other;
                 payment.SubMethod = Convert.ToString(drPayment["PaymentMethod"]);
             }
 
@@ -520,7 +520,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             //get payment methods
-            if (includePaymentMethodsForEdit && response.Payment.MethodKey != BillingPaymentMethods.Value.PayrixCardInHand && response.Payment.MethodKey != BillingPaymentMethods.Value.PayrixCardOnFile && response.Payment.MethodKey != BillingPaymentMethods.Value.WriteOff)
+            if (includePaymentMethodsForEdit && response.Payment.MethodKey != BillingPaymentMethods.PayrixCardInHand && response.Payment.MethodKey != BillingPaymentMethods.PayrixCardOnFile && response.Payment.MethodKey != BillingPaymentMethods.WriteOff)
             {
                 //credit
                 double dCreditAvailable = Math.Round(Client.PatientCreditDetail.GetCreditBalance(nPatientId), 2);
@@ -530,7 +530,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     response.PaymentMethods.Add(new BillingPaymentMethod()
                     {
-                        Key = BillingPaymentMethods.Value.Credit,
+                        Key = BillingPaymentMethods.Credit,
                         Enabled = true,
                         AvailableAmount = dCreditAvailable
                     });
@@ -542,7 +542,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     BillingPaymentMethod paymentMethod = new BillingPaymentMethod()
                     {
-                        Key = BillingPaymentMethods.Value.CreditCard,
+                        Key = BillingPaymentMethods.CreditCard,
                         Enabled = true,
                         SubPaymentMethods = new List<BillingSubPaymentMethod>()
                     };
@@ -560,14 +560,14 @@ namespace JaltaLio.DataAccess.Database
                 //cash
                 response.PaymentMethods.Add(new BillingPaymentMethod()
                 {
-                    Key = BillingPaymentMethods.Value.Cash,
+                    Key = BillingPaymentMethods.Cash,
                     Enabled = true
                 });
 
                 //check
                 response.PaymentMethods.Add(new BillingPaymentMethod()
                 {
-                    Key = BillingPaymentMethods.Value.Check,
+                    Key = BillingPaymentMethods.Check,
                     Enabled = true
                 });
 
@@ -577,7 +577,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     BillingPaymentMethod paymentMethod = new BillingPaymentMethod()
                     {
-                        Key = BillingPaymentMethods.Value.Other,
+                        Key = BillingPaymentMethods.Other,
                         Enabled = true,
                         SubPaymentMethods = new List<BillingSubPaymentMethod>()
                     };
@@ -764,11 +764,11 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Amount cannot be negative");
             }
-            if (method == BillingPaymentMethods.Value.CreditCard && string.IsNullOrEmpty(subMethod))
+            if (method == BillingPaymentMethods.CreditCard && string.IsNullOrEmpty(subMethod))
             {
                 throw new Exception("Credit card payment method is missing");
             }
-            else if (method == BillingPaymentMethods.Value.Other && string.IsNullOrEmpty(subMethod))
+            else if (method == BillingPaymentMethods.Other && string.IsNullOrEmpty(subMethod))
             {
                 throw new Exception("Other payment method is missing");
             }
@@ -820,7 +820,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             //validate edit payment methods
-            if (payment.MethodKey == BillingPaymentMethods.Value.PayrixCardInHand)
+            if (payment.MethodKey == BillingPaymentMethods.PayrixCardInHand)
             {
                 // Keeps the PaxCharge prefix exactly once. Any prefix already in the text is
                 // removed before it is added again, so repeated edits do not stack it.
@@ -839,38 +839,38 @@ namespace JaltaLio.DataAccess.Database
 
                 Client.PatientBillPayments.UpdateComments(paymentId, notes);
             }
-            else if (payment.MethodKey == BillingPaymentMethods.Value.PayrixCardOnFile)
+            else if (payment.MethodKey == BillingPaymentMethods.PayrixCardOnFile)
             {
                 Client.PatientBillPayments.UpdateComments(paymentId, notes);
             }
-            else if (payment.MethodKey == BillingPaymentMethods.Value.WriteOff)
+            else if (payment.MethodKey == BillingPaymentMethods.WriteOff)
             {
                 // Receives both the stored amount and the new one, which lets the write-off update
                 // adjust by the difference.
                 Client.PatientBillPayments.UpdateWriteOff(paymentId, nPatientBillId, paymentDate, dPaymentAmount, amount, notes, nPatientId, false);
             }
-            else if (payment.MethodKey == BillingPaymentMethods.Value.Credit ||
-                payment.MethodKey == BillingPaymentMethods.Value.CreditCard ||
-                payment.MethodKey == BillingPaymentMethods.Value.Cash ||
-                payment.MethodKey == BillingPaymentMethods.Value.Check ||
-                payment.MethodKey == BillingPaymentMethods.Value.Other)
+            else if (payment.MethodKey == BillingPaymentMethods.Credit ||
+                payment.MethodKey == BillingPaymentMethods.CreditCard ||
+                payment.MethodKey == BillingPaymentMethods.Cash ||
+                payment.MethodKey == BillingPaymentMethods.Check ||
+                payment.MethodKey == BillingPaymentMethods.Other)
             {
-                if (method == BillingPaymentMethods.Value.Credit ||
-                method == BillingPaymentMethods.Value.CreditCard ||
-                method == BillingPaymentMethods.Value.Cash ||
-                method == BillingPaymentMethods.Value.Check ||
-                method == BillingPaymentMethods.Value.Other)
+                if (method == BillingPaymentMethods.Credit ||
+                method == BillingPaymentMethods.CreditCard ||
+                method == BillingPaymentMethods.Cash ||
+                method == BillingPaymentMethods.Check ||
+                method == BillingPaymentMethods.Other)
                 {
                     //validate credits
                     DataTable dtCredits = null;
-                    if (method == BillingPaymentMethods.Value.Credit)
+                    if (method == BillingPaymentMethods.Credit)
                     {
                         double dPatientCreditAvailable = Math.Round(Client.PatientCreditDetail.GetCreditBalance(nPatientId), 2);
                         // When the payment already uses credit, its own applied amount is added
                         // back, since it will be released by this update. Example: balance 10 with
                         // an existing 40 credit payment allows up to 50. Note that payment.Amount
                         // here is gross and not reduced by Credit as GetPayment(int, bool) does.
-                        if (payment.MethodKey == BillingPaymentMethods.Value.Credit)
+                        if (payment.MethodKey == BillingPaymentMethods.Credit)
                         {
                             dPatientCreditAvailable += payment.Amount;
                         }
@@ -884,7 +884,7 @@ namespace JaltaLio.DataAccess.Database
 
                     //validate payment method for credit card: if Credit Card selected, get the correct CreditCardPaymentMethodId
                     int nPaymentMethodCreditCardId = 0;
-                    if (method == BillingPaymentMethods.Value.CreditCard)
+                    if (method == BillingPaymentMethods.CreditCard)
                     {
                         nPaymentMethodCreditCardId = Client.PaymentMethods.GetCreditCardId(subMethod);
                         if (nPaymentMethodCreditCardId <= 0)
@@ -893,7 +893,7 @@ namespace JaltaLio.DataAccess.Database
                         }
                     }
                     //validate payment method for other: if Other selected, validate payment method id
-                    else if (method == BillingPaymentMethods.Value.Other)
+                    else if (method == BillingPaymentMethods.Other)
                     {
                         if (!Client.PaymentMethods.ExistsOther(subMethod))
                         {
@@ -907,7 +907,7 @@ namespace JaltaLio.DataAccess.Database
                     int nPaymentMethodId = GetPaymentMethodId(method, subMethod, nPaymentMethodCreditCardId, out strPaymentMethod);
                     // Checked only on this path, after the method lookups, because only these
                     // methods can carry an overpayment.
-                    if (overPaymentAmount > 0 && overPaymentAction == BillingOverPaymentActions.Value.Gratuity && nInvoiceProviderId <= 0)
+                    if (overPaymentAmount > 0 && overPaymentAction == BillingOverPaymentActions.Gratuity && nInvoiceProviderId <= 0)
                     {
                         throw new Exception("Invoice provider is missing");
                     }
@@ -958,7 +958,7 @@ namespace JaltaLio.DataAccess.Database
             response.Payment.RefundAmount = payment.RefundAmount;
 
             //get the list of methods for refund
-            bool includePayrixCreditCard = isCreditCard || payment.MethodKey == BillingPaymentMethods.Value.PayrixCardOnFile;
+            bool includePayrixCreditCard = isCreditCard || payment.MethodKey == BillingPaymentMethods.PayrixCardOnFile;
             DataSet dsRefundMethods = Client.PaymentMethods.GetRefundMethods(includePayrixCreditCard);
             if (dsRefundMethods != null && dsRefundMethods.Tables.Count > 0 && dsRefundMethods.Tables[0].Rows.Count > 0)
             {
@@ -982,7 +982,7 @@ namespace JaltaLio.DataAccess.Database
 
             // We display the option "Credit Card" if the payment "PayrixCardInHand"
             // was made before the current server date.
-            if (payment.MethodKey == BillingPaymentMethods.Value.PayrixCardInHand)
+            if (payment.MethodKey == BillingPaymentMethods.PayrixCardInHand)
             {
                 bool displayCreditCardOption = false;
 
@@ -1023,12 +1023,12 @@ namespace JaltaLio.DataAccess.Database
             }
             // We add the option "SecurePayNOW" for a "PayrixCardOnFile" payment
             // when SecurePayNOW is enabled and the patient has a card on file.
-            else if (payment.MethodKey == BillingPaymentMethods.Value.PayrixCardOnFile &&
+            else if (payment.MethodKey == BillingPaymentMethods.PayrixCardOnFile &&
                 Client.Practices.HasCreditCardSecurePayNowRole() &&
                 Client.Practices.HasCreditCardSecurePayNowPayrixRole() &&
                 Client.PayrixCreditCards.Get(nPatientId) != null)
             {
-                string refundMethodSecurePayNow = BillingPaymentMethods.Label.PayrixCardOnFile;
+                string refundMethodSecurePayNow = BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardOnFile);
                 int refundMethodPayrixCardOnFileId = Client.PaymentMethods.GetIdByLabel(refundMethodSecurePayNow, refundMethodSecurePayNow, false, false, false);
                 if (refundMethodPayrixCardOnFileId > 0)
                 {
@@ -1127,14 +1127,14 @@ namespace JaltaLio.DataAccess.Database
             }
 
             //validate refund payment methods
-            if (payment.MethodKey != BillingPaymentMethods.Value.Credit &&
-                payment.MethodKey != BillingPaymentMethods.Value.CreditCard &&
-                payment.MethodKey != BillingPaymentMethods.Value.Cash &&
-                payment.MethodKey != BillingPaymentMethods.Value.Check &&
-                payment.MethodKey != BillingPaymentMethods.Value.Other &&
-                payment.MethodKey != BillingPaymentMethods.Value.PayrixCardInHand &&
-                payment.MethodKey != BillingPaymentMethods.Value.WriteOff &&
-                payment.MethodKey != BillingPaymentMethods.Value.PayrixCardOnFile)
+            if (payment.MethodKey != BillingPaymentMethods.Credit &&
+                payment.MethodKey != BillingPaymentMethods.CreditCard &&
+                payment.MethodKey != BillingPaymentMethods.Cash &&
+                payment.MethodKey != BillingPaymentMethods.Check &&
+                payment.MethodKey != BillingPaymentMethods.Other &&
+                payment.MethodKey != BillingPaymentMethods.PayrixCardInHand &&
+                payment.MethodKey != BillingPaymentMethods.WriteOff &&
+                payment.MethodKey != BillingPaymentMethods.PayrixCardOnFile)
             {
                 throw new Exception("Payment method not supported to be refunded");
             }
@@ -1152,12 +1152,12 @@ namespace JaltaLio.DataAccess.Database
             }
             else
             {
-                if (refundMethod == BillingPaymentMethods.Label.Cash ||
-                    refundMethod == BillingPaymentMethods.Label.Check ||
-                    refundMethod == BillingPaymentMethods.Label.Credit ||
-                    refundMethod == BillingPaymentMethods.Label.WriteOff ||
-                    refundMethod == BillingPaymentMethods.Label.CreditCard ||
-                    refundMethod == BillingPaymentMethods.Label.PayrixCardOnFile)
+                if (refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.Cash) ||
+                    refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.Check) ||
+                    refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.Credit) ||
+                    refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.WriteOff) ||
+                    refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.CreditCard) ||
+                    refundMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardOnFile))
                 {
                     return true;
                 }

@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess.Database
 					fullTextControl.ReplaceOne("<chargecapture.pitem.modifiers.modifier4>", dataRow["modifier4"].ToString());
 					// The diagnosis column holds a flag set, so a value with Diag1 and Diag3 set
 					// is rendered as "1,3".
-					fullTextControl.ReplaceOne("<chargecapture.pitem.RelatedDiag>", GetDiagCodeString((ENSInterface.Diags)Convert.ToInt32(dataRow["diagnosis"])));
+					fullTextControl.ReplaceOne("<chargecapture.pitem.RelatedDiag>", GetDiagCodeString((DiagCodeBitFlag)Convert.ToInt32(dataRow["diagnosis"])));
 					// "##.00" has no required integer digit, so 0.5 units prints ".50" and 0
 					// prints ".00".
 					fullTextControl.ReplaceOne("<chargecapture.pitem.Units>", Convert.ToDouble(dataRow["units"]).ToString("##.00"));
@@ -97,38 +97,38 @@ namespace JaltaLio.DataAccess.Database
         /// Flags are tested in fixed order 1 to 8, so the output is always ascending. No flags
         /// gives an empty string.
         /// </summary>
-        public string GetDiagCodeString(ENSInterface.Diags diagCodes)
+        public string GetDiagCodeString(DiagCodeBitFlag diagCodes)
         {
             string result = "";
-            if ((diagCodes & ENSInterface.Diags.Diag1) == ENSInterface.Diags.Diag1)
+            if ((diagCodes & DiagCodeBitFlag.Diag1) == DiagCodeBitFlag.Diag1)
             {
                 result += " 1"; 
             }
-            if ((diagCodes & ENSInterface.Diags.Diag2) == ENSInterface.Diags.Diag2)
+            if ((diagCodes & DiagCodeBitFlag.Diag2) == DiagCodeBitFlag.Diag2)
             {
                 result += " 2";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag3) == ENSInterface.Diags.Diag3)
+            if ((diagCodes & DiagCodeBitFlag.Diag3) == DiagCodeBitFlag.Diag3)
             {
                 result += " 3";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag4) == ENSInterface.Diags.Diag4)
+            if ((diagCodes & DiagCodeBitFlag.Diag4) == DiagCodeBitFlag.Diag4)
             {
                 result += " 4";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag5) == ENSInterface.Diags.Diag5)
+            if ((diagCodes & DiagCodeBitFlag.Diag5) == DiagCodeBitFlag.Diag5)
             {
                 result += " 5";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag6) == ENSInterface.Diags.Diag6)
+            if ((diagCodes & DiagCodeBitFlag.Diag6) == DiagCodeBitFlag.Diag6)
             {
                 result += " 6";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag7) == ENSInterface.Diags.Diag7)
+            if ((diagCodes & DiagCodeBitFlag.Diag7) == DiagCodeBitFlag.Diag7)
             {
                 result += " 7";
             }
-            if ((diagCodes & ENSInterface.Diags.Diag8) == ENSInterface.Diags.Diag8)
+            if ((diagCodes & DiagCodeBitFlag.Diag8) == DiagCodeBitFlag.Diag8)
             {
                 result += " 8";
             }
@@ -143,38 +143,38 @@ namespace JaltaLio.DataAccess.Database
         /// would also be turned into "~" by the final replace, and an empty one would leave a
         /// doubled "~".
         /// </summary>
-        public string GetDiagCodeString(ENSInterface.Diags diagCodes, string strDiagCode1, string strDiagCode2, string strDiagCode3, string strDiagCode4, string strDiagCode5, string strDiagCode6, string strDiagCode7, string strDiagCode8)
+        public string GetDiagCodeString(DiagCodeBitFlag diagCodes, string strDiagCode1, string strDiagCode2, string strDiagCode3, string strDiagCode4, string strDiagCode5, string strDiagCode6, string strDiagCode7, string strDiagCode8)
         {
             string result = "";
-            if ((diagCodes & ENSInterface.Diags.Diag1) == ENSInterface.Diags.Diag1)
+            if ((diagCodes & DiagCodeBitFlag.Diag1) == DiagCodeBitFlag.Diag1)
             {
                 result += " " + strDiagCode1;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag2) == ENSInterface.Diags.Diag2)
+            if ((diagCodes & DiagCodeBitFlag.Diag2) == DiagCodeBitFlag.Diag2)
             {
                 result += " " + strDiagCode2;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag3) == ENSInterface.Diags.Diag3)
+            if ((diagCodes & DiagCodeBitFlag.Diag3) == DiagCodeBitFlag.Diag3)
             {
                 result += " " + strDiagCode3;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag4) == ENSInterface.Diags.Diag4)
+            if ((diagCodes & DiagCodeBitFlag.Diag4) == DiagCodeBitFlag.Diag4)
             {
                 result += " " + strDiagCode4;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag5) == ENSInterface.Diags.Diag5)
+            if ((diagCodes & DiagCodeBitFlag.Diag5) == DiagCodeBitFlag.Diag5)
             {
                 result += " " + strDiagCode5;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag6) == ENSInterface.Diags.Diag6)
+            if ((diagCodes & DiagCodeBitFlag.Diag6) == DiagCodeBitFlag.Diag6)
             {
                 result += " " + strDiagCode6;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag7) == ENSInterface.Diags.Diag7)
+            if ((diagCodes & DiagCodeBitFlag.Diag7) == DiagCodeBitFlag.Diag7)
             {
                 result += " " + strDiagCode7;
             }
-            if ((diagCodes & ENSInterface.Diags.Diag8) == ENSInterface.Diags.Diag8)
+            if ((diagCodes & DiagCodeBitFlag.Diag8) == DiagCodeBitFlag.Diag8)
             {
                 result += " " + strDiagCode8;
             }

@@ -247,7 +247,7 @@ namespace JaltaLio.DataAccess.Database
                 foreach (DataRow drProcedures in dtDetails.Rows)
                 {
                     // Builds this procedure's slot mask from the clinical diagnoses linked to it.
-                    ENSInterface.Diags RelatedDiagCodes = ENSInterface.Diags.DiagNone;
+                    DiagCodeBitFlag RelatedDiagCodes = DiagCodeBitFlag.DiagNone;
                     DataSet dsClinicalProceduresDiagnoses = Client.ClinicalProceduresICD9cm_codes.Get(Convert.ToInt32(drProcedures["CProcedureId"]));
                     if (dsClinicalProceduresDiagnoses != null && dsClinicalProceduresDiagnoses.Tables.Count > 0 && dsClinicalProceduresDiagnoses.Tables[0].Rows.Count > 0)
                     {
@@ -265,14 +265,14 @@ namespace JaltaLio.DataAccess.Database
                                     // List position i maps to slot i + 1, so the order of
                                     // lstPatientPreCertificationDiagnoses must match the stored
                                     // slot order. Matches past the eighth position set no bit.
-                                    if (i + 1 == 1) RelatedDiagCodes |= ENSInterface.Diags.Diag1;
-                                    else if (i + 1 == 2) RelatedDiagCodes |= ENSInterface.Diags.Diag2;
-                                    else if (i + 1 == 3) RelatedDiagCodes |= ENSInterface.Diags.Diag3;
-                                    else if (i + 1 == 4) RelatedDiagCodes |= ENSInterface.Diags.Diag4;
-                                    else if (i + 1 == 5) RelatedDiagCodes |= ENSInterface.Diags.Diag5;
-                                    else if (i + 1 == 6) RelatedDiagCodes |= ENSInterface.Diags.Diag6;
-                                    else if (i + 1 == 7) RelatedDiagCodes |= ENSInterface.Diags.Diag7;
-                                    else if (i + 1 == 8) RelatedDiagCodes |= ENSInterface.Diags.Diag8;
+                                    if (i + 1 == 1) RelatedDiagCodes |= DiagCodeBitFlag.Diag1;
+                                    else if (i + 1 == 2) RelatedDiagCodes |= DiagCodeBitFlag.Diag2;
+                                    else if (i + 1 == 3) RelatedDiagCodes |= DiagCodeBitFlag.Diag3;
+                                    else if (i + 1 == 4) RelatedDiagCodes |= DiagCodeBitFlag.Diag4;
+                                    else if (i + 1 == 5) RelatedDiagCodes |= DiagCodeBitFlag.Diag5;
+                                    else if (i + 1 == 6) RelatedDiagCodes |= DiagCodeBitFlag.Diag6;
+                                    else if (i + 1 == 7) RelatedDiagCodes |= DiagCodeBitFlag.Diag7;
+                                    else if (i + 1 == 8) RelatedDiagCodes |= DiagCodeBitFlag.Diag8;
                                 }
                             }
                         }
@@ -313,10 +313,10 @@ namespace JaltaLio.DataAccess.Database
                     // nDiagCode in the update below.
                     if (id != nPatientPreCertificationProcedureId)
                     {
-                        ENSInterface.Diags oldRelatedDiagCodes = (ENSInterface.Diags)Client.PatientPreCertificationProcedures.GetDiagnosisById(id);
+                        DiagCodeBitFlag oldRelatedDiagCodes = (DiagCodeBitFlag)Client.PatientPreCertificationProcedures.GetDiagnosisById(id);
                         // Moves each linked diagnosis to wherever its code and version now sit in
                         // dtDiagnoses. Links to diagnoses that are no longer present are dropped.
-                        ENSInterface.Diags relatedDiagCodes = PatientPreCertificationProcedures.getNewRelatedDiagnoses(oldDiagnoses, oldRelatedDiagCodes, dtDiagnoses);
+                        DiagCodeBitFlag relatedDiagCodes = PatientPreCertificationProcedures.getNewRelatedDiagnoses(oldDiagnoses, oldRelatedDiagCodes, dtDiagnoses);
                         Client.PatientPreCertificationProcedures.UpdateDiagCode(id, (int)relatedDiagCodes);
                     }
                 }
@@ -350,7 +350,7 @@ namespace JaltaLio.DataAccess.Database
         /// <param name="OldRelatedDiagCodes"></param>
         /// <param name="dtDiagnoses"></param>
         /// <returns></returns>
-        public static ENSInterface.Diags getNewRelatedDiagnoses(DataRow drOldDiagnoses, ENSInterface.Diags OldRelatedDiagCodes, DataTable dtDiagnoses)
+        public static DiagCodeBitFlag getNewRelatedDiagnoses(DataRow drOldDiagnoses, DiagCodeBitFlag OldRelatedDiagCodes, DataTable dtDiagnoses)
         {
             List<ICD9cm.Diagnosis> oldDiagnoses = new List<ICD9cm.Diagnosis>();
             if (drOldDiagnoses != null)
@@ -375,9 +375,9 @@ namespace JaltaLio.DataAccess.Database
         /// example, old flags Diag2|Diag3 with slot 2 = X and slot 3 = Y, and new rows [Y, Z, X],
         /// give Diag1|Diag3.
         /// </summary>
-        public static ENSInterface.Diags getNewRelatedDiagnoses(List<ICD9cm.Diagnosis> lstOldDiagnoses, ENSInterface.Diags OldRelatedDiagCodes, DataTable dtDiagnoses)
+        public static DiagCodeBitFlag getNewRelatedDiagnoses(List<ICD9cm.Diagnosis> lstOldDiagnoses, DiagCodeBitFlag OldRelatedDiagCodes, DataTable dtDiagnoses)
         {
-            ENSInterface.Diags newRelatedDiagCodes = ENSInterface.Diags.DiagNone;
+            DiagCodeBitFlag newRelatedDiagCodes = DiagCodeBitFlag.DiagNone;
             // An empty old list or a zero mask returns DiagNone without reading dtDiagnoses.
             if (lstOldDiagnoses.Count > 0 && OldRelatedDiagCodes > 0)
             {
@@ -388,42 +388,42 @@ namespace JaltaLio.DataAccess.Database
                     string strCode = "";
                     int diagcodeicdversion = 0;
                     //Find Diagnose in one of the old diags
-                    if (i + 1 == 1 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag1) == ENSInterface.Diags.Diag1)
+                    if (i + 1 == 1 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag1) == DiagCodeBitFlag.Diag1)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 2 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag2) == ENSInterface.Diags.Diag2)
+                    else if (i + 1 == 2 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag2) == DiagCodeBitFlag.Diag2)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 3 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag3) == ENSInterface.Diags.Diag3)
+                    else if (i + 1 == 3 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag3) == DiagCodeBitFlag.Diag3)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 4 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag4) == ENSInterface.Diags.Diag4)
+                    else if (i + 1 == 4 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag4) == DiagCodeBitFlag.Diag4)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 5 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag5) == ENSInterface.Diags.Diag5)
+                    else if (i + 1 == 5 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag5) == DiagCodeBitFlag.Diag5)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 6 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag6) == ENSInterface.Diags.Diag6)
+                    else if (i + 1 == 6 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag6) == DiagCodeBitFlag.Diag6)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 7 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag7) == ENSInterface.Diags.Diag7)
+                    else if (i + 1 == 7 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag7) == DiagCodeBitFlag.Diag7)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
                     }
-                    else if (i + 1 == 8 && (OldRelatedDiagCodes & ENSInterface.Diags.Diag8) == ENSInterface.Diags.Diag8)
+                    else if (i + 1 == 8 && (OldRelatedDiagCodes & DiagCodeBitFlag.Diag8) == DiagCodeBitFlag.Diag8)
                     {
                         strCode = lstOldDiagnoses[i].Code;
                         diagcodeicdversion = lstOldDiagnoses[i].IcdVersion;
@@ -442,42 +442,42 @@ namespace JaltaLio.DataAccess.Database
                             {
                                 if (count == 1)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag1;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag1;
                                     break;
                                 }
                                 else if (count == 2)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag2;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag2;
                                     break;
                                 }
                                 else if (count == 3)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag3;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag3;
                                     break;
                                 }
                                 else if (count == 4)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag4;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag4;
                                     break;
                                 }
                                 else if (count == 5)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag5;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag5;
                                     break;
                                 }
                                 else if (count == 6)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag6;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag6;
                                     break;
                                 }
                                 else if (count == 7)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag7;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag7;
                                     break;
                                 }
                                 else if (count == 8)
                                 {
-                                    newRelatedDiagCodes |= ENSInterface.Diags.Diag8;
+                                    newRelatedDiagCodes |= DiagCodeBitFlag.Diag8;
                                     break;
                                 }
                                 // A match found past the eighth row contributes no bit. The search
@@ -691,7 +691,7 @@ namespace JaltaLio.DataAccess.Database
         /// <returns></returns>
         private int getPreCertificationDiagnosesDiagCode(DataTable dtDiagnoses, int nPreCertificationId)
         {
-            ENSInterface.Diags RelatedDiagCodes = ENSInterface.Diags.DiagNone;
+            DiagCodeBitFlag RelatedDiagCodes = DiagCodeBitFlag.DiagNone;
             DataRow drPatientPreCertificationsDiagnoses = Client.PatientPreCertifications.GetDiagnosis(nPreCertificationId);
             if (drPatientPreCertificationsDiagnoses != null)
             {
@@ -701,35 +701,35 @@ namespace JaltaLio.DataAccess.Database
                 {
                     if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode1"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode1IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag1;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag1;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode2"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode2IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag2;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag2;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode3"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode3IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag3;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag3;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode4"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode4IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag4;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag4;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode5"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode5IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag5;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag5;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode6"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode6IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag6;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag6;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode7"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode7IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag7;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag7;
                     }
                     else if (drDiagnoses["Code"].ToString() == Convert.ToString(drPatientPreCertificationsDiagnoses["DiagCode8"]) && Convert.ToInt32(drDiagnoses["Version"]) == Convert.ToInt32(drPatientPreCertificationsDiagnoses["DiagCode8IcdVersion"]))
                     {
-                        RelatedDiagCodes |= ENSInterface.Diags.Diag8;
+                        RelatedDiagCodes |= DiagCodeBitFlag.Diag8;
                     }
                 }
             }
