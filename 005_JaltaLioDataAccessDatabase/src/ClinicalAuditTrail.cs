@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess.Database
     /// </summary>
     public class ClinicalAuditTrail : DataAccessObject, IClinicalAuditTrail
     {
-        public void Insert(int nPatientId, int nTableId, int nRecordId, int nActionType, string strComments = "")
+        public void Insert(int nPatientId, int nTableId, int nRecordId, int nActionType = (int)Actions.ActionAdd, string strComments = "")
         {
             // Stamps the row with the currently logged user; use the overload taking nUserId to
             // attribute the action to someone else.

@@ -404,7 +404,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?HealthStatusId", nHealthStatusId }, { "?diagCodeIcdVersion", diagCodeIcdVersion }
             };
             int nRetVal = Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nRetVal, (int)ClinicalAuditTrail.ActionName.Insert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nRetVal, (int)Actions.ActionAdd);
             // Runs after the insert so the new row can become the most recent record. Example:
             // adding a coded diagnosis today makes it the most recent, so an earlier "Up to date"
             // row is switched off.
@@ -484,7 +484,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?HealthStatusId", nHealthStatusId }
             };
             Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nCDiagnosisID, (int)ClinicalAuditTrail.ActionName.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nCDiagnosisID, (int)Actions.ActionEdit);
             UpdateUpToDateActive(nPatientId);
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -499,7 +499,7 @@ namespace JaltaLio.DataAccess.Database
             var dbParams = new Dictionary<string, object>
             { { "?Active", bActive }, { "?cdiagnosisid", nCDiagnosisID } };
             Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nCDiagnosisID, (int)ClinicalAuditTrail.ActionName.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nCDiagnosisID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace JaltaLio.DataAccess.Database
             var dbParams = new Dictionary<string, object>
             { { "?entrydt", dtEntry }, { "?active", false }, { "?cdiagnosisid", nCDiagnosisID } };
             Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nCDiagnosisID, (int)ClinicalAuditTrail.ActionName.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nCDiagnosisID, (int)Actions.ActionEdit);
             Client.ClinicalDiagnoses.UpdateUpToDateActive(nPatientId);
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -544,7 +544,7 @@ namespace JaltaLio.DataAccess.Database
             var dbParams = new Dictionary<string, object>
             { { "?entrydt", dtEntry }, { "?cdiagnosisid", nCDiagnosisID } };
             Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nCDiagnosisID, (int)ClinicalAuditTrail.ActionName.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nCDiagnosisID, (int)Actions.ActionEdit);
             Client.ClinicalDiagnoses.UpdateUpToDateActive(nPatientId);
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -579,7 +579,7 @@ namespace JaltaLio.DataAccess.Database
             var dbParams = new Dictionary<string, object>
             { { "?userid", Client.LoggedUserId }, { "?cdiagnosisid", nCDiagnosisID } };
             Client.Execute(strSQL, dbParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrail.TableName.ClinicalDiagnoses, nCDiagnosisID, (int)ClinicalAuditTrail.ActionName.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDiagnoses, nCDiagnosisID, (int)Actions.ActionDelete);
             UpdateUpToDateActive(nPatientId);
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }

@@ -207,7 +207,7 @@ namespace JaltaLio.DataAccess.Database
             });
         }
 
-        public DataRow GetDetailsById(int nCDocumentId, bool bInsertClinicalAuditTrail = false, int nActionType = Constant.ClinicalAuditTrailActionType.View)
+        public DataRow GetDetailsById(int nCDocumentId, bool bInsertClinicalAuditTrail = false, int nActionType = (int)Actions.ActionView)
         {
             string strSql = @"
                 SELECT DocumentTypes.AutoPreview, DocumentTypes.DocumentType, DocumentTypes.OpenInExternalApp,
@@ -225,7 +225,7 @@ namespace JaltaLio.DataAccess.Database
             DataRow dr = Client.GetDataRow(strSql, dic);
             if (dr != null & bInsertClinicalAuditTrail)
             {
-                Client.ClinicalAuditTrail.Insert(Convert.ToInt32(dr["PatientId"]), Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, nActionType);
+                Client.ClinicalAuditTrail.Insert(Convert.ToInt32(dr["PatientId"]), (int)Tables.TableClinicalDocuments, nCDocumentId, nActionType);
             }
             return dr;
         }
@@ -538,7 +538,7 @@ namespace JaltaLio.DataAccess.Database
 
             int id = Client.Execute(strSql, dict);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, id, Constant.ClinicalAuditTrailActionType.View);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, id, (int)Actions.ActionView);
 
             return id;
         }
@@ -564,7 +564,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?description", strDescription },
                 { "?cdocumentid", nCDocumentId }
             });
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, Constant.ClinicalAuditTrailActionType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId, (int)Actions.ActionEdit);
         }
 
         public void UpdateDescription(int nCDocumentId, string strDescription)
@@ -586,7 +586,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?ActionType", nActionType },
                 { "?cdocumentid", nCDocumentId }
             });
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, nActionType, strCommentsClinicalAuditTrail);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId, nActionType, strCommentsClinicalAuditTrail);
         }
 
         public void UpdateHeader(int nCDocumentId, string strHeader)
@@ -607,7 +607,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?cdocumentid", nCDocumentId }
             });
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId);
         }
         /// <summary>
         /// Update sticky notes for given clinical document
@@ -650,7 +650,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?cdocumentid", nCDocumentId },
             });
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, Constant.ClinicalAuditTrailActionType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId, (int)Actions.ActionEdit);
         }
 
         public void AssignList(List<int> nDocumentIds, int nAssignedUserId, string strTaskDesc)
@@ -678,7 +678,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?cdocumentid", nCDocumentId }
             });
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nId, Constant.ClinicalAuditTrailActionType.View);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nId, (int)Actions.ActionView);
 
             DataRow dr = GetById(nCDocumentId);
 
@@ -734,7 +734,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             Client.Execute(strSql, dict);
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, Constant.ClinicalAuditTrailActionType.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId, (int)Actions.ActionDelete);
         }
 
         /// <summary>
@@ -759,7 +759,7 @@ namespace JaltaLio.DataAccess.Database
                 Client.ClinicalDocumentsPages.UndeleteByClinicalDocument(nCDocumentId);
             }
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, Constant.ClinicalAuditTrailTable.ClinicalDocuments, nCDocumentId, Constant.ClinicalAuditTrailActionType.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, nCDocumentId, (int)Actions.ActionDelete);
         }
 
         /// <summary>

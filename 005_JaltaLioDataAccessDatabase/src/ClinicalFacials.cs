@@ -112,7 +112,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is written only after the insert has run, so it references the new
             // id.
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.Facial, nCFacialID, ClinicalAuditTrailActionType.Create, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFacials, nCFacialID, (int)Actions.ActionAdd, "");
 
             return nCFacialID;
         }
@@ -136,7 +136,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strQuery, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.Facial, nCFacialID, ClinicalAuditTrailActionType.Modify,"");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFacials, nCFacialID, (int)Actions.ActionEdit,"");
         }
             
         public void Delete(int nPatientId, int nCFacialID)
@@ -153,7 +153,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strQuery, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.Facial, nCFacialID, ClinicalAuditTrailActionType.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFacials, nCFacialID, (int)Actions.ActionDelete, "");
         }
     }
 }

@@ -185,7 +185,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Both side effects run after the insert, using the id returned by Execute. The ADT
             // call is made for the patient as a whole, not for the single entry.
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.PatientHistory, nClinicalFamilyHistoryId, ClinicalAuditTrailActionType.Create, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFamilyHistory, nClinicalFamilyHistoryId, (int)Actions.ActionAdd, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
 
             return nClinicalFamilyHistoryId;
@@ -210,7 +210,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(query, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.PatientHistory, nFamilyHistoryId, ClinicalAuditTrailActionType.Modify, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFamilyHistory, nFamilyHistoryId, (int)Actions.ActionEdit, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
 
@@ -245,7 +245,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(query, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, ClinicalAuditTrailSection.PatientHistory, nClinicalfamilyhistoryid, ClinicalAuditTrailActionType.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFamilyHistory, nClinicalfamilyhistoryid, (int)Actions.ActionDelete, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
 

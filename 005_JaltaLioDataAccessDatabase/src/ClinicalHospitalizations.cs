@@ -120,7 +120,7 @@ namespace JaltaLio.DataAccess.Database
 			int nLastId = Client.Execute(query, parameters);
 
 			/* Audit trail */
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrailDataObjects.ClinicalHospitalization, nLastId, (int)DbOperationTypes.Insert);
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalHospitalizations, nLastId, (int)Actions.ActionAdd);
 
 			/* Create messages for HL7 patient updates. This MUST be the last method to call so the CreateADTMessagesForMyJaltaLio method can do its work. */
 			Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
@@ -158,7 +158,7 @@ namespace JaltaLio.DataAccess.Database
 			Client.Execute(query, parameters);
 
 			/* Audit trail */
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrailDataObjects.ClinicalHospitalization, nHospitalizationId, (int)DbOperationTypes.Update);
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalHospitalizations, nHospitalizationId, (int)Actions.ActionEdit);
 
 			/* Create messages for HL7 patient updates. This MUST be the last method to call so the CreateADTMessagesForMyJaltaLio method can do its work. */
 			Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
@@ -211,7 +211,7 @@ namespace JaltaLio.DataAccess.Database
 			Client.Execute(query, parameters);
 
 			/* Audit trail */
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditTrailDataObjects.ClinicalHospitalization, nHospitalizationId, (int)DbOperationTypes.Delete);
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalHospitalizations, nHospitalizationId, (int)Actions.ActionDelete);
 
 			/* Create messages for HL7 patient updates. This MUST be the last method to call so the CreateADTMessagesForMyJaltaLio method can do its work. */
 			Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);

@@ -551,7 +551,7 @@ namespace JaltaLio.DataAccess.Database
             // The id that Execute returns is used as the new row's id for the audit entry and as
             // the return value.
             var newId = Client.Execute(sql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, newId, (int)EnumInsert.INSERT, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, newId, (int)Actions.ActionAdd, "");
 
             // Adding any real entry switches off the patient's "up to date" marker rows, so the
             // marker and a newer vaccination are not both shown as active. This runs after the
@@ -609,7 +609,7 @@ namespace JaltaLio.DataAccess.Database
 
             int newId = Client.Execute(sql, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, newId, (int)EnumInsert.INSERT, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, newId, (int)Actions.ActionAdd, "");
 
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
             return newId;
@@ -714,7 +714,7 @@ namespace JaltaLio.DataAccess.Database
             // row matched.
             Client.Execute(sql, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, nCImmunizationId, (int)EnumModify.UPDATE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, nCImmunizationId, (int)Actions.ActionEdit, "");
 
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -779,7 +779,7 @@ namespace JaltaLio.DataAccess.Database
             };
             Client.Execute(sql, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, nImmunizationId, (int)EnumDelete.DELETE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, nImmunizationId, (int)Actions.ActionDelete, "");
 
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -797,7 +797,7 @@ namespace JaltaLio.DataAccess.Database
             var parameters = new Dictionary<string, object> { { "?patientId", nPatientId } };
             Client.Execute(sql, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, -1, nAction, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, -1, nAction, "");
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // A single audit entry with record id -1 stands for the whole bulk soft-delete
                 // rather than one entry per row.
-                Client.ClinicalAuditTrail.Insert(nPatientId, (int)EnumClinicalModule.CLINICAL_IMMUNIZATIONS, -1, nAction, "");
+                Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImmunizations, -1, nAction, "");
             }
             else
             {

@@ -147,7 +147,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is written after the insert and in a separate call. If it fails, the
             // implant row is already saved.
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_IMPLANTS, id, AUDIT_ACTION_TYPE.ACTION_TYPE_NEW);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImplants, id, (int)Actions.ActionAdd);
 
             return id;
         }
@@ -202,7 +202,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_IMPLANTS, nCImplantId, AUDIT_ACTION_TYPE.ACTION_TYPE_UPDATE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImplants, nCImplantId, (int)Actions.ActionEdit);
         }
 
         public void Delete(int nPatientId, int nCImplantID)
@@ -221,7 +221,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_IMPLANTS, nCImplantID, AUDIT_ACTION_TYPE.ACTION_TYPE_DELETE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalImplants, nCImplantID, (int)Actions.ActionDelete);
         }
     }
 }

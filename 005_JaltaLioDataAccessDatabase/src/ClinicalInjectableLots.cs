@@ -79,7 +79,7 @@ namespace JaltaLio.DataAccess.Database
             // The return value of Execute is taken as the new lot id for the audit entry.
             id = Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLE_LOTS, id, AUDIT_ACTION_TYPE.ACTION_TYPE_NEW);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectableLots, id, (int)Actions.ActionAdd);
 
             return id;
         }
@@ -104,7 +104,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLE_LOTS, nCInjectableLotID, AUDIT_ACTION_TYPE.ACTION_TYPE_UPDATE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectableLots, nCInjectableLotID, (int)Actions.ActionEdit);
         }
 
         public void Delete(int nPatientId, int nCInjectableLotID)
@@ -123,7 +123,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLE_LOTS, nCInjectableLotID, AUDIT_ACTION_TYPE.ACTION_TYPE_DELETE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectableLots, nCInjectableLotID, (int)Actions.ActionDelete);
         }
     }
 }

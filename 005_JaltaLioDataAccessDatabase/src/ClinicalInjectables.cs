@@ -162,7 +162,7 @@ namespace JaltaLio.DataAccess.Database
 
             id = Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLES, id, AUDIT_ACTION_TYPE.ACTION_TYPE_NEW);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectables, id, (int)Actions.ActionAdd);
 
             // When the treatment is created from a template image, that image's stored file is
             // copied into the new row's own storage, so later markup does not change the template.
@@ -191,7 +191,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLES, nCInjectableID, AUDIT_ACTION_TYPE.ACTION_TYPE_UPDATE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectables, nCInjectableID, (int)Actions.ActionEdit);
         }
 
         public void UpdateTotalUnits(int nCInjectableID)
@@ -260,7 +260,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sSql, oParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, REPORT_TYPES.CLINICAL_INJECTABLES, nCInjectableID, AUDIT_ACTION_TYPE.ACTION_TYPE_DELETE);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectables, nCInjectableID, (int)Actions.ActionDelete);
         }
 
         public DataSet GetAllIdsWithInjectionSitesimage()

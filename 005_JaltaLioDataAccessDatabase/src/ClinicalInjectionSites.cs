@@ -111,7 +111,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry uses the value returned by Execute as the record id, so this only
             // points at the new row if Execute returns the inserted id.
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.INJECTIONSITES, nPosId, AuditTrailLogTypeDao.INSERT, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectionSites, nPosId, (int)Actions.ActionAdd, "");
 
             // Units changed, so the parent injectable's stored total has to be recomputed. Each
             // write method here ends with this call, and skipping it leaves the total stale.
@@ -144,7 +144,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.INJECTIONSITES, nCInjectionSiteID, AuditTrailLogTypeDao.UPDATE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectionSites, nCInjectionSiteID, (int)Actions.ActionEdit, "");
 
             Client.ClinicalInjectables.UpdateTotalUnits(nCInjectableID);
         }
@@ -165,7 +165,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.INJECTIONSITES, nCInjectionSiteID, AuditTrailLogTypeDao.DELETE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalInjectionSites, nCInjectionSiteID, (int)Actions.ActionDelete, "");
 
             Client.ClinicalInjectables.UpdateTotalUnits(nCInjectableID);
         }

@@ -141,7 +141,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nPosId = Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTAREAS, nPosId, AuditTrailLogTypeDao.INSERT, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatmentAreas, nPosId, (int)Actions.ActionAdd, "");
 
             return nPosId;
         }
@@ -190,7 +190,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTAREAS, nCLaserTreatmentAreaID, AuditTrailLogTypeDao.UPDATE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatmentAreas, nCLaserTreatmentAreaID, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTAREAS, nCLaserTreatmentAreaID, AuditTrailLogTypeDao.DELETE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatmentAreas, nCLaserTreatmentAreaID, (int)Actions.ActionDelete, "");
         }
 
     }

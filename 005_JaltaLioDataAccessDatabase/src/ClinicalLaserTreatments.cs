@@ -163,7 +163,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nPosId = Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTS, nPosId, AuditTrailLogTypeDao.INSERT, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatments, nPosId, (int)Actions.ActionAdd, "");
 
             // When a template image is chosen, its stored file is copied into the new treatment's
             // storage. This has to happen after the insert, because the target storage entry is
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTS, nCLaserTreatmentID, AuditTrailLogTypeDao.UPDATE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatments, nCLaserTreatmentID, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(sql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, AuditTrailCategoryDao.LASERTREATMENTS, nCLaserTreatmentID, AuditTrailLogTypeDao.DELETE, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLaserTreatments, nCLaserTreatmentID, (int)Actions.ActionDelete, "");
         }
 
         public DataSet GetAllIdsWithInjectionSitesImage()

@@ -288,7 +288,7 @@ namespace JaltaLio.DataAccess.Database
             // The audit entry is written only after the insert succeeds. If it throws, the
             // measurement row already exists without an audit record, because no transaction spans
             // the two steps.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalLipoMeasurements, nId, (int)EClinicalDataOperation.Add);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLipoMeasurements, nId, (int)Actions.ActionAdd);
 
             return nId;
         }
@@ -388,7 +388,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is tied to the caller's nPatientId, not to the PatientId stored on
             // the row, so a mismatched pair is recorded as given.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalLipoMeasurements, nCLipoMeasurementID, (int)EClinicalDataOperation.Edit);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLipoMeasurements, nCLipoMeasurementID, (int)Actions.ActionEdit);
 
         }
 
@@ -414,7 +414,7 @@ namespace JaltaLio.DataAccess.Database
             this.Client.Execute(sql, parameters);
             // The audit entry comes after the update with no transaction around them. A failure
             // here leaves the row deleted but unaudited.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalLipoMeasurements, nCLipoMeasurementID, (int)EClinicalDataOperation.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalLipoMeasurements, nCLipoMeasurementID, (int)Actions.ActionDelete);
         }
 
         #endregion

@@ -165,7 +165,7 @@ namespace JaltaLio.DataAccess.Database
                 parameters);
             // The audit entry is written after the insert without a transaction, so a failure here
             // leaves an unaudited row.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nId, (int)EClinicalDataOperation.Add);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMassages, nId, (int)Actions.ActionAdd);
             return nId;
         }
 
@@ -220,7 +220,7 @@ namespace JaltaLio.DataAccess.Database
                 sql,
                 parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nCMassageID, (int)EClinicalDataOperation.Edit);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMassages, nCMassageID, (int)Actions.ActionEdit);
 
         }
 
@@ -244,7 +244,7 @@ namespace JaltaLio.DataAccess.Database
             // The update and the audit entry are separate calls. If the audit insert fails, the
             // deletion stands without an audit record.
             this.Client.Execute(sql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)EClinicalCategory.ClinicalMassages, nCMassageID, (int)EClinicalDataOperation.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMassages, nCMassageID, (int)Actions.ActionDelete);
         }
         #endregion
         #endregion

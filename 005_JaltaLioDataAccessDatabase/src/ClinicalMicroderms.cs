@@ -153,7 +153,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is written only after the insert has run, so if the insert throws,
             // no audit row is written.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.Microderms, nMicroDermId, (int)AuditTrailAccessType.Insert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMicroderms, nMicroDermId, (int)Actions.ActionAdd);
 
             return nMicroDermId;
         }
@@ -190,7 +190,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.Microderms, nCMicrodermID, (int)AuditTrailAccessType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMicroderms, nCMicrodermID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.Microderms, nCMicrodermID, (int)AuditTrailAccessType.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMicroderms, nCMicrodermID, (int)Actions.ActionDelete);
         }
 
         #endregion

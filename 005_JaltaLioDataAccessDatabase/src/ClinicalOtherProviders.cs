@@ -420,7 +420,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nClinicalOtherProviderId, (int)AuditTrailAccessType.Insert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalOtherProviders, nClinicalOtherProviderId, (int)Actions.ActionAdd);
 
             return nClinicalOtherProviderId;
         }
@@ -453,7 +453,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalOtherProviders, nCOtherProviderID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -477,7 +477,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalOtherProviders, nCOtherProviderID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.OtherProviders, nCOtherProviderID, (int)AuditTrailAccessType.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalOtherProviders, nCOtherProviderID, (int)Actions.ActionDelete);
         }
 
         /// <summary>

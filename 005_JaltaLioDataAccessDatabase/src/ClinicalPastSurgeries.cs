@@ -171,7 +171,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is written before the HL7 messages are created, so if message
             // creation throws, the row and its audit entry are already stored.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.PastSurgery, nPastSurgeryId, (int)AuditTrailAccessType.Insert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPastSurgeries, nPastSurgeryId, (int)Actions.ActionAdd);
 
             // create HL7 messages
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
@@ -228,7 +228,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.PastSurgery, nPastSurgeryId, (int)AuditTrailAccessType.Update);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPastSurgeries, nPastSurgeryId, (int)Actions.ActionEdit);
 
             // create HL7 messages
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
@@ -298,7 +298,7 @@ namespace JaltaLio.DataAccess.Database
                 query: sql,
                 parameters: parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionsEnum.PastSurgery, nPastSurgeryId, (int)AuditTrailAccessType.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPastSurgeries, nPastSurgeryId, (int)Actions.ActionDelete);
 
             // create HL7 messages
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);

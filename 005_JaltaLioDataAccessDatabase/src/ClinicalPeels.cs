@@ -90,7 +90,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The final argument tells audit entries apart: 0 after insert, 2 after update, 3
             // after delete.
-            Client.ClinicalAuditTrail.Insert(nPatientId, DataAccessUtil.TypeManager.ClinicalAuditTrailTypes.Trackers, apkID, 0);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, apkID, 0);
             return apkID;
         }
 
@@ -108,7 +108,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSql, dctParam);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DataAccessUtil.TypeManager.ClinicalAuditTrailTypes.Trackers, nCPeelID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, 2);
         }
 
         public void Delete(int nPatientId, int nCPeelID)
@@ -126,7 +126,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSql, dctParam);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DataAccessUtil.TypeManager.ClinicalAuditTrailTypes.Trackers, nCPeelID, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, 3);
         }
     }
 }

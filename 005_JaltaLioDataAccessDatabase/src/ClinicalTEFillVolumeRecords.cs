@@ -176,7 +176,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?userid", Client.LoggedUserId }
             };
             int nCTEFillVoluumeID = Client.Execute(strSQL, dictionaryParams);
-            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)AuditObjectType.ClinicalTEFillVolumeRecord, nCTEFillVoluumeID, (int)AuditActionType.Insert);
+            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFillVolumeRecords, nCTEFillVoluumeID, (int)Actions.ActionAdd);
 
             // Needed because a back-dated entry changes the totals of every later entry.
             UpdateCumulativeByPatientId(nPatientId, nCTissueExpanderID);
@@ -192,7 +192,7 @@ namespace JaltaLio.DataAccess.Database
             string strSQL = "UPDATE ClinicalTEFillVolumeRecords SET EntryDate=?entrydt, CCFillVolume=?ccfillvolume, CumulativeFillVolume=?cumulativefillvolume, Comments=?comments WHERE CTEFillVoluumeID=?ctefillvoluumeid";
             Dictionary<string, dynamic> dictionaryParams = new Dictionary<string, dynamic> { { "?entrydt", dtEntry }, { "?ccfillvolume", dCCFillVolume }, { "?cumulativefillvolume", dCumulativeFillVolume }, { "?comments", strComments }, { "?ctefillvoluumeid", nCTEFillVoluumeID } };
             Client.Execute(strSQL, dictionaryParams);
-            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)AuditObjectType.ClinicalTEFillVolumeRecord, nCTEFillVoluumeID, (int)AuditActionType.Update);
+            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFillVolumeRecords, nCTEFillVoluumeID, (int)Actions.ActionEdit);
 
             UpdateCumulativeByPatientId(nPatientId, nCTissueExpanderID);
         }
@@ -246,7 +246,7 @@ namespace JaltaLio.DataAccess.Database
             string strSQL = "UPDATE ClinicalTEFillVolumeRecords SET DeletedUserId = ?userid, DeletedDate = NOW() WHERE CTEFillVoluumeID = ?ctefillvoluumeid";
             Dictionary<string, dynamic> dictionaryParams = new Dictionary<string, dynamic> { { "?userid", Client.LoggedUserId }, { "?ctefillvoluumeid", nCTEFillVoluumeID } };
             Client.Execute(strSQL, dictionaryParams);
-            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)AuditObjectType.ClinicalTEFillVolumeRecord, nCTEFillVoluumeID, (int)AuditActionType.Delete);
+            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalFillVolumeRecords, nCTEFillVoluumeID, (int)Actions.ActionDelete);
 
             UpdateCumulativeByPatientId(nPatientId, nCTissueExpanderID);
         }

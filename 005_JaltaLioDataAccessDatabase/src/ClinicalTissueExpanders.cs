@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?productid", nProductId } 
             };
             int nCTissueExpanderID = Client.Execute(strSQL, dictionaryParams);
-            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)AuditObjectType.ClinicalTissueExpander, nCTissueExpanderID, (int)AuditActionType.Insert);
+            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalTissueExpanders, nCTissueExpanderID, (int)Actions.ActionAdd);
             return nCTissueExpanderID;
         }
 
@@ -108,7 +108,7 @@ namespace JaltaLio.DataAccess.Database
             string strSQL = "UPDATE ClinicalTissueExpanders SET DeletedUserId = ?userid, DeletedDate = NOW() WHERE CTissueExpanderID = ?ctissueexpanderid";
             Dictionary<string, dynamic> dictionaryParams = new Dictionary<string, dynamic> { { "?userid", Client.LoggedUserId }, { "?ctissueexpanderid", nCTissueExpanderID } };
             Client.Execute(strSQL, dictionaryParams);
-            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)AuditObjectType.ClinicalTissueExpander, nCTissueExpanderID, (int)AuditActionType.Delete);
+            this.Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalTissueExpanders, nCTissueExpanderID, (int)Actions.ActionDelete);
         }
 
         /// <summary>

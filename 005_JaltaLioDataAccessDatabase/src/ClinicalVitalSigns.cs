@@ -306,7 +306,7 @@ namespace JaltaLio.DataAccess.Database
 
             int results = Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.VitalSigns, results, (int)ClinicalAuditStatus.Create, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitalSigns, results, (int)Actions.ActionAdd, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
 
             return results;
@@ -378,7 +378,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.VitalSigns, nCVitalSignID, (int)ClinicalAuditStatus.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitalSigns, nCVitalSignID, (int)Actions.ActionEdit, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
 
         }
@@ -396,7 +396,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.VitalSigns, nCVitalSignID, (int)ClinicalAuditStatus.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitalSigns, nCVitalSignID, (int)Actions.ActionDelete, "");
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
     }

@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
             // caller.
             int nNewId = Client.Execute(strInstruction, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DocumentTypeIds.ClinicalCVS, nNewId, (int)ACTION.Insert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitaminsSupplements, nNewId, (int)Actions.ActionAdd);
 
             // This must run after the insert so the new row is counted as the most recent entry. A
             // new entry of any kind deactivates older "up to date" markers.
@@ -214,7 +214,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strInstruction, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DocumentTypeIds.ClinicalCVS, nId, (int)ACTION.Modify);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitaminsSupplements, nId, (int)Actions.ActionEdit);
 
             UpdateUpToDateActive(nPatientId);
 
@@ -252,7 +252,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strInstruction, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DocumentTypeIds.ClinicalCVS, nId, (int)ACTION.Modify);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitaminsSupplements, nId, (int)Actions.ActionEdit);
         }
 
         public void AddFullscriptQuantityPurchased(int nId, int nFullscriptQuantityPurchased)
@@ -377,7 +377,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strInstruction, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, DocumentTypeIds.ClinicalCVS, nId, (int)ACTION.Delete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalVitaminsSupplements, nId, (int)Actions.ActionDelete);
 
             // A soft delete can change which row is newest and whether any active entry remains,
             // so both marker rules are applied again.

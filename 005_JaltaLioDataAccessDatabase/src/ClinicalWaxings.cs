@@ -81,7 +81,7 @@ namespace JaltaLio.DataAccess.Database
             // row's id.
             int results = Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.Waxing, results, (int)ClinicalAuditStatus.Create, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalWaxings, results, (int)Actions.ActionAdd, "");
 
             return results;
         }
@@ -97,7 +97,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.Waxing, nCWaxingID, (int)ClinicalAuditStatus.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalWaxings, nCWaxingID, (int)Actions.ActionEdit, "");
         }
         public void Delete(int nPatientId, int nCWaxingID)
         {
@@ -109,7 +109,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(queryText, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ClinicalAuditCategories.Waxing, nCWaxingID, (int)ClinicalAuditStatus.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalWaxings, nCWaxingID, (int)Actions.ActionDelete, "");
         }
     }
 }

@@ -52,7 +52,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The audit entry is written only after the insert returns, using the id it produced;
             // if both insert attempts fail, no audit entry is written.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nNoteId, (int)RecordOpEnum.RecordInsert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nNoteId, (int)Actions.ActionAdd);
 
             return nNoteId;
         }
@@ -68,7 +68,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nNoteId = Client.Execute(strInsert, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nNoteId, (int)RecordOpEnum.RecordInsert);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nNoteId, (int)Actions.ActionAdd);
 
             return nNoteId;
         }
@@ -81,7 +81,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strUpdate, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionEdit);
         }
 
         public void Delete(int nPatientId, int nCommunicationId)
@@ -93,7 +93,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strDelete, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordDelete);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionDelete);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strUpdate, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionEdit);
         }
 
         public void UpdateAssignedTo(int nPatientId, int nCommunicationId, int nAssignedUserId)
@@ -241,7 +241,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strUpdate, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionEdit);
 
             // The SMS thread is reassigned after the message row and audit entry are written; if
             // this call fails, the message is already reassigned.
@@ -258,7 +258,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> parameters = new Dictionary<string, object> { {"?communicationid", nCommunicationId}};
             Client.Execute(strUpdate, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionEdit);
         }
 
         public void UpdateAsCompleted(int nPatientId, int nCommunicationId)
@@ -269,7 +269,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> parameters = new Dictionary<string, object> { { "?communicationid", nCommunicationId } };
             Client.Execute(strUpdate, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nCommunicationId, (int)Actions.ActionEdit);
         }
 
         public void UpdateCommunicationsBySmsMessageId(int nSmsMessageId, string strCommunications)
@@ -287,7 +287,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSql, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)RowStatusEnum.PatientMessages, nPatientCommunicationId, (int)RecordOpEnum.RecordUpdate);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientCommunications, nPatientCommunicationId, (int)Actions.ActionEdit);
         }
 
         public bool HasWarning(int nPatientId, int nCommunicationTypeIdAlert, int nCommunicationTypeIdSevereAlert)

@@ -97,7 +97,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nHandoutId = Client.Execute(strQuery, dictParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionTypes.Education, nHandoutId, (int)AuditType.Add, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientHandouts, nHandoutId, (int)Actions.ActionAdd, "");
 
             // need to insert clinical document
             DataRow dataRow = Client.ClinicalDocuments.Insert(nPatientId, strDocType, strTabName, strDescription, dtDocument, 0, "", 0, 0, 0, 0, false, false, bInsertTabName, true, false, 0, null, "");
@@ -141,7 +141,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strQuery, dictParams);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionTypes.Education, nHandoutID, (int)AuditType.Edit, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientHandouts, nHandoutID, (int)Actions.ActionEdit, "");
         }
 
         public void UpdateClinicalDocument(int nHandoutID, int nClinicalDocumentId)
@@ -168,7 +168,7 @@ namespace JaltaLio.DataAccess.Database
                                 };
 
             Client.Execute(strQuery, dictParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)SectionTypes.Education, nHandoutID, (int)AuditType.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientHandouts, nHandoutID, (int)Actions.ActionDelete, "");
         }
     }
 }

@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Database
 
 			// The id returned by Execute is used as the audit record id, so the audit entry points
 			// at the new note.
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)DbClinicalSecurity.CodeEnum.Notes, nRecordId, (int)DbClinicalSecurity.ActionEnum.Add, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientNotes, nRecordId, (int)Actions.ActionAdd, "");
 
 			return nRecordId;
 		}
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
 
 			// The audit entry uses the caller's nPatientId; the UPDATE itself only matches on
 			// PatientNoteId.
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)DbClinicalSecurity.CodeEnum.Notes, nNoteId, (int)DbClinicalSecurity.ActionEnum.Modify, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientNotes, nNoteId, (int)Actions.ActionEdit, "");
 		}
 
 		//  
@@ -79,7 +79,7 @@ namespace JaltaLio.DataAccess.Database
 
 			Client.Execute(strSQL, objSQLParams);
 
-			Client.ClinicalAuditTrail.Insert(nPatientId, (int)DbClinicalSecurity.CodeEnum.Notes, nNoteId, (int)DbClinicalSecurity.ActionEnum.Delete, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientNotes, nNoteId, (int)Actions.ActionDelete, "");
 		}
 
 		//  

@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Database
                     documentIds.Add(Convert.ToInt32(rwDocument["DocumentId"]));
                 }
 
-                Client.ClinicalAuditTrail.Insert(nPatientId, (int) Releases.HistoryRelease, documentIds, (int)Actions.View);
+                Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocuments, documentIds, (int)Actions.ActionView);
             }
 
             return nReleaseHistoryId;

@@ -37,7 +37,7 @@ namespace JaltaLio.DataAccess.Database
             Int32 nTaskId = Client.Execute(strSql, parameters);
             // The Add audit entry is written first, so a task created as completed shows Add
             // followed by Update in the trail.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Add, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionAdd, "");
             if (bMarkAsCompleted) 
             { 
                 this.UpdateAsCompleted(nPatientId, nTaskId); 
@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strQry, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
 		}
 
         public void Delete(Int32 nPatientId, Int32 nTaskId)
@@ -76,7 +76,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Delete, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionDelete, "");
 		}
 
 		public DataRow GetById(Int32 nTaskId) {
@@ -115,7 +115,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
         }
 
         public void UpdateAsCompleted(Int32 nPatientId, Int32 nTaskId) {
@@ -125,7 +125,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
         }
         
         public void UpdateFaxFailed(Int32 nPatientId, Int32 nTaskId) {
@@ -137,7 +137,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
         }
 
         public void UpdateFaxCanceled(Int32 nPatientId, Int32 nTaskId)
@@ -149,7 +149,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?taskid", nTaskId}
             };
             Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
         }
 
         public void UpdateAsCleared(Int32 nPatientId, Int32 nTaskId) {
@@ -159,7 +159,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?taskid", nTaskId}
 			};
 			Client.Execute(strSql, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (Int32)ClinicalAuditCategory.Task, nTaskId, (Int32)ClinicalAuditOperation.Update, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableTasks, nTaskId, (int)Actions.ActionEdit, "");
         }
 
         public Int32 GetPatientIdById(Int32 nTaskId) {

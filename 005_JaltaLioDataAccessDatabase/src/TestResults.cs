@@ -238,7 +238,7 @@ namespace JaltaLio.DataAccess.Database
             int nResultInsertedId = Client.Execute(strQuery, dictionaryParameters);
             // The audit entry takes the id returned by Client.Execute as the new row's id, so it
             // is recorded before the header-row check below can insert a second row.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ModuleObjects.Labs, nResultInsertedId, (int)Enums.UserAction.Added);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabTestsResults, nResultInsertedId, (int)Actions.ActionAdd);
 
             // A test is kept as a header row with SubTestNameId 0 plus its sub-result rows. When
             // no header exists yet for this lab result and test, one is created with empty values
@@ -280,7 +280,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dictionaryParameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ModuleObjects.Labs, nTestResultId, (int)Enums.UserAction.Modified);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabTestsResults, nTestResultId, (int)Actions.ActionEdit);
 
             // The lab result or test name may have changed here, so the header-row rule from
             // Insert is applied again for the new pair.
@@ -302,7 +302,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dictionaryParameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ModuleObjects.Labs, nTestResultId, (int)Enums.UserAction.Modified);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabTestsResults, nTestResultId, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dictionaryParameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)ModuleObjects.Labs, nTestResultId, (int)Enums.UserAction.Deleted);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabTestsResults, nTestResultId, (int)Actions.ActionDelete);
 
         }
     }
