@@ -254,7 +254,7 @@ namespace JaltaLio.Storage
       {
         using (var ms = new MemoryStream(request.PartBytes))
         {
-          UploadPartRequest uploadRequest = new UploadPartRequest
+          Amazon.S3.Model.UploadPartRequest uploadRequest = new Amazon.S3.Model.UploadPartRequest
           {
             BucketName = this.BucketName,
             Key = getFullPath(request.Path),
@@ -265,7 +265,7 @@ namespace JaltaLio.Storage
             IsLastPart = request.IsLastPart,
           };
 
-          UploadPartResponse response = client.UploadPart(uploadRequest);
+          Amazon.S3.Model.UploadPartResponse response = client.UploadPart(uploadRequest);
 
           // The returned ETag must be kept by the caller and sent back in order when the upload is
           // completed.
