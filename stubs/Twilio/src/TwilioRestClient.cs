@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -120,8 +121,8 @@ namespace Twilio
                 if (to != null) query.Add("To=" + Uri.EscapeDataString(to));
                 if (dateSent != null)
                 {
-                    string op = comparison == ComparisonType.GreaterThanOrEqualTo ? ">=" : comparison == ComparisonType.LessThanOrEqualTo ? "<=" : "";
-                    query.Add("DateSent" + op + "=" + dateSent.Value.ToString("yyyy-MM-dd"));
+                    string op = comparison == ComparisonType.GreaterThanOrEqualTo ? ">=" : comparison == ComparisonType.LessThanOrEqualTo ? "<=" : "=";
+                    query.Add("DateSent" + op + dateSent.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 }
                 result.NextPageUri = new Uri($"/{ApiVersion}/Accounts/{accountSid}/Messages.json?" + string.Join("&", query), UriKind.Relative);
             }
@@ -146,7 +147,7 @@ namespace Twilio
                     case "From": from = value; break;
                     case "To": to = value; break;
                     case "DateSent":
-                        dateSent = DateTime.Parse(value);
+                        dateSent = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
                         comparison = m.Groups[2].Value == ">" ? ComparisonType.GreaterThanOrEqualTo : m.Groups[2].Value == "<" ? ComparisonType.LessThanOrEqualTo : ComparisonType.Equal;
                         break;
                 }
