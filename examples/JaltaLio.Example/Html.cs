@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using CalvoTia.HT;
 using CalvoTia.TE;
+using System.Windows.Forms;
 
 namespace JaltaLio.Example
 {
@@ -14,16 +15,10 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 2) return 1;
                 var tern = new Tern();
-                // The window: a Form holding the editor. This project has no System.Windows.Forms reference of its
-                // own, so the form is made through the assembly the editor control comes from.
-                Type formType = typeof(Tern).BaseType.Assembly.GetType("System.Windows.Forms.Form");
-                object form = Activator.CreateInstance(formType);
-                formType.GetProperty("Text").SetValue(form, "HTML editor");
-                formType.GetProperty("ClientSize").SetValue(form, new System.Drawing.Size(800, 600));
-                typeof(Tern).GetProperty("Dock").SetValue(tern, Enum.Parse(typeof(Tern).GetProperty("Dock").PropertyType, "Fill"));
-                object controls = formType.GetProperty("Controls").GetValue(form);
-                controls.GetType().GetMethod("Add").Invoke(controls, new object[] { tern });
-                formType.GetMethod("Show", Type.EmptyTypes).Invoke(form, null);
+                var form = new Form { Text = "HTML editor", ClientSize = new System.Drawing.Size(800, 600) };
+                tern.Dock = DockStyle.Fill;
+                form.Controls.Add(tern);
+                form.Show();
                 string step = "Htn";
                 try
                 {
