@@ -28,7 +28,7 @@ namespace JaltaLio.DataAccess.Cache
             {
                 return (EmailServerType)Convert.ToInt32(row["EmailServerType"]);
             }
-            return EmailServerType.MICROSOFT_OUTLOOK;
+            return EmailServerType.Microsoft;
         }
 
         /// <summary>

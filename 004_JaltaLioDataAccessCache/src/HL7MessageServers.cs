@@ -1,4 +1,3 @@
-using JaltaLio.Definitions;
 using System;
 using System.Data;
 using System.Linq;

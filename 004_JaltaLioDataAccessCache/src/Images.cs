@@ -1,5 +1,3 @@
-using JaltaLio.DataAccess.Void.Image;
-using JaltaLio.Definitions;
 using System;
 using System.Data;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -17,7 +18,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // Disabled rows are dropped; sorting before filtering gives the same order.
             var result = from row in obj.GetCacheDataRows().OrderBy(row => row["Description"]).Where(row => !Convert.ToBoolean(row["Disabled"]))
-                         select new f<int, string>(Convert.ToInt32(row["InjuryTypeId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["InjuryTypeId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
     }

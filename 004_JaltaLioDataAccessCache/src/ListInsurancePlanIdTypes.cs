@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -18,14 +19,14 @@ namespace JaltaLio.DataAccess.Cache
         {
             // The Provider column must convert to 1 for the row to appear at all.
             var result = from row in obj.GetCacheDataRows().Where(row => Convert.ToInt32(row["Provider"]) == 1 && (!Convert.ToBoolean(row["Disabled"]) || Convert.ToInt32(row["InsurancePlanIdTypeId"]) == nInsurancePlanIdTypeIdToSelect))
-                         select new f<int, string>(Convert.ToInt32(row["InsurancePlanIdTypeId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["InsurancePlanIdTypeId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
 
         public static DataSet GetForComboBoxByFacility(this IListInsurancePlanIdTypes obj, int nInsurancePlanIdTypeIdToSelect)
         {
             var result = from row in obj.GetCacheDataRows().Where(row => Convert.ToInt32(row["Facility"]) == 1 &&(!Convert.ToBoolean(row["Disabled"]) || Convert.ToInt32(row["InsurancePlanIdTypeId"]) == nInsurancePlanIdTypeIdToSelect))
-                         select new f<int, string>(Convert.ToInt32(row["InsurancePlanIdTypeId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["InsurancePlanIdTypeId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
 

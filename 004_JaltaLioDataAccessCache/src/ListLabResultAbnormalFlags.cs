@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -16,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForComboBox(this IListLabResultAbnormalFlags obj)
         {
             var result = from row in obj.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["Description"])
-                         select new f<int, string>(Convert.ToInt32(row["ListLabResultAbnormalFlagsId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["ListLabResultAbnormalFlagsId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
 

@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -17,7 +18,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // Only enabled rows are listed, ordered by description.
             var result = from row in obj.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["Description"])
-                         select new f<int, string>(Convert.ToInt32(row["ListLabResultStatusCodesId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["ListLabResultStatusCodesId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
 

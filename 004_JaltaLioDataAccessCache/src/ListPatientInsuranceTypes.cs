@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -17,7 +18,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // This list sorts by id, not by description like most of the others.
             var result = from row in obj.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["PatientInsuranceTypeId"])
-                         select new f<int, string>(Convert.ToInt32(row["PatientInsuranceTypeId"]), Convert.ToString(row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["PatientInsuranceTypeId"]), Convert.ToString(row["Description"]));
             return result.ToDataSet();
         }
 

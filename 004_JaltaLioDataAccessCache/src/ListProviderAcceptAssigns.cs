@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 #region NameSpaces
 
 using System;
@@ -17,7 +18,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // Entries sort by code, then by description, and display as "Code: Description".
             var result = from row in obj.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["Code"]).ThenBy(row => row["Description"])
-                         select new f<int, string>(Convert.ToInt32(row["ProviderAcceptAssignId"]), string.Format("{0}: {1}", row["Code"], row["Description"]));
+                         select new IdNameItem<int, string>(Convert.ToInt32(row["ProviderAcceptAssignId"]), string.Format("{0}: {1}", row["Code"], row["Description"]));
             return result.ToDataSet();
         }
 

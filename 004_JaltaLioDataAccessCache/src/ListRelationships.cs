@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 using System;
 using System.Data;
 using System.Linq;
@@ -22,7 +23,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows().Where(row => Convert.ToBoolean(row["Disabled"]) == false || Convert.ToInt32(row["RelationshipId"]) == nSelectedId)
                 .Where(row => Convert.ToBoolean(row["ShowFamilyHistory"]))
                 .OrderBy(row => row["Description"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
                 .ToDataSet();
         }
 
@@ -31,7 +32,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows().Where(row => Convert.ToBoolean(row["Disabled"]) == false || Convert.ToInt32(row["RelationshipId"]) == nSelectedId)
                 .Where(row => Convert.ToBoolean(row["ShowEmergencyContact"]))
                 .OrderBy(row => row["Description"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
                 .ToDataSet();
         }
 
@@ -40,7 +41,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows().Where(row => Convert.ToBoolean(row["Disabled"]) == false || Convert.ToInt32(row["RelationshipId"]) == nSelectedId)
                 .Where(row => Convert.ToBoolean(row["ShowFamilyMembers"]))
                 .OrderBy(row => row["Description"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
                 .ToDataSet();
         }
 
@@ -49,7 +50,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows().Where(row => Convert.ToBoolean(row["Disabled"]) == false || Convert.ToInt32(row["RelationshipId"]) == nSelectedId)
                 .Where(row => Convert.ToBoolean(row["ShowPatientInsured"]))
                 .OrderBy(row => row["Description"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
                 .ToDataSet();
         }
 
@@ -58,7 +59,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows().Where(row => Convert.ToBoolean(row["Disabled"]) == false || Convert.ToInt32(row["RelationshipId"]) == nSelectedId)
                 .Where(row => Convert.ToBoolean(row["ShowResponsibleParty"]))
                 .OrderBy(row => row["Description"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["RelationshipId"]), Convert.ToString(row["Description"])))
                 .ToDataSet();
         }
 

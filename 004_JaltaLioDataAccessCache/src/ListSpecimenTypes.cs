@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 using System;
 using System.Data;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows()
                 .Where(row => !Convert.ToBoolean(row["Disabled"]))
                 .OrderBy(row => row["ConceptName"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["ListSpecimenTypesId"]), Convert.ToString(row["ConceptName"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["ListSpecimenTypesId"]), Convert.ToString(row["ConceptName"])))
                 .ToDataSet();
         }
 

@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 using System;
 using System.Data;
 using System.Linq;
@@ -18,7 +19,7 @@ namespace JaltaLio.DataAccess.Cache
                 .OrderBy(row => row["Type"])
                 .ThenBy(row => row["Classification"])
                 .ThenBy(row => row["Specialization"])
-                .Select(row => new em<int, string, string, string, string>(Convert.ToInt32(row["TaxonomyId"]), Convert.ToString(row["Code"]), Convert.ToString(row["Type"]),
+                .Select(row => new ColoredReasonItem<int, string, string, string, string>(Convert.ToInt32(row["TaxonomyId"]), Convert.ToString(row["Code"]), Convert.ToString(row["Type"]),
                     Convert.ToString(row["Classification"]), (Convert.ToString(row["Specialization"]) != "") ? Convert.ToString(row["Specialization"]) : "No Specialization"))
                 .ToDataSet();
         }
@@ -31,7 +32,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             return obj.GetCacheDataRows()
                 .OrderBy(row => row["Type"])
-                .Select(row => new f<int, string>(0, Convert.ToString(row["Type"])))
+                .Select(row => new IdNameItem<int, string>(0, Convert.ToString(row["Type"])))
                 .Distinct()
                 .ToDataSet();
         }
@@ -45,7 +46,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows()
                 .Where(row => string.IsNullOrWhiteSpace(strType) || Convert.ToString(row["Type"]) == strType)
                 .OrderBy(row => row["Classification"])
-                .Select(row => new f<int, string>(0, Convert.ToString(row["Classification"])))
+                .Select(row => new IdNameItem<int, string>(0, Convert.ToString(row["Classification"])))
                 .Distinct()
                 .ToDataSet();
         }
@@ -59,7 +60,7 @@ namespace JaltaLio.DataAccess.Cache
             return obj.GetCacheDataRows()
                 .Where(row => (string.IsNullOrWhiteSpace(strType) && string.IsNullOrWhiteSpace(strType)) || (Convert.ToString(row["Type"]) == strType && string.IsNullOrWhiteSpace(strClassification) && string.IsNullOrWhiteSpace(strClassification)) || Convert.ToString(row["Classification"]) == strClassification)
                 .OrderBy(row => row["Specialization"])
-                .Select(row => new f<int, string>(0, (Convert.ToString(row["Specialization"]) != "") ? Convert.ToString(row["Specialization"]) : "No Specialization"))
+                .Select(row => new IdNameItem<int, string>(0, (Convert.ToString(row["Specialization"]) != "") ? Convert.ToString(row["Specialization"]) : "No Specialization"))
                 .Distinct()
                 .ToDataSet();
         }

@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 using System;
 using System.Data;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             return obj.GetCacheDataRows()
                 .OrderBy(row => row["Name"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["MedicaidAgency"]), Convert.ToString(row["Name"])))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["MedicaidAgency"]), Convert.ToString(row["Name"])))
                 .ToDataSet();
         }
     }

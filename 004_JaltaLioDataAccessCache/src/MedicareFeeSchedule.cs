@@ -1,3 +1,4 @@
+using JaltaLio.Common;
 using System;
 using System.Data;
 using System.Linq;
@@ -16,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
                 .OrderByDescending(row => row["Year"])
                 .ThenBy(row => row["State"])
                 .ThenBy(row => row["Locality"])
-                .Select(row => new f<int, string>(Convert.ToInt32(row["MedicareFeeScheduleId"]), string.Format("{0} {1}", Convert.ToString(row["State"]), Convert.ToString(row["Locality"]))))
+                .Select(row => new IdNameItem<int, string>(Convert.ToInt32(row["MedicareFeeScheduleId"]), string.Format("{0} {1}", Convert.ToString(row["State"]), Convert.ToString(row["Locality"]))))
                 .ToDataSet();
         }
 
@@ -32,7 +33,7 @@ namespace JaltaLio.DataAccess.Cache
                 .Where(a => Convert.ToInt32(a.row["MedicareFeeScheduleId"]) == Convert.ToInt32(a.rowServiceFacility["MedicareFeeScheduleId"])
                     && Convert.ToBoolean(a.rowServiceFacility["Disabled"]) == false && Convert.ToInt32(a.rowServiceFacility["MedicareFeeScheduleId"]) > 0)
                 .OrderBy(a => a.row["Locality"])
-                .Select(a => new f<int, string>(Convert.ToInt32(a.row["MedicareFeeScheduleId"]), Convert.ToString(a.row["Locality"])))
+                .Select(a => new IdNameItem<int, string>(Convert.ToInt32(a.row["MedicareFeeScheduleId"]), Convert.ToString(a.row["Locality"])))
                 .Distinct()
                 .ToList()
                 .ToDataSet();

@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             int[] nProductTypes = { (int)ProductType.Implants, (int)ProductType.TissueExpanders, (int)ProductType.Products };
 
-            DataRow[] rows_recipients = DataAccessCacheObject.GetCacheDataRows(obj.Client.Recipients);
+            DataRow[] rows_recipients = DataAccessCacheObject.GetCacheDataRows(obj.Client.Recipients).ToArray();
 
 
             return DataAccessCacheExtensions.ToDataSet(

@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForListView(this IReasonApptConfirms obj)
         {
             return (from row in obj.GetCacheDataRows()
-                    where Convert.ToInt32(row["ReasonType"]) == (int)Common.Constants.ReasonTypes.Other
+                    where Convert.ToInt32(row["ReasonType"]) == (int)ReasonType.Desktop
                     orderby row["OrderNum"], row["Label"]
                     select new ColoredReasonItem<int, string, string, bool, string>(Convert.ToInt32(row["ReasonApptConfirmId"]), Convert.ToString(row["Label"]), Convert.ToString(row["OrderNum"]), Convert.ToBoolean(row["Disabled"]), Convert.ToString(row["Color"]))).ToDataSet();
         }
@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForComboBox(this IReasonApptConfirms obj)
         {
             return (from row in obj.GetCacheDataRows()
-                    where Convert.ToBoolean(row["Disabled"]) == false && Convert.ToInt32(row["ReasonType"]) == (int)Common.Constants.ReasonTypes.Other
+                    where Convert.ToBoolean(row["Disabled"]) == false && Convert.ToInt32(row["ReasonType"]) == (int)ReasonType.Desktop
                     orderby row["OrderNum"], row["Label"]
                     select new IdNameItem<int, string>(Convert.ToInt32(row["ReasonApptConfirmId"]), Convert.ToString(row["Label"]))).ToDataSet();
         }

@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             return (from row in obj.GetCacheDataRows()
                     orderby row["Label"]
-                    select new IdLabelStatusItem<int, string, string>(Convert.ToInt32(row["ReasonSurgCancelId"]), Convert.ToString(row["Label"]), Convert.ToBoolean(row["Disabled"]) ? "yes" : "no")).ToDataSet();
+                    select new IdLabelFlagItem<int, string, string>(Convert.ToInt32(row["ReasonSurgCancelId"]), Convert.ToString(row["Label"]), Convert.ToBoolean(row["Disabled"]) ? "yes" : "no")).ToDataSet();
         }
 
         /// <summary>

@@ -1,6 +1,3 @@
-using JaltaLio.Common;
-using JaltaLio.DataAccess.Caching.Shared;
-using JaltaLio.DataAccess.Database.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

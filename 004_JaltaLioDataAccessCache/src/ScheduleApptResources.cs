@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using JaltaLio.Common;
-using JaltaLio.DataAccess.Database.Utilities;
-using JaltaLio.Shared.Data;
-using JaltaLio.Shared.Message;
-using JaltaLio.DataAccess.Cache.DatabaseUtilities;
-using JaltaLio.DataAccess.Cache.DataAccessObjectCf;
 
 namespace JaltaLio.DataAccess.Cache
 {

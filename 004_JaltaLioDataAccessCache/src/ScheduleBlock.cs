@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Cache
 		/// </summary>
 		public static DataRow GetById(this IScheduleBlock obj, int id)
 		{
-			DataTable dataTable = GetCacheDataTable(obj);
+			DataTable dataTable = obj.GetCacheDataTable();
 
 			if(dataTable != null &&
 			   dataTable.Rows.Count > 0)
