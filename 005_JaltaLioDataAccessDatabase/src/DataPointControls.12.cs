@@ -228,7 +228,7 @@ namespace JaltaLio.DataAccess.Database
                             fullTextControl.ReplaceOne("<pitem.totalcost>", Convert.ToDouble(row[20]).ToString("#,##0.00;-#,##0.00"));
                             fullTextControl.ReplaceOne("<pitem.discountamt>", Convert.ToDouble(row[6]).ToString("#,##0.00;-#,##0.00"));
                             fullTextControl.ReplaceOne("<pitem.totalprice>", Convert.ToDouble(row[7]).ToString("#,##0.00;-#,##0.00"));
-                            fullTextControl.ReplaceOne("<pitem.diags>", GetDiagCodeString((Diags)Convert.ToInt32(row[9]), row[10].ToString(), row[11].ToString(), row[12].ToString(), row[13].ToString(), row[14].ToString(), row[15].ToString(), row[16].ToString(), row[17].ToString()));
+                            fullTextControl.ReplaceOne("<pitem.diags>", GetDiagCodeString((DiagCodeBitFlag)Convert.ToInt32(row[9]), row[10].ToString(), row[11].ToString(), row[12].ToString(), row[13].ToString(), row[14].ToString(), row[15].ToString(), row[16].ToString(), row[17].ToString()));
                             fullTextControl.ReplaceOne("<pitem.cptcode>", row[8].ToString());
                             fullTextControl.ReplaceOne("<pitem.laymansterms>", row[21].ToString());
                             fullTextControl.ReplaceOne("<pitem.zerodollar>", "0.00");
@@ -256,7 +256,7 @@ namespace JaltaLio.DataAccess.Database
                             fullTextControl.ReplaceOne("<sitem.totalcost>", Convert.ToDouble(row[20]).ToString("#,##0.00;-#,##0.00"));
                             fullTextControl.ReplaceOne("<sitem.discountamt>", Convert.ToDouble(row[6]).ToString("#,##0.00;-#,##0.00"));
                             fullTextControl.ReplaceOne("<sitem.totalprice>", Convert.ToDouble(row[7]).ToString("#,##0.00;-#,##0.00"));
-                            fullTextControl.ReplaceOne("<sitem.diags>", GetDiagCodeString((Diags)Convert.ToInt32(row[9]), row[10].ToString(), row[11].ToString(), row[12].ToString(), row[13].ToString(), row[14].ToString(), row[15].ToString(), row[16].ToString(), row[17].ToString()));
+                            fullTextControl.ReplaceOne("<sitem.diags>", GetDiagCodeString((DiagCodeBitFlag)Convert.ToInt32(row[9]), row[10].ToString(), row[11].ToString(), row[12].ToString(), row[13].ToString(), row[14].ToString(), row[15].ToString(), row[16].ToString(), row[17].ToString()));
                             fullTextControl.ReplaceOne("<sitem.cptcode>", row[8].ToString());
                             fullTextControl.ReplaceOne("<sitem.laymansterms>", row[21].ToString());
                             fullTextControl.ReplaceOne("<sitem.zerodollar>", "0.00");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using MySql.Data.MySqlClient;
+using static JaltaLio.DataAccess.Database.ICD9cm;
 
 namespace JaltaLio.DataAccess.Database
 {
