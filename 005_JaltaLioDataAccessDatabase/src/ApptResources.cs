@@ -430,7 +430,7 @@ namespace JaltaLio.DataAccess.Database
                 // then take their resource ids.
                 var orderedResourcesByNotRequired =
                     from row in dsResources.Tables[0].AsEnumerable()
-                    where Convert.ToInt32(row["resourcetype"]) == (int)Constants.ResourceType.Room
+                    where Convert.ToInt32(row["resourcetype"]) == (int)ApptResourceType.Room
                     orderby Convert.ToInt32(row["required"]), Convert.ToInt32(row["apptresourceid"])
                     select Convert.ToInt32(row["apptresourceid"]);
 
@@ -438,7 +438,7 @@ namespace JaltaLio.DataAccess.Database
                 // ids 7 and 3 with required id 1 give 3, 7, 1.
                 var orderedEquipmentResourcesByNotRequired =
                     from row in dsResources.Tables[0].AsEnumerable()
-                    where Convert.ToInt32(row["resourcetype"]) == (int)Constants.ResourceType.Equipment
+                    where Convert.ToInt32(row["resourcetype"]) == (int)ApptResourceType.Equipment
                     orderby Convert.ToInt32(row["required"]), Convert.ToInt32(row["apptresourceid"])
                     select Convert.ToInt32(row["apptresourceid"]);
 

@@ -103,7 +103,7 @@ namespace JaltaLio.DataAccess.Database
                             CellPhoneValid = Sms.IsValidCellPhone(Convert.ToString(dataRowScheduledPatient["PatientCellPhone"])),
                             HomePhone = Convert.ToString(dataRowScheduledPatient["PatientHomePhone"]),
                             Email = Convert.ToString(dataRowScheduledPatient["PatientEmail"]),
-                            EmailValid = JaltaLio.Common.Email.IsValidEmail(Convert.ToString(dataRowScheduledPatient["PatientEmail"])),
+                            EmailValid = JaltaLio.DataAccess.Database.Email.IsValidEmail(Convert.ToString(dataRowScheduledPatient["PatientEmail"])),
                             ReferallSource = Convert.ToString(dataRowScheduledPatient["PatientReferralSource"]),
                             ScheduledAppointments = Convert.ToInt32(dataRowScheduledPatient["PatientAppointmentsCount"])
                         },
@@ -157,7 +157,7 @@ namespace JaltaLio.DataAccess.Database
                             CellPhoneValid = Sms.IsValidCellPhone(Convert.ToString(dataRowAllPatient["PatientCellPhone"])),
                             HomePhone = Convert.ToString(dataRowAllPatient["PatientHomePhone"]),
                             Email = Convert.ToString(dataRowAllPatient["PatientEmail"]),
-                            EmailValid = JaltaLio.Common.Email.IsValidEmail(Convert.ToString(dataRowAllPatient["PatientEmail"])),
+                            EmailValid = JaltaLio.DataAccess.Database.Email.IsValidEmail(Convert.ToString(dataRowAllPatient["PatientEmail"])),
                             ReferallSource = Convert.ToString(dataRowAllPatient["PatientReferralSource"]),
                             ScheduledAppointments = 0
                         };
@@ -236,7 +236,7 @@ namespace JaltaLio.DataAccess.Database
                     CellPhoneValid = Sms.IsValidCellPhone(Convert.ToString(row["PatientCellPhone"])),
                     HomePhone = Convert.ToString(row["PatientHomePhone"]),
                     Email = Convert.ToString(row["PatientEmail"]),
-                    EmailValid = JaltaLio.Common.Email.IsValidEmail(Convert.ToString(row["PatientEmail"])),
+                    EmailValid = JaltaLio.DataAccess.Database.Email.IsValidEmail(Convert.ToString(row["PatientEmail"])),
                     ReferallSource = Convert.ToString(row["PatientReferralSource"]),
                     ScheduledAppointments = Convert.ToInt32(row["PatientAppointmentsCount"])
                 };

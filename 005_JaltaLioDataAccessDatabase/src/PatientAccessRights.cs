@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?patientid", nPatientId }
             };
-            return Client.GetDataSet(strQuery, dictParams, QUERY_TIMEOUT_30_SECONDS);
+            return Client.GetDataSet(strQuery, dictParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?patientid", nPatientId }
             };
-            return Client.GetDataSet(strQuery, dictParams, QUERY_TIMEOUT_30_SECONDS);
+            return Client.GetDataSet(strQuery, dictParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?patientid", nPatientId },
                 { "?roleid", nSelectedRoleId }
             };
-            return Client.GetDataSet(strQuery, dictParams, QUERY_TIMEOUT_30_SECONDS);
+            return Client.GetDataSet(strQuery, dictParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?patientid", nPatientId }
             };
-            DataSet dtaObjectIds = Client.GetDataSet(strQuery, dictParams, QUERY_TIMEOUT_30_SECONDS);
+            DataSet dtaObjectIds = Client.GetDataSet(strQuery, dictParams, DataAccessObject.DEFAULT_TIMEOUT);
             // A missing data set or one without tables leaves the list empty.
             if (dtaObjectIds != null && dtaObjectIds.Tables.Count > 0)
                 foreach (DataRow drwObjectId in dtaObjectIds.Tables[0].Rows)

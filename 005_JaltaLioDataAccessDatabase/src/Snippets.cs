@@ -42,15 +42,15 @@ namespace JaltaLio.DataAccess.Database {
                         ";
 
             Dictionary<string, object> parameters = new Dictionary<string, object>()
-            { {"?SnippetCategoryDataPoint", Common.Enums.Insights.SnippetCategory.DataPoint },
+            { {"?SnippetCategoryDataPoint", SnippetCategory.DataPoint },
               {"??DataPointSnippets", lstDataPointSnippets },
-              {"?SnippetCategoryChiefComplaint", Common.Enums.Insights.SnippetCategory.ChiefComplaint },
+              {"?SnippetCategoryChiefComplaint", SnippetCategory.ChiefComplaint },
               {"??ChiefComplaintSnippets", lstChiefComplaintSnippets },
 
-              {"?SnippetCategoryNoteTemplate", Common.Enums.Insights.SnippetCategory.NoteTemplate },
+              {"?SnippetCategoryNoteTemplate", SnippetCategory.NoteTemplate },
               {"??NoteTemplateSnippets", lstNoteTemplateSnippets },
 
-              {"?SnippetCategoryUser", Common.Enums.Insights.SnippetCategory.User },
+              {"?SnippetCategoryUser", SnippetCategory.User },
               {"??UserSnippets", lstUserSnippets },
             };
 

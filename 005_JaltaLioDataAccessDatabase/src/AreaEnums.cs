@@ -1,0 +1,46 @@
+namespace JaltaLio.DataAccess.Database
+{
+    /// <summary>
+    /// ApptResources.ResourceType: people, rooms and equipment that an appointment books.
+    /// </summary>
+    public enum ApptResourceType
+    {
+        Person = 0,
+        Room = 1,
+        Equipment = 2
+    }
+
+    /// <summary>
+    /// Tasks.Status, as the task list spells it out (0 Pending, 1 Completed, 2 Cleared).
+    /// </summary>
+    public enum TaskStatus : byte
+    {
+        Pending = 0,
+        Completed = 1,
+        Cleared = 2
+    }
+
+    /// <summary>
+    /// Discount kinds as they come in; PatientDiscounts.Insert turns them into the stored
+    /// PatientDiscountScheme ids (2, 4, 6), so these take the odd values beside them.
+    /// </summary>
+    public enum PatientDiscountType
+    {
+        Percent = 1,
+        Amount = 3,
+        PerItem = 5
+    }
+
+    /// <summary>
+    /// Kinds of chart data a CQM query returns; the value tags each row and orders the groups.
+    /// </summary>
+    public enum CQMClinicalDataType
+    {
+        DiagnosisActive = 1,
+        LaboratoryTestResult = 2,
+        MedicationOrder = 3,
+        Procedure = 4,
+        SmokingStatus = 5,
+        VitalSigns = 6
+    }
+}
