@@ -358,7 +358,7 @@ namespace JaltaLio.OAuthEmails
                     {
                         // DecodeTo undoes the transfer encoding, so the size check sees the real
                         // attachment bytes.
-                        ap.ContentObject.DecodeTo(stream);
+                        ap.Content.DecodeTo(stream);
                         byte[] contentBytessResult = stream.ToArray();
 
                         addAttachment(attachmentName!, contentBytessResult, mimeEntity, attachments, largeAttachments);

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using JaltaLio.DataAccess;
+using JaltaLio.OAuthEmails;
+using MimeKit;
+using Newtonsoft.Json.Linq;
+using OAuthSignIn;
+using Xunit;
+
+namespace JaltaLio.Tests.OAuthEmails
+{
+    public class OAuthEmailTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "t012-" + Guid.NewGuid().ToString("N"));
+        readonly EmailServerRows rows = new EmailServerRows();
+        readonly IDataAccessClient client;
+
+        public OAuthEmailTests()
+        {
+            Environment.SetEnvironmentVariable("GmailFolder", Path.Combine(folder, "gmail"));
+            Environment.SetEnvironmentVariable("GraphMailFolder", Path.Combine(folder, "graph"));
+            client = rows.Client;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+
+        static string Raw(MimeMessage message)
+        {
+            using (var stream = new MemoryStream())
+            {
+                message.WriteTo(stream);
+                return Convert.ToBase64String(stream.ToArray());
+            }
+        }
+
+        static MimeMessage Mail(params (string name, byte[] bytes)[] attachments)
+        {
+            var body = new BodyBuilder { TextBody = "Your appointment is on Monday." };
+            foreach (var attachment in attachments) body.Attachments.Add(attachment.name, attachment.bytes);
+            var message = new MimeMessage { Subject = "Appointment", Body = body.ToMessageBody() };
+            message.From.Add(MailboxAddress.Parse("kim@example.test"));
+            message.To.Add(MailboxAddress.Parse("patient@example.test"));
+            return message;
+        }
+
+        [Fact]
+        public void GoogleMailIsSentThroughGmail()
+        {
+            rows.InsertOrUpdate(EmailServerType.Gmail, DateTime.Now, "kim@example.test", SignIn.GoogleToken(), 7);
+
+            var email = OAuthEmail.Create(client, 7);
+            Assert.Equal("Google", email.ToString());
+            Assert.Equal("kim@example.test", email.GetEmail());
+            var id = email.SendEmail(Raw(Mail()));
+
+            var sent = MimeMessage.Load(Path.Combine(folder, "gmail", "me", "sent", id + ".eml"));
+            Assert.Equal("Appointment", sent.Subject);
+            Assert.Equal("Your appointment is on Monday.", sent.TextBody.Trim());
+        }
+
+        [Fact]
+        public void MicrosoftMailIsSentThroughGraphWithSmallAndLargeAttachments()
+        {
+            rows.InsertOrUpdate(EmailServerType.Microsoft, DateTime.Now, "kim@example.test", SignIn.MicrosoftTokenCache("kim@example.test"), 8);
+            var large = new byte[3 * 1024 * 1024 + 1];
+            new Random(2).NextBytes(large);
+
+            var email = OAuthEmail.Create(client, 8);
+            Assert.Equal("Microsoft", email.ToString());
+            var id = email.SendEmail(Raw(Mail(("note.txt", Encoding.UTF8.GetBytes("bring your card")), ("scan.bin", large))));
+
+            var sent = JObject.Parse(File.ReadAllText(Path.Combine(folder, "graph", "kim@example.test", "sent", id + ".json")));
+            Assert.Equal("Appointment", (string)sent["Subject"]);
+            Assert.Equal("patient@example.test", (string)sent["ToRecipients"][0]["EmailAddress"]["Address"]);
+            Assert.Equal("Your appointment is on Monday.", ((string)sent["Body"]["Content"]).Trim());
+            Assert.Equal(new[] { "note.txt", "scan.bin" }, sent["Attachments"].Select(a => (string)a["Name"]));
+            Assert.Equal("bring your card", Encoding.UTF8.GetString((byte[])sent["Attachments"][0]["ContentBytes"]));
+            Assert.Equal(large, (byte[])sent["Attachments"][1]["ContentBytes"]);
+        }
+
+        [Fact]
+        public void SmtpOrNoAccountGivesNoMailboxAndAnUnknownTypeThrows()
+        {
+            Assert.Null(OAuthEmail.Create(client, 1));
+            rows.InsertOrUpdate(EmailServerType.SMTP, DateTime.Now, "kim@example.test", "", 1);
+            Assert.Null(OAuthEmail.Create(client, 1));
+            rows.InsertOrUpdate((EmailServerType)9, DateTime.Now, "kim@example.test", "", 2);
+            Assert.Equal("Not supported OAuthEmail of type 9", Assert.Throws<Exception>(() => OAuthEmail.Create(client, 2)).Message);
+        }
+    }
+}
