@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Database
                     // A token is fetched from CognitoInterface on every call. Headers are set per
                     // request because the shared HttpClient must not carry per-call state in
                     // DefaultRequestHeaders.
-                    request.Headers.Add("Authorization", "Bearer " + CognitoInterface.GetToken());
+                    request.Headers.Add("Authorization", "Bearer " + Client.CognitoInterface.GetToken());
 
                     using (StringContent httpContent = new StringContent(requestString, Encoding.UTF8, "application/json"))
                     {
@@ -108,7 +108,7 @@ namespace JaltaLio.DataAccess.Database
                     apiUrl + apiMethod))
                 {
                     request.Headers.Add("Accept", "application/json");
-                    request.Headers.Add("Authorization", "Bearer " + CognitoInterface.GetToken());
+                    request.Headers.Add("Authorization", "Bearer " + Client.CognitoInterface.GetToken());
 
                     using (var response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                     {
