@@ -91,9 +91,8 @@ namespace JaltaLio.DataAccess.Cache
                 {
                     try
                     {
-                        // Zero padding is not removed on decrypt, so plaintext ending in zero
-                        // bytes or not block-aligned comes back with trailing zeros.
-                        aes.Padding = PaddingMode.Zeros;
+                        // PKCS7 padding is removed on decrypt, so any plaintext comes back as written.
+                        aes.Padding = PaddingMode.PKCS7;
                         aes.Key = GetKey();
                         // A new IV per call makes identical inputs encrypt differently. Decrypt
                         // reads the IV back from the front of the data.
@@ -185,7 +184,7 @@ namespace JaltaLio.DataAccess.Cache
 
                     try
                     {
-                        aes.Padding = PaddingMode.Zeros;
+                        aes.Padding = PaddingMode.PKCS7;
                         aes.Key = GetKey();
 
                         Array.Copy(byteToDecrypt, iv, iv.Length);
