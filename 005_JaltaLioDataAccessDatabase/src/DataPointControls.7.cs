@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public string GetClinicalChiefComplaintsString(DataTable dataTable)
         {
-            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.ChiefComplaint);
+            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ChiefComplaint);
             string strData = "";
 
             // The snippet length is checked before any rows are read, so a clinic with no template
@@ -155,7 +155,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strData = "";
             string strSeparator = ", ";
-            if (Client.Snippets.GetInsertLineBreakByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.ProductsInventory))
+            if (Client.Snippets.GetInsertLineBreakByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProductsInventory))
             {
                 strSeparator = "\n\n";
             }
@@ -178,7 +178,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.ProductsInventory);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProductsInventory);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -207,7 +207,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.Appointments);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Appointment);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -265,7 +265,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.ProblemList);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProblemList);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -343,7 +343,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.VitalSigns);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.VitalSigns);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -431,7 +431,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public string GetInjectableData(DataTable dataTable, DataSet dataSet)
         {
-            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.Injectables);
+            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.Injectables);
 
             if (!string.IsNullOrEmpty(strTemplate))
             {
@@ -568,7 +568,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.LaserProcedures);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.LaserProcedures);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -584,7 +584,7 @@ namespace JaltaLio.DataAccess.Database
                     strDataTemp = strTemplate;
                     // strTemplate is reused here to hold the area template. The filled header is
                     // already kept in strDataTemp.
-                    strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.LaserAreas);
+                    strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.LaserAreas);
 
                     if (dataTable != null && dataTable.Rows.Count > 0)
                     {
@@ -644,7 +644,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPointSystem, (int)DataPointSystemCategory.PreopLipo);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.PreOpMeasurements);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {

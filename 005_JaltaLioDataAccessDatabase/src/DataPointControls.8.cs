@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 // get the snippet
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord, (int)MedicalRecordSnippets.PostOpLipoMeasurement);
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.PostOpMeasurements);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
 
@@ -91,7 +91,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord, (int)MedicalRecordSnippets.TEFillVolumeRecord);
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.TEFillVolumeRecords);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     // Convert.ToInt32 throws on a DBNull or non-numeric ctissueexpanderid, so this
@@ -148,7 +148,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)MedicalRecordSnippets.Implant);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
@@ -266,7 +266,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)MedicalRecordSnippets.Massage);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
@@ -308,7 +308,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)MedicalRecordSnippets.Facial);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
@@ -335,7 +335,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)MedicalRecordSnippets.MicroDerm);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
@@ -359,7 +359,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+                var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)MedicalRecordSnippets.Peel);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
@@ -378,7 +378,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public string GetWaxing(DataRow dataRow, DataSet dataSet)
         {
-            var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategories.MedicalRecord,
+            var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                        (int)MedicalRecordSnippets.Waxing);
             if (!string.IsNullOrEmpty(snippetText))
             {

@@ -1,3 +1,4 @@
+using JaltaLio.Cryptography;
 using System;
 using System.Data;
 using System.Collections;

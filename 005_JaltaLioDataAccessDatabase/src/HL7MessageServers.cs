@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using JaltaLio.Cryptography;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -39,7 +39,7 @@ namespace JaltaLio.DataAccess.Database
             // id under the OrderedService reminder type.
             if (bClinicalReminderChanged)
             {
-                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)JaltaLio.Common.ClinicalReminderTypes.OrderedService, nOrderServiceId, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)Tables.TableOrderServices, nOrderServiceId, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
             }
 
         }
