@@ -43,4 +43,14 @@ namespace JaltaLio.DataAccess.Database
         SmokingStatus = 5,
         VitalSigns = 6
     }
+
+    /// <summary>
+    /// HL7MessageServers.ServiceType of the interfaces the code tells apart (9 is the patient
+    /// portal server that carries the extra ids, 10 the PelraTo interface).
+    /// </summary>
+    public enum ServiceType
+    {
+        MyPrinoRix = 9,
+        PelraTo = 10
+    }
 }

@@ -393,7 +393,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Cell is read only for HL7_PelraTo feeds. For other feeds it stays empty and is never
             // marked.
-            if (hl7MessageServer.servicetype == JaltaLio.eHL7MessageServerType.HL7_PelraTo)
+            if (hl7MessageServer.servicetype == (int)ServiceType.PelraTo)
             {
                 strCell = getHL7Field("GT1", 7, 0).Replace("(", "").Replace(")", "").Replace("-", "");
             }
@@ -415,7 +415,7 @@ namespace JaltaLio.DataAccess.Database
             // HL7_PelraTo feeds send the extension and fax as later components of GT1-18,
             // occupation in GT1-19 and entity type in GT1-21. Other feeds take occupation from
             // GT1-49 and send no entity type.
-            if (hl7MessageServer.servicetype == JaltaLio.eHL7MessageServerType.HL7_PelraTo)
+            if (hl7MessageServer.servicetype == (int)ServiceType.PelraTo)
             {
                 strExt1 = getHL7Field("GT1", 18, 1).Replace("(", "").Replace(")", "").Replace("-", "");
                 strEmployerFax = getHL7Field("GT1", 18, 2).Replace("(", "").Replace(")", "").Replace("-", "");
@@ -431,7 +431,7 @@ namespace JaltaLio.DataAccess.Database
             strEmployeeStatusText = getHL7Field("GT1", 20, 0).Trim();
             if (strEmployeeStatusText.Length > 0)
             {
-                if (hl7MessageServer.servicetype == JaltaLio.eHL7MessageServerType.HL7_PelraTo)
+                if (hl7MessageServer.servicetype == (int)ServiceType.PelraTo)
                 {
 
                     // The match ignores case. Any text not listed leaves cEmployeeStatus as a

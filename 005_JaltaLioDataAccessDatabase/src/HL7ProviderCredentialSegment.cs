@@ -38,7 +38,7 @@ namespace JaltaLio.DataAccess.Database
         /// The parameter shares its name with the private field, so the row value is written
         /// through this. to reach the field.
         /// </summary>
-        public HL7ProviderCredentialSegment(int nProviderCredentialId, JaltaLio.DataAccess.DataAccessClient dataAccessClient)
+        public HL7ProviderCredentialSegment(int nProviderCredentialId, JaltaLio.DataAccess.Database.DataAccessClient dataAccessClient)
             : base(dataAccessClient)
         {
             Initialize();

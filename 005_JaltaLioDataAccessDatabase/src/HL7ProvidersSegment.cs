@@ -164,7 +164,7 @@ namespace JaltaLio.DataAccess.Database
         /// Loads the provider row by id, copies each column into a backing value, then builds the
         /// fields; the id is kept even when the row is missing.
         /// </summary>
-        public HL7ProvidersSegment(int providerId, JaltaLio.DataAccess.DataAccessClient dataAccessClient)
+        public HL7ProvidersSegment(int providerId, JaltaLio.DataAccess.Database.DataAccessClient dataAccessClient)
             : base( dataAccessClient)
         {
             Initialize();
