@@ -49,13 +49,13 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 fullTextControl.Replace("<quote.name>", dataRow["quotename"].ToString());
-                fullTextControl.Replace("<quote.date>", DataPointControls.GetDateFormat(Convert.ToDateTime(dataRow["quotedate"])));
+                fullTextControl.Replace("<quote.date>", this.GetDateFormat(Convert.ToDateTime(dataRow["quotedate"])));
                 fullTextControl.Replace("<quote.comments>", dataRow["comments"].ToString());
                 // Expiry dates in 1910 or earlier count as "no expiry", and the tag is blanked
                 // instead of showing that date.
                 if (Convert.ToDateTime(dataRow["quoteexpires"]).Year > 1910)
                 {
-                    fullTextControl.Replace("<quote.expires>", DataPointControls.GetDateFormat(Convert.ToDateTime(dataRow["quoteexpires"])));
+                    fullTextControl.Replace("<quote.expires>", this.GetDateFormat(Convert.ToDateTime(dataRow["quoteexpires"])));
                 }
                 else
                 {
@@ -224,7 +224,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRowBill != null)
             {
                 fullTextControl.Replace("<invoice.name>", dataRowBill["billname"].ToString());
-                fullTextControl.Replace("<invoice.date>", DataPointControls.GetDateFormat(Convert.ToDateTime(dataRowBill["billdate"])));
+                fullTextControl.Replace("<invoice.date>", this.GetDateFormat(Convert.ToDateTime(dataRowBill["billdate"])));
                 // The word date uses the current culture's month name, for example "March 4, 2021"
                 // in English cultures.
                 fullTextControl.Replace("<invoice.worddate>", Convert.ToDateTime(dataRowBill["billdate"]).ToString("MMMM d, yyyy"));

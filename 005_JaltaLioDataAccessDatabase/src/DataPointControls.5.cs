@@ -294,7 +294,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 // Newlines in the snippet mask become spaces so the result stays on one line. An
                 // empty mask makes the method return "".
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Allergies).Replace("\n", " "); //Snippet mask
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Allergies).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
                 {                    
@@ -331,7 +331,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(SnippetCategory.DataPoint, (int)JaltaLioSnippetDataPoints.PatientImmunization).Replace("\n", " "); //Snippet mask
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)JaltaLioSnippetDataPoints.PatientImmunization).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
                 {                    
@@ -378,7 +378,7 @@ namespace JaltaLio.DataAccess.Database
             // same description column.
             if (dataRow != null)
             {
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Diagnoses).Replace("\n", " "); //Snippet mask
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Diagnoses).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
                 {
@@ -428,7 +428,7 @@ namespace JaltaLio.DataAccess.Database
             // but still shows the start year.
             if (dataRow != null)
             {
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(SnippetCategory.DataPoint,
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
                     (int)JaltaLioSnippetDataPoints.PatientHospitalization).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
@@ -511,7 +511,7 @@ namespace JaltaLio.DataAccess.Database
                 string strDesc = "";
                 string strDescCustom = "";
                 string strDescShort = "";
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(SnippetCategory.DataPoint, 
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, 
                     (int)DataPointSnippetObjectId.Procedure).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))

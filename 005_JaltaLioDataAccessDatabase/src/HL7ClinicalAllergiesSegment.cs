@@ -90,7 +90,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (hL7MessageServerConfig != null)
             {
-                if (hL7MessageServerConfig.servicetype == (int) Engines.HL7.etMessageTypes.TriMedClinical)
+                if (hL7MessageServerConfig.servicetype == (int)ServiceType.MyPrinoRix)
                 {
                     // This depends on nAllergyTypeId being assigned above. With an id of 0 or less
                     // the type text becomes empty.
@@ -113,7 +113,7 @@ namespace JaltaLio.DataAccess.Database
             setHL7MessageLines(messageText);
             this.nPatientId = nPatientId;
 
-            if (hl7MessageServer.servicetype == (int) Engines.HL7.etMessageTypes.TriMedClinical)
+            if (hl7MessageServer.servicetype == (int)ServiceType.MyPrinoRix)
             {
                 this.strAllergy = getHL7Field("AL1", 2, 0, ocurrence);
 

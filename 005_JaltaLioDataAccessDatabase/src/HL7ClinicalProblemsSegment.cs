@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
             setHL7MessageLines(messageText);
             this._nPatientId = nPatientId;
 
-            if (hl7MessageServer.servicetype == (int) Engines.HL7.etMessageTypes.TriMedClinical)
+            if (hl7MessageServer.servicetype == (int)ServiceType.MyPrinoRix)
             {
                 // In TriMedClinical messages, DG1-2 = "I9" selects the default layout. Any other
                 // value selects the layout with ids in DG1-2 to DG1-6.

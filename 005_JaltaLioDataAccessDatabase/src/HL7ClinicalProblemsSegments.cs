@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess.Database
 
                     //make sure we dont have a duplicate problemid in this list, since we only want one problem up on the screen
                     //in clinical problems
-                    if (hl7MessageServer.servicetype == (int) Engines.HL7.etMessageTypes.TriMedClinical)
+                    if (hl7MessageServer.servicetype == (int)ServiceType.MyPrinoRix)
                     {
                         if (!processedProblems.Contains(nProblemId))
                         {

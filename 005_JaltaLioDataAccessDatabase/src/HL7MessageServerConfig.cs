@@ -10,6 +10,15 @@ namespace JaltaLio.DataAccess.Database
 	/// </summary>
 	public class HL7MessageServerConfig
 	{
+		/// <summary>
+		/// HL7 version of the server (MessageType): 2.3, the default, or 2.6.
+		/// </summary>
+		public enum MESSAGE_TYPE
+		{
+			TwoDotThree = 0,
+			TwoDotSix = 1
+		}
+
 		public int hl7messageserverid;
 		public string servicename;
 		public int servicetype;

@@ -219,7 +219,7 @@ ManualSyncPort, ManualSyncHost, RemoveProcessedMessage, RemoveProcessedMessageAf
             // when both username and password are non-blank after trimming. Any failure in the
             // lookup or in storing its result is ignored, so the inserted row stays even without a
             // practice id.
-            if (servicetype == (int)HL7MessageServerTypes.MyJaltaLio && !string.IsNullOrEmpty(Username.Trim()) && !string.IsNullOrEmpty(Password.Trim()))
+            if (servicetype == (int)ServiceType.MyPrinoRix && !string.IsNullOrEmpty(Username.Trim()) && !string.IsNullOrEmpty(Password.Trim()))
             {
                 try
                 {
@@ -299,7 +299,7 @@ ManualSyncPort, ManualSyncHost, RemoveProcessedMessage, RemoveProcessedMessageAf
 
             // Unlike Insert, the blank-credential check sits inside the try, so any exception it
             // raises is ignored as well.
-            if (servicetype == (int)HL7MessageServerTypes.MyJaltaLio)
+            if (servicetype == (int)ServiceType.MyPrinoRix)
             {
                 try
                 {
@@ -372,7 +372,7 @@ ManualSyncPort, ManualSyncHost, RemoveProcessedMessage, RemoveProcessedMessageAf
                     "NewUrlInvite"
                 }; 
 
-                int UpdateMyJaltaLioServicetype = (int)HL7MessageServerTypes.MyJaltaLio;
+                int UpdateMyJaltaLioServicetype = (int)ServiceType.MyPrinoRix;
 
                 int hl7messageserverid = GetIdByServiceType(UpdateMyJaltaLioServicetype);
 

@@ -245,8 +245,8 @@ namespace JaltaLio.DataAccess.Database
             var dictParam = new Dictionary<string, object>()
             {
                 { "?ThirdPartyId", JaltaLio.DataAccess.Database.ThirdParties.GoToMeeting },
-                { "?UserStatusDisabled", JaltaLio.DataAccess.Database.GoToMeetingUserStatus.Disabled },
-                { "?UserStatusDisabledPractice", JaltaLio.DataAccess.Database.GoToMeetingUserStatus.DisabledPracticeLevel },
+                { "?UserStatusDisabled", GoToMeetingUserStatus.Disabled },
+                { "?UserStatusDisabledPractice", GoToMeetingUserStatus.DisabledPractice },
             };
 
             return Client.GetDataTable(strSql, dictParam);

@@ -147,7 +147,7 @@ namespace JaltaLio.DataAccess.Database
                             // Process Compass Messages
                             if (oConfig.CompassEnabled && sendingApplicationId == oConfig.CompassThirdPartyApplicationId)
                                 {
-                                if (receiverType == ReceiverType.PatientMessage)
+                                if (receiverType == ReceiverType.ADT)
                                     {
                                     var patientMessage = new JaltaLio.HL7.Compass.Incoming.PatientMessage();
                                     patientMessage.Parse(message);
@@ -158,7 +158,7 @@ namespace JaltaLio.DataAccess.Database
                                     // error text the handler returned.
                                     bProcessed = !isExpired;
                                     }
-                                else if (receiverType == ReceiverType.BalancesMessage)
+                                else if (receiverType == ReceiverType.ZBA)
                                     {
                                     var balancesMessage = new JaltaLio.HL7.Compass.Incoming.BalancesMessage();
                                     balancesMessage.Parse(message);
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
                                     Client.HL7Compass.BalancesReceived(oConfig, intMessageId, balancesMessage, out isExpired, out strError);
                                     bProcessed = !isExpired;
                                     }
-                                else if (receiverType == ReceiverType.InsuranceMessage)
+                                else if (receiverType == ReceiverType.ZIN)
                                     {
                                     var insuranceMessage = new JaltaLio.HL7.Compass.Incoming.InsurancesMessage();
                                     insuranceMessage.Parse(message);
@@ -179,7 +179,7 @@ namespace JaltaLio.DataAccess.Database
                                 }
 
                             // Process PelraTo Messages 
-                            if (oConfig.PelraToEnabled && sendingApplicationId == oConfig.PelraToThirdPartyApplicationId && receiverType == ReceiverType.InvoiceMessage)
+                            if (oConfig.PelraToEnabled && sendingApplicationId == oConfig.PelraToThirdPartyApplicationId && receiverType == ReceiverType.DFT)
                                 {
                                 var invoiceMessage = new JaltaLio.HL7.PelraTo.Incoming.InvoiceMessage();
                                 invoiceMessage.Parse(message);
@@ -190,7 +190,7 @@ namespace JaltaLio.DataAccess.Database
                                 }
 
                             // Touch MD
-                            if (oConfig.TouchMDEnabled && sendingApplicationId == oConfig.TouchMDThirdPartyApplicationId && receiverType == ReceiverType.DocumentMessage)
+                            if (oConfig.TouchMDEnabled && sendingApplicationId == oConfig.TouchMDThirdPartyApplicationId && receiverType == ReceiverType.MDM)
                                 {
                                 // Let's first parse the message received
                                 var documentMessage = new JaltaLio.HL7.TouchMD.Incoming.DocumentMessage();
@@ -206,7 +206,7 @@ namespace JaltaLio.DataAccess.Database
                             // DravaRen Messages
                             if (oConfig.DravaRenEnabled && sendingApplicationId == oConfig.DravaRenThirdPartyApplicationId)
                                 {
-                                if (receiverType == ReceiverType.PatientMessage)
+                                if (receiverType == ReceiverType.ADT)
                                     {
                                     var patient = new JaltaLio.HL7.DravaRen.Incoming.PatientMessage();
                                     patient.Parse(message);
@@ -217,7 +217,7 @@ namespace JaltaLio.DataAccess.Database
                                     // Set bProcessed to true
                                     bProcessed = true;
                                     }
-                                else if (receiverType == ReceiverType.DocumentMessage)
+                                else if (receiverType == ReceiverType.MDM)
                                     {
                                     var patient = new JaltaLio.HL7.DravaRen.Incoming.DocumentMessage();
                                     patient.Parse(message);

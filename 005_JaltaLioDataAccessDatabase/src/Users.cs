@@ -1492,7 +1492,7 @@ namespace JaltaLio.DataAccess.Database
             goToMeetingInterface.UpdateUser(strEmail, strFirstName, strLastName, strKey);
             // Reinvites only a pending user whose email really changed. The stored email must be
             // read before the update below overwrites it.
-            if (userGoToMeetingStatus == GoToMeetingUserStatus.Pending && Convert.ToString(GetById(nUserId)["TelehealthEmailAddress"]) != strEmail)
+            if (userGoToMeetingStatus == GoToMeetingUserStatus.Invited && Convert.ToString(GetById(nUserId)["TelehealthEmailAddress"]) != strEmail)
                 goToMeetingInterface.Reinvite(strKey);
 
             string strQuery = "UPDATE Users SET TelehealthFirstName = ?TelehealthFirstName, TelehealthLastName = ?TelehealthLastName, TelehealthEmailAddress = ?TelehealthEmailAddress WHERE UserId=?userid";
@@ -1517,7 +1517,7 @@ namespace JaltaLio.DataAccess.Database
             string strKey = Convert.ToString(drUsersGoToMeetingRow["Key"]);
             // A stored token means the invitation was accepted. Otherwise the user stays pending
             // after the license is added.
-            var status = !String.IsNullOrEmpty(Convert.ToString(drUsersGoToMeetingRow["Token"])) ? GoToMeetingUserStatus.Accepted : GoToMeetingUserStatus.Pending;
+            var status = !String.IsNullOrEmpty(Convert.ToString(drUsersGoToMeetingRow["Token"])) ? GoToMeetingUserStatus.Enrolled : GoToMeetingUserStatus.Invited;
             goToMeetingInterface.AddLicenseByUser(strKey);
             Client.UsersGoToMeeting.UpdateStatus(nUserId, status);
         }
