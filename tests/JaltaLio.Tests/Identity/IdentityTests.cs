@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +22,11 @@ namespace JaltaLio.Tests.Identity
             manager = new MySqlUserManager(new UserStore<MySqlIdentityUser>(new MySqlIdentityDbContext()));
         }
 
+        /// <summary>
+        /// Mono reads the config file once and its RefreshSection does nothing: the setting is written to the file and
+        /// the cached copy dropped. Once System.Web has taken over the configuration (the web parts' tests make it do),
+        /// its cached appSettings collection is set in place.
+        /// </summary>
         internal static void SetAppSetting(String name, String value)
         {
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -28,9 +34,12 @@ namespace JaltaLio.Tests.Identity
             config.AppSettings.Settings.Add(name, value);
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
-            // Mono's RefreshSection does nothing: its cached copy of the file is dropped instead.
             var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
             system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
+            var settings = ConfigurationManager.AppSettings;
+            if (settings[name] == value) return;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
+            settings[name] = value;
         }
 
         public void Dispose() => database.Dispose();
