@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Database
 
             UploadRequest request = new UploadRequest
             {
-                StorageFolder = Storage.StorageFolder.DeploymentStorage,
+                StorageFolder = JaltaLio.Storage.StorageFolder.DeploymentStorage,
                 Path = strPath,
                 Bytes = bytes
             };
@@ -83,7 +83,7 @@ namespace JaltaLio.DataAccess.Database
             string strPath = getPathByIdThrowException(nStorageId);
             DownloadRequest request = new DownloadRequest
             {
-                StorageFolder = Storage.StorageFolder.DeploymentStorage,
+                StorageFolder = JaltaLio.Storage.StorageFolder.DeploymentStorage,
                 Path = strPath
             };
             DownloadResponse response = Client.DeploymentStorageClient.Download(request);
@@ -94,7 +94,7 @@ namespace JaltaLio.DataAccess.Database
             string strPath = getPathByIdThrowException(nStorageId);
             DownloadRequest request = new DownloadRequest
             {
-                StorageFolder = Storage.StorageFolder.DeploymentStorage,
+                StorageFolder = JaltaLio.Storage.StorageFolder.DeploymentStorage,
                 Path = strPath,
                 Stream = stream
             };

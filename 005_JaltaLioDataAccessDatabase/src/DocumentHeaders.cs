@@ -23,11 +23,11 @@ namespace JaltaLio.DataAccess.Database
         public int GetStorageIdById(int nDocumentHeaderId)
         {
             return Client.Storage.GetStorageIdBy(
-                strFromTableName: "DocumentHeaders",
-                strFieldNameFrom: "DocumentHeaderId",
-                objFieldValueFrom: nDocumentHeaderId,
-                strFieldNameTo: "StorageId",
-                strVersionedDataTable: "DocumentHeaders");
+                tableName: "DocumentHeaders",
+                nameIdColumn: "DocumentHeaderId",
+                nValueId: nDocumentHeaderId,
+                columnToGet: "StorageId",
+                prefix: "DocumentHeaders");
         }
 
         /// <summary>

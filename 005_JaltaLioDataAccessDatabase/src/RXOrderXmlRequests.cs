@@ -25,20 +25,20 @@ namespace JaltaLio.DataAccess.Database
 		{
 			// The storage entry is created on first use and its id is written back to the
 			// XmlContentStorageId column of the row. The stored text is kept outside the table.
-			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "XmlContentStorageId", "RxOrderXmlRequests/XmlContent", createStorageIfMissing: true, extension: "xml");
+			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "XmlContentStorageId", "RxOrderXmlRequests/XmlContent", encrypted: true, fileExtension: "xml");
 		}
 
 		public int GetResponseTextStorageId(int Id)
 		{
 			// Same as the XML content lookup, but for the response text, saved with an htm
 			// extension.
-			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "ResponseTextStorageId", "RxOrderXmlRequests/ResponseText", createStorageIfMissing: true, extension: "htm");
+			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "ResponseTextStorageId", "RxOrderXmlRequests/ResponseText", encrypted: true, fileExtension: "htm");
 		}
 
 		public int GetErrorTextStorageId(int Id)
 		{
 			// Same lookup for error text. It is only called when an error was reported.
-			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "ErrorTextStorageId", "RxOrderXmlRequests/ErrorText", createStorageIfMissing: true, extension: "txt");
+			return Client.Storage.GetStorageIdBy("RxOrderXmlRequests", "Id", Id, "ErrorTextStorageId", "RxOrderXmlRequests/ErrorText", encrypted: true, fileExtension: "txt");
 		}
 
 		/// <summary xml:lang="en">
