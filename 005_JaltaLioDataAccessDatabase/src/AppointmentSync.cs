@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         /// <param name="nPatientAppointmentId">Patient appointment id.</param>
         /// <param name="nOfficeAppointmentId">Office appointment id.</param>
-        public void UpdateLastModified(int nPatientAppointmentId, int nOfficeAppointmentId)
+        public void UpdateLastModified(int nPatientAppointmentId, int nOfficeAppointmentId = 0)
         {
             // Only the modification stamp changes; the row for every user with this appointment
             // pair is touched, because the user id is not part of the filter.

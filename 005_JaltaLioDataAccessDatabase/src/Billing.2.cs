@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using JaltaLio.Common;
 using JaltaLio.DataAccess.Database.Common;
 
 namespace JaltaLio.DataAccess.Database

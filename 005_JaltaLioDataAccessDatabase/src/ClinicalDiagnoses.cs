@@ -1,6 +1,5 @@
 using JaltaLio.DataAccess;
 using JaltaLio.Storage;
-using JaltaLio.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,7 +1,6 @@
 namespace JaltaLio.DataAccess.Database
 {
     using Newtonsoft.Json;
-    using JaltaLio.Common;
     using JaltaLio.DataAccess.Database.Common;
     using JaltaLio.Tracing;
     using System.Net.Http;

@@ -2,7 +2,6 @@ namespace JaltaLio.DataAccess.Database
 {
     using Newtonsoft.Json;
     using NLog;
-    using JaltaLio.Common;
     using System.Collections.Generic;
     using System.Data;
 

@@ -349,7 +349,7 @@ namespace JaltaLio.DataAccess.Database
             mailMessage = new MimeKit.MimeMessage();
 
             mailMessage.From.Add(new MailboxAddress(Encoding.UTF8, EmailDisplayName, EmailFrom));
-            mailMessage.To.Add(new MailboxAddress(strEmailTo));
+            mailMessage.To.Add(MailboxAddress.Parse(strEmailTo));
             mailMessage.Subject = strSubject;
             BodyBuilder builder = new BodyBuilder
             {

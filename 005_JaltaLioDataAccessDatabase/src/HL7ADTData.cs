@@ -1,5 +1,4 @@
 using JaltaLio.Cda;
-using JaltaLio.Common;
 using JaltaLio.Identity.MySql;
 using JaltaLio.Tracing;
 using System;

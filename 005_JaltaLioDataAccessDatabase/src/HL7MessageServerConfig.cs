@@ -1,4 +1,3 @@
-using JaltaLio.Common;
 using JaltaLio.DataAccess.Database.Common;
 
 namespace JaltaLio.DataAccess.Database

@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using System.Data;
 
-using JaltaLio.Common;
 using JaltaLio.Cryptography;
 using JaltaLio.DataAccess;
 

@@ -1,7 +1,6 @@
 namespace JaltaLio.DataAccess.Database
 {
   using MySql.Data.MySqlClient;
-  using JaltaLio.Common;
   using System;
   using System.Collections.Generic;
   using System.Data;

@@ -1,6 +1,5 @@
 namespace JaltaLio.DataAccess.Database
 {
-  using JaltaLio.Common;
   using System.Collections.Generic;
   using System.Data;
 

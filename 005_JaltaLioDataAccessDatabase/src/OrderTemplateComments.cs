@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using JaltaLio.Common;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using JaltaLio.Common;
 using System.Text;
 using System.Web;
 using JaltaLio.Storage;

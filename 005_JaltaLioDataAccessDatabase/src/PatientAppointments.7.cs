@@ -94,7 +94,7 @@ namespace JaltaLio.DataAccess.Database
                     // The appointment update below still goes ahead.
                     if (!string.IsNullOrEmpty(strThirdPartyAppointmentId))
                     {
-                        Client.PatientAppointmentTelehealth.Insert(nProviderUserId, nApptId, (int)ThirdPartyApplicationType.GoToMeeting, strThirdPartyAppointmentId, strJoinUrl, dtTelehealthStartTime, dtTelehealthEndTime, nDuration, strReason);
+                        Client.PatientAppointmentTelehealth.Insert(nProviderUserId, nApptId, (int)ThirdParties.GoToMeeting, strThirdPartyAppointmentId, strJoinUrl, dtTelehealthStartTime, dtTelehealthEndTime, nDuration, strReason);
                     }
                 }
             }
@@ -141,7 +141,7 @@ namespace JaltaLio.DataAccess.Database
             Update(nApptId, dtAppt, nDuration, strProvider, strReason, bApproved, strComments, strFacility, nEventTypeId, 0, dtConfirmed, nReasonId, nPatientId, nServiceFacilityId);
             Client.PatientAppointmentChanges.Insert(nApptId, false, strComputerName, strUserName, false);
             // Flags the appointment for the sync process again after every edit.
-            Client.AppointmentSync.UpdateLastModified(nApptId, SyncStatus.OUT_OF_SYNC);
+            Client.AppointmentSync.UpdateLastModified(nApptId, 0);
 
             Client.PatientApptResources.Update(nApptId, nProviderId, listAssignedApptResourcesIds);
             // Returns the coordinator id it resolves, and that id is passed on to the
@@ -186,7 +186,7 @@ namespace JaltaLio.DataAccess.Database
             if (rowUserGoToMeeting != null)
             {
                 int status = Convert.ToInt32(rowUserGoToMeeting["Status"]);
-                if (status == (int)JaltaLio.Telehealth.Models.UserGoToMeetingStatus.Enrolled)
+                if (status == (int)GoToMeetingUserStatus.Enrolled)
                 {
                     bIsEnrolled = true;                        
                 }
@@ -465,7 +465,7 @@ namespace JaltaLio.DataAccess.Database
                 // Clears the traced proposed-appointment id, if tracing is active.
                 Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientAppointmentId);
                 Client.PatientAppointmentChanges.Insert(nApptId, true, strComputerName, strUserName, false);
-                Client.AppointmentSync.UpdateLastModified(nApptId, SyncStatus.OUT_OF_SYNC);
+                Client.AppointmentSync.UpdateLastModified(nApptId, 0);
             }
             else
             {
@@ -494,7 +494,7 @@ namespace JaltaLio.DataAccess.Database
 
                         Client.TracingClient?.ResetParameter(JaltaLio.Tracing.TracingParameter.CurrentPatientAppointmentId);
                         Client.PatientAppointmentChanges.Insert(Convert.ToInt32(dr["ApptId"]), true, false, strComputerName, strUserName);
-                        Client.AppointmentSync.UpdateLastModified(Convert.ToInt32(dr["ApptId"]), SyncStatus.OUT_OF_SYNC);
+                        Client.AppointmentSync.UpdateLastModified(Convert.ToInt32(dr["ApptId"]), 0);
                     }
                 }
             }
@@ -553,7 +553,7 @@ namespace JaltaLio.DataAccess.Database
                     stageChanged = AfterCancel(nPatientId, nApptId, bNoShow, strComputerName, strUserName);
                 }
 
-                Client.AppointmentSync.UpdateLastModified(nApptId, SyncStatus.OUT_OF_SYNC);
+                Client.AppointmentSync.UpdateLastModified(nApptId, 0);
             }
             else
             {
@@ -582,7 +582,7 @@ namespace JaltaLio.DataAccess.Database
                             stageChanged = AfterCancel(nPatientId, Convert.ToInt32(dr["ApptId"]), bNoShow, strComputerName, strUserName);
                         }
 
-                        Client.AppointmentSync.UpdateLastModified(Convert.ToInt32(dr["ApptId"]), SyncStatus.OUT_OF_SYNC);
+                        Client.AppointmentSync.UpdateLastModified(Convert.ToInt32(dr["ApptId"]), 0);
                     }
                 }
             }

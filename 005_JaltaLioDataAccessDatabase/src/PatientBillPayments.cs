@@ -717,14 +717,14 @@ namespace JaltaLio.DataAccess.Database
             bool bSecurePayNOWIsConfigured = false;
             // A processor counts as configured when a merchant is mapped for the invoice's
             // provider and facility, that is, when the id is above 0.
-            int nMerchantSecurePayDevelopersDivisionId = Client.MerchantsMapping.GetMerchantIdByPlatformProviderIdAndFacilityId(JaltaLio.Definitions.MerchantsMappingPlatform.PayeezyDevelopers, nInvoiceProviderId, nInvoiceFacilityId);
+            int nMerchantSecurePayDevelopersDivisionId = Client.MerchantsMapping.GetMerchantIdByPlatformProviderIdAndFacilityId(MerchantsMappingPlatform.PayeezyDevelopers, nInvoiceProviderId, nInvoiceFacilityId);
             if (nMerchantSecurePayDevelopersDivisionId > 0)
             {
                 bSecurePayNOWIsConfigured = true;
             }
 
             bool bCardConnectIsConfigured = false;
-            int nMerchantCardConnectDivisionId = Client.MerchantsMapping.GetMerchantIdByPlatformProviderIdAndFacilityId(JaltaLio.Definitions.MerchantsMappingPlatform.CardConnect, nInvoiceProviderId, nInvoiceFacilityId);
+            int nMerchantCardConnectDivisionId = Client.MerchantsMapping.GetMerchantIdByPlatformProviderIdAndFacilityId(MerchantsMappingPlatform.CardConnect, nInvoiceProviderId, nInvoiceFacilityId);
             if (nMerchantCardConnectDivisionId > 0)
             {
                 bCardConnectIsConfigured = true;
@@ -3115,9 +3115,9 @@ namespace JaltaLio.DataAccess.Database
             double dAmount, string strComments, int nGiftCardId,int nPatientBillPaymentIdOriginal, int nBatchCheckID, string strComputerName, string strComputerUserName, string strCareCreditTransactionId)
         {
             int nAdjOnHandReasonsId = Client.AdjOnHandReasons.InsertIfNeeded("Refund Deleted", true, false);
-            Client.PatientChargeDetail.UpdateRefundInventory(nPatientBillID, BillQuoteFlags.Bill, JaltaLio.Definitions.ChargeTypes.Product, nPatientBillPaymentId, true, nAdjOnHandReasonsId, false, strComputerName, strComputerUserName);
+            Client.PatientChargeDetail.UpdateRefundInventory(nPatientBillID, BillQuoteFlags.Bill, ChargeTypes.Product, nPatientBillPaymentId, true, nAdjOnHandReasonsId, false, strComputerName, strComputerUserName);
             Client.PatientBillPayments.Delete(nPatientBillPaymentId, nPaymentProcessingID, nPatientBillID, dtPaymentDate, nPaymentTypeID, nPaymentMethodID, dAmount, strComments, nGiftCardId, nBatchCheckID, strCareCreditTransactionId);
-            Client.PatientChargeDetail.DeleteRefund(nPatientBillID, BillQuoteFlags.Bill, JaltaLio.Definitions.ChargeTypes.Product, nPatientBillPaymentId);
+            Client.PatientChargeDetail.DeleteRefund(nPatientBillID, BillQuoteFlags.Bill, ChargeTypes.Product, nPatientBillPaymentId);
 
             // Release gift cards
             if (Client.PatientBills.GetInvoiceTypeById(nPatientBillID) == 3)

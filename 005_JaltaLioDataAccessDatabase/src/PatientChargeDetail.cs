@@ -1,5 +1,4 @@
 using JaltaLio.Cda;
-using JaltaLio.Common;
 using JaltaLio.DataAccess;
 using JaltaLio.Identity.MySql;
 using JaltaLio.Log;

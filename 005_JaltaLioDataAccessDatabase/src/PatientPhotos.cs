@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using JaltaLio.Common;
 
 namespace JaltaLio.DataAccess.Database
 {

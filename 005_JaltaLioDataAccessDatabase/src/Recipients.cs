@@ -1,5 +1,4 @@
 using MySql.Data.MySqlClient;
-using JaltaLio.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;

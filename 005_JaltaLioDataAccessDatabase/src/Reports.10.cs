@@ -20,7 +20,6 @@ namespace JaltaLio.DataAccess.Database
     using JaltaLio.Log;
     using System.Data.SqlTypes;
     using System.Diagnostics.CodeAnalysis;
-    using JaltaLio.Common;
     using JaltaLio.Tracing;
 
     public partial class Reports : DataAccessObject, IReports

@@ -6,7 +6,6 @@ using System.Data;
 using MySql.Data.Types;
 using MySql.Data.MySqlClient;
 using Ionic.Zip;
-using JaltaLio.Common;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
 using JaltaLio.Log;

@@ -1,4 +1,3 @@
-using JaltaLio.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;
