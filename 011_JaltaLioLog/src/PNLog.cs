@@ -394,6 +394,7 @@ namespace JaltaLio.Log
                 }
 
                 streamName = LogStreamNamePreffix + " - " + DateTime.Now.ToString("yyyy/MM/ddTHH.mm.ss");
+                sequenceToken = null;
                 var request = new CreateLogStreamRequest { LogGroupName = LogGroup, LogStreamName = streamName };
                 client.CreateLogStream(request);
 

@@ -9,6 +9,20 @@ namespace JaltaLio.Tests.Log
 {
     public class LogTests
     {
+        static readonly String Group = Path.Combine(Environment.GetEnvironmentVariable("CloudWatchLogsFolder") ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", "cloudwatchlogs"), "us-east-1", "JaltaLio");
+
+        /// <summary>The lines of the stream version/practice/user - time that holds TEXT, waiting up to 30 s for the target to send.</summary>
+        static String[] StreamWith(String practice, String user, String text)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                System.Threading.Thread.Sleep(500);
+                var stream = Directory.Exists(Group) ? Directory.GetFiles(Group, Uri.EscapeDataString("1.0/" + practice + "/" + user + " - ") + "*.log").FirstOrDefault(f => File.ReadAllText(f).Contains(text)) : null;
+                if (stream != null) return File.ReadAllLines(stream);
+            }
+            return null;
+        }
+
         [Fact]
         public void PracticeUserLinesReachTheirOwnStream()
         {
@@ -24,18 +38,25 @@ namespace JaltaLio.Tests.Log
             logger.Warn("chart closed");
 
             // The target sends five seconds after the last line, to a stream named version/practice/user - time.
-            var group = Path.Combine(Environment.GetEnvironmentVariable("CloudWatchLogsFolder") ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", "cloudwatchlogs"), "us-east-1", "JaltaLio");
-            String[] lines = null;
-            for (int i = 0; i < 60 && lines == null; i++)
-            {
-                System.Threading.Thread.Sleep(500);
-                var stream = Directory.Exists(group) ? Directory.GetFiles(group, Uri.EscapeDataString("1.0/" + practice + "/kim - ") + "*.log").FirstOrDefault() : null;
-                if (stream != null && new FileInfo(stream).Length > 0) lines = File.ReadAllLines(stream);
-            }
+            var lines = StreamWith(practice, "kim", "chart closed");
             Assert.NotNull(lines);
             Assert.Equal(2, lines.Length);
             Assert.EndsWith("|INFO|AWSLogger." + practice + ".kim|chart opened", lines[0]);
             Assert.EndsWith("|WARN|AWSLogger." + practice + ".kim|chart closed", lines[1]);
+        }
+
+        [Fact]
+        public void AfterALostStreamANewStreamStartsWithoutAToken()
+        {
+            var practice = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var logger = NLogger.GetLogger(practice, "ann", "1.0");
+            logger.Info("first line");
+            Assert.NotNull(StreamWith(practice, "ann", "first line"));
+            File.Delete(Directory.GetFiles(Group, "*.log").Single(f => f.Contains(practice)));
+
+            // The send to the lost stream fails; five seconds later the target makes a new stream and sends again.
+            logger.Info("second line");
+            Assert.NotNull(StreamWith(practice, "ann", "second line"));
         }
     }
 }
