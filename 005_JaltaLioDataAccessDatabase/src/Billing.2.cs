@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess.Database
 {
     public partial class Billing : DataAccessObject, IBilling, IDataAccessObject
     {
-        public BillingPatientAppointmentsResponse GetPatientAppointments(DateTime appointmentDate, int patientId, bool showAll)
+        public BillingPatientAppointmentsResponse GetPatientAppointments(string practiceMembershipUserName, DateTime appointmentDate, int patientId, bool showAll)
         {
             // The existence check runs first, so a missing patient becomes a BadRequest instead of
             // an empty response.
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingInvoiceItemsTotalsResponse GetInvoice(int id)
+        public BillingInvoiceItemsTotalsResponse GetInvoice(string practiceMembershipUserName, int id)
         {
             BillingInvoiceItemsTotalsResponse response = GetInvoiceItemsTotals(id);
             // An Id of 0 or less in the response means no invoice was found.
@@ -263,7 +263,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(id);
         }
 
-        public void EditInvoiceType(int invoiceId, string invoiceType)
+        public void EditInvoiceType(string practiceMembershipUserName, string user, int invoiceId, string invoiceType)
         {
             DataRow drBill = Client.PatientBills.GetById(invoiceId);
             if (drBill == null)
@@ -288,7 +288,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.UpdateInvoiceType(invoiceId, newInvoiceTypeId);
         }
 
-        public BillingInvoiceCopyResponse CopyInvoice(int id, int newInvoiceType, List<int> itemsIdsToCopy)
+        public BillingInvoiceCopyResponse CopyInvoice(string practiceMembershipUserName, string user, int id, int newInvoiceType, List<int> itemsIdsToCopy)
         {
             DataRow drBill = Client.PatientBills.GetById(id);
             if (drBill == null)
@@ -323,7 +323,7 @@ namespace JaltaLio.DataAccess.Database
             };
         }
 
-        public void LockInvoice(int id, string computerName, string computerUserName)
+        public void LockInvoice(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
         {
             DataRow drBill = Client.PatientBills.GetById(id);
             if (drBill == null)
@@ -372,7 +372,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.RedeemPrePaidItems(id, computerName, computerUserName);
         }
 
-        public void UnlockInvoice(int id, string computerName, string computerUserName)
+        public void UnlockInvoice(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
         {
             // Unlocking through this entry point always undoes redeemed items, which mirrors the
             // redemption done in LockInvoice.
@@ -412,7 +412,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.UndoItemsRedeemed(request.Id, request.ComputerName, request.ComputerUserName);
         }
 
-        public void SaveInvoiceForLater(int id, string computerName, string computerUserName)
+        public void SaveInvoiceForLater(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
         {
             // The quote is created from the invoice before the invoice is deleted, so a failed
             // insert leaves the invoice in place.
@@ -420,12 +420,12 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.DeleteById(id, false, computerName, computerUserName);
         }
 
-        public void DeleteInvoice(int id, string computerName, string computerUserName)
+        public void DeleteInvoice(string practiceMembershipUserName, string user, int id, string computerName, string computerUserName)
         {
             Client.PatientBills.DeleteById(id, false, computerName, computerUserName);
         }
 
-        public void CloseInvoiceOnComputer(int id, string computerName)
+        public void CloseInvoiceOnComputer(string practiceMembershipUserName, string user, int id, string computerName)
         {
             if (string.IsNullOrEmpty(computerName))
             {
@@ -440,7 +440,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.ClosePatientBillOnComputer(id, computerName);
         }
 
-        public void CloseAllOpenedInvoicesOnComputer(string computerName)
+        public void CloseAllOpenedInvoicesOnComputer(string practiceMembershipUserName, string user, string computerName)
         {
             if (string.IsNullOrEmpty(computerName))
             {
@@ -449,7 +449,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.CloseAllOpenInvoicesOnComputer(computerName);
         }
 
-        public BillingInvoiceOpenedOnComputerResponse IsInvoiceOpenOnAnyComputer(int invoiceId)
+        public BillingInvoiceOpenedOnComputerResponse IsInvoiceOpenOnAnyComputer(string practiceMembershipUserName, string user, int invoiceId)
         {
             if (!Client.PatientBills.ExistsById(invoiceId))
             {
@@ -467,7 +467,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingInvoiceOpenedOnComputerResponse IsInvoiceOpenOnAnotherComputer(int invoiceId, string computerName)
+        public BillingInvoiceOpenedOnComputerResponse IsInvoiceOpenOnAnotherComputer(string practiceMembershipUserName, string user, int invoiceId, string computerName)
         {
             if (!Client.PatientBills.ExistsById(invoiceId))
             {
@@ -493,7 +493,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public void OpenInvoiceOnComputer(int invoiceId, string computerName)
+        public void OpenInvoiceOnComputer(string practiceMembershipUserName, string user, int invoiceId, string computerName)
         {
             var response = new BillingSaveInvoiceComputerByIdResponse();
 
@@ -517,7 +517,7 @@ namespace JaltaLio.DataAccess.Database
             }
         }
 
-        public BillingItemCategoriesResponse GetItemCategories()
+        public BillingItemCategoriesResponse GetItemCategories(string practiceMembershipUserName)
         {
             var response = new BillingItemCategoriesResponse();
             DataSet ds = GetItemCategoriesQuery();

@@ -336,7 +336,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// An empty or missing result leaves the matching list as the response's default value.
         /// </summary>
-        public BillingUsersResponse GetUsers()
+        public BillingUsersResponse GetUsers(string practiceMembershipUserName)
         {
             BillingUsersResponse response = new BillingUsersResponse();
 
@@ -368,7 +368,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingProvidersResponse GetProviders()
+        public BillingProvidersResponse GetProviders(string practiceMembershipUserName)
         {
             BillingProvidersResponse response = new BillingProvidersResponse();
 
@@ -388,7 +388,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
         
-        public BillingInvoiceItemsTotalsResponse AddInvoiceProduct(int invoiceId, int productId, DateTime startDate, DateTime? endDate, double quantity, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
+        public BillingInvoiceItemsTotalsResponse AddInvoiceProduct(string practiceMembershipUserName, string user, int invoiceId, int productId, DateTime startDate, DateTime? endDate, double quantity, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
         {
             // A null end date, or one before 1900, is stored as 1 January 1900. Null or negative
             // income user, facility and seller ids become 0 before the insert.
@@ -415,7 +415,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(invoiceId);
         }
 
-        public BillingInvoiceItemsTotalsResponse AddInvoiceService(int invoiceId, int serviceId, DateTime startDate, DateTime? endDate, double quantity, double hoursEach, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
+        public BillingInvoiceItemsTotalsResponse AddInvoiceService(string practiceMembershipUserName, string user, int invoiceId, int serviceId, DateTime startDate, DateTime? endDate, double quantity, double hoursEach, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
         {
             if (endDate == null || endDate.Value.Year < 1900)
             {
@@ -442,7 +442,7 @@ namespace JaltaLio.DataAccess.Database
         /// The invoice must exist before its BillDate is read. The package lines are dated with the
         /// invoice date.
         /// </summary>
-        public BillingInvoiceItemsTotalsResponse AddInvoicePackage(int invoiceId, int packageId, List<BillingInvoiceItemsPackage> itemsList)
+        public BillingInvoiceItemsTotalsResponse AddInvoicePackage(string practiceMembershipUserName, string user, int invoiceId, int packageId, List<BillingInvoiceItemsPackage> itemsList)
         {
             DataRow invoice = Client.PatientBills.GetById(invoiceId);
             if (invoice == null)
@@ -473,7 +473,7 @@ namespace JaltaLio.DataAccess.Database
         /// Each item updates the service date, seller and provider of the package lines matched by
         /// item.Id. A date change can alter fees, so the invoice is recalculated after all updates.
         /// </summary>
-        public BillingInvoiceItemsTotalsResponse EditInvoicePackage(int invoiceId, List<BillingInvoiceItemsPackage> itemsList)
+        public BillingInvoiceItemsTotalsResponse EditInvoicePackage(string practiceMembershipUserName, string user, int invoiceId, List<BillingInvoiceItemsPackage> itemsList)
         {
             if (!Client.PatientBills.ExistsById(invoiceId))
             {
@@ -491,7 +491,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(invoiceId);
         }
 
-        public BillingInvoiceItemsTotalsResponse RemoveInvoicePackage(int invoiceId, int packageId, int packageGroupId, string computerName, string computerUserName)
+        public BillingInvoiceItemsTotalsResponse RemoveInvoicePackage(string practiceMembershipUserName, string user, int invoiceId, int packageId, int packageGroupId, string computerName, string computerUserName)
         {
             // The delete runs before the invoice is checked. A call with an unknown invoice
             // reaches the database first and only then throws, when the totals come back with an
@@ -511,7 +511,7 @@ namespace JaltaLio.DataAccess.Database
         /// The same 1900 end-date rule as the other edits applies. Only dates and price are changed
         /// for a fee line.
         /// </summary>
-        public BillingInvoiceItemsTotalsResponse EditInvoiceFee(int invoiceId, int id, DateTime startDate, DateTime? endDate, double price)
+        public BillingInvoiceItemsTotalsResponse EditInvoiceFee(string practiceMembershipUserName, string user, int invoiceId, int id, DateTime startDate, DateTime? endDate, double price)
         {
             if (endDate == null || endDate.Value.Year < 1900)
             {
@@ -522,7 +522,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(invoiceId);
         }
 
-        public BillingInvoiceItemsTotalsResponse EditInvoiceProduct(int invoiceId, int id, DateTime startDate, DateTime? endDate, double quantity, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
+        public BillingInvoiceItemsTotalsResponse EditInvoiceProduct(string practiceMembershipUserName, string user, int invoiceId, int id, DateTime startDate, DateTime? endDate, double quantity, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
         {
             // This overload passes empty user and computer names to the request-based version.
             BillingEditInvoiceProductRequest request = new BillingEditInvoiceProductRequest
@@ -574,7 +574,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(request.InvoiceId);
         }
 
-        public BillingInvoiceItemsTotalsResponse EditInvoiceService(int invoiceId, int id, DateTime startDate, DateTime? endDate, double quantity, double hoursEach, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
+        public BillingInvoiceItemsTotalsResponse EditInvoiceService(string practiceMembershipUserName, string user, int invoiceId, int id, DateTime startDate, DateTime? endDate, double quantity, double hoursEach, double price, int? incomeUserId, int? incomeFacilityId, int? sellerUserId)
         {
             if (endDate == null || endDate.Value.Year < 1900)
             {
@@ -598,7 +598,7 @@ namespace JaltaLio.DataAccess.Database
             return GetInvoiceItemsTotals(invoiceId);
         }
 
-        public BillingInvoiceItemsTotalsResponse RemoveInvoiceItem(int invoiceId, int id, string computerName, string computerUserName)
+        public BillingInvoiceItemsTotalsResponse RemoveInvoiceItem(string practiceMembershipUserName, string user, int invoiceId, int id, string computerName, string computerUserName)
         {
             // The item must exist, belong to the given invoice, and have the Bill quote flag
             // before it is deleted. This stops deleting a line from another invoice or from a

@@ -365,7 +365,7 @@ namespace JaltaLio.DataAccess.Database
             }
             return response;
         }
-        public BillingDiscountReasonsResponse GetDiscountReasons()
+        public BillingDiscountReasonsResponse GetDiscountReasons(string practiceMembershipUserName)
         {
             BillingDiscountReasonsResponse response = new BillingDiscountReasonsResponse();
             DataSet reasons = Client.ReasonDiscount.GetNotdisabled();
@@ -381,7 +381,7 @@ namespace JaltaLio.DataAccess.Database
             }
             return response;
         }
-        public BillingInvoiceItemsTotalsResponse AddInvoiceItemsDiscounts(int invoiceId, string discountType,
+        public BillingInvoiceItemsTotalsResponse AddInvoiceItemsDiscounts(string practiceMembershipUserName, string user, int invoiceId, string discountType,
                                                                           double value, int discountReasonId,
                                                                           string note, List<int> ids)
         {
@@ -434,7 +434,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.Calculate(invoiceId, false, false, false, false, false, false, false, false, false, true, true, false, "", "");
             return GetInvoiceItemsTotals(invoiceId);
         }
-        public BillingInvoiceItemsTotalsResponse EditInvoiceItemDiscount(int invoiceId, int itemId, int id, string discountType,
+        public BillingInvoiceItemsTotalsResponse EditInvoiceItemDiscount(string practiceMembershipUserName, string user, int invoiceId, int itemId, int id, string discountType,
                                                                          double value, int discountReasonId, string note)
         {
             if (note == null)
@@ -465,7 +465,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.Calculate(invoiceId, false, false, false, false, false, false, false, false, false, true, true, false, "", "");
             return GetInvoiceItemsTotals(invoiceId);
         }
-        public BillingInvoiceItemsTotalsResponse RemoveInvoiceItemDiscount(int invoiceId, int itemId, int id)
+        public BillingInvoiceItemsTotalsResponse RemoveInvoiceItemDiscount(string practiceMembershipUserName, string user, int invoiceId, int itemId, int id)
         {
             if (!Client.PatientDiscounts.Exists(id, itemId, invoiceId, BillQuoteFlags.Bill))
             {
@@ -479,7 +479,7 @@ namespace JaltaLio.DataAccess.Database
             Client.PatientBills.Calculate(invoiceId, false, false, false, false, false, false, false, false, false, true, true, false, "", "");
             return GetInvoiceItemsTotals(invoiceId);
         }
-        public BillingInvoiceItemsAvailableToRedeem GetInvoiceItemsToRedeem(int invoiceId)
+        public BillingInvoiceItemsAvailableToRedeem GetInvoiceItemsToRedeem(string practiceMembershipUserName, string user, int invoiceId)
         {
             if (!Client.PatientBills.ExistsById(invoiceId))
             {
@@ -510,7 +510,7 @@ namespace JaltaLio.DataAccess.Database
             }
             return redeemItems;
         }
-        public BillingPaymentMethodsResponse GetPaymentMethods(int invoiceId, int patientId)
+        public BillingPaymentMethodsResponse GetPaymentMethods(string practiceMembershipUserName, string user, int invoiceId, int patientId)
         {
             DataRow invoice = Client.PatientBills.GetById(invoiceId);
             if (invoice == null)

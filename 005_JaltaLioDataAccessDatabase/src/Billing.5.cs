@@ -193,7 +193,7 @@ namespace JaltaLio.DataAccess.Database
         // -> ComputerUserName
         // -> PayrixTransactionId
 
-        public BillingAddInvoicePaymentResponse AddInvoicePayment(int invoiceId, int patientId, string method, string subMethod, DateTime paymentDate, double amount, double overPaymentAmount, string overPaymentAction, string notes, string machineName, string computerName, string computerUserName, int payrixTransactionId)
+        public BillingAddInvoicePaymentResponse AddInvoicePayment(string practiceMembershipUserName, string user, int invoiceId, int patientId, string method, string subMethod, DateTime paymentDate, double amount, double overPaymentAmount, string overPaymentAction, string notes, string machineName, string computerName, string computerUserName, int payrixTransactionId)
         {
             // Nulls become empty strings so the comparisons and IsNullOrEmpty checks below behave
             // the same for missing and blank input.
@@ -488,7 +488,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns one payment for display or editing, optionally with the methods it may be
         /// changed to.
         /// </summary>
-        public BillingPaymentResponse GetPayment(int paymentId, bool includePaymentMethodsForEdit)
+        public BillingPaymentResponse GetPayment(string practiceMembershipUserName, string user, int paymentId, bool includePaymentMethodsForEdit)
         {
             BillingPaymentResponse response = new BillingPaymentResponse();
 
@@ -601,7 +601,7 @@ namespace JaltaLio.DataAccess.Database
         /// then polled with GetPayrixCardInHandPaymentStatus. No payment row is written here.
         /// AddInvoicePayment records the payment once the charge has succeeded.
         /// </summary>
-        public BillingPayrixCardInHandPaymentRequestResponse RequestPayrixCardInHandPayment(int invoiceId, int patientId, string terminal, double amount)
+        public BillingPayrixCardInHandPaymentRequestResponse RequestPayrixCardInHandPayment(string practiceMembershipUserName, string user, int invoiceId, int patientId, string terminal, double amount)
         {
             if (string.IsNullOrEmpty(terminal))
             {
@@ -675,7 +675,7 @@ namespace JaltaLio.DataAccess.Database
         /// does this throw. Any other exception from the lookup becomes an Error status, so the
         /// caller can keep polling.
         /// </summary>
-        public BillingPayrixCardInHandPaymentStatusResponse GetPayrixCardInHandPaymentStatus(int payrixTransactionId)
+        public BillingPayrixCardInHandPaymentStatusResponse GetPayrixCardInHandPaymentStatus(string practiceMembershipUserName, string user, int payrixTransactionId)
         {
             if (payrixTransactionId <= 0)
             {
@@ -746,7 +746,7 @@ namespace JaltaLio.DataAccess.Database
         // -> notes
         // -> machineName
 
-        public void EditPayment(int paymentId, string method, string subMethod, DateTime paymentDate, double amount, double overPaymentAmount, string overPaymentAction, string notes, string machineName)
+        public void EditPayment(string practiceMembershipUserName, string user, int paymentId, string method, string subMethod, DateTime paymentDate, double amount, double overPaymentAmount, string overPaymentAction, string notes, string machineName)
         {
             method = method ?? "";
             subMethod = subMethod ?? "";
@@ -939,7 +939,7 @@ namespace JaltaLio.DataAccess.Database
         // +GetPaymentDataForRefund Query Params:
         // -> paymentId
 
-        public BillingPaymentDataForRefundResponse GetPaymentDataForRefund(int paymentId)
+        public BillingPaymentDataForRefundResponse GetPaymentDataForRefund(string practiceMembershipUserName, string user, int paymentId)
         {
             BillingPaymentData payment;
             GetPaymentForRefund(paymentId, out payment, out DataRow drPayment, out double remainingPaymentAmount);

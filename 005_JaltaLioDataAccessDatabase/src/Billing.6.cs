@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Database
         /// processor before the refund row is written, so a failed insert after a successful
         /// processor call leaves money returned with no local refund record.
         /// </summary>
-        public void AddRefund(int paymentId, DateTime refundDate, int refundMethodId, double amount, string notes, List<BillingRefundItem> items, string machineName, string computerName, string computerUserName)
+        public void AddRefund(string practiceMembershipUserName, string user, int paymentId, DateTime refundDate, int refundMethodId, double amount, string notes, List<BillingRefundItem> items, string machineName, string computerName, string computerUserName)
         {
             // Null text arguments become empty strings because they are passed straight into
             // InsertRefund.
@@ -250,7 +250,7 @@ namespace JaltaLio.DataAccess.Database
             }
         }
 
-        public BillingPaymentsResponse GetInvoicePayments(int invoiceId)
+        public BillingPaymentsResponse GetInvoicePayments(string practiceMembershipUserName, string user, int invoiceId)
         {
             BillingPaymentsResponse response = new BillingPaymentsResponse();
 
@@ -318,7 +318,7 @@ namespace JaltaLio.DataAccess.Database
         /// the amount already allocated after rounding both to 2 places; the gratuity amount itself
         /// is never changed.
         /// </summary>
-        public void AssignInvoiceGratuity(int invoiceId, int patientId, List<BillingProvidersGratuity> providersGratuity)
+        public void AssignInvoiceGratuity(string practiceMembershipUserName, string user, int invoiceId, int patientId, List<BillingProvidersGratuity> providersGratuity)
         {
             if (providersGratuity == null || providersGratuity.Count <= 0)
             {
@@ -423,7 +423,7 @@ namespace JaltaLio.DataAccess.Database
         /// stored Gratuity exactly, compared as doubles with no rounding, unlike the invoice-level
         /// version.
         /// </summary>
-        public void AssignPaymentGratuity(int paymentId, List<BillingProvidersGratuity> providersGratuity)
+        public void AssignPaymentGratuity(string practiceMembershipUserName, string user, int paymentId, List<BillingProvidersGratuity> providersGratuity)
         {
             DataRow patientBillPayment = Client.PatientBillPayments.GetGratuityDatarowById(paymentId);
 
@@ -479,7 +479,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns a receipt token only after confirming that the invoice belongs to the given
         /// patient.
         /// </summary>
-        public BillingGetReceiptTokenResponse GetReceiptToken(int invoiceId, int patientId)
+        public BillingGetReceiptTokenResponse GetReceiptToken(string practiceMembershipUserName, string user, int invoiceId, int patientId)
         {
             DataRow invoice = Client.PatientBills.GetById(invoiceId);
             if (invoice == null)
@@ -509,7 +509,7 @@ namespace JaltaLio.DataAccess.Database
         /// Texts a receipt and logs it as a patient communication. Any failure is rethrown as a new
         /// exception with a prefix, which drops the original exception type and stack trace.
         /// </summary>
-        public void SendReceiptByText(int invoiceId, int patientId, string cellPhoneTo, bool addCellPhoneIntl, string subject, string message, string patientCommunicationText)
+        public void SendReceiptByText(string practiceMembershipUserName, string user, int invoiceId, int patientId, string cellPhoneTo, bool addCellPhoneIntl, string subject, string message, string patientCommunicationText)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Database
 {
     public partial class Billing : DataAccessObject, IBilling
     {
-        public BillingPatientFinancialHistoryTransactionsResponse GetBillingPatientFinancialHistoryTransactions(
+        public BillingPatientFinancialHistoryTransactionsResponse GetBillingPatientFinancialHistoryTransactions(string practiceMembershipUserName, string user, 
             int patientId,
             int page,
             int limit,

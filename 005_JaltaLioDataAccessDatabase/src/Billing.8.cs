@@ -507,7 +507,7 @@ namespace JaltaLio.DataAccess.Database
         /// lifetime spend, and the most recently bought products and services.
         /// limitForRecentItemsPurchases caps each of the two lists separately.
         /// </summary>
-        public BillingGetPatientFinancialHistoryTotalsResponse GetPatientFinancialHistoryTotals(int patientId, int limitForRecentItemsPurchases)
+        public BillingGetPatientFinancialHistoryTotalsResponse GetPatientFinancialHistoryTotals(string practiceMembershipUserName, string user, int patientId, int limitForRecentItemsPurchases)
         {
             // make sure patient id exists
             if (!Client.Patients.Exists2(patientId))

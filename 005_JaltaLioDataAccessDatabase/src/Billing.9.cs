@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns the invoice header, its item list, prepaid items and payments. Throws if the
         /// invoice row is missing or the totals query yields no invoice id above zero.
         /// </summary>
-        public BillingGetInvoiceDetailsResponse GetInvoiceDetails(int invoiceId)
+        public BillingGetInvoiceDetailsResponse GetInvoiceDetails(string practiceMembershipUserName, string user, int invoiceId)
         {
             
             if (this.Client.PatientBills.GetById(invoiceId) == null)
@@ -72,7 +72,7 @@ namespace JaltaLio.DataAccess.Database
         /// Sums tips per provider for an invoice. TotalGratuity adds the already rounded per-row
         /// values, so rows of 1.005 and 2.004 give 1.00 + 2.00 = 3.00.
         /// </summary>
-        public GetInvoiceGratuityByProviderResponse GetInvoiceGratuityByProvider(int invoiceId) 
+        public GetInvoiceGratuityByProviderResponse GetInvoiceGratuityByProvider(string practiceMembershipUserName, string user, int invoiceId) 
         {
             if (!this.Client.PatientBills.ExistsById(invoiceId))
                 throw new Exception("Invoice not found");
@@ -101,7 +101,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingGetQuoteDetailsResponse GetQuoteDetails(int quoteId)
+        public BillingGetQuoteDetailsResponse GetQuoteDetails(string practiceMembershipUserName, string user, int quoteId)
         {
             // The quote id check happens after GetQuoteTotals; that method must leave Quote with a
             // non-positive Id when no row is found, or this throws on a null Quote.
@@ -216,7 +216,7 @@ namespace JaltaLio.DataAccess.Database
         /// Creates an invoice from a quote and returns the new invoice id. Throws when the quote is
         /// missing, expired or of an unsupported type; nothing is inserted in those cases.
         /// </summary>
-        public BillingQuoteToInvoiceResponse ConvertQuoteToInvoice(int quoteId)
+        public BillingQuoteToInvoiceResponse ConvertQuoteToInvoice(string practiceMembershipUserName, string user, int quoteId)
         {
             BillingQuoteToInvoiceResponse response = new BillingQuoteToInvoiceResponse();
             int patientQuoteId = 0;
@@ -270,7 +270,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns the lines of a sales package with a count of them. Throws if the package id does
         /// not exist; an existing package with no lines returns zero items.
         /// </summary>
-        public BillingPackageItemsResponse GetPackageItems(int packageId)
+        public BillingPackageItemsResponse GetPackageItems(string practiceMembershipUserName, string user, int packageId)
         {
             BillingPackageItemsResponse response = new BillingPackageItemsResponse();
 

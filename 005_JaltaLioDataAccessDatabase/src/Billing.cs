@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Database
     {
         #region Real Versioning
 
-        public BillingLocationsResponse GetLocations()
+        public BillingLocationsResponse GetLocations(string practiceMembershipUserName)
         {
             BillingLocationsResponse response = new BillingLocationsResponse();
 
@@ -63,7 +63,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingPatientsResponse GetPatients(DateTime appointmentDate, int appointmentLocationId, bool showAll, string searchPatientFilter, bool includeAllOtherPatients, int allOtherPatientsPage, int allOtherPatientsLimit)
+        public BillingPatientsResponse GetPatients(string practiceMembershipUserName, DateTime appointmentDate, int appointmentLocationId, bool showAll, string searchPatientFilter, bool includeAllOtherPatients, int allOtherPatientsPage, int allOtherPatientsLimit)
         {
             BillingPatientsResponse response = new BillingPatientsResponse();
 
@@ -202,7 +202,7 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingPatientResponse GetPatient(DateTime appointmentDate, int appointmentLocationId, bool showAll, int patientId)
+        public BillingPatientResponse GetPatient(string practiceMembershipUserName, DateTime appointmentDate, int appointmentLocationId, bool showAll, int patientId)
         {
             // An unknown patient id is rejected before any appointment query is made.
             if(!Client.Patients.Exists2(patientId))
@@ -279,7 +279,7 @@ namespace JaltaLio.DataAccess.Database
         /// <remarks>
         /// Validate that the credit card service is enabled to run the request
         /// </remarks>
-        public BillingPatientCardOnFileResponse GetPatientCardOnFile(int patientId) 
+        public BillingPatientCardOnFileResponse GetPatientCardOnFile(string practiceMembershipUserName, string user, int patientId) 
         {
             // Both SecurePayNOW roles are checked before the patient is looked up, so a practice
             // without them gets the role error even when the patient id is invalid.
@@ -347,7 +347,7 @@ namespace JaltaLio.DataAccess.Database
         /// <remarks>
         /// Validate that the credit card service is enabled to run the request
         /// </remarks>
-        public BillingPatientCardOnFileResponse SetPatientCardOnFile(int patientId, string cardType, string cardNumber, string expiration, string cvv, string nameOnCard, string postalCode, string email)
+        public BillingPatientCardOnFileResponse SetPatientCardOnFile(string practiceMembershipUserName, string user, int patientId, string cardType, string cardNumber, string expiration, string cvv, string nameOnCard, string postalCode, string email)
         {
             // Both SecurePayNOW roles must be enabled before anything is read or written. A
             // missing role throws a plain Exception here, not a BadRequestException.
@@ -381,7 +381,7 @@ namespace JaltaLio.DataAccess.Database
         /// Normal user validations:
         ///     Cannot remove for a patient on Membership Auto Pay
         /// </remarks>
-        public BillingPatientCardOnFileResponse RemovePatientCardOnFile(int patientId)
+        public BillingPatientCardOnFileResponse RemovePatientCardOnFile(string practiceMembershipUserName, string user, int patientId)
         {
             if (!Client.Practices.HasCreditCardSecurePayNowRole()) { throw new System.Exception("SecurePayNOW is not enabled"); }
             if (!Client.Practices.HasCreditCardSecurePayNowPayrixRole()) { throw new System.Exception("SecurePayNOW Payrix is not enabled"); }

@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to obtain the slots marked as available times for the selected parameters (location, appointment type, providers).
         /// </summary>
-        public BookingAvailabilityResponse GetAvailableApptTimes(string DeviceId, int LocationId, int AppointmentTypeId, int[] ProviderIds)
+        public BookingAvailabilityResponse GetAvailableApptTimes(string PracticeId, string DeviceId, int LocationId, int AppointmentTypeId, int[] ProviderIds)
         {
             try
             {
@@ -199,7 +199,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to obtain the slots marked as available times for the selected parameters (location, appointment type, provider).
         /// </summary>
-        public BookingAvailabilityByProviderResponse GetAvailableApptTimesByProvider(string DeviceId, int LocationId, int AppointmentTypeId, int ProviderId, DateTime StartDate)
+        public BookingAvailabilityByProviderResponse GetAvailableApptTimesByProvider(string PracticeId, string DeviceId, int LocationId, int AppointmentTypeId, int ProviderId, DateTime StartDate)
         {
             try
             {
@@ -283,7 +283,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to save a new appointment for unique patient or save a new appointment and new patient for non-unique patient.
         /// </summary>
-        public BookingAppointmentResponse SaveAppointment(string DeviceId, int AppointmentTypeId, string FirstName, string LastName, DateTime DOB, string Gender, bool Transgender, string Cellphone, string Email, string PreferredContactMethod, int LocationId, int ProviderId, DateTime SlotDate)
+        public BookingAppointmentResponse SaveAppointment(string PracticeId, string DeviceId, int AppointmentTypeId, string FirstName, string LastName, DateTime DOB, string Gender, bool Transgender, string Cellphone, string Email, string PreferredContactMethod, int LocationId, int ProviderId, DateTime SlotDate)
         {
             try
             {
@@ -470,7 +470,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         ///  This API is used to save an appointment for valid patient
         /// </summary>
-        public BookingAppointmentResponse SaveAppointmentByCellphone(string DeviceId, int AppointmentTypeId, string Cellphone, int LocationId, int ProviderId, DateTime SlotDate)
+        public BookingAppointmentResponse SaveAppointmentByCellphone(string PracticeId, string DeviceId, int AppointmentTypeId, string Cellphone, int LocationId, int ProviderId, DateTime SlotDate)
         {
             try
             {
@@ -624,7 +624,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to save an appointment with existing patientId
         /// </summary>
-        public BookingAppointmentResponse SaveAppointmentByPatientId(string DeviceId, int AppointmentTypeId, int PatientId, int LocationId, int ProviderId, DateTime SlotDate)
+        public BookingAppointmentResponse SaveAppointmentByPatientId(string PracticeId, string DeviceId, int AppointmentTypeId, int PatientId, int LocationId, int ProviderId, DateTime SlotDate)
         {
             try
             {
@@ -756,7 +756,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to block available time slot for 5-10 minutes
         /// </summary>
-        public BookingBlockSlotResponse BlockSlot(string DeviceId, int LocationId, int AppointmentTypeId, int ProviderId, DateTime SlotDate, int Duration)
+        public BookingBlockSlotResponse BlockSlot(string PracticeId, string DeviceId, int LocationId, int AppointmentTypeId, int ProviderId, DateTime SlotDate, int Duration)
         {
             try
             {
@@ -1757,7 +1757,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// This API is used to check if SecurePayNow theme opiton has been enabled in the setup. The theme has to be enabled to allow the patient to make credit card payment.
         /// </summary>
-        public CreditCardSecurePayNowEnabledResponse IsCreditCardSecurePayNowEnabled()
+        public CreditCardSecurePayNowEnabledResponse IsCreditCardSecurePayNowEnabled(string PracticeId)
         {
             CreditCardSecurePayNowEnabledResponse response = new CreditCardSecurePayNowEnabledResponse();
             response.IsCreditCardEnabled = true;

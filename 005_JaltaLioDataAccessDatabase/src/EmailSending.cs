@@ -6,7 +6,7 @@ namespace JaltaLio.DataAccess.Database
 {
     public class EmailSending : DataAccessObject, IEmailSending
     {
-        public DataSet GetTabs()
+        public DataSet GetTabs(string practice)
         {
             return Client.Tabs.Get();
         }
@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Database
         /// Template ids are negated before the lookup because usage stores them as negative ids,
         /// for example 7 is looked up as -7.
         /// </summary>
-        public bool GetTemplateUsage(int[] templateIds)
+        public bool GetTemplateUsage(string practice, int[] templateIds)
         {
             IEnumerable<int> negativeTemplateIds = from id in templateIds
                                                     select -id;
@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
         /// Both cache entries are refreshed, DocumentTemplates first and then the cache table's own
         /// entry.
         /// </summary>
-        public void UpdateTemplates()
+        public void UpdateTemplates(string practice)
         {
             Client.DataSetCaching.update("DocumentTemplates");
             Client.DataSetCaching.update("DataSetCaching");

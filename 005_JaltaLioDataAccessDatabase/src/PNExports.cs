@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// Runs the given SQL text as it is, without parameters.
         /// </summary>
-        public DataTable RunQuery(string query)
+        public DataTable RunQuery(string membershipUserName, string query)
         {
             return Client.GetDataTable(query);
         }

@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Database
         /// An empty patients table gives a NULL maximum; what GetValue&lt;int&gt; then returns
         /// depends on Client.
         /// </summary>
-        public int GetMaxPatientId()
+        public int GetMaxPatientId(string membershipUserName)
         {
             string selectSql = "SELECT MAX(PatientId) FROM patients";
             return Client.GetValue<int>(selectSql);
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Database
         /// Both range bounds are inclusive (BETWEEN), so startPatientId 1 and endPatientId 100 give
         /// up to 100 rows, ordered by PatientId. Deleted patients are left out.
         /// </summary>
-        public List<PatientOut> GetPatients(string thirdPartyId, int startPatientId, int endPatientId)
+        public List<PatientOut> GetPatients(string membershipUserName, string thirdPartyId, int startPatientId, int endPatientId)
         {
             // The third-party id is part of the join condition, not the WHERE clause, so a patient
             // with no mapping for this partner still appears, with a null ExternalId.
@@ -85,7 +85,7 @@ namespace JaltaLio.DataAccess.Database
         /// Unlike GetPatients, this does not filter on DeletedUserId, so a deleted patient is still
         /// returned. A missing id gives null.
         /// </summary>
-        public PatientOut GetPatient(string thirdPartyId, int patientId)
+        public PatientOut GetPatient(string membershipUserName, string thirdPartyId, int patientId)
         {
             var selectSql = @"
                 SELECT
@@ -159,9 +159,9 @@ namespace JaltaLio.DataAccess.Database
         /// GetPatient returns null for an unknown patient, and the next step would then throw a
         /// NullReferenceException. A missing appointment only leaves Appointment null.
         /// </summary>
-        public PatientOut GetPatientAppoinment(string thirdPartyId, int patientId, int appointmentId)
+        public PatientOut GetPatientAppoinment(string membershipUserName, string thirdPartyId, int patientId, int appointmentId)
         {
-            var patientOut = GetPatient(thirdPartyId, patientId);
+            var patientOut = GetPatient(membershipUserName, thirdPartyId, patientId);
             patientOut.Appointment = GetPatientAppoinment(appointmentId);
             return patientOut;
         }
@@ -322,7 +322,7 @@ namespace JaltaLio.DataAccess.Database
         /// All writes go to the resolved or newly created patient. A new patient fires the created
         /// trigger; an existing one fires the edited trigger.
         /// </summary>
-        public void UpdatePatient(string thirdPartyId, PatientIn patient)
+        public void UpdatePatient(string membershipUserName, string thirdPartyId, PatientIn patient)
         {
             int patientId;
             bool created;

@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns one entry per row of Reports35, disabled reports included; the caller decides
         /// whether to hide them.
         /// </summary>
-        public List<ReportingReportsResponse> GetReports()
+        public List<ReportingReportsResponse> GetReports(string practiceMembershipUserName, string user)
         {
             string strQuery = @"SELECT
 	                        ReportId AS Id,
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
             return lstReporting;
         }
 
-        public DataSet GetReportData(int reportId, DateTime startDate, DateTime endDate, DateTime currentDate, Dictionary<string, object> parameters)
+        public DataSet GetReportData(string practiceMembershipUserName, string user, int reportId, DateTime startDate, DateTime endDate, DateTime currentDate, Dictionary<string, object> parameters)
         {
             return Client.Reports.GetData(reportId, startDate, endDate, currentDate, parameters);
         }
@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Database
         /// Looks up the report's storage id and returns the stored layout bytes. Throws
         /// KeyNotFoundException when no report has this id.
         /// </summary>
-        public byte[] GetReportLayout(int reportId)
+        public byte[] GetReportLayout(string practiceMembershipUserName, string user, int reportId)
         {
             DataRow drReport = Client.Reports35.GetById(reportId);
             if (drReport != null)
@@ -78,7 +78,7 @@ namespace JaltaLio.DataAccess.Database
             throw new KeyNotFoundException();
         }
 
-        public List<ReportingPaymentMethodResponse> GetPaymentMethods()
+        public List<ReportingPaymentMethodResponse> GetPaymentMethods(string practiceMembershipUserName, string user)
         {
             DataSet dtData = Client.PaymentMethods.Get();
             List<ReportingPaymentMethodResponse> lstData = new List<ReportingPaymentMethodResponse>();
@@ -99,7 +99,7 @@ namespace JaltaLio.DataAccess.Database
             return lstData;
         }
 
-        public List<ReportingPaymentTypeResponse> GetPaymentTypes()
+        public List<ReportingPaymentTypeResponse> GetPaymentTypes(string practiceMembershipUserName, string user)
         {
             DataSet dtData = Client.PaymentTypes.Get();
             List<ReportingPaymentTypeResponse> lstData = new List<ReportingPaymentTypeResponse>();
@@ -123,7 +123,7 @@ namespace JaltaLio.DataAccess.Database
         /// Insurance plans are listed by company name only, and disabled plans are kept in the
         /// result.
         /// </summary>
-        public List<ReportingInsurancePlanResponse> GetInsurancePlans()
+        public List<ReportingInsurancePlanResponse> GetInsurancePlans(string practiceMembershipUserName, string user)
         {
             DataSet dtData = Client.InsurancePlans.Get();
             List<ReportingInsurancePlanResponse> lstData = new List<ReportingInsurancePlanResponse>();

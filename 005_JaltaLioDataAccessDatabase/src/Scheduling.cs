@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Database
         /// provider, is kept. Resources without a photo get an empty photo URL, because StorageId
         /// falls back to 0.
         /// </summary>
-        public List<SchedulingResourcesResponse> GetResources()
+        public List<SchedulingResourcesResponse> GetResources(string practiceMembershipUserName, string user)
         {
            string strSql = "SELECT\r\n\t                        ApptResources.ApptResourceId AS Id,\r\n                            ApptResources.ResourceType AS Type,\r\n                            ApptResources.ResourceName AS Name,\r\n                            IFNULL(ProviderPhotos.StorageId, 0) AS StorageId\r\n                        FROM ApptResources\r\n                        LEFT JOIN Providers ON ApptResources.ApptResourceId = Providers.ApptResourceId\r\n                        LEFT JOIN ProviderPhotos ON Providers.ProviderId = ProviderPhotos.ProviderId\r\n                        WHERE ApptResources.Disabled = 0 AND\r\n                            IFNULL(Providers.Disabled, 0) = 0\r\n                        ORDER BY ApptResources.ResourceName";
 
@@ -82,7 +82,7 @@ namespace JaltaLio.DataAccess.Database
            return resources;
         }
 
-        public List<SchedulingAppointmentsResponse> GetByDatesAndResourceAndLocation(
+        public List<SchedulingAppointmentsResponse> GetByDatesAndResourceAndLocation(string practiceMembershipUserName, string user, 
             DateTime dtStart, 
             DateTime dtEnd, 
             Boolean bShowKeepApptCancel, 
@@ -269,7 +269,7 @@ namespace JaltaLio.DataAccess.Database
         /// Returns one schedule per resource per day in the range. An empty or null resource list
         /// means all resources.
         /// </summary>
-        public List<SchedulingApptResourceSchedule> GetByRange(
+        public List<SchedulingApptResourceSchedule> GetByRange(string practiceMembershipUserName, string user, 
             DateTime StartDate,
             DateTime EndDate,
             List<Int32> ApptResourceIds,
@@ -317,7 +317,7 @@ namespace JaltaLio.DataAccess.Database
         /// Lists appointment types offered at a location, optionally filtered by type and resource.
         /// The location is required and must exist.
         /// </summary>
-        public List<SchedulingAppointmentTypesResponse> GetAppointmentTypes(
+        public List<SchedulingAppointmentTypesResponse> GetAppointmentTypes(string practiceMembershipUserName, string user, 
             int LocationId,
             List<Int32> Types,
             List<Int32> ApptResourceIds)
@@ -409,7 +409,7 @@ namespace JaltaLio.DataAccess.Database
         /// Lists the providers whose resource is linked to the appointment type. Disabled providers
         /// and disabled resources are returned with their flags set, not filtered out.
         /// </summary>
-        public List<SchedulingAppointmentTypeProvidersResponse> GetAppointmentTypeProviders(
+        public List<SchedulingAppointmentTypeProvidersResponse> GetAppointmentTypeProviders(string practiceMembershipUserName, string user, 
             int AppointmentTypeId)
         {
             // Validate AppointmentTypeId
@@ -466,7 +466,7 @@ namespace JaltaLio.DataAccess.Database
         /// Lists the resources linked to an appointment type. Resources that belong to a disabled
         /// provider are dropped, while resources with no provider are kept.
         /// </summary>
-        public List<SchedulingAppointmentTypeResourcesResponse> GetAppointmentTypeResources(
+        public List<SchedulingAppointmentTypeResourcesResponse> GetAppointmentTypeResources(string practiceMembershipUserName, string user, 
             int AppointmentTypeId,
             List<Int32> Types)
         {
@@ -543,7 +543,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// Returns all locations, disabled ones included, ordered by code and then name.
         /// </summary>
-        public List<SchedulingLocationsResponse> GetLocations()
+        public List<SchedulingLocationsResponse> GetLocations(string practiceMembershipUserName, string user)
         {
             string strSql = @"SELECT
 	                        ServiceFacilityId AS Id,
@@ -784,7 +784,7 @@ namespace JaltaLio.DataAccess.Database
         /// Conflicts block the insert unless OverrideSchedulingConflicts is true. The method
         /// returns the id produced by Insert.
         /// </summary>
-        public int InsertPatientAppointment(
+        public int InsertPatientAppointment(string practiceMembershipUserName, string user, 
             int PatientId,
             DateTime AppointmentDate,
             int Duration,
@@ -1056,7 +1056,7 @@ namespace JaltaLio.DataAccess.Database
         /// Same flow as the insert. The appointment's own id is passed to the conflict checks so
         /// the booking being edited does not conflict with itself.
         /// </summary>
-        public void UpdatePatientAppointment(
+        public void UpdatePatientAppointment(string practiceMembershipUserName, string user, 
             int ApptId,
             int PatientId,
             DateTime AppointmentDate,
@@ -1321,7 +1321,7 @@ namespace JaltaLio.DataAccess.Database
         /// Looks up the telehealth flags before deleting and passes them to Delete, so that
         /// telehealth appointments can be handled there.
         /// </summary>
-        public void DeletePatientAppointment(
+        public void DeletePatientAppointment(string practiceMembershipUserName, string user, 
             Int32 ApptId,
             String ComputerName,
             String ComputerUserName)
@@ -1351,7 +1351,7 @@ namespace JaltaLio.DataAccess.Database
         /// for equipment. An appointment that is not approved, or whose patient is deleted, gives
         /// no row and throws NotExists.
         /// </summary>
-        public SchedulingAppointmentResponse GetPatientAppointmentById(Int32 ApptId)
+        public SchedulingAppointmentResponse GetPatientAppointmentById(string practiceMembershipUserName, string user, Int32 ApptId)
         {
             if (ApptId <= 0)
             {
@@ -1440,7 +1440,7 @@ namespace JaltaLio.DataAccess.Database
         /// enabled event type at the location. The type and resource filters are inserted into the
         /// subquery's "WHERE 1=1".
         /// </summary>
-        public List<SchedulingAppointmentCategoriesResponse> GetAppointmentCategories(
+        public List<SchedulingAppointmentCategoriesResponse> GetAppointmentCategories(string practiceMembershipUserName, string user, 
             string substring,
             Int32? type,
             int locationId,
@@ -1533,7 +1533,7 @@ namespace JaltaLio.DataAccess.Database
         /// Contains match on first or last name with a latin1 Swedish collation, so matching
         /// follows that collation, including case-insensitivity.
         /// </summary>
-        public List<SchedulingPatientSearchResponse> GetPatientSearch(
+        public List<SchedulingPatientSearchResponse> GetPatientSearch(string practiceMembershipUserName, string user, 
             string Search)
         {
             if (String.IsNullOrEmpty(Search) || String.IsNullOrWhiteSpace(Search))
@@ -1578,7 +1578,7 @@ namespace JaltaLio.DataAccess.Database
             return patients;
         }
 
-        public List<SchedulingReasonApptCancelResponse> GetReasonApptCancel()
+        public List<SchedulingReasonApptCancelResponse> GetReasonApptCancel(string practiceMembershipUserName, string user)
         {
             DataSet ds = Client.ReasonApptCancel.Get();
             List<SchedulingReasonApptCancelResponse> reasons = new List<SchedulingReasonApptCancelResponse>();
@@ -1598,7 +1598,7 @@ namespace JaltaLio.DataAccess.Database
             return reasons;
         }
 
-        public List<SchedulingReasonApptConfirmsResponse> GetReasonApptConfirms()
+        public List<SchedulingReasonApptConfirmsResponse> GetReasonApptConfirms(string practiceMembershipUserName, string user)
         {
             DataSet ds = Client.ReasonApptConfirms.Get(ReasonType.Appointment);
             List<SchedulingReasonApptConfirmsResponse> reasons = new List<SchedulingReasonApptConfirmsResponse>();
@@ -2316,7 +2316,7 @@ namespace JaltaLio.DataAccess.Database
         /// For each resource of the type, reports availability at the given start time and duration
         /// at the location.
         /// </summary>
-        public List<SchedulingAppointmentTypeResourcesAvailabilityResponse> GetAppointmentTypeResourcesAvailability(
+        public List<SchedulingAppointmentTypeResourcesAvailabilityResponse> GetAppointmentTypeResourcesAvailability(string practiceMembershipUserName, string user, 
             int AppointmentTypeId,
             List<Int32> Types,
             DateTime Date,
@@ -2431,7 +2431,7 @@ namespace JaltaLio.DataAccess.Database
         /// ending on the appointment's day. There is no conflict check, unlike patient
         /// appointments.
         /// </summary>
-        public int InsertOfficeAppointment(
+        public int InsertOfficeAppointment(string practiceMembershipUserName, string user, 
             DateTime AppointmentDate,
             int Duration,
             string CreateSystem,
@@ -2584,7 +2584,7 @@ namespace JaltaLio.DataAccess.Database
         /// Same validation as the insert. The two empty date lists passed to Update clear any
         /// additional and exception dates.
         /// </summary>
-        public void UpdateOfficeAppointment(
+        public void UpdateOfficeAppointment(string practiceMembershipUserName, string user, 
             Int32 AppointmentId,
             DateTime AppointmentDate,
             int Duration,
@@ -2738,7 +2738,7 @@ namespace JaltaLio.DataAccess.Database
             }
         }
 
-        public void DeleteOfficeAppointments(
+        public void DeleteOfficeAppointments(string practiceMembershipUserName, string user, 
            Int32 AppointmentId)
         {
 
@@ -2764,7 +2764,7 @@ namespace JaltaLio.DataAccess.Database
         /// The location is found by matching the facility name, so renaming a facility breaks the
         /// link and LocationId comes back null.
         /// </summary>
-        public SchedulingOfficeAppointmentResponse GetOfficeAppointmentById(Int32 AppointmentId)
+        public SchedulingOfficeAppointmentResponse GetOfficeAppointmentById(string practiceMembershipUserName, string user, Int32 AppointmentId)
         {
             if (AppointmentId <= 0)
             {
@@ -2828,7 +2828,7 @@ namespace JaltaLio.DataAccess.Database
         /// Pages a patient's appointments from newest to oldest. Page is zero-based, and PageSize
         /// must be between 1 and 100.
         /// </summary>
-        public SchedulingRecentAppointmentsResponse GetRecentAppointments(
+        public SchedulingRecentAppointmentsResponse GetRecentAppointments(string practiceMembershipUserName, string user, 
             Int32 PatientId,
             Int32 Page,
             Int32 PageSize,
@@ -2971,7 +2971,7 @@ namespace JaltaLio.DataAccess.Database
             return getAppointmentsResponse;
         }
 
-        public List<PatientAppointment> GetPatientAppointments(
+        public List<PatientAppointment> GetPatientAppointments(string practiceMembershipUserName, string user, 
             int patientId,
             DateTime appointmentDate)
         {
@@ -3071,7 +3071,7 @@ namespace JaltaLio.DataAccess.Database
         /// Maps each audit row of an appointment. Every column is converted without null checks, so
         /// the change query must return a value for each one.
         /// </summary>
-        public List<SchedulingPatientAppointmentChangesResponse> GetPatientAppointmentChanges(
+        public List<SchedulingPatientAppointmentChangesResponse> GetPatientAppointmentChanges(string practiceMembershipUserName, string user, 
             Int32 AppointmentId)
         {
             if (AppointmentId <= 0)
@@ -3170,7 +3170,7 @@ namespace JaltaLio.DataAccess.Database
         /// Applies one status change. UnCancel requires an existing cancel reason id, and UnConfirm
         /// requires an existing confirm reason id, both passed in ValueId.
         /// </summary>
-        public void UpdatePatientAppointmentStatus(
+        public void UpdatePatientAppointmentStatus(string practiceMembershipUserName, string user, 
             Int32 AppointmentId,
             String ComputerName,
             String ComputerUserName,
@@ -3261,7 +3261,7 @@ namespace JaltaLio.DataAccess.Database
         /// Expands office appointments, including recurring ones, into one entry per day they occur
         /// in the range.
         /// </summary>
-        public List<SchedulingOfficeAppointmentsResponse> GetOfficeAppointmentsByDatesAndResourceAndLocation(
+        public List<SchedulingOfficeAppointmentsResponse> GetOfficeAppointmentsByDatesAndResourceAndLocation(string practiceMembershipUserName, string user, 
             DateTime dtStart,
             DateTime dtEnd,
             List<Int32> ApptResourceIds,
@@ -3439,7 +3439,7 @@ namespace JaltaLio.DataAccess.Database
             return schedulingOfficeAppointments;
         }
 
-        public DateTime GetServerDateTime()
+        public DateTime GetServerDateTime(string practiceMembershipUserName, string user)
         {
             return Client.JaltaLioClock.GetServerDateTime();
         }
@@ -3448,7 +3448,7 @@ namespace JaltaLio.DataAccess.Database
         /// LocationId 0 means all locations. ShowAll false keeps only checked-in, confirmed and
         /// plain statuses.
         /// </summary>
-        public List<SchedulingDailyAppointmentsResponse> GetDailyPatientAppointments(
+        public List<SchedulingDailyAppointmentsResponse> GetDailyPatientAppointments(string practiceMembershipUserName, string user, 
             DateTime Day,
             Int32 LocationId,
             Boolean ShowAll)
@@ -3549,7 +3549,7 @@ namespace JaltaLio.DataAccess.Database
         /// Lists providers whose resource is linked to at least one event type. DISTINCT collapses
         /// one row per linked type.
         /// </summary>
-        public List<SchedulingAppointmentTypeProvidersResponse> GetProviders()
+        public List<SchedulingAppointmentTypeProvidersResponse> GetProviders(string practiceMembershipUserName, string user)
         {
             string strSql = @"
                         SELECT DISTINCT
@@ -3591,7 +3591,7 @@ namespace JaltaLio.DataAccess.Database
         /// now, counts per category, and counts per status. Deleted appointments are excluded from
         /// the counts.
         /// </summary>
-        public SchedulingPatientAppointmentsHistoryWidgetsResponse GetPatientAppointmentsHistoryWidgets(Int32 PatientId)
+        public SchedulingPatientAppointmentsHistoryWidgetsResponse GetPatientAppointmentsHistoryWidgets(string practiceMembershipUserName, string user, Int32 PatientId)
         {
             // Validate PatientId
             if (PatientId <= 0)
@@ -3702,7 +3702,7 @@ namespace JaltaLio.DataAccess.Database
         /// Lists enabled resources with flags for being required by the appointment type and by the
         /// provider. Conflicts are added only when type, date, duration and location are all given.
         /// </summary>
-        public List<AppointmentsResourcesResponse> GetAppointmentsResources(
+        public List<AppointmentsResourcesResponse> GetAppointmentsResources(string practiceMembershipUserName, string user, 
             GetAppointmentsResourcesRequest request)
         {
             // Validate appointment type Id

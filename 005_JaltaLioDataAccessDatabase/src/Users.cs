@@ -1897,7 +1897,7 @@ namespace JaltaLio.DataAccess.Database
             Client.CacheClient?.ClearCache("Users");
         }
 
-        public void UpdateHasUserRegistration(int userId, bool value)
+        public void UpdateHasUserRegistration(string membershipUserName, int userId, bool value)
         {
             string strQuery = "UPDATE Users SET HasUserRegistration = ?HasUserRegistration WHERE UserId = ?UserId";
             Dictionary<string, object> dParams = new Dictionary<string, object>()
@@ -1910,7 +1910,7 @@ namespace JaltaLio.DataAccess.Database
             Client.CacheClient?.ClearCache("Users");
         }
 
-        public void UpdatePhoneNumber(int userId, string phoneNumber)
+        public void UpdatePhoneNumber(string membershipUserName, int userId, string phoneNumber)
         {
             string strQuery = "UPDATE Users SET PhoneNumber = ?PhoneNumber WHERE UserId = ?UserId";
             Dictionary<string, object> dParams = new Dictionary<string, object>()
