@@ -14,23 +14,6 @@ using System.Web.Configuration;
 
 namespace JaltaLio.DataAccess.Database
 {
-    public interface IComplianceDashboardStage20142 : IDataAccessObject
-    {
-        /// <summary>
-        /// Returns one row per measure, in the order shown in the dashboard.
-        /// bHasPrescribersAdvancedRole only decides whether the ePrescribing Denominator query
-        /// runs.
-        /// </summary>
-        DataSet GetCoreObjectivesRows(DateTime dtStart, DateTime dtEnd, List<int> nProviderIds, List<int> nFacilityIds, bool bGenerateCompliance, bool bHasPrescribersAdvancedRole);
-
-        bool ExistsItem(int nItem, string strProvidersIds, string strServiceFacilitiesIds);
-
-        int Insert(int nItem, bool bAttest, bool bEnable, bool bExclusion, string strProvidersIds, string strServiceFacilitiesIds);
-
-        DataSet Get(string strProvidersIds, string strServiceFacilitiesIds);
-
-        void Update(int nItem, bool bAttest, bool bEnable, bool bExclusion, string strProvidersIds, string strServiceFacilitiesIds);
-    }
 
     public class ComplianceDashboardStage20142 : DataAccessObject, IComplianceDashboardStage20142
     {

@@ -6,18 +6,6 @@ namespace JaltaLio.DataAccess.Database
 {
 #pragma warning disable 1591
 
-    #region IEventTypeReminders
-    public interface IEventTypeReminders : IDataAccessObject, IDataAccessCacheObject
-    {
-        DataSet Get();
-        int Insert(int nEventTypeId, int nOrder, string strName);
-        void Update(int nId, bool bEnabled, bool bSendText, bool bSendEmail, int eTimePriorToSendDaysType, int nTimePriorToSendDaysValue, int nTimePriorToSendHoursValue, int eTimePriorToSendHoursType, int nEmailDocumentTemplateId, int nEmailDocumentTemplatePackageId, string strTextComments);
-        void UpdateAll(int nOrderNum, bool bEnabled, bool bSendText, bool bSendEmail, int eTimePriorToSendDaysType, int nTimePriorToSendDaysValue, int nTimePriorToSendHoursValue, int eTimePriorToSendHoursType, int nEmailDocumentTemplateId, int nEmailDocumentTemplatePackageId, string strTextComments);
-        DataTable GetEnableWhereEventTypeId(int nEventTypeId);
-        int GetCountByEventTypeId(int nEventTypeId);
-    }
-
-    #endregion
 
     /// <summary>
     /// Reminder settings per event type; each write refreshes the "EventTypeReminders" cached data

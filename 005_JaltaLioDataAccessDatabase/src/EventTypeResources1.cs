@@ -8,22 +8,6 @@ namespace JaltaLio.DataAccess.Database
 {
 #pragma warning disable 1591
 
-    #region IEventTypeResources
-    public interface IEventTypeResources : IDataAccessObject, IDataAccessCacheObject
-    {
-        DataSet Get();
-        int Insert(int nEventTypeId, int nApptResourceId);
-        void UpdateRequired(int nEventTypeId, int nApptResourceId, bool bRequired);
-        void Delete(int nEventTypeId, int nApptResourceId);
-        bool Exists(int nEventTypeId, int nApptResourceId);
-        List<int> GetByEventTypeId(int nEventTypeId);
-        List<int> GetByEventTypeIdAndTypeId(int EventTypeId, int ResourceType);
-        DataSet GetByEventTypeIdAndServiceFacilityId(int nEventTypeId, int nServiceFacilityId);
-        void BookingUpdate(int nEventTypeId = 0);
-        DataTable GetInfoByEventTypeId(int nEventTypeId);
-        DataTable GetNotInFacility(int nServiceFacilityId);
-    }
-    #endregion
 
 
     /// <summary>

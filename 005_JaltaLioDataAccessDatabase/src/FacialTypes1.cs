@@ -6,15 +6,6 @@ namespace JaltaLio.DataAccess.Database
 {
 #pragma warning disable 1591
 
-    #region IFacialTypes
-    public interface IFacialTypes : IDataAccessObject, IDataAccessCacheObject
-    {
-        DataSet Get();
-        int Insert(string strLabel, bool bDisabled);
-        void Update(int nFacialTypeId, string strLabel, bool bDisabled);
-    }
-
-    #endregion
 
     /// <summary>
     /// Lookup list of facial types; each write refreshes the "FacialTypes" data set and clears the

@@ -7,22 +7,6 @@ namespace JaltaLio.DataAccess.Database
 #pragma warning disable 1591
     #region IFamilyHistoryDescription
 
-    public interface IFamilyHistoryDescription : IDataAccessObject, IDataAccessCacheObject
-    {
-        DataSet Get();
-        DataRow GetById(int id);
-        bool ExistsById(int id);
-        string GetDescriptionById(int id);
-        int GetIdByDescription(string strDescription);
-        int Insert(string strDescription, bool bDisabled, string strSnomed, bool bSyncToMPN);
-        void Update(int nfamilyhistorydescriptionid, string strlabel, bool bDisabled, string strSnomed, bool bSyncToMPN);
-        /// <summary>
-        /// This overload leaves the snomed column untouched.
-        /// </summary>
-        void Update(int nfamilyhistorydescriptionid, string strlabel, bool bDisabled, bool bSyncToMPN);
-        void Delete(int nFamilyHistoryDescriptionId);
-        int GetFamilyHistoryDescriptionIdByDescription(string strDescription);
-    }
 
     #endregion
 

@@ -6,16 +6,6 @@ namespace JaltaLio.DataAccess.Database
 {
 #pragma warning disable 1591
 
-    #region IFlatDiscountPct
-    public interface IFlatDiscountPct : IDataAccessObject, IDataAccessCacheObject
-    {
-        DataSet Get();
-        double GetDiscountById(int id);
-        int Insert(double dDiscountPct, bool bDisabled);
-        void Update(int nFlatDiscountPctId, double dDiscountPct, bool bDisabled);
-    }
-
-    #endregion
 
     /// <summary>
     /// Lookup list of flat discount percentages, with a Disabled flag per row; writes refresh the

@@ -12,7 +12,7 @@ using System.Globalization;
 
 namespace JaltaLio.DataAccess.Database
 {
-    public partial class PatientAppointments : DataAccessObject, JaltaLio.DataAccess.Database.Common.IPatientAppointments
+    public partial class PatientAppointments : DataAccessObject, IPatientAppointments
     {
         public void UpdateSurveyReminderDate(int nApptId)
         {

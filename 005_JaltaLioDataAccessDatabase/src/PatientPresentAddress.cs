@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Database
 	/// through InsertIfNotExits create the row first, and cell-number changes clear reminder errors
 	/// before the row is written.
 	/// </summary>
-	public class PatientPresentAddress : DataAccessObject, JaltaLio.DataAccess.Database.IPatientPresentAddress
+	public class PatientPresentAddress : DataAccessObject, IPatientPresentAddress
 	{
 		/// <summary>
 		/// Returns null when the patient has no row. With bCountryCode, CountryCode comes from the

@@ -9,7 +9,7 @@ namespace JaltaLio.DataAccess.Database
 	/// Log of documents printed for a patient. Each row records the print time from the database
 	/// clock and the logged-in user.
 	/// </summary>
-	public class PatientPrintOuts : DataAccessObject, JaltaLio.DataAccess.Database.IPatientPrintOuts
+	public class PatientPrintOuts : DataAccessObject, IPatientPrintOuts
 	{
         /// <summary>
         /// Returns whatever Client.Execute returns for the INSERT. Callers use it as the new
