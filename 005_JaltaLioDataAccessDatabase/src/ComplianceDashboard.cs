@@ -52,9 +52,9 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> parameters = new Dictionary<string, object>() {
                 { "?date1", dtStart },
                 { "?date2", dtEnd },
-                { "?nTablePrescriptions", Tables.Prescriptions },
-                { "?nActionPrint", Actions.Print },
-                { "?nActionFax", Actions.Fax }
+                { "?nTablePrescriptions", (int)Tables.TablePrescriptions },
+                { "?nActionPrint", (int)Actions.ActionPrint },
+                { "?nActionFax", (int)Actions.ActionFax }
             };
             // A one-row age rule for getPatientListSQL: search field 1 (age), compare type 3 (>=)
             // and "65 yrs". This restricts the reminder measure to patients aged 65 or more.

@@ -73,8 +73,8 @@ namespace JaltaLio.DataAccess.Database
                 { "?date1", dtStart },
                 { "?date2", dtEnd },
                 { "?nTablePrescriptions", Tables.TablePrescriptions },
-                { "?nActionPrint", Actions.ActionClinicalPrint },
-                { "?nActionFax", Actions.ActionClinicalFax }
+                { "?nActionPrint", (int)Actions.ActionPrint },
+                { "?nActionFax", (int)Actions.ActionFax }
             };
 
             // Two numbering sequences are kept. item numbers the first group of measures and item2

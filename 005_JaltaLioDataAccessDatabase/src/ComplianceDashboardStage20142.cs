@@ -70,9 +70,9 @@ namespace JaltaLio.DataAccess.Database
                 {
                     {"?date1", dtStart},
                     {"?date2", dtEnd},
-                    {"?nTablePrescriptions", Tables.Prescriptions},
-                    {"?nActionPrint", Actions.Print},
-                    {"?nActionFax", Actions.Fax}
+                    {"?nTablePrescriptions", (int)Tables.TablePrescriptions},
+                    {"?nActionPrint", (int)Actions.ActionPrint},
+                    {"?nActionFax", (int)Actions.ActionFax}
                 };
             // Rows that take ++number begin a new measure number. Rows that take plain number
             // reuse the last one, so sub-measures share their parent's number. For example, Lab

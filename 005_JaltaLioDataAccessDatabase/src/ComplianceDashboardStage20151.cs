@@ -58,9 +58,9 @@ namespace JaltaLio.DataAccess.Database
                         {
                             {"?date1", dtStart},
                             {"?date2", dtEnd},
-                            {"?nTablePrescriptions", Tables.Prescriptions},
-                            {"?nActionPrint", Actions.Print},
-                            {"?nActionFax", Actions.Fax},
+                            {"?nTablePrescriptions", (int)Tables.TablePrescriptions},
+                            {"?nActionPrint", (int)Actions.ActionPrint},
+                            {"?nActionFax", (int)Actions.ActionFax},
                         };
 
             // The dashboard is one anonymous type. Every entry must list the same members with the

@@ -146,7 +146,7 @@ namespace JaltaLio.DataAccess.Database
             // parameters: GetQueryValue and GetPatients replace them as text before the query
             // runs. The table id and action codes for the audit-trail subquery come from the
             // Tables and Actions constants.
-            Dictionary<string, object> dqParameters = new Dictionary<string, object> { { "?date1", dtStart }, { "?date2", dtEnd }, { "?nTablePrescriptions", Tables.PrescriptionDetails }, { "?nActionPrint", Actions.Print }, { "?nActionFax", Actions.Fax } };
+            Dictionary<string, object> dqParameters = new Dictionary<string, object> { { "?date1", dtStart }, { "?date2", dtEnd }, { "?nTablePrescriptions", Tables.PrescriptionDetails }, { "?nActionPrint", (int)Actions.ActionPrint }, { "?nActionFax", (int)Actions.ActionFax } };
             // Id numbers the rows in display order. Some rows use "Id = i" without the increment
             // and so carry the same Id as the row before them.
             int i = 0;
