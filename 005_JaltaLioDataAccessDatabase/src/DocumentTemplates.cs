@@ -361,7 +361,7 @@ namespace JaltaLio.DataAccess.Database {
             int nClinicalDocumentId = 0;
 
             var message = new MimeKit.MimeMessage();
-            message.To.Add(new MimeKit.MailboxAddress(strPatientEmail));
+            message.To.Add(MimeKit.MailboxAddress.Parse(strPatientEmail));
             // The sender carries a UTF-8 encoded display name, while the recipient is given as an
             // address only.
             message.From.Add(new MimeKit.MailboxAddress(Encoding.UTF8, strEmailDisplayName, strEmailFrom));

@@ -173,7 +173,7 @@ namespace JaltaLio.DataAccess.Database
             // When the query returns no rows, no request goes to the booking service.
             if (dtEventTypeResources != null && dtEventTypeResources.Rows.Count > 0)
             {
-                List<eg<int, List<int>>> appointmentTypeProviders = new List<eg<int, List<int>>>();
+                List<object> appointmentTypeProviders = new List<object>();
 
                 foreach (DataRow info in dtEventTypeResources.Rows)
                 {
@@ -183,7 +183,7 @@ namespace JaltaLio.DataAccess.Database
                     //convert a string of provider ids to a list of integers
                     List<int> ProviderList = string.IsNullOrEmpty(ProviderIds) ? new List<int>() : ProviderIds.Split(',').Select(n => Convert.ToInt32(n)).ToList();
 
-                    eg<int, List<int>> appointmentTypeProvider = new eg<int, List<int>>(nEventTypeId1, ProviderList);
+                    var appointmentTypeProvider = new AppointmentTypeProviders(nEventTypeId1, ProviderList);
                     appointmentTypeProviders.Add(appointmentTypeProvider);
                 }
                 Client.BookingServiceInterface.AppointmentTypesProvidersRequest(Client.LoggedPracticeMembershipUserName, appointmentTypeProviders);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using AppointmentTypeLocations = global::bc<int, System.Collections.Generic.List<int>>;
 
 namespace JaltaLio.DataAccess.Database 
 {

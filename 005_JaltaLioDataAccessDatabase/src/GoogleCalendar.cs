@@ -75,7 +75,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strCalendarId = "";
             // Create a new calendar 
-            Calendar calendar = new Calendar();
+            Google.Apis.Calendar.v3.Data.Calendar calendar = new Google.Apis.Calendar.v3.Data.Calendar();
             calendar.Summary = CalendarName;
             calendar.TimeZone = GoogleTimeZone;
 
@@ -95,7 +95,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public bool ExistsCalendar(string googleCalendarId)
         {
-            Calendar calendar = null;
+            Google.Apis.Calendar.v3.Data.Calendar calendar = null;
             try
             {
                 calendar = this.calendarService.Calendars.Get(googleCalendarId).Execute();
@@ -117,7 +117,7 @@ namespace JaltaLio.DataAccess.Database
             CalendarName = "";
             GoogleAddress = "";
 
-            Calendar calendar = null;
+            Google.Apis.Calendar.v3.Data.Calendar calendar = null;
 
             calendar = this.calendarService.Calendars.Get(GoogleCalendarId).Execute();
             if (calendar != null)
@@ -148,7 +148,7 @@ namespace JaltaLio.DataAccess.Database
         public bool DeleteCalendar(string GoogleCalendarId)
         {
             bool blbRes = false;
-            Calendar googleCalendar = this.calendarService.Calendars.Get(GoogleCalendarId).Execute();
+            Google.Apis.Calendar.v3.Data.Calendar googleCalendar = this.calendarService.Calendars.Get(GoogleCalendarId).Execute();
             if (googleCalendar != null)
             {
                 // The sharing rules are removed before the calendar itself is deleted.

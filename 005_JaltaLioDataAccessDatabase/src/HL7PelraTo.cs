@@ -115,7 +115,7 @@ namespace JaltaLio.DataAccess.Database
         {
             PatientMessage doc = new PatientMessage();
 
-            doc.Header = new HeaderInfo()
+            doc.Header = new JaltaLio.HL7.PelraTo.Outgoing.HeaderInfo()
             {
                 SendingApplication = config.PelraToApplicationId,
                 SendingFacilityName = config.PelraToFacilityId,
@@ -127,13 +127,13 @@ namespace JaltaLio.DataAccess.Database
                 MessageControl = Guid.NewGuid().ToString()
             };
 
-            doc.Event = new EventInfo()
+            doc.Event = new JaltaLio.HL7.PelraTo.Outgoing.EventInfo()
             {
                 EventType = strEventType,
                 Timestamp = Convert.ToDateTime(HL7.getValue(dataSet, "Triggers", "CreatedDate", 0))
             };
 
-            doc.Patient = new PatientInfo()
+            doc.Patient = new JaltaLio.HL7.PelraTo.Outgoing.PatientInfo()
             {
                 ExternalId = HL7.getString(HL7.getValue(dataSet, "PatientPersonalInfo", "patientnumber", 0)),
                 InternalId = HL7.getString(HL7.getValue(dataSet, "Patients", "patientid", 0)),

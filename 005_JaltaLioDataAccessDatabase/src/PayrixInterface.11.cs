@@ -52,7 +52,7 @@ namespace JaltaLio.DataAccess.Database
 
                                     // A token with no matching stored card updates no rows and
                                     // does not count toward the total.
-                                    if (PayrixCreditCards.updateTokenIdAndExpirationDateByToken(tokenValue, tokenId, expirationDate) > 0)
+                                    if (Client.PayrixCreditCards.updateTokenIdAndExpirationDateByToken(tokenValue, tokenId, expirationDate) > 0)
                                         nCreditCardsToUpdate -= 1;
                                     if (nCreditCardsToUpdate <= 0)
                                         break;

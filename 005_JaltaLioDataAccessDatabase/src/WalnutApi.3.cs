@@ -16,11 +16,11 @@ namespace JaltaLio.DataAccess.Database
         var query = "/bill/" + billId;
         // The request is stored before sending, so its id can hold the response afterwards.
         var walnutRequestId = Client.Walnut.InsertRequest(jaltaLioPracticeId, providerId, "FetchBill", query);
-        using (var request = new HttpRequestMessage(HttpMethod.Get, this.apiUrl + query))
+        using (var request = new HttpRequestMessage(HttpMethod.Get, apiUrl + query))
         {
           request.Headers.Add("sessionToken", "Bearer " + Client.Walnut.GetPracticeTokenByPracticeId(jaltaLioPracticeId));
 
-          using (var response = this.httpClient.SendAsync(request).GetAwaiter().GetResult())
+          using (var response = httpClient.SendAsync(request).GetAwaiter().GetResult())
           {
             var responsecontent = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             dynamic result = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(responsecontent);
