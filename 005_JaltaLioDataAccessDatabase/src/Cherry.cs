@@ -16,9 +16,9 @@ namespace JaltaLio.DataAccess.Database
       int nCherryApiKeyId;
       // The key is wrapped in an anonymous object so it becomes a one-row table named
       // "CherryApiKeys" alongside the merchant mapping table.
-      new { ApiKey = GetCherryApiKeyByLoggedPracticeId(out nCherryApiKeyId) }.ToDataRow().AddDataTables(ds, "CherryApiKeys");
+      ds.AddDataTables(new { ApiKey = GetCherryApiKeyByLoggedPracticeId(out nCherryApiKeyId) }.ToDataRow(), "CherryApiKeys");
 
-      Client.MerchantsMapping.GetForCherry().AddDataTables(ds, "MerchantsMapping");
+      ds.AddDataTables(Client.MerchantsMapping.GetForCherry(), "MerchantsMapping");
 
       return ds;
     }

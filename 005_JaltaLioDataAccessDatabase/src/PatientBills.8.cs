@@ -595,7 +595,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void LockInvoiceProcess(int nPatientId, int nPatientBillId, int nInvoiceType, DateTime dtInvoiceDate,
                                             bool bUpdateAwardPoints, string strComputerName, string strUserName, bool bAwardPointsForInsuranceInvoices,
-                                            bool bSetItemsAsUnreceived)
+                                            bool bSetItemsAsUnreceived = false)
         {
             LockInvoiceProcess(nPatientId, nPatientBillId, nInvoiceType, dtInvoiceDate, bUpdateAwardPoints, strComputerName, strUserName, bAwardPointsForInsuranceInvoices, bSetItemsAsUnreceived, false);
         }

@@ -444,10 +444,10 @@ namespace JaltaLio.DataAccess.Database
         {
             DataSet oDataSet = new DataSet();
 
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetPharmacyGuidById(nPrescriptionId), tables: "PharmacyGuid");
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetById(nPrescriptionId), tables: "PatientPrescription");
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetByIdFromPrescribeService(nPrescriptionId), tables: "PrescriptionFromPrescribeService");
-            oDataSet.AddDataTables(this.Client.PrescriptionDetails.GetByPrescriptionId(nPrescriptionId), tables: "PrescriptionDetails");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetPharmacyGuidById(nPrescriptionId), tableNames: "PharmacyGuid");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetById(nPrescriptionId), tableNames: "PatientPrescription");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetByIdFromPrescribeService(nPrescriptionId), tableNames: "PrescriptionFromPrescribeService");
+            oDataSet.AddDataTables(this.Client.PrescriptionDetails.GetByPrescriptionId(nPrescriptionId), tableNames: "PrescriptionDetails");
 
             return oDataSet;
         }
