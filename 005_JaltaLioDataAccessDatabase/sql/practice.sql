@@ -1,0 +1,1430 @@
+-- A practice database: what the sign-in, patient, scheduling, chart, billing, setup and report
+-- jobs of 005 read and write in it. The database is named after the practice: with the
+-- connection string base Database=jaltalio_{practice} the practice demo lives in
+-- jaltalio_demo. Load it into an empty database. Ids that the code takes back from an insert
+-- are AUTO_INCREMENT, and a table whose rows hang 1:1 on a patient or user is keyed by that id.
+-- The tables and columns are the ones the SQL of those jobs names, typed by the values the code
+-- writes and reads. Where SQL texts disagree, a note beside the table says so.
+
+CREATE TABLE AccessRights (
+    AccessRightId INT NOT NULL AUTO_INCREMENT,
+    ObjectType INT NOT NULL DEFAULT 0,
+    ObjectId INT NOT NULL DEFAULT 0,
+    RightName VARCHAR(100) NULL DEFAULT '',
+    RightValue INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (AccessRightId)
+);
+
+CREATE TABLE AdjOnHandReasons (
+    AdjOnHandId INT NOT NULL AUTO_INCREMENT,
+    Description TEXT NULL,
+    Invoicing TINYINT(1) NOT NULL DEFAULT 0,
+    Adjustments TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (AdjOnHandId)
+);
+
+CREATE TABLE AllergyTypes (
+    AllergyTypeId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (AllergyTypeId)
+);
+
+CREATE TABLE AnesthesiaCost (
+    AnesthesiaCostId INT NOT NULL AUTO_INCREMENT,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (AnesthesiaCostId)
+);
+
+CREATE TABLE BillingPrice (
+    BillingPriceId INT NOT NULL AUTO_INCREMENT,
+    CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
+    IsDefaultPrice INT NOT NULL DEFAULT 0,
+    isCopay TINYINT(1) NOT NULL DEFAULT 0,
+    AllowManualPricing TINYINT(1) NOT NULL DEFAULT 0,
+    BillingPriceMode INT NOT NULL DEFAULT 0,
+    DefaultPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Multiplier DECIMAL(12,2) NOT NULL DEFAULT 0,
+    MultiplierRVU DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (BillingPriceId)
+);
+
+CREATE TABLE BillingPriceMode (
+    BillingPriceModeId INT NOT NULL AUTO_INCREMENT,
+    IsPriceToPatient INT NOT NULL DEFAULT 0,
+    Multiplier DECIMAL(12,2) NOT NULL DEFAULT 0,
+    MultiplierRVU DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PriceToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BillingPriceId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PlaceOfServiceId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (BillingPriceModeId)
+);
+
+CREATE TABLE ClinicalAllergies (
+    PatientId INT NOT NULL DEFAULT 0,
+    CAllergyId INT NOT NULL AUTO_INCREMENT,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Allergy VARCHAR(100) NULL DEFAULT '',
+    DrugClass VARCHAR(100) NULL DEFAULT '',
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    Reaction VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    Severity VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    Medication TINYINT(1) NOT NULL DEFAULT 0,
+    CompositeAllergyID INT NOT NULL DEFAULT 0,
+    LexiId VARCHAR(100) NULL DEFAULT '',
+    DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CAllergyId)
+);
+
+CREATE TABLE ClinicalAuditTrail (
+    ClinicalAuditTrailId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    TableId INT NOT NULL DEFAULT 0,
+    RecordId INT NOT NULL DEFAULT 0,
+    ActionType INT NOT NULL DEFAULT 0,
+    ActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ActionUserId INT NOT NULL DEFAULT 0,
+    ActionComment TEXT NULL,
+    PRIMARY KEY (ClinicalAuditTrailId)
+);
+
+CREATE TABLE ClinicalDiagnoses (
+    CDiagnosisId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LongTerm TINYINT(1) NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    PRIMARY KEY (CDiagnosisId)
+);
+
+CREATE TABLE ClinicalMedications (
+    PatientId INT NOT NULL DEFAULT 0,
+    CMedicationId INT NOT NULL AUTO_INCREMENT,
+    Prescribed DATETIME NULL,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    MedName VARCHAR(100) NULL DEFAULT '',
+    Dispense VARCHAR(100) NULL DEFAULT '',
+    Instructions TEXT NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    DrugId INT NOT NULL DEFAULT 0,
+    AdditionalInstructions TEXT NULL,
+    Refills VARCHAR(100) NULL DEFAULT '',
+    Prescriber VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    PrescriptionGuid VARCHAR(100) NULL DEFAULT '',
+    AdministeredInOffice TINYINT(1) NOT NULL DEFAULT 0,
+    OriginalPrescriptionGuid VARCHAR(100) NULL DEFAULT '',
+    NDC VARCHAR(100) NULL DEFAULT '',
+    PrescriptionDetailId INT NOT NULL DEFAULT 0,
+    RxNormCode VARCHAR(100) NULL DEFAULT '',
+    DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CMedicationId)
+);
+
+CREATE TABLE ClinicalProblems (
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CProblemId INT NOT NULL AUTO_INCREMENT,
+    ProblemId INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    ActiveProblem TINYINT(1) NOT NULL DEFAULT 0,
+    InjuryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClaimNumber VARCHAR(100) NULL DEFAULT '',
+    ClaimDescription TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CProcedureId INT NOT NULL DEFAULT 0,
+    ExternalID INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    InjuryType INT NOT NULL DEFAULT 0,
+    RelatedCDiagnosisId INT NOT NULL DEFAULT 0,
+    LastDateWorked DATETIME NULL,
+    DisabilityStartDate DATETIME NULL,
+    DisabilityEndDate DATETIME NULL,
+    AuthReturnToWorkDate DATETIME NULL,
+    EstDeliveryDate DATETIME NULL,
+    LastMenstrualPeriod DATETIME NULL,
+    LastTestDate DATETIME NULL,
+    LastO2ABGDate DATETIME NULL,
+    TestResult DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OxygenFlowRates DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AcuteManifestationDate DATETIME NULL,
+    InitialTreatmentDate DATETIME NULL,
+    SymptonOnestDate DATETIME NULL,
+    LastXRayDate DATETIME NULL,
+    AssumedPostOpCare DATETIME NULL,
+    RelinquishedPostOpCare DATETIME NULL,
+    InjuryStateId INT NOT NULL DEFAULT 0,
+    InjuryCountryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CProblemId)
+);
+
+CREATE TABLE ClinicalProcedures (
+    ProcCode VARCHAR(100) NULL DEFAULT '',
+    CProcedureId INT NOT NULL AUTO_INCREMENT,
+    Description TEXT NULL,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientId INT NOT NULL DEFAULT 0,
+    Modifier1 VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Modifier2 VARCHAR(100) NULL DEFAULT '',
+    Modifier3 VARCHAR(100) NULL DEFAULT '',
+    Modifier4 VARCHAR(100) NULL DEFAULT '',
+    ShortDescription TEXT NULL,
+    PRIMARY KEY (CProcedureId)
+);
+
+CREATE TABLE ClinicalProceduresICD9cm_codes (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Icd9Cm_Code VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    CProcedureId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ClinicalProducts (
+    CProductId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DateUsed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProductId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CProductId)
+);
+
+CREATE TABLE ClinicalVitalSigns (
+    CVitalSignId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    skinTypeId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Height INT NOT NULL DEFAULT 0,
+    Weight DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BPSystolic INT NOT NULL DEFAULT 0,
+    BPDiastolic INT NOT NULL DEFAULT 0,
+    Pulse INT NOT NULL DEFAULT 0,
+    Respiratory INT NOT NULL DEFAULT 0,
+    Temp DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TempMethod VARCHAR(100) NULL DEFAULT '',
+    BMI DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BSA DECIMAL(12,2) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Hemoglobine DECIMAL(12,2) NOT NULL DEFAULT 0,
+    HeightCm DECIMAL(12,2) NOT NULL DEFAULT 0,
+    WeightKg DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BFPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Age INT NOT NULL DEFAULT 0,
+    AgeInMonths INT NOT NULL DEFAULT 0,
+    Head DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Waist DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PH DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OSPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (CVitalSignId)
+);
+
+CREATE TABLE Coordinators (
+    CoordinatorId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (CoordinatorId)
+);
+
+CREATE TABLE Countries (
+    CountryId INT NOT NULL AUTO_INCREMENT,
+    Country VARCHAR(100) NULL DEFAULT '',
+    iso3166Alpha2 VARCHAR(2) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (CountryId)
+);
+
+CREATE TABLE Cultures (
+    Code VARCHAR(100) NULL DEFAULT '',
+    CultureId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (CultureId)
+);
+
+CREATE TABLE DataSetCaching (
+    DataSetId INT NOT NULL AUTO_INCREMENT,
+    DataSetName VARCHAR(100) NULL DEFAULT '',
+    LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (DataSetId)
+);
+
+CREATE TABLE EventType (
+    TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (EventTypeId)
+);
+
+CREATE TABLE EventTypeReminders (
+    Enabled TINYINT(1) NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    Id INT NOT NULL AUTO_INCREMENT,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE EventTypeRemindersSent (
+    Id INT NOT NULL AUTO_INCREMENT,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    IsError TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDateTime DATETIME NULL,
+    EventTypeReminderId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE FlatDiscountPct (
+    DiscountPct DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DiscountPctId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (DiscountPctId)
+);
+
+CREATE TABLE GiftCards (
+    PatientMoneyGiftCertificateId INT NOT NULL AUTO_INCREMENT,
+    RemainingAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    MoneyGiftCertificateId VARCHAR(100) NULL DEFAULT '',
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    InitialAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PurchasedByPatientId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientMoneyGiftCertificateId)
+);
+
+CREATE TABLE GiftCardsHistory (
+    GiftCardsHistoryId INT NOT NULL AUTO_INCREMENT,
+    MoneyGiftCertificateId VARCHAR(100) NULL DEFAULT '',
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Balance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Action INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (GiftCardsHistoryId)
+);
+
+CREATE TABLE GlobalSettings (
+    GlobalSettingsId INT NOT NULL,
+    DefaultProviderFromAppt TINYINT(1) NOT NULL DEFAULT 0,
+    CultureId INT NOT NULL DEFAULT 0,
+    awardprocedurePoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    FacilityDiscountReasonId INT NOT NULL DEFAULT 0,
+    UseReferral TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultProviderId INT NOT NULL DEFAULT 0,
+    DefaultFacilityFromAppt TINYINT(1) NOT NULL DEFAULT 0,
+    Awardproductspoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DefaultFacilityId INT NOT NULL DEFAULT 0,
+    awardOrPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DefaultProductFacilityId INT NOT NULL DEFAULT 0,
+    awardAnesthesiaPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DefaultCarrierId INT NOT NULL DEFAULT 0,
+    awardAssistantPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ChartIdBasedInternalId TINYINT(1) NOT NULL DEFAULT 0,
+    AwardRecoveryPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientNumberBasedInternalId TINYINT(1) NOT NULL DEFAULT 0,
+    ReferralAwardPointsValue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    useAwardprocedurePoints TINYINT(1) NOT NULL DEFAULT 0,
+    useAwardproductspoints TINYINT(1) NOT NULL DEFAULT 0,
+    useAwardorPoints TINYINT(1) NOT NULL DEFAULT 0,
+    useAwardanesthesiaPoints TINYINT(1) NOT NULL DEFAULT 0,
+    useAwardassistantPoints TINYINT(1) NOT NULL DEFAULT 0,
+    useAwardrecoveryPoints TINYINT(1) NOT NULL DEFAULT 0,
+    AccrueIfPointsUsed TINYINT(1) NOT NULL DEFAULT 0,
+    valueAwardPoint DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (GlobalSettingsId)
+);
+
+CREATE TABLE GroupedSalesPackages (
+    GroupedSalesPackageId INT NOT NULL AUTO_INCREMENT,
+    PatientBillQuoteId INT NOT NULL DEFAULT 0,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (GroupedSalesPackageId)
+);
+
+CREATE TABLE InventoryAdjustments (
+    InventoryAdjustmentId INT NOT NULL AUTO_INCREMENT,
+    ProductId INT NOT NULL DEFAULT 0,
+    Adjustdatetime DATETIME NULL,
+    AdjustuserID INT NOT NULL DEFAULT 0,
+    AdjonhandID INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdjustmentType INT NOT NULL DEFAULT 0,
+    QuantityOnOrderBefore DECIMAL(12,2) NOT NULL DEFAULT 0,
+    QuantityOnOrderNew DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (InventoryAdjustmentId)
+);
+
+CREATE TABLE InventoryByLocation (
+    InventoryByLocationId INT NOT NULL AUTO_INCREMENT,
+    ProductId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    LastOnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LowStockWarning DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LastOnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdjonhandID INT NOT NULL DEFAULT 0,
+    LastAdjonhandID INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (InventoryByLocationId)
+);
+
+CREATE TABLE InventoryByLocationChanges (
+    InventoryByLocationChangeId INT NOT NULL AUTO_INCREMENT,
+    ProductChangeId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
+    LowStockWarning DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LastOnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LastOnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdjonhandID INT NOT NULL DEFAULT 0,
+    LastAdjonhandID INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (InventoryByLocationChangeId)
+);
+
+CREATE TABLE MembershipPlanPromotionalDiscount (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    MembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE MembershipPlans (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE MembershipPlanSalesPackage (
+    Id INT NOT NULL AUTO_INCREMENT,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    MembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE Nurses (
+    FeeToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (NurseId)
+);
+
+CREATE TABLE ORCost (
+    ORCostId INT NOT NULL AUTO_INCREMENT,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ORCostId)
+);
+
+CREATE TABLE PatientAppointmentProcedureOfInterests (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientAppointments (
+    PatientId INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL AUTO_INCREMENT,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Facility VARCHAR(100) NULL DEFAULT '',
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Cancelled TINYINT(1) NOT NULL DEFAULT 0,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    CancelUserId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Reason VARCHAR(100) NULL DEFAULT '',
+    CancelTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Approved TINYINT(1) NOT NULL DEFAULT 0,
+    NoShow TINYINT(1) NOT NULL DEFAULT 0,
+    CreateUserID INT NOT NULL DEFAULT 0,
+    ReasonApptCancelID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    lastUpdatedDate DATETIME NULL,
+    CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Comments TEXT NULL,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ApptId)
+);
+
+CREATE TABLE PatientAspire (
+    PatientId INT NOT NULL,
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientAwardPoints (
+    AwardPointsAmountUsed DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientAwardPointId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    AwardPointsAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    RefSourcePosition INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    AwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    UserEntry TINYINT(1) NOT NULL DEFAULT 0,
+    AwardPointsValue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientAwardPointId)
+);
+
+CREATE TABLE PatientBillPaymentDetail (
+    Allowed DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    Payment DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Discount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Deductible DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Copay DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentDetailId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Coinsurance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillPaymentDetailId)
+);
+
+CREATE TABLE PatientBillPaymentDetailAdjustments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Units DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientBillPayments (
+    PatientBillPaymentId INT NOT NULL AUTO_INCREMENT,
+    Gratuity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentIdOriginal INT NOT NULL DEFAULT 0,
+    PaymentProcessingID INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PaymentDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    InsurancePayment TINYINT(1) NOT NULL DEFAULT 0,
+    PaymentMethodId INT NOT NULL DEFAULT 0,
+    PaymentTypeId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    Refund TINYINT(1) NOT NULL DEFAULT 0,
+    UnearnedIncome DECIMAL(12,2) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    WriteOff TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientMoneyGiftCertificateId INT NOT NULL DEFAULT 0,
+    batchcheckID INT NOT NULL DEFAULT 0,
+    PatientInsuranceId INT NOT NULL DEFAULT 0,
+    ChangeGiven DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CCPayment INT NOT NULL DEFAULT 0,
+    CCPaymentID VARCHAR(100) NULL DEFAULT '',
+    CCPaymentOrderID VARCHAR(100) NULL DEFAULT '',
+    CCPaymentEmployeeID VARCHAR(100) NULL DEFAULT '',
+    CareCreditTransactionId VARCHAR(100) NULL DEFAULT '',
+    CherryJaltaLioId INT NOT NULL DEFAULT 0,
+    PaymentStatus VARCHAR(100) NULL DEFAULT '',
+    WalnutJaltaLioId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillPaymentId)
+);
+
+CREATE TABLE PatientBillPaymentsHistory (
+    PatientBillPaymentsHistoryId INT NOT NULL AUTO_INCREMENT,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    PaymentProcessingID INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PaymentDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PaymentTypeId INT NOT NULL DEFAULT 0,
+    PaymentMethodId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientMoneyGiftCertificateId INT NOT NULL DEFAULT 0,
+    batchcheckID INT NOT NULL DEFAULT 0,
+    CareCreditTransactionId VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientBillPaymentsHistoryId)
+);
+
+CREATE TABLE PatientBills (
+    PatientBillId INT NOT NULL AUTO_INCREMENT,
+    Gratuity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Locked TINYINT(1) NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    BillName VARCHAR(100) NULL DEFAULT '',
+    IncomeFacilityId INT NOT NULL DEFAULT 0,
+    TotalTax DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPaid DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientDue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AcceptAssignment TINYINT(1) NOT NULL DEFAULT 0,
+    InvoiceType INT NOT NULL DEFAULT 0,
+    TotalCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BalanceDue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    BillDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProjectedIncomeDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProductFacilityId INT NOT NULL DEFAULT 0,
+    DiagCode1 VARCHAR(100) NULL DEFAULT '',
+    LockedUserId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    CalculateDues TINYINT(1) NOT NULL DEFAULT 0,
+    CreditBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    InsuranceDue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OutsideLab TINYINT(1) NOT NULL DEFAULT 0,
+    Voided TINYINT(1) NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    ProjectedIncomeAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DiagCode2 VARCHAR(100) NULL DEFAULT '',
+    diagCode1IcdVersion INT NOT NULL DEFAULT 0,
+    LockedDate DATETIME NULL,
+    DiagCode3 VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    OutsideLabCharges DECIMAL(12,2) NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    diagCode1Description TEXT NULL,
+    DiagCode4 VARCHAR(100) NULL DEFAULT '',
+    HospitalizationDateFrom DATETIME NULL,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    diagCode2IcdVersion INT NOT NULL DEFAULT 0,
+    DiagCode5 VARCHAR(100) NULL DEFAULT '',
+    HospitalizationDateTo DATETIME NULL,
+    Insurance VARCHAR(100) NULL DEFAULT '',
+    RecoveryFacilityNights INT NOT NULL DEFAULT 0,
+    diagCode2Description TEXT NULL,
+    DiagCode6 VARCHAR(100) NULL DEFAULT '',
+    Hospitalization TINYINT(1) NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    diagCode3IcdVersion INT NOT NULL DEFAULT 0,
+    DiagCode7 VARCHAR(100) NULL DEFAULT '',
+    diagCode3Description TEXT NULL,
+    DiagCode8 VARCHAR(100) NULL DEFAULT '',
+    diagCode4IcdVersion INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    diagCode5IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode4Description TEXT NULL,
+    ENSAccountId INT NOT NULL DEFAULT 0,
+    diagCode6IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode5Description TEXT NULL,
+    PatientInsuranceId INT NOT NULL DEFAULT 0,
+    diagCode7IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode6Description TEXT NULL,
+    AdmissionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    diagCode8IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode7Description TEXT NULL,
+    ReferringProviderCOtherProviderId INT NOT NULL DEFAULT 0,
+    diagCode8Description TEXT NULL,
+    PatientTreatmentPlanId1 INT NOT NULL DEFAULT 0,
+    SellerId INT NOT NULL DEFAULT 0,
+    PatientInsuranceId2 INT NOT NULL DEFAULT 0,
+    ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
+    ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
+    CreatedSource INT NULL,
+    PRIMARY KEY (PatientBillId)
+);
+
+CREATE TABLE PatientBillsClaimProcessing (
+    PatientBillsClaimProcessingId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    DateSent DATETIME NULL,
+    PatientInsuranceId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Result VARCHAR(100) NULL DEFAULT '',
+    ENSAccountId INT NOT NULL DEFAULT 0,
+    Request TEXT NULL,
+    Response TEXT NULL,
+    Action VARCHAR(100) NULL DEFAULT '',
+    ErrorMessage TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillsClaimProcessingId)
+);
+
+CREATE TABLE PatientBillsLocksLog (
+    PatientBillsLockId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Action INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillsLockId)
+);
+
+CREATE TABLE PatientBillWriteOffDetail (
+    PatientBillWriteOffDetailId INT NOT NULL AUTO_INCREMENT,
+    PatientWriteOff DECIMAL(12,2) NOT NULL DEFAULT 0,
+    InsuranceWriteOff DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillWriteOffDetailId)
+);
+
+CREATE TABLE PatientChargeDetail (
+    PatientChargeDetailId INT NOT NULL AUTO_INCREMENT,
+    TaxAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillQuoteId INT NOT NULL DEFAULT 0,
+    ProcCode VARCHAR(100) NULL DEFAULT '',
+    Multiplier DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ChargeTypeId INT NOT NULL DEFAULT 0,
+    TotalDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PriceEach DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BillQuoteFlag INT NOT NULL DEFAULT 0,
+    Fixed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcedureProductId INT NOT NULL DEFAULT 0,
+    Tax1 TINYINT(1) NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientBillPaymentIdDetail INT NOT NULL DEFAULT 0,
+    ORCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ExpNumHours DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TaxTypeId1 INT NOT NULL DEFAULT 0,
+    TaxAmount1 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TaxAmount2 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Diagcode INT NOT NULL DEFAULT 0,
+    UpdatedInInventory TINYINT(1) NOT NULL DEFAULT 0,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    Received TINYINT(1) NOT NULL DEFAULT 0,
+    TotalPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    Modifier1 VARCHAR(100) NULL DEFAULT '',
+    MedicareFee DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    SellerUserId INT NOT NULL DEFAULT 0,
+    IncomeFacilityId INT NOT NULL DEFAULT 0,
+    Tax2 TINYINT(1) NOT NULL DEFAULT 0,
+    UserEntry TINYINT(1) NOT NULL DEFAULT 0,
+    ORDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Packageid INT NOT NULL DEFAULT 0,
+    TaxTypeId2 INT NOT NULL DEFAULT 0,
+    Forfeited TINYINT(1) NOT NULL DEFAULT 0,
+    IncomeUserId INT NOT NULL DEFAULT 0,
+    Modifier2 VARCHAR(100) NULL DEFAULT '',
+    SalesPackageDetailId INT NOT NULL DEFAULT 0,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    Traded TINYINT(1) NOT NULL DEFAULT 0,
+    Modifier3 VARCHAR(100) NULL DEFAULT '',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    GroupedSalesPackageId INT NOT NULL DEFAULT 0,
+    RefundTrade TINYINT(1) NOT NULL DEFAULT 0,
+    Modifier4 VARCHAR(100) NULL DEFAULT '',
+    ReceivedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    InventoryByConsignmentId INT NOT NULL DEFAULT 0,
+    ForfeitItem TINYINT(1) NOT NULL DEFAULT 0,
+    ShortDescription TEXT NULL,
+    Integrationid INT NOT NULL DEFAULT 0,
+    InmediateSale TINYINT(1) NOT NULL DEFAULT 0,
+    ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
+    Quickbooksbatchid INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientChargeDetailId)
+);
+
+CREATE TABLE PatientChargeDetailSkipPatientDiscounts (
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PatientDiscountId INT NOT NULL DEFAULT 0,
+    Id INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientChargeTotals (
+    PatientChargeTotalId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    ChargeTypeId INT NOT NULL DEFAULT 0,
+    BillQuoteFlag INT NOT NULL DEFAULT 0,
+    TotalCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalTax DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalTax1 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalTax2 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Finaltotal DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientChargeTotalId)
+);
+
+CREATE TABLE PatientClinicalReminders (
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientClinicalReminderId INT NOT NULL AUTO_INCREMENT,
+    TypeId INT NOT NULL DEFAULT 0,
+    DueDate DATETIME NULL,
+    Status VARCHAR(100) NULL DEFAULT '',
+    RecordId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    CompletedUserId INT NOT NULL DEFAULT 0,
+    Summary TEXT NULL,
+    CompletedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClinicalReminderId INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientClinicalReminderId)
+);
+
+CREATE TABLE PatientConsent (
+    PatientId INT NOT NULL,
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientCreditDetail (
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientCreditDetailId INT NOT NULL AUTO_INCREMENT,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientBillIdApplied INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientCreditDetailId)
+);
+
+CREATE TABLE PatientDiscounts (
+    DiscountSchemeId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PatientDiscountId INT NOT NULL AUTO_INCREMENT,
+    DiscountValue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    UserEntry TINYINT(1) NOT NULL DEFAULT 0,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    PatientBillQuoteId INT NOT NULL DEFAULT 0,
+    DiscountReasonId INT NOT NULL DEFAULT 0,
+    BillQuoteFlag INT NOT NULL DEFAULT 0,
+    DiscountNote TEXT NULL,
+    ExpNumHours INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    Integrationid INT NOT NULL DEFAULT 0,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    SalesPackageDetailId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientDiscountId)
+);
+
+CREATE TABLE PatientEmployerAddress (
+    PatientId INT NOT NULL,
+    Country VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientInsurance (
+    PatientInsuranceId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ExpiresDt DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EffectiveDt DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    InsuranceType INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientInsuranceId)
+);
+
+CREATE TABLE PatientMembershipPlans (
+    Id INT NOT NULL AUTO_INCREMENT,
+    AutoPay TINYINT(1) NOT NULL DEFAULT 0,
+    DateToCancel DATETIME NULL,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    OriginalPatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    NextDateToAddSalesPackages DATETIME NULL,
+    Declined TINYINT(1) NOT NULL DEFAULT 0,
+    NextDateToApplyPayment DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    MembershipPlanId INT NOT NULL DEFAULT 0,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    AwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DeclinedUserId INT NOT NULL DEFAULT 0,
+    PaymentPlan INT NOT NULL DEFAULT 0,
+    Cancelled TINYINT(1) NOT NULL DEFAULT 0,
+    DeclinedDate DATETIME NULL,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    AddSalesPackagesMonthly TINYINT(1) NOT NULL DEFAULT 0,
+    ActiveUserId INT NOT NULL DEFAULT 0,
+    DeclinedReason VARCHAR(100) NULL DEFAULT '',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateMonthlyInvoice TINYINT(1) NOT NULL DEFAULT 0,
+    ActiveDate DATETIME NULL,
+    OriginalMonthlyCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Number INT NOT NULL DEFAULT 0,
+    TotalNumber INT NOT NULL DEFAULT 0,
+    ChargeMonthDay INT NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    AddSalesPackageAtZeroCost TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientNotes (
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientNoteId INT NOT NULL AUTO_INCREMENT,
+    NoteDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Notes TEXT NULL,
+    CommunicationTypeId INT NOT NULL DEFAULT 0,
+    ImportId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    ExternalID VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientNoteId)
+);
+
+CREATE TABLE PatientPersonalInfo (
+    PatientId INT NOT NULL,
+    COtherProviderId INT NOT NULL DEFAULT 0,
+    Email VARCHAR(100) NULL DEFAULT '',
+    MainProviderId INT NOT NULL DEFAULT 0,
+    MainFacilityId INT NOT NULL DEFAULT 0,
+    Sex VARCHAR(100) NULL DEFAULT '',
+    ChartId VARCHAR(100) NULL DEFAULT '',
+    PatientNumber VARCHAR(100) NULL DEFAULT '',
+    RefSourceID INT NOT NULL DEFAULT 0,
+    Transgender TINYINT(1) NOT NULL DEFAULT 0,
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientPhotos (
+    PatientPhotoId INT NOT NULL AUTO_INCREMENT,
+    StorageId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientPhotoId)
+);
+
+CREATE TABLE PatientPresentAddress (
+    PatientId INT NOT NULL,
+    Country VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    Apt VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    Cell VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    CellIntl VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientQuotes (
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    PatientQuoteId INT NOT NULL AUTO_INCREMENT,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    TotalCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    TotalTax DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    BalanceDue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    ConsultCredit DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProductFacilityId INT NOT NULL DEFAULT 0,
+    Deposit DECIMAL(12,2) NOT NULL DEFAULT 0,
+    IncomeFacilityId INT NOT NULL DEFAULT 0,
+    Other DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Insurance VARCHAR(100) NULL DEFAULT '',
+    RecoveryFacilityNights INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    QuoteExpires DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PatientQuoteId)
+);
+
+CREATE TABLE Patients (
+    LastName VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL AUTO_INCREMENT,
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientTreatmentPlans (
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL AUTO_INCREMENT,
+    CoordinatorId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientTreatmentPlanId)
+);
+
+CREATE TABLE PaymentMethods (
+    PaymentMethodId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    OrderNum INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    CreditCardPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
+    OtherPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
+    RefundPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PaymentMethodId)
+);
+
+CREATE TABLE PaymentTypes (
+    Label VARCHAR(100) NULL DEFAULT '',
+    PaymentTypeId INT NOT NULL AUTO_INCREMENT,
+    OrderNum INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    SendHL7 TINYINT(1) NOT NULL DEFAULT 0,
+    CodeHL7 VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PaymentTypeId)
+);
+
+CREATE TABLE Problems (
+    Problem VARCHAR(100) NULL DEFAULT '',
+    ProblemId INT NOT NULL AUTO_INCREMENT,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProblemId)
+);
+
+CREATE TABLE ProcedureFeesByLocation (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Hours DECIMAL(12,2) NOT NULL DEFAULT 0,
+    FeeToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ProcedureProducts (
+    ProcedureProductId INT NOT NULL AUTO_INCREMENT,
+    ProductId INT NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureProductId)
+);
+
+CREATE TABLE Procedures (
+    Name VARCHAR(100) NULL DEFAULT '',
+    ProcedureId INT NOT NULL AUTO_INCREMENT,
+    AssociatedWithCoverWell TINYINT(1) NOT NULL DEFAULT 0,
+    IncludeAwardPoints TINYINT(1) NOT NULL DEFAULT 0,
+    ExpNumHours INT NOT NULL DEFAULT 0,
+    FeeToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureId)
+);
+
+CREATE TABLE ProcedureSalesPackages (
+    ProcedureSalesPackageId INT NOT NULL AUTO_INCREMENT,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureSalesPackageId)
+);
+
+CREATE TABLE ProductChanges (
+    ProductChangeId INT NOT NULL AUTO_INCREMENT,
+    ProductId INT NOT NULL DEFAULT 0,
+    ProductType INT NOT NULL DEFAULT 0,
+    ManufacturerId INT NOT NULL DEFAULT 0,
+    ProductName VARCHAR(100) NULL DEFAULT '',
+    Style VARCHAR(100) NULL DEFAULT '',
+    `Desc` VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ClientCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AvgCost DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    LastCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Autoreorderlevel DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    Autoreorderquantity DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    LowStockWarning DECIMAL(12,2) NOT NULL DEFAULT 0,
+    requireslotnumber TINYINT(1) NOT NULL DEFAULT 0,
+    requiresserialnumber TINYINT(1) NOT NULL DEFAULT 0,
+    UnitLabel VARCHAR(100) NULL DEFAULT '',
+    vendorid1 INT NOT NULL DEFAULT 0,
+    vendorid2 INT NOT NULL DEFAULT 0,
+    ProductCategoryId INT NOT NULL DEFAULT 0,
+    autoreduceinventory TINYINT(1) NOT NULL DEFAULT 0,
+    AwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RedeemPoints DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    Catalog VARCHAR(100) NULL DEFAULT '',
+    Purchaseunits DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    Purchaseunitlabel VARCHAR(100) NULL DEFAULT '',
+    Salesunits DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    Salesunitlabel VARCHAR(100) NULL DEFAULT '',
+    DefaultInvLocation INT NOT NULL DEFAULT 0,
+    LowstockwarningtypeID INT NOT NULL DEFAULT 0,
+    AutoreordertypeID INT NOT NULL DEFAULT 0,
+    BarcodeID VARCHAR(100) NULL DEFAULT '',
+    Barcodetoprint VARCHAR(100) NULL DEFAULT '',
+    ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    GlCode VARCHAR(100) NULL DEFAULT '',
+    DefaultTaxProduct TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultExpiration TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalID INT NOT NULL DEFAULT 0,
+    QuickBooksID VARCHAR(100) NULL DEFAULT '',
+    DefaultTaxProduct2 TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalId2 VARCHAR(100) NULL DEFAULT '',
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    UserId INT NOT NULL DEFAULT 0,
+    Created TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProductChangeId)
+);
+
+CREATE TABLE Products (
+    ProductId INT NOT NULL AUTO_INCREMENT,
+    ProductType INT NOT NULL DEFAULT 0,
+    ManufacturerId INT NOT NULL DEFAULT 0,
+    ProductName VARCHAR(100) NULL DEFAULT '',
+    Style VARCHAR(100) NULL DEFAULT '',
+    `Desc` VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ClientCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AvgCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LastCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnHand DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OnOrder DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Autoreorderlevel DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    Autoreorderquantity DECIMAL(12,2) NOT NULL DEFAULT 0.00,
+    LowStockWarning DECIMAL(12,2) NOT NULL DEFAULT 0,
+    requireslotnumber TINYINT(1) NOT NULL DEFAULT 0,
+    requiresserialnumber TINYINT(1) NOT NULL DEFAULT 0,
+    UnitLabel VARCHAR(100) NULL DEFAULT '',
+    vendorid1 INT NOT NULL DEFAULT 0,
+    vendorid2 INT NOT NULL DEFAULT 0,
+    ProductCategoryId INT NOT NULL DEFAULT 0,
+    autoreduceinventory TINYINT(1) NOT NULL DEFAULT 0,
+    AwardPoints INT NOT NULL DEFAULT 0,
+    RedeemPoints INT NOT NULL DEFAULT 0,
+    Catalog VARCHAR(100) NULL DEFAULT '',
+    Purchaseunits INT NOT NULL DEFAULT 0,
+    Purchaseunitlabel VARCHAR(100) NULL DEFAULT '',
+    Salesunits INT NOT NULL DEFAULT 0,
+    Salesunitlabel VARCHAR(100) NULL DEFAULT '',
+    DefaultInvLocation INT NOT NULL DEFAULT 0,
+    LowstockwarningtypeID INT NOT NULL DEFAULT 0,
+    AutoreordertypeID INT NOT NULL DEFAULT 0,
+    BarcodeID VARCHAR(100) NULL DEFAULT '',
+    Barcodetoprint TINYINT(1) NOT NULL DEFAULT 0,
+    ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    GlCode VARCHAR(100) NULL DEFAULT '',
+    DefaultTaxProduct TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultExpiration TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalID INT NOT NULL DEFAULT 0,
+    QuickBooksID VARCHAR(100) NULL DEFAULT '',
+    DefaultTaxProduct2 TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalId2 VARCHAR(100) NULL DEFAULT '',
+    DontPrint TINYINT(1) NOT NULL DEFAULT 0,
+    IncludeAwardPoints TINYINT(1) NOT NULL DEFAULT 0,
+    Consignment TINYINT(1) NOT NULL DEFAULT 0,
+    AssociatedWithCoverWell TINYINT(1) NOT NULL DEFAULT 0,
+    AllowManualDescription TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProductId)
+);
+
+CREATE TABLE ProductVendors (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ProductId INT NOT NULL DEFAULT 0,
+    RecipientID INT NOT NULL DEFAULT 0,
+    `Default` TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountFacilities (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountInvoiceTypes (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    InvoiceTypeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscounts (
+    Id INT NOT NULL AUTO_INCREMENT,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Name VARCHAR(100) NULL DEFAULT '',
+    ReasonDiscountId INT NOT NULL DEFAULT 0,
+    Type INT NOT NULL DEFAULT 0,
+    Percent DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Flat DECIMAL(12,2) NOT NULL DEFAULT 0,
+    FlatEach DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AllInvoiceTypes TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    MembershipOnly TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE Providers (
+    ProviderId INT NOT NULL AUTO_INCREMENT,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    external_Id VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    Middle VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ProviderId)
+);
+
+CREATE TABLE ReasonDiscount (
+    Label VARCHAR(100) NULL DEFAULT '',
+    ReasonDiscountId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (ReasonDiscountId)
+);
+
+CREATE TABLE RefSource (
+    RefSourceType INT NOT NULL DEFAULT 0,
+    RefSourceId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (RefSourceId)
+);
+
+CREATE TABLE Roles (
+    RoleName VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    RoleId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (RoleId)
+);
+
+CREATE TABLE SalesPackageDetails (
+    SalesPackageDetailId INT NOT NULL AUTO_INCREMENT,
+    SalesPackageId INT NOT NULL DEFAULT 0,
+    ProcedureProductId INT NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TaxAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PriceEach DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ExpNumHours DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Diagcode INT NOT NULL DEFAULT 0,
+    Packageid INT NOT NULL DEFAULT 0,
+    IncomeUserId INT NOT NULL DEFAULT 0,
+    IncomeFacilityId INT NOT NULL DEFAULT 0,
+    Modifier1 VARCHAR(100) NULL DEFAULT '',
+    Modifier2 VARCHAR(100) NULL DEFAULT '',
+    Modifier3 VARCHAR(100) NULL DEFAULT '',
+    Modifier4 VARCHAR(100) NULL DEFAULT '',
+    Integrationid INT NOT NULL DEFAULT 0,
+    ChargeTypeId INT NOT NULL DEFAULT 0,
+    UserEntry TINYINT(1) NOT NULL DEFAULT 0,
+    Tax1 TINYINT(1) NOT NULL DEFAULT 0,
+    Tax2 TINYINT(1) NOT NULL DEFAULT 0,
+    TaxAmount1 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TaxAmount2 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TaxTypeId1 INT NOT NULL DEFAULT 0,
+    TaxTypeId2 INT NOT NULL DEFAULT 0,
+    ORCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ORDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    PRIMARY KEY (SalesPackageDetailId)
+);
+
+CREATE TABLE SalesPackageDiscounts (
+    Id INT NOT NULL AUTO_INCREMENT,
+    DiscountSchemeId INT NOT NULL DEFAULT 0,
+    DiscountValue DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DiscountReasonId INT NOT NULL DEFAULT 0,
+    ExpNumHours INT NOT NULL DEFAULT 0,
+    DiscountNote TEXT NULL,
+    Integrationid INT NOT NULL DEFAULT 0,
+    SalesPackageDetailId INT NOT NULL DEFAULT 0,
+    UserEntry TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE SalesPackages (
+    SalesPackageId INT NOT NULL AUTO_INCREMENT,
+    TotalCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    SalesPackageName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    ProductFacilityId INT NOT NULL DEFAULT 0,
+    IncomeFacilityId INT NOT NULL DEFAULT 0,
+    Insurance VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    RecoveryFacilityNights INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (SalesPackageId)
+);
+
+CREATE TABLE SalesPackagesTypes (
+    SalesPackagesTypeId INT NOT NULL AUTO_INCREMENT,
+    SalesPackagesId INT NOT NULL DEFAULT 0,
+    Type INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (SalesPackagesTypeId)
+);
+
+CREATE TABLE ServiceFacilities (
+    Address VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL AUTO_INCREMENT,
+    ORFeeType INT NOT NULL DEFAULT 0,
+    AnesthesiaFeeType INT NOT NULL DEFAULT 0,
+    City VARCHAR(100) NULL DEFAULT '',
+    Inventory TINYINT(1) NOT NULL DEFAULT 0,
+    ORDiscountSchemeId INT NOT NULL DEFAULT 0,
+    AnesthesiaDiscountSchemeId INT NOT NULL DEFAULT 0,
+    State VARCHAR(100) NULL DEFAULT '',
+    ORDiscount1 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount1 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Zip VARCHAR(100) NULL DEFAULT '',
+    ORDiscount2 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount2 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Phone VARCHAR(100) NULL DEFAULT '',
+    ORDiscount3 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount3 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Fax VARCHAR(100) NULL DEFAULT '',
+    ORDiscount4 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount4 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Website VARCHAR(100) NULL DEFAULT '',
+    ORDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ServiceFacilityId)
+);
+
+CREATE TABLE ServiceFacilityProcedures (
+    ServiceFacilityProcedureId INT NOT NULL AUTO_INCREMENT,
+    AssistantCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    ORCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProcedureSubId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ServiceFacilityProcedureId)
+);
+
+CREATE TABLE SwellIntegration (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ApiToken VARCHAR(100) NULL DEFAULT '',
+    IsConnected TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE SwellQueue (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ApptId INT NOT NULL DEFAULT 0,
+    Synced TINYINT(1) NOT NULL DEFAULT 0,
+    AppointmentType VARCHAR(100) NULL DEFAULT '',
+    Status VARCHAR(100) NULL DEFAULT '',
+    StatusUpdatedAt DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Timezone VARCHAR(100) NULL DEFAULT '',
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Notes TEXT NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ProviderName VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientName VARCHAR(100) NULL DEFAULT '',
+    PatientMobilePhone VARCHAR(100) NULL DEFAULT '',
+    PatientCountryCode VARCHAR(100) NULL DEFAULT '',
+    PatientEmail VARCHAR(100) NULL DEFAULT '',
+    LocationId INT NOT NULL DEFAULT 0,
+    LocationName VARCHAR(100) NULL DEFAULT '',
+    LastError VARCHAR(100) NULL DEFAULT '',
+    LastErrorDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE SystemList (
+    Systemlistlabel VARCHAR(100) NULL DEFAULT '',
+    SystemListId INT NOT NULL AUTO_INCREMENT,
+    Systemlistgrouplabel VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (SystemListId)
+);
+
+CREATE TABLE TaxTypes (
+    TaxTypeId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (TaxTypeId)
+);
+
+CREATE TABLE Triggers (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Type INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    PatientChargeId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE UserApptViewConfiguration (
+    UserId INT NOT NULL,
+    showPatientName TINYINT(1) NOT NULL DEFAULT 0,
+    showFacility TINYINT(1) NOT NULL DEFAULT 0,
+    showReason TINYINT(1) NOT NULL DEFAULT 0,
+    showComments TINYINT(1) NOT NULL DEFAULT 0,
+    showOfficeReason TINYINT(1) NOT NULL DEFAULT 0,
+    showOfficeFacility TINYINT(1) NOT NULL DEFAULT 0,
+    showOfficeComments TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserId)
+);
+
+CREATE TABLE UserRoles (
+    UserId INT NOT NULL,
+    RoleId INT NOT NULL,
+    PRIMARY KEY (UserId, RoleId)
+);
+
+CREATE TABLE Users (
+    UserId INT NOT NULL AUTO_INCREMENT,
+    Username VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PasswordHash VARCHAR(255) NULL DEFAULT '',
+    HasCognito TINYINT(1) NOT NULL DEFAULT 0,
+    HasUserRegistration TINYINT(1) NOT NULL DEFAULT 0,
+    Email VARCHAR(100) NULL DEFAULT '',
+    HasEmailSending TINYINT(1) NOT NULL DEFAULT 0,
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (UserId)
+);
+
+-- The practice-local version row the installed-version fallback reads (Versions.GetJaltaLio).
+CREATE TABLE Versions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    JaltaLio VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+-- Views the billing and report SQL joins. Provider and facility of a bill line: the provider of
+-- the bill and the income facility of the line.
+CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
+    SELECT PatientChargeDetail.PatientChargeDetailId, PatientBills.ProviderId, PatientChargeDetail.IncomeFacilityId AS ServiceFacilityId
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
+
+-- Tax settings of a bill line: no tax types and no rates are kept in this schema, so every line
+-- comes out untaxed.
+CREATE VIEW vPatientChargeDetailTaxes AS
+    SELECT PatientChargeDetailId, 0 AS TaxType1, 0 AS TaxType2, 0 AS TaxType1YesNo, 0 AS TaxType2YesNo, 0 AS TaxYesNo,
+        0 AS TaxType1Rate, 0 AS TaxType2Rate, 0 AS TaxRate
+    FROM PatientChargeDetail;
+
+-- Description of a sales package line: the name of the procedure or product it sells.
+CREATE VIEW vSalesPackageDetailDescriptions AS
+    SELECT SalesPackageDetails.SalesPackageDetailId, COALESCE(Procedures.Name, Products.ProductName, '') AS Description
+    FROM SalesPackageDetails
+    LEFT JOIN Procedures ON (Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
+    LEFT JOIN Products ON (Products.ProductId = SalesPackageDetails.ProcedureProductId);
+
+-- The one settings row (GlobalSettings is read WHERE GlobalSettingsId = 1) and the user admin
+-- that ChangeTo(practice) signs in by default, whose PasswordHash is empty until
+-- Users.UpdatePassword sets one.
+INSERT INTO GlobalSettings (GlobalSettingsId) VALUES (1);
+INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');

@@ -1,0 +1,62 @@
+-- The practices database: one row per practice with the cluster its database lives on, and the
+-- program versions. 005 reaches these tables as {PracticesPrefix}Name, PracticesPrefix being
+-- the name of this database and a dot (jaltalio_practices.). Load it into an empty database.
+
+CREATE TABLE DBClusters (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ConnectionStringParam VARCHAR(255) NULL DEFAULT '',
+    ReadOnlyConnectionStringParam VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+-- MembershipUserName is the practice name a sign-in gives. Its database is the connection
+-- string base with {practice} replaced by that name in lower case.
+CREATE TABLE Practices (
+    PracticeId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    MembershipUserName VARCHAR(50) NOT NULL,
+    TimeZone VARCHAR(64) NULL DEFAULT '',
+    Cloud TINYINT(1) NOT NULL DEFAULT 0,
+    GroupId INT NOT NULL DEFAULT 0,
+    DBClusterId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PracticeId),
+    UNIQUE KEY (MembershipUserName)
+);
+
+CREATE TABLE MyJaltaLioAutoSync (
+    PracticeId INT NOT NULL,
+    Enabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PracticeId)
+);
+
+CREATE TABLE Programs (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(50) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- Version names have four numeric parts: Versions.IsVersionOrMajor reads the third and fourth.
+CREATE TABLE Versions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(50) NULL DEFAULT '',
+    SortableName VARCHAR(50) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PracticesVersions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    ProgramId INT NOT NULL DEFAULT 0,
+    VersionId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- One cluster on the server the connection string names, the program a sign-in reads its version
+-- from, and the practice demo (practice.sql holds its database).
+INSERT INTO DBClusters (Id, ConnectionStringParam, ReadOnlyConnectionStringParam) VALUES (1, '', '');
+INSERT INTO Programs (Id, Name) VALUES (1, 'JaltaLio');
+INSERT INTO Versions (Id, Name, SortableName) VALUES (1, '1.0.0.0', '0001.0000.0000.0000');
+INSERT INTO Practices (PracticeId, Name, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
+INSERT INTO PracticesVersions (PracticeId, ProgramId, VersionId) VALUES (1, 1, 1);

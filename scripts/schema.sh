@@ -1,0 +1,18 @@
+# Loads the schema shipped beside 005 (005_JaltaLioDataAccessDatabase/sql) into the MariaDB that scripts/mariadb.sh
+# started (source this file after it).
+# schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
+# jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them.
+# The practices file holds the practice "demo", so PRACTICE must be PRACTICES with "practices" replaced by "demo":
+# that is where a connection string base "...;Database=<prefix>{practice};" finds it.
+schema_load() {
+    local dir client db file i
+    dir="$(cd "$(dirname "${BASH_SOURCE[0]}")/../005_JaltaLioDataAccessDatabase/sql" && pwd)"
+    client=(mariadb --no-defaults -h127.0.0.1 -P"${JALTALIO_DB_PORT:-3307}" -ujaltalio -pjaltalio)
+    local names=("${1:-jaltalio_practices}" "${2:-jaltalio_sharedtables}" "${3:-jaltalio_demo}")
+    local files=(practices.sql sharedtables.sql practice.sql)
+    for i in 0 1 2; do
+        db=${names[$i]}; file=${files[$i]}
+        "${client[@]}" -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\`;" || return 1
+        "${client[@]}" "$db" < "$dir/$file" || return 1
+    done
+}
