@@ -131,7 +131,7 @@ namespace JaltaLio.DataAccess.Database
             // all score columns stay "0".
             switch (eMeasure)
             {
-                case Measures.ControllingHighBloodPressure:
+                case Measures.CMS_0165_Controlling_High_Blood_Pressure:
                 {
                     string strQueryCondition = "";
 
@@ -1848,7 +1848,7 @@ namespace JaltaLio.DataAccess.Database
 
             switch (eMeasure)
             {
-                case Measures.ControllingHighBloodPressure:
+                case Measures.CMS_0165_Controlling_High_Blood_Pressure:
                 {
                     // The vital-sign branch lists every reading in the period that passes the
                     // 140/90 test used by the numerator count. Keep the thresholds the same in

@@ -746,7 +746,7 @@ namespace JaltaLio.DataAccess.Database
                       ) AS Suma
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Patient Lists", ItemId = (Items?)Items.Patient_Lists, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Lists), Attest = GetAttest(dataSetComplianceDashboard, Items.Patient_Lists), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
-                new { Item = (++nStage2) + "a", Name = "Clinical Reminders (65 years or older)", ItemId = (Items?)Items.ClinicalReminders65YearsOrOlder, Enable = GetEnable(dataSetComplianceDashboard, Items.ClinicalReminders65YearsOrOlder), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2) + "a", Name = "Clinical Reminders (65 years or older)", ItemId = (Items?)Items.Clinical_Reminder_65_years_or_older, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_65_years_or_older), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 
@@ -773,7 +773,7 @@ namespace JaltaLio.DataAccess.Database
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
                                                 WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet())), Stage2 = true },
-                new { Item = nStage2 + "b", Name = "Clinical Reminders (5 years or younger)", ItemId = (Items?)Items.ClinicalReminders5YearsOrYounger, Enable = GetEnable(dataSetComplianceDashboard, Items.ClinicalReminders5YearsOrYounger), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = nStage2 + "b", Name = "Clinical Reminders (5 years or younger)", ItemId = (Items?)Items.Clinical_Reminder_5_years_or_younger, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_5_years_or_younger), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 

@@ -430,13 +430,13 @@ namespace JaltaLio.DataAccess.Database
                     Item = ++row,
                     Name = "Patient Specific Education",
                     Description = "Providers may claim an exclusion for this objective if, for an EHR reporting period in 2015, they were scheduled to demonstrate Stage 1 but did not intend to select the Stage 1 Patient Specific Education menu objective.",
-                    ItemType = (Items_2015_Stage_1?) Items_2015_Stage_1.Patient_Specific_Education,
+                    ItemType = (Items_2015_Stage_1?) Items_2015_Stage_1.Patient_Specific_Educational_Resources,
                     Enable = (bool?) null,
                     Attest = (object) null,
                     Exclusion = true,
                     ExcludeSection = Sections.Stage1_Stage2_2014_CEHRT | Sections.Stage2_2016,
                     ExclusionColumnType = Exclusion_Column_Type.Checkbox_And_Disable,
-                    ExclusionText = GetExclusion(ds, Items_2015_Stage_1.Patient_Specific_Education),
+                    ExclusionText = GetExclusion(ds, Items_2015_Stage_1.Patient_Specific_Educational_Resources),
                     Percentage = !bGenerateCompliance ? -1 : .1,
                     Numerator = !bGenerateCompliance ? -1 :
                         GetQueryValue(@"
@@ -707,13 +707,13 @@ namespace JaltaLio.DataAccess.Database
                     Item = ++row,
                     Name = "Secure Messaging",
                     Description = "An EP may claim an exclusion for the measure if for an EHR reporting period in 2015 they were scheduled to demonstrate Stage 1, which does not have an equivalent measure.",
-                    ItemType = (Items_2015_Stage_1?) Items_2015_Stage_1.Secure_Messaging,
+                    ItemType = (Items_2015_Stage_1?) Items_2015_Stage_1.Use_Secure_Electronic_Messaging,
                     Enable = (bool?) null,
                     Attest = (object) null,
                     Exclusion = true,
                     ExcludeSection = Sections.Stage1_Stage2_2015_CEHRT | Sections.Stage2_2016,
                     ExclusionColumnType = Exclusion_Column_Type.Checkbox_And_Disable,
-                    ExclusionText = GetExclusion(ds, Items_2015_Stage_1.Secure_Messaging),
+                    ExclusionText = GetExclusion(ds, Items_2015_Stage_1.Use_Secure_Electronic_Messaging),
                     Percentage = !bGenerateCompliance ? -1 : .0,
                     Numerator = !bGenerateCompliance ? -1 :
                         GetQueryValue(@"

@@ -160,11 +160,11 @@ namespace JaltaLio.DataAccess.Database
                     // Rows without counts use -1 in MinReq, Total, Denominator and Numerator to
                     // mean "not computed". MinReq is a fraction: 0.6 means at least 60 percent.
                     Id = ++i,
-                    Item = Items_2015_Stage_2.ProtectPatientHealthInformation as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Protect_Electronic_Health_Information as Items_2015_Stage_2?,
                     ItemName = "Protect Patient Health Information",
                     ItemLegalMeaning = "",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.ProtectPatientHealthInformation),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Protect_Electronic_Health_Information),
                     Tooltip = "" as object,
                     HideCheckbox = false,
                     Section = Sections.NotSet,
@@ -177,11 +177,11 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = ++i,
-                    Item = Items_2015_Stage_2.ClinicalDecisionSupportRule1 as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_1 as Items_2015_Stage_2?,
                     ItemName = "Clinical Decision Support Rule - Measure 1",
                     ItemLegalMeaning = "",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.ClinicalDecisionSupportRule1),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_1),
                     Tooltip = "" as object,
                     HideCheckbox = false,
                     Section = Sections.NotSet,
@@ -194,11 +194,11 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = i,
-                    Item = Items_2015_Stage_2.ClinicalDecisionSupportRule2 as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_2 as Items_2015_Stage_2?,
                     ItemName = "Clinical Decision Support Rule - Measure 2",
                     ItemLegalMeaning = "Can be excluded if fewer than 100 prescriptions are written during the reporting period. Enter the number of prescriptions if fewer than 100",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.ClinicalDecisionSupportRule2),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_2),
                     Tooltip = (!bGenerateCompliance ? "-" : "") as object,
                     HideCheckbox = false,
                     Section = Sections.NotSet,
@@ -496,12 +496,12 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = ++i,
-                    Item = Items_2015_Stage_2.PatientSpecificEducation as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Patient_Specific_Educational_Resources as Items_2015_Stage_2?,
                     ItemName = "Patient Specific Education",
                     ItemLegalMeaning = "Can be excluded if there are no office visits during the reporting period",
                     Enable = default(bool?),
                     Attest = null as object,
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.PatientSpecificEducation),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Patient_Specific_Educational_Resources),
                     HideCheckbox = true,
                     Section = Sections.SectionE24,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
@@ -730,14 +730,14 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new {
                     Id = ++i,
-                    Item = Items_2015_Stage_2.SecureMessaging as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Use_Secure_Electronic_Messaging as Items_2015_Stage_2?,
                     ItemName = "Secure Messaging",
                     ItemLegalMeaning = "Any EP who has no office visits during the EHR reporting period, or any EP who conducts 50 percent or more of his or her patient encounters" +
                                         " in a county that does not have 50 percent or more of its housing  units with 4Mbps broadband availability according to the latest" +
                                         " information available from the FCC on the first day of the EHR reporting period",
                     Enable = default(bool?),
                     Attest = null as object,
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.SecureMessaging),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Use_Secure_Electronic_Messaging),
                     HideCheckbox = true,
                     Section = Sections.SectionE28,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
@@ -768,15 +768,15 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = ++i,
-                    Item = Items_2015_Stage_2.PublicHealthMeasure1 as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Immunization_Registries_Data_Submission as Items_2015_Stage_2?,
                     ItemName = "Public Health - Measure 1: Immunization Registry Reporting",
                     ItemLegalMeaning = "Any EP meeting one or more of the following criteria may be excluded from the syndromic surveillance reporting measure if the EP:" + Environment.NewLine +
                                         "(1) Is not in a category of providers from which ambulatory syndromic surveillance data is collected by their jurisdiction's syndromic surveillance system;" + Environment.NewLine +
                                         "(2) Operates in a jurisdiction for which no public health agency is capable of receiving electronic syndromic surveillance data from EPs in the specific standards required to meet the CEHRT definition at the start of the EHR reporting period; or" + Environment.NewLine +
                                         "(3) Operates in a jurisdiction where no public health agency has declared readiness to receive syndromic surveillance data from EPs at the start of the EHR reporting period.",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure1),
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure1),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Immunization_Registries_Data_Submission),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Immunization_Registries_Data_Submission),
                     HideCheckbox = false,
                     Section = Sections.NotSet,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
@@ -788,15 +788,15 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = i,
-                    Item = Items_2015_Stage_2.PublicHealthMeasure2 as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Syndromic_Surveillance_Data_Submission as Items_2015_Stage_2?,
                     ItemName = "Public Health - Measure 2: Syndromic Surveillance Reporting",
                     ItemLegalMeaning = "Any EP meeting one or more of the following criteria may be excluded from the syndromic surveillance reporting measure if the EP:" + Environment.NewLine +
                                         "(1) Is not in a category of providers from which ambulatory syndromic surveillance data is collected by their jurisdiction's syndromic surveillance system;" + Environment.NewLine +
                                         "(2) Operates in a jurisdiction for which no public health agency is capable of receiving electronic syndromic surveillance data from EPs in the specific standards required to meet the CEHRT definition at the start of the EHR reporting period; or" + Environment.NewLine +
                                         "(3) Operates in a jurisdiction where no public health agency has declared readiness to receive syndromic surveillance data from EPs at the start of the EHR reporting period.",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure2),
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure2),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Syndromic_Surveillance_Data_Submission),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Syndromic_Surveillance_Data_Submission),
                     HideCheckbox = false,
                     Section = Sections.NotSet,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
@@ -808,7 +808,7 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new { 
                     Id = i,
-                    Item = Items_2015_Stage_2.PublicHealthMeasure3 as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Report_Specific_Cases as Items_2015_Stage_2?,
                     ItemName = "Public Health - Measure 3: Specialized Registry Reporting",
                     ItemLegalMeaning = "Any EP meeting at least one of the following criteria may be excluded from the specialized registry reporting measure if the EP:" + Environment.NewLine +
                                         "(1) Does not diagnose or treat any disease or condition associated with, or collect relevant data that is collected by, a specialized" +
@@ -818,8 +818,8 @@ namespace JaltaLio.DataAccess.Database
                                             "(3) Operates in a jurisdiction where no specialized registry for which the EP is eligible has declared readiness to receive electronic" +
                                             " registry transactions at the beginning of the EHR reporting period.",
                     Enable = default(bool?),
-                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure3),
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.PublicHealthMeasure3),
+                    Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Report_Specific_Cases),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Report_Specific_Cases),
                     HideCheckbox = false,
                     Section = Sections.NotSet,
                     ExclusionType = Exclusion_Column_Type.Exclusion,

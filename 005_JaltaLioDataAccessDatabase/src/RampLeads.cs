@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Database
 
             List<int> lStatus = new List<int>();
             if (bIncludeNew) { lStatus.Add((int)RampLeadsStatus.New); }
-            if (bIncludeAccept) { lStatus.Add((int)RampLeadsStatus.Accept); }
+            if (bIncludeAccept) { lStatus.Add((int)RampLeadsStatus.Accepted); }
             if (bIncludeDismissed) { lStatus.Add((int)RampLeadsStatus.Dismissed); }
             // With no status chosen, -1 keeps the IN list non-empty, so the query runs and returns
             // no rows instead of failing on empty syntax.
@@ -859,7 +859,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> dicParams = new Dictionary<string, object>()
             {
                 { "?PatientId", nPatientId },
-                { "?Status", RampLeadsStatus.Accept },
+                { "?Status", RampLeadsStatus.Accepted },
                 { "?Id", nId }
             };
 

@@ -499,7 +499,7 @@ namespace JaltaLio.DataAccess.Database
 			{
 				throw new System.Exception("Invalid pattern found, PatternOccurrenceInMonth is invalid");
 			}
-			else if (nPatternOccurrenceInMonth == RecurrencePatternOccurrenceOfDayInMonth.occurrenceOfDayInMonthLast)
+			else if (nPatternOccurrenceInMonth == RecurrencePatternOccurrenceOfDayInMonth.Last)
 			{
 				// To find the last occurrence, the search starts on the first of the next month
 				// and steps backward one day at a time until it reaches a day in the mask.

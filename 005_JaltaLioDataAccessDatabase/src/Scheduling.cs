@@ -3185,19 +3185,19 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new BadRequestException("NotExists", string.Format("Patient Appointment Id {0} does not exist", AppointmentId));
             }
-            if (Status == PatientAppointmentChangeStatus.ClearCanceled && ValueId <= 0)
+            if (Status == PatientAppointmentChangeStatus.UnCancel && ValueId <= 0)
             {
                 throw new BadRequestException("InvalidId", "Cancel Reason Id must be bigger than 0");
             }
-            if (Status == PatientAppointmentChangeStatus.ClearCanceled && !Client.ReasonApptCancel.Exists(ValueId))
+            if (Status == PatientAppointmentChangeStatus.UnCancel && !Client.ReasonApptCancel.Exists(ValueId))
             {
                 throw new BadRequestException("NotExists", string.Format("Cancel Reason Id {0} does not exist", ValueId));
             }
-            if (Status == PatientAppointmentChangeStatus.ClearConfirmed && ValueId <= 0)
+            if (Status == PatientAppointmentChangeStatus.UnConfirm && ValueId <= 0)
             {
                 throw new BadRequestException("InvalidId", "Confirm Reason Id must be bigger than 0");
             }
-            if (Status == PatientAppointmentChangeStatus.ClearConfirmed && !Client.ReasonApptConfirms.Exists(ValueId))
+            if (Status == PatientAppointmentChangeStatus.UnConfirm && !Client.ReasonApptConfirms.Exists(ValueId))
             {
                 throw new BadRequestException("NotExists", string.Format("Confirm Reason Id {0} does not exist", ValueId));
             }
@@ -3228,10 +3228,10 @@ namespace JaltaLio.DataAccess.Database
 
                     Client.PatientAppointments.CheckIn(PatientId, AppointmentId, apptFlowStatus, ComputerName, ComputerUserName, 0, 0, changedWorkflows);
                     break;
-                case PatientAppointmentChangeStatus.ClearCanceled: // Update Appt = Uncancelled
+                case PatientAppointmentChangeStatus.UnCancel: // Update Appt = Uncancelled
                     Client.PatientAppointments.Cancel(AppointmentId, false /* cancelled */, ValueId /* ReasonApptCancelId */, false /* NoShow */, ComputerName, ComputerUserName, 0, null);
                     break;
-                case PatientAppointmentChangeStatus.ClearConfirmed: // Update Appt = UnConfirmed
+                case PatientAppointmentChangeStatus.UnConfirm: // Update Appt = UnConfirmed
                     Client.PatientAppointments.UpdateConfirmed(AppointmentId, ValueId, ComputerName, ComputerUserName, 0, null);
                     break;
                 case PatientAppointmentChangeStatus.ClearNoShow: // Update Appt = ClearNoShow

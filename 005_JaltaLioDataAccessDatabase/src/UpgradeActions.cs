@@ -114,9 +114,9 @@ namespace JaltaLio.DataAccess.Database
 			{
 				// Sorts by the date of the final state: the error date first, then the cancel
 				// date, then the completion date.
-				case UpgradeActionCompletedOrderby.CompletedDate: orderByField = "IF(UpgradeActions.Error, UpgradeActions.ErrorDate, IF(UpgradeActions.Canceled, UpgradeActions.CanceledDate, UpgradeActions.CompletedDate))"; break;
+				case UpgradeActionCompletedOrderby.ActionDate: orderByField = "IF(UpgradeActions.Error, UpgradeActions.ErrorDate, IF(UpgradeActions.Canceled, UpgradeActions.CanceledDate, UpgradeActions.CompletedDate))"; break;
 				case UpgradeActionCompletedOrderby.PracticeName: orderByField = "Practices.MembershipUserName"; break;
-				case UpgradeActionCompletedOrderby.VersionName: orderByField = "Versions.Name"; break;
+				case UpgradeActionCompletedOrderby.Version: orderByField = "Versions.Name"; break;
 				case UpgradeActionCompletedOrderby.Action: orderByField = "UpgradeActions.Action"; break;
 			}
 
@@ -265,11 +265,11 @@ namespace JaltaLio.DataAccess.Database
 			switch (orderBy)
 			{
 				case UpgradeActionPendingOrderby.PracticeName: orderByField = "Practices.MembershipUserName"; break;
-				case UpgradeActionPendingOrderby.VersionName: orderByField = "Versions.Name"; break;
+				case UpgradeActionPendingOrderby.Version: orderByField = "Versions.Name"; break;
 				case UpgradeActionPendingOrderby.Action: orderByField = "UpgradeActions.Action"; break;
 				// Sorts by the most relevant date for an open action: the error date, then the
 				// start date, then the scheduled date.
-				case UpgradeActionPendingOrderby.ScheduleDate: orderByField = "IF(UpgradeActions.Error, UpgradeActions.ErrorDate, IF(UpgradeActions.Started, UpgradeActions.StartedDate, UpgradeActions.ScheduleDate))"; break;
+				case UpgradeActionPendingOrderby.ActionDate: orderByField = "IF(UpgradeActions.Error, UpgradeActions.ErrorDate, IF(UpgradeActions.Started, UpgradeActions.StartedDate, UpgradeActions.ScheduleDate))"; break;
 			}
 
 			sql = sql.Replace("?limitOffset", limitOffset.ToString());
