@@ -53,4 +53,13 @@ namespace JaltaLio.DataAccess.Database
         MyPrinoRix = 9,
         PelraTo = 10
     }
+
+    /// <summary>
+    /// Which insurance of an invoice a claim is for: the first (PatientInsuranceId) or the second.
+    /// </summary>
+    public static class InsuranceTypes
+    {
+        public const int PatientInsurance = 1;
+        public const int PatientInsurance2 = 2;
+    }
 }
