@@ -2,8 +2,6 @@ using System.Data;
 
 using JaltaLio.Tracing;
 
-using NLogLogger = JaltaLio.Tracing.NLogLogger;
-using IF = JaltaLio.Tracing.InstrumentationFramework;
 
 
 namespace JaltaLio.DataAccess.Database

@@ -1,4 +1,3 @@
-using IF = JaltaLio.Tracing.InstrumentationFramework;
 
 
 namespace JaltaLio.DataAccess.Database

@@ -3,7 +3,6 @@ using System.Data;
 
 using IO = System.IO;
 
-using IF = JaltaLio.Tracing.InstrumentationFramework;
 
 
 using JaltaLio.Log;

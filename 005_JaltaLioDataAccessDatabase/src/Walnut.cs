@@ -1,6 +1,3 @@
-using HCP = HelperConvertString;
-using HCPI = HelperConvertStringInput;
-using ADI = AvailableDayInfo;
 using System;
 using System.Data;
 using System.Web;

@@ -5,10 +5,6 @@ using Newtonsoft.Json.Linq;
 using JaltaLio.Log;
 using System.Net.Http;
 using System.Net.Http.Formatting;
-using WelcomeInfo = JaltaLio.DataAccess.Communication.WelcomeInfo;
-using CommunicationLogAutoApi = JaltaLio.DataAccess.Communication.CommunicationLogAutoApi;
-using CommunicationLogAutoApiEvent = JaltaLio.DataAccess.Communication.CommunicationLogAutoApiEvent;
-using SendVideoCallReturnUrlsSender = JaltaLio.DataAccess.Communication.SendVideoCallReturnUrlsSender;
 using JaltaLio.DataAccess.Database;
 
 namespace JaltaLio.DataAccess.Database
