@@ -585,7 +585,7 @@ CREATE TABLE PatientBills (
     BalanceDue DECIMAL(12,2) NOT NULL DEFAULT 0,
     ProcFacilityId INT NOT NULL DEFAULT 0,
     BillDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    ProjectedIncomeDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProjectedIncomeDate DATETIME NULL,
     ProductFacilityId INT NOT NULL DEFAULT 0,
     DiagCode1 VARCHAR(100) NULL DEFAULT '',
     LockedUserId INT NOT NULL DEFAULT 0,
@@ -596,7 +596,7 @@ CREATE TABLE PatientBills (
     OutsideLab TINYINT(1) NOT NULL DEFAULT 0,
     Voided TINYINT(1) NOT NULL DEFAULT 0,
     RecoveryFacilityId INT NOT NULL DEFAULT 0,
-    ProjectedIncomeAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProjectedIncomeAmount DECIMAL(12,2) NULL,
     DiagCode2 VARCHAR(100) NULL DEFAULT '',
     diagCode1IcdVersion INT NOT NULL DEFAULT 0,
     LockedDate DATETIME NULL,
@@ -840,28 +840,28 @@ CREATE TABLE PatientMembershipPlans (
     OriginalPatientMembershipPlanId INT NOT NULL DEFAULT 0,
     NextDateToAddSalesPackages DATETIME NULL,
     Declined TINYINT(1) NOT NULL DEFAULT 0,
-    NextDateToApplyPayment DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    NextDateToApplyPayment DATETIME NULL,
     MembershipPlanId INT NOT NULL DEFAULT 0,
     Active TINYINT(1) NOT NULL DEFAULT 0,
     AwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
-    DeclinedUserId INT NOT NULL DEFAULT 0,
+    DeclinedUserId INT NULL,
     PaymentPlan INT NOT NULL DEFAULT 0,
     Cancelled TINYINT(1) NOT NULL DEFAULT 0,
     DeclinedDate DATETIME NULL,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     AddSalesPackagesMonthly TINYINT(1) NOT NULL DEFAULT 0,
-    ActiveUserId INT NOT NULL DEFAULT 0,
+    ActiveUserId INT NULL,
     DeclinedReason VARCHAR(100) NULL DEFAULT '',
     EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     CreateMonthlyInvoice TINYINT(1) NOT NULL DEFAULT 0,
     ActiveDate DATETIME NULL,
-    OriginalMonthlyCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OriginalMonthlyCost DECIMAL(12,2) NULL,
     Number INT NOT NULL DEFAULT 0,
     TotalNumber INT NOT NULL DEFAULT 0,
     ChargeMonthDay INT NOT NULL DEFAULT 0,
     CreatedUserId INT NOT NULL DEFAULT 0,
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    AddSalesPackageAtZeroCost TINYINT(1) NOT NULL DEFAULT 0,
+    AddSalesPackageAtZeroCost TINYINT(1) NULL,
     PRIMARY KEY (Id)
 );
 
@@ -1422,6 +1422,10 @@ CREATE VIEW vSalesPackageDetailDescriptions AS
     FROM SalesPackageDetails
     LEFT JOIN Procedures ON (Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
     LEFT JOIN Products ON (Products.ProductId = SalesPackageDetails.ProcedureProductId);
+
+-- DataSetCaching.Update adds a data set name only by copying a row of the table itself, so the
+-- table starts with the row of its own name.
+INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching', NOW());
 
 -- The one settings row (GlobalSettings is read WHERE GlobalSettingsId = 1) and the user admin
 -- that ChangeTo(practice) signs in by default, whose PasswordHash is empty until
