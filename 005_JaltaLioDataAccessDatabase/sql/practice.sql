@@ -1396,6 +1396,8 @@ CREATE TABLE Users (
 );
 
 -- The practice-local version row the installed-version fallback reads (Versions.GetJaltaLio).
+-- The SQL names two different tables Versions: this one (SELECT * FROM versions, column
+-- JaltaLio) and the version names of the practices database ({PracticesPrefix}Versions).
 CREATE TABLE Versions (
     Id INT NOT NULL AUTO_INCREMENT,
     JaltaLio VARCHAR(20) NULL DEFAULT '',
