@@ -1,4 +1,3 @@
-using JaltaLio.Generic;
 using JaltaLio.Tracing;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using MsgReader;
 using MailKitMimeEntity = MimeKit.MimeEntity;
 using JaltaLio.OAuthEmails;
 using MimeKit.Utils;
-using tern;
 using JaltaLio.MailExtension;
 
 namespace JaltaLio.DataAccess.Database

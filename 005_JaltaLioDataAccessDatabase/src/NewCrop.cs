@@ -1,6 +1,4 @@
 using JaltaLio.DataAccess.Database.NewCropUpdate1;
-using JaltaLio.DataAccess.DatabaseSchema;
-using JaltaLio.Logic;
 using JaltaLio.Storage;
 using System;
 using System.Collections.Generic;

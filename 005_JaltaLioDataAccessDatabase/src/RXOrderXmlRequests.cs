@@ -11,8 +11,6 @@ using JaltaLio.Tracing;
 using JaltaLio.Cryptography;
 using JaltaLio.Log;
 
-using htn;
-using rpn;
 
 namespace JaltaLio.DataAccess.Database
 {

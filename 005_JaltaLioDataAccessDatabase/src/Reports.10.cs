@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Text;
-using static JaltaLio.DataAccess.Database.DataAccess;
 
 namespace JaltaLio.DataAccess.Database
 {

@@ -10,7 +10,6 @@ using JaltaLio.MailExtension;
 using System.Data.SqlTypes;
 using TZConvert = TimeZoneConverter.TZConvert;
 using JaltaLio.Tracing;
-using static JaltaLio.DataAccess.Database.Enumerations;
 using System.Globalization;
 
 namespace JaltaLio.DataAccess.Database {

@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess.Database
     /// Wraps one Twilio account. The REST and web clients are created only when first used and then
     /// reused, and paging state is kept in this instance.
     /// </summary>
-    [CommonService("TwilioInterface")]
+    [DataAccessObject("TwilioInterface")]
     public class TwilioInterface : IDisposable
     {
         private readonly Logger logger = LogManager.GetCurrentClassLogger();
