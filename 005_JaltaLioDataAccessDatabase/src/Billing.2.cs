@@ -77,7 +77,10 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingAddInvoiceResponse AddInvoice(int patientId, DateTime invoiceDate, int locationId, string provider, bool setAsOpenedOnComputer, string computerName, string invoiceType = null, string invoiceName = null, int providerId = 0)
+        public BillingAddInvoiceResponse AddInvoice(string practiceMembershipUserName, string user, int patientId, DateTime invoiceDate, int locationId, string provider, bool setAsOpenedOnComputer, string computerName)
+            => AddInvoice2(practiceMembershipUserName, user, patientId, invoiceDate, locationId, provider, setAsOpenedOnComputer, computerName);
+
+        public BillingAddInvoiceResponse AddInvoice2(string practiceMembershipUserName, string user, int patientId, DateTime invoiceDate, int locationId, string provider, bool setAsOpenedOnComputer, string computerName, string invoiceType = null, string invoiceName = null, int providerId = 0)
         {
             if (patientId <= 0)
             {
@@ -178,7 +181,10 @@ namespace JaltaLio.DataAccess.Database
             return response;
         }
 
-        public BillingInvoiceItemsTotalsResponse EditInvoice(int id, DateTime invoiceDate, string name, int providerId, int sellerUserId, string computerName, string computerUserName, string invoiceType = null)
+        public BillingInvoiceItemsTotalsResponse EditInvoice(string practiceMembershipUserName, string user, int id, DateTime invoiceDate, string name, int providerId, int sellerUserId, string computerName, string computerUserName)
+            => EditInvoice2(practiceMembershipUserName, user, id, invoiceDate, name, providerId, sellerUserId, computerName, computerUserName);
+
+        public BillingInvoiceItemsTotalsResponse EditInvoice2(string practiceMembershipUserName, string user, int id, DateTime invoiceDate, string name, int providerId, int sellerUserId, string computerName, string computerUserName, string invoiceType = null)
         {
             // Every stored column is read back and passed to Update unchanged, because Update
             // writes all of them. Only the name, date, provider, seller and type come from the
@@ -546,7 +552,10 @@ namespace JaltaLio.DataAccess.Database
             return Client.GetDataSet(query: sql);
         }
 
-        public BillingItemsResponse GetItems(string nameFilter, string itemType, List<string> categories, int locationId, int providerId, int page, int limit, int? invoiceId = null)
+        public BillingItemsResponse GetItems(string practiceMembershipUserName, string nameFilter, string itemType, List<string> categories, int locationId, int providerId, int page, int limit)
+            => GetItems2(practiceMembershipUserName, nameFilter, itemType, categories, locationId, providerId, page, limit, null);
+
+        public BillingItemsResponse GetItems2(string practiceMembershipUserName, string nameFilter, string itemType, List<string> categories, int locationId, int providerId, int page, int limit, int? invoiceId = null)
         {
             var request = new BillingGetItemsRequest
             {

@@ -327,7 +327,7 @@ namespace JaltaLio.DataAccess.Database
 
         public List<int> CopyFromSalesPackageDetails(int nPatientBillQuoteId, int nBillQuoteFlag,
                                                     int nSalesPackageId, int nGroupedSalesPackageId, bool bUpdateBillQuoteWithSalesPackageInfo, bool bUpdateBillQuoteWithSalesPackageInfoIfNotSet,
-                                                    DateTime? dtDetailsStartDate = null, int nPatientMembershipPlanId = 0, int nAmountItemsMultiplier = 1, bool bAddSalesPackageAtZeroCost = false, List<Billing.BillingInvoiceItemsPackage> itemsList = null)
+                                                    DateTime? dtDetailsStartDate = null, int nPatientMembershipPlanId = 0, int nAmountItemsMultiplier = 1, bool bAddSalesPackageAtZeroCost = false, List<BillingInvoiceItemsPackage> itemsList = null)
         {
             // Only procedure and product lines are collected. Other charge types that are added
             // are still discounted, but they are not returned.

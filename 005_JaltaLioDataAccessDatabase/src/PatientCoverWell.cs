@@ -16,6 +16,11 @@ namespace JaltaLio.DataAccess.Database
     public class PatientCoverWell:DataAccessObject, IPatientCoverWell
     {
         /// <summary>
+        /// Sends with the CoverWell key of the appSetting "CoverWellApiKey".
+        /// </summary>
+        public void SendData(int nBillId, string strEvent) => SendData(nBillId, strEvent, System.Configuration.ConfigurationManager.AppSettings["CoverWellApiKey"]);
+
+        /// <summary>
         /// Builds the coverage payload for an invoice, sends it, and logs the result under the
         /// payload Guid. The Guid and UTC timestamp are new on every call, so repeated sends log as
         /// separate rows.
