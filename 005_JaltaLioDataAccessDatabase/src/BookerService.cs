@@ -9,7 +9,7 @@ using System.Web;
 
 namespace JaltaLio.DataAccess.Database
 {
-    public class BookerService : JaltaLio.DataAccess.DataAccessObject
+    public class BookerService : DataAccessObject
     {
         public JArray GetLocations(string strAccessToken)
         {

@@ -115,7 +115,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public int GetStorageIdById(int nCLaserTreatmentID)
         {
-            return Client.Storage.GetStorageIdBy("ClinicalLaserTreatments", "CLaserTreatmentId", nCLaserTreatmentID, "StorageId", AzureStorage.CLINICAL_LASERTREATMENT_FOLDER, true, "png");
+            return Client.Storage.GetStorageIdBy("ClinicalLaserTreatments", "CLaserTreatmentId", nCLaserTreatmentID, "StorageId", "ClinicalLaserTreatments", true, "png");
         }
 
         public int Insert(int nPatientId, DateTime dtEntry, string strTech, string strTreatmentType, string strTattoos, string strPermMakeup, string strSkinType, string strSkinTypeLevel, string strCosmeticsRemoved, string strPhotosTaken, string strComments, int nImageId)

@@ -372,7 +372,7 @@ namespace JaltaLio.DataAccess.Database
                     sHL7Message += replaceFields(getMSHLine(hl7MessageServer, "ADTMA", sEventCode));
                 if (bIncludeHeader)
                     sHL7Message += replaceFields(getEVNLine(hl7MessageServer, "ADTMA", sEventCode));
-                sHL7Message += replaceFields(getPIDLineMyPRINORIX(hl7MessageServer));
+                sHL7Message += replaceFields(getPIDLineMyPNOW(hl7MessageServer));
 
                 if (ClinicalMedications != null && ClinicalMedications.Count > 0)
                 {
@@ -395,7 +395,7 @@ namespace JaltaLio.DataAccess.Database
                     sHL7Message += replaceFields(getMSHLine(hl7MessageServer, "ADT", sEventCode));
                 if (bIncludeHeader)
                     sHL7Message += replaceFields(getEVNLine(hl7MessageServer, "ADT", sEventCode));
-                sHL7Message += replaceFields(getPIDLineMyPRINORIX(hl7MessageServer));
+                sHL7Message += replaceFields(getPIDLineMyPNOW(hl7MessageServer));
                 sHL7Message += replaceFields(getNK1Line(hl7MessageServer, NKLineType.EmergencyContact));
                 sHL7Message += replaceFields(getNK1Line(hl7MessageServer, NKLineType.EmployerAddress));
                 sHL7Message += replaceFields(getGT1Line(hl7MessageServer, null));

@@ -244,7 +244,7 @@ namespace JaltaLio.DataAccess.Database
 
             var dictParam = new Dictionary<string, object>()
             {
-                { "?ThirdPartyId", JaltaLio.DataAccess.Database.ThirdParties.GoToMeeting },
+                { "?ThirdPartyId", (int)ThirdParties.GoToMeeting },
                 { "?UserStatusDisabled", GoToMeetingUserStatus.Disabled },
                 { "?UserStatusDisabledPractice", GoToMeetingUserStatus.DisabledPractice },
             };
