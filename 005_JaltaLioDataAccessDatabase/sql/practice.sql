@@ -1004,12 +1004,22 @@ CREATE TABLE ProcedureProducts (
 );
 
 CREATE TABLE Procedures (
-    Name VARCHAR(100) NULL DEFAULT '',
     ProcedureId INT NOT NULL AUTO_INCREMENT,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    CptCode VARCHAR(100) NULL DEFAULT '',
+    LaymansTerms TEXT NULL,
+    Tax TINYINT(1) NOT NULL DEFAULT 0,
+    Tax2 TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ConsentTemplateId INT NOT NULL DEFAULT 0,
+    FeeToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ExpNumHours DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RedeemPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    GlCode VARCHAR(100) NULL DEFAULT '',
     AssociatedWithCoverWell TINYINT(1) NOT NULL DEFAULT 0,
     IncludeAwardPoints TINYINT(1) NOT NULL DEFAULT 0,
-    ExpNumHours INT NOT NULL DEFAULT 0,
-    FeeToPatient DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProcedureId)
 );
 
