@@ -6,6 +6,8 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+// Client is both the Client property and its type, so Client.Report*SubTypes name the enums of DataAccessClient
+using Client = JaltaLio.DataAccess.Database.DataAccessClient;
 
 namespace JaltaLio.DataAccess.Database
 {
@@ -35,7 +37,7 @@ namespace JaltaLio.DataAccess.Database
 
             switch (nType)
             {
-                case (int)Client.ReportTypes.eDeveloper:
+                case (int)Client.ReportType.eDeveloper:
                     switch (nSubType)
                     {
                         case (int)Client.ReportDeveloperSubTypes.eSQLQuery:
@@ -49,7 +51,7 @@ namespace JaltaLio.DataAccess.Database
                             break;
                     }
                     break;
-                case (int)Client.ReportTypes.ePatient:
+                case (int)Client.ReportType.ePatient:
                     switch (nSubType)
                     {
                         case (int)Client.ReportPatientSubTypes.eEmergencyContact:
@@ -310,7 +312,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                     break;
 
-                case (int)Client.ReportTypes.eAppointment:
+                case (int)Client.ReportType.eAppointment:
                     switch (nSubType)
                     {
                         case (int)Client.ReportAppointmentSubTypes.ePatientAppointmentConfirmation:
@@ -535,7 +537,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                     break;
 
-                case (int)Client.ReportTypes.eInventory:
+                case (int)Client.ReportType.eInventory:
                     switch (nSubType)
                     {
                         case (int)Client.ReportInventorySubTypes.eStockAdjustments:
@@ -769,7 +771,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                     break;
 
-                case (int)Client.ReportTypes.eClinical:
+                case (int)Client.ReportType.eClinical:
                     switch (nSubType)
                     {
                         case (int)Client.ReportClinicalSubTypes.ePatientProduct:
@@ -890,7 +892,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                     break;
 
-                case (int)Client.ReportTypes.ePriceList:
+                case (int)Client.ReportType.ePriceList:
                     switch (nSubType)
                     {
                         case (int)Client.ReportPriceListSubTypes.eMedicareFee:
@@ -922,7 +924,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                     break;
 
-                case (int)Client.ReportTypes.eBilling:
+                case (int)Client.ReportType.eBilling:
                     switch (nSubType)
                     {
                         case (int)Client.ReportBillingSubTypes.eAging:
@@ -1728,7 +1730,7 @@ namespace JaltaLio.DataAccess.Database
                             break;
                         case (int)Client.ReportBillingSubTypes.ePatientAccountStatement_Cosmetic: // 病患账户结单-医疗 (OLD)
                             var strageing_Visist_sql = "";
-                            var dr_ageing_Visit = Client.Reports35.GetByNameAndType("Accounts Receivable Aging - Cosmetic", (int)Client.ReportTypes.eBilling);
+                            var dr_ageing_Visit = Client.Reports35.GetByNameAndType("Accounts Receivable Aging - Cosmetic", (int)Client.ReportType.eBilling);
                             if (dr_ageing_Visit != null)
                             {
                                 int nrptsqles = Convert.ToInt32(dr_ageing_Visit["ReportSqlStorageId"]);
@@ -1979,7 +1981,7 @@ namespace JaltaLio.DataAccess.Database
                         case (int)Client.ReportBillingSubTypes.ePatientAccountStatement:
                             // Query for UNION so that both "Insurance Balance" AND "Patient Balance" can display in case of "3"
                             var st = "";
-                            var dr_age = Client.Reports35.GetByNameAndType("Patient Statement - Cosmetic", (int)Client.ReportTypes.eBilling);
+                            var dr_age = Client.Reports35.GetByNameAndType("Patient Statement - Cosmetic", (int)Client.ReportType.eBilling);
                             if (dr_age != null)
                             {
                                 int ag = Convert.ToInt32(dr_age["ReportSqlStorageId"]);
@@ -2456,7 +2458,7 @@ namespace JaltaLio.DataAccess.Database
                             break;
                     }
                     break;
-                case (int)Client.ReportTypes.ePatientSearch:
+                case (int)Client.ReportType.ePatientSearch:
                     switch (nSubType)
                     {
                         case (int)Client.ReportPatientSearchSubTypes.eCoordinatorAppointmentSummary:
