@@ -483,7 +483,7 @@ namespace JaltaLio.DataAccess.Database
                 return null;
             }
 
-            string ianaId = source.MapTimeZoneId(tzi);
+            string ianaId = source.WindowsMapping.PrimaryMapping.TryGetValue(tzi.Id, out string mappedId) ? mappedId : null;
 
             if (ianaId == null)
             {

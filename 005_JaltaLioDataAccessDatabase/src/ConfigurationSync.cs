@@ -341,7 +341,7 @@ namespace JaltaLio.DataAccess.Database
         /// Get GetFamilyHistory
         /// </summary>
         /// <returns></returns>
-        private IEnumerable<FamilyHistoryDescription> GetFamilyHistory()
+        private IEnumerable<MyJaltaLioMyJaltaLioSyncService.FamilyHistoryDescription> GetFamilyHistory()
         {
             const string sql = @"
                         SELECT
@@ -355,7 +355,7 @@ namespace JaltaLio.DataAccess.Database
 
             var table = Client.GetDataTable(sql, new Dictionary<string, object>());
 
-            return table.AsEnumerable().Select(row => new FamilyHistoryDescription
+            return table.AsEnumerable().Select(row => new MyJaltaLioMyJaltaLioSyncService.FamilyHistoryDescription
             {
                 JaltaLioId = Convert.ToInt32(row["FamilyHistorydescriptionId"]),
                 IllnessName = row["Label"].ToString(),

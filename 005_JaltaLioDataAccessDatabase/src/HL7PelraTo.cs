@@ -191,7 +191,7 @@ namespace JaltaLio.DataAccess.Database
 
             doc.Insurance = GetInsurance(dataSet);
 
-            doc.Provider = new ProviderInfo()
+            doc.Provider = new JaltaLio.HL7.PelraTo.Outgoing.ProviderInfo()
             {
                 LastVisitDate = HL7.getNullableDateTime(HL7.getValue(dataSet, "PatientAppointmentsLastVisit", "ApptDate", 0))
             };

@@ -6,6 +6,10 @@ namespace JaltaLio.DataAccess.Database
 {
     public partial class PatientBills : DataAccessObject, IPatientBills
     {
+        // Invoice type ids under the names the charge-detail code gives them (see InvoiceTypes).
+        public const int AccountingEstimate = InvoiceTypes.Sale, CashReceipt = InvoiceTypes.SalesPackage;
+        public const int PaymentsRefundsAdjustments = InvoiceTypes.SalesPackage, ReversingEntries = InvoiceTypes.Service;
+
         /// <summary>
         /// Lists invoices that are not deleted, locked or voided, for patients that are not
         /// deleted, optionally limited to the current user's providers and facilities, oldest bill

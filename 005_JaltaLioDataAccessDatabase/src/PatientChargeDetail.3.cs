@@ -648,7 +648,7 @@ namespace JaltaLio.DataAccess.Database
 				};
 			Client.Execute(strQuery, parameters);
 
-			InvoiceTypes ecInvoiceType = (InvoiceTypes)Client.PatientBills.GetInvoiceTypeById(nPatientBillId);
+			int ecInvoiceType = Client.PatientBills.GetInvoiceTypeById(nPatientBillId);
 			// For NoInvoice and cash invoice types, the received date follows the line's start
 			// date. Other types keep their received date.
 			switch (ecInvoiceType)

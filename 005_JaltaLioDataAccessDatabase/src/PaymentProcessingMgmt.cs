@@ -8,6 +8,10 @@ namespace JaltaLio.DataAccess.Database
     {
         public PaymentProcessingMgmt() { }
 
+        // Payment type 1 and status 1 (pre processing, a cash drawer is required), as the membership refund checks them.
+        public const int PaymentTypeAsInvoicePayment = 1;
+        public enum PaymentProcessingModes { Pre = 1 }
+
         /// <summary>
         /// Appends a status row instead of updating one, so each workstation's status history is
         /// kept and the newest row wins.

@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Database
     /// which holds its path (relative to the practice folder of the storage client) and extension;
     /// the tables that own files keep that id in a storage id column.
     /// </summary>
-    public class Storage : DataAccessObject, IStorage
+    public partial class Storage : DataAccessObject, IStorage
     {
         /// <summary>
         /// The storage id kept in columnToGet of the table row whose nameIdColumn is nValueId. When
