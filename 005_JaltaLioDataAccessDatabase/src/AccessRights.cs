@@ -345,13 +345,13 @@ namespace JaltaLio.DataAccess.Database
 
             // Each call sends the full current list of usernames holding this right.
             if (rightname == "Back Office - Design Studio - Email Template Builder")
-                Client.EmailSendingInterface.PutAccountUser(accountId, Client.LoggedPracticeMembershipUserName, usernames);
+                Client.EmailSendingInterface.PutAccountUser(accountId, Client.LoggedPracticeMembershipUserName, usernames, true);
             else if (rightname == "Back Office - Design Studio - Email Template Builder - Add")
-                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Add", Client.LoggedPracticeMembershipUserName, usernames);
+                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Add", Client.LoggedPracticeMembershipUserName, usernames, true);
             else if (rightname == "Back Office - Design Studio - Email Template Builder - Edit")
-                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Edit", Client.LoggedPracticeMembershipUserName, usernames);
+                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Edit", Client.LoggedPracticeMembershipUserName, usernames, true);
             else if (rightname == "Back Office - Design Studio - Email Template Builder - Delete")
-                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Delete", Client.LoggedPracticeMembershipUserName, usernames);
+                Client.EmailSendingInterface.PutAccountUserRight(accountId, "Delete", Client.LoggedPracticeMembershipUserName, usernames, true);
         }
 
         #endregion

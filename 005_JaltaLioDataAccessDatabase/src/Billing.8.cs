@@ -519,7 +519,7 @@ namespace JaltaLio.DataAccess.Database
             BillingGetPatientFinancialHistoryTotalsResponse response = new BillingGetPatientFinancialHistoryTotalsResponse();
 
             // balance and credit
-            DataRow dr = Client.PatientBills.GetPatientBalancesByPatientId(patientId);
+            DataRow dr = Client.PatientBills.GetPatientBalancesByPatientId(patientId, false, false);
             // PatientSince comes from the earliest bill date.
             response.PatientSince = Client.PatientBills.GetEarliestBillDateByPtientId(patientId);
             // Both amounts come from the single balances row fetched above and are rounded to two

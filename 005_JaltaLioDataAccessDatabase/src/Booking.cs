@@ -406,7 +406,8 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId);
+                              (int)LocationId,
+                              0);
 
 
                 if (!arResourceIds.Contains(nApptResourceId))
@@ -422,7 +423,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // Set POI, Create Hub
                 int nPatientAppointmentProcedureOfInterestId;
-                DataTable dataTableScheduleBlocks = Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
+                Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
                                                                                                                 nPatientId,
                                                                                                                 nApptResourceId,
                                                                                                                 LocationId,
@@ -560,7 +561,8 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId);
+                              (int)LocationId,
+                              0);
 
 
                 if (!arResourceIds.Contains(nApptResourceId))
@@ -576,7 +578,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // Set POI, Create Hub
                 int nPatientAppointmentProcedureOfInterestId;
-                DataTable dataTableScheduleBlocks = Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
+                Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
                                                                                                                 nPatientId,
                                                                                                                 nApptResourceId,
                                                                                                                 LocationId,
@@ -692,7 +694,8 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId);
+                              (int)LocationId,
+                              0);
 
 
                 if (!arResourceIds.Contains(nApptResourceId))
@@ -708,7 +711,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // Set POI, Create Hub
                 int nPatientAppointmentProcedureOfInterestId;
-                DataTable dataTableScheduleBlocks = Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
+                Client.PatientAppointmentProcedureOfInterests.InsertHubInfo(nScheduled_PatientAppointmentId,
                                                                                                                 PatientId,
                                                                                                                 nApptResourceId,
                                                                                                                 LocationId,

@@ -52,7 +52,7 @@ namespace JaltaLio.DataAccess.Database
         /// Insert CareCredit log.
         /// </summary>
         public int Insert(int nPatientId, string strMethod, string strRequestUri, string strService, string strRequest,
-            string strResponseStatusCode, string strResponseReasonPhrase, string strResponse, string strReturnedUrl)
+            string strResponseStatusCode, string strResponseReasonPhrase, string strResponse, string strReturnedUrl = "")
         {
             // The timestamp comes from the database server's NOW(), not the client clock, and the
             // user is always the logged-in user.

@@ -92,7 +92,7 @@ namespace JaltaLio.DataAccess.Database
             string strSQL = @"SELECT DISTINCT CDiagnosisId, DiagCode, Description, diagCodeIcdVersion AS Tag1 FROM ClinicalDiagnoses WHERE PatientId=?patientid AND DeletedUserId=0 AND Active = 1 AND description NOT IN ('None Indicated', 'Up to Date') ORDER BY DiagCode";
             var dbParams = new Dictionary<string, object> { { "?patientid", nPatientId } };
             var tableNames = new[] { "ClinicalDiagnosesForListView" };
-            return Client.GetDataSet(strSQL, dbParams, tableNames);
+            return Client.GetDataSet(strSQL, dbParams, tableNames: tableNames);
         }
 
         public DataSet GetByPatientSelectForListView(int nPatientId)

@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Database {
       };
       DataSet medsDataSet = Client.GetDataSet(strQuery, cmdParams);
       if (bGetDataForMainWindowIcons) {
-        medsDataSet.AddDataTables(Client.Patients.GetDataForMainWindowIcons(nPatientId));
+        medsDataSet.AddDataTables(Client.Patients.GetDataForMainWindowIcons(nPatientId, 0, 0, false, true, false, false, false, false, false, false));
       }
       return medsDataSet;
     }

@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Database {
             // account, meaning an id above 0.
             int nAccountId = Client.EmailSendingInterface.GetDefaultAccountId(Client.LoggedPracticeMembershipUserName);
             if (nAccountId > 0) {
-                Template [] arTemplate = Client.EmailSendingInterface.GetTemplates(nAccountId);
+                Template [] arTemplate = Client.EmailSendingInterface.GetTemplates(nAccountId).ToArray();
                 DataTable dt = ds.Tables[0];
                 foreach (Template tplt in arTemplate) {
                     DataRow dr = dt.NewRow();
@@ -417,7 +417,7 @@ namespace JaltaLio.DataAccess.Database {
                                                     Client.LoggedUserId,
                                                     0,
                                                     out fileStorageId,
-                                                    p_strGmailEmailId: strGmailEmailId);
+                                                    strGmailEmailId: strGmailEmailId);
 
                 // -1 means the document row was not created. The e-mail bytes are then not
                 // uploaded, but the communication entry below is still written.
@@ -710,7 +710,7 @@ namespace JaltaLio.DataAccess.Database {
                 var dataPointControl = new DataPointControls(Client);
                 // Treatment plan data points are requested so that GetPatientTreatmentPlan has
                 // values to fill.
-                DataSet dsPointers = Client.DataPoints.GetByPatientIdAndOthers(nPatientId, -1, -1, -1, nApptId: nApptId, p_bAddTreatmentPlansDataPoints: true);
+                DataSet dsPointers = Client.DataPoints.GetByPatientIdAndOthers(nPatientId, -1, -1, -1, -1, -1, true, -1, nApptId, -1);
 
                 // The first setRtf/getRtf round trip normalises the stored RTF before data points
                 // are replaced. Patient, treatment plan and appointment fields are filled in that

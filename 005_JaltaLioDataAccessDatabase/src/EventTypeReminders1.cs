@@ -76,7 +76,7 @@ namespace JaltaLio.DataAccess.Database
             // above zero); with no template, the recorded errors stay.
             if (nEmailDocumentTemplateId > 0)
             {
-                Client.EventTypeRemindersSent.DeleteErrors(reminderTypeId: nId);
+                Client.EventTypeRemindersSent.DeleteErrors(nEventTypeReminderId: nId);
             }
                  
             // Both caches are refreshed after every write so readers of Get() do not see the old

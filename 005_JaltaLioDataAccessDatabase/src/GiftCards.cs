@@ -975,7 +975,10 @@ namespace JaltaLio.DataAccess.Database
                                     false,
                                     strComputerName,
                                     strComputerUserName,
-                                    false
+                                    false,
+                                    "",
+                                    0,
+                                    0
                                 );
 
             Client.PatientChargeDetail.InsertGiftCardFunds(nPatientBillId, strMoneyGiftCardCertificateId, dFundsAmount, nPatientMoneyGiftCertificateId);
@@ -990,17 +993,9 @@ namespace JaltaLio.DataAccess.Database
 
             Client.PatientBills.Calculate(
                                             nPatientBillId,
-                                            false,
-                                            IsPatientStatementECommerceProcess: false,
-                                            IsPatientBillLockProcess: false,
-                                            IsPatientBillPaymentLockProcess: false,
-                                            IsPatientBillAddChargeProcess: false,
-                                            IsPatientBillDeleteProcess: false,
-                                            IsPatientBillIndividualLockProcess: false,
-                                            IsPatientBillTransferTotalAssignProcess: false,
-                                            IsPatientBillTransferInsurancePaymentToPatientAmountProcess: false,
-                                            bFromGiftCards: true,
-                                            bFromPayment: true,
+                                            false, false, false, false, false, false, false, false, false,
+                                            bUpdateInvoiceProjectedIncomeData: true,
+                                            bCalculateAwardPoints: true,
                                             bAwardPointsForInsuranceInvoices: bAwardPointsForInsuranceInvoices,
                                             strComputerName: strComputerName,
                                             strComputerUserName: strComputerUserName
@@ -1011,9 +1006,9 @@ namespace JaltaLio.DataAccess.Database
                                                 nPatientBillId,
                                                 nBillTypeId_Paid,
                                                 dtDate,
-                                                bPatientBillPaymentLockProcess: true,
+                                                bUpdateAwardPoints: true,
                                                 strComputerName: strComputerName,
-                                                strComputerUserName: strComputerUserName,
+                                                strUserName: strComputerUserName,
                                                 bAwardPointsForInsuranceInvoices: bAwardPointsForInsuranceInvoices
                                               );
 

@@ -417,7 +417,7 @@ namespace JaltaLio.DataAccess.Database
             // If doesn't not exist, create with 'Item List Only' type
             if (refSourceId <= 0)
             {
-                refSourceId = Client.RefSource.Insert(refSourceName, refSourceName, refSourceType);
+                refSourceId = Client.RefSource.Insert(refSourceName, refSourceName, refSourceType, false);
             }
             else
             {
@@ -454,7 +454,7 @@ namespace JaltaLio.DataAccess.Database
                     // repeating the same detail reuses one item.
                     refSourceObjId = Client.RefSourceItems.GetIdByRefSourceIdAndItemName(refSourceId, inputRefSourceDetail);
                     if (refSourceObjId <= 0)
-                        refSourceObjId = Client.RefSourceItems.Insert(refSourceId, inputRefSourceDetail);
+                        refSourceObjId = Client.RefSourceItems.Insert(refSourceId, inputRefSourceDetail, 0, false, 0, "");
                     refSourceDetail = inputRefSourceDetail;
                 }
             }

@@ -165,7 +165,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void CreateByPatientAppointmentId(int nApptId)
         {
-            DataRow drAppt = Client.PatientAppointments.GetById(nApptId, applyNameUppercaseFirstLetter: true);
+            DataRow drAppt = Client.PatientAppointments.GetById(nApptId);
             if(drAppt != null)
             {
                 string strThirdPartyAppointmentId = "";
@@ -304,7 +304,7 @@ namespace JaltaLio.DataAccess.Database
             // triple only one appointment is returned.
             int nPatientAppointmentId = Client.GetValue<int>(strSql, dictParam);
 
-            return Client.PatientAppointments.GetById(nPatientAppointmentId, applyNameUppercaseFirstLetter: true);
+            return Client.PatientAppointments.GetById(nPatientAppointmentId);
         }
 
         public DataSet GetDataFromPractice(List<int> lstIds)

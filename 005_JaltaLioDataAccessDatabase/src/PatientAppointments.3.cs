@@ -207,7 +207,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 // Online appointments receive only the date part of dtEnd, while office
                 // appointments receive the full value.
-                dataSet.AddDataTables(Client.OnlineAppointments.GetByRange(dtStart, dtEnd.Date), "OnlineAppointments");
+                dataSet.AddDataTables(Client.OnlineAppointments.GetByRange(dtStart, dtEnd.Date, null, null), "OnlineAppointments");
             }
 
             // The cached "Schedule" and "ScheduleApptResources" data sets are always included,
@@ -273,8 +273,8 @@ namespace JaltaLio.DataAccess.Database
             DataSet ds = new DataSet();
 
             ds.AddDataTables(Client.GetDataSet(strSql, iDictSqlParameters), "PatientAppointments");
-            ds.AddDataTables(Client.OfficeAppointments.GetByRangeResourceFacility(dtStartDate, dtEndDate, stResourceIds), "OfficeAppointments");
-            ds.AddDataTables(Client.OnlineAppointments.GetByRange(dtStartDate, dtEndDate, stResourceIds), "OnlineAppointments");
+            ds.AddDataTables(Client.OfficeAppointments.GetByRangeResourceFacility(dtStartDate, dtEndDate, stResourceIds, null), "OfficeAppointments");
+            ds.AddDataTables(Client.OnlineAppointments.GetByRange(dtStartDate, dtEndDate, stResourceIds, null), "OnlineAppointments");
 
             return ds;
         }

@@ -757,7 +757,7 @@ namespace JaltaLio.DataAccess.Database
                                                                 nExpNumHours, nUserId, nFacilityId, dtRefundDate, bTax1, bTax2, 
                                                                 -dTaxAmount1_, -dTaxAmount2_, -dTaxAmount_, nSellerUserId, 
                                                                 strDescription, nPatientBillPaymentIdRefund, 
-                                                                bAddBackInventory, nPatientChargeDetailId, nInventoryByConsignmentId);
+                                                                bAddBackInventory, nPatientChargeDetailId, nInventoryByConsignmentId, null, ChargeTypes.Product);
                     }
 
                     Client.PatientBillPaymentDetail.InsertItemRefund(nPatientBillId, nPatientBillPaymentIdRefund, nPatientChargeDetailId, dAmount);

@@ -1278,7 +1278,7 @@ namespace JaltaLio.DataAccess.Database
             DataSet dsResult = new DataSet();
             dsResult.AddDataTables(values.ToDataRow(), "Result");
             dsResult.AddDataTables(Client.PatientChargeDetail.GetOtherInsurancePayments(nPatientBillId, BillQuoteFlags.Bill, nPatientBillPaymentId), "OtherInsurancePayments");
-            dsResult.AddDataTables(Client.PatientInsurance.GetPatientAndPatientInsuranceForComboBox(nPatientId, nPatientInsuranceIdInOpenBatchCheck), "PatientInsurance");
+            dsResult.AddDataTables(Client.PatientInsurance.GetPatientAndPatientInsuranceForComboBox(nPatientId, nPatientInsuranceIdInOpenBatchCheck, false, false), "PatientInsurance");
             dsResult.AddDataTables(Client.PatientChargeDetail.GetInsurancePaymentItems(nPatientBillId, BillQuoteFlags.Bill, nPatientBillPaymentId, true), "Items");
 
             return dsResult;
@@ -1362,7 +1362,7 @@ namespace JaltaLio.DataAccess.Database
             dsResult.AddDataTables(drPatientBillPayment, "PatientBillPayments");
             dsResult.AddDataTables(values.ToDataRow(), "Result");
             dsResult.AddDataTables(Client.PatientChargeDetail.GetOtherInsurancePayments(nPatientBillId, BillQuoteFlags.Bill, nPatientBillPaymentId), "OtherInsurancePayments");
-            dsResult.AddDataTables(Client.PatientInsurance.GetPatientAndPatientInsuranceForComboBox(nPatientId, nPatientInsuranceIdInBillPayment), "PatientInsurance");
+            dsResult.AddDataTables(Client.PatientInsurance.GetPatientAndPatientInsuranceForComboBox(nPatientId, nPatientInsuranceIdInBillPayment, false, false), "PatientInsurance");
             dsResult.AddDataTables(Client.PatientChargeDetail.GetInsurancePaymentItems(nPatientBillId, BillQuoteFlags.Bill, nPatientBillPaymentId, false), "Items");
 
             return dsResult;
@@ -1502,7 +1502,7 @@ namespace JaltaLio.DataAccess.Database
             // Produces "Processing", which is the form stored for pending Cherry payments.
             strStatusProcessing = strStatusProcessing.Substring(0, 1).ToUpper() + strStatusProcessing.Substring(1).ToLower();
             Dictionary<string, object> parameters = new Dictionary<string, object>() { { "?PaymentStatusProcessing", strStatusProcessing } };
-            return Client.GetDataSet(strSql, parameters, new string[] { "PatientBillPayments" });
+            return Client.GetDataSet(strSql, parameters, tableNames: new string[] { "PatientBillPayments" });
         }
         #endregion
 

@@ -227,7 +227,7 @@ namespace JaltaLio.DataAccess.Database
             int nGroupedSalesPackageId = Client.GroupedSalesPackages.Insert(nPatientBillId, nSalePackageId);
 
             // Add sales package details (patientchargedetail)
-            List<int> lstChargesDetailsAdded = Client.PatientChargeDetail.CopyFromSalesPackageDetails(nPatientBillId, BillQuoteFlags.Bill, nSalePackageId, nGroupedSalesPackageId, isbySales: false, chooseformonth: true, startDate: dtStartDate, multiplier: multiplier, itemsList: itemsList);
+            List<int> lstChargesDetailsAdded = Client.PatientChargeDetail.CopyFromSalesPackageDetails(nPatientBillId, BillQuoteFlags.Bill, nSalePackageId, nGroupedSalesPackageId, false, true, dtDetailsStartDate: dtStartDate, nAmountItemsMultiplier: multiplier, itemsList: itemsList);
 
             // Add new promotional discounts if applies
             if (bAddPromotionalDiscounts && lstChargesDetailsAdded.Count > 0)

@@ -161,7 +161,7 @@ namespace JaltaLio.DataAccess.Database
                     // The "Refund" adjustment reason is looked up, or created when absent, once
                     // per row. The id is the same on every pass, so a row count of zero never
                     // creates the reason.
-                    int nAdjId = this.Client.AdjOnHandReasons.InsertIfNeeded("Refund", true);
+                    int nAdjId = this.Client.AdjOnHandReasons.InsertIfNeeded("Refund", true, false);
                     // The refund line's own id is passed as the reference, not the id of the
                     // original item. Inventory history is therefore tied to the refund line.
                     updateItemInventory(bReduceInventory,

@@ -646,7 +646,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void UpdateTotalDiscountByPatientBillQuoteId(int nPatientBillQuoteId, int nBillQuoteFlag)
         {
-            ArrayList aPatientBillDetailIds =
+            List<int> aPatientBillDetailIds =
                 getIdsByPatientBillQuoteId(nPatientBillQuoteId, nBillQuoteFlag);
 
             foreach (int nPatientCHargeDetailId in aPatientBillDetailIds)

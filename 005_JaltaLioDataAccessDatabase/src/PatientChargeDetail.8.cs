@@ -725,7 +725,7 @@ namespace JaltaLio.DataAccess.Database
                 int nFacilityDiscountReasonId = Client.GlobalSettings.GetFacilityDiscountReasonIdById();
 
                 Client.PatientDiscounts.Insert(nPatientChargeDetailIdORFee, 0, nORSlidingScale,
-                    nFacilityDiscountReasonId);
+                    nFacilityDiscountReasonId, "", false, 0, 0, 0, 0, 0, 0, 0);
             }
 
             if (nPatientChargeDetailIdORFee > 0 && nAddTotalDiscount > 0)
@@ -733,7 +733,7 @@ namespace JaltaLio.DataAccess.Database
                 int nFacilityDiscountReasonId = Client.GlobalSettings.GetFacilityDiscountReasonIdById();
 
                 Client.PatientDiscounts.Insert(nPatientChargeDetailIdORFee, 1, nAddTotalDiscount,
-                    nFacilityDiscountReasonId);
+                    nFacilityDiscountReasonId, "", false, 0, 0, 0, 0, 0, 0, 0);
             }
 
             // The per-procedure cost and discount are written back even when no fee line exists,

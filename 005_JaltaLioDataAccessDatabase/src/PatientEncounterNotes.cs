@@ -663,7 +663,7 @@ namespace JaltaLio.DataAccess.Database
 
                 DataSet dataSetDataPoints = Client.DataPoints.GetByPatientIdAndOthers1(nPatientId, -1, -1, -1, -1, nPatientTreatmentPlanId, true, -1, -1);
 
-                dataPointControls1.LoadPatient(fullTextControl1, dataSetDataPoints, bMailMerging: true);
+                dataPointControls1.LoadPatient(fullTextControl1, dataSetDataPoints, false);
                 dataPointControls1.LoadPatientTreatmentPlan(fullTextControl1, dataSetDataPoints, false);
                 dataPointControls1.LoadPatientAppointment(fullTextControl1, dataSetDataPoints);
 

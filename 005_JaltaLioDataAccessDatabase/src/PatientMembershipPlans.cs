@@ -1735,7 +1735,7 @@ namespace JaltaLio.DataAccess.Database
 
                                                 Client.PatientBills.UpdateTotalPaidById(nPatientBillId, nPatientId, BillQuoteFlags.Bill, true, bAwardPointsForInsuranceInvoices);
 
-                                                Client.PatientBillsClaimProcessing.Insert(nPatientBillId, 0, -dUnearnedIncome, "Success", 0, "", "", "Payment");
+                                                Client.PatientBillsClaimProcessing.Insert(nPatientBillId, 0, -dUnearnedIncome, "Success", 0, "", "", "Payment", "");
                                         }
 
                                         ds.Clear();

@@ -174,7 +174,7 @@ namespace JaltaLio.DataAccess.Database
             // positive portal id yet. That value is passed to CreateADTMessages as
             // bNextNumberInControl.
             bool bNextNumberInControl = myJaltaLioPatientId < 1;
-            string message = Client.HL7Messages.CreateADTMessages(patientId.Value, bNextNumberInControl, nServiceNameTypeToSync, false);
+            string message = Client.HL7Messages.CreateADTMessages(patientId.Value, bNextNumberInControl, nServiceNameTypeToSync, false, 0, false);
 
             // The using block disposes the WCF client on every path, including the throw above and
             // any fault raised by SynchronizePatient.

@@ -1627,7 +1627,7 @@ namespace JaltaLio.DataAccess.Database
             // lookup result below 1 means the label does not exist.
             if (bUpdatePatientType && Client.PatientTypes.GetIdByLabel(strPatientType) < 1)
             {
-                Client.PatientTypes.Insert(strPatientType);
+                Client.PatientTypes.Insert(strPatientType, false, false, "");
             }
 
             // When false, only the name, date and type steps above run. The audit, provider and

@@ -62,16 +62,16 @@ namespace JaltaLio.DataAccess.Database
 
 								Client.PayrixTransactions.Update(id, "", "", msg);
 
-								Client.PayrixTransactions.UpdatePatientBill(id, patientBillId);
+								Client.PayrixTransactions.UpdatePatientBill(id, patientBillId, 0);
 
 								throw new PayrixException(msg);
 							}
 
 							string txnId = Convert.ToString(jobj.response.data[0].id);
 
-							Client.PayrixTransactions.Update(id, txnId);
+							Client.PayrixTransactions.Update(id, txnId, "", "");
 
-							Client.PayrixTransactions.UpdatePatientBill(id, patientBillId);
+							Client.PayrixTransactions.UpdatePatientBill(id, patientBillId, 0);
 
 							return id;
 						}

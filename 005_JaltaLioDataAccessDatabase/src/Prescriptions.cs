@@ -444,9 +444,9 @@ namespace JaltaLio.DataAccess.Database
         {
             DataSet oDataSet = new DataSet();
 
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetPharmacyGuidById(nPrescriptionId), tableNames: "PharmacyGuid");
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetById(nPrescriptionId), tableNames: "PatientPrescription");
-            oDataSet.AddDataTables(this.Client.Prescriptions.GetByIdFromPrescribeService(nPrescriptionId), tableNames: "PrescriptionFromPrescribeService");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetPharmacyGuidById(nPrescriptionId), tableName: "PharmacyGuid");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetById(nPrescriptionId), tableName: "PatientPrescription");
+            oDataSet.AddDataTables(this.Client.Prescriptions.GetByIdFromPrescribeService(nPrescriptionId), tableName: "PrescriptionFromPrescribeService");
             oDataSet.AddDataTables(this.Client.PrescriptionDetails.GetByPrescriptionId(nPrescriptionId), tableNames: "PrescriptionDetails");
 
             return oDataSet;
@@ -771,12 +771,12 @@ namespace JaltaLio.DataAccess.Database
                 if (nClinicalAllergyId < 1)
                 {
                     nClinicalAllergyId = this.Client.ClinicalAllergies.Insert(nPatientId, this.Client.JaltaLioClock.GetServerDateTime(), strAllergy, strConceptType, "", true,
-                        strSeverity, strComments, bCoded, nAllergyId, nConceptId.ToString(), strDBTypeId: strDBTypeId);
+                        strSeverity, strComments, bCoded, nAllergyId, nConceptId.ToString(), strDrugDBTypeId: strDBTypeId);
                 }
                 else if (bAllowUpdates)
                 {
                     this.Client.ClinicalAllergies.UpdateInfo(nPatientId, nClinicalAllergyId, strAllergy, strConceptType, true, strSeverity, strComments, bCoded, nAllergyId,
-                        nConceptId.ToString(), strDBTypeId: strDBTypeId);
+                        nConceptId.ToString(), strDrugDBTypeId: strDBTypeId);
                     // Delete is called with true right after the allergy is updated, the same
                     // order used for medications.
                     this.Client.ClinicalAllergies.Delete(nPatientId, nClinicalAllergyId, true);

@@ -397,7 +397,7 @@ return strDisc;
 /// Works out and records promotional discounts for the given charge details of a quote or invoice.
 /// The caller's list is sorted in place, so charge details are handled in ascending id order.
 /// </summary>
-public void AddQuoteInvoicePromotionalDiscounts(int nBillQuoteFlag, int nPatientBillQuoteId, List<int> lstPatientChargeDetails, bool bRemoveCurrentPromDisc)
+public void AddQuoteInvoicePromotionalDiscounts(int nBillQuoteFlag, int nPatientBillQuoteId, List<int> lstPatientChargeDetails, bool bRemoveCurrentPromDisc = false)
 {
 DataTable dtDiscsToApply = null;
 

@@ -579,7 +579,7 @@ namespace JaltaLio.DataAccess.Database
                     // Quantity is truncated to an integer here, so a fractional quantity such as
                     // 1.5 is priced as 1.
                     int nQuantity = Convert.ToInt32(drDetail["Quantity"]);
-                    double dNumHours = Client.Procedures.GetExpNumHoursByIdAndProviderAndServiceFacility(nProcedureId, nProviderId, nFacilityId);
+                    double dNumHours = Client.Procedures.GetExpNumHoursByIdAndProviderAndServiceFacility(nProcedureId, nProviderId, nFacilityId, false);
                     double dFees = Client.Procedures.GetFeesByIdAndProviderAndServiceFacility(nProcedureId, nProviderId, nFacilityId);
                     // Only procedures with expected hours for this provider and facility are
                     // repriced; rows where it is zero or less keep their old price and hours.

@@ -759,7 +759,7 @@ namespace JaltaLio.DataAccess.Database
 			conflict.Text = "Workflow - Scheduling - Override Double Booking";
 			// The row is always appended, and its Severe flag carries whether the current user
 			// holds the override right.
-			conflict.Severe = Client.AccessRights.HasRightNames("Workflow - Scheduling - Override Double Booking");
+			conflict.Severe = Client.AccessRights.HasRightNames(new[] { "Workflow - Scheduling - Override Double Booking" });
 			conflictList.Add(conflict);
 
 			return conflictList.ToDataTable<Conflict>();

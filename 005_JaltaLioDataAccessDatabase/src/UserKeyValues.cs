@@ -89,7 +89,7 @@ namespace JaltaLio.DataAccess.Database {
     /// give "IN(?KeyName0,?KeyName1)". An empty array gives IN(''), which in effect matches no
     /// keys.
     /// </summary>
-    public DataTable GetByUserIdAndKeyName(string[] arKeyNames) {
+    public DataTable GetByUserIdAndKeyName(params string[] arKeyNames) {
       Dictionary<string, object> dictParameters = new Dictionary<string, object> { { "?UserId", Client.LoggedUserId } };
       List<string> lstKeyParameters = new List<string>();
       for (int i = 0; i < arKeyNames.Length; i++) {
