@@ -26,5 +26,14 @@ namespace JaltaLio.DataAccess
         /// Sales Package Template — indicates the Bill is a Sales Package Template and may then be used as a template to start a Layaway Sales Package or a Budgeting Sales package
         /// </summary>
         public static Int32 SalesPackage = 2;
+
+        /// <summary>
+        /// Invoice types (PatientBills.InvoiceType) an invoice made from a quote gets: 0 immediate sale, 1 non-medical,
+        /// 2 surgery plan, 6 membership.
+        /// </summary>
+        public static Int32 Invoice = 0;
+        public static Int32 Invoice_NonMedical = 1;
+        public static Int32 PlasticSurgeryPlan = 2;
+        public static Int32 NonMedicalInvoice_Membership = 6;
     }
 }

@@ -40,5 +40,17 @@ namespace JaltaLio.DataAccess
 		public string StatusDetails { get; set; }
 		public double Approved { get; set; }
 		public double Tip { get; set; }
+
+		/// <summary>
+		/// The texts Status takes.
+		/// </summary>
+		public static class Value
+		{
+			public const string Success = "Success";
+			public const string InProgress = "InProgress";
+			public const string Denied = "Denied";
+			public const string Failed = "Failed";
+			public const string Error = "Error";
+		}
 	}
 }

@@ -55,5 +55,10 @@ namespace JaltaLio.DataAccess
         /// Membership
         /// </summary>
         public static int Membership = 40;
+
+        /// <summary>
+        /// Package — a sales package sold from a quote
+        /// </summary>
+        public static int Package = 12;
     }
 }

@@ -16,4 +16,6 @@ public enum PatientAppointmentChangeStatus
     ClearCheckedIn,
     ClearCanceled,
     ClearConfirmed,
+    UnCancel,
+    UnConfirm,
 }

@@ -2,7 +2,8 @@ namespace JaltaLio.DataAccess
 {
     /// <summary>
     /// Values 0 through 19 and 100 through 105 are explicit, and 20 through 99 are unused. Keep the
-    /// explicit numbers because they may be stored as integers.
+    /// explicit numbers because they may be stored as integers. 200 and up are the steps of a
+    /// charge-line change handed to the invoice recalculations; they are not stored.
     /// </summary>
     public enum Actions
     {
@@ -31,7 +32,14 @@ namespace JaltaLio.DataAccess
         ActionMyJaltaLioDirectSending = 102,
         ActionMyJaltaLioPrint = 103,
         ActionMyJaltaLioDirectSent = 104,
-        ActionMyJaltaLioDirectError = 105
+        ActionMyJaltaLioDirectError = 105,
+        None = 200,
+        Insert = 201,
+        Update = 202,
+        Delete = 203,
+        DeleteItem = 204,
+        BeforeInsert = 205,
+        AfterInsert = 206
     }
 
     /// <summary>
@@ -66,7 +74,8 @@ namespace JaltaLio.DataAccess
         NONE = 0,
         TRANSITION_OF_CARE_SUMMARY = 1,
         PATIENT_HEALTH_INFORMATION = 2,
-        CLINICAL_SUMMARY = 3
+        CLINICAL_SUMMARY = 3,
+        Immunizations = 4
     }
 
     /// <summary>
@@ -127,12 +136,66 @@ namespace JaltaLio.DataAccess
         ProcedureAppointmentsScheduled = 18,
         ProcedureAppointmentsCompleted = 19,
         SurgeryAppointmentsScheduled = 20,
-        SurgeryAppointmentsCompleted = 21
+        SurgeryAppointmentsCompleted = 21,
+        LeadCount = 22,
+        ConsultCount = 23,
+        SetsCount = 24,
+        WinsCount = 25,
+        LostsCount = 26,
+        UpsidesCount = 27,
+        DownsidesCount = 28,
+        WinLostsCountConsult = 29,
+        OverallUpsidesCount = 30,
+        Surgeries1yCount = 31,
+        Surgeries30dCount = 32,
+        Surgeries10To1yCount = 33,
+        LostsBadTargetYytCount = 34,
+        LostsBadTargetNytCount = 35,
+        LostsShortSellCount = 36,
+        PendingCount = 37,
+        ConsultsSummary = 38,
+        ConsultsInterval = 39,
+        SurgeriesIntervalExclSugProc = 40,
+        ConsultsSameDay = 41,
+        NextDayConsults = 42,
+        ConsultDelayed = 43,
+        SameDaySurgeries = 44,
+        NextDaySurgeries = 45,
+        DelayedSurgeries = 46,
+        ConsultsImmediateSurgery = 47,
+        ConsultsJoinSurgery = 48,
+        ConsultsImmediateSurgeryAttempt = 49,
+        ConsultImmediateSurgerySameDay = 50,
+        ConsultImmediateSurgeryNextDay = 51,
+        ConsultImmediateSurgeryDelayed = 52,
+        AppointmentsByStatus = 53,
+        AppointmentsCompletedByStatus = 54,
+        SurgeryeventByStatus = 55,
+        SurgeryCompletedEventByStatus = 56,
+        xIndividualComunityAppo = 57,
+        xConsultCovertedProcedures = 58,
+        xIndividualComunityASPAppo = 59,
+        xASPConsultCovertedProcedures = 60,
+        xODPCASSurgConvertedCasesConsultVaried = 61,
+        xODPCASSurgConvertedCasesSurgVaried = 62,
+        xODPAppointments = 63,
+        xEvaluationAppo = 64,
+        xASPApplicationAppointments = 65,
+        xEvaluationASPAppo = 66,
+        xODPCASSurgConvertedCasesData = 67,
+        xODPCASSurgConvertedCases = 68,
+        xConversionCount = 69,
+        xConsultWithoutProceduresOrSurgery = 70,
+        xAppoWithProcedures = 71,
+        xEvaluationConsult = 72,
+        xIndividualComunityConsult = 73,
+        xEvaluationBackToBack = 74,
+        xIndividualComunityBackToBack = 75
     }
 
     /// <summary>
     /// No_Column is -1 and marks the absence of a column. Concept through End_120_More run from 0
-    /// to 11 in order.
+    /// to 11 in order; All (12) asks for every column at once.
     /// </summary>
     public enum Cosmetic_Columns
     {
@@ -148,13 +211,15 @@ namespace JaltaLio.DataAccess
         End_31_60 = 8,
         End_61_90 = 9,
         End_91_120 = 10,
-        End_120_More = 11
+        End_120_More = 11,
+        All = 12
     }
 
     public enum Cosmetic_Items
     {
         None = 0,
-        Total = 1
+        Total = 1,
+        Surgery = 2
     }
 
     /// <summary>
@@ -220,7 +285,17 @@ namespace JaltaLio.DataAccess
     {
         String = 1,
         Numeric = 2,
-        Boolean = 3
+        Boolean = 3,
+        Text = 4,
+        Textbox = 5,
+        label = 6,
+        Input = 7,
+        NumberFromQueryAndInput = 8,
+        Checkbox_NumberFromQueryAndTextbox = 9,
+        Checkbox_And_Disable = 10,
+        NoExclusion = 11,
+        Exclusion = 12,
+        CheckBoxAndText = 13
     }
 
     /// <summary>

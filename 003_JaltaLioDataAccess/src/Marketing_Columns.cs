@@ -16,6 +16,14 @@ namespace JaltaLio.DataAccess
         Quotes_Money_Div_Num = 7,
         Quotes_Conversions_Num = 8,
         Quotes_Conversions_Money = 9,
-        Quotes_Conversions_Money_Div_Num = 10
+        Quotes_Conversions_Money_Div_Num = 10,
+        All = 11,
+        MarketingTotals = 12,
+        TreatmentStarts = 13,
+        PatientAge = 14,
+        QuotesAccepted = 15,
+        QuoteTotals = 16,
+        FinancialAccepted = 17,
+        FinancialTotals = 18
     }
 }

@@ -16,6 +16,15 @@ namespace JaltaLio.DataAccess
         CMS_69_Preventive_Care_and_Screening_BMI_Screening_and_Follow_up_Adults_65_and_Older = 7,
         CMS_130v3_Colorectal_Cancer_Screening = 8,
         CMS_124v3_Cervical_Cancer_Screening = 9,
-        CMS_138v3_Preventive_Care_and_Screening_Tobacco_Use_Screening_and_Cessation_Intervention = 10
+        CMS_138v3_Preventive_Care_and_Screening_Tobacco_Use_Screening_and_Cessation_Intervention = 10,
+        InfluenzaVaccination = 11,
+        PainAssessmentAndFollowUp = 12,
+        PneumococcalVaccination = 13,
+        FunctionalStatusAssessment_51_64 = 14,
+        FunctionalStatusAssessment_65 = 15,
+        FunctionalStatusAssessment_Over64 = 16,
+        PreventiveCareAndScreening = 17,
+        ScreeningForDepressionAndFollowUpPlan_Over12 = 18,
+        PatientSafetyAllMedicationsReviewed = 19
     }
 }

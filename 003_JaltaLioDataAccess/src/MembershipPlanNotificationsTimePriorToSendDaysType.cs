@@ -9,7 +9,8 @@ namespace JaltaLio.DataAccess
 		public enum TimePriorToSendDaysType : int
 		{
 			PaymentDate,
-			Days
+			Days,
+			Immediately
 		}
 
         /// <summary>

@@ -9,6 +9,8 @@ namespace JaltaLio.DataAccess
         Payrix = 1,
         CareCredit = 2,
         Cherry = 3,
-        Walnut = 4
+        Walnut = 4,
+        CardConnect = 5,
+        PayeezyDevelopers = 6
     }
 }

@@ -1,11 +1,13 @@
 namespace JaltaLio.DataAccess
 {
     /// <summary>
-    /// Only value 3 is defined besides None; keep that number, since it is a stored code.
+    /// The values are stored codes; keep the numbers.
     /// </summary>
     public enum PatientBillsCreatedSource
     {
         None = 0,
+        Insert = 1,
+        InsertFromBilling = 2,
         PN_Billing_Service = 3
     }
 }

@@ -6,6 +6,8 @@ namespace JaltaLio.DataAccess
     public enum PatientCommunicationsRelatedToObjectType
     {
         None = 0,
-        PatientBillReceipt = 1
+        PatientBillReceipt = 1,
+        PatientRegistration = 2,
+        PatientServiceBill = 3
     }
 }

@@ -9,7 +9,8 @@ namespace JaltaLio.DataAccess
         ImmediateSale = 0,
         PrepaidPackages = 1,
         Surgery = 2,
-        Membership = 6
+        Membership = 6,
+        BillInsurance = 7
 
     }
 }

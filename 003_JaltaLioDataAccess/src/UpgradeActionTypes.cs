@@ -12,6 +12,7 @@ namespace JaltaLio.DataAccess
         BackupToStorage = 4,
         UpgradeToVersion = 5,
         ScheduleUpgradeToVersion = 6,
-        SwitchDatabaseCluster = 7
+        SwitchDatabaseCluster = 7,
+        UpgradeToVersionWithDBCluster = 8
     }
 }

@@ -575,7 +575,7 @@ namespace JaltaLio.DataAccess.Database
 
                 string systemLabel = "Text";
                 int communicationMethodId = Client.ListCommunicationMethods.GetIdByDescription(systemLabel);
-                int information = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.PatientCommunicationsDirection, "Information");
+                int information = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.CommunicationType, "Information");
                 // The log is linked to the invoice and the SMS id. The patientId passed in is used
                 // here, and it was already checked against the invoice.
                 Client.PatientCommunications.Insert(patientId, Client.JaltaLioClock.GetServerDateTime(), patientCommunicationText, communicationMethodId, systemLabel, information, subject, 0, 0, PatientCommunicationsRelatedToObjectType.PatientServiceBill, patientBillId, smsMessageId);

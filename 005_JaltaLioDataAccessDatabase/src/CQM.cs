@@ -3183,7 +3183,7 @@ namespace JaltaLio.DataAccess.Database
             string strBMI_02 = "";
 
             string strQuery = "";
-            if (eMeasure == PQRMeasures.All_Adult_50)
+            if (eMeasure == PQRMeasures.NQF_0421_a_Adult_Weight_Screening_and_Follow_up_65_years_and_Older)
             {
                 // Patients born on or before dtEnd minus 65 years, meaning at least 65 by dtEnd.
                 // Example: dtEnd 2020-12-31 gives DOB on or before 1955-12-31. The BMI subqueries
@@ -3226,7 +3226,7 @@ namespace JaltaLio.DataAccess.Database
                                     GROUP BY
                                         ClinicalVitalSigns.PatientId";
             }
-            else if (eMeasure == PQRMeasures.All_Adult_65)
+            else if (eMeasure == PQRMeasures.NQF_0421_b_Adult_Weight_Screening_and_Follow_up_Between_18_and_64_Years_Old)
             {
                 // DOB from dtEnd minus 64 years through dtEnd minus 18 years. Example: dtEnd
                 // 2020-12-31 gives 1956-12-31 to 2002-12-31. BMI from 18.5 up to 25 (not including
@@ -3348,7 +3348,7 @@ namespace JaltaLio.DataAccess.Database
             // Counts the patient's social-history rows in the window whose status Recode is in the
             // listed set. A patient with no such row gets no subquery row, and IFNULL turns that
             // into 0.
-            if (eMeasure == PQRMeasures.Documentation_And_Communication_Tobacco_Use)
+            if (eMeasure == PQRMeasures.NQF_0028_a_Preventive_Care_And_Screening_Pairs_Tobacco_Use_Assessment)
             {
                 strNumerator = @"SELECT
                                             IFNULL(COUNT(ClinSocHist.ClinicalSocialHistoryId), 0) AS Total
@@ -3365,7 +3365,7 @@ namespace JaltaLio.DataAccess.Database
                                             ClinSocHist.PatientId
                                             ";
             }
-            else if (eMeasure == PQRMeasures.Tobacco_Use_And_Help_With_Quitting_Among_Adolescents)
+            else if (eMeasure == PQRMeasures.NQF_0028_b_Preventive_Care_And_Screening_Pairs_Tobacco_Cessation_Intervention)
             {
                 // Add WHERE
                 string strCondition01 = "Patients.PatientId IN (\r\n                                                                    SELECT\r\n                                                                        ClinSocHist.PatientId\r\n                                                                    FROM\r\n                                                                        ClinicalSocialHistory AS ClinSocHist\r\n                                                                        INNER JOIN SmokingStatus ON SmokingStatus.SmokingStatusId = ClinSocHist.SmokingStatusId\r\n                                                                    WHERE\r\n                                                                        DATE(ClinSocHist.EntryDate) >= DATE(?EndDateTwoYears)\r\n                                                                        AND DATE(ClinSocHist.EntryDate) <= DATE(?EndDate)\r\n                                                                        AND ClinSocHist.DeletedUserId = 0\r\n                                                                        AND SmokingStatus.Recode IN ('1','2','6')\r\n                                                                    GROUP BY\r\n                                                                        ClinSocHist.PatientId\r\n                                                                    )\r\n                                                                ";
@@ -3469,7 +3469,7 @@ namespace JaltaLio.DataAccess.Database
             // Counts social-history rows from the year ending at dtEnd whose status Recode is 1, 2
             // or 5. The parameters are compared without DATE(), but they are already bound as
             // dates.
-            if (eMeasure == PQRMeasures.Tobacco_Use_Assessment)
+            if (eMeasure == PQRMeasures.NQF_0027_a_Tobacco_User)
             {
                 strNumerator = @"SELECT
                                             IFNULL(COUNT(ClinSocHist.ClinicalSocialHistoryId), 0) AS Total
@@ -3488,7 +3488,7 @@ namespace JaltaLio.DataAccess.Database
                 // Added only in the branches whose numerator reads it.
                 parameters.Add("?EndDateOneYear", dtEndDateOneYear.Date);
             }
-            else if (eMeasure == PQRMeasures.Tobacco_Use_Cessation_Intervention)
+            else if (eMeasure == PQRMeasures.NQF_0027_b_Tobbaco_Cessation_Counseling)
             {
                 // Smoking Cessation Action - Total
                 strNumerator = @"SELECT

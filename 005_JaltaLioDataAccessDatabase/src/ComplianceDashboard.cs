@@ -76,7 +76,7 @@ namespace JaltaLio.DataAccess.Database
             // Attest or Enable are attestation-only items with no query.
             var dataSetItems = new[]
             {
-                new { Item = (++nMeasure).ToString(), Name = "CPOE", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_Medication_Prescriptions_Electronic_Prescription_of_Schedule_II_III_IV_and_V_Drugs, AchievementThreshold = !bGenerateCompliance ? -1d : 0.30, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "CPOE", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Medications, AchievementThreshold = !bGenerateCompliance ? -1d : 0.30, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -158,7 +158,7 @@ namespace JaltaLio.DataAccess.Database
                                       AND PatientId IN (SELECT PatientId FROM ClinicalMedications WHERE ClinicalMedications.PatientId = Patients.PatientId AND DATE(EntryDate) BETWEEN DATE(?date1) AND DATE(?date2) AND DeletedUserId = 0 AND PrescriptionDetailId > 0)
                                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Drug Interaction Check", ItemId = (Items?)Items.Drug_Interaction_Check, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Drug_Interaction_Check), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Up-To-Date Problem List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_Problem_List, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Up-To-Date Problem List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Diagnoses, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -251,7 +251,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                         ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Generate and Transmit eRx", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_eRx, AchievementThreshold = !bGenerateCompliance ? -1d : 0.40, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Generate and Transmit eRx", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Rx_Orders_Prescription_Writer_Prescription_History, AchievementThreshold = !bGenerateCompliance ? -1d : 0.40, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Prescriptions
@@ -330,7 +330,7 @@ namespace JaltaLio.DataAccess.Database
                       AND PrescriptionId IN (SELECT PrescriptionId FROM PrescriptionDetails WHERE PrescriptionDetails.PrescriptionId = Prescriptions.PrescriptionId AND ScheduleLevel = '')
                       ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Active Medication List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_Medication_Prescriptions_Electronic_Prescription_of_Schedule_II_III_IV_and_V_Drugs, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Active Medication List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Medications, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM 
@@ -383,7 +383,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Active Medication Allergy List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_Medication_Allergy_List, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Active Medication Allergy List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Allergies, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM
@@ -472,7 +472,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Record Demographics", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Record Demographics", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -499,7 +499,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Vitals, BMI, Growth Charts", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.ClinicalDataManagement_Vital_Signs_BMI_Growth_Chart, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Vitals, BMI, Growth Charts", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Vital_Signs, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -534,7 +534,7 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 > 2
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Record Smoking Status", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.ClinicalDataManagement_Social_History, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Record Smoking Status", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Social_History, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -567,7 +567,7 @@ namespace JaltaLio.DataAccess.Database
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Clinical Quality Measures", ItemId = (Items?)Items.Clinical_Quality_Measures, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Clinical_Quality_Measures), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Clinical Decision Support", ItemId = (Items?)Items.Clinical_Decision_Support, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Clinical_Decision_Support), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Electronic Copy of Patient Health Information", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_AfterVisit_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Electronic Copy of Patient Health Information", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM Tasks
@@ -602,7 +602,7 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND category = 'Send Health Information to Patient'
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
-                new { Item = (++nMeasure).ToString(), Name = "Clinical Summaries", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_AfterVisit_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nMeasure).ToString(), Name = "Clinical Summaries", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM PatientAppointments
@@ -640,7 +640,7 @@ namespace JaltaLio.DataAccess.Database
                 new { Item = (++nMeasure).ToString(), Name = "Electronic Exchange of Clinical Information", ItemId = (Items?)Items.Electronic_Exchange_of_Clinical_Information, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Electronic_Exchange_of_Clinical_Information), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Protect Electronic Health Information", ItemId = (Items?)Items.Protect_Electronic_Health_Information, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Protect_Electronic_Health_Information), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nStage2).ToString(), Name = "Drug-Formulary Checks", ItemId = (Items?)Items.Drug_Formulary_Checks, Enable = GetEnable(dataSetComplianceDashboard, Items.Drug_Formulary_Checks), Attest = GetAttest(dataSetComplianceDashboard, Items.Drug_Formulary_Checks), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
-                new { Item = (++nStage2).ToString(), Name = "Incorporate Lab Test Results", ItemId = (Items?)Items.Incorporate_Lab_Test_Results, Enable = GetEnable(dataSetComplianceDashboard, Items.Incorporate_Lab_Test_Results), Attest = (object)null, Compulsory = true, Combination = Sections.ClinicalDataManagement_LabResults, AchievementThreshold = !bGenerateCompliance ? -1d : 0.40, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2).ToString(), Name = "Incorporate Lab Test Results", ItemId = (Items?)Items.Incorporate_Lab_Test_Results, Enable = GetEnable(dataSetComplianceDashboard, Items.Incorporate_Lab_Test_Results), Attest = (object)null, Compulsory = true, Combination = Sections.Rx_Orders_Orders_Requisitions, AchievementThreshold = !bGenerateCompliance ? -1d : 0.40, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                       SUM(CountTemp) AS CountTemp
                     FROM
@@ -746,7 +746,7 @@ namespace JaltaLio.DataAccess.Database
                       ) AS Suma
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Patient Lists", ItemId = (Items?)Items.Patient_Lists, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Lists), Attest = GetAttest(dataSetComplianceDashboard, Items.Patient_Lists), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
-                new { Item = (++nStage2) + "a", Name = "Clinical Reminders (65 years or older)", ItemId = (Items?)Items.Clinical_Reminder_65_years_or_older, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_65_years_or_older), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2) + "a", Name = "Clinical Reminders (65 years or older)", ItemId = (Items?)Items.Clinical_Reminder_65_years_or_older, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_65_years_or_older), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 
@@ -773,7 +773,7 @@ namespace JaltaLio.DataAccess.Database
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
                                                 WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet())), Stage2 = true },
-                new { Item = nStage2 + "b", Name = "Clinical Reminders (5 years or younger)", ItemId = (Items?)Items.Clinical_Reminder_5_years_or_younger, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_5_years_or_younger), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = nStage2 + "b", Name = "Clinical Reminders (5 years or younger)", ItemId = (Items?)Items.Clinical_Reminder_5_years_or_younger, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_5_years_or_younger), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 
@@ -800,7 +800,7 @@ namespace JaltaLio.DataAccess.Database
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
                                                 WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge5Under.ToDataSet())), Stage2 = true },
-                new { Item = (++nStage2).ToString(), Name = "Timely Access", ItemId = (Items?)Items.Timely_Access, Enable = GetEnable(dataSetComplianceDashboard, Items.Timely_Access), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2).ToString(), Name = "Timely Access", ItemId = (Items?)Items.Timely_Access, Enable = GetEnable(dataSetComplianceDashboard, Items.Timely_Access), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -847,7 +847,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
-                new { Item = (++nStage2).ToString(), Name = "Patient-Specific Education", ItemId = (Items?)Items.Patient_Specific_Education, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Specific_Education), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_PatientEducation, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2).ToString(), Name = "Patient-Specific Education", ItemId = (Items?)Items.Patient_Specific_Education, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Specific_Education), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Communications_Educational_Handouts, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -882,7 +882,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                         ?strSubquery
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
-                new { Item = (++nStage2).ToString(), Name = "Medication Reconciliation", ItemId = (Items?)Items.Medication_Reconciliation, Enable = GetEnable(dataSetComplianceDashboard, Items.Medication_Reconciliation), Attest = (object)null, Compulsory = true, Combination = Sections.CPOE_Medication_Prescriptions_Electronic_Prescription_of_Schedule_II_III_IV_and_V_Drugs, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2).ToString(), Name = "Medication Reconciliation", ItemId = (Items?)Items.Medication_Reconciliation, Enable = GetEnable(dataSetComplianceDashboard, Items.Medication_Reconciliation), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Medications, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -933,7 +933,7 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND PatientId IN (SELECT PatientId FROM PatientPersonalInfo WHERE PatientPersonalInfo.PatientId = Patients.PatientId AND TransitionOfCare = 1)
                     ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
-                new { Item = (++nStage2).ToString(), Name = "Transition of Care Summary", ItemId = (Items?)Items.Transition_of_Care_Summary, Enable = GetEnable(dataSetComplianceDashboard, Items.Transition_of_Care_Summary), Attest = (object)null, Compulsory = true, Combination = Sections.PatientManagement_AfterVisit_Summary, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
+                new { Item = (++nStage2).ToString(), Name = "Transition of Care Summary", ItemId = (Items?)Items.Transition_of_Care_Summary, Enable = GetEnable(dataSetComplianceDashboard, Items.Transition_of_Care_Summary), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM Tasks

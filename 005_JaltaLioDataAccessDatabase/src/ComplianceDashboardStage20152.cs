@@ -146,7 +146,7 @@ namespace JaltaLio.DataAccess.Database
             // parameters: GetQueryValue and GetPatients replace them as text before the query
             // runs. The table id and action codes for the audit-trail subquery come from the
             // Tables and Actions constants.
-            Dictionary<string, object> dqParameters = new Dictionary<string, object> { { "?date1", dtStart }, { "?date2", dtEnd }, { "?nTablePrescriptions", Tables.PrescriptionDetails }, { "?nActionPrint", (int)Actions.ActionPrint }, { "?nActionFax", (int)Actions.ActionFax } };
+            Dictionary<string, object> dqParameters = new Dictionary<string, object> { { "?date1", dtStart }, { "?date2", dtEnd }, { "?nTablePrescriptions", Tables.TablePrescriptions }, { "?nActionPrint", (int)Actions.ActionPrint }, { "?nActionFax", (int)Actions.ActionFax } };
             // Id numbers the rows in display order. Some rows use "Id = i" without the increment
             // and so carry the same Id as the row before them.
             int i = 0;
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Protect_Electronic_Health_Information),
                     Tooltip = "" as object,
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = Exclusion_Column_Type.NoExclusion,
                     MinReq = -1.0,
                     Total = -1,
@@ -184,7 +184,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_1),
                     Tooltip = "" as object,
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = Exclusion_Column_Type.NoExclusion,
                     MinReq = -1.0,
                     Total = -1,
@@ -201,7 +201,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Clinical_Decision_Support_Rule_Measure_2),
                     Tooltip = (!bGenerateCompliance ? "-" : "") as object,
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = !bGenerateCompliance ? Exclusion_Column_Type.NoExclusion : Exclusion_Column_Type.CheckBoxAndText,
                     MinReq = -1.0,
                     Total = -1,
@@ -432,12 +432,12 @@ namespace JaltaLio.DataAccess.Database
                 },
                 new {
                     Id = ++i,
-                    Item = Items_2015_Stage_2.HealthInformationExchange as Items_2015_Stage_2?,
+                    Item = Items_2015_Stage_2.Summary_of_Care_Measure_2 as Items_2015_Stage_2?,
                     ItemName = "Health Information Exchange",
                     ItemLegalMeaning = "Can be excluded if the provider transfers a patient ot another setting or refers a patient to another provider fewer than 100 times during the reporting period",
                     Enable = default(bool?),
                     Attest = null as object,
-                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.HealthInformationExchange),
+                    Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Summary_of_Care_Measure_2),
                     HideCheckbox = true,
                     Section = Sections.SectionE26,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
@@ -778,7 +778,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Immunization_Registries_Data_Submission),
                     Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Immunization_Registries_Data_Submission),
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
                     MinReq = -1.0,
                     Total = -1,
@@ -798,7 +798,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Syndromic_Surveillance_Data_Submission),
                     Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Syndromic_Surveillance_Data_Submission),
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
                     MinReq = -1.0,
                     Total = -1,
@@ -821,7 +821,7 @@ namespace JaltaLio.DataAccess.Database
                     Attest = GetAttest(dataSetItems, Items_2015_Stage_2.Report_Specific_Cases),
                     Tooltip = GetExclusion(dataSetItems, Items_2015_Stage_2.Report_Specific_Cases),
                     HideCheckbox = false,
-                    Section = Sections.NotSet,
+                    Section = Sections.None,
                     ExclusionType = Exclusion_Column_Type.Exclusion,
                     MinReq = -1.0,
                     Total = -1,

@@ -663,7 +663,7 @@ namespace JaltaLio.DataAccess.Database
                     string subject = Convert.ToString(dr["description"]);
                     string cmd = "E-mail";
                     int nCommunicationMethodId = Client.ListCommunicationMethods.GetIdByDescription(cmd);
-                    int nCommunicationTypeId = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.PatientCommunicationCommunicationType, "Information");
+                    int nCommunicationTypeId = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.CommunicationType, "Information");
 
                     Client.PatientCommunications.Insert(nPatientId, Client.JaltaLioClock.GetServerDateTime(), "", nCommunicationMethodId, cmd, nCommunicationTypeId, subject, 0, nClinicalDocumentId);
                 }

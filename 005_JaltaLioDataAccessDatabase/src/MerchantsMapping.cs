@@ -200,7 +200,7 @@ namespace JaltaLio.DataAccess.Database
                             cp.CherryPracticeName";
 
             var dicParams = new Dictionary<string, object>() {
-                { "?PlatformCherry", MerchantsMappingPlatform.CherryApiKey },
+                { "?PlatformCherry", MerchantsMappingPlatform.Cherry },
                 { "?PracticeId", Client.LoggedPracticeId }
             };
 
@@ -353,7 +353,7 @@ namespace JaltaLio.DataAccess.Database
             var dicParams = new Dictionary<string, object>() {
                 { "?CherryApiKeyId", nCherryApiKeyId },
                 { "?PracticeId", nPracticeId },
-                { "?Platform", MerchantsMappingPlatform.CherryApiKey }
+                { "?Platform", MerchantsMappingPlatform.Cherry }
             };
 
             int nRet = Client.Execute(strSQL, dicParams);

@@ -70,8 +70,8 @@ namespace JaltaLio.DataAccess.Database
         {
             switch (nPatternType)
             {
-                case 0: { PatternType = RecurrencePatternType.DayofNthOccurrence; break; }
-                case 1: { PatternType = RecurrencePatternType.DayOfWeek; break; }
+                case 0: { PatternType = RecurrencePatternType.Calculated; break; }
+                case 1: { PatternType = RecurrencePatternType.Explicit; break; }
             }
         }
         public void setRangeLimit(int nRangeLimit)
@@ -414,7 +414,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private bool hasMonthlyScheduleAppointment(DateTime dtCompare)
         {
-            if (this.PatternType == RecurrencePatternType.DayOfWeek) //Day X
+            if (this.PatternType == RecurrencePatternType.Explicit) //Day X
             {
                 if (_nPatternInterval == 0)
                     _nPatternInterval = 1;
@@ -453,7 +453,7 @@ namespace JaltaLio.DataAccess.Database
                     dtCount = dtCount.AddDays(1);
                 }
             }
-            else if (this.PatternType == RecurrencePatternType.DayofNthOccurrence) //The X day of Y month
+            else if (this.PatternType == RecurrencePatternType.Calculated) //The X day of Y month
             {
                 if (_nPatternInterval == 0)
                     _nPatternInterval = 1;
@@ -512,14 +512,14 @@ namespace JaltaLio.DataAccess.Database
             // counts.
             if (dtCompare.Month == _nPatternMonthOfYear)
             {
-                if (this.PatternType == RecurrencePatternType.DayOfWeek) //Pattern_Day_Of_Week
+                if (this.PatternType == RecurrencePatternType.Explicit) //Pattern_Day_Of_Week
                 {
                     if (dtCompare.Day == this._nPatternDayOfMonth) //it is in recurring date
                     {
                         return true;
                     }
                 }
-                else if (this.PatternType == RecurrencePatternType.DayofNthOccurrence)
+                else if (this.PatternType == RecurrencePatternType.Calculated)
                 {
                     DateTime dtCalculatedDate = getCalculatedMonthlyDate(dtCompare);
                     if (dtCompare.Day == dtCalculatedDate.Day)

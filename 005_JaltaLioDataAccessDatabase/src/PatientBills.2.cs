@@ -274,7 +274,7 @@ namespace JaltaLio.DataAccess.Database
         public int Insert(int nPatientId, string strBillName, DateTime dtBill, int nProcFacilityId,
                     int nProdFacilityId, int nProviderId, int nInvoiceType, int nIncomeFacilityId, int nEnsAccountId,
                     int nPatientInsuranceId, int nPatientTreatmentPlanId, int nRecoveryFacilityId,
-                    int nNurseId, int nSellerId, int nPatientInsuranceId2, List<ICD9cm.Diagnosis> lstDiagnoses, PatientBillsCreatedSource eCreatedSource = PatientBillsCreatedSource.Unknown)
+                    int nNurseId, int nSellerId, int nPatientInsuranceId2, List<ICD9cm.Diagnosis> lstDiagnoses, PatientBillsCreatedSource eCreatedSource = PatientBillsCreatedSource.None)
         {
             // Slots with no diagnosis keep an empty code, an empty description and version 0,
             // which is what an empty list stores in all eight slots.
@@ -432,7 +432,7 @@ namespace JaltaLio.DataAccess.Database
             // Unknown is stored as NULL rather than as its enum value. Every other source is
             // stored as its integer value.
             int? nCreatedSource = null;
-            if (eCreatedSource != PatientBillsCreatedSource.Unknown)
+            if (eCreatedSource != PatientBillsCreatedSource.None)
             {
                 nCreatedSource = (int)eCreatedSource;
             }
@@ -518,7 +518,7 @@ namespace JaltaLio.DataAccess.Database
         /// <param name="bAwardPointsForInsuranceInvoices">If the points should be awarded for insurance invoices</param>
         /// <returns></returns>
         public int InsertFromQuote(int nPatientQuoteId, DateTime dtInvoiceDate, string strInvoiceName, int nInvoiceType, int nPatientTreatmentPlanId, int nIncomeFacilityId, int nProviderId, bool bAwardPointsForInsuranceInvoices,
-                                   Nullable<int> nMembershipPlanId = null, MembershipPlanPaymentPlan eMembershipPlanPaymentPlan = MembershipPlanPaymentPlan.Default,
+                                   Nullable<int> nMembershipPlanId = null, MembershipPlanPaymentPlan eMembershipPlanPaymentPlan = MembershipPlanPaymentPlan.None,
                                    Nullable<DateTime> dtMembershipStartDate = null, Nullable<int> nMembershipNumber = null, Nullable<int> nMembershipTotalNumber = null, Nullable<int> nMembershipChargeMonthDay = null)
         {
             // The quote row supplies the patient, facilities, staff, recovery nights and the three

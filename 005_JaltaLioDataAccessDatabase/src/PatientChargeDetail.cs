@@ -148,7 +148,7 @@ namespace JaltaLio.DataAccess.Database
             // The gift card payment method id is resolved by its label.
             int nPaymentMethodIdForGiftCards = Client.PaymentMethods.GetIdByLabel("Gift Card", "Gift Card", false, false, true);
 
-            Client.GiftCards.Update(nPaymentMethodId, nPatientBillId, dTotalPrice, nPatientIdFor, strGiftCardId, nPaymentMethodIdForGiftCards, Client.LoggedUserId, (int)Actions.UpdateGiftCardPurchase);
+            Client.GiftCards.Update(nPaymentMethodId, nPatientBillId, dTotalPrice, nPatientIdFor, strGiftCardId, nPaymentMethodIdForGiftCards, Client.LoggedUserId, (int)GiftCardHistoryAction.Edited);
 
             UpdateGiftCardIncomeFacilityId(nPatientBillId, BillQuoteFlags.Bill, -1);
 

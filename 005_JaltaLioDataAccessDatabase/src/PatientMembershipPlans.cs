@@ -546,7 +546,7 @@ namespace JaltaLio.DataAccess.Database
 
                         // Active: both ends of the requested range must fall inside the membership
                         // period, and the membership must be active and not cancelled.
-                        if (eStatus == MembershipStatus.Active)
+                        if (eStatus == MembershipStatus.Active_Memberships)
                         {
                                 strWhere += "AND DATE(?StartDate) BETWEEN DATE(PtMemPlan.StartDate) AND DATE(PtMemPlan.EndDate) AND DATE(?EndDate) BETWEEN DATE(PtMemPlan.StartDate) AND DATE(PtMemPlan.EndDate) AND IFNULL(PtMemPlan.Active, 0) = 1 AND IFNULL(PtMemPlan.Cancelled, 0) = 0 ";
                         }
@@ -556,15 +556,15 @@ namespace JaltaLio.DataAccess.Database
                                 // the last one of its chain.
                                 strWhere += "AND IFNULL(PtMemPlan.Cancelled, 0) = 0 AND DATE(PtMemPlan.EndDate) < DATE(?StartDate) AND PtMemPlan.Number = PtMemPlan.TotalNumber ";
                         }
-                        else if (eStatus == MembershipStatus.InactivePaid)
+                        else if (eStatus == MembershipStatus.Inactive_Not_Paid)
                         {
                                 strWhere += "AND DATE(?StartDate) BETWEEN DATE(PtMemPlan.StartDate) AND DATE(PtMemPlan.EndDate) AND IFNULL(PtMemPlan.Active, 0) = 0 AND IFNULL(PtMemPlan.Cancelled, 0) = 0 AND DATE(PtMemPlan.EndDate) > CURDATE() ";
                         }
-                        else if (eStatus == MembershipStatus.InactiveCancelled)
+                        else if (eStatus == MembershipStatus.Cancelled_Memberships)
                         {
                                 strWhere += "AND IFNULL(PtMemPlan.Cancelled, 0) = 1 AND DATE(PtMemPlan.CancelledDate) BETWEEN DATE(?StartDate) AND DATE(?EndDate) ";
                         }
-                        else if (eStatus == MembershipStatus.InactiveNextInvoice)
+                        else if (eStatus == MembershipStatus.Recurring_Payments_Due)
                         {
                                 // Next invoice: uses the prior row's payment date when it exists.
                                 // Otherwise it uses the day after EndDate of a current monthly
@@ -572,7 +572,7 @@ namespace JaltaLio.DataAccess.Database
                                 // fall within the range.
                                 strWhere += "AND IFNULL(PtMemPlan.Cancelled, 0) = 0 AND IF(PriorPtMemPlan.NextDateToApplyPayment IS NOT NULL, DATE(PriorPtMemPlan.NextDateToApplyPayment) BETWEEN DATE(?StartDate) AND DATE(?EndDate), IF(PtMemPlan.PaymentPlan = ?MembershipPlanPaymentPlanMonthly AND PtMemPlan.CreateMonthlyInvoice AND PtMemPlan.Number != PtMemPlan.TotalNumber AND (DATE(PtMemPlan.StartDate) <= CURDATE() AND DATE(PtMemPlan.EndDate) >= CURDATE()) AND DATE_ADD(PtMemPlan.EndDate, INTERVAL 1 DAY) BETWEEN DATE(?StartDate) AND DATE(?EndDate), 1=1, 1=0)) ";
                         }
-                        else if (eStatus == MembershipStatus.InactiveDeclined)
+                        else if (eStatus == MembershipStatus.Recurring_Payments_Declined)
                         {
                                 strWhere += "AND PtMemPlan.Declined = 1 AND DATE(PtMemPlan.DeclinedDate) BETWEEN DATE(?StartDate) AND DATE(?EndDate) AND IFNULL(PtMemPlan.Cancelled, 0) = 0 ";
                         }

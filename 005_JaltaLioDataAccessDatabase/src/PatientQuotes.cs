@@ -552,7 +552,7 @@ namespace JaltaLio.DataAccess.Database
             // Invoice maps to ImmediatePayment and Invoice_NonMedical maps to BillInsurance, the
             // reverse of GetInvoiceTypeFromQuoteType.
             QuoteTypes nQuoteType = (nType == (int)BillQuoteFlags.Invoice) ?
-                QuoteTypes.ImmediatePayment : QuoteTypes.BillInsurance;
+                QuoteTypes.ImmediateSale : QuoteTypes.BillInsurance;
 
             // Totals are not inserted. They are rebuilt below from the copied charge lines.
             const string strSql = @"
@@ -1283,11 +1283,11 @@ namespace JaltaLio.DataAccess.Database
         {
             switch (quoteType)
             {
-                case QuoteTypes.ImmediatePayment:
+                case QuoteTypes.ImmediateSale:
                     return (int)BillQuoteFlags.Invoice;
                 case QuoteTypes.BillInsurance:
                     return (int)BillQuoteFlags.Invoice_NonMedical;
-                case QuoteTypes.PlasticSurgeryPlan:
+                case QuoteTypes.Surgery:
                     return (int)BillQuoteFlags.PlasticSurgeryPlan;
                 case QuoteTypes.Membership:
                     return (int)BillQuoteFlags.NonMedicalInvoice_Membership;

@@ -836,7 +836,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public int DownloadRefillRequest(int nPatientId, string strRefillRequestGuid)
         {
-            DownloadPatientRefillRequestResponse response = DownloadPatientRefillRequestResponse.ERROR_RETRIEVING_FROM_NEWCROP;
+            DownloadPatientRefillRequestResponse response = DownloadPatientRefillRequestResponse.REFILL_RESPONSE_NOT_RETRIEVED;
             
             DataRow drRefillRequest = this.Client.Prescribe.GetRefillRequestStatus(strRefillRequestGuid);
             if (drRefillRequest == null)
@@ -878,16 +878,16 @@ namespace JaltaLio.DataAccess.Database
                 // Check if there's already a clinical med with that refill SURESCRIPTS ID / NewCrop Matching ID
                 if (this.Client.ClinicalMedications.ExistsWithRefillGuid(nPatientId, strRefillRequestGuid))
                 {
-                    response = DownloadPatientRefillRequestResponse.SUCCESS_MED_UPDATED;
+                    response = DownloadPatientRefillRequestResponse.MEDICATION_NOT_ADDED;
                 }
                 else
                 {
-                    response = DownloadPatientRefillRequestResponse.SUCCESS_MED_INSERTED;
+                    response = DownloadPatientRefillRequestResponse.SUCCESS;
                 }
             }
             else
             {
-                response = DownloadPatientRefillRequestResponse.DENIED;
+                response = DownloadPatientRefillRequestResponse.REFILL_RESPONSE_NOT_ACCEPTED;
             }
 
             return (int)response;

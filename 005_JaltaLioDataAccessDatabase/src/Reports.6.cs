@@ -227,25 +227,25 @@ namespace JaltaLio.DataAccess.Database
             }
 
             string smt = string.Empty;
-            if (scheduleColumn == Schedule_Columns.SCHED)
+            if (scheduleColumn == Schedule_Columns.Scheduled_Any_Date)
             {
                 // The ORDER BY names refer to the aliases in the column list that replaces
                 // COUNT(*). It only works after that replacement has been made.
                 smt = sqlCommand.Replace("?Item", item) + sqlSched + " ORDER BY ApptDate, Provider, Facility, PatientName";
             }
-            else if (scheduleColumn == Schedule_Columns.CANCELJUST)
+            else if (scheduleColumn == Schedule_Columns.Scheduled_Date_Range)
             {
                 smt = sqlCommand.Replace("?Item", item) + sqlCancelJust + " ORDER BY ApptDate, Provider, Facility, PatientName";
             }
-            else if (scheduleColumn == Schedule_Columns.CHECK)
+            else if (scheduleColumn == Schedule_Columns.Completed_Num)
             {
                 smt = sqlCommand.Replace("?Item", item) + sqlCheck + " ORDER BY ApptDate, Provider, Facility, PatientName";
             }
-            else if (scheduleColumn == Schedule_Columns.CANCEL)
+            else if (scheduleColumn == Schedule_Columns.Cancelled_Num)
             {
                 smt = sqlCommand.Replace("?Item", item) + sqlCancel + " ORDER BY ApptDate, Provider, Facility, PatientName";
             }
-            else if (scheduleColumn == Schedule_Columns.NOSHOW)
+            else if (scheduleColumn == Schedule_Columns.No_Show_Num)
             {
                 smt = sqlCommand.Replace("?Item", item) + sqlNoShow + " ORDER BY ApptDate, Provider, Facility, PatientName";
             }

@@ -382,9 +382,9 @@ namespace JaltaLio.DataAccess.Database
                     { "?dtEnd", dtEnd },
                 };
 
-                if ( cosmeticItem == Cosmetic_Items.AR_Totals )
+                if ( cosmeticItem == Cosmetic_Items.Total )
                 {
-                    if ( cosmeticColumn == Cosmetic_Columns.None )
+                    if ( cosmeticColumn == Cosmetic_Columns.No_Column )
                     {
                         // Eleven separate round trips, one per figure. The anonymous object's
                         // property names become the DataTable column names.
@@ -417,23 +417,23 @@ namespace JaltaLio.DataAccess.Database
 
                         switch ( cosmeticColumn )
                         {
-                            case Cosmetic_Columns.PreviousBalance:
-                            case Cosmetic_Columns.PatientBalance:
-                            case Cosmetic_Columns.Payments0To30:
-                            case Cosmetic_Columns.Payments31To60:
-                            case Cosmetic_Columns.Payments61To90:
-                            case Cosmetic_Columns.Payments91To120:
-                            case Cosmetic_Columns.SumChargesOver120:
+                            case Cosmetic_Columns.Beginning_AR:
+                            case Cosmetic_Columns.End_AR:
+                            case Cosmetic_Columns.Current:
+                            case Cosmetic_Columns.End_31_60:
+                            case Cosmetic_Columns.End_61_90:
+                            case Cosmetic_Columns.End_91_120:
+                            case Cosmetic_Columns.End_120_More:
                                 {
                                     // All of these columns share one detail layout. Only the
                                     // source balance query differs.
-                                    if ( cosmeticColumn == Cosmetic_Columns.PreviousBalance ) strSqlCommand = filtersBefore;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.PatientBalance ) strSqlCommand = strBalanceFilter;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.Payments0To30 ) strSqlCommand = strChargesPeriod;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.Payments31To60 ) strSqlCommand = strChargesPeriod2;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.Payments61To90 ) strSqlCommand = strChargesPeriod3;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.Payments91To120 ) strSqlCommand = strChargesPeriod4;
-                                    else if ( cosmeticColumn == Cosmetic_Columns.SumChargesOver120 ) strSqlCommand = strChargesOver;
+                                    if ( cosmeticColumn == Cosmetic_Columns.Beginning_AR ) strSqlCommand = filtersBefore;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.End_AR ) strSqlCommand = strBalanceFilter;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.Current ) strSqlCommand = strChargesPeriod;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.End_31_60 ) strSqlCommand = strChargesPeriod2;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.End_61_90 ) strSqlCommand = strChargesPeriod3;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.End_91_120 ) strSqlCommand = strChargesPeriod4;
+                                    else if ( cosmeticColumn == Cosmetic_Columns.End_120_More ) strSqlCommand = strChargesOver;
 
                                     // This turns a balance expression into a row set. The outer
                                     // "SELECT (" and ") AS Total" are removed, and each ") - (" or
@@ -569,7 +569,7 @@ namespace JaltaLio.DataAccess.Database
                                 }
                                 break;
 
-                            case Cosmetic_Columns.SumChargesBalance:
+                            case Cosmetic_Columns.Charges:
                                 {
                                     // One row per charge line, without grouping. StartDate is
                                     // shown as a single date or as a "start-end" range. It is NULL
@@ -602,7 +602,7 @@ namespace JaltaLio.DataAccess.Database
 
                             // One row per payment in the period, using the same filters as
                             // SumPaymentsBalance, so refunds and write-offs are excluded.
-                            case Cosmetic_Columns.SumPaymentsBalance:
+                            case Cosmetic_Columns.Payments:
                                 {
                                     string strFields = @"PatientBillPayments.PatientBillPaymentId,
                                                         PatientBills.PatientBillId AS PatientBillId,
@@ -623,7 +623,7 @@ namespace JaltaLio.DataAccess.Database
                                 }
                                 break;
 
-                            case Cosmetic_Columns.AdjustmentsBalance:
+                            case Cosmetic_Columns.Adjustments:
                                 {
                                     // Ends with a comma because it is placed between other field
                                     // lists.
@@ -893,7 +893,7 @@ namespace JaltaLio.DataAccess.Database
                                 }
                                 break;
 
-                            case Cosmetic_Columns.SumRefundsBalance:
+                            case Cosmetic_Columns.Refunds:
                                 {
                                     string strFields = @"PatientBillPayments.PatientBillPaymentId,
                                                         PatientBills.PatientBillId AS PatientBillId,

@@ -656,7 +656,7 @@ namespace JaltaLio.DataAccess.Database
             }
             else if (nPatternFrequency == RecurrencePatternFrequency.Monthly)
             {
-                if (nPatternType == RecurrencePatternType.DateOffset)
+                if (nPatternType == RecurrencePatternType.Explicit)
                 {
                     // The day of month must match exactly. A value above the length of a month,
                     // such as 31 in a 30-day month, never matches in that month.
@@ -675,7 +675,7 @@ namespace JaltaLio.DataAccess.Database
                             return true;
                     }
                 }
-                else if(nPatternType == RecurrencePatternType.DateNth)
+                else if(nPatternType == RecurrencePatternType.Calculated)
                 {
                     if (nPatternInterval == 1)
                     {
@@ -699,14 +699,14 @@ namespace JaltaLio.DataAccess.Database
             else if (nPatternFrequency == RecurrencePatternFrequency.Yearly)
             {
                 // Yearly patterns ignore nPatternInterval, so every year matches.
-                if (nPatternType == RecurrencePatternType.DateOffset)
+                if (nPatternType == RecurrencePatternType.Explicit)
                 {
                     if (dtDay.Month == nPatternMonthOfYear && dtDay.Day == nPatternDayOfMonth)
                     {
                         return true;
                     }
                 }
-                else if(nPatternType == RecurrencePatternType.DateNth)
+                else if(nPatternType == RecurrencePatternType.Calculated)
                 {
                     // The yearly nth form looks in the month nPatternMonthOfYear, not in dtDay's
                     // month.

@@ -271,7 +271,7 @@ namespace JaltaLio.DataAccess.Database
 			// monthly
 			else if (nPatternFrequency == RecurrencePatternFrequency.Monthly)
 			{
-				if (nPatternType == RecurrencePatternType.DayOfMonth)
+				if (nPatternType == RecurrencePatternType.Explicit)
 				{
 					if (dtDay.Day == nPatternDayOfMonth)
 					{
@@ -289,7 +289,7 @@ namespace JaltaLio.DataAccess.Database
 						}
 					}
 				}
-				else if (nPatternType == RecurrencePatternType.OccurrenceOfDayInMonth)
+				else if (nPatternType == RecurrencePatternType.Calculated)
 				{
 					// With an interval of 1, any month qualifies, so only the N-th weekday test
 					// remains.
@@ -318,7 +318,7 @@ namespace JaltaLio.DataAccess.Database
 			else if (nPatternFrequency == RecurrencePatternFrequency.Yearly)
 			{
 				// yearly
-				if (nPatternType == RecurrencePatternType.DayOfMonth)
+				if (nPatternType == RecurrencePatternType.Explicit)
 				{
 					// A yearly pattern checks only the month and the day and ignores the interval
 					// and the start year.
@@ -330,7 +330,7 @@ namespace JaltaLio.DataAccess.Database
 						}
 					}
 				}
-				else if (nPatternType == RecurrencePatternType.OccurrenceOfDayInMonth)
+				else if (nPatternType == RecurrencePatternType.Calculated)
 				{
 					DateTime dtMonthlyOccurrence = GetMonthlyOccurrence(dtDay.Year, nPatternMonthOfYear, nPatternDaysOfWeek, nPatternOccurrenceInMonth);
 					if (dtDay.Date == dtMonthlyOccurrence.Date)
@@ -1482,7 +1482,7 @@ namespace JaltaLio.DataAccess.Database
 			// monthly
 			else if (nPatternFrequency == RecurrencePatternFrequency.Monthly)
 			{
-				if (nPatternType == RecurrencePatternType.DayOfMonth)
+				if (nPatternType == RecurrencePatternType.Explicit)
 				{
 					// The interval is measured in calendar months from the start date, as in
 					// GetMonthDiff.
@@ -1502,7 +1502,7 @@ namespace JaltaLio.DataAccess.Database
 						}
 					}
 				}
-				else if (nPatternType == RecurrencePatternType.OccurrenceOfDayInMonth)
+				else if (nPatternType == RecurrencePatternType.Calculated)
 				{
 					// Each step jumps to the N-th weekday of the next month, so at most one
 					// candidate per month is tested.
@@ -1524,7 +1524,7 @@ namespace JaltaLio.DataAccess.Database
 			else if (nPatternFrequency == RecurrencePatternFrequency.Yearly)
 			{
 				// yearly
-				if (nPatternType == RecurrencePatternType.DayOfMonth)
+				if (nPatternType == RecurrencePatternType.Explicit)
 				{
 					// As in the monthly case, a day missing from that month in a given year stays
 					// clamped and is skipped. A 29 Feb pattern therefore only lands in leap years.
@@ -1541,7 +1541,7 @@ namespace JaltaLio.DataAccess.Database
 						}
 					}
 				}
-				else if (nPatternType == RecurrencePatternType.OccurrenceOfDayInMonth)
+				else if (nPatternType == RecurrencePatternType.Calculated)
 				{
 					while (dtReturn != GetMonthlyOccurrence(dtReturn.Year, nPatternMonthOfYear, nPatternDaysOfWeek, nPatternOccurrenceInMonth))
 					{

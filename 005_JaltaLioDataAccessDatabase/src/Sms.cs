@@ -201,7 +201,7 @@ namespace JaltaLio.DataAccess.Database
             string communicationTypeName = "Text";
             int communicationTypeId = Client.ListCommunicationMethods.GetIdByDescription(communicationTypeName);
 
-            int actionId = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.CommunicationLogAction, "Information");
+            int actionId = Client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.CommunicationType, "Information");
             int apptConfirmedTextMessageSentActionId = Client.GlobalSettings.GetDefaultTextReminderActionApptConfirmIdById();
 
             string autoResponseMessage = Client.GlobalSettings.GetTextNowAutoResponseMessage();

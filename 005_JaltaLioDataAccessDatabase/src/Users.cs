@@ -1843,12 +1843,12 @@ namespace JaltaLio.DataAccess.Database
                     string smtpPassword = Convert.ToString(drGlobalSettings["SMTPPassword"]);
 
                     // get email server information
-                    int serverType = (int)EmailServerType.Admin;
+                    int serverType = (int)EmailServerType.SMTP;
                     string strRefreshToken = "";
                     string strCredentials = "";
 
                     // User id 0 reads the practice-wide email server. When there is none, the type
-                    // stays Admin and both token strings stay empty.
+                    // stays SMTP and both token strings stay empty.
                     DataRow drEmailServers = Client.EmailServers.GetByUserId(0);
                     if (drEmailServers != null)
                     {
