@@ -46,12 +46,17 @@ namespace JaltaLio.DataAccess.Database
 
     /// <summary>
     /// HL7MessageServers.ServiceType of the interfaces the code tells apart (9 is the patient
-    /// portal server that carries the extra ids, 10 the PelraTo interface).
+    /// portal server that carries the extra ids, 10 the PelraTo interface). The interface engines
+    /// after it take numbers the code uses for no other server.
     /// </summary>
     public enum ServiceType
     {
         MyPrinoRix = 9,
-        PelraTo = 10
+        PelraTo = 10,
+        Actions = 14,
+        AVA = 15,
+        ezCare = 16,
+        NewCropHL7Service = 17
     }
 
     /// <summary>

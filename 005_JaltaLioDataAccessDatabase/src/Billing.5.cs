@@ -284,9 +284,9 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Invoice does not belong to patient");
             }
-            else if (nInvoiceType != (int)PatientBillType.Bill &&
-                    nInvoiceType != (int)PatientBillType.Charge &&
-                    nInvoiceType != (int)PatientBillType.Insurance)
+            else if (nInvoiceType != (int)InvoiceTypes.Bill &&
+                    nInvoiceType != (int)InvoiceTypes.SalesPackage &&
+                    nInvoiceType != (int)InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -627,9 +627,9 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Invoice does not belong to patient");
             }
-            else if (nInvoiceType != (int)PatientBillType.Bill &&
-                    nInvoiceType != (int)PatientBillType.Charge &&
-                    nInvoiceType != (int)PatientBillType.Insurance)
+            else if (nInvoiceType != (int)InvoiceTypes.Bill &&
+                    nInvoiceType != (int)InvoiceTypes.SalesPackage &&
+                    nInvoiceType != (int)InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -791,9 +791,9 @@ namespace JaltaLio.DataAccess.Database
             bool insurancePayment = Convert.ToBoolean(drPayment["InsurancePayment"]);
             bool isDeleted = Convert.ToInt32(drPayment["DeletedUserId"]) > 0;
 
-            if (invoiceType != (int)PatientBillType.Bill &&
-                    invoiceType != (int)PatientBillType.Charge &&
-                    invoiceType != (int)PatientBillType.Insurance)
+            if (invoiceType != (int)InvoiceTypes.Bill &&
+                    invoiceType != (int)InvoiceTypes.SalesPackage &&
+                    invoiceType != (int)InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -1095,9 +1095,9 @@ namespace JaltaLio.DataAccess.Database
             remainingPaymentAmount = Math.Round(amount - refundAmount, 2);
             int nPCCommentId = Convert.ToInt32(drPayment["CCPayment"]);
 
-            if (invoiceType != (int)PatientBillType.Bill &&
-                    invoiceType != (int)PatientBillType.Charge &&
-                    invoiceType != (int)PatientBillType.Insurance)
+            if (invoiceType != (int)InvoiceTypes.Bill &&
+                    invoiceType != (int)InvoiceTypes.SalesPackage &&
+                    invoiceType != (int)InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }

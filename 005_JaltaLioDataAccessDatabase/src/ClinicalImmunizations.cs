@@ -790,7 +790,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void DeleteByPatientId(int nPatientId)
         {
-            int nAction = (int)EnumDelete.MASSIVE_DELETE;
+            int nAction = (int)Actions.ActionDelete;
 
             var sql = @"UPDATE clinicalimmunizations SET deleteduserid = 1, DeletedDate = NOW() WHERE patientid = ?patientId;";
 
@@ -807,7 +807,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void DeleteByPatientIdAndNotInIds(int nPatientId, string strCImmunizationIds)
         {
-            int nAction = (int)EnumDelete.MASSIVE_DELETE;
+            int nAction = (int)Actions.ActionDelete;
 
             if (strCImmunizationIds.Trim().Length > 0)
             {

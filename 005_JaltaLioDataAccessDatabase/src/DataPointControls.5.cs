@@ -1,5 +1,4 @@
 using JaltaLio.Cda;
-using JaltaLio.Common;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -331,7 +330,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)JaltaLioSnippetDataPoints.PatientImmunization).Replace("\n", " "); //Snippet mask
+                string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.PatientImmunization).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
                 {                    
@@ -429,7 +428,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 string strFullText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)JaltaLioSnippetDataPoints.PatientHospitalization).Replace("\n", " "); //Snippet mask
+                    (int)DataPointSnippetObjectId.PatientHospitalization).Replace("\n", " "); //Snippet mask
 
                 if (!String.IsNullOrEmpty(strFullText))
                 {

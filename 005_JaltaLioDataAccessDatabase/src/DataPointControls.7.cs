@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public string GetClinicalChiefComplaintsString(DataTable dataTable)
         {
-            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ChiefComplaint);
+            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.ChiefComplaint);
             string strData = "";
 
             // The snippet length is checked before any rows are read, so a clinic with no template
@@ -155,7 +155,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strData = "";
             string strSeparator = ", ";
-            if (Client.Snippets.GetInsertLineBreakByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProductsInventory))
+            if (Client.Snippets.GetInsertLineBreakByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.ProductsInventory))
             {
                 strSeparator = "\n\n";
             }
@@ -178,7 +178,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProductsInventory);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.ProductsInventory);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -265,7 +265,7 @@ namespace JaltaLio.DataAccess.Database
         {
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.ProblemList);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.ProblemList);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -431,7 +431,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public string GetInjectableData(DataTable dataTable, DataSet dataSet)
         {
-            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.Injectables);
+            string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.Injectables);
 
             if (!string.IsNullOrEmpty(strTemplate))
             {
@@ -568,7 +568,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (dataRow != null)
             {
-                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.LaserProcedures);
+                string strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.LaserProcedures);
 
                 if (!string.IsNullOrEmpty(strTemplate))
                 {
@@ -584,7 +584,7 @@ namespace JaltaLio.DataAccess.Database
                     strDataTemp = strTemplate;
                     // strTemplate is reused here to hold the area template. The filled header is
                     // already kept in strDataTemp.
-                    strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSystemCategory.LaserAreas);
+                    strTemplate = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint, (int)DataPointSnippetObjectId.LaserAreas);
 
                     if (dataTable != null && dataTable.Rows.Count > 0)
                     {

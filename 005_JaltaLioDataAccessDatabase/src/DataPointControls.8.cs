@@ -149,7 +149,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)MedicalRecordSnippets.Implant);
+                    (int)DataPointSnippetObjectId.Implant);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     // Side is read once and compared lower-cased below. A DBNull side becomes "",
@@ -267,7 +267,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)MedicalRecordSnippets.Massage);
+                    (int)DataPointSnippetObjectId.Massage);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     snippetText = ReplaceString(snippetText, "<massage.date>", GetDateFormat(Convert.ToDateTime(dataRow["entrydate"])));
@@ -309,7 +309,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)MedicalRecordSnippets.Facial);
+                    (int)DataPointSnippetObjectId.Facial);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     snippetText = ReplaceString(snippetText, "<facial.date>", GetDateFormat(Convert.ToDateTime(dataRow["entrydate"])));
@@ -336,7 +336,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)MedicalRecordSnippets.MicroDerm);
+                    (int)DataPointSnippetObjectId.MicroDerm);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     snippetText = ReplaceString(snippetText, "<microderm.date>", GetDateFormat(Convert.ToDateTime(dataRow["entrydate"])));
@@ -360,7 +360,7 @@ namespace JaltaLio.DataAccess.Database
             if (dataRow != null)
             {
                 var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                    (int)MedicalRecordSnippets.Peel);
+                    (int)DataPointSnippetObjectId.Peel);
                 if (!string.IsNullOrEmpty(snippetText))
                 {
                     snippetText = ReplaceString(snippetText, "<peel.date>", GetDateFormat(Convert.ToDateTime(dataRow["entrydate"])));
@@ -379,7 +379,7 @@ namespace JaltaLio.DataAccess.Database
         public string GetWaxing(DataRow dataRow, DataSet dataSet)
         {
             var snippetText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.DataPoint,
-                       (int)MedicalRecordSnippets.Waxing);
+                       (int)DataPointSnippetObjectId.Waxing);
             if (!string.IsNullOrEmpty(snippetText))
             {
                 var strNew = "";

@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess.Database
         public string GetPrescription(DataRow dataRowLastPrescriptionPharmacyGuid, DataRow dataRowLastPatientPrescription, DataRow dataRowLastPatientPrescriptionFromPrescribeService, DataTable dataTablePrescriptionDetails, DataSet dataSet)
         {
             string sText = "";
-            string PrescriptionFormText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(JaltaLio.Common.Enums.SnippetCategory.Sources, (int)JaltaLio.Common.Enums.SnippetSource.Prescriptions);
+            string PrescriptionFormText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.Sources, (int)SnippetSource.Prescriptions);
             if (!string.IsNullOrEmpty(PrescriptionFormText))
             {
                 int iPrescriberId = -1;
@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
                 int iDoFacilityId = -1;
                 bool isDoPrescription = false;
                 string strTempName = "";
-                using (FullTextCtrl.FullTextControl fullTextControl = new FullTextControl(Client))
+                using (FullTextControl fullTextControl = new FullTextControl(Client))
                 {
                     fullTextControl.Clear();
                     fullTextControl.setText(PrescriptionFormText);
@@ -262,10 +262,10 @@ namespace JaltaLio.DataAccess.Database
         public string GetOrder(DataRow dataRowLastPatientOrder, DataRow dataRowReferringDoctorId, DataTable dataTablePatientOrderDiagnoses, DataTable dataTablePatientOrderServices, DataTable dataTablePatientOrderHistology, DataSet dataSet)
         {
             string sText = "";
-            string strOrderFormText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId(JaltaLio.Common.Enums.SnippetCategory.Sources, (int)JaltaLio.Common.Enums.SnippetSource.Orders);
+            string strOrderFormText = Client.Snippets.GetSnippetTextByCategoryAndCategoryObjectId((int)SnippetCategory.Sources, (int)SnippetSource.Orders);
             if (!string.IsNullOrEmpty(strOrderFormText))
             {
-                using (FullTextCtrl.FullTextControl fullTextControl = new FullTextControl(Client))
+                using (FullTextControl fullTextControl = new FullTextControl(Client))
                 {
                     fullTextControl.Clear();
                     fullTextControl.setText(strOrderFormText);
@@ -348,7 +348,7 @@ namespace JaltaLio.DataAccess.Database
                     string strCustomerPhone = string.Empty;
                     // Account fields are filled only for the LabCorp interface. For other labs
                     // they are blanked. Values are printed upper-case.
-                    if (ilab == (int)JaltaLio.Common.Enums.LabInterface.Labcorp)
+                    if (ilab == (int)INTERFACE.LabCorp)
                     {
                         DataRow dataRow = Client.GlobalSettings.GetById();
                         if (dataRow != null)
@@ -648,11 +648,11 @@ namespace JaltaLio.DataAccess.Database
                     bool isPhotoAttachedNo = false;
                     // Only the Yes and No values tick a box. Any other value leaves both boxes
                     // unticked.
-                    if (iHistologyClinicalPhotoAttached == (int)JaltaLio.Common.Enums.LabOrderHistologyPhotoAttached.Yes)
+                    if (iHistologyClinicalPhotoAttached == (int)HISTOLOGY_CLINICAL_PHOTO_ATTACHED.YES)
                     {
                         isPhotoAttachedYes = true;
                     }
-                    else if (iHistologyClinicalPhotoAttached == (int)JaltaLio.Common.Enums.LabOrderHistologyPhotoAttached.No)
+                    else if (iHistologyClinicalPhotoAttached == (int)HISTOLOGY_CLINICAL_PHOTO_ATTACHED.NO)
                     {
                         isPhotoAttachedNo = true;
                     }
@@ -666,31 +666,31 @@ namespace JaltaLio.DataAccess.Database
                     bool isConsulationOnReferredSlides = false;
                     bool isConsulationOnReferredMaterial = false;
                     bool isDerm = false;
-                    if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.Histology)
+                    if (iSpecimenFor == (int)SPECIMEN_FOR.HISTOLOGY)
                     {
                         isHistology = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.AlopeciaPanel)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.ALOGECIA)
                     {
                         isAlopeciaPanel = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.DirectImmunofluorescence)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.DIRECT_IMMONFLUORESCENCE)
                     {
                         isDirectImmunofluorescence = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.IntraepidermalTCellMarkers)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.T_CELL_MARKERS)
                     {
                         isIntraepidermalTcellMarkers = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.ConsultationOnReferredSlides)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.CONSULTATION_ON_REFERRED_SLIDES)
                     {
                         isConsulationOnReferredSlides = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.ConsultationOnReferredMaterial)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.CONSULTATION_REFERRED_MATERIAL)
                     {
                         isConsulationOnReferredMaterial = true;
                     }
-                    else if (iSpecimenFor == (int)JaltaLio.Common.Enums.LabOrderHistologySpecimenFor.Derm)
+                    else if (iSpecimenFor == (int)SPECIMEN_FOR.DERM)
                     {
                         isDerm = true;
                     }

@@ -473,11 +473,11 @@ namespace JaltaLio.DataAccess.Database
                 if (drEmailServer != null)
                 {
                     nEmailServerType = Convert.ToInt32(drEmailServer["EmailServerType"]);
-                    // The JsonToken column carries the OAuth2 token for OAuth2 servers and the API
-                    // key for HTTP API servers. Any other type sends both as empty strings.
-                    if (nEmailServerType == (int)JaltaLio.Common.enumEmailServerTypes.OAuth2)
+                    // The JsonToken column carries the Google OAuth2 token for Gmail servers and the
+                    // Microsoft token for Microsoft servers. Any other type sends both as empty strings.
+                    if (nEmailServerType == (int)EmailServerType.Gmail)
                         strJsonToken = Convert.ToString(drEmailServer["JsonToken"]);
-                    else if (nEmailServerType == (int)JaltaLio.Common.enumEmailServerTypes.HttpApi)
+                    else if (nEmailServerType == (int)EmailServerType.Microsoft)
                         strAPIKey = Convert.ToString(drEmailServer["JsonToken"]);
                 }
 

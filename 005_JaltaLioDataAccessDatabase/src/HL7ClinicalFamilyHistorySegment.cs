@@ -154,7 +154,7 @@ namespace JaltaLio.DataAccess.Database
                     string strComments = dr["Comments"].ToString();
                     int nFamilyHistoryDescriptionDisabled = Convert.ToInt32(dr["FamilyHistoryDescriptionDisabled"]);
 
-                    if (hL7MessageServerConfig.servicetype == (int)InterfaceEngineServiceType.ezCare)
+                    if (hL7MessageServerConfig.servicetype == (int)ServiceType.ezCare)
                     {
                         // This drops a "none indicated" comment, but only when no description is
                         // set.
@@ -162,7 +162,7 @@ namespace JaltaLio.DataAccess.Database
                             continue;
                     }
 
-                    if (hL7MessageServerConfig.servicetype == (int)InterfaceEngineServiceType.ezCare)
+                    if (hL7MessageServerConfig.servicetype == (int)ServiceType.ezCare)
                     {
                         // Adding "|" stops partial matches, e.g. "grandmother|" is not found, so
                         // it is blanked. An empty relationship becomes "|", which is not in the

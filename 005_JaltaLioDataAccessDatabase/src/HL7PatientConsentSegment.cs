@@ -285,7 +285,7 @@ namespace JaltaLio.DataAccess.Database
                 // For the Actions service type, the bare labels get an "s" appended before the id
                 // lookup. For example, "Morning" becomes "Mornings", the same form the database
                 // constructor produces. Only exact, case-sensitive matches are changed.
-                if (hl7MessageServer.servicetype == (int)Def.HL7MessageServiceType.Actions)
+                if (hl7MessageServer.servicetype == (int)ServiceType.Actions)
                 {
                     if (strWorkBestTimeToCall == "Morning" || strWorkBestTimeToCall == "Afternoon" || strWorkBestTimeToCall == "Evening")
                     {
@@ -301,7 +301,7 @@ namespace JaltaLio.DataAccess.Database
                 bCellLeaveMessage = Convert.ToBoolean(Convert.ToInt32(getHL7Field("CON", 4, 1)));
                 bCellLeaveMessagePerson = Convert.ToBoolean(Convert.ToInt32(getHL7Field("CON", 4, 2)));
                 strCellBestTimeToCall = getHL7Field("CON", 4, 3);
-                if (hl7MessageServer.servicetype == (int)Def.HL7MessageServiceType.Actions)
+                if (hl7MessageServer.servicetype == (int)ServiceType.Actions)
                 {
                     if (strCellBestTimeToCall == "Morning" || strCellBestTimeToCall == "Afternoon" || strCellBestTimeToCall == "Evening")
                     {
@@ -315,7 +315,7 @@ namespace JaltaLio.DataAccess.Database
                 bHomeLeaveMessage = Convert.ToBoolean(Convert.ToInt32(getHL7Field("CON", 5, 1)));
                 bHomeLeaveMessagePerson = Convert.ToBoolean(Convert.ToInt32(getHL7Field("CON", 5, 2)));
                 strHomeBestTimeToCall = getHL7Field("CON", 5, 3);
-                if (hl7MessageServer.servicetype == (int)Def.HL7MessageServiceType.Actions)
+                if (hl7MessageServer.servicetype == (int)ServiceType.Actions)
                 {
                     if (strHomeBestTimeToCall == "Morning" || strHomeBestTimeToCall == "Afternoon" || strHomeBestTimeToCall == "Evening")
                     {

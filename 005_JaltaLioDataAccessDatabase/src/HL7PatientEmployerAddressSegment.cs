@@ -161,7 +161,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The MyJaltaLio source carries the full employer data in NK2. Any other source
             // supplies only a phone number, taken from PID-14.
-            if (hl7MessageServer.servicetype == HL7MessageServerSourceType.MyJaltaLio)
+            if (hl7MessageServer.servicetype == (int)ServiceType.MyPrinoRix)
             {
                 parseMessageMyJaltaLio();
                 // Fields are marked modified only after Fill creates them. Calling SetAsModified

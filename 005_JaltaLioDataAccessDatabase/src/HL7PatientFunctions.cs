@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Database
                     catch { };
                 }
             }
-            else if (hl7MessageServer.servicetype == (int)MessageServerType.AVA)
+            else if (hl7MessageServer.servicetype == (int)ServiceType.AVA)
             {
                 strHomePhone = getHL7Field("PID", 13, 0).Replace("(", "").Replace(")", "").Replace("-", "");
 
@@ -492,7 +492,7 @@ namespace JaltaLio.DataAccess.Database
 
             // On AVA, parentheses and hyphens are removed from the phones, and the relationship
             // text is resolved to an ID.
-            if (hl7MessageServer.servicetype == (int)MessageServerType.AVA)
+            if (hl7MessageServer.servicetype == (int)ServiceType.AVA)
             {
                 strHomePhone = getHL7Field("NK1", 5, 0).Replace("(", "").Replace(")", "").Replace("-", "");
 

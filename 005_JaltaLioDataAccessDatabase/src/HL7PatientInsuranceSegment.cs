@@ -565,7 +565,7 @@ namespace JaltaLio.DataAccess.Database
 
             this.setHL7MessageLines(messageText);
             this._nPatientId = nPatientId;
-            if (hl7MessageServer.servicetype == (int)HL7MessageService.NewCropHL7Service)
+            if (hl7MessageServer.servicetype == (int)ServiceType.NewCropHL7Service)
             {
                 // IN1-3 carries the external id in component 0 and the patient insurance id in
                 // component 1. A non-numeric or empty value leaves the default 0.

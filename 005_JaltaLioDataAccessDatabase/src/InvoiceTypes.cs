@@ -13,7 +13,10 @@ namespace JaltaLio.DataAccess.Database {
         public const int Service = 2, Superbill = 2, Consignment = 2, CreditMemo = 2, CashType2 = 2;
         public const int GiftCard = 3, GiftCertificate = 3, NoInvoice = 3;
         public const int Insurance = 4;
+        public const int InsuranceInstitutional = 5;
         public const int Membership = 6;
+        // Not one of the seven types above, so the next number.
+        public const int Expense = 7;
 
         /// <summary>
         /// The table name carries a prefix placeholder that the client resolves to the shared

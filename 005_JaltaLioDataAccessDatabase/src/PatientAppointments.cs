@@ -484,8 +484,8 @@ namespace JaltaLio.DataAccess.Database
 
 			var dataSet = new[]
 			{
-				new EI<int, string>(-1, "<All Patients Scheduled>"),
-				new EI<int, string>(-2, "<Search Results>")
+				new Pair<int, string>(-1, "<All Patients Scheduled>"),
+				new Pair<int, string>(-2, "<Search Results>")
 			}.ToDataSet();
 
 			var dsTemp = Client.GetDataSet(strSql, parameters);

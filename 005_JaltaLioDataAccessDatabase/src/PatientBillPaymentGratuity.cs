@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Database
             // The payment's total tip goes into a separate Result table so the caller can compare
             // it with the sum of the per-provider amounts.
             double dTipAmount = this.Client.PatientBillPayments.GetGratuityById(nPatientBillPaymentId);
-            Result<double> result = new Result<double>(dTipAmount);
+            ValueWrapper<double> result = new ValueWrapper<double>(dTipAmount);
             DataSet ds = new DataSet();
             // The DataSet holds two tables, Result and Providers; callers read them by these
             // names.

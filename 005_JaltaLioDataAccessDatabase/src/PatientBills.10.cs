@@ -794,7 +794,7 @@ namespace JaltaLio.DataAccess.Database
                 if (dtConflicts.Rows.Count > 0)
                 {
                     dtPatientBills.Rows.Add(nPatientBillId, nPatientId, dtInvoiceDate, strInvoiceName, dInvoiceAmount, strPatientName, strInsPlanCompany, false, "There are some conflicts which need to be solved before resending the claim.", false);
-                    Client.PatientBills.UpdateResendStatusById(nPatientBillId, ResendStatusTypes.Fail);
+                    Client.PatientBills.UpdateResendStatusById(nPatientBillId, (int)ResendClaimStatus.RESEND_ERROR);
                     continue;
                 }
 
@@ -816,7 +816,7 @@ namespace JaltaLio.DataAccess.Database
                     {
                         dtPatientBills.Rows.Add(nPatientBillId, nPatientId, dtInvoiceDate, strInvoiceName, dInvoiceAmount, strPatientName, strInsPlanCompany, false, strClaimResult, false);
                     }
-                    Client.PatientBills.UpdateResendStatusById(nPatientBillId, ResendStatusTypes.Fail);
+                    Client.PatientBills.UpdateResendStatusById(nPatientBillId, (int)ResendClaimStatus.RESEND_ERROR);
                     continue;
                 }
 
@@ -831,7 +831,7 @@ namespace JaltaLio.DataAccess.Database
                 }
 
                 dtPatientBills.Rows.Add(nPatientBillId, nPatientId, dtInvoiceDate, strInvoiceName, dInvoiceAmount, strPatientName, strInsPlanCompany, true, "", bInvoiceLocked);
-                Client.PatientBills.UpdateResendStatusById(nPatientBillId, ResendStatusTypes.Success);
+                Client.PatientBills.UpdateResendStatusById(nPatientBillId, (int)ResendClaimStatus.RESEND_SUCCESS);
             }
 
             return dtPatientBills;

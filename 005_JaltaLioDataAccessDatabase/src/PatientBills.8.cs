@@ -335,7 +335,7 @@ namespace JaltaLio.DataAccess.Database
                         }
 
                         //Insert the autolock log
-                        Client.PatientBillsLocksLog.Insert(nPatientBillId, strComputerName, BillLockProcessActionType.AutoUpdate);
+                        Client.PatientBillsLocksLog.Insert(nPatientBillId, strComputerName, (int)PatientBillsLocksLogAction.Locked);
 
                         // Runs after the lock so the dues are recalculated from the locked state.
                         UpdateCalculateDues(nPatientBillId, true);
@@ -638,7 +638,7 @@ namespace JaltaLio.DataAccess.Database
             #endregion
 
             // Insert the lock log
-            Client.PatientBillsLocksLog.Insert(nPatientBillId, strComputerName, BillLockProcessActionType.AutoUpdate);
+            Client.PatientBillsLocksLog.Insert(nPatientBillId, strComputerName, (int)PatientBillsLocksLogAction.Locked);
 
             #region UPDATE TOTAL PAID
             // Runs last, after all the lock steps have been applied.

@@ -44,7 +44,7 @@ namespace JaltaLio.DataAccess.Database
             // GROUP BY makes the query return no row rather than a zero count when the bill has no
             // lock entries.
             string sql = @"SELECT COUNT(PatientBillsLockId) AS count FROM PatientBillsLocksLog WHERE PatientBillId = ?PatientBillId AND Action = ?Action GROUP BY PatientBillId;";
-            Dictionary<string, object> parameters = new Dictionary<string, object>() { { "?PatientBillId", nPatientBillId }, { "?Action", (int)LockStatus.Locked } };
+            Dictionary<string, object> parameters = new Dictionary<string, object>() { { "?PatientBillId", nPatientBillId }, { "?Action", (int)PatientBillsLocksLogAction.Locked } };
             return Client.GetValue<int>(sql, parameters) > 0;
         }
 

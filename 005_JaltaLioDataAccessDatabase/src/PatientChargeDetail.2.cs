@@ -93,7 +93,7 @@ namespace JaltaLio.DataAccess.Database
             string sqlCommand = sqlCommandWithoutOrder;
             // Only Expense invoices get an ordering. Choosing it costs an extra query for the
             // invoice type; other types come back in whatever order the database returns.
-            if (Client.PatientBills.GetInvoiceTypeById(nPatientBillQuoteId) == Invoice.Types.Invoice.InvoiceType.Expense)
+            if (Client.PatientBills.GetInvoiceTypeById(nPatientBillQuoteId) == InvoiceTypes.Expense)
                 sqlCommand += @" ORDER BY totalprice DESC, chargetypeid, PatientChargeDetail.patientchargedetailid";
             var sqlParameters = new Dictionary<string, object>(2)
             {
@@ -200,7 +200,7 @@ namespace JaltaLio.DataAccess.Database
                     AND NOT IFNULL(InternalUse, FALSE)";
             string sqlCommand = sqlCommandWithoutOrder;
 
-            if (nInvoiceType == (int)Invoice.Types.Invoice.InvoiceType.Expense)
+            if (nInvoiceType == (int)InvoiceTypes.Expense)
                 sqlCommand += @" ORDER BY totalprice DESC, chargetypeid, patientchargedetailid";
             var sqlParameters = new Dictionary<string, object>(2)
             {
@@ -237,7 +237,7 @@ namespace JaltaLio.DataAccess.Database
             string sqlCommand = sqlCommandWithoutOrder;
             // The ORDER BY is appended after the WHERE clause, so the base text must not end with
             // a semicolon.
-            if (nInvoiceType == (int)Invoice.Types.Invoice.InvoiceType.Expense)
+            if (nInvoiceType == (int)InvoiceTypes.Expense)
                 sqlCommand += @" ORDER BY totalprice DESC, chargetypeid, patientchargedetailid";
             var sqlParameters = new Dictionary<string, object>(2)
             {

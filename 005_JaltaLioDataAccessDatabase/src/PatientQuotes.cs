@@ -685,7 +685,7 @@ namespace JaltaLio.DataAccess.Database
                 // header changes must be saved before calling this.
                 Client.PatientChargeDetail.UpdateORCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.ORFee, nProviderId, nProcFacilityId, false, dtQuoteDate,
-                    ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)OldChargeType.Quote,
+                    ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
@@ -694,7 +694,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 Client.PatientChargeDetail.UpdateAnesthesiaCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Anesthesia, nProviderId, nProcFacilityId, false,
-                    dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Product, nPatientId, (int)OldChargeType.Quote,
+                    dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
@@ -703,7 +703,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 Client.PatientChargeDetail.UpdateAssistantCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Assistant, nProviderId, nProcFacilityId, nAssistantId, dtQuoteDate,
-                    ChargeTypes.ORFee, ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)OldChargeType.Quote,
+                    ChargeTypes.ORFee, ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
@@ -713,7 +713,7 @@ namespace JaltaLio.DataAccess.Database
                 Client.PatientChargeDetail.UpdateRecoveryCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Recovery, nProviderId,
                     nProcFacilityId, nRecoveryNights, dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Anesthesia,
-                    ChargeTypes.Product, nPatientId, (int)OldChargeType.Quote,
+                    ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 

@@ -674,7 +674,7 @@ namespace JaltaLio.DataAccess.Database
             }
             if (messageId> 0)
             {
-                JaltaLio.DataAccess.Database.Messages.MessageResponse message = Client.SmsMessages.GetMessage(messageId);
+                MessageResponse message = Client.SmsMessages.GetMessage(messageId);
 
                 var thread = Client.SmsMessages.GetMessageThread(patientId, message.practicePhoneNumber, message.patientPhoneNumber, message.marketing);
                 if (thread != null)

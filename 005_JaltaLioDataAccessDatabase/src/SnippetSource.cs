@@ -1,0 +1,11 @@
+namespace JaltaLio.DataAccess.Database
+{
+    /// <summary>
+    /// Category object ids of the form templates in the Sources snippet category.
+    /// </summary>
+    public enum SnippetSource
+    {
+        Prescriptions = 1,
+        Orders = 2
+    }
+}
