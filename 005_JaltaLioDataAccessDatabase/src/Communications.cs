@@ -116,6 +116,11 @@ namespace JaltaLio.DataAccess.Database
         /// Unlike the consent lookups, this call does not pass the second argument, true, to
         /// GetPatientCellNumber.
         /// </summary>
+        public string GetPracticePhoneNumbers(string practiceMembershipUserName, string user)
+        {
+            return Client.Sms.GetPhoneNumbers();
+        }
+
         public string GetPatientPhoneNumber(string practiceMembershipUserName, string user, int patientId)
         {
             return Client.PatientPresentAddress.GetPatientCellNumber(patientId);

@@ -752,6 +752,23 @@ namespace JaltaLio.DataAccess.Database
             Client.Execute(strQuery, dParams, commandTimeout: 30);
         }
 
+        /// <summary>
+        /// Gives every active user of the practice that has an email (admin aside, as GetByPractice
+        /// lists them) a new generated password, and returns one "username,email,password" line per user.
+        /// </summary>
+        public List<string> UpdatePasswordsByPractice(string strPracticeId)
+        {
+            string strPracticeDatabase = Client.GetDatabaseForPractice(strPracticeId);
+            List<string> lstResults = new List<string>();
+            foreach (DataRow drUser in GetByPractice(strPracticeDatabase).Tables[0].Rows)
+            {
+                string strPassword = MySqlPasswordGenerator.GeneratePassword();
+                UpdatePasswordByPractice(Convert.ToInt32(drUser["userid"]), strPassword, strPracticeDatabase);
+                lstResults.Add(drUser["username"] + "," + drUser["email"] + "," + strPassword);
+            }
+            return lstResults;
+        }
+
         public void UpdateSchedulerPrinter(string strDefaultSchedulerPrinter)
         {
             string strQuery = "UPDATE Users SET defaultSchedulerPrinter=?defaultSchedulerPrinter WHERE UserId=?id";

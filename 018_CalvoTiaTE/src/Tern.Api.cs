@@ -33,6 +33,8 @@ namespace CalvoTia.TE
         public bool UseWindow;
         public bool VertScrollBar;
         public bool WordWrap;
+        // Refuses every key: no product key is held to check it against.
+        public static bool TerSetLicenseKey(string key) { return false; }
         public bool DeselectTerText(bool p0) { return true; }
         public bool InsertRtfBuf(string p0, int p1, int p2, bool p3) { return true; }
         public bool SetTerCharStyle(int p0, bool p1, bool p2) { return true; }
