@@ -235,7 +235,21 @@ namespace JaltaLio.DataAccess
         TEFillVolumeRecords = 6,
         Diagnoses = 7,
         Procedure = 8,
-        Prescriptions = 9
+        Prescriptions = 9,
+        ChiefComplaint = 10,
+        ProductsInventory = 11,
+        ProblemList = 12,
+        Injectables = 13,
+        LaserProcedures = 14,
+        LaserAreas = 15,
+        PatientImmunization = 16,
+        PatientHospitalization = 17,
+        Implant = 18,
+        Massage = 19,
+        Facial = 20,
+        MicroDerm = 21,
+        Peel = 22,
+        Waxing = 23
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ namespace JaltaLio.DataAccess
         DataPoint = 1,
         ChiefComplaint = 2,
         NoteTemplate = 3,
-        User = 4
+        User = 4,
+        Sources = 5
     }
 }
