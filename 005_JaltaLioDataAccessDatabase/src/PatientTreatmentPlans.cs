@@ -92,7 +92,7 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetPatientIdForListView(int nPatientId)
         {
             return Client.GetDataSet(@"SELECT PatientTreatmentPlans.PatientTreatmentPlanId, PatientTreatmentPlans.TreatmentPlanName, PatientTreatmentPlans.EntryDate,
-                    PatientTreatmentPlans.Status, TreatmentStage.StageName, PatientTreatmentPlans.NextActionDate
+                    PatientTreatmentPlans.Status, TreatmentStage.Label AS StageName, PatientTreatmentPlans.NextActionDate
                 FROM PatientTreatmentPlans LEFT JOIN TreatmentStage ON (TreatmentStage.TreatmentStageId = PatientTreatmentPlans.TreatmentStageId)
                 WHERE PatientTreatmentPlans.PatientId = ?PatientId AND PatientTreatmentPlans.DeletedUserId = 0
                 ORDER BY PatientTreatmentPlans.EntryDate DESC", new Dictionary<string, object> { { "?PatientId", nPatientId } });
@@ -368,14 +368,15 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// The cancel types of the plans the appointment's stage change would end.
+        /// The cancel types of the appointment's plans that the trigger's stage (nTriggerType is the
+        /// stage id, as appointments pass it) would change.
         /// </summary>
         public DataSet GetPlanCancelTypes(int nAppointmentId, int nPatientCommunicationControl_nTreatmentPlanID, int nTriggerType)
         {
             return Client.GetDataSet(@"SELECT PatientTreatmentPlans.PatientTreatmentPlanId, PatientTreatmentPlans.TreatmentPlanName, TreatmentStage.TreatmentStageId, TreatmentStage.PlanCancelType
                 FROM PatientAppointmentProcedureOfInterests
                     INNER JOIN PatientTreatmentPlans ON (PatientTreatmentPlans.PatientTreatmentPlanId = PatientAppointmentProcedureOfInterests.PatientTreatmentPlanId)
-                    INNER JOIN TreatmentStage ON (TreatmentStage.TriggerType = ?TriggerType)
+                    INNER JOIN TreatmentStage ON (TreatmentStage.TreatmentStageId = ?TriggerType)
                     INNER JOIN TreatmentPlanStages ON (TreatmentPlanStages.TreatmentPlanId = PatientTreatmentPlans.TreatmentPlanId AND TreatmentPlanStages.TreatmentStageId = TreatmentStage.TreatmentStageId)
                 WHERE PatientAppointmentProcedureOfInterests.PatientAppointmentId = ?ApptId AND PatientTreatmentPlans.DeletedUserId = 0
                     AND (?PlanId <= 0 OR PatientTreatmentPlans.PatientTreatmentPlanId = ?PlanId) AND TreatmentStage.PlanCancelType > 0",
