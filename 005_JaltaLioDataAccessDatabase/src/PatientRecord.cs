@@ -90,7 +90,8 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// A nine-digit zip is split into zip and zip+4. SendRegularMail makes this the mailing
+        /// A nine-digit zip is split into zip and zip+4; a fax is kept for the work address only.
+        /// SendRegularMail makes this the mailing
         /// address (consent MailAddressType 1 home, 2 work).
         /// </summary>
         public void UpdateAddress(string practiceMembershipUserName, string user, int PatientId, string Type, bool SendRegularMail, string StreetAddress, string Zip, string City, string State, string Country, string Fax)
@@ -111,7 +112,7 @@ namespace JaltaLio.DataAccess.Database
             else
             {
                 Client.PatientPresentAddress.InsertIfNotExits(PatientId);
-                Client.Execute("UPDATE PatientPresentAddress SET Address = ?Address, City = ?City, State = ?State, Zip = ?Zip, Zip4 = ?Zip4, Country = ?Country, Fax = ?Fax WHERE PatientId = ?PatientId", parameters);
+                Client.Execute("UPDATE PatientPresentAddress SET Address = ?Address, City = ?City, State = ?State, Zip = ?Zip, Zip4 = ?Zip4, Country = ?Country WHERE PatientId = ?PatientId", parameters);
             }
             if (SendRegularMail)
             {
