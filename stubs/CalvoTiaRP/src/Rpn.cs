@@ -39,7 +39,7 @@ namespace CalvoTia.RP
             var pictures = new List<byte[]>();
             string html = Rtf.ToHtml(rtf, new RtfHtmlSettings { ImageUriGetter = p => { pictures.Add(p.Bytes); return "pict:" + (pictures.Count - 1); } });
 
-            FontResolver.Install();
+            ExpertPdf.PdfCreator.FontResolver.Install();
             var pdf = new PdfDocument();
             var writer = new PageWriter(pdf);
             var stack = new Stack<(string tag, bool bold, bool italic, double size)>();

@@ -1,4 +1,4 @@
-// Part of the ExpertPdf stand-in: gives PDFsharp the TrueType files for the standard font families,
+// Part of the ExpertPdf and CalvoTia.RP stand-ins: gives PDFsharp the TrueType files for the standard font families,
 // from the fonts of this machine (a sans-serif, serif and monospaced face).
 using System;
 using System.IO;
