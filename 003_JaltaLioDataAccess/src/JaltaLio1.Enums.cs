@@ -236,20 +236,22 @@ namespace JaltaLio.DataAccess
         Diagnoses = 7,
         Procedure = 8,
         Prescriptions = 9,
-        ChiefComplaint = 10,
-        ProductsInventory = 11,
-        ProblemList = 12,
-        Injectables = 13,
-        LaserProcedures = 14,
-        LaserAreas = 15,
-        PatientImmunization = 16,
-        PatientHospitalization = 17,
-        Implant = 18,
-        Massage = 19,
-        Facial = 20,
-        MicroDerm = 21,
-        Peel = 22,
-        Waxing = 23
+        // The chief complaint and problem list ids are the ones DataPointControls reads their snippets by;
+        // the others take ids that no snippet read by number uses.
+        ChiefComplaint = 25,
+        ProductsInventory = 10,
+        ProblemList = 14,
+        Injectables = 11,
+        LaserProcedures = 12,
+        LaserAreas = 13,
+        PatientImmunization = 15,
+        PatientHospitalization = 16,
+        Implant = 17,
+        Massage = 18,
+        Facial = 19,
+        MicroDerm = 20,
+        Peel = 23,
+        Waxing = 26
     }
 
     /// <summary>
