@@ -657,7 +657,7 @@ namespace JaltaLio.DataAccess.Cache
 
                         if (obj is DataAccess.Database.Storage storageDatabase)
                         {
-                            storageDatabase.Download(nStorageId, stream);
+                            new MemoryStream(storageDatabase.Download(nStorageId)).CopyTo(stream);
                         }
 
                         // MemoryStream.ToArray never returns null, so the encrypted write branch
@@ -837,7 +837,7 @@ namespace JaltaLio.DataAccess.Cache
 
                         if (obj is DataAccess.Database.Storage storageDatabase)
                         {
-                            storageDatabase.DownloadThumbnail(nStorageId, nWidth, nHeight, stream);
+                            new MemoryStream(storageDatabase.DownloadThumbnail(nStorageId, nWidth, nHeight)).CopyTo(stream);
                         }
 
                         bytes = stream.ToArray();
