@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using JaltaLio.DataAccess;
+using JaltaLio.DataAccess.Cache;
+using JaltaLio.DataAccess.Database;
+using Xunit;
+
+namespace JaltaLio.Tests.Cache
+{
+    /// <summary>
+    /// Job 13 on MariaDB: a Database client signed in to the practice demo of the schema beside 005 gets a
+    /// CacheClient, as a program sets one up, and is used through IDataAccessClient as a program uses it (the
+    /// Database classes' own lookups of the same names read the database).
+    /// </summary>
+    public class CacheJobTests : IDisposable
+    {
+        readonly Database database = new Database();
+        readonly DataAccessClient databaseClient;
+        readonly IDataAccessClient client;
+
+        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", file));
+
+        public CacheJobTests()
+        {
+            database.Create("t004_practices", Schema("practices.sql"));
+            database.Create("t004_sharedtables", Schema("sharedtables.sql"));
+            database.Create("t004_demo", Schema("practice.sql"));
+            // DataSetCaching reads the shared tables' DataSetCaching too, which sharedtables.sql doesn't hold yet.
+            Database.Run("CREATE TABLE IF NOT EXISTS DataSetCaching (DataSetId INT NOT NULL AUTO_INCREMENT, DataSetName VARCHAR(100) NULL DEFAULT '', LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00', PRIMARY KEY (DataSetId))", "t004_sharedtables");
+            client = databaseClient = new DataAccessClient
+            {
+                ConnectionStringBase = Database.Server + "Database=t004_{practice};SslMode=None;Allow User Variables=true;",
+                ConnectionStringReadOnlyBase = Database.Server + "Database=t004_{practice};SslMode=None;Allow User Variables=true;",
+                PracticesPrefix = "t004_practices.",
+                SharedTablesPrefix = "t004_sharedtables.",
+                StorageClient = new JaltaLio.Storage.LocalStorageClient { InitialPath = Path.GetTempPath() },
+            };
+            databaseClient.ChangeTo("demo");
+            databaseClient.CacheClient = new CacheClient(client) { Name = "t004-" + Guid.NewGuid().ToString("N") };
+        }
+
+        public void Dispose()
+        {
+            var directory = client.Storage.GetLocalCacheDirectory();
+            databaseClient.Dispose();
+            Directory.Delete(directory, true);
+            database.Dispose();
+        }
+
+        [Fact]
+        public void AllergyTypesAreCachedFoundAndReadAgainAfterAChange()
+        {
+            var penicillin = client.AllergyTypes.Insert("Penicillin", "PEN", false);
+            Assert.Equal(penicillin, client.AllergyTypes.GetIdByCode("PEN"));
+            Assert.True(File.Exists(Path.Combine(client.Storage.GetLocalTableCacheDirectory(), "AllergyTypes.xml")));
+
+            Database.Run("INSERT INTO AllergyTypes (Code, Description) VALUES ('LTX', 'Latex')", "t004_demo");
+            Assert.Equal(0, client.AllergyTypes.GetIdByDescription("Latex"));
+
+            var sulfa = client.AllergyTypes.Insert("Sulfa", "SUL", false);
+            Assert.Equal("Sulfa", client.AllergyTypes.GetDescriptionById(sulfa));
+            Assert.Equal(penicillin + 1, client.AllergyTypes.GetIdByDescription("Latex"));
+        }
+    }
+}
