@@ -107,6 +107,44 @@ CREATE TABLE ClinicalDiagnoses (
     PRIMARY KEY (CDiagnosisId)
 );
 
+-- A patient's document: its type, the tab it is filed under and the id of its file's Storage
+-- row (FileStorageId, made on first use; Storage lives in the practices database).
+CREATE TABLE ClinicalDocuments (
+    CDocumentId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DocumentStorageLocationId INT NOT NULL DEFAULT 0,
+    MetaDataStorageLocationId INT NOT NULL DEFAULT 0,
+    DocumentTypeId INT NOT NULL DEFAULT 0,
+    DocumentDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TabName VARCHAR(100) NULL DEFAULT '',
+    Description VARCHAR(255) NULL DEFAULT '',
+    ExternalDocId INT NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ExternalId2 VARCHAR(100) NULL DEFAULT '',
+    PrescriptionDetailId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL DEFAULT 0,
+    ActionType INT NOT NULL DEFAULT 0,
+    AllRecordsIncluded TINYINT(1) NOT NULL DEFAULT 0,
+    TransitionOfCare TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    GmailEmailId VARCHAR(255) NULL DEFAULT '',
+    FileStorageId INT NOT NULL DEFAULT 0,
+    AnnotationStorageId INT NOT NULL DEFAULT 0,
+    FilePath VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (CDocumentId)
+);
+
+CREATE TABLE ClinicalDocumentsPages (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CDocumentId INT NOT NULL DEFAULT 0,
+    PageNumber INT NOT NULL DEFAULT 0,
+    PageStorageId INT NOT NULL DEFAULT 0,
+    Extension VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalMedications (
     PatientId INT NOT NULL DEFAULT 0,
     CMedicationId INT NOT NULL AUTO_INCREMENT,
@@ -261,6 +299,29 @@ CREATE TABLE DataSetCaching (
     PRIMARY KEY (DataSetId)
 );
 
+-- Extension (with or without its dot) is the extension a document of the type is stored with.
+CREATE TABLE DocumentTypes (
+    DocumentTypeId INT NOT NULL AUTO_INCREMENT,
+    DocumentTypeName VARCHAR(100) NULL DEFAULT '',
+    Extension VARCHAR(20) NULL DEFAULT '',
+    DocumentStorageLocationId INT NOT NULL DEFAULT 0,
+    MetaDataStorageLocationId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (DocumentTypeId)
+);
+
+-- The mailbox mail is sent from: UserId 0 is the practice's own; EmailServerType 0 SMTP (the
+-- GlobalSettings SMTP fields), 1 Gmail, 2 Microsoft, with the sign-in's token in JsonToken.
+CREATE TABLE EmailServers (
+    Id INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    EmailServerType INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    Account VARCHAR(255) NULL DEFAULT '',
+    JsonToken TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
@@ -351,6 +412,10 @@ CREATE TABLE GlobalSettings (
     useAwardrecoveryPoints TINYINT(1) NOT NULL DEFAULT 0,
     AccrueIfPointsUsed TINYINT(1) NOT NULL DEFAULT 0,
     valueAwardPoint DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DefaultDocumentStorageLocationId INT NOT NULL DEFAULT 0,
+    DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
+    DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
+    TextNowAutoResponseMessage TEXT NULL,
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -405,6 +470,55 @@ CREATE TABLE InventoryByLocationChanges (
     PRIMARY KEY (InventoryByLocationChangeId)
 );
 
+CREATE TABLE Laboratories (
+    LaboratoryId INT NOT NULL AUTO_INCREMENT,
+    Laboratory VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (LaboratoryId)
+);
+
+CREATE TABLE LaboratoryPlacesOfService (
+    LaboratoryPlaceOfServiceId INT NOT NULL AUTO_INCREMENT,
+    LaboratoryId INT NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(20) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Phone VARCHAR(30) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Country VARCHAR(20) NULL DEFAULT '',
+    AddressTypeId INT NOT NULL DEFAULT 0,
+    OtherGeographic VARCHAR(100) NULL DEFAULT '',
+    County VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (LaboratoryPlaceOfServiceId)
+);
+
+-- A lab report of a patient; its tests are the TestResults rows of the same LabResultId.
+CREATE TABLE LabResults (
+    LabResultId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Specimen VARCHAR(100) NULL DEFAULT '',
+    Requisition VARCHAR(100) NULL DEFAULT '',
+    Collected DATETIME NULL,
+    Received DATETIME NULL,
+    Reported DATETIME NULL,
+    OrderPhysician VARCHAR(100) NULL DEFAULT '',
+    Laboratory VARCHAR(100) NULL DEFAULT '',
+    LaboratoryId INT NOT NULL DEFAULT 0,
+    LaboratoryPlaceOfServiceId INT NOT NULL DEFAULT 0,
+    SpecimenTypeId INT NOT NULL DEFAULT 0,
+    SpecimenRejectionReasonId INT NOT NULL DEFAULT 0,
+    SpecimenConditionId INT NOT NULL DEFAULT 0,
+    OrderPhysicianId INT NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    DeletedFromTaskList TINYINT(1) NOT NULL DEFAULT 0,
+    `Read` TINYINT(1) NOT NULL DEFAULT 0,
+    Guid VARCHAR(64) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (LabResultId)
+);
+
 CREATE TABLE MembershipPlanPromotionalDiscount (
     Id INT NOT NULL AUTO_INCREMENT,
     PromotionalDiscountId INT NOT NULL DEFAULT 0,
@@ -430,10 +544,32 @@ CREATE TABLE Nurses (
     PRIMARY KEY (NurseId)
 );
 
+CREATE TABLE Occupation (
+    OccupationId INT NOT NULL AUTO_INCREMENT,
+    Description VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    LastModified DATETIME NULL,
+    PRIMARY KEY (OccupationId)
+);
+
 CREATE TABLE ORCost (
     ORCostId INT NOT NULL AUTO_INCREMENT,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ORCostId)
+);
+
+-- The code a patient texts back to confirm an appointment.
+CREATE TABLE PatientAppointmentConfirmationCode (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL DEFAULT 0,
+    ConfirmationCode INT NOT NULL DEFAULT 0,
+    CellPhone VARCHAR(20) NULL DEFAULT '',
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    CompletedDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientAppointmentProcedureOfInterests (
@@ -780,8 +916,39 @@ CREATE TABLE PatientClinicalReminders (
     PRIMARY KEY (PatientClinicalReminderId)
 );
 
+CREATE TABLE PatientCommunicationClinicalDocuments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientCommunicationId INT NOT NULL,
+    ClinicalDocumentId INT NOT NULL,
+    PRIMARY KEY (Id)
+);
+
+-- A patient's communication log: mails and texts sent and received, with the document or text
+-- message they went as.
+CREATE TABLE PatientCommunications (
+    PatientCommunicationId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    CommunicationDate DATETIME NULL,
+    Communications TEXT NULL,
+    CommunicationMethodId INT NOT NULL DEFAULT 0,
+    CommunicationMethod VARCHAR(50) NULL DEFAULT '',
+    CommunicationTypeId INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    AssignedTo INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    ClinicalDocumentId INT NOT NULL DEFAULT 0,
+    RelatedToObjectType INT NOT NULL DEFAULT 0,
+    RelatedToObjectId INT NOT NULL DEFAULT 0,
+    SmsMessageId INT NOT NULL DEFAULT 0,
+    NoteCreated TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientCommunicationId)
+);
+
 CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
+    TextPage TINYINT(1) NOT NULL DEFAULT 0,
+    TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -815,6 +982,30 @@ CREATE TABLE PatientDiscounts (
     SalesPackageId INT NOT NULL DEFAULT 0,
     SalesPackageDetailId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientDiscountId)
+);
+
+CREATE TABLE PatientEmergencyContact (
+    PatientId INT NOT NULL,
+    Relationship VARCHAR(100) NULL DEFAULT '',
+    NickName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    MiddleInitial VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    Apt VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    WorkPhone VARCHAR(100) NULL DEFAULT '',
+    CellPhone VARCHAR(100) NULL DEFAULT '',
+    Country VARCHAR(100) NULL DEFAULT '',
+    HomePhoneIntl VARCHAR(100) NULL DEFAULT '',
+    WorkPhoneIntl VARCHAR(100) NULL DEFAULT '',
+    CellPhoneIntl VARCHAR(100) NULL DEFAULT '',
+    PatientinsuredRelationshipId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientId)
 );
 
 CREATE TABLE PatientEmployerAddress (
@@ -892,6 +1083,15 @@ CREATE TABLE PatientPersonalInfo (
     Transgender TINYINT(1) NOT NULL DEFAULT 0,
     RefSourceObjId INT NOT NULL DEFAULT 0,
     RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    MiddleInitial VARCHAR(100) NULL DEFAULT '',
+    SSN VARCHAR(100) NULL DEFAULT '',
+    Race VARCHAR(100) NULL DEFAULT '',
+    MaritalStatus VARCHAR(100) NULL DEFAULT '',
+    Religion VARCHAR(100) NULL DEFAULT '',
+    Language VARCHAR(100) NULL DEFAULT '',
+    Title VARCHAR(100) NULL DEFAULT '',
+    Ethnicity VARCHAR(100) NULL DEFAULT '',
+    FormerLastName VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
 );
 
@@ -939,6 +1139,56 @@ CREATE TABLE PatientQuotes (
     PRIMARY KEY (PatientQuoteId)
 );
 
+CREATE TABLE PatientRaces (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL,
+    RaceId INT NOT NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientRespParty (
+    PatientId INT NOT NULL,
+    Relationship VARCHAR(100) NULL DEFAULT '',
+    NickName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    MiddleInitial VARCHAR(100) NULL DEFAULT '',
+    DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    SSN VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    Apt VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    Cell VARCHAR(100) NULL DEFAULT '',
+    Employer VARCHAR(100) NULL DEFAULT '',
+    EmployerAddress VARCHAR(100) NULL DEFAULT '',
+    EmployerCity VARCHAR(100) NULL DEFAULT '',
+    EmployerState VARCHAR(100) NULL DEFAULT '',
+    EmployerZip VARCHAR(100) NULL DEFAULT '',
+    EmployerZip4 VARCHAR(100) NULL DEFAULT '',
+    EmployerPhone VARCHAR(100) NULL DEFAULT '',
+    EmployerFax VARCHAR(100) NULL DEFAULT '',
+    Occupation VARCHAR(100) NULL DEFAULT '',
+    Ext1 VARCHAR(100) NULL DEFAULT '',
+    Country VARCHAR(100) NULL DEFAULT '',
+    EmployerCountry VARCHAR(100) NULL DEFAULT '',
+    HomePhoneIntl VARCHAR(100) NULL DEFAULT '',
+    CellIntl VARCHAR(100) NULL DEFAULT '',
+    EmployerPhoneIntl VARCHAR(100) NULL DEFAULT '',
+    EmployerFaxIntl VARCHAR(100) NULL DEFAULT '',
+    EmployeeStatus VARCHAR(100) NULL DEFAULT '',
+    PatientinsuredRelationshipId INT NOT NULL DEFAULT 0,
+    Sex VARCHAR(100) NULL DEFAULT '',
+    RetiredDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EntityType INT NOT NULL DEFAULT 0,
+    OccupationId INT NOT NULL DEFAULT 0,
+    RelationShipId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientId)
+);
+
 CREATE TABLE Patients (
     LastName VARCHAR(100) NULL DEFAULT '',
     PatientId INT NOT NULL AUTO_INCREMENT,
@@ -946,6 +1196,7 @@ CREATE TABLE Patients (
     DeletedUserId INT NOT NULL DEFAULT 0,
     DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeathDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientId)
 );
 
@@ -1188,6 +1439,21 @@ CREATE TABLE ReasonDiscount (
     PRIMARY KEY (ReasonDiscountId)
 );
 
+-- The log of the HL7 messages received for the practice: one row per message, filed or not
+-- (Processed), with the patient it was filed for or the error.
+CREATE TABLE Received (
+    Id INT NOT NULL AUTO_INCREMENT,
+    MessageId INT NOT NULL,
+    Type INT NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NOT NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    Error TEXT NULL,
+    Viewed TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE RefSource (
     RefSourceType INT NOT NULL DEFAULT 0,
     RefSourceId INT NOT NULL AUTO_INCREMENT,
@@ -1318,6 +1584,53 @@ CREATE TABLE ServiceFacilityProcedures (
     PRIMARY KEY (ServiceFacilityProcedureId)
 );
 
+-- The practice's texts, sent (Sent) and received, by patient and by the two phone numbers;
+-- sms_messages_id is the id of a received text in the SMS service's messages.
+CREATE TABLE SmsMessages (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    `Date` DATETIME NULL,
+    Text TEXT NULL,
+    PatientPhoneNumber VARCHAR(20) NULL DEFAULT '',
+    PracticePhoneNumber VARCHAR(20) NULL DEFAULT '',
+    Confirmed TINYINT(1) NOT NULL DEFAULT 0,
+    Dismissed TINYINT(1) NOT NULL DEFAULT 0,
+    `Read` TINYINT(1) NOT NULL DEFAULT 0,
+    Sent TINYINT(1) NOT NULL DEFAULT 0,
+    Marketing TINYINT(1) NOT NULL DEFAULT 0,
+    SentUserId INT NOT NULL DEFAULT 0,
+    sms_messages_id INT NOT NULL DEFAULT 0,
+    PatientCommunicationId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE SmsMessageThreads (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientPhoneNumber VARCHAR(20) NULL DEFAULT '',
+    PracticePhoneNumber VARCHAR(20) NULL DEFAULT '',
+    LastMessageId INT NOT NULL DEFAULT 0,
+    FirstMessageId INT NOT NULL DEFAULT 0,
+    NonRead TINYINT(1) NOT NULL DEFAULT 0,
+    NonReadCount INT NOT NULL DEFAULT 0,
+    MarketingThread TINYINT(1) NOT NULL DEFAULT 0,
+    Archived TINYINT(1) NOT NULL DEFAULT 0,
+    LastUpdate DATETIME NULL,
+    AssignedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- A picture of a received text; its bytes are in storage (ContentStorageId).
+CREATE TABLE SmsReceivedImages (
+    SmsReceivedImageId INT NOT NULL AUTO_INCREMENT,
+    SmsReceivedId INT NOT NULL DEFAULT 0,
+    ImageMessageId INT NOT NULL DEFAULT 0,
+    ContentStorageId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Content LONGBLOB NULL,
+    PRIMARY KEY (SmsReceivedImageId)
+);
+
 CREATE TABLE SwellIntegration (
     Id INT NOT NULL AUTO_INCREMENT,
     ApiToken VARCHAR(100) NULL DEFAULT '',
@@ -1354,12 +1667,46 @@ CREATE TABLE SystemList (
     Systemlistlabel VARCHAR(100) NULL DEFAULT '',
     SystemListId INT NOT NULL AUTO_INCREMENT,
     Systemlistgrouplabel VARCHAR(100) NULL DEFAULT '',
+    SystemListGroupId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (SystemListId)
+);
+
+CREATE TABLE Tabs (
+    TabId INT NOT NULL AUTO_INCREMENT,
+    TabName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (TabId)
 );
 
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (TaxTypeId)
+);
+
+CREATE TABLE TestResults (
+    TestResultId INT NOT NULL AUTO_INCREMENT,
+    TestNameId INT NOT NULL DEFAULT 0,
+    SubTestNameId INT NOT NULL DEFAULT 0,
+    NumericalResult DOUBLE NOT NULL DEFAULT 0,
+    Unit VARCHAR(50) NULL DEFAULT '',
+    InRange TINYINT(1) NOT NULL DEFAULT 0,
+    TextResult TEXT NULL,
+    ReferenceRange VARCHAR(100) NULL DEFAULT '',
+    Comment TEXT NULL,
+    LabResultId INT NOT NULL DEFAULT 0,
+    TestDate DATETIME NULL,
+    TestNameId2 INT NOT NULL DEFAULT 0,
+    UnitOfMeasureId INT NOT NULL DEFAULT 0,
+    AbnormalFlagId INT NOT NULL DEFAULT 0,
+    AbnormalFlagsText VARCHAR(100) NULL DEFAULT '',
+    ResultStatusId INT NOT NULL DEFAULT 0,
+    LoincNum VARCHAR(50) NULL DEFAULT '',
+    LoincDescription VARCHAR(255) NULL DEFAULT '',
+    PanelLoincNum VARCHAR(50) NULL DEFAULT '',
+    PanelLoincCommonName VARCHAR(255) NULL DEFAULT '',
+    `Order` VARCHAR(100) NULL DEFAULT '',
+    Guid VARCHAR(64) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TestResultId)
 );
 
 CREATE TABLE Triggers (
@@ -1402,6 +1749,9 @@ CREATE TABLE Users (
     HasEmailSending TINYINT(1) NOT NULL DEFAULT 0,
     FirstName VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
+    UseEmailAsOutgoingEmail TINYINT(1) NOT NULL DEFAULT 0,
+    SMTPUser VARCHAR(100) NULL DEFAULT '',
+    SMTPPassword VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (UserId)
 );
 
@@ -1444,3 +1794,6 @@ INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching',
 -- Users.UpdatePassword sets one.
 INSERT INTO GlobalSettings (GlobalSettingsId) VALUES (1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
+
+-- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails.
+INSERT INTO DocumentTypes (DocumentTypeId, DocumentTypeName, Extension) VALUES (1, 'PDF Document', 'pdf'), (2, 'JPEG Image', 'jpg'), (3, 'Email', 'eml');

@@ -22,6 +22,7 @@ CREATE TABLE Practices (
     GroupId INT NOT NULL DEFAULT 0,
     DBClusterId INT NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    AuthenticationEnabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PracticeId),
     UNIQUE KEY (MembershipUserName)
 );
@@ -52,6 +53,16 @@ CREATE TABLE PracticesVersions (
     PracticeId INT NOT NULL DEFAULT 0,
     ProgramId INT NOT NULL DEFAULT 0,
     VersionId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- A practice file: its path under the practice folder of the storage client and its extension.
+-- The tables that own files keep the Id in a storage id column.
+CREATE TABLE Storage (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Path VARCHAR(255) NULL DEFAULT '',
+    Extension VARCHAR(20) NULL DEFAULT '',
+    `Timestamp` DATETIME NULL,
     PRIMARY KEY (Id)
 );
 

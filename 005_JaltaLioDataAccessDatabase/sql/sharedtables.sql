@@ -15,6 +15,34 @@ CREATE TABLE CPT_Set11 (
     PRIMARY KEY (cpt_code)
 );
 
+CREATE TABLE ListCommunicationMethods (
+    CommMethodId INT NOT NULL AUTO_INCREMENT,
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CommMethodId)
+);
+
+CREATE TABLE ListLabResultAbnormalFlags (
+    ListLabResultAbnormalFlagsId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(10) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ListLabResultAbnormalFlagsId)
+);
+
+CREATE TABLE ListLabResultStatusCodes (
+    ListLabResultStatusCodesId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(10) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ListLabResultStatusCodesId)
+);
+
+-- Abbrevation is spelt as the SQL spells it.
+CREATE TABLE ListLabUnitOfMeasure (
+    ListLabUnitOfMeasureId INT NOT NULL AUTO_INCREMENT,
+    Abbrevation VARCHAR(50) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ListLabUnitOfMeasureId)
+);
+
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
     PatientInsuranceTypeId INT NOT NULL AUTO_INCREMENT,
@@ -25,6 +53,20 @@ CREATE TABLE ListPlaceOfServices (
     Code VARCHAR(100) NULL DEFAULT '',
     PlaceOfServiceId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (PlaceOfServiceId)
+);
+
+CREATE TABLE ListRelationships (
+    RelationshipId INT NOT NULL AUTO_INCREMENT,
+    Description VARCHAR(100) NULL DEFAULT '',
+    LastUpdate DATETIME NULL,
+    PRIMARY KEY (RelationshipId)
+);
+
+CREATE TABLE Loinc (
+    LoincId INT NOT NULL AUTO_INCREMENT,
+    LOINC_NUM VARCHAR(20) NULL DEFAULT '',
+    LONG_COMMON_NAME VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (LoincId)
 );
 
 CREATE TABLE MedicaidFees (
@@ -46,8 +88,31 @@ CREATE TABLE MedicareFees (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE Races (
+    RaceId INT NOT NULL AUTO_INCREMENT,
+    RaceValue VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    CompassCode VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (RaceId)
+);
+
 CREATE TABLE SkinTypes (
     SkinTypeId INT NOT NULL AUTO_INCREMENT,
     Description TEXT NULL,
     PRIMARY KEY (SkinTypeId)
 );
+
+-- The events the Telnyx webhook posted (a received text is a message.received event), handled in turn.
+CREATE TABLE TelnyxEvents (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Content MEDIUMTEXT NULL,
+    CreatedDate DATETIME NULL,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
+-- The ways a patient communication goes: the mail and text jobs log theirs under these.
+INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');

@@ -1123,7 +1123,7 @@ namespace JaltaLio.DataAccess.Database
                 }
             }
             
-            return new { id = nCDocumentId, erromessage = strErrorMessage, filestorageid = nFileStorageId }.ToDataRow();
+            return new { CDocumentId = nCDocumentId, Error = strErrorMessage, StorageId = nFileStorageId }.ToDataRow();
         }
 
         /// <summary>

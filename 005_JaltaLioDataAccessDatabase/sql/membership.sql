@@ -1,0 +1,26 @@
+-- The membership database: the practices as members of the service and the roles that switch
+-- services on for them (Practices.hasRole: SmsService for texting, HL7Service for the HL7
+-- interfaces). 005 names it membership. Load it into an empty database of that name.
+
+CREATE TABLE my_aspnet_users (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(256) NOT NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE my_aspnet_roles (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(255) NOT NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE my_aspnet_usersinroles (
+    UserId INT NOT NULL,
+    RoleId INT NOT NULL,
+    PRIMARY KEY (UserId, RoleId)
+);
+
+-- The practice demo with texting and the HL7 interfaces switched on.
+INSERT INTO my_aspnet_users (Id, Name) VALUES (1, 'demo');
+INSERT INTO my_aspnet_roles (Id, Name) VALUES (1, 'SmsService'), (2, 'HL7Service');
+INSERT INTO my_aspnet_usersinroles (UserId, RoleId) VALUES (1, 1), (1, 2);

@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using JaltaLio.DataAccess.Database;
+using JaltaLio.Storage;
+
+namespace JaltaLio.Tests.DatabaseMoreJobs
+{
+    /// <summary>
+    /// The databases of one test class, loaded from 005's sql files: practices, shared tables and the practice demo
+    /// under the class's prefix, and the service databases it names (these have fixed names, so the classes that use
+    /// them share the collection below and run one after another). The client is signed in to demo as admin, with
+    /// its files in a folder of its own.
+    /// </summary>
+    public abstract class PracticeJobTest : IDisposable
+    {
+        protected readonly Database database = new Database();
+        protected readonly String folder = Path.Combine(Path.GetTempPath(), "t016j-" + Guid.NewGuid().ToString("N"));
+        protected readonly DataAccessClient client;
+
+        protected PracticeJobTest(String prefix, params String[] services)
+        {
+            database.Create(prefix + "_practices", Sql("practices"));
+            database.Create(prefix + "_sharedtables", Sql("sharedtables"));
+            database.Create(prefix + "_demo", Sql("practice"));
+            foreach (var service in services) database.Create(service, Sql(service));
+            var practiceBase = Database.ConnectionString(prefix + "_{practice}");
+            client = new DataAccessClient
+            {
+                ConnectionStringBase = practiceBase,
+                ConnectionStringReadOnlyBase = practiceBase,
+                ConnectionStringMain = Database.ConnectionString(prefix + "_practices"),
+                ConnectionStringReadOnlyMain = Database.ConnectionString(prefix + "_practices"),
+                PracticesPrefix = prefix + "_practices.",
+                SharedTablesPrefix = prefix + "_sharedtables.",
+                StorageClient = new LocalStorageClient { InitialPath = folder }
+            };
+            client.ChangeTo("demo");
+        }
+
+        static String Sql(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", name + ".sql"));
+
+        public virtual void Dispose()
+        {
+            client.Dispose();
+            database.Dispose();
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+    }
+}
