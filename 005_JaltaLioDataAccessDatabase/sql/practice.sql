@@ -80,6 +80,7 @@ CREATE TABLE ClinicalAllergies (
     CompositeAllergyID INT NOT NULL DEFAULT 0,
     LexiId VARCHAR(100) NULL DEFAULT '',
     DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
+    ExternalID INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CAllergyId)
 );
 
@@ -145,6 +146,15 @@ CREATE TABLE ClinicalDocumentsPages (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ClinicalHospitalizations (
+    CHospitalizationId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CHospitalizationId)
+);
+
+-- MedicationId: the CCD's medication section reads it from the row, though no SQL here writes it.
 CREATE TABLE ClinicalMedications (
     PatientId INT NOT NULL DEFAULT 0,
     CMedicationId INT NOT NULL AUTO_INCREMENT,
@@ -168,7 +178,22 @@ CREATE TABLE ClinicalMedications (
     PrescriptionDetailId INT NOT NULL DEFAULT 0,
     RxNormCode VARCHAR(100) NULL DEFAULT '',
     DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
+    MedicationId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CMedicationId)
+);
+
+CREATE TABLE ClinicalOtherProviders (
+    COtherProviderId INT NOT NULL AUTO_INCREMENT,
+    ReferringDoctorId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (COtherProviderId)
+);
+
+CREATE TABLE ClinicalPastSurgeries (
+    CPastSurgeryId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CPastSurgeryId)
 );
 
 CREATE TABLE ClinicalProblems (
@@ -322,6 +347,17 @@ CREATE TABLE EmailServers (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE Ethnics (
+    EthnicId INT NOT NULL AUTO_INCREMENT,
+    Description VARCHAR(100) NULL DEFAULT '',
+    EthnicValue VARCHAR(100) NULL DEFAULT '',
+    DescriptionCompass VARCHAR(100) NULL DEFAULT '',
+    EthnicValueCompass VARCHAR(100) NULL DEFAULT '',
+    DescriptionPelraTo VARCHAR(100) NULL DEFAULT '',
+    EthnicValuePelraTo VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (EthnicId)
+);
+
 CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
@@ -425,6 +461,13 @@ CREATE TABLE GroupedSalesPackages (
     SalesPackageId INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (GroupedSalesPackageId)
+);
+
+-- The HL7 interfaces of the practice; chart changes build messages for each one that is not disabled.
+CREATE TABLE HL7MessageServers (
+    HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (HL7MessageServerId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -603,6 +646,8 @@ CREATE TABLE PatientAppointments (
     CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Comments TEXT NULL,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
+    CheckInTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CheckOutTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (ApptId)
 );
 
@@ -1011,6 +1056,21 @@ CREATE TABLE PatientEmergencyContact (
 CREATE TABLE PatientEmployerAddress (
     PatientId INT NOT NULL,
     Country VARCHAR(100) NULL DEFAULT '',
+    Employer VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(20) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Phone VARCHAR(30) NULL DEFAULT '',
+    Ext VARCHAR(10) NULL DEFAULT '',
+    Fax VARCHAR(30) NULL DEFAULT '',
+    PhoneIntl VARCHAR(30) NULL DEFAULT '',
+    FaxIntl VARCHAR(30) NULL DEFAULT '',
+    Occupation VARCHAR(100) NULL DEFAULT '',
+    OccupationId INT NOT NULL DEFAULT 0,
+    EmployeeStatus VARCHAR(1) NULL DEFAULT '',
+    RetiredDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
 );
 
@@ -1020,6 +1080,8 @@ CREATE TABLE PatientInsurance (
     ExpiresDt DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     EffectiveDt DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     InsuranceType INT NOT NULL DEFAULT 0,
+    InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
+    PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1092,6 +1154,13 @@ CREATE TABLE PatientPersonalInfo (
     Title VARCHAR(100) NULL DEFAULT '',
     Ethnicity VARCHAR(100) NULL DEFAULT '',
     FormerLastName VARCHAR(100) NULL DEFAULT '',
+    CPrimaryProviderId INT NOT NULL DEFAULT 0,
+    Pharmacy INT NOT NULL DEFAULT 0,
+    PharmacyGuid VARCHAR(64) NULL,
+    MyPnPharmacyId INT NOT NULL DEFAULT 0,
+    NickName VARCHAR(100) NULL DEFAULT '',
+    Church VARCHAR(100) NULL DEFAULT '',
+    RequireInterpreter TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1114,6 +1183,8 @@ CREATE TABLE PatientPresentAddress (
     Zip VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
     CellIntl VARCHAR(100) NULL DEFAULT '',
+    HomePhoneIntl VARCHAR(30) NULL DEFAULT '',
+    Carrier VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
 );
 
@@ -1197,6 +1268,10 @@ CREATE TABLE Patients (
     DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeathDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    MxRegisterId INT NOT NULL DEFAULT 0,
+    MyJaltaLioId INT NOT NULL DEFAULT 0,
+    LastUpdated DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LastSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientId)
 );
 
@@ -1226,6 +1301,30 @@ CREATE TABLE PaymentTypes (
     SendHL7 TINYINT(1) NOT NULL DEFAULT 0,
     CodeHL7 VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PaymentTypeId)
+);
+
+CREATE TABLE Pharmacies (
+    PharmacyId INT NOT NULL AUTO_INCREMENT,
+    PharmName VARCHAR(100) NULL DEFAULT '',
+    PharmAddress VARCHAR(100) NULL DEFAULT '',
+    PharmCity VARCHAR(100) NULL DEFAULT '',
+    PharmPhone VARCHAR(30) NULL DEFAULT '',
+    PharmFax VARCHAR(30) NULL DEFAULT '',
+    NCPDPID VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (PharmacyId)
+);
+
+CREATE TABLE PharmaciesFromPrescribeService (
+    PharmacyGuid VARCHAR(64) NOT NULL,
+    Pharmacy_StoreName VARCHAR(100) NULL DEFAULT '',
+    Pharmacy_Address1 VARCHAR(100) NULL DEFAULT '',
+    Pharmacy_City VARCHAR(100) NULL DEFAULT '',
+    Pharmacy_StateAbbr VARCHAR(20) NULL DEFAULT '',
+    Pharmacy_Zip VARCHAR(20) NULL DEFAULT '',
+    Pharmacy_Telephone1 VARCHAR(30) NULL DEFAULT '',
+    Pharmacy_Fax VARCHAR(30) NULL DEFAULT '',
+    Pharmacy_NCPDP VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (PharmacyGuid)
 );
 
 CREATE TABLE Problems (
@@ -1454,10 +1553,19 @@ CREATE TABLE Received (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ReferringDoctors (
+    ReferringDoctorId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ReferringDoctorId)
+);
+
 CREATE TABLE RefSource (
     RefSourceType INT NOT NULL DEFAULT 0,
     RefSourceId INT NOT NULL AUTO_INCREMENT,
     Label VARCHAR(100) NULL DEFAULT '',
+    Description VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (RefSourceId)
 );
 
@@ -1789,10 +1897,12 @@ CREATE VIEW vSalesPackageDetailDescriptions AS
 -- table starts with the row of its own name.
 INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching', NOW());
 
--- The one settings row (GlobalSettings is read WHERE GlobalSettingsId = 1) and the user admin
+-- The practice's culture (phone numbers are checked by its country code), the one settings row
+-- (GlobalSettings is read WHERE GlobalSettingsId = 1) and the user admin
 -- that ChangeTo(practice) signs in by default, whose PasswordHash is empty until
 -- Users.UpdatePassword sets one.
-INSERT INTO GlobalSettings (GlobalSettingsId) VALUES (1);
+INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
+INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
 -- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails.

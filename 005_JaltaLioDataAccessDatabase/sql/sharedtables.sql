@@ -4,6 +4,26 @@
 -- jobs 1-7 names with that prefix. UserReports names this database as jaltalio_sharedtables
 -- instead of the prefix, so it reaches it only under that name.
 
+CREATE TABLE AllergyReactions (
+    AllergyReactionId INT NOT NULL AUTO_INCREMENT,
+    AllergyReaction VARCHAR(100) NULL DEFAULT '',
+    Snomed VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (AllergyReactionId)
+);
+
+CREATE TABLE AllergySeverities (
+    AllergySeverityId INT NOT NULL AUTO_INCREMENT,
+    AllergySeverity VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (AllergySeverityId)
+);
+
+-- The mobile carriers a patient's cell phone can be with.
+CREATE TABLE Carriers (
+    CarrierId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CarrierId)
+);
+
 CREATE TABLE Cpt (
     cpt_code VARCHAR(10) NOT NULL,
     PRIMARY KEY (cpt_code)
@@ -19,6 +39,12 @@ CREATE TABLE ListCommunicationMethods (
     CommMethodId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CommMethodId)
+);
+
+CREATE TABLE ListInsuredAssignBenefits (
+    InsuredAssignBenefitId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(10) NULL DEFAULT '',
+    PRIMARY KEY (InsuredAssignBenefitId)
 );
 
 CREATE TABLE ListLabResultAbnormalFlags (
@@ -43,10 +69,23 @@ CREATE TABLE ListLabUnitOfMeasure (
     PRIMARY KEY (ListLabUnitOfMeasureId)
 );
 
+CREATE TABLE ListMedicationDrugClass (
+    ListMedicationDrugClassId INT NOT NULL AUTO_INCREMENT,
+    ConceptName VARCHAR(255) NULL DEFAULT '',
+    ConceptCode VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (ListMedicationDrugClassId)
+);
+
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
     PatientInsuranceTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (PatientInsuranceTypeId)
+);
+
+CREATE TABLE ListPatientReleaseInformations (
+    PatientReleaseInformationId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(10) NULL DEFAULT '',
+    PRIMARY KEY (PatientReleaseInformationId)
 );
 
 CREATE TABLE ListPlaceOfServices (
@@ -60,6 +99,13 @@ CREATE TABLE ListRelationships (
     Description VARCHAR(100) NULL DEFAULT '',
     LastUpdate DATETIME NULL,
     PRIMARY KEY (RelationshipId)
+);
+
+CREATE TABLE ListTaxonomies (
+    TaxonomyId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    Type VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (TaxonomyId)
 );
 
 CREATE TABLE Loinc (
@@ -86,6 +132,19 @@ CREATE TABLE MedicareFees (
     Note VARCHAR(100) NULL DEFAULT '',
     MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientLanguages (
+    PatientLanguageId INT NOT NULL AUTO_INCREMENT,
+    Language VARCHAR(100) NULL DEFAULT '',
+    ISO_Code639_2b VARCHAR(10) NULL DEFAULT '',
+    PRIMARY KEY (PatientLanguageId)
+);
+
+CREATE TABLE ProviderCredentials (
+    ProviderCredentialId INT NOT NULL AUTO_INCREMENT,
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ProviderCredentialId)
 );
 
 CREATE TABLE Races (

@@ -624,7 +624,7 @@ dtDiscsToApply = null;
 
 var dsToReturn = new DataSet();
 dsToReturn.AddDataTables(dtPromDiscsToApply, "PromotionalDiscounts");
-dsToReturn.AddDataTables(new { DiscountedValue = nDiscountedValue }.ToDataRow(), "Result");
+dsToReturn.AddDataTables(new { PromotionalDiscountTotalAmount = nDiscountedValue }.ToDataRow(), "Result");
 
 return dsToReturn;
 }
