@@ -77,8 +77,8 @@ namespace JaltaLio.Tests.DatabaseJobs
             Assert.Equal("Practice not found", Assert.Throws<DataAccessLoginException>(() => client.ChangeTo("nowhere")).Message);
 
             client.ChangeTo("demo");
-            var user = client.Users.Insert("frontdesk", "Desk#1", "");
-            Database.Run("UPDATE Users SET Disabled = 1 WHERE UserId = " + user, "t015_demo");
+            client.Users.Insert("frontdesk", "Desk#1", "");
+            Database.Run("UPDATE Users SET Disabled = 1 WHERE Username = 'frontdesk'", "t015_demo");
             Assert.Equal("User disabled", Assert.Throws<DataAccessLoginException>(() => client.Login("demo", "frontdesk", "Desk#1")).Message);
         }
 
