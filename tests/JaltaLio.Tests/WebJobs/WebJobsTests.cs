@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using JaltaLio.DataAccess;
+using JaltaLio.Storage;
+using JaltaLio.WebApi;
+using Xunit;
+
+namespace JaltaLio.Tests.WebJobs
+{
+    /// <summary>
+    /// Job 12: the HTTP back end (007/008) signs in and runs the patient and appointment jobs through the web API
+    /// stand-in, which hands each call to the Database back end on the schema shipped beside 005 (loaded into
+    /// t017_practices, t017_sharedtables and t017_demo; the user admin of the practice demo). The membership database
+    /// has a fixed name, so this class runs in the collection of the others that load it.
+    /// </summary>
+    [Collection("service databases")]
+    public class WebJobsTests : IDisposable
+    {
+        readonly Database database = new Database();
+        readonly JaltaLio.DataAccess.Database.DataAccessClient backEnd;
+        readonly WebApiHost api;
+
+        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", file));
+
+        public WebJobsTests()
+        {
+            database.Create("t017_practices", Schema("practices.sql"));
+            database.Create("t017_sharedtables", Schema("sharedtables.sql"));
+            database.Create("t017_demo", Schema("practice.sql"));
+            database.Create("membership", Schema("membership.sql"));
+            backEnd = new JaltaLio.DataAccess.Database.DataAccessClient
+            {
+                ConnectionStringBase = Database.ConnectionString("t017_{practice}"),
+                ConnectionStringReadOnlyBase = Database.ConnectionString("t017_{practice}"),
+                ConnectionStringMain = Database.ConnectionString("t017_practices"),
+                ConnectionStringReadOnlyMain = Database.ConnectionString("t017_practices"),
+                PracticesPrefix = "t017_practices.",
+                SharedTablesPrefix = "t017_sharedtables.",
+                PasswordHashes = true,
+                StorageClient = new LocalStorageClient { InitialPath = Path.GetTempPath() },
+            };
+            backEnd.ChangeTo("demo");
+            backEnd.Users.UpdatePassword(1, "S3cret!");
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            api = new WebApiHost(backEnd, port);
+        }
+
+        public void Dispose()
+        {
+            api.Dispose();
+            backEnd.Dispose();
+            database.Dispose();
+        }
+
+        JaltaLio.DataAccess.Web.DataAccessClient Web() => new JaltaLio.DataAccess.Web.DataAccessClient { BaseUrl = api.Address.ToString(), Version = "1.0" };
+
+        static readonly DateTime now = new DateTime(2026, 3, 2, 10, 30, 0);
+
+        [Fact]
+        public void PatientsAndAppointmentsThroughTheHttpBackEnd()
+        {
+            var web = Web();
+            web.Login("demo", "admin", "S3cret!");
+            Assert.Equal(1, web.LoggedUserId);
+            Assert.Equal("demo", web.LoggedPracticeMembershipUserName);
+
+            var id = web.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
+            web.Patients.Update(id, "Doe", "Janet", new DateTime(1980, 2, 16));
+            web.PatientPersonalInfo.UpdateEmail(id, "janet@example.org");
+            web.PatientPresentAddress.InsertIfNotExits(id);
+            web.PatientPresentAddress.UpdateInfo(id, "1 Main St", "", "Springfield", "IL", "62701", "", "", "");
+            var note = web.PatientNotes.Insert(id, now, "First visit", 0, 0, "", 0);
+            web.PatientNotes.Update(id, note, now, "First visit, paid", 0, 0);
+
+            Assert.Equal(id, web.Patients.GetIdByLastNameAndFirstNameAndDob("Doe", "Janet", new DateTime(1980, 2, 16)));
+            Assert.Equal(new DateTime(1980, 2, 16), Convert.ToDateTime(web.Patients.GetById(id)["DOB"]));
+            Assert.Equal("janet@example.org", web.PatientPersonalInfo.GetEmailByPatientId(id));
+            Assert.Equal("Springfield", web.PatientPresentAddress.GetByPatientId(id)["City"]);
+            Assert.Equal("First visit, paid", web.PatientNotes.GetByPatientForMessageListBox(id).Tables[0].Rows[0]["Notes"]);
+
+            var appt = web.PatientAppointments.Insert(id, "", now, 30, "Dr Smith", "Consult", true, "test", "", "", 0);
+            Assert.Equal(appt, Convert.ToInt32(web.PatientAppointments.GetByPatientIdAndApptDate(id, now).Rows[0]["ApptId"]));
+            Assert.Equal(now, Convert.ToDateTime(web.PatientAppointments.GetById(appt)["ApptDate"]));
+        }
+
+        [Fact]
+        public void SignInMistakesAreRefusedAsTheClientSays()
+        {
+            Assert.Equal("Incorrect password", Assert.Throws<DataAccessLoginException>(() => Web().Login("demo", "admin", "wrong")).Message);
+            Assert.Equal("Practice not found", Assert.Throws<DataAccessLoginException>(() => Web().Login("nowhere", "admin", "S3cret!")).Message);
+        }
+    }
+}
