@@ -513,6 +513,15 @@ CREATE TABLE InventoryByLocationChanges (
     PRIMARY KEY (InventoryByLocationChangeId)
 );
 
+-- The practice's cloud settings (one row, Id 1): the service facility whose address the prescribe
+-- service has as the practice's.
+CREATE TABLE JaltaLioCloud (
+    Id INT NOT NULL,
+    PrescribeServiceFacilityId INT NOT NULL DEFAULT 0,
+    ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE Laboratories (
     LaboratoryId INT NOT NULL AUTO_INCREMENT,
     Laboratory VARCHAR(100) NULL DEFAULT '',
@@ -1171,6 +1180,14 @@ CREATE TABLE PatientPhotos (
     PRIMARY KEY (PatientPhotoId)
 );
 
+CREATE TABLE PatientPrescriptionDownloads (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NULL,
+    DownloadDate DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientPresentAddress (
     PatientId INT NOT NULL,
     Country VARCHAR(100) NULL DEFAULT '',
@@ -1529,6 +1546,15 @@ CREATE TABLE Providers (
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
     Middle VARCHAR(100) NULL DEFAULT '',
+    ProviderCredentialId INT NOT NULL DEFAULT 0,
+    SupervisingProviderId INT NOT NULL DEFAULT 0,
+    SupervisingProviderRequired TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    NPI VARCHAR(30) NULL DEFAULT '',
+    License VARCHAR(30) NULL DEFAULT '',
+    DEA VARCHAR(30) NULL DEFAULT '',
+    Email VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProviderId)
 );
 
@@ -1574,6 +1600,21 @@ CREATE TABLE Roles (
     Description TEXT NULL,
     RoleId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (RoleId)
+);
+
+-- A script sent to the prescribe service; the script, its answer and an error are files in storage.
+CREATE TABLE RxOrderXmlRequests (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CreateDate DATETIME NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    MembershipUserName VARCHAR(50) NULL DEFAULT '',
+    Type INT NOT NULL DEFAULT 0,
+    XmlContentStorageId INT NOT NULL DEFAULT 0,
+    ResponseTextStorageId INT NOT NULL DEFAULT 0,
+    ErrorTextStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE SalesPackageDetails (
@@ -1679,6 +1720,7 @@ CREATE TABLE ServiceFacilities (
     ORDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ServiceFacilityId)
 );
 

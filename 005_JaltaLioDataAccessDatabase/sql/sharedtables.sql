@@ -144,6 +144,9 @@ CREATE TABLE PatientLanguages (
 CREATE TABLE ProviderCredentials (
     ProviderCredentialId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',
+    RequireSupervising TINYINT(1) NOT NULL DEFAULT 0,
+    Initials VARCHAR(20) NULL DEFAULT '',
+    CanPrescribe TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProviderCredentialId)
 );
 
@@ -159,6 +162,13 @@ CREATE TABLE SkinTypes (
     SkinTypeId INT NOT NULL AUTO_INCREMENT,
     Description TEXT NULL,
     PRIMARY KEY (SkinTypeId)
+);
+
+CREATE TABLE States (
+    StateId INT NOT NULL AUTO_INCREMENT,
+    Initials VARCHAR(2) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (StateId)
 );
 
 -- The events the Telnyx webhook posted (a received text is a message.received event), handled in turn.

@@ -321,11 +321,24 @@ namespace JaltaLio.Example
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             var client = ServiceModelSectionGroup.GetSectionGroup(config).Client;
             foreach (ChannelEndpointElement old in client.Endpoints.Cast<ChannelEndpointElement>().Where(e => e.Name == "Update1Soap").ToList()) client.Endpoints.Remove(old);
-            client.Endpoints.Add(new ChannelEndpointElement(new System.ServiceModel.EndpointAddress(address), "NewCropUpdate1.Update1Soap") { Name = "Update1Soap", Binding = "basicHttpBinding" });
+            client.Endpoints.Add(new ChannelEndpointElement { Name = "Update1Soap", Address = address, Binding = "basicHttpBinding", Contract = "NewCropUpdate1.Update1Soap" });
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("system.serviceModel/client");
             var system = typeof(ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.GetValue(null);
             system?.GetType().GetField("cfg", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.SetValue(system, null);
+        }
+
+        /// <summary>
+        /// Starts the e-prescribing stand-in on a thread of its own: Mono's service host leaves an ambient transaction on
+        /// the thread that opens it, which the database connections opened there afterwards would be enlisted in.
+        /// </summary>
+        static NewCropWebServices.Update1 StartUpdate1(String partnerName, String name, String password)
+        {
+            NewCropWebServices.Update1 service = null;
+            var thread = new System.Threading.Thread(() => service = new NewCropWebServices.Update1(FreePort(), partnerName, name, password));
+            thread.Start();
+            thread.Join();
+            return service;
         }
 
         static Int32 FreePort()
@@ -346,8 +359,7 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 4) return 1;
                 DefaultAppSettings("NewCropPartnerName=JaltaLio", "NewCropName=demo", "NewCropPassword=demo", "NewCropProductName=JaltaLio", "NewCropProductVersion=1.0");
-                int port = FreePort();
-                using (var service = new NewCropWebServices.Update1(port, ConfigurationManager.AppSettings["NewCropPartnerName"], ConfigurationManager.AppSettings["NewCropName"], ConfigurationManager.AppSettings["NewCropPassword"]))
+                using (var service = StartUpdate1(ConfigurationManager.AppSettings["NewCropPartnerName"], ConfigurationManager.AppSettings["NewCropName"], ConfigurationManager.AppSettings["NewCropPassword"]))
                 {
                     SetUpdate1Endpoint(service.Address);
                     using (var client = PracticeClient(new LocalStorageClient { InitialPath = Path.GetFullPath("storage") }))

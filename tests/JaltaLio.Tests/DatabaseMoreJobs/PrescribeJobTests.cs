@@ -1,0 +1,78 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.ServiceModel.Configuration;
+using Xunit;
+
+namespace JaltaLio.Tests.DatabaseMoreJobs
+{
+    [Collection("service databases")]
+    public class PrescribeJobTests : PracticeJobTest
+    {
+        NewCropWebServices.Update1 service;
+
+        public PrescribeJobTests() : base("t016j11", "membership", "prescribeservice")
+        {
+            // The prescribing code reads its partner credentials once, and opens the endpoint Update1Soap of the config.
+            foreach (var setting in new[] { "NewCropPartnerName=JaltaLio", "NewCropName=demo", "NewCropPassword=demo" })
+                Identity.IdentityTests.SetAppSetting(setting.Split('=')[0], setting.Split('=')[1]);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            // Mono's service host leaves an ambient transaction on the thread that opens it: it is opened on one of its own.
+            var thread = new System.Threading.Thread(() => service = new NewCropWebServices.Update1(port, "JaltaLio", "demo", "demo"));
+            thread.Start();
+            thread.Join();
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var endpoints = ServiceModelSectionGroup.GetSectionGroup(config).Client.Endpoints;
+            foreach (var old in endpoints.Cast<ChannelEndpointElement>().Where(e => e.Name == "Update1Soap").ToList()) endpoints.Remove(old);
+            endpoints.Add(new ChannelEndpointElement { Name = "Update1Soap", Address = service.Address, Binding = "basicHttpBinding", Contract = "NewCropUpdate1.Update1Soap" });
+            config.Save(ConfigurationSaveMode.Modified);
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+            system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
+
+            Database.Run(Data().Replace("{SharedTablesPrefix}", "t016j11_sharedtables."), "t016j11_demo");
+        }
+
+        static String Data([CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "prescribe-data.sql"));
+
+        [Fact]
+        public void PrescriptionIsWrittenForAPatientAndItsRenewalRequestReadBack()
+        {
+            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 1);
+            Assert.False(Convert.ToBoolean(request["ErrorReceived"]), request["ErrorText"].ToString());
+            var prescription = service.Compose(request["Script"].ToString(), "Amoxicillin 500 mg", "30", "1", "1 daily");
+            service.RequestRenewal(prescription);
+
+            var medication = client.Prescribe.GetPrescriptionDetails(1, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)).Rows.Cast<DataRow>().Single();
+            Assert.Equal("Amoxicillin 500 mg", medication["DrugInfo"]);
+            var renewal = client.Prescribe.GetRefillRequests().Rows.Cast<DataRow>().Single();
+            Assert.Equal(new Object[] { 1, 1, 1, "Doe", "Amoxicillin 500 mg" }, new[] { renewal["PrescriberId"], renewal["LocationId"], renewal["PatientId"], renewal["PatientLastName"], renewal["DrugInfo"] });
+        }
+
+        [Fact]
+        public void PrescriberWithoutIdentityProofingGetsNoScript()
+        {
+            Database.Run("UPDATE prescribers SET Status = 0;", "prescribeservice");
+            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 1);
+
+            Assert.True(Convert.ToBoolean(request["ErrorReceived"]));
+            Assert.Contains("identity proofing", request["ErrorText"].ToString());
+            Assert.Equal("", request["Script"]);
+            Assert.Equal(0, Convert.ToInt32(request["RxOrderXmlRequestId"]));
+        }
+
+        public override void Dispose()
+        {
+            service.Dispose();
+            base.Dispose();
+        }
+    }
+}
