@@ -518,7 +518,7 @@ namespace JaltaLio.DataAccess.Database.Common
                         cmd.Parameters.AddWithValue(p.Key, p.Value);
 
             cmd.CommandTimeout = commandTimeout;
-            cmd.Prepare();
+            // Not prepared on the server: a server-prepared statement holds one statement, and many queries hold several.
             return cmd;
         }
 

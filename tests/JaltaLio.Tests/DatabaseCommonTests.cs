@@ -23,7 +23,7 @@ namespace JaltaLio.Tests
         {
             Assert.Equal(1, client.Execute("INSERT INTO Items (Name) VALUES (?name)", new Dictionary<String, Object> { { "?name", "a" } }));
             Assert.Equal(2, client.Execute("INSERT INTO Items (Name) VALUES (?name)", new Dictionary<String, Object> { { "?name", "b" } }));
-            client.Execute("INSERT INTO Items (Name) VALUES ('c')", null);
+            client.Execute("INSERT INTO Items (Name) VALUES ('c'); UPDATE Items SET Name = 'c' WHERE Name = 'c';", null);
 
             var names = client.GetList<String>("SELECT Name FROM Items WHERE ItemId IN (??ids) ORDER BY ItemId", new Dictionary<String, Object> { { "??ids", new[] { 1, 3 } } });
             Assert.Equal(new[] { "a", "c" }, names);
