@@ -1,7 +1,8 @@
 # Loads the schema shipped beside 005 (005_JaltaLioDataAccessDatabase/sql) into the MariaDB that scripts/mariadb.sh
 # started (source this file after it).
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
-# jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them.
+# jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them, and
+# membership.sql into the database membership.
 # The practices file holds the practice "demo", so PRACTICE must be PRACTICES with "practices" replaced by "demo":
 # that is where a connection string base "...;Database=<prefix>{practice};" finds it.
 schema_load() {
@@ -15,4 +16,7 @@ schema_load() {
         "${client[@]}" -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\`;" || return 1
         "${client[@]}" "$db" < "$dir/$file" || return 1
     done
+    # The membership database keeps its fixed name: Practices.hasRole names it.
+    "${client[@]}" -e "DROP DATABASE IF EXISTS membership; CREATE DATABASE membership;" || return 1
+    "${client[@]}" membership < "$dir/membership.sql" || return 1
 }
