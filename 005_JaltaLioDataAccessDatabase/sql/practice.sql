@@ -1902,6 +1902,7 @@ CREATE TABLE Users (
     UseEmailAsOutgoingEmail TINYINT(1) NOT NULL DEFAULT 0,
     SMTPUser VARCHAR(100) NULL DEFAULT '',
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
+    EmailServerId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 

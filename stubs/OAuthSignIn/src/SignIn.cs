@@ -1,16 +1,10 @@
 // Stands for the Google and Microsoft sign-in services, which can't be had here: what a completed sign-in leaves in
 // the user's EmailServers row (a Google token response; an MSAL token cache with the signed-in account and a fresh
-// access token, a JWT naming the user, for the mail scopes). Until the MySQL back end (005) is in the build, it also
-// gives a data client whose only area is that table, kept in memory.
+// access token, a JWT naming the user, for the mail scopes).
 using System;
-using System.Data;
-using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using Google.Apis.Auth.OAuth2.Responses;
 using Google.Apis.Json;
-using JaltaLio.DataAccess;
 using Newtonsoft.Json.Linq;
 
 namespace OAuthSignIn
@@ -40,60 +34,6 @@ namespace OAuthSignIn
                 ["AppMetadata"] = new JObject()
             };
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(cache.ToString()));
-        }
-    }
-
-    /// <summary>The EmailServers table (Id, UserId, EmailServerType, Account, JsonToken) in memory.</summary>
-    public class EmailServerRows : IEmailServers
-    {
-        readonly DataTable table = new DataTable("EmailServers");
-
-        public EmailServerRows()
-        {
-            foreach (var column in new[] { "Id", "UserId", "EmailServerType" }) table.Columns.Add(column, typeof(int));
-            foreach (var column in new[] { "Account", "JsonToken" }) table.Columns.Add(column, typeof(string));
-        }
-
-        static DataRow Row(params (string, string)[] values)
-        {
-            var settings = new DataTable();
-            foreach (var value in values) settings.Columns.Add(value.Item1);
-            return settings.Rows.Add(values.Select(v => (object)v.Item2).ToArray());
-        }
-
-        /// <summary>A data client whose only area is this table.</summary>
-        public IDataAccessClient Client => (IDataAccessClient)new ClientProxy(this).GetTransparentProxy();
-        public DataSet Get() { var set = new DataSet(); set.Tables.Add(table.Copy()); return set; }
-        public DataRow GetGmailAccountData() => Row(("ApplicationName", "JaltaLio"), ("ClientId", "jaltalio.apps.googleusercontent.com"), ("ClientSecret", "local"));
-        public DataRow GetMicrosoftAccountData() => Row(("ApplicationName", "JaltaLio"), ("ClientId", SignIn.MicrosoftClientId), ("ClientSecret", ""), ("Instance", "https://login.microsoftonline.com/"), ("Tenant", "common"));
-        public DataRow GetByUserId(int nUserId) => table.Select("UserId = " + nUserId).FirstOrDefault();
-
-        public int InsertOrUpdate(EmailServerType emailServerType, DateTime createdDateTime, string account, string jsonToken, int nUserId)
-        {
-            var row = GetByUserId(nUserId) ?? table.Rows.Add(table.Rows.Count + 1, nUserId, (int)emailServerType);
-            row["Account"] = account;
-            row["JsonToken"] = jsonToken;
-            return (int)row["Id"];
-        }
-
-        public string GetJsonTokenById(int id) => (string)table.Select("Id = " + id)[0]["JsonToken"];
-        public void UpdateJsonTokenById(int id, string jsonToken) => table.Select("Id = " + id)[0]["JsonToken"] = jsonToken;
-        public void UpdateAccountById(int id, string account) => table.Select("Id = " + id)[0]["Account"] = account;
-        public int UpdateAccountByUserId(int nUserId, EmailServerType emailServerType, string account) { GetByUserId(nUserId)["Account"] = account; return 1; }
-        public int UpdateJsonTokenByUserId(int nUserId, EmailServerType emailServerType, string jsonToken) { GetByUserId(nUserId)["JsonToken"] = jsonToken; return 1; }
-        public void ClearByUserId(int nUserId) => GetByUserId(nUserId)?.Delete();
-
-        class ClientProxy : RealProxy
-        {
-            readonly IEmailServers emailServers;
-
-            public ClientProxy(IEmailServers emailServers) : base(typeof(IDataAccessClient)) { this.emailServers = emailServers; }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                return call.MethodName == "get_EmailServers" ? new ReturnMessage(emailServers, null, 0, call.LogicalCallContext, call) : new ReturnMessage(new NotSupportedException(call.MethodName), call);
-            }
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using JaltaLio.DataAccess;
 using JaltaLio.OAuthEmails;
+using JaltaLio.Tests.DatabaseMoreJobs;
 using MimeKit;
 using Newtonsoft.Json.Linq;
 using OAuthSignIn;
@@ -11,22 +13,26 @@ using Xunit;
 
 namespace JaltaLio.Tests.OAuthEmails
 {
-    public class OAuthEmailTests : IDisposable
+    /// <summary>
+    /// Job 20 on MariaDB: the user's mailbox is the EmailServers row of the practice database, as a sign-in leaves it
+    /// (the first enrolment, which also registers the mailbox with the email sending service, is made directly).
+    /// </summary>
+    public class OAuthEmailTests : PracticeJobTest
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "t012-" + Guid.NewGuid().ToString("N"));
-        readonly EmailServerRows rows = new EmailServerRows();
-        readonly IDataAccessClient client;
-
-        public OAuthEmailTests()
+        public OAuthEmailTests() : base("t012")
         {
             Environment.SetEnvironmentVariable("GmailFolder", Path.Combine(folder, "gmail"));
             Environment.SetEnvironmentVariable("GraphMailFolder", Path.Combine(folder, "graph"));
-            client = rows.Client;
+            foreach (var setting in new[] { "Gmail.ApplicationName=JaltaLio", "Gmail.ClientId=jaltalio.apps.googleusercontent.com", "Gmail.ClientSecret=local",
+                "Microsoft.ApplicationName=JaltaLio", "Microsoft.ClientId=" + SignIn.MicrosoftClientId, "Microsoft.Instance=https://login.microsoftonline.com/", "Microsoft.Tenant=common" })
+                Identity.IdentityTests.SetAppSetting("JaltaLio.EmailServer." + setting.Split('=')[0], setting.Split('=')[1]);
         }
 
-        public void Dispose()
+        void Enroll(EmailServerType type, int userId, string token = "")
         {
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            client.Execute("INSERT INTO EmailServers (UserId, EmailServerType, CreatedDate, Account, JsonToken) VALUES (?UserId, ?Type, NOW(), '', '')",
+                new Dictionary<string, object> { { "?UserId", userId }, { "?Type", (int)type } });
+            client.EmailServers.InsertOrUpdate(type, DateTime.Now, "kim@example.test", token, userId);
         }
 
         static string Raw(MimeMessage message)
@@ -51,7 +57,7 @@ namespace JaltaLio.Tests.OAuthEmails
         [Fact]
         public void GoogleMailIsSentThroughGmail()
         {
-            rows.InsertOrUpdate(EmailServerType.Gmail, DateTime.Now, "kim@example.test", SignIn.GoogleToken(), 7);
+            Enroll(EmailServerType.Gmail, 7, SignIn.GoogleToken());
 
             var email = OAuthEmail.Create(client, 7);
             Assert.Equal("Google", email.ToString());
@@ -66,7 +72,7 @@ namespace JaltaLio.Tests.OAuthEmails
         [Fact]
         public void MicrosoftMailIsSentThroughGraphWithSmallAndLargeAttachments()
         {
-            rows.InsertOrUpdate(EmailServerType.Microsoft, DateTime.Now, "kim@example.test", SignIn.MicrosoftTokenCache("kim@example.test"), 8);
+            Enroll(EmailServerType.Microsoft, 8, SignIn.MicrosoftTokenCache("kim@example.test"));
             var large = new byte[3 * 1024 * 1024 + 1];
             new Random(2).NextBytes(large);
 
@@ -87,9 +93,9 @@ namespace JaltaLio.Tests.OAuthEmails
         public void SmtpOrNoAccountGivesNoMailboxAndAnUnknownTypeThrows()
         {
             Assert.Null(OAuthEmail.Create(client, 1));
-            rows.InsertOrUpdate(EmailServerType.SMTP, DateTime.Now, "kim@example.test", "", 1);
+            Enroll(EmailServerType.SMTP, 1);
             Assert.Null(OAuthEmail.Create(client, 1));
-            rows.InsertOrUpdate((EmailServerType)9, DateTime.Now, "kim@example.test", "", 2);
+            Enroll((EmailServerType)9, 2);
             Assert.Equal("Not supported OAuthEmail of type 9", Assert.Throws<Exception>(() => OAuthEmail.Create(client, 2)).Message);
         }
     }
