@@ -38,6 +38,15 @@ CREATE TABLE AnesthesiaCost (
     PRIMARY KEY (AnesthesiaCostId)
 );
 
+-- When an appointment last changed, for the office calendar sync.
+CREATE TABLE appointmentsync (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    OfficeAppointmentId INT NOT NULL DEFAULT 0,
+    LastModifiedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -610,6 +619,56 @@ CREATE TABLE ORCost (
     PRIMARY KEY (ORCostId)
 );
 
+-- The history of an appointment: a copy of its PatientAppointments row at each change.
+CREATE TABLE PatientAppointmentChanges (
+    ApptChangeId INT NOT NULL AUTO_INCREMENT,
+    ChangeUserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NULL,
+    isSync TINYINT(1) NOT NULL DEFAULT 0,
+    ReasonApptCancelID INT NOT NULL DEFAULT 0,
+    ConfirmedUserID INT NOT NULL DEFAULT 0,
+    DeletedUserID INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    ApptId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ApptDuration INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Reason VARCHAR(100) NULL DEFAULT '',
+    Approved TINYINT(1) NOT NULL DEFAULT 0,
+    Cancelled TINYINT(1) NOT NULL DEFAULT 0,
+    CheckedIn TINYINT(1) NOT NULL DEFAULT 0,
+    CancelTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CheckInTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CheckOutTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CheckedOut TINYINT(1) NOT NULL DEFAULT 0,
+    CreateUserID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    CreateDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CancelUserId INT NOT NULL DEFAULT 0,
+    CheckInUserId INT NOT NULL DEFAULT 0,
+    CheckOutUserId INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    TotalCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPaid DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AmountCollected DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CollectionMethod VARCHAR(100) NULL DEFAULT '',
+    TransactionId VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    NoShow TINYINT(1) NOT NULL DEFAULT 0,
+    WFStatus VARCHAR(100) NULL DEFAULT '',
+    LastWFChange DATETIME NULL,
+    Confirmed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EmailReminderDate DATETIME NULL,
+    TextReminderDate DATETIME NULL,
+    PRIMARY KEY (ApptChangeId)
+);
+
 -- The code a patient texts back to confirm an appointment.
 CREATE TABLE PatientAppointmentConfirmationCode (
     Id INT NOT NULL AUTO_INCREMENT,
@@ -657,6 +716,23 @@ CREATE TABLE PatientAppointments (
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     CheckInTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     CheckOutTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ConfirmedUserID INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    CheckedIn TINYINT(1) NOT NULL DEFAULT 0,
+    CheckedOut TINYINT(1) NOT NULL DEFAULT 0,
+    CheckInUserId INT NOT NULL DEFAULT 0,
+    CheckOutUserId INT NOT NULL DEFAULT 0,
+    TotalCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPaid DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AmountCollected DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CollectionMethod VARCHAR(100) NULL DEFAULT '',
+    TransactionId VARCHAR(100) NULL DEFAULT '',
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    WFStatus VARCHAR(100) NULL DEFAULT '',
+    LastWFChange DATETIME NULL,
+    Confirmed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EmailReminderDate DATETIME NULL,
+    TextReminderDate DATETIME NULL,
     PRIMARY KEY (ApptId)
 );
 
@@ -1296,6 +1372,8 @@ CREATE TABLE PatientTreatmentPlans (
     DeletedUserId INT NOT NULL DEFAULT 0,
     PatientTreatmentPlanId INT NOT NULL AUTO_INCREMENT,
     CoordinatorId INT NOT NULL DEFAULT 0,
+    NextApptDateId INT NOT NULL DEFAULT 0,
+    ProcedureDateId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientTreatmentPlanId)
 );
 

@@ -10,7 +10,7 @@ namespace JaltaLio.Example
         // port given and hands each call to the Database back end (OpenDatabase); the web client's BaseUrl points at it.
         static void RegisterWebJobs()
         {
-            Job("web-jobs", "PORT PASSWORD LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (job 12: sign in over HTTP as JALTALIO_USER of JALTALIO_PRACTICE, add, find and update a patient, book and list an appointment)", args =>
+            Job("web-jobs", "PORT PASSWORD LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (job 12: sign in over HTTP as JALTALIO_USER of JALTALIO_PRACTICE, add, find and update a patient, book, list and cancel an appointment)", args =>
             {
                 if (args.Length < 6) return 1;
                 using (var database = OpenDatabase(false))
@@ -37,6 +37,9 @@ namespace JaltaLio.Example
                     var appt = web.PatientAppointments.Insert(id, "", when, 30, "Dr Smith", "Consult", true, "JaltaLio.Example", "", "", 0);
                     Console.WriteLine("appointment " + appt + ":");
                     Print(web.PatientAppointments.GetByPatientIdAndApptDate(id, when), "ApptId", "ApptDate", "ApptDuration", "Provider", "Reason");
+
+                    web.PatientAppointments.Cancel(appt, false, 0, false, Environment.MachineName, Environment.UserName, id);
+                    Console.WriteLine("appointment " + appt + " cancelled: " + web.PatientAppointments.GetById(appt)["Cancelled"] + ", appointments left that day: " + web.PatientAppointments.GetByPatientIdAndApptDate(id, when).Rows.Count);
                 }
                 return 0;
             });

@@ -87,6 +87,10 @@ namespace JaltaLio.Tests.WebJobs
             var appt = web.PatientAppointments.Insert(id, "", now, 30, "Dr Smith", "Consult", true, "test", "", "", 0);
             Assert.Equal(appt, Convert.ToInt32(web.PatientAppointments.GetByPatientIdAndApptDate(id, now).Rows[0]["ApptId"]));
             Assert.Equal(now, Convert.ToDateTime(web.PatientAppointments.GetById(appt)["ApptDate"]));
+
+            web.PatientAppointments.Cancel(appt, false, 0, false, "pc", "admin", id);
+            Assert.True(Convert.ToBoolean(web.PatientAppointments.GetById(appt)["Cancelled"]));
+            Assert.Empty(web.PatientAppointments.GetByPatientIdAndApptDate(id, now).Rows);
         }
 
         [Fact]
