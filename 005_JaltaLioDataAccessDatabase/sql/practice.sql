@@ -323,6 +323,8 @@ CREATE TABLE Countries (
 CREATE TABLE Cultures (
     Code VARCHAR(100) NULL DEFAULT '',
     CultureId INT NOT NULL AUTO_INCREMENT,
+    PhoneFormat VARCHAR(50) NULL DEFAULT '',
+    DateFormat VARCHAR(50) NULL DEFAULT '',
     PRIMARY KEY (CultureId)
 );
 
@@ -331,6 +333,35 @@ CREATE TABLE DataSetCaching (
     DataSetName VARCHAR(100) NULL DEFAULT '',
     LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (DataSetId)
+);
+
+-- A document template (a report, a form, a mail); its RTF is a file in storage (TemplateRtfStorageId).
+CREATE TABLE DocumentTemplates (
+    DocumentTemplateId INT NOT NULL AUTO_INCREMENT,
+    TemplateType INT NOT NULL DEFAULT 0,
+    TemplateName VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
+    DocumentType VARCHAR(100) NULL DEFAULT '',
+    TabValue VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    LightningMethod INT NOT NULL DEFAULT 0,
+    ObjectType INT NOT NULL DEFAULT 0,
+    UseDocumentHeader TINYINT(1) NOT NULL DEFAULT 0,
+    ScanDocumentType VARCHAR(100) NULL DEFAULT '',
+    DocumentHeaderId INT NOT NULL DEFAULT 0,
+    PrinterName VARCHAR(100) NULL DEFAULT '',
+    PrinterTry VARCHAR(100) NULL DEFAULT '',
+    PaperName VARCHAR(100) NULL DEFAULT '',
+    Width INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    LandScape TINYINT(1) NOT NULL DEFAULT 0,
+    LastModified DATETIME NULL,
+    TemplateRtfStorageId INT NOT NULL DEFAULT 0,
+    FileStorageId INT NOT NULL DEFAULT 0,
+    AnnotationStorageId INT NOT NULL DEFAULT 0,
+    TemplateHtmlStorageId INT NOT NULL DEFAULT 0,
+    TemplatePdfStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (DocumentTemplateId)
 );
 
 -- Extension (with or without its dot) is the extension a document of the type is stored with.
@@ -1981,6 +2012,7 @@ CREATE TABLE Users (
     SMTPUser VARCHAR(100) NULL DEFAULT '',
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
+    CultureId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 

@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Security.Claims;
 using JaltaLio.DataAccess.Database;
 using JaltaLio.HL7;
@@ -26,12 +28,15 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             client.HL7.UpdateConfig(config);
         }
 
-        static String Adt(String control, String pid) => String.Join(HL7Message.DefaultSegmentDelimiter, "MSH|^~\\&|COMPASS|FAC|JaltaLio|PRACTICE|20260115||ADT^A08|" + control + "|P|2.6", "EVN|A08|||01", pid) + HL7Message.DefaultSegmentDelimiter;
+        // The segments of a sample message of this folder, whatever its line ends.
+        static String[] Lines(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), file)).Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+
+        static String Adt() => String.Join(HL7Message.DefaultSegmentDelimiter, Lines("compass-adt.hl7")) + HL7Message.DefaultSegmentDelimiter;
 
         [Fact]
         public void CompassPatientIsFiledAndAnswered()
         {
-            var messageId = partner.HL7.CreateMessage(Adt("MSG42", "PID|1|555|||DOE^JOHN^A||19750704|M||2106-3^White|12 Main St^Apt 4^Springfield^IL^62701^US^H|||||||CH77"));
+            var messageId = partner.HL7.CreateMessage(Adt());
             client.Received.Run();
 
             var filed = client.Received.GetMessagesProcessed(DateTime.Today, DateTime.Today).Tables[0];
@@ -49,22 +54,18 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         [Fact]
         public void MessageOfATypeTheInterfaceDoesNotTakeIsLoggedAsNotFiled()
         {
-            var text = Adt("MSG1", "PID|1|556|||ROE^JANE||19800101|F").Replace("ADT^A08", "ORU^R01");
-            partner.HL7.CreateMessage(text);
+            partner.HL7.CreateMessage(Adt().Replace("ADT^A08", "ORU^R01"));
             client.Received.Run();
 
             Assert.Single(client.Received.GetMessagesErrors(DateTime.Today, DateTime.Today).Tables[0].Rows);
             Assert.Empty(client.Received.GetMessagesProcessed(DateTime.Today, DateTime.Today).Tables[0].Rows);
-            Assert.Equal(0, client.Patients.GetIdByLastNameAndFirstNameAndDob("ROE", "JANE", new DateTime(1980, 1, 1)));
+            Assert.Equal(0, client.Patients.GetIdByLastNameAndFirstNameAndDob("DOE", "JOHN", new DateTime(1975, 7, 4)));
         }
 
         [Fact]
         public void LabResultIsFiledForItsPatient()
         {
-            var lines = new[] { "MSH|^~\\&|LAB|CPL|JaltaLio|PRACTICE|202601151030||ORU^R01|CTRL001|P|2.3", "PID|1|A100|12345||DOE^JANE||19800215|F",
-                "ORC|RE|ORD1^JL", "OBR|1|ORD1^JL|ACC1^LAB|CBC^Complete blood count^L|||202601150800|||||||202601150900||||||||202601151000",
-                "OBX|1|NM|WBC^White blood count^L||6.1|x10E3/uL|4.0-10.5|N|||F|||202601150800|CPL" };
-            var lab = client.HL7OrderLabResults.ProcessCPLHl7Messages(lines, false, false);
+            var lab = client.HL7OrderLabResults.ProcessCPLHl7Messages(Lines("cpl-oru.hl7"), false, false);
 
             var patientId = Convert.ToInt32(lab["PatientId"]);
             Assert.Equal(patientId, client.Patients.GetIdByLastNameAndFirstNameAndDob("DOE", "JANE", new DateTime(1980, 2, 15)));

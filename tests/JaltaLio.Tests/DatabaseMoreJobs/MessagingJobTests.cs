@@ -18,9 +18,8 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
         public MessagingJobTests() : base("t016j9", "membership", "sms")
         {
-            foreach (var setting in new[] { "TwillioAccountSid=ACt016j", "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
-                "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio" })
-                Identity.IdentityTests.SetAppSetting(setting.Split('=')[0], setting.Split('=')[1]);
+            SetAppSettings("TwillioAccountSid=ACt016j", "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
+                "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
             Environment.SetEnvironmentVariable("TwilioFolder", Path.Combine(folder, "twilio"));
             Environment.SetEnvironmentVariable("TelnyxFolder", Path.Combine(folder, "telnyx"));
             // New texts are announced on an SNS topic of the local AWS server.

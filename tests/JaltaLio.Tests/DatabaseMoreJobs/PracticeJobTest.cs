@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.Linq;
+using System.Reflection;
 using System.IO;
 using System.Runtime.CompilerServices;
 using JaltaLio.DataAccess.Database;
@@ -39,6 +43,19 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         }
 
         static String Sql(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", name + ".sql"));
+
+        /// <summary>
+        /// Sets appSettings values as IdentityTests.SetAppSetting does. Once System.Web has taken over the configuration,
+        /// each of its refreshes drops the values set in place before it, so they are all set in place again at the end.
+        /// </summary>
+        protected static void SetAppSettings(params String[] settings)
+        {
+            foreach (var setting in settings) Identity.IdentityTests.SetAppSetting(setting.Split('=')[0], setting.Substring(setting.IndexOf('=') + 1));
+            var appSettings = ConfigurationManager.AppSettings;
+            if (settings.All(s => appSettings[s.Split('=')[0]] == s.Substring(s.IndexOf('=') + 1))) return;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(appSettings, false);
+            foreach (var setting in settings) appSettings[setting.Split('=')[0]] = setting.Substring(setting.IndexOf('=') + 1);
+        }
 
         public virtual void Dispose()
         {

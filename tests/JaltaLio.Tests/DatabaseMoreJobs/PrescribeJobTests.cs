@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.ServiceModel.Configuration;
+using JaltaLio.DataAccess.Database;
 using Xunit;
 
 namespace JaltaLio.Tests.DatabaseMoreJobs
@@ -19,15 +20,14 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
         public PrescribeJobTests() : base("t016j11", "membership", "prescribeservice")
         {
-            // The prescribing code reads its partner credentials once, and opens the endpoint Update1Soap of the config.
-            foreach (var setting in new[] { "NewCropPartnerName=JaltaLio", "NewCropName=demo", "NewCropPassword=demo" })
-                Identity.IdentityTests.SetAppSetting(setting.Split('=')[0], setting.Split('=')[1]);
+            // The prescribing code reads its partner credentials from appSettings once, when the first client of the
+            // process is made: the stand-in takes the ones it has. It opens the endpoint Update1Soap of the config.
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             // Mono's service host leaves an ambient transaction on the thread that opens it: it is opened on one of its own.
-            var thread = new System.Threading.Thread(() => service = new NewCropWebServices.Update1(port, "JaltaLio", "demo", "demo"));
+            var thread = new System.Threading.Thread(() => service = new NewCropWebServices.Update1(port, NewCrop.PartnerName, NewCrop.Name, NewCrop.Password));
             thread.Start();
             thread.Join();
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -35,10 +35,27 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             foreach (var old in endpoints.Cast<ChannelEndpointElement>().Where(e => e.Name == "Update1Soap").ToList()) endpoints.Remove(old);
             endpoints.Add(new ChannelEndpointElement { Name = "Update1Soap", Address = service.Address, Binding = "basicHttpBinding", Contract = "NewCropUpdate1.Update1Soap" });
             config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("system.serviceModel/client");
             var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
             system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
+            // Once System.Web has taken over the configuration, the endpoint is added to its section in place.
+            var client = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
+            var endpoint = client.Endpoints.Cast<ChannelEndpointElement>().SingleOrDefault(e => e.Name == "Update1Soap");
+            if (endpoint == null || endpoint.Address != service.Address)
+            {
+                Writable(client.Endpoints);
+                if (endpoint != null) client.Endpoints.Remove(endpoint);
+                client.Endpoints.Add(new ChannelEndpointElement { Name = "Update1Soap", Address = service.Address, Binding = "basicHttpBinding", Contract = "NewCropUpdate1.Update1Soap" });
+            }
 
             Database.Run(Data().Replace("{SharedTablesPrefix}", "t016j11_sharedtables."), "t016j11_demo");
+        }
+
+        static void Writable(Object element)
+        {
+            for (var type = element.GetType(); type != null; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(bool) && f.Name.ToLowerInvariant().Contains("readonly")))
+                    field.SetValue(element, false);
         }
 
         static String Data([CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "prescribe-data.sql"));
