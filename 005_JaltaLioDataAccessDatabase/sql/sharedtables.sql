@@ -185,3 +185,11 @@ CREATE TABLE TelnyxEvents (
 
 -- The ways a patient communication goes: the mail and text jobs log theirs under these.
 INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');
+
+-- The shared data sets' change stamps, read beside the practice's own (DataSetCaching.Get, GetServerLastModifiedByName).
+CREATE TABLE DataSetCaching (
+    DataSetId INT NOT NULL AUTO_INCREMENT,
+    DataSetName VARCHAR(100) NULL DEFAULT '',
+    LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (DataSetId)
+);

@@ -26,8 +26,6 @@ namespace JaltaLio.Tests.Cache
             database.Create("t004_practices", Schema("practices.sql"));
             database.Create("t004_sharedtables", Schema("sharedtables.sql"));
             database.Create("t004_demo", Schema("practice.sql"));
-            // DataSetCaching reads the shared tables' DataSetCaching too, which sharedtables.sql doesn't hold yet.
-            Database.Run("CREATE TABLE IF NOT EXISTS DataSetCaching (DataSetId INT NOT NULL AUTO_INCREMENT, DataSetName VARCHAR(100) NULL DEFAULT '', LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00', PRIMARY KEY (DataSetId))", "t004_sharedtables");
             client = databaseClient = new DataAccessClient
             {
                 ConnectionStringBase = Database.Server + "Database=t004_{practice};SslMode=None;Allow User Variables=true;",
