@@ -63,22 +63,22 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         [Fact]
         public void PrescriptionIsWrittenForAPatientAndItsRenewalRequestReadBack()
         {
-            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 1);
+            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 100);
             Assert.False(Convert.ToBoolean(request["ErrorReceived"]), request["ErrorText"].ToString());
             var prescription = service.Compose(request["Script"].ToString(), "Amoxicillin 500 mg", "30", "1", "1 daily");
             service.RequestRenewal(prescription);
 
-            var medication = client.Prescribe.GetPrescriptionDetails(1, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)).Rows.Cast<DataRow>().Single();
+            var medication = client.Prescribe.GetPrescriptionDetails(100, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)).Rows.Cast<DataRow>().Single();
             Assert.Equal("Amoxicillin 500 mg", medication["DrugInfo"]);
             var renewal = client.Prescribe.GetRefillRequests().Rows.Cast<DataRow>().Single();
-            Assert.Equal(new Object[] { 1, 1, 1, "Doe", "Amoxicillin 500 mg" }, new[] { renewal["PrescriberId"], renewal["LocationId"], renewal["PatientId"], renewal["PatientLastName"], renewal["DrugInfo"] });
+            Assert.Equal(new Object[] { 1, 1, 100, "Doe", "Amoxicillin 500 mg" }, new[] { renewal["PrescriberId"], renewal["LocationId"], renewal["PatientId"], renewal["PatientLastName"], renewal["DrugInfo"] });
         }
 
         [Fact]
         public void PrescriberWithoutIdentityProofingGetsNoScript()
         {
             Database.Run("UPDATE prescribers SET Status = 0;", "prescribeservice");
-            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 1);
+            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 100);
 
             Assert.True(Convert.ToBoolean(request["ErrorReceived"]));
             Assert.Contains("identity proofing", request["ErrorText"].ToString());
