@@ -23,9 +23,7 @@ namespace JaltaLio.Tests.OAuthEmails
         {
             Environment.SetEnvironmentVariable("GmailFolder", Path.Combine(folder, "gmail"));
             Environment.SetEnvironmentVariable("GraphMailFolder", Path.Combine(folder, "graph"));
-            foreach (var setting in new[] { "Gmail.ApplicationName=JaltaLio", "Gmail.ClientId=jaltalio.apps.googleusercontent.com", "Gmail.ClientSecret=local",
-                "Microsoft.ApplicationName=JaltaLio", "Microsoft.ClientId=" + SignIn.MicrosoftClientId, "Microsoft.Instance=https://login.microsoftonline.com/", "Microsoft.Tenant=common" })
-                Identity.IdentityTests.SetAppSetting("JaltaLio.EmailServer." + setting.Split('=')[0], setting.Split('=')[1]);
+            // The mail applications' registrations come from App.config, as a program's do.
         }
 
         void Enroll(EmailServerType type, int userId, string token = "")
