@@ -23,7 +23,10 @@ namespace JaltaLio.Tests.OAuthEmails
         {
             Environment.SetEnvironmentVariable("GmailFolder", Path.Combine(folder, "gmail"));
             Environment.SetEnvironmentVariable("GraphMailFolder", Path.Combine(folder, "graph"));
-            // The mail applications' registrations come from App.config, as a program's do.
+            SetAppSettings("JaltaLio.EmailServer.Gmail.ApplicationName=JaltaLio", "JaltaLio.EmailServer.Gmail.ClientId=jaltalio.apps.googleusercontent.com",
+                "JaltaLio.EmailServer.Gmail.ClientSecret=local", "JaltaLio.EmailServer.Microsoft.ApplicationName=JaltaLio",
+                "JaltaLio.EmailServer.Microsoft.ClientId=" + SignIn.MicrosoftClientId, "JaltaLio.EmailServer.Microsoft.Instance=https://login.microsoftonline.com/",
+                "JaltaLio.EmailServer.Microsoft.Tenant=common");
         }
 
         void Enroll(EmailServerType type, int userId, string token = "")
