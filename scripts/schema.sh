@@ -2,7 +2,7 @@
 # started (source this file after it).
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
 # jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them, and
-# membership.sql into the database membership.
+# membership.sql, sms.sql, hl7.sql and prescribeservice.sql into the databases of those names.
 # The practices file holds the practice "demo", so PRACTICE must be PRACTICES with "practices" replaced by "demo":
 # that is where a connection string base "...;Database=<prefix>{practice};" finds it.
 schema_load() {
@@ -16,7 +16,9 @@ schema_load() {
         "${client[@]}" -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\`;" || return 1
         "${client[@]}" "$db" < "$dir/$file" || return 1
     done
-    # The membership database keeps its fixed name: Practices.hasRole names it.
-    "${client[@]}" -e "DROP DATABASE IF EXISTS membership; CREATE DATABASE membership;" || return 1
-    "${client[@]}" membership < "$dir/membership.sql" || return 1
+    # The service databases keep the fixed names the code gives them.
+    for db in membership sms hl7 prescribeservice; do
+        "${client[@]}" -e "DROP DATABASE IF EXISTS $db; CREATE DATABASE $db;" || return 1
+        "${client[@]}" "$db" < "$dir/$db.sql" || return 1
+    done
 }
