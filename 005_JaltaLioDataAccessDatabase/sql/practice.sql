@@ -114,6 +114,7 @@ CREATE TABLE ClinicalDiagnoses (
     EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     LongTerm TINYINT(1) NOT NULL DEFAULT 0,
     Description TEXT NULL,
+    DiagCode VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CDiagnosisId)
 );
 
@@ -194,6 +195,8 @@ CREATE TABLE ClinicalMedications (
 CREATE TABLE ClinicalOtherProviders (
     COtherProviderId INT NOT NULL AUTO_INCREMENT,
     ReferringDoctorId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (COtherProviderId)
 );
 
@@ -274,6 +277,10 @@ CREATE TABLE ClinicalProducts (
     DateUsed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     ProductId INT NOT NULL DEFAULT 0,
+    Qty DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    LotNumber VARCHAR(100) NULL DEFAULT '',
+    SerialNumber VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CProductId)
 );
 
@@ -1198,6 +1205,7 @@ CREATE TABLE PatientInsurance (
     InsuranceType INT NOT NULL DEFAULT 0,
     InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
+    InsuranceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1405,6 +1413,9 @@ CREATE TABLE PatientTreatmentPlans (
     CoordinatorId INT NOT NULL DEFAULT 0,
     NextApptDateId INT NOT NULL DEFAULT 0,
     ProcedureDateId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientTreatmentPlanId)
 );
 
@@ -1450,6 +1461,7 @@ CREATE TABLE PharmaciesFromPrescribeService (
     Pharmacy_Telephone1 VARCHAR(30) NULL DEFAULT '',
     Pharmacy_Fax VARCHAR(30) NULL DEFAULT '',
     Pharmacy_NCPDP VARCHAR(20) NULL DEFAULT '',
+    Pharmacy_Address2 VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PharmacyGuid)
 );
 
@@ -2025,6 +2037,430 @@ CREATE TABLE Versions (
     PRIMARY KEY (Id)
 );
 
+-- What the data points that fill a patient's document template read (DataPoints.GetByPatientIdAndOthers2,
+-- e.g. a lab report of record): the chart, prescription and order tables it names, with the columns its SQL reads.
+
+CREATE TABLE ClinicalImmunizations (
+    cimmunizationid INT NOT NULL AUTO_INCREMENT,
+    fecha1 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    fecha2 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    fecha3 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    VaccineId INT NOT NULL DEFAULT 0,
+    VaccineStartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    AdministeredAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdministeredUnit VARCHAR(100) NULL DEFAULT '',
+    VaccineLotNumber VARCHAR(100) NULL DEFAULT '',
+    ManufacturerName VARCHAR(100) NULL DEFAULT '',
+    ManufacturerCode VARCHAR(100) NULL DEFAULT '',
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    OrderDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    OrderProviderId INT NOT NULL DEFAULT 0,
+    AdministeredStatus VARCHAR(100) NULL DEFAULT '',
+    AdministeredRouteId INT NOT NULL DEFAULT 0,
+    AdministeredSiteId INT NOT NULL DEFAULT 0,
+    AdministeredProviderId INT NOT NULL DEFAULT 0,
+    RegistryStatusId INT NOT NULL DEFAULT 0,
+    RegistryPublicityCodeId INT NOT NULL DEFAULT 0,
+    RegistryProtection VARCHAR(100) NULL DEFAULT '',
+    FundingProgramCategoryId INT NOT NULL DEFAULT 0,
+    RefusalReasonId INT NOT NULL DEFAULT 0,
+    EnteredById INT NOT NULL DEFAULT 0,
+    ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ManufacturerId INT NOT NULL DEFAULT 0,
+    RegistryStatusEffectiveDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PublicityCodeEffectiveDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProtectionEffectiveDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    VaccineStatementId_1 INT NOT NULL DEFAULT 0,
+    PublishedDate_1 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PresentedDate_1 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    VaccineStatementId_2 INT NOT NULL DEFAULT 0,
+    PublishedDate_2 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PresentedDate_2 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    VaccineStatementId_3 INT NOT NULL DEFAULT 0,
+    PublishedDate_3 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PresentedDate_3 DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    immunizationid INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (cimmunizationid)
+);
+
+CREATE TABLE immunizations (
+    immunizationid INT NOT NULL AUTO_INCREMENT,
+    immunization VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (immunizationid)
+);
+
+CREATE TABLE ClinicalSurgeries (
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    SurgeryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Reason TEXT NULL
+);
+
+CREATE TABLE PatientPreCertifications (
+    patientprecertificationid INT NOT NULL AUTO_INCREMENT,
+    precertificationname VARCHAR(100) NULL DEFAULT '',
+    precertificationdate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    certstatus VARCHAR(100) NULL DEFAULT '',
+    procfacilityid INT NOT NULL DEFAULT 0,
+    inpatient TINYINT(1) NOT NULL DEFAULT 0,
+    obs23hrs TINYINT(1) NOT NULL DEFAULT 0,
+    outpatient TINYINT(1) NOT NULL DEFAULT 0,
+    InsuranceId INT NOT NULL DEFAULT 0,
+    phonenumber VARCHAR(100) NULL DEFAULT '',
+    reason TEXT NULL,
+    lengthtime VARCHAR(100) NULL DEFAULT '',
+    previousattempts TEXT NULL,
+    comments TEXT NULL,
+    diagcode1 VARCHAR(100) NULL DEFAULT '',
+    diagcode2 VARCHAR(100) NULL DEFAULT '',
+    diagcode3 VARCHAR(100) NULL DEFAULT '',
+    diagcode4 VARCHAR(100) NULL DEFAULT '',
+    diagcode5 VARCHAR(100) NULL DEFAULT '',
+    diagcode6 VARCHAR(100) NULL DEFAULT '',
+    diagcode7 VARCHAR(100) NULL DEFAULT '',
+    diagcode8 VARCHAR(100) NULL DEFAULT '',
+    EnsAccountID INT NOT NULL DEFAULT 0,
+    InsuranceID2 INT NOT NULL DEFAULT 0,
+    PlaceOfServiceID INT NOT NULL DEFAULT 0,
+    InsuranceID1 INT NOT NULL DEFAULT 0,
+    ProcProviderID INT NOT NULL DEFAULT 0,
+    CertificationTypeCode VARCHAR(100) NULL DEFAULT '',
+    ReleaseInfoCode VARCHAR(100) NULL DEFAULT '',
+    Authorization VARCHAR(100) NULL DEFAULT '',
+    PatientTreatmentPlanid INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (patientprecertificationid)
+);
+
+CREATE TABLE patientprecertificationprocedures (
+    proccode VARCHAR(100) NULL DEFAULT '',
+    patientprecertificationid INT NOT NULL DEFAULT 0,
+    description TEXT NULL
+);
+
+CREATE TABLE ClinicalSocialHistory (
+    clinicalsocialhistoryid INT NOT NULL AUTO_INCREMENT,
+    socialhistorydescriptionid INT NOT NULL DEFAULT 0,
+    smokingstatusid INT NOT NULL DEFAULT 0,
+    myjaltalioid INT NOT NULL DEFAULT 0,
+    comments TEXT NULL,
+    entrydate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    patientid INT NOT NULL DEFAULT 0,
+    deleteduserid INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (clinicalsocialhistoryid)
+);
+
+CREATE TABLE socialhistorydescriptions (
+    socialhistorydescriptionid INT NOT NULL AUTO_INCREMENT,
+    label TEXT NULL,
+    PRIMARY KEY (socialhistorydescriptionid)
+);
+
+CREATE TABLE smokingstatus (
+    smokingstatusid INT NOT NULL AUTO_INCREMENT,
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    recode VARCHAR(100) NULL DEFAULT '',
+    label TEXT NULL,
+    PRIMARY KEY (smokingstatusid)
+);
+
+CREATE TABLE ClinicalFamilyHistory (
+    clinicalfamilyhistoryid INT NOT NULL AUTO_INCREMENT,
+    entrydate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    relationship VARCHAR(100) NULL DEFAULT '',
+    comments TEXT NULL,
+    familyhistorydescriptionID INT NOT NULL DEFAULT 0,
+    patientid INT NOT NULL DEFAULT 0,
+    deleteduserid INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (clinicalfamilyhistoryid)
+);
+
+CREATE TABLE familyhistorydescription (
+    familyhistorydescriptionID INT NOT NULL AUTO_INCREMENT,
+    label TEXT NULL,
+    PRIMARY KEY (familyhistorydescriptionID)
+);
+
+CREATE TABLE ClinicalChiefComplaints (
+    CChiefComplaintId INT NOT NULL AUTO_INCREMENT,
+    PathologyDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    pathologycomments TEXT NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PathologyTypeId INT NOT NULL DEFAULT 0,
+    PathologySiteId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Comments TEXT NULL,
+    ChiefComplaintId INT NOT NULL DEFAULT 0,
+    chiefcomplaintsizeid INT NOT NULL DEFAULT 0,
+    chiefcomplaintlocationid INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CChiefComplaintId)
+);
+
+CREATE TABLE PathologySites (
+    PathologySiteId INT NOT NULL AUTO_INCREMENT,
+    PathologySite VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PathologySiteId)
+);
+
+CREATE TABLE PathologyTypes (
+    PathologyTypeId INT NOT NULL AUTO_INCREMENT,
+    PathologyType VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PathologyTypeId)
+);
+
+CREATE TABLE ChiefComplaints (
+    ChiefComplaintId INT NOT NULL AUTO_INCREMENT,
+    Complaint TEXT NULL,
+    PRIMARY KEY (ChiefComplaintId)
+);
+
+CREATE TABLE chiefcomplaintsize (
+    chiefcomplaintsizeid INT NOT NULL AUTO_INCREMENT,
+    size VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (chiefcomplaintsizeid)
+);
+
+CREATE TABLE chiefcomplaintlocation (
+    chiefcomplaintlocationid INT NOT NULL AUTO_INCREMENT,
+    location VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (chiefcomplaintlocationid)
+);
+
+CREATE TABLE Recipients (
+    RecipientId INT NOT NULL AUTO_INCREMENT,
+    RecipientOrganization VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (RecipientId)
+);
+
+CREATE TABLE ClinicalInjectables (
+    CInjectableId INT NOT NULL AUTO_INCREMENT,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Injectable VARCHAR(100) NULL DEFAULT '',
+    TotalUnits DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CInjectableId)
+);
+
+CREATE TABLE ClinicalInjectionSites (
+    Site VARCHAR(100) NULL DEFAULT '',
+    Units DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    CInjectableId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    CInjectableLotId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ClinicalInjectableLots (
+    CInjectableLotId INT NOT NULL AUTO_INCREMENT,
+    LotNumber VARCHAR(100) NULL DEFAULT '',
+    ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Dilution VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CInjectableLotId)
+);
+
+CREATE TABLE ClinicalLaserTreatments (
+    CLaserTreatmentId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CLaserTreatmentId)
+);
+
+CREATE TABLE ClinicalLaserTreatmentAreas (
+    PatientId INT NOT NULL DEFAULT 0,
+    CLaserTreatmentId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    Area VARCHAR(100) NULL DEFAULT '',
+    TreatmentNumber INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ClinicalLipoMeasurements (
+    CLipoMeasurementId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PreOp TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CLipoMeasurementId)
+);
+
+CREATE TABLE ClinicalTEFillVolumeRecords (
+    ctissueexpanderid INT NOT NULL DEFAULT 0,
+    entrydate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ccfillvolume DECIMAL(12,2) NOT NULL DEFAULT 0,
+    cumulativefillvolume DECIMAL(12,2) NOT NULL DEFAULT 0,
+    comments TEXT NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ClinicalTissueExpanders (
+    CTissueExpanderId INT NOT NULL AUTO_INCREMENT,
+    side VARCHAR(100) NULL DEFAULT '',
+    product VARCHAR(100) NULL DEFAULT '',
+    style VARCHAR(100) NULL DEFAULT '',
+    size VARCHAR(100) NULL DEFAULT '',
+    serialnumber VARCHAR(100) NULL DEFAULT '',
+    Manufacturer VARCHAR(100) NULL DEFAULT '',
+    catalognumber VARCHAR(100) NULL DEFAULT '',
+    lotnumber VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CTissueExpanderId)
+);
+
+CREATE TABLE ClinicalImplants (
+    CImplantId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Side VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CImplantId)
+);
+
+CREATE TABLE ClinicalMassages (
+    CMassageId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CMassageId)
+);
+
+CREATE TABLE ClinicalFacials (
+    CFacialId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CFacialId)
+);
+
+CREATE TABLE ClinicalMicroderms (
+    CMicrodermId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CMicrodermId)
+);
+
+CREATE TABLE ClinicalPeels (
+    CPeelId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CPeelId)
+);
+
+CREATE TABLE ClinicalWaxings (
+    CWaxingId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (CWaxingId)
+);
+
+CREATE TABLE Prescriptions (
+    PrescriptionId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PrescriberId INT NOT NULL DEFAULT 0,
+    StaffId INT NOT NULL DEFAULT 0,
+    PrescriberLocationId INT NOT NULL DEFAULT 0,
+    PrescribedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Allergies TEXT NULL,
+    Comments TEXT NULL,
+    PRIMARY KEY (PrescriptionId)
+);
+
+CREATE TABLE PrescriptionDetails (
+    PharmacyGuId VARCHAR(64) NULL DEFAULT '',
+    PrescriptionId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    ProviderID INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Prescribers (
+    PrescriberId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (PrescriberId)
+);
+
+CREATE TABLE Staff (
+    StaffId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (StaffId)
+);
+
+CREATE TABLE Orders (
+    orderid INT NOT NULL AUTO_INCREMENT,
+    patientid INT NOT NULL DEFAULT 0,
+    ordertemplateid INT NOT NULL DEFAULT 0,
+    orderdate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    providerid INT NOT NULL DEFAULT 0,
+    locname VARCHAR(100) NULL DEFAULT '',
+    city VARCHAR(100) NULL DEFAULT '',
+    loclocation VARCHAR(100) NULL DEFAULT '',
+    address VARCHAR(100) NULL DEFAULT '',
+    phone VARCHAR(100) NULL DEFAULT '',
+    fax VARCHAR(100) NULL DEFAULT '',
+    comments TEXT NULL,
+    faxjobid INT NOT NULL DEFAULT 0,
+    userid INT NOT NULL DEFAULT 0,
+    BillType VARCHAR(100) NULL DEFAULT '',
+    Timing VARCHAR(100) NULL DEFAULT '',
+    SentTo VARCHAR(100) NULL DEFAULT '',
+    SpecimensNumber INT NOT NULL DEFAULT 0,
+    hl7File TEXT NULL,
+    hl7MessageControlId VARCHAR(100) NULL DEFAULT '',
+    ReferringProviderId INT NOT NULL DEFAULT 0,
+    CollectionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ICD9code VARCHAR(100) NULL DEFAULT '',
+    PatientInsuranceId1 INT NOT NULL DEFAULT 0,
+    PatientInsuranceId2 INT NOT NULL DEFAULT 0,
+    IncludeInsuranceCardCopy TINYINT(1) NOT NULL DEFAULT 0,
+    SpecimenForId INT NOT NULL DEFAULT 0,
+    SpecimenForOther VARCHAR(100) NULL DEFAULT '',
+    ClinicalData TEXT NULL,
+    HospitalPatientStatus VARCHAR(100) NULL DEFAULT '',
+    HistologyClinicalPhotoAttached TINYINT(1) NOT NULL DEFAULT 0,
+    HistologySite VARCHAR(100) NULL DEFAULT '',
+    MicrobiologyAerobicBacterial TINYINT(1) NOT NULL DEFAULT 0,
+    MicrobiologyFungus TINYINT(1) NOT NULL DEFAULT 0,
+    MicrobiologyViral TINYINT(1) NOT NULL DEFAULT 0,
+    MicrobiologyOther VARCHAR(100) NULL DEFAULT '',
+    Interface VARCHAR(100) NULL DEFAULT '',
+    SecondaryInsuranceInformationAttached TINYINT(1) NOT NULL DEFAULT 0,
+    ServiceFacility VARCHAR(100) NULL DEFAULT '',
+    Requisition VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (orderid)
+);
+
+CREATE TABLE OrderDiagnoses (
+    OrderId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderServices (
+    OrderId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderHistology (
+    OrderId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PatientPermAddress (
+    PatientId INT NOT NULL,
+    PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE ClinicalVitaminsSupplements (
+    PatientId INT NOT NULL DEFAULT 0,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00'
+);
+
 -- Views the billing and report SQL joins. Provider and facility of a bill line: the provider of
 -- the bill and the income facility of the line.
 CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
@@ -2058,5 +2494,6 @@ INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
 INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
--- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails.
-INSERT INTO DocumentTypes (DocumentTypeId, DocumentTypeName, Extension) VALUES (1, 'PDF Document', 'pdf'), (2, 'JPEG Image', 'jpg'), (3, 'Email', 'eml');
+-- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails,
+-- lab reports (PDF).
+INSERT INTO DocumentTypes (DocumentTypeId, DocumentTypeName, Extension) VALUES (1, 'PDF Document', 'pdf'), (2, 'JPEG Image', 'jpg'), (3, 'Email', 'eml'), (4, 'Lab Results', 'pdf');

@@ -193,3 +193,10 @@ CREATE TABLE DataSetCaching (
     LastModified DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (DataSetId)
 );
+
+-- The vaccines a patient's immunizations name, read by a document template's data points.
+CREATE TABLE Vaccines (
+    VaccineId INT NOT NULL AUTO_INCREMENT,
+    VaccineName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (VaccineId)
+);

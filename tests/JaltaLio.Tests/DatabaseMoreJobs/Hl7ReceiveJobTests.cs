@@ -72,6 +72,19 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             Assert.True(Convert.ToInt32(lab["TestResultId"]) > 0);
         }
 
+        [Fact]
+        public void LabCorpResultFillsTheReportOfRecordTemplate()
+        {
+            var templateId = client.DocumentTemplates.Insert(1, "LabCorpReportOfRecord", "LabCorp report of record", "PDF Document", "Labs", false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
+            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId), String.Join("\n", Lines("labcorp-report.rtf")));
+            DataRow lab;
+            using (var control = new FullTextControl(client))
+                lab = client.HL7OrderLabResults.ProcessLabCorpHl7Messages(control, Lines("labcorp-oru.hl7"), false, false);
+
+            var report = client.ClinicalDocuments.GetByPatientIdAndDescription(Convert.ToInt32(lab["PatientId"]), "LabCorp Lab Report: %");
+            Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(client.Storage.Download(Convert.ToInt32(report["FileStorageId"])), 0, 4));
+        }
+
         public override void Dispose()
         {
             partner.Dispose();
