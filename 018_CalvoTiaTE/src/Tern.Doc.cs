@@ -163,7 +163,12 @@ namespace CalvoTia.TE
         public int TerSearchReplace2(string find, string replace, int flags, int from, int to)
         {
             string all = GetTerBuffer();
-            return find == null ? -1 : all.IndexOf(find, Math.Max(0, from), StringComparison.Ordinal);
+            if ((flags & 4) == 0 || from < 0 || to < from || to >= all.Length)
+                return find == null ? -1 : all.IndexOf(find, Math.Max(0, from), StringComparison.Ordinal);
+            // Flag 4 replaces the characters from..to (inclusive) with the replacement text.
+            string name = DocName;
+            SetTerBuffer(all.Substring(0, from) + (replace ?? "") + all.Substring(to + 1), name);
+            return from;
         }
         public bool SetTerBuffer(string data, string title)
         {

@@ -79,7 +79,10 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId), String.Join("\n", Lines("labcorp-report.rtf")));
             DataRow lab;
             using (var control = new FullTextControl(client))
+            {
                 lab = client.HL7OrderLabResults.ProcessLabCorpHl7Messages(control, Lines("labcorp-oru.hl7"), false, false);
+                Assert.DoesNotContain("<PID-7>", control.tern1.GetTerBuffer());
+            }
 
             var report = client.ClinicalDocuments.GetByPatientIdAndDescription(Convert.ToInt32(lab["PatientId"]), "LabCorp Lab Report: %");
             Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(client.Storage.Download(Convert.ToInt32(report["FileStorageId"])), 0, 4));
