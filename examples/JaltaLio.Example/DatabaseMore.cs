@@ -20,29 +20,6 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        /// <summary>
-        /// The Database back end signed in to a practice (admin, without password) on the server of JALTALIO_DB, with
-        /// the databases scripts/schema.sh loads (jaltalio_practices, jaltalio_sharedtables, jaltalio_PRACTICE).
-        /// </summary>
-        static DataAccessClient PracticeClient(IStorageClient storage, String practice = "demo")
-        {
-            var server = Environment.GetEnvironmentVariable("JALTALIO_DB") ?? "Server=127.0.0.1;Port=3307;Uid=jaltalio;Pwd=jaltalio;";
-            var practiceBase = server + "Database=jaltalio_{practice};Allow User Variables=true;SslMode=None;";
-            var client = new DataAccessClient
-            {
-                ConnectionStringBase = practiceBase,
-                ConnectionStringReadOnlyBase = practiceBase,
-                // The main cluster, where the service databases (membership, sms, HL7, prescribeservice) are.
-                ConnectionStringMain = practiceBase.Replace("{practice}", "practices"),
-                ConnectionStringReadOnlyMain = practiceBase.Replace("{practice}", "practices"),
-                PracticesPrefix = "jaltalio_practices.",
-                SharedTablesPrefix = "jaltalio_sharedtables.",
-                StorageClient = storage
-            };
-            client.ChangeTo(practice);
-            return client;
-        }
-
         /// <summary>Practice files under ./storage, or on the S3 server of AWS_ENDPOINT_URL_S3 (a local moto server is started without it).</summary>
         static IStorageClient PracticeStorage(String kind, out Process s3Server)
         {
@@ -74,7 +51,7 @@ namespace JaltaLio.Example
                 var storage = PracticeStorage(args[0], out Process server);
                 try
                 {
-                    using (var client = PracticeClient(storage))
+                    using (var client = OpenDatabase(storage: storage))
                     {
                         var row = client.ClinicalDocuments.Insert(Int32.Parse(args[1]), args.Length > 3 ? args[3] : "PDF Document", "DOCUMENTS", Path.GetFileName(args[2]), DateTime.Now, 0);
                         if (row["Error"].ToString() != "")
@@ -131,7 +108,7 @@ namespace JaltaLio.Example
                     Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SNS", Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3"));
                 try
                 {
-                    using (var client = PracticeClient(storage))
+                    using (var client = OpenDatabase(storage: storage))
                     using (var sns = new AmazonSimpleNotificationServiceClient())
                     {
                         client.AmazonSNSTopic = sns.CreateTopic("jaltalio-inbox").TopicArn;
@@ -269,7 +246,7 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 3) return 1;
                 var storage = new LocalStorageClient { InitialPath = Path.GetFullPath("storage") };
-                using (var client = PracticeClient(storage))
+                using (var client = OpenDatabase(storage: storage))
                 using (var partner = PartnerClient(client, "compass"))
                 {
                     var adt = Hl7Text(args[0]);
@@ -362,7 +339,7 @@ namespace JaltaLio.Example
                 using (var service = StartUpdate1(ConfigurationManager.AppSettings["NewCropPartnerName"], ConfigurationManager.AppSettings["NewCropName"], ConfigurationManager.AppSettings["NewCropPassword"]))
                 {
                     SetUpdate1Endpoint(service.Address);
-                    using (var client = PracticeClient(new LocalStorageClient { InitialPath = Path.GetFullPath("storage") }))
+                    using (var client = OpenDatabase())
                     {
                         int patientId = Int32.Parse(args[2]);
                         var request = client.RXOrderXmlRequests.InsertPrescriptionScript(Int32.Parse(args[0]), Int32.Parse(args[1]), patientId);
