@@ -152,6 +152,12 @@ namespace JaltaLio.Example
                         // The text: the practice's SMS settings choose the carrier and its numbers.
                         client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, client.LoggedPracticeName, client.LoggedPracticeMembershipUserName, args[4], false,
                             telnyx ? (int)SmsMessagesInterfaceType.Telnyx : (int)SmsMessagesInterfaceType.Twilio, args[4], args[4], client.Sms.GetGlobalConfigurationMessagePageLimitMaximum(), client.LoggedUserName);
+                        // The patient's cell phone on the present address, as the practice keeps it: the number after the
+                        // country code of the practice's culture. A reply from it is filed under the patient.
+                        var countryCode = client.Cultures.GetDefaultCountryPhoneCode();
+                        var cell = SmsNumber(args[5]);
+                        client.PatientPresentAddress.InsertIfNotExits(patientId);
+                        client.PatientPresentAddress.UpdateCell(patientId, cell.StartsWith("+" + countryCode) ? cell.Substring(countryCode.Length + 1) : cell.TrimStart('+'));
                         client.SmsMessages.SendCorrespondenceMessage(patientId, args[5], "We received your mail \"" + subject + "\".");
                         Console.WriteLine("texted " + args[5] + " from " + client.Sms.GetCorrespondencePhoneNumber());
 

@@ -11,6 +11,13 @@ namespace JaltaLio.Example
 
         static String Hl7Text(String file) => String.Join(HL7Message.DefaultSegmentDelimiter, Hl7Lines(file));
 
+        // A file without an MSH segment leaves the parsed message without its header.
+        static Int32 NoHl7Message(String file)
+        {
+            Console.WriteLine(file + " holds no HL7 message");
+            return 1;
+        }
+
         static void Hl7Result(String id, String name, String value, String units) => Console.WriteLine("    " + id + " " + name + " = " + value + " " + units);
 
         // Job 14, 009's HL7 messages: parse incoming ones, build outgoing ones.
@@ -25,6 +32,7 @@ namespace JaltaLio.Example
                     case "cpl":
                         var cpl = new JaltaLio.HL7.LabsCPL.IncomingORUMessage();
                         cpl.Parse(lines);
+                        if (cpl.Header == null) return NoHl7Message(args[1]);
                         Console.WriteLine("patient " + cpl.Patient.LastName + ", " + cpl.Patient.FirstName + " born " + cpl.Patient.DateOfBirth.ToString("yyyy-MM-dd"));
                         foreach (var test in cpl.CommonOrder.OrderDetailInfo)
                         {
@@ -35,6 +43,7 @@ namespace JaltaLio.Example
                     case "bioref":
                         var bioRef = new JaltaLio.HL7.LabsBioRef.IncomingORUMessage();
                         bioRef.Parse(lines);
+                        if (bioRef.Header == null) return NoHl7Message(args[1]);
                         Console.WriteLine("patient " + bioRef.Patient.LastName + ", " + bioRef.Patient.FirstName + " born " + bioRef.Patient.DateOfBirth.ToString("yyyy-MM-dd"));
                         foreach (var test in bioRef.CommonOrder.OrderDetailInfo)
                         {
@@ -45,6 +54,7 @@ namespace JaltaLio.Example
                     case "labcorp":
                         var labCorp = new JaltaLio.HL7.LabsLabCorp.IncomingORUMessage();
                         labCorp.Parse(lines);
+                        if (labCorp.Header == null) return NoHl7Message(args[1]);
                         Console.WriteLine("patient " + labCorp.Patient.LastName + ", " + labCorp.Patient.FirstName + " born " + labCorp.Patient.DateOfBirth.ToString("yyyy-MM-dd"));
                         foreach (var order in labCorp.CommonOrder)
                             foreach (var test in order.OrderDetailInfo)
@@ -59,6 +69,7 @@ namespace JaltaLio.Example
                     case "labtech":
                         var labTech = new JaltaLio.HL7.LabsLabTech.IncomingORUMessage();
                         labTech.Parse(lines);
+                        if (labTech.Header == null) return NoHl7Message(args[1]);
                         Console.WriteLine("patient " + labTech.Patient.LastName + ", " + labTech.Patient.FirstName + " born " + labTech.Patient.DateOfBirth.ToString("yyyy-MM-dd"));
                         foreach (var test in labTech.CommonOrder.OrderDetailInfo)
                         {

@@ -18,7 +18,7 @@ namespace JaltaLio.Example
         {
             Job("oauth-email", "google|microsoft FROM TO SUBJECT TEXT [ATTACHMENT]   (012: build a mail and send it through Gmail or Microsoft Graph stand-ins)", args =>
             {
-                if (args.Length < 5) return 1;
+                if (args.Length < 5 || (args[0] != "google" && args[0] != "microsoft")) return Usage("oauth-email");
                 DefaultAppSettings("JaltaLio.EmailServer.Gmail.ApplicationName=JaltaLio", "JaltaLio.EmailServer.Gmail.ClientId=jaltalio.apps.googleusercontent.com",
                     "JaltaLio.EmailServer.Gmail.ClientSecret=local", "JaltaLio.EmailServer.Microsoft.ApplicationName=JaltaLio", "JaltaLio.EmailServer.Microsoft.ClientId=" + SignIn.MicrosoftClientId,
                     "JaltaLio.EmailServer.Microsoft.Instance=https://login.microsoftonline.com/", "JaltaLio.EmailServer.Microsoft.Tenant=common");

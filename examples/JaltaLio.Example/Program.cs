@@ -14,6 +14,12 @@ namespace JaltaLio.Example
 
         static void Job(String name, String usage, Func<String[], Int32> run) => jobs[name] = Tuple.Create(usage, run);
 
+        static Int32 Usage(String name)
+        {
+            Console.WriteLine("usage: JaltaLio.Example.exe " + name + " " + jobs[name].Item1);
+            return 1;
+        }
+
         static Int32 Main(String[] args)
         {
             foreach (var register in typeof(Program).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(m => m.Name.StartsWith("Register")))

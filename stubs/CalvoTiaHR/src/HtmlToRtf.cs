@@ -137,7 +137,17 @@ namespace CalvoTia.HR
             else if (src.Length > 0 && File.Exists(src)) bytes = File.ReadAllBytes(src);
             else return;
 
-            using (var image = Image.FromStream(new MemoryStream(bytes)))
+            // A picture that can't be read is left out too.
+            Image image;
+            try
+            {
+                image = Image.FromStream(new MemoryStream(bytes));
+            }
+            catch (ArgumentException)
+            {
+                return;
+            }
+            using (image)
             using (var png = new MemoryStream())
             {
                 image.Save(png, ImageFormat.Png);

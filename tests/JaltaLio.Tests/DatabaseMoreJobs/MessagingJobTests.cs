@@ -39,8 +39,8 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             Database.Run("UPDATE Practices SET TimeZone = 'UTC'; ", "t016j9_practices");
             client.ChangeTo("demo");
 
-            // The patient, with the cell phone a reply comes from, and the practice's Google mailbox as a sign-in left it.
-            Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName) VALUES (7, 'Doe', 'Jane'); INSERT INTO PatientPresentAddress (PatientId, Cell, CellIntl) VALUES (7, '5555550199', '1');" +
+            // The patient and the practice's Google mailbox as a sign-in left it.
+            Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName) VALUES (7, 'Doe', 'Jane');" +
                 "INSERT INTO EmailServers (UserId, EmailServerType, Account, JsonToken) VALUES (0, 2, 'office@demo.test', '" + OAuthSignIn.SignIn.GoogleToken().Replace("'", "''") + "');", "t016j9_demo");
         }
 
@@ -84,6 +84,9 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         public void TextGoesOutAndTheReplyComesBackThroughTwilio()
         {
             client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, "Demo Practice", "demo", PracticePhone, false, (int)SmsMessagesInterfaceType.Twilio, "", "", 2000, "admin");
+            // The cell phone a reply comes from, on the patient's present address as the example puts it.
+            client.PatientPresentAddress.InsertIfNotExits(7);
+            client.PatientPresentAddress.UpdateCell(7, "5555550199");
             client.SmsMessages.SendCorrespondenceMessage(7, Cell, "Your appointment is on Monday.");
 
             var folder = Path.Combine(this.folder, "twilio", "2010-04-01", "Accounts", "ACt016j", "Messages");
@@ -96,6 +99,7 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             Assert.Equal(new[] { "Your appointment is on Monday.", "Thank you" }, messages.Select(m => m.messageText));
             Assert.Equal(new[] { "sent", "received" }, messages.Select(m => m.messageEvent));
             Assert.Empty(client.Sms.GetIncomingMessages().Rows);
+            Assert.Equal(7, Convert.ToInt32(client.SmsReceived.GetForListView(true, true, 4, DateTime.Today, DateTime.Today).Tables[0].Rows.Cast<System.Data.DataRow>().Single()["PatientId"]));
         }
     }
 }
