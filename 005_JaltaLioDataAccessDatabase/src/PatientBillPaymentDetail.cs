@@ -73,8 +73,8 @@ namespace JaltaLio.DataAccess.Database
                                                 ref dDeductible, ref dCopay, ref dCoinsurance);
 
             // The anonymous type's property names become the column names of the returned row:
-            // dAllowed, dDiscount, dPayment, Deductible, Copay, CoInsurance.
-            return DataAccessCacheExtensions.ToDataSet(new[] {new {dAllowed, dDiscount, dPayment=dBenefitsPaid, Deductible=dDeductible, Copay=dCopay, CoInsurance=dCoinsurance}}).Tables[0].Rows[0];
+            // Allowed, Discount, BenefitsPaid, Deductible, Copay, CoInsurance.
+            return DataAccessCacheExtensions.ToDataSet(new[] {new {Allowed=dAllowed, Discount=dDiscount, BenefitsPaid=dBenefitsPaid, Deductible=dDeductible, Copay=dCopay, CoInsurance=dCoinsurance}}).Tables[0].Rows[0];
         }
 
         public DataRow GetInsurancePaymentsDueByPaymentId(int nPatientBillPaymentId, int nPatientChargeDetailId = 0)

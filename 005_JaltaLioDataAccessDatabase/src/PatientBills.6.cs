@@ -408,9 +408,9 @@ namespace JaltaLio.DataAccess.Database
 				DataRow drInsurance = Client.PatientBills.GetPatientInsuranceDue(nPatientBillId);
 				if (drInsurance != null)
 				{
-					dPatientBalanceDue = Convert.ToDouble(drInsurance["patientbalancedue"]);
-					dInsuranceBalanceDue = Convert.ToDouble(drInsurance["insurancebalancedue"]);
-					dBalanceDue = Convert.ToDouble(drInsurance["totalbalancedue"]);
+					dPatientBalanceDue = Convert.ToDouble(drInsurance["TotalDue"]);
+					dInsuranceBalanceDue = Convert.ToDouble(drInsurance["TotalAllowedAfterPJ"]);
+					dBalanceDue = Convert.ToDouble(drInsurance["TotalPrice"]);
 				}
 
 			}
