@@ -47,6 +47,20 @@ CREATE TABLE appointmentsync (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE BatchChecks (
+    BatchCheckId INT NOT NULL AUTO_INCREMENT,
+    InsurancePlanId INT NOT NULL DEFAULT 0,
+    CheckDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CheckAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CheckNumber VARCHAR(100) NULL DEFAULT '',
+    AppliedAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RemainingAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (BatchCheckId)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -57,6 +71,20 @@ CREATE TABLE BillingPrice (
     DefaultPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
     Multiplier DECIMAL(12,2) NOT NULL DEFAULT 0,
     MultiplierRVU DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Description VARCHAR(255) NULL DEFAULT '',
+    DM1 VARCHAR(10) NULL DEFAULT '',
+    DM2 VARCHAR(10) NULL DEFAULT '',
+    DM3 VARCHAR(10) NULL DEFAULT '',
+    DM4 VARCHAR(10) NULL DEFAULT '',
+    ProcName VARCHAR(255) NULL DEFAULT '',
+    LaymanTerms TEXT NULL,
+    ConsentFormsId VARCHAR(100) NULL DEFAULT '',
+    ExpectHours DECIMAL(12,2) NOT NULL DEFAULT 0,
+    GLCode VARCHAR(50) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    InternalUse TINYINT(1) NOT NULL DEFAULT 0,
+    NDCCode VARCHAR(50) NULL DEFAULT '',
+    UnitOfMeasureId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (BillingPriceId)
 );
 
@@ -71,6 +99,14 @@ CREATE TABLE BillingPriceMode (
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (BillingPriceModeId)
+);
+
+CREATE TABLE ClaimBatch (
+    ClaimBatchId INT NOT NULL AUTO_INCREMENT,
+    CreationDate DATETIME NULL,
+    BatchNumber VARCHAR(20) NULL DEFAULT '',
+    LastTouched DATETIME NULL,
+    PRIMARY KEY (ClaimBatchId)
 );
 
 CREATE TABLE ClinicalAllergies (
@@ -394,6 +430,29 @@ CREATE TABLE EmailServers (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE EnsAccounts (
+    EnsAccountId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Organization VARCHAR(100) NULL DEFAULT '',
+    Username VARCHAR(100) NULL DEFAULT '',
+    Password VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Company VARCHAR(100) NULL DEFAULT '',
+    ContactName VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(50) NULL DEFAULT '',
+    Ext VARCHAR(20) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    Email VARCHAR(100) NULL DEFAULT '',
+    ElectronicDataInterchange VARCHAR(100) NULL DEFAULT '',
+    ContactMethod INT NOT NULL DEFAULT 0,
+    UsageIndicator INT NOT NULL DEFAULT 0,
+    EntityType INT NOT NULL DEFAULT 0,
+    EntityProviderId INT NOT NULL DEFAULT 0,
+    EntityFacilityId INT NOT NULL DEFAULT 0,
+    BillingNPI VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (EnsAccountId)
+);
+
 CREATE TABLE Ethnics (
     EthnicId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',
@@ -515,6 +574,34 @@ CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
+);
+
+CREATE TABLE InsurancePlans (
+    InsurancePlanId INT NOT NULL AUTO_INCREMENT,
+    Company VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(50) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(50) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    Phone VARCHAR(50) NULL DEFAULT '',
+    Extension VARCHAR(20) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    EnterAs VARCHAR(50) NULL DEFAULT '',
+    TypeIns VARCHAR(50) NULL DEFAULT '',
+    Medicare TINYINT(1) NOT NULL DEFAULT 0,
+    ForceRenderingProvider TINYINT(1) NOT NULL DEFAULT 0,
+    IngenixPlanID VARCHAR(50) NULL DEFAULT '',
+    DefaultEnsAccountId INT NOT NULL DEFAULT 0,
+    MedicareType INT NOT NULL DEFAULT 0,
+    InsurancePlanClassificationId INT NOT NULL DEFAULT 0,
+    ProviderAcceptAssignId INT NOT NULL DEFAULT 0,
+    NotSendHCPCSClaim TINYINT(1) NOT NULL DEFAULT 0,
+    SendOriginalClaim TINYINT(1) NOT NULL DEFAULT 0,
+    LabCorpPayerCode VARCHAR(50) NULL DEFAULT '',
+    PRIMARY KEY (InsurancePlanId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -810,6 +897,7 @@ CREATE TABLE PatientBillPaymentDetail (
     PatientBillId INT NOT NULL DEFAULT 0,
     Coinsurance DECIMAL(12,2) NOT NULL DEFAULT 0,
     PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    AdjustOff DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillPaymentDetailId)
 );
 
@@ -852,6 +940,10 @@ CREATE TABLE PatientBillPayments (
     CherryJaltaLioId INT NOT NULL DEFAULT 0,
     PaymentStatus VARCHAR(100) NULL DEFAULT '',
     WalnutJaltaLioId INT NOT NULL DEFAULT 0,
+    Edited TINYINT(1) NOT NULL DEFAULT 0,
+    CheckDate DATETIME NULL,
+    CheckNumber VARCHAR(100) NULL DEFAULT '',
+    PaymentMethod INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillPaymentId)
 );
 
@@ -871,6 +963,13 @@ CREATE TABLE PatientBillPaymentsHistory (
     batchcheckID INT NOT NULL DEFAULT 0,
     CareCreditTransactionId VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientBillPaymentsHistoryId)
+);
+
+CREATE TABLE PatientBillProblems (
+    PatientBillProblemId INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    ClinicalProblemId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillProblemId)
 );
 
 CREATE TABLE PatientBills (
@@ -947,6 +1046,16 @@ CREATE TABLE PatientBills (
     ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
     ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
     CreatedSource INT NULL,
+    BillToPatient TINYINT(1) NOT NULL DEFAULT 0,
+    ENSAccountId2 INT NOT NULL DEFAULT 0,
+    ClaimResult VARCHAR(100) NULL DEFAULT '',
+    ClaimResult2 VARCHAR(100) NULL DEFAULT '',
+    ClaimBatchId INT NOT NULL DEFAULT 0,
+    ClaimSent TINYINT(1) NOT NULL DEFAULT 0,
+    OpenedOnComputers TEXT NULL,
+    PatientPrecertificationId INT NOT NULL DEFAULT 0,
+    AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -970,6 +1079,9 @@ CREATE TABLE PatientBillsLocksLog (
     PatientBillsLockId INT NOT NULL AUTO_INCREMENT,
     PatientBillId INT NOT NULL DEFAULT 0,
     Action INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PC VARCHAR(100) NULL DEFAULT '',
+    ActionDate DATETIME NULL,
     PRIMARY KEY (PatientBillsLockId)
 );
 
@@ -982,6 +1094,7 @@ CREATE TABLE PatientBillWriteOffDetail (
     PRIMARY KEY (PatientBillWriteOffDetailId)
 );
 
+-- Zero is the always-0 column that the insurance payment items select as their running totals.
 CREATE TABLE PatientChargeDetail (
     PatientChargeDetailId INT NOT NULL AUTO_INCREMENT,
     TaxAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1042,6 +1155,10 @@ CREATE TABLE PatientChargeDetail (
     ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
     Quickbooksbatchid INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    PlaceOfServiceId INT NOT NULL DEFAULT 0,
+    AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
+    ReceivedProviderId INT NOT NULL DEFAULT 0,
+    Zero DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientChargeDetailId)
 );
 
@@ -1206,6 +1323,49 @@ CREATE TABLE PatientInsurance (
     InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     InsuranceId INT NOT NULL DEFAULT 0,
+    InsuredType INT NOT NULL DEFAULT 0,
+    iRelationship VARCHAR(50) NULL DEFAULT '',
+    PatientInsuredRelationshipId INT NOT NULL DEFAULT 0,
+    iLastname VARCHAR(100) NULL DEFAULT '',
+    iFirstname VARCHAR(100) NULL DEFAULT '',
+    iMiddleInitial VARCHAR(10) NULL DEFAULT '',
+    iDob DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Sex VARCHAR(10) NULL DEFAULT '',
+    iSsn VARCHAR(20) NULL DEFAULT '',
+    iAddress VARCHAR(100) NULL DEFAULT '',
+    iApt VARCHAR(50) NULL DEFAULT '',
+    iCity VARCHAR(100) NULL DEFAULT '',
+    iState VARCHAR(50) NULL DEFAULT '',
+    iZip VARCHAR(20) NULL DEFAULT '',
+    iZip4 VARCHAR(10) NULL DEFAULT '',
+    iHomePhone VARCHAR(50) NULL DEFAULT '',
+    iOccupation VARCHAR(100) NULL DEFAULT '',
+    EmployeeStatus VARCHAR(50) NULL DEFAULT '',
+    iEmployer VARCHAR(100) NULL DEFAULT '',
+    iEmployerAddress VARCHAR(100) NULL DEFAULT '',
+    iEmployerCity VARCHAR(100) NULL DEFAULT '',
+    iEmployerState VARCHAR(50) NULL DEFAULT '',
+    iEmployerZip VARCHAR(20) NULL DEFAULT '',
+    iEmployerZip4 VARCHAR(10) NULL DEFAULT '',
+    iEmployerPhone VARCHAR(50) NULL DEFAULT '',
+    iExt1 VARCHAR(20) NULL DEFAULT '',
+    Company VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(50) NULL DEFAULT '',
+    Policy VARCHAR(50) NULL DEFAULT '',
+    InsGroup VARCHAR(50) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(50) NULL DEFAULT '',
+    Country VARCHAR(50) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    Phone VARCHAR(50) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    InbDeductible DECIMAL(12,2) NOT NULL DEFAULT 0,
+    InbVerifyDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    InbVerifyStaff VARCHAR(100) NULL DEFAULT '',
+    Notes TEXT NULL,
+    GroupName VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1660,6 +1820,12 @@ CREATE TABLE PromotionalDiscounts (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ProviderPhotos (
+    ProviderId INT NOT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProviderId)
+);
+
 CREATE TABLE Providers (
     ProviderId INT NOT NULL AUTO_INCREMENT,
     Provider VARCHAR(100) NULL DEFAULT '',
@@ -1676,6 +1842,26 @@ CREATE TABLE Providers (
     DEA VARCHAR(30) NULL DEFAULT '',
     Email VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    UPIN VARCHAR(30) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(50) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    Phone VARCHAR(50) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    defaultProcedureFacilityId INT NOT NULL DEFAULT 0,
+    dafaultProductFacilityId INT NOT NULL DEFAULT 0,
+    TaxId VARCHAR(30) NULL DEFAULT '',
+    CellPhone VARCHAR(50) NULL DEFAULT '',
+    HomePhone VARCHAR(50) NULL DEFAULT '',
+    AltWorkPhone VARCHAR(50) NULL DEFAULT '',
+    HL7OutgoingFolder VARCHAR(255) NULL DEFAULT '',
+    HL7IncomingFolder VARCHAR(255) NULL DEFAULT '',
+    HL7OutgoingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    HL7IncomingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    Gender VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (ProviderId)
 );
 
@@ -1842,6 +2028,19 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    External_Id VARCHAR(100) NULL DEFAULT '',
+    NpiNumber VARCHAR(30) NULL DEFAULT '',
+    TaxId VARCHAR(30) NULL DEFAULT '',
+    CliaNumber VARCHAR(30) NULL DEFAULT '',
+    VAHealthNumber VARCHAR(30) NULL DEFAULT '',
+    CPLAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LabTechAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LabCorpAccountNumber VARCHAR(30) NULL DEFAULT '',
+    BioRefAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LocationCode VARCHAR(30) NULL DEFAULT '',
+    PlaceOfServiceId INT NOT NULL DEFAULT 0,
+    MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
+    MedicaidAgencyId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ServiceFacilityId)
 );
 
@@ -2102,12 +2301,12 @@ CREATE TABLE PatientPreCertifications (
     patientprecertificationid INT NOT NULL AUTO_INCREMENT,
     precertificationname VARCHAR(100) NULL DEFAULT '',
     precertificationdate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    certstatus VARCHAR(100) NULL DEFAULT '',
+    certstatus INT NOT NULL DEFAULT 0,
     procfacilityid INT NOT NULL DEFAULT 0,
     inpatient TINYINT(1) NOT NULL DEFAULT 0,
     obs23hrs TINYINT(1) NOT NULL DEFAULT 0,
     outpatient TINYINT(1) NOT NULL DEFAULT 0,
-    InsuranceId INT NOT NULL DEFAULT 0,
+    InsuranceId VARCHAR(100) NULL DEFAULT '',
     phonenumber VARCHAR(100) NULL DEFAULT '',
     reason TEXT NULL,
     lengthtime VARCHAR(100) NULL DEFAULT '',
@@ -2132,6 +2331,24 @@ CREATE TABLE PatientPreCertifications (
     PatientTreatmentPlanid INT NOT NULL DEFAULT 0,
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
+    createduserid INT NOT NULL DEFAULT 0,
+    createddate DATETIME NULL,
+    diagCode1IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode2IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode3IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode4IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode5IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode6IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode7IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode8IcdVersion INT NOT NULL DEFAULT 0,
+    diagCode1Description TEXT NULL,
+    diagCode2Description TEXT NULL,
+    diagCode3Description TEXT NULL,
+    diagCode4Description TEXT NULL,
+    diagCode5Description TEXT NULL,
+    diagCode6Description TEXT NULL,
+    diagCode7Description TEXT NULL,
+    diagCode8Description TEXT NULL,
     PRIMARY KEY (patientprecertificationid)
 );
 
@@ -2467,6 +2684,30 @@ CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
     SELECT PatientChargeDetail.PatientChargeDetailId, PatientBills.ProviderId, PatientChargeDetail.IncomeFacilityId AS ServiceFacilityId
     FROM PatientChargeDetail
     INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
+
+-- Description of a bill line: its own text, else the name of the procedure (charge type 5) or
+-- product (charge type 6) it sells.
+CREATE VIEW vPatientChargeDetailDescriptions AS
+    SELECT PatientChargeDetail.PatientChargeDetailId,
+        COALESCE(NULLIF(PatientChargeDetail.Description, ''), IF(PatientChargeDetail.ChargeTypeId = 6, Products.ProductName, Procedures.Name), '') AS Description
+    FROM PatientChargeDetail
+    LEFT JOIN Procedures ON (Procedures.ProcedureId = PatientChargeDetail.ProcedureProductId)
+    LEFT JOIN Products ON (Products.ProductId = PatientChargeDetail.ProcedureProductId);
+
+-- Location of a bill line: the bill's product location for a product (charge type 6), its
+-- procedure location otherwise.
+CREATE VIEW vPatientChargeDetailLocations AS
+    SELECT PatientChargeDetail.PatientChargeDetailId, IF(PatientChargeDetail.ChargeTypeId = 6, PatientBills.ProductFacilityId, PatientBills.ProcFacilityId) AS FacilityId
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
+
+-- What has been paid on a bill line: the payments of its live payments (insurance or patient) made
+-- to it.
+CREATE VIEW vPatientChargeDetailTotalPaid AS
+    SELECT PatientBillPaymentDetail.PatientChargeDetailId, SUM(PatientBillPaymentDetail.Payment) AS TotalPaid
+    FROM PatientBillPaymentDetail
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillPaymentDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0)
+    GROUP BY PatientBillPaymentDetail.PatientChargeDetailId;
 
 -- Tax settings of a bill line: no tax types and no rates are kept in this schema, so every line
 -- comes out untaxed.

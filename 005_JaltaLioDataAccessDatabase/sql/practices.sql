@@ -27,10 +27,32 @@ CREATE TABLE Practices (
     UNIQUE KEY (MembershipUserName)
 );
 
+-- Which locations (FacilityId, 0 for all) of a practice take card payments through which merchant account.
+CREATE TABLE MerchantsMapping (
+    Id INT NOT NULL AUTO_INCREMENT,
+    MerchantId INT NOT NULL DEFAULT 0,
+    Platform INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE MyJaltaLioAutoSync (
     PracticeId INT NOT NULL,
     Enabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PracticeId)
+);
+
+CREATE TABLE PayrixMerchants (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticesAppPracticeId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    MerchantId VARCHAR(100) NULL DEFAULT '',
+    Name VARCHAR(100) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE Programs (

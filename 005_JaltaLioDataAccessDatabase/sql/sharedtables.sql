@@ -76,11 +76,13 @@ CREATE TABLE ListMedicationDrugClass (
     PRIMARY KEY (ListMedicationDrugClassId)
 );
 
+-- The order of a patient's policies: InsuranceType 0 is the primary policy, 1 the secondary.
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
-    PatientInsuranceTypeId INT NOT NULL AUTO_INCREMENT,
+    PatientInsuranceTypeId INT NOT NULL,
     PRIMARY KEY (PatientInsuranceTypeId)
 );
+INSERT INTO ListPatientInsuranceTypes (PatientInsuranceTypeId, Description) VALUES (0, 'Primary'), (1, 'Secondary');
 
 CREATE TABLE ListPatientReleaseInformations (
     PatientReleaseInformationId INT NOT NULL AUTO_INCREMENT,
