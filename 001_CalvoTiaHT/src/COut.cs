@@ -59,12 +59,15 @@ namespace CalvoTia.HT
                 if (list != null && OpenList == null) { html.Append("<" + list + ">\r\n"); OpenList = list; }
 
                 string body = WriteRuns(text, fonts, HdrLevel > 0);
+                int ParaFlags = tern.LineParaFlags(line);
+                string align = True(ParaFlags & (int)PF.CENTER) ? " align=\"center\"" : True(ParaFlags & (int)PF.RIGHT) ? " align=\"right\""
+                    : True(ParaFlags & (int)PF.JUSTIFY) ? " align=\"justify\"" : "";
                 // a line that holds only the row end marker writes nothing of its own
                 if (CellId > 0 && body.Length == 0 && text.IndexOf(tern.RowChar) >= 0) { line++; continue; }
                 if (CellId > 0) html.Append("<td>" + body + "</td>");
                 else if (list != null) html.Append("<li>" + body + "</li>\r\n");
-                else if (HdrLevel > 0) html.Append("<h" + HdrLevel + ">" + body + "</h" + HdrLevel + ">\r\n");
-                else if (body.Length > 0) html.Append("<p>" + body + "</p>\r\n");
+                else if (HdrLevel > 0) html.Append("<h" + HdrLevel + align + ">" + body + "</h" + HdrLevel + ">\r\n");
+                else if (body.Length > 0) html.Append("<p" + align + ">" + body + "</p>\r\n");
                 line++;
             }
             if (OpenList != null) html.Append("</" + OpenList + ">\r\n");
@@ -76,7 +79,8 @@ namespace CalvoTia.HT
             return true;
         }
 
-        // The characters of one line, with the style and link of each run of one font.
+        // The characters of one line, with the style, font and link of each run of one font; a line break
+        // (eKey.LINE) is written as <br>.
         private string WriteRuns(string text, int[] fonts, bool heading)
         {
             StringBuilder s = new StringBuilder();
@@ -86,10 +90,13 @@ namespace CalvoTia.HT
                 int font = fonts != null && i < fonts.Length ? fonts[i] : 0;
                 int j = i;
                 while (j < text.Length && (fonts == null || j >= fonts.Length ? 0 : fonts[j]) == font) j++;
-                StringBuilder chars = new StringBuilder();
+                StringBuilder chars = new StringBuilder(), plain = new StringBuilder();
                 foreach (char c in text.Substring(i, j - i))
-                    if (c >= ' ') chars.Append(c);
-                string run = WebUtility.HtmlEncode(chars.ToString());
+                {
+                    if (c == (char)eKey.LINE) { chars.Append(WebUtility.HtmlEncode(plain.ToString())).Append("<br>"); plain.Clear(); }
+                    else if (c >= ' ') plain.Append(c);
+                }
+                string run = chars.Append(WebUtility.HtmlEncode(plain.ToString())).ToString();
                 i = j;
                 if (run.Length == 0) continue;
                 string face; int size, style;
@@ -97,6 +104,19 @@ namespace CalvoTia.HT
                 if (True(style & (int)MYF.BOLD) && !heading) run = "<b>" + run + "</b>";
                 if (True(style & (int)MYF.ITALIC)) run = "<i>" + run + "</i>";
                 if (True(style & (int)MYF.UNDERLINE) && False(style & (int)MYF.LINK)) run = "<u>" + run + "</u>";
+                // face, size and colour where they differ from the reader's font of that kind (links and anchors
+                // count their kinds from 20 and 40)
+                int kind = tern.TerGetFontAux1Id(font) % 20;
+                string attribs = "";
+                if (face != null && string.Compare(face, e.HtsFont[kind].typeface, true) != 0)
+                    attribs += " face=\"" + WebUtility.HtmlEncode(face) + "\"";
+                int HtmlSize = PointSizeToSize(size, kind);
+                if (HtmlSize > 100) attribs += " size=\"" + (HtmlSize - 100) + "\"";
+                Color TextColor, TextBkColor;
+                tern.TerGetTextColor(font, out TextColor, out TextBkColor);
+                if (!TextColor.IsEmpty && !IsSameColor(TextColor, Color.Black) && !IsSameColor(TextColor, e.HtsFont[kind].TextColor))
+                    attribs += " color=\"#" + (TextColor.ToArgb() & 0xFFFFFF).ToString("x6") + "\"";
+                if (attribs.Length > 0) run = "<font" + attribs + ">" + run + "</font>";
                 string code;
                 // the field code of a link is the anchor's attribute text, as the reader took it
                 string href;

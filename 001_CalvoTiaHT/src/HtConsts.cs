@@ -56,7 +56,7 @@ namespace CalvoTia.HT
     }
     internal enum eST { TAB_LIMIT = hc.MAX_TABLE_LEVELS, COL_LIMIT = hc.MAX_COLS, TABLES = hc.USF_TABLE_LEVEL_N, SCRIPT = hc.USF_SCRIPT }
     // marker characters the reader sends to the editor
-    internal enum eKey { LINE = 0xB, FF = 0xC, FTM = 0x11, FTR = 0x12, FTC = 0x13, FIELD = 0x1F }
+    internal enum eKey { LINE = 0xF, FF = 0xC, FTM = 0x11, FTR = 0x12, FTC = 0x13, FIELD = 0x1F }
     internal enum eCHR { SPC_NBRK = 0xA0 }
     internal enum ePARAGRAPH { PICTURE = 0x10000, FORM_ELE = 0x20000 }
     internal enum eHTS { HEB_LIST = 0x1000, NO_CSS1 = 0x2000, UTF8_ESC = 0x4000 }

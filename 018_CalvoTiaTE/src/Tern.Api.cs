@@ -123,10 +123,6 @@ namespace CalvoTia.TE
         public bool TerSetNextParaAux1Id(int p0) { return true; }
         public bool TerSetOutputFormat(int p0) { return true; }
         public bool TerSetParaAuxId(int p0, int p1, int p2) { return true; }
-        public int TerSetParaIdBorderColor(int p0, Color p1, int p2) { return 0; }
-        public int TerSetParaIdDiv(int p0, int p1) { return 0; }
-        public int TerSetParaIdTextFlow(int p0, int p1) { return 0; }
-        public int TerSetParaIdWidthHeight(int p0, int p1, int p2) { return 0; }
         public bool TerSetParaSpacing(int p0, int p1, int p2, bool p3) { return true; }
         public bool TerSetPictFrame(int p0, int p1, bool p2) { return true; }
         public bool TerSetPictInfo(int p0, int p1, int p2, int p3) { return true; }

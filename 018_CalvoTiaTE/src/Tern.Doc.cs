@@ -108,13 +108,16 @@ namespace CalvoTia.TE
             chars = l.chars.ToString(); fonts = l.fonts;
             return l.len;
         }
+        // Without fonts, the characters keep the fonts they had (a new one takes the last font).
         public bool TerSetLine(int line, string chars, int[] fonts)
         {
             if (line < 0 || line >= TotalLines) return false;
             LineInfoRec l = text[line];
+            int[] old = l.fonts;
             l.chars.Clear(); l.chars.Append(chars ?? "");
             l.fontList.Clear();
-            for (int i = 0; i < l.chars.Length; i++) l.fontList.Add(fonts != null && i < fonts.Length ? fonts[i] : 0);
+            for (int i = 0; i < l.chars.Length; i++)
+                l.fontList.Add(fonts != null ? (i < fonts.Length ? fonts[i] : 0) : old.Length == 0 ? 0 : old[Math.Min(i, old.Length - 1)]);
             Invalidate();
             return true;
         }
@@ -255,6 +258,28 @@ namespace CalvoTia.TE
             p.shading = shading; p.pflags = pflags; p.SpaceBefore = SpaceBefore; p.SpaceAfter = SpaceAfter; p.SpaceBetween = SpaceBetween;
             p.flags = flags; p.BltId = BltId; p.BkColor = BkColor;
             return id;
+        }
+        // A paragraph id with one more property: the stand-in's paragraph ids are not shared, so the id itself takes it.
+        public int TerSetParaIdWidthHeight(int ParaId, int width, int height)
+        {
+            if (ParaId <= 0 || ParaId >= TotalPfmts) return ParaId;
+            PfmtId[ParaId].FrameWidth = width; PfmtId[ParaId].FrameHeight = height;
+            return ParaId;
+        }
+        public int TerSetParaIdTextFlow(int ParaId, int flow)
+        {
+            if (ParaId > 0 && ParaId < TotalPfmts) PfmtId[ParaId].flow = flow;
+            return ParaId;
+        }
+        public int TerSetParaIdBorderColor(int ParaId, Color color, int space)
+        {
+            if (ParaId > 0 && ParaId < TotalPfmts) PfmtId[ParaId].BorderColor = color;
+            return ParaId;
+        }
+        public int TerSetParaIdDiv(int ParaId, int DivId)
+        {
+            if (ParaId > 0 && ParaId < TotalPfmts) PfmtId[ParaId].DivId = DivId;
+            return ParaId;
         }
         public int TerEditList(bool create, int id, bool delete, string name, bool update, int flags) { return create ? ++ListCount : id; }
         public int TerEditListOr(bool create, int id, bool delete, int ListId, bool update, int flags)

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("JaltaLio.Example")]
+[assembly: InternalsVisibleTo("JaltaLio.Tests")]
