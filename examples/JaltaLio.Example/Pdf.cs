@@ -44,7 +44,9 @@ namespace JaltaLio.Example
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("stopped in " + step + ": " + e.GetType().Name + ": " + e.Message);
+                    // where it stopped: under Mono, Graphics.EnumerateMetafile, which Mono leaves unimplemented
+                    var at = e.TargetSite;
+                    Console.WriteLine("stopped in " + step + (at == null ? "" : " at " + at.DeclaringType.Name + "." + at.Name) + ": " + e.GetType().Name + ": " + e.Message);
                     return 2;
                 }
                 Console.WriteLine("written " + Path.GetFullPath(args[0]));

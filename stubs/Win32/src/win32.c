@@ -78,7 +78,8 @@ static struct object *add(HANDLE h, int kind)
     return o;
 }
 
-/* The GDI+ flat API of libgdiplus, already loaded by System.Drawing. */
+/* The GDI+ flat API of libgdiplus, which System.Drawing loads; it is started here when this comes first. */
+static int (*GdiplusStartup)(uintptr_t *, const void *, void *);
 static int (*GdipCreateBitmapFromScan0)(int, int, int, int, void *, void **);
 static int (*GdipGetImageGraphicsContext)(void *, void **);
 static int (*GdipGetDC)(void *, HANDLE *);
@@ -91,6 +92,7 @@ static int gdiplus(void)
     static void *lib;
     if (!lib && (lib = dlopen("libgdiplus.so.0", RTLD_NOW)))
     {
+        *(void **)&GdiplusStartup = dlsym(lib, "GdiplusStartup");
         *(void **)&GdipCreateBitmapFromScan0 = dlsym(lib, "GdipCreateBitmapFromScan0");
         *(void **)&GdipGetImageGraphicsContext = dlsym(lib, "GdipGetImageGraphicsContext");
         *(void **)&GdipGetDC = dlsym(lib, "GdipGetDC");
@@ -106,8 +108,15 @@ static HANDLE new_dc(void)
 {
     void *image = NULL, *graphics = NULL;
     HANDLE hdc = NULL;
-    if (!gdiplus() || GdipCreateBitmapFromScan0(1, 1, 0, 0x26200A /* 32bpp ARGB */, NULL, &image) != 0)
-        return NULL;
+    int status = gdiplus() ? GdipCreateBitmapFromScan0(1, 1, 0, 0x26200A /* 32bpp ARGB */, NULL, &image) : -1;
+    if (status == 18 /* GdiplusNotInitialized */)
+    {
+        struct { uint32_t version; void *callback; int32_t no_thread, no_codecs; } input = { 1, NULL, 0, 0 };
+        uintptr_t token;
+        if (GdiplusStartup(&token, &input, NULL) == 0)
+            status = GdipCreateBitmapFromScan0(1, 1, 0, 0x26200A, NULL, &image);
+    }
+    if (status != 0) return NULL;
     if (GdipGetImageGraphicsContext(image, &graphics) != 0 || GdipGetDC(graphics, &hdc) != 0)
     {
         if (graphics) GdipDeleteGraphics(graphics);

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -14,15 +16,45 @@ namespace JaltaLio.Tests.Pdf
         static readonly byte[] Pad = { 0x28, 0xBF, 0x4E, 0x5E, 0x4E, 0x75, 0x8A, 0x41, 0x64, 0x00, 0x4E, 0x56, 0xFF, 0xFA, 0x01, 0x08,
                                        0x2E, 0x2E, 0x00, 0xB6, 0xD0, 0x68, 0x3E, 0x80, 0x2F, 0x0C, 0xA9, 0xFE, 0x64, 0x53, 0x69, 0x7A };
 
-        // Starts a document as a program does; under Mono the start ends at the screen DC (user32 GetDC),
-        // after the passwords, permissions and keys are set up.
+        // Starts a document as a program does; under Mono the start ends at its last step, the metafile
+        // resolution read through Graphics.EnumerateMetafile, which Mono leaves unimplemented. With AES it ends
+        // before, at the first encrypted string (advapi32 CryptAcquireContext), after the keys are set up.
         static PdfDocument Start(Action<PdfDocument> set)
         {
             var doc = new PdfDocument { InWebServer = true };
             set(doc);
             var e = Record.Exception(() => doc.PdcStartDoc(Path.Combine(Path.GetTempPath(), "t016.pdf")));
-            if (e != null) Assert.Contains("GetDC", e.Message);
+            if (e != null) Assert.Contains(doc.UseAes ? "CryptAcquireContext" : "Graphics.EnumerateMetafile", e.StackTrace);
             return doc;
+        }
+
+        // Job 16 as the example runs it, its Windows API calls on the stand-in (stubs/Win32): the start reads the
+        // screen and writes the document's info, the page starts, and both stop where Mono's Graphics.EnumerateMetafile
+        // plays a metafile.
+        [Fact]
+        public void StartDocAndPageOnTheStandInStopAtEnumerateMetafile()
+        {
+            var doc = new PdfDocument { InWebServer = true, UserPassword = "s3cret", Title = "Visit summary" };
+            var e = Record.Exception(() => doc.PdcStartDoc(Path.Combine(Path.GetTempPath(), "t016.pdf")));
+            Assert.IsType<NotImplementedException>(e);
+            Assert.Contains("PdfDocument.GetRealDpiMeta", e.StackTrace);
+            Assert.Contains("Graphics.EnumerateMetafile", e.StackTrace);
+            Assert.Equal(96, doc.ScrResX);
+            Assert.Equal(doc.ObjInfo + 2, doc.ObjPageTable);     // the info written, the resources and page table numbered
+
+            Assert.True(doc.PdcStartPage(12240, 15840));
+            Assert.Equal(0.75f, doc.PageSx);                 // 72 points an inch over the screen's 96 dots
+            Assert.Equal(792f, doc.PageTy);
+            using (var reference = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(reference))
+            {
+                IntPtr hdc = g.GetHdc();
+                var page = new Metafile(hdc, new Rectangle(0, 0, 816, 1056), MetafileFrameUnit.Pixel, EmfType.EmfOnly);
+                g.ReleaseHdc(hdc);
+                e = Record.Exception(() => doc.PdcDrawMetafile(page, 96, 96));
+            }
+            Assert.IsType<NotImplementedException>(e);
+            Assert.Contains("Graphics.EnumerateMetafile", e.StackTrace);
         }
 
         [Fact]
