@@ -8,7 +8,6 @@
 #include <dlfcn.h>
 #include <stdio.h>
 #include <string.h>
-#include <strings.h>
 
 typedef unsigned int (*reg_function)(void);
 
