@@ -22,9 +22,6 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         protected readonly String folder = Path.Combine(Path.GetTempPath(), "t016j-" + Guid.NewGuid().ToString("N"));
         protected readonly DataAccessClient client;
 
-        /// <summary>The booking service stand-in at the address of App.config, which a provider, location or appointment type added reaches.</summary>
-        static readonly PartnerServices.BookingService booking = new PartnerServices.BookingService(ConfigurationManager.AppSettings["JaltaLioBookingApiUrl"]);
-
         protected PracticeJobTest(String prefix, params String[] services)
         {
             database.Create(prefix + "_practices", Sql("practices"));
