@@ -105,6 +105,39 @@ CREATE TABLE ClinicalAuditTrail (
     PRIMARY KEY (ClinicalAuditTrailId)
 );
 
+-- A patient's care plan: a goal and its instructions (Instruccions, as the SQL spells it).
+CREATE TABLE ClinicalCarePlans (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Goal TEXT NULL,
+    Instruccions TEXT NULL,
+    SNOMED VARCHAR(100) NULL DEFAULT '',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ClinicalCognitiveFunctioningStatus (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    NoImpairment TINYINT(1) NOT NULL DEFAULT 0,
+    Seeing VARCHAR(100) NULL DEFAULT '',
+    Hearing VARCHAR(100) NULL DEFAULT '',
+    Walking VARCHAR(100) NULL DEFAULT '',
+    Remembering VARCHAR(100) NULL DEFAULT '',
+    SelfCare VARCHAR(100) NULL DEFAULT '',
+    Communicating VARCHAR(100) NULL DEFAULT '',
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalDiagnoses (
     CDiagnosisId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -115,7 +148,26 @@ CREATE TABLE ClinicalDiagnoses (
     LongTerm TINYINT(1) NOT NULL DEFAULT 0,
     Description TEXT NULL,
     DiagCode VARCHAR(100) NULL DEFAULT '',
+    IsDefault TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    HealthStatusId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CDiagnosisId)
+);
+
+CREATE TABLE ClinicalDiagTestsPending (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 -- A patient's document: its type, the tab it is filed under and the id of its file's Storage
@@ -156,12 +208,41 @@ CREATE TABLE ClinicalDocumentsPages (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ClinicalFutureScheduledTests (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TestName VARCHAR(100) NULL DEFAULT '',
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    Cpt VARCHAR(100) NULL DEFAULT '',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalHospitalizations (
     CHospitalizationId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CHospitalizationId)
+);
+
+CREATE TABLE ClinicalInstructions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClinicalInstruccion TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 -- MedicationId: the CCD's medication section reads it from the row, though no SQL here writes it.
@@ -258,6 +339,11 @@ CREATE TABLE ClinicalProcedures (
     Modifier3 VARCHAR(100) NULL DEFAULT '',
     Modifier4 VARCHAR(100) NULL DEFAULT '',
     ShortDescription TEXT NULL,
+    GSPreOpDays INT NOT NULL DEFAULT 0,
+    GSPostOpDays INT NOT NULL DEFAULT 0,
+    Icd9Cm_Code VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    IsDefault TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (CProcedureId)
 );
 
@@ -282,6 +368,25 @@ CREATE TABLE ClinicalProducts (
     LotNumber VARCHAR(100) NULL DEFAULT '',
     SerialNumber VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CProductId)
+);
+
+CREATE TABLE ClinicalReferralsOtherProviders (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ReferredTo VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Reason TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE ClinicalVitalSigns (
@@ -1951,6 +2056,14 @@ CREATE TABLE Tabs (
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (TaxTypeId)
+);
+
+CREATE TABLE TestNames (
+    TestNameId INT NOT NULL AUTO_INCREMENT,
+    TestName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (TestNameId)
 );
 
 CREATE TABLE TestResults (

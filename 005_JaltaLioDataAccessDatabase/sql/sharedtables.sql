@@ -35,10 +35,33 @@ CREATE TABLE CPT_Set11 (
     PRIMARY KEY (cpt_code)
 );
 
+-- The SNOMED CT concept of an ICD code; a diagnosis with a code found here goes into the CCD under SNOMED CT.
+CREATE TABLE ICD_SNOMED (
+    Icd_Code VARCHAR(20) NOT NULL,
+    Icd_Name VARCHAR(255) NULL DEFAULT '',
+    Snomed_Cid VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (Icd_Code)
+);
+
 CREATE TABLE ListCommunicationMethods (
     CommMethodId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CommMethodId)
+);
+
+-- The health status of a diagnosis (ClinicalDiagnoses.HealthStatusId): SNOMED CT codes of the HL7 HealthStatus value set.
+CREATE TABLE ListHealthStatus (
+    id INT NOT NULL AUTO_INCREMENT,
+    code VARCHAR(20) NULL DEFAULT '',
+    description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (id)
+);
+
+CREATE TABLE ListImmRoutes (
+    id INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (id)
 );
 
 CREATE TABLE ListInsuredAssignBenefits (
@@ -186,6 +209,11 @@ CREATE TABLE TelnyxEvents (
 -- The ways a patient communication goes: the mail and text jobs log theirs under these.
 INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');
 
+-- The health statuses a diagnosis can have.
+INSERT INTO ListHealthStatus (id, code, description) VALUES (1, '81323004', 'Alive and well'), (2, '313386006', 'In remission'),
+    (3, '162467007', 'Symptom free'), (4, '161901003', 'Chronically ill'), (5, '271593001', 'Severely ill'), (6, '21134002', 'Disabled'),
+    (7, '161045001', 'Severely disabled');
+
 -- The shared data sets' change stamps, read beside the practice's own (DataSetCaching.Get, GetServerLastModifiedByName).
 CREATE TABLE DataSetCaching (
     DataSetId INT NOT NULL AUTO_INCREMENT,
@@ -198,5 +226,7 @@ CREATE TABLE DataSetCaching (
 CREATE TABLE Vaccines (
     VaccineId INT NOT NULL AUTO_INCREMENT,
     VaccineName VARCHAR(100) NULL DEFAULT '',
+    CVXCode VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (VaccineId)
 );

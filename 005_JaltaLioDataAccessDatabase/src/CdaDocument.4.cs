@@ -583,8 +583,10 @@ namespace JaltaLio.DataAccess.Database
                 }
                 // Transition-of-care documents use a different care plan builder. That builder
                 // takes only plan of care, assessments and goals, and never uses the encounter and
-                // problems-and-concerns rows.
-                if (bCarePlans)
+                // problems-and-concerns rows. With no rows for the builder, the section takes its
+                // "No Information" form, as the other sections do.
+                if (bCarePlans && drPlanOfCare.Length + drAssment.Length + drGoals.Length
+                    + (this._bTransitionCare ? 0 : drEncounters.Length + drProCon.Length) > 0)
                 {
                     if (this._bTransitionCare)
                     {

@@ -20,7 +20,9 @@ namespace JaltaLio.Tests.DatabaseJobs
         {
             client.ClinicalAllergies.Insert(id, now, "Penicillin", "", "Hives", true, "Moderate", "", false, 0, "");
             client.ClinicalMedications.Insert(id, now, true, "Ibuprofen 200 MG", "", "", "admin", 0, 0, false, "", "", false, 0, new DateTime(1900, 1, 1), 0, "", "");
-            client.ClinicalProblems.Insert(id, now, client.Problems.InsertIfNotExists("Migraine"), "", true, now, "", "", 0, now, 0, 0,
+            // As db-chart records it: the problem is the patient's diagnosis too (health status 4, Chronically ill).
+            var diagnosis = client.ClinicalDiagnoses.Insert(id, now, "", "Migraine", false, new DateTime(1900, 1, 1), true, true, "", 4, 10);
+            client.ClinicalProblems.Insert(id, now, client.Problems.InsertIfNotExists("Migraine"), "", true, now, "", "", 0, now, 0, diagnosis,
                 now, now, now, now, now, now, now, now, 0, 0, now, now, now, now, now, now, 0, 0);
             client.ClinicalVitalSigns.Insert(id, now, 65, 150, 120, 80, 70, 16, 98.6, "Oral", 25, 1.8, 0, 165, 68, 0, 46, 0, 0, 0, 0, 0, 0);
         }
@@ -34,11 +36,12 @@ namespace JaltaLio.Tests.DatabaseJobs
             Assert.Equal("Hives", client.ClinicalAllergies.GetByPatientId(id).Tables[0].Rows.Cast<DataRow>().Single()["Reaction"]);
             Assert.Equal("Ibuprofen 200 MG", client.ClinicalMedications.GetByPatientId(id).Tables[0].Rows.Cast<DataRow>().Single()["MedName"]);
             Assert.Equal("Migraine", client.ClinicalProblems.GetByPatientId(id, true).Tables[0].Rows.Cast<DataRow>().Single()["Problem"]);
+            Assert.Equal("Migraine", client.ClinicalDiagnoses.GetByPatientForListView(id).Tables[0].Rows.Cast<DataRow>().Single()["Description"]);
             Assert.Equal(120, Convert.ToInt32(client.ClinicalVitalSigns.GetByPatientId(id).Tables[0].Rows.Cast<DataRow>().Single()["BPSystolic"]));
         }
 
         [Fact]
-        public void TheCcdHoldsThePatientAndTheChartItemsGiven()
+        public void TheCcdHoldsThePatientAndEverySectionWithTheChartItemsGiven()
         {
             var id = AddPatient();
             RecordChart(id);
@@ -52,8 +55,11 @@ namespace JaltaLio.Tests.DatabaseJobs
                 table.Columns.Add("value", typeof(bool));
             }
             ds.Tables["Demographics"].Rows.Add(1, 1, true);
-            ds.Tables["ClinicalSummaryTypes"].Rows.Add((int)CommonClinicalSummaryTypes.Allergies, 0, true);
+            // Every section is ticked; the allergy and the diagnosis are the items given.
+            foreach (CommonClinicalSummaryTypes section in Enum.GetValues(typeof(CommonClinicalSummaryTypes)))
+                ds.Tables["ClinicalSummaryTypes"].Rows.Add((int)section, 0, true);
             ds.Tables["Data"].Rows.Add(client.ClinicalAllergies.GetByPatientId(id).Tables[0].Rows[0]["CAllergyId"], (int)CommonClinicalSummaryTypes.Allergies, true);
+            ds.Tables["Data"].Rows.Add(client.ClinicalDiagnoses.GetByPatientForListView(id).Tables[0].Rows[0]["cdiagnosisid"], (int)CommonClinicalSummaryTypes.Problems, true);
 
             var file = Path.Combine(Path.GetTempPath(), "t015-ccd-" + Guid.NewGuid() + ".xml");
             File.WriteAllText(file, client.CdaDocument.GetXml(id, appt, ds, true));
@@ -65,8 +71,15 @@ namespace JaltaLio.Tests.DatabaseJobs
             var patient = document.Root.Element(v3 + "recordTarget").Element(v3 + "patientRole").Element(v3 + "patient");
             Assert.Equal("Jane", (string)patient.Element(v3 + "name").Element(v3 + "given"));
             Assert.Equal("Doe", (string)patient.Element(v3 + "name").Element(v3 + "family"));
-            Assert.Contains("Penicillin", document.Root.Element(v3 + "component").Value);
-            Assert.DoesNotContain("Migraine", document.Root.Element(v3 + "component").Value);
+            var sections = document.Root.Descendants(v3 + "section").Where(s => s.Element(v3 + "title") != null).ToDictionary(s => (string)s.Element(v3 + "title"));
+            Assert.Contains("Penicillin", sections["Allergies"].Value);
+            Assert.Equal("Migraine: Status - Active Health Status: Chronically ill", sections["Problems"].Element(v3 + "text").Value);
+            // A ticked section with no items of the patient's comes out as "No Information"; so does the care plan.
+            foreach (var title in new[] { "Immunzations", "Laboratory Results", "Clinical Instructions", "Care Plan, Diagnostic Tests Pending, Future Appointments, Referrals to Other Providers" })
+            {
+                Assert.Equal("NI", (string)sections[title].Attribute("nullFlavor"));
+                Assert.Equal("No Information", sections[title].Element(v3 + "text").Value);
+            }
         }
 
         [Fact]
