@@ -286,6 +286,19 @@ CREATE TABLE ClinicalPastSurgeries (
     PatientId INT NOT NULL DEFAULT 0,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedUserId INT NOT NULL DEFAULT 0,
+    Type VARCHAR(100) NULL DEFAULT '',
+    MultiSiteCare TINYINT(1) NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    ZipCode VARCHAR(100) NULL DEFAULT '',
+    Other VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Fax VARCHAR(100) NULL DEFAULT '',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Reason TEXT NULL,
+    Comment TEXT NULL,
     PRIMARY KEY (CPastSurgeryId)
 );
 
@@ -2269,6 +2282,9 @@ CREATE TABLE ClinicalSocialHistory (
 CREATE TABLE socialhistorydescriptions (
     socialhistorydescriptionid INT NOT NULL AUTO_INCREMENT,
     label TEXT NULL,
+    Comments TEXT NULL,
+    IsSmokingStatus TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (socialhistorydescriptionid)
 );
 
@@ -2277,6 +2293,8 @@ CREATE TABLE smokingstatus (
     Snomed VARCHAR(100) NULL DEFAULT '',
     recode VARCHAR(100) NULL DEFAULT '',
     label TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    SocialHistoryDescriptionId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (smokingstatusid)
 );
 
@@ -2294,6 +2312,9 @@ CREATE TABLE ClinicalFamilyHistory (
 CREATE TABLE familyhistorydescription (
     familyhistorydescriptionID INT NOT NULL AUTO_INCREMENT,
     label TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    SyncToMpn TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (familyhistorydescriptionID)
 );
 
@@ -2310,6 +2331,7 @@ CREATE TABLE ClinicalChiefComplaints (
     ChiefComplaintId INT NOT NULL DEFAULT 0,
     chiefcomplaintsizeid INT NOT NULL DEFAULT 0,
     chiefcomplaintlocationid INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CChiefComplaintId)
 );
 
@@ -2328,6 +2350,12 @@ CREATE TABLE PathologyTypes (
 CREATE TABLE ChiefComplaints (
     ChiefComplaintId INT NOT NULL AUTO_INCREMENT,
     Complaint TEXT NULL,
+    Icd9_Code VARCHAR(100) NULL DEFAULT '',
+    Snomed_Code VARCHAR(100) NULL DEFAULT '',
+    Loinc_Code VARCHAR(100) NULL DEFAULT '',
+    HPITemplateId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ChiefComplaintId)
 );
 

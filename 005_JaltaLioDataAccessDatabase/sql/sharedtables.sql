@@ -230,3 +230,8 @@ CREATE TABLE Vaccines (
     Description VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (VaccineId)
 );
+
+-- Vaccines by their CVX codes.
+INSERT INTO Vaccines (VaccineId, VaccineName, CVXCode, Description) VALUES (1, 'Influenza', '141', 'Influenza, seasonal, injectable'),
+    (2, 'Tdap', '115', 'Tdap'), (3, 'Hepatitis B', '08', 'Hep B, adolescent or pediatric'), (4, 'MMR', '03', 'MMR'),
+    (5, 'Pneumococcal', '33', 'pneumococcal polysaccharide PPV23'), (6, 'Varicella', '21', 'varicella');

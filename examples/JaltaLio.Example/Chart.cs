@@ -1,0 +1,85 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using JaltaLio.DataAccess.Database;
+
+namespace JaltaLio.Example
+{
+    static partial class Program
+    {
+        /// <summary>The id of the row of a lookup list whose column holds the text (case aside), added first when the list has none.</summary>
+        static Int32 LookupId(DataSet list, String idColumn, String textColumn, String text, Func<Int32> add)
+        {
+            var row = list.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => String.Equals(Convert.ToString(r[textColumn]), text, StringComparison.OrdinalIgnoreCase));
+            return row != null ? Convert.ToInt32(row[idColumn]) : add();
+        }
+
+        // Job 26: the rest of the chart, 005 on MariaDB.
+        static void RegisterChart()
+        {
+            Job("db-chart-sections", "PATIENTID [diagnosis CODE DESCRIPTION [HEALTHSTATUS] | immunization VACCINE LOT AMOUNT UNIT | family CONDITION RELATIONSHIP | social DESCRIPTION STATUS | past-surgery SURGERY YYYY-MM-DD HOSPITAL REASON | complaint COMPLAINT COMMENTS]   (005 job 26: record one item, then list the patient's diagnoses, immunizations, family and social history, past surgeries and chief complaints)", args =>
+            {
+                if (args.Length < 1) return 1;
+                var id = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    var now = DateTime.Now;
+                    var kind = args.Length > 1 ? args[1] : "";
+                    if (kind == "diagnosis" && args.Length >= 4)
+                    {
+                        var healthStatus = 0;
+                        if (args.Length > 4)
+                        {
+                            healthStatus = LookupId(client.ListHealthStatus.Get(), "id", "description", args[4], () => 0);
+                            if (healthStatus == 0) { Console.WriteLine("health status not in the list: " + args[4]); return 1; }
+                        }
+                        // A code with a letter is ICD-10 (I10), one of digits ICD-9 (401.9).
+                        client.ClinicalDiagnoses.Insert(id, now, args[2], args[3], false, new DateTime(1900, 1, 1), true, true, "", healthStatus, Char.IsLetter(args[2].FirstOrDefault()) ? 10 : 9);
+                    }
+                    else if (kind == "immunization" && args.Length >= 6)
+                    {
+                        var vaccine = client.Vaccines.GetIdByName(args[2]);
+                        if (vaccine == 0) { Console.WriteLine("vaccine not in the list: " + args[2] + " (" + String.Join(", ", client.Vaccines.Get().Tables[0].Rows.Cast<DataRow>().Select(r => r["VaccineName"])) + ")"); return 1; }
+                        var none = new DateTime(1900, 1, 1);
+                        client.ClinicalImmunizations.Insert(id, none, 0, vaccine, now, args[4], args[5], args[3], "", "", true, now, 0, "CP", 0, 0, 0, 0, 0, false, 0, 0,
+                            client.LoggedUserId, 0, none, none, none, 0, none, none, 0, none, none, 0, none, none);
+                    }
+                    else if (kind == "family" && args.Length >= 4)
+                        client.ClinicalFamilyHistory.Insert(id, now, LookupId(client.FamilyHistoryDescription.Get(), "FamilyHistoryDescriptionId", "Label", args[2],
+                            () => client.FamilyHistoryDescription.Insert(args[2], false, "", false)), args[3], "");
+                    else if (kind == "social" && args.Length >= 4)
+                    {
+                        var description = LookupId(client.SocialHistoryDescriptions.Get(), "SocialHistoryDescriptionId", "Label", args[2],
+                            () => client.SocialHistoryDescriptions.Insert(args[2], "", String.Equals(args[2], "Smoking Status", StringComparison.OrdinalIgnoreCase), false));
+                        var status = LookupId(new DataSet { Tables = { client.SmokingStatus.GetBySocialHistoryDescriptionId(description).Copy() } }, "SmokingStatusId", "Label", args[3],
+                            () => client.SmokingStatus.Insert("", args[3], false, description));
+                        client.ClinicalSocialHistory.Insert(id, now, description, status, "");
+                    }
+                    else if (kind == "past-surgery" && args.Length >= 6)
+                    {
+                        var date = ParseDate(args[3]);
+                        client.ClinicalPastSurgeries.Insert(id, args[2], false, args[4], "", "", "", "", "", "", "", date, date, args[5], "");
+                    }
+                    else if (kind == "complaint" && args.Length >= 4)
+                        client.ClinicalChiefComplaints.Insert(id, now, LookupId(client.ChiefComplaints.Get(), "ChiefComplaintId", "Complaint", args[2],
+                            () => client.ChiefComplaints.Insert(args[2], "", "", "", 0, false, 10)), args[3], 0, 0, new DateTime(1900, 1, 1), 0, "", 0);
+                    else if (kind != "") return 1;
+                    Console.WriteLine("diagnoses:");
+                    Print(client.ClinicalDiagnoses.GetByPatientForListView(id).Tables[0], "cdiagnosisid", "entrydate", "IcdVersion", "DiagCode", "Description", "Active");
+                    Console.WriteLine("immunizations:");
+                    Print(client.ClinicalImmunizations.GetByPatientForListView(id).Tables[0], "cimmunizationid", "VaccineName", "CVXCode", "Administered", "VaccineLotNumber");
+                    Console.WriteLine("family history:");
+                    Print(client.ClinicalFamilyHistory.GetByPatientForListView(id).Tables[0], "clinicalfamilyhistoryid", "label", "relationship");
+                    Console.WriteLine("social history:");
+                    Print(client.ClinicalSocialHistory.GetByPatientId(id).Tables[0], "clinicalsocialhistoryid", "SocialHistoryName", "Detail");
+                    Console.WriteLine("past surgeries:");
+                    Print(client.ClinicalPastSurgeries.GetByPatientForListView(id).Tables[0], "cpastsurgeryid", "startdate", "name", "reason");
+                    Console.WriteLine("chief complaints:");
+                    Print(client.ClinicalChiefComplaints.GetByPatientForListView(id).Tables[0], "CChiefComplaintId", "EntryDate", "Complaint", "Comments");
+                }
+                return 0;
+            });
+        }
+    }
+}
