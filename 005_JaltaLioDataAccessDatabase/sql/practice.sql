@@ -635,6 +635,25 @@ CREATE TABLE HL7MessageServers (
     PRIMARY KEY (HL7MessageServerId)
 );
 
+-- A picture a treatment is marked up on (injection sites, laser areas); its file is in storage.
+CREATE TABLE Images (
+    ImageId INT NOT NULL AUTO_INCREMENT,
+    ImageName VARCHAR(100) NULL DEFAULT '',
+    DefaultMarkupTool INT NOT NULL DEFAULT 0,
+    ImageCategoryId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ImageId)
+);
+
+CREATE TABLE InjectableType (
+    InjectableTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    ImageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (InjectableTypeId)
+);
+
 CREATE TABLE InventoryAdjustments (
     InventoryAdjustmentId INT NOT NULL AUTO_INCREMENT,
     ProductId INT NOT NULL DEFAULT 0,
@@ -734,6 +753,14 @@ CREATE TABLE LabResults (
     Guid VARCHAR(64) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (LabResultId)
+);
+
+CREATE TABLE LaserTreatmentType (
+    LaserTreatmentTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    ImageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (LaserTreatmentTypeId)
 );
 
 CREATE TABLE MembershipPlanPromotionalDiscount (
@@ -2218,10 +2245,25 @@ CREATE TABLE immunizations (
 );
 
 CREATE TABLE ClinicalSurgeries (
+    CSurgeryId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     SurgeryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    Reason TEXT NULL
+    Reason TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Anesthesiologist VARCHAR(100) NULL DEFAULT '',
+    Nurse VARCHAR(100) NULL DEFAULT '',
+    Coordinator VARCHAR(100) NULL DEFAULT '',
+    RefProvider VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    CRefProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiaType VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    SurgeryDuration INT NOT NULL DEFAULT 0,
+    CustomProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    CustomDiagnosis TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (CSurgeryId)
 );
 
 CREATE TABLE PatientPreCertifications (
@@ -2384,17 +2426,28 @@ CREATE TABLE ClinicalInjectables (
     TotalUnits DECIMAL(12,2) NOT NULL DEFAULT 0,
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Resize TINYINT(1) NOT NULL DEFAULT 0,
+    ResizeMaxWidth INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    LastToolUsed INT NOT NULL DEFAULT 0,
+    InjectionSitesImage LONGBLOB NULL,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CInjectableId)
 );
 
 CREATE TABLE ClinicalInjectionSites (
+    CInjectionSiteId INT NOT NULL AUTO_INCREMENT,
     Site VARCHAR(100) NULL DEFAULT '',
     Units DECIMAL(12,2) NOT NULL DEFAULT 0,
     Comments TEXT NULL,
     PatientId INT NOT NULL DEFAULT 0,
     CInjectableId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
-    CInjectableLotId INT NOT NULL DEFAULT 0
+    CInjectableLotId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (CInjectionSiteId)
 );
 
 CREATE TABLE ClinicalInjectableLots (
@@ -2402,6 +2455,11 @@ CREATE TABLE ClinicalInjectableLots (
     LotNumber VARCHAR(100) NULL DEFAULT '',
     ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Dilution VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL DEFAULT 0,
+    CInjectableId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CInjectableLotId)
 );
 
@@ -2410,15 +2468,47 @@ CREATE TABLE ClinicalLaserTreatments (
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Tech VARCHAR(100) NULL DEFAULT '',
+    TreatmentType VARCHAR(100) NULL DEFAULT '',
+    Tattoos VARCHAR(100) NULL DEFAULT '',
+    PermMakeup VARCHAR(100) NULL DEFAULT '',
+    SkinType VARCHAR(100) NULL DEFAULT '',
+    SkinTypeLevel VARCHAR(100) NULL DEFAULT '',
+    CosmeticsRemoved VARCHAR(100) NULL DEFAULT '',
+    PhotosTaken VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    Resize TINYINT(1) NOT NULL DEFAULT 0,
+    ResizeMaxWidth INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    LastToolUsed INT NOT NULL DEFAULT 0,
+    LaserTreatmentSitesImage LONGBLOB NULL,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CLaserTreatmentId)
 );
 
 CREATE TABLE ClinicalLaserTreatmentAreas (
+    CLaserTreatmentAreaId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     CLaserTreatmentId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     Area VARCHAR(100) NULL DEFAULT '',
-    TreatmentNumber INT NOT NULL DEFAULT 0
+    TreatmentNumber INT NOT NULL DEFAULT 0,
+    Jcm2 VARCHAR(100) NULL DEFAULT '',
+    MSec VARCHAR(100) NULL DEFAULT '',
+    Htz VARCHAR(100) NULL DEFAULT '',
+    Spots INT NOT NULL DEFAULT 0,
+    SpotSize VARCHAR(100) NULL DEFAULT '',
+    Pulse DECIMAL(12,2) NOT NULL DEFAULT 0,
+    EyeWearWorn VARCHAR(100) NULL DEFAULT '',
+    Erythema VARCHAR(100) NULL DEFAULT '',
+    DiscomfortLevel INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    FollowUp VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    Complications TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (CLaserTreatmentAreaId)
 );
 
 CREATE TABLE ClinicalLipoMeasurements (
@@ -2460,6 +2550,19 @@ CREATE TABLE ClinicalImplants (
     Side VARCHAR(100) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Surgeon VARCHAR(100) NULL DEFAULT '',
+    Manufacturer VARCHAR(100) NULL DEFAULT '',
+    Product VARCHAR(100) NULL DEFAULT '',
+    Volume VARCHAR(100) NULL DEFAULT '',
+    Style VARCHAR(100) NULL DEFAULT '',
+    CatalogNumber VARCHAR(100) NULL DEFAULT '',
+    LotNumber VARCHAR(100) NULL DEFAULT '',
+    SerialNumber VARCHAR(100) NULL DEFAULT '',
+    Implanted TINYINT(1) NOT NULL DEFAULT 0,
+    FillVolume VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CImplantId)
 );
 

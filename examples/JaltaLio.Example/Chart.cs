@@ -80,6 +80,53 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-aesthetic", "PATIENTID [injectable NAME LOT EXPIRES SITE UNITS | laser TYPE TECH AREA FLUENCE | implant SIDE MANUFACTURER PRODUCT LOT SERIAL | surgery \"YYYY-MM-DD HH:MM\" PROVIDER FACILITY REASON]   (005 job 26: record one aesthetic treatment, then list the patient's injectables with their lots and sites, laser treatments with their areas, implants and surgeries)", args =>
+            {
+                if (args.Length < 1) return 1;
+                var id = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    var now = DateTime.Now;
+                    var kind = args.Length > 1 ? args[1] : "";
+                    if (kind == "injectable" && args.Length >= 7)
+                    {
+                        var injectable = client.ClinicalInjectables.Insert(id, now, args[2], 0);
+                        var lot = client.ClinicalInjectableLots.Insert(id, injectable, args[3], ParseDate(args[4]), "");
+                        client.ClinicalInjectionSites.Insert(id, injectable, lot, args[5], Double.Parse(args[6], CultureInfo.InvariantCulture), "");
+                    }
+                    else if (kind == "laser" && args.Length >= 6)
+                    {
+                        var treatment = client.ClinicalLaserTreatments.Insert(id, now, args[3], args[2], "", "", "", "", "", "", "", 0);
+                        client.ClinicalLaserTreatmentAreas.Insert(id, treatment, args[4], "1", args[5], "", "", 0, "", 0, "", "", 0, "", "", false);
+                    }
+                    else if (kind == "implant" && args.Length >= 7)
+                        client.ClinicalImplants.Insert(id, now, client.LoggedUserName, args[2], args[3], args[4], "", args[5], args[6], true, "", "", "", 0);
+                    else if (kind == "surgery" && args.Length >= 6)
+                        client.ClinicalSurgeries.Insert(id, ParseDate(args[2]), args[4], args[3], "", "", "", "", args[5], "", 0, "", 0);
+                    else if (kind != "") return 1;
+                    Console.WriteLine("injectables:");
+                    foreach (DataRow row in client.ClinicalInjectables.GetByPatientForListView(id).Tables[0].Rows)
+                    {
+                        Console.WriteLine("  " + row["cinjectableid"] + " | " + row["entrydate"] + " | " + row["injectable"] + " | " + row["totalunits"] + " units");
+                        var details = client.ClinicalInjectables.GetLotsAndInjectionSitesByPatientForListViews(id, Convert.ToInt32(row["cinjectableid"]));
+                        foreach (DataRow lot in details.Tables["ClinicalInjectableLots"].Rows) Console.WriteLine("    lot " + lot["lotnumber"] + " expires " + lot["expirationdate"]);
+                        foreach (DataRow site in details.Tables["ClinicalInjectionSites"].Rows) Console.WriteLine("    site " + site["Site"] + ": " + site["Units"] + " units of lot " + site["LotNumber"]);
+                    }
+                    Console.WriteLine("laser treatments:");
+                    foreach (DataRow row in client.ClinicalLaserTreatments.GetByPatientForListView(id).Tables[0].Rows)
+                    {
+                        Console.WriteLine("  " + row["clasertreatmentid"] + " | " + row["entrydate"] + " | " + row["treatmenttype"] + " | " + row["tech"]);
+                        foreach (DataRow area in client.ClinicalLaserTreatmentAreas.GetByPatientForListView(id, Convert.ToInt32(row["clasertreatmentid"])).Tables[0].Rows)
+                            Console.WriteLine("    area " + area["area"] + ", treatment " + area["treatmentnumber"] + ", " + area["jcm2"] + " J/cm2");
+                    }
+                    Console.WriteLine("implants:");
+                    Print(client.ClinicalImplants.GetByPatientForListView(id).Tables[0], "cimplantid", "entrydate", "side", "Manufacturer", "product", "lotnumber", "serialnumber", "implanted");
+                    Console.WriteLine("surgeries:");
+                    Print(client.ClinicalSurgeries.GetByPatientForListView(id).Tables[0], "csurgeryid", "surgerydate", "Time", "reason", "provider", "facility");
+                }
+                return 0;
+            });
         }
     }
 }
