@@ -802,6 +802,19 @@ CREATE TABLE ORCost (
     PRIMARY KEY (ORCostId)
 );
 
+-- The kinds of order a practice sends (a lab's requisition); an order names its template.
+CREATE TABLE OrderTemplates (
+    OrderTemplateId INT NOT NULL AUTO_INCREMENT,
+    TemplateName VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
+    TemplateType INT NOT NULL DEFAULT 0,
+    ServiceColumn1Name VARCHAR(100) NULL DEFAULT '',
+    ServiceColumn2Name VARCHAR(100) NULL DEFAULT '',
+    SelectDiags TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (OrderTemplateId)
+);
+
 -- The history of an appointment: a copy of its PatientAppointments row at each change.
 CREATE TABLE PatientAppointmentChanges (
     ApptChangeId INT NOT NULL AUTO_INCREMENT,
@@ -1805,6 +1818,13 @@ CREATE TABLE PromotionalDiscounts (
     PRIMARY KEY (Id)
 );
 
+-- A provider's photo, sent with the provider to the booking service; its file is in storage.
+CREATE TABLE ProviderPhotos (
+    ProviderId INT NOT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProviderId)
+);
+
 CREATE TABLE Providers (
     ProviderId INT NOT NULL AUTO_INCREMENT,
     Provider VARCHAR(100) NULL DEFAULT '',
@@ -1821,6 +1841,29 @@ CREATE TABLE Providers (
     DEA VARCHAR(30) NULL DEFAULT '',
     Email VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    UPIN VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Fax VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    defaultProcedureFacilityId INT NOT NULL DEFAULT 0,
+    dafaultProductFacilityId INT NOT NULL DEFAULT 0,
+    TaxId VARCHAR(100) NULL DEFAULT '',
+    CellPhone VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    AltWorkPhone VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7IncomingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    HL7IncomingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    Gender VARCHAR(100) NULL DEFAULT '',
+    Country VARCHAR(100) NULL DEFAULT '',
+    CountryId INT NOT NULL DEFAULT 0,
+    TaxonomyId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProviderId)
 );
 
@@ -2045,6 +2088,15 @@ CREATE TABLE SmsReceivedImages (
     DeletedUserId INT NOT NULL DEFAULT 0,
     Content LONGBLOB NULL,
     PRIMARY KEY (SmsReceivedImageId)
+);
+
+-- The tests a lab panel (TestNames) reports one by one.
+CREATE TABLE SubTestNames (
+    SubTestNameId INT NOT NULL AUTO_INCREMENT,
+    SubTestName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (SubTestNameId)
 );
 
 CREATE TABLE SwellIntegration (
@@ -2685,7 +2737,19 @@ CREATE TABLE OrderDiagnoses (
 );
 
 CREATE TABLE OrderServices (
-    OrderId INT NOT NULL DEFAULT 0
+    OrderServiceId INT NOT NULL AUTO_INCREMENT,
+    OrderId INT NOT NULL DEFAULT 0,
+    ServiceName VARCHAR(100) NULL DEFAULT '',
+    ServiceDetails TEXT NULL,
+    ResultTimeUnits INT NOT NULL DEFAULT 0,
+    ResultTimeType INT NOT NULL DEFAULT 0,
+    ServiceId INT NOT NULL DEFAULT 0,
+    Deadline DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LoincId INT NOT NULL DEFAULT 0,
+    Instructions TEXT NULL,
+    Indications TEXT NULL,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (OrderServiceId)
 );
 
 CREATE TABLE OrderHistology (

@@ -127,6 +127,56 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-lab", "PATIENTID [order TEMPLATE PROVIDER SERVICE [SERVICE...] | result LABORATORY PANEL TEST VALUE UNIT RANGE [TEST VALUE UNIT RANGE]...]   (005 job 26: a lab order with its services or a manually entered result with its tests, then the patient's orders and results)", args =>
+            {
+                if (args.Length < 1) return 1;
+                var id = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    var now = DateTime.Now;
+                    var none = new DateTime(1900, 1, 1);
+                    var kind = args.Length > 1 ? args[1] : "";
+                    if (kind == "order" && args.Length >= 5)
+                    {
+                        var template = LookupId(client.OrderTemplates.Get(), "OrderTemplateId", "TemplateName", args[2], () => client.OrderTemplates.Insert(args[2], args[2], 0));
+                        var provider = client.Providers.GetIdByName(args[3]);
+                        if (provider == 0) provider = client.Providers.Insert(args[3], "", "", "", "", "", "", "", "", "", "", "", "", "", "", false, 0, 0, 0, 0, "", "", "", "", "", "", 0, 0, false, "", "", false, false, "");
+                        var order = client.Orders.Insert(id, template, now, provider, 0, 0, 0, now, 0, 0, false, 0, "", "", 0, 0, "", false, false, false, "", 0, false, "", "", "", "", "", "", "", 0);
+                        foreach (var service in args.Skip(4)) client.OrderServices.Insert(order, service, "", 0, 0, 0, none, 0, "", "", true);
+                    }
+                    else if (kind == "result" && args.Length >= 8 && (args.Length - 4) % 4 == 0)
+                    {
+                        var result = client.LabResults.Insert(id, "", "", now, now, now, "", args[2], 0, 0, 0, 0, 0, 0, "", 0, 0);
+                        var panel = client.TestNames.GetIdByTestName(args[3]);
+                        if (panel == 0) panel = client.TestNames.Insert(args[3], false, "");
+                        for (var i = 4; i < args.Length; i += 4)
+                        {
+                            var test = client.SubTestNames.GetIdBySubTestName(args[i]);
+                            if (test == 0) test = client.SubTestNames.Insert(args[i], false, "");
+                            Double value, low = 0, high = 0;
+                            var numeric = Double.TryParse(args[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                            var range = args[i + 3].Split('-');
+                            var inRange = numeric && range.Length == 2 && Double.TryParse(range[0], NumberStyles.Float, CultureInfo.InvariantCulture, out low)
+                                && Double.TryParse(range[1], NumberStyles.Float, CultureInfo.InvariantCulture, out high) && value >= low && value <= high;
+                            client.TestResults.Insert(panel, test, id, value, args[i + 2], inRange, args[i + 1], args[i + 3], "", result, now, client.Loinc.GetIdByLongCommonName(args[i]),
+                                client.ListLabUnitOfMeasure.GetIdByAbbrevation(args[i + 2]), 0, 0, "", args[i], "", args[3], ((i - 4) / 4 + 1).ToString(CultureInfo.InvariantCulture));
+                        }
+                    }
+                    else if (kind != "") return 1;
+                    Console.WriteLine("orders:");
+                    foreach (DataRow row in client.Orders.GetByPatientForMenu(id).Tables[0].Rows)
+                    {
+                        Console.WriteLine("  " + row["OrderId"] + " | " + row["MenuText"]);
+                        foreach (DataRow service in client.OrderServices.GetByOrderId(Convert.ToInt32(row["OrderId"])).Tables[0].Rows) Console.WriteLine("    service " + service["ServiceName"]);
+                    }
+                    // The header row the code keeps for each test of a report carries no test name of its own.
+                    Console.WriteLine("lab results:");
+                    foreach (DataRow row in client.LabResults.GetByPatientForUltraGrid(id).Tables[0].Rows.Cast<DataRow>().Where(r => Convert.ToString(r["TestName"]) != ""))
+                        Console.WriteLine("  " + String.Join(" | ", new[] { "LabResultId", "Laboratory", "Panel", "TestName", "ResultValue", "UnitOfMeasureText", "ReferenceRange" }.Select(c => Convert.ToString(row[c], CultureInfo.InvariantCulture).Trim())));
+                }
+                return 0;
+            });
         }
     }
 }
