@@ -434,6 +434,7 @@ CREATE TABLE ClinicalVitalSigns (
 
 CREATE TABLE Coordinators (
     CoordinatorId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CoordinatorId)
 );
 
@@ -617,6 +618,7 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    AutoSkipStepsWithoutConsent TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -1275,6 +1277,9 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    Mail TINYINT(1) NOT NULL DEFAULT 0,
+    Email TINYINT(1) NOT NULL DEFAULT 0,
+    EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1565,6 +1570,24 @@ CREATE TABLE Patients (
     PRIMARY KEY (PatientId)
 );
 
+-- The steps of a patient's treatment plan: Status 0 new, 1 scheduled (ActionDate), 2 done, 3 skipped, 4 performed-scheduled, 5 cleared.
+CREATE TABLE PatientTPSteps (
+    PatientTPStepId INT NOT NULL AUTO_INCREMENT,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    Status INT NOT NULL DEFAULT 0,
+    ActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DatePerformed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ActionUserId INT NOT NULL DEFAULT 0,
+    AssignedToUserId INT NOT NULL DEFAULT 0,
+    AutomaticallyPerformed INT NOT NULL DEFAULT 0,
+    PostponeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientTPStepId)
+);
+
 CREATE TABLE PatientTreatmentPlans (
     DeletedUserId INT NOT NULL DEFAULT 0,
     PatientTreatmentPlanId INT NOT NULL AUTO_INCREMENT,
@@ -1574,7 +1597,67 @@ CREATE TABLE PatientTreatmentPlans (
     PatientId INT NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    RefSourceObjId2 INT NOT NULL DEFAULT 0,
+    RefSourceDetail2 VARCHAR(100) NULL DEFAULT '',
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
+    RefSourceObjId3 INT NOT NULL DEFAULT 0,
+    RefSourceDetail3 VARCHAR(100) NULL DEFAULT '',
+    TreatmentPlanName VARCHAR(100) NULL DEFAULT '',
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    NextActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TreatmentStepId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientTreatmentPlanId)
+);
+
+-- A copy of a patient's treatment plan row at each change of its stage.
+CREATE TABLE PatientTreatmentStageLog (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ChangeUserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NULL,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Status INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    CoordinatorId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    NextApptDateId INT NOT NULL DEFAULT 0,
+    ProcedureDateId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    RefSourceObjId2 INT NOT NULL DEFAULT 0,
+    RefSourceDetail2 VARCHAR(100) NULL DEFAULT '',
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
+    RefSourceObjId3 INT NOT NULL DEFAULT 0,
+    RefSourceDetail3 VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PaymentMethods (
@@ -2183,6 +2266,89 @@ CREATE TABLE TestResults (
     Guid VARCHAR(64) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (TestResultId)
+);
+
+-- Treatment plan templates (pathways): a plan given to a patient starts at StarterTreatmentStageId.
+CREATE TABLE TreatmentPlans (
+    TreatmentPlanId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    DefaultProviderId INT NOT NULL DEFAULT 0,
+    DefaultAnesthId INT NOT NULL DEFAULT 0,
+    DefaultNurseId INT NOT NULL DEFAULT 0,
+    DefaultCoordinatorId INT NOT NULL DEFAULT 0,
+    DefaultFacilityId INT NOT NULL DEFAULT 0,
+    DefaultProcFacilityId INT NOT NULL DEFAULT 0,
+    DefaultRecoveryFacilityId INT NOT NULL DEFAULT 0,
+    StarterTreatmentStageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    IsProviderRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsAnesthRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsNurseRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsCoordinatorRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsProcFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsRecoveryFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanId)
+);
+
+CREATE TABLE TreatmentPlanStages (
+    TreatmentPlanStageId INT NOT NULL AUTO_INCREMENT,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanStageId)
+);
+
+CREATE TABLE TreatmentPlanSteps (
+    TreatmentPlanStepId INT NOT NULL AUTO_INCREMENT,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanStepId)
+);
+
+CREATE TABLE TreatmentStage (
+    TreatmentStageId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    Name VARCHAR(100) NULL DEFAULT '',
+    ChangePlanStatus INT NOT NULL DEFAULT 0,
+    PlanCancelType INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    MarkAsSkipped TINYINT(1) NOT NULL DEFAULT 0,
+    Inquiry TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentStageId)
+);
+
+-- The steps a stage adds to a patient's plan, by Type: 0 when the patient has no e-mail consent, 1 with it.
+CREATE TABLE TreatmentStageSteps (
+    Id INT NOT NULL AUTO_INCREMENT,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    Type INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE TreatmentSteps (
+    TreatmentStepId INT NOT NULL AUTO_INCREMENT,
+    StepName VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
+    StepType INT NOT NULL DEFAULT 0,
+    ObjectId INT NOT NULL DEFAULT 0,
+    ObjectId2 INT NOT NULL DEFAULT 0,
+    DaysAfter INT NOT NULL DEFAULT 0,
+    DaysRelation INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    AssignedToId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    StepCategory INT NOT NULL DEFAULT 0,
+    AutomaticallyPerform TINYINT(1) NOT NULL DEFAULT 0,
+    Message TEXT NULL,
+    SkipManualStep TINYINT(1) NOT NULL DEFAULT 0,
+    SkipManualStepAfterValue INT NOT NULL DEFAULT 0,
+    ChangePlanStatus INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentStepId)
 );
 
 CREATE TABLE Triggers (

@@ -278,7 +278,7 @@ namespace JaltaLio.DataAccess.Database
 
         public void UpdateNextActionDate(int nPatientTreatmentPlanId, int nTPStepId, DateTime dtNextAction)
         {
-            update(nPatientTreatmentPlanId, "NextActionDate = ?NextActionDate, NextPatientTPStepId = ?NextPatientTPStepId", "?NextActionDate", dtNextAction, "?NextPatientTPStepId", nTPStepId);
+            update(nPatientTreatmentPlanId, "NextActionDate = ?NextActionDate, TreatmentStepId = ?TreatmentStepId", "?NextActionDate", dtNextAction, "?TreatmentStepId", nTPStepId);
         }
 
         public void UpdateNextApptDateId(int nPatientId, int nPatientTreatmentPlanId, int nApptId)
@@ -465,7 +465,7 @@ namespace JaltaLio.DataAccess.Database
             }
             else
             {
-                new Workflow(Client).assignNextActionDate(nPatientId, nPatientTreatmentPlanId, Client.LoggedUserId, Client.PatientTPSteps.GetStepOnByPatientTreatmentPlanId(nPatientTreatmentPlanId, nPatientTPStepId));
+                new Workflow(Client).assignNextActionDate(nPatientId, nPatientTreatmentPlanId, Client.LoggedUserId, Client.PatientTPSteps.GetStepOnByPatientTreatmentPlanId(nPatientTreatmentPlanId, nPatientTPStepId) + 1);
             }
         }
 

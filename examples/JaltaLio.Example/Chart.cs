@@ -177,6 +177,52 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-pathway", "PATIENTID PLAN STAGE STEP [STEP...]   (005 job 26: the treatment plan template PLAN with the stage STAGE of the steps given, added when missing (auto:NAME is a step the system performs itself, an e-mail); the plan given to the patient, its first step completed, then the plan and the pending steps read back)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var id = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    var plan = client.TreatmentPlans.GetIdByName(args[1]);
+                    if (plan == 0)
+                    {
+                        plan = client.TreatmentPlans.Insert(args[1], false);
+                        var stage = client.TreatmentStage.GetIdByLabel(args[2]);
+                        if (stage == 0) stage = client.TreatmentStage.Insert(args[2], args[2], 0, 0, false, false, false);
+                        client.TreatmentPlanStages.Insert(plan, stage, 1);
+                        for (var i = 3; i < args.Length; i++)
+                        {
+                            var automatic = args[i].StartsWith("auto:");
+                            var name = automatic ? args[i].Substring(5) : args[i];
+                            var step = client.TreatmentSteps.GetIdByName(name);
+                            // A manual step (type 0) is assigned to the user; an automatic one is an e-mail step (type 11).
+                            if (step == 0) step = client.TreatmentSteps.Insert(name, name, automatic ? 11 : 0, 0, 0, 0, 0, false, client.LoggedUserId, 0, 0, automatic, "", false, 0);
+                            if (!client.TreatmentStageSteps.Exists(stage, step, (Int32)HL7Segment.TreatmentStepsTypes.PhoneSteps))
+                                client.TreatmentStageSteps.Insert(stage, step, (Int32)HL7Segment.TreatmentStepsTypes.PhoneSteps, i - 2);
+                            client.TreatmentPlanSteps.Insert(plan, step, i - 2);
+                        }
+                        // A plan given to a patient starts at the template's starter stage, which adds the stage's steps.
+                        client.TreatmentPlans.Update(plan, args[1], "", 0, 0, 0, 0, 0, 0, 0, stage, false, false, false, false, false, false, false, false);
+                        Console.WriteLine("plan template " + plan + " " + args[1] + ", stage " + stage + " " + args[2]);
+                    }
+                    var patientPlan = client.PatientTreatmentPlans.Insert(id, DateTime.Now, plan, "", Environment.MachineName, Environment.UserName);
+                    var first = client.PatientTPSteps.GetIdsByPatientTreatmentPlanId(patientPlan).FirstOrDefault();
+                    if (first > 0)
+                    {
+                        client.PatientTPSteps.UpdateCompleted(first, 2, client.LoggedUserId);
+                        client.PatientTreatmentPlans.AfterPerformStep(id, patientPlan, plan, first, 0, Environment.MachineName, Environment.UserName);
+                    }
+                    var read = client.PatientTreatmentPlans.GetByPatientTreatmentPlanId(patientPlan, false, true, false, false);
+                    PrintRow("patient plan", read.Tables["PatientTreatmentPlans"].Rows[0], "PatientTreatmentPlanId", "TreatmentPlanName", "TreatmentStageId", "Status", "NextActionDate");
+                    Console.WriteLine("steps:");
+                    Print(read.Tables["PatientTPSteps"], "OrderNum", "PatientTPStepID", "StepName", "Status", "ActionDate", "AssignedUserName");
+                    Console.WriteLine("pending steps:");
+                    foreach (var row in client.PatientTPSteps.GetPendingSteps().Tables[0].Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["PatientId"]) == id))
+                        Console.WriteLine("  " + row["PatientTPStepID"] + " | " + row["StepName"] + " | " + row["Status"] + " | " + row["ActionDate"]);
+                }
+                return 0;
+            });
         }
     }
 }
