@@ -73,6 +73,34 @@ CREATE TABLE BillingPriceMode (
     PRIMARY KEY (BillingPriceModeId)
 );
 
+-- The search rows of a rule: SearchField 1 is the age, CompareType 0 =, 1 >, 2 <, 3 >=, 4 <=, 5 and up between.
+CREATE TABLE CDSRuleDetails (
+    CDSRuleDetailId INT NOT NULL AUTO_INCREMENT,
+    CDSRuleId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CDSRuleDetailId)
+);
+
+-- Clinical decision support rules; a rule matches a patient when the search rows of its details all hold.
+CREATE TABLE CDSRules (
+    CDSRuleId INT NOT NULL AUTO_INCREMENT,
+    RuleName VARCHAR(100) NULL DEFAULT '',
+    PopupText TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (CDSRuleId)
+);
+
 CREATE TABLE ClinicalAllergies (
     PatientId INT NOT NULL DEFAULT 0,
     CAllergyId INT NOT NULL AUTO_INCREMENT,
@@ -402,6 +430,40 @@ CREATE TABLE ClinicalReferralsOtherProviders (
     PRIMARY KEY (Id)
 );
 
+-- Clinical reminders; the patients a reminder is for are those its details' search rows match.
+CREATE TABLE ClinicalReminders (
+    ClinicalReminderId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Summary TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    RemindedTime INT NOT NULL DEFAULT 0,
+    RemindedInterval INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ComplianceDashboard TINYINT(1) NOT NULL DEFAULT 0,
+    AddDateTime INT NOT NULL DEFAULT 0,
+    AddDateInterval INT NOT NULL DEFAULT 0,
+    RequirePreviousAppt TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClinicalReminderId)
+);
+
+CREATE TABLE ClinicalRemindersDetails (
+    ClinicalRemindersDetailId INT NOT NULL AUTO_INCREMENT,
+    ClinicalReminderId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClinicalRemindersDetailId)
+);
+
 CREATE TABLE ClinicalVitalSigns (
     CVitalSignId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -430,6 +492,17 @@ CREATE TABLE ClinicalVitalSigns (
     PH DECIMAL(12,2) NOT NULL DEFAULT 0,
     OSPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (CVitalSignId)
+);
+
+-- The attest and enable flags of a compliance dashboard item, for the providers and facilities it was shown for.
+CREATE TABLE ComplianceDashboard (
+    ComplianceDashboardId INT NOT NULL AUTO_INCREMENT,
+    Item INT NOT NULL DEFAULT 0,
+    Attest TINYINT(1) NOT NULL DEFAULT 0,
+    Enable TINYINT(1) NOT NULL DEFAULT 0,
+    Providers VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilities VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ComplianceDashboardId)
 );
 
 CREATE TABLE Coordinators (
@@ -549,6 +622,13 @@ CREATE TABLE EventTypeRemindersSent (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE Faxes (
+    FaxId INT NOT NULL AUTO_INCREMENT,
+    `Table` VARCHAR(100) NULL DEFAULT '',
+    RecordId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (FaxId)
+);
+
 CREATE TABLE FlatDiscountPct (
     DiscountPct DECIMAL(12,2) NOT NULL DEFAULT 0,
     DiscountPctId INT NOT NULL AUTO_INCREMENT,
@@ -637,6 +717,13 @@ CREATE TABLE HL7MessageServers (
     PRIMARY KEY (HL7MessageServerId)
 );
 
+-- The lab results filed from HL7 messages.
+CREATE TABLE Hl7OrderLabResults (
+    Hl7OrderLabResultId INT NOT NULL AUTO_INCREMENT,
+    LabResultsId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Hl7OrderLabResultId)
+);
+
 -- A picture a treatment is marked up on (injection sites, laser areas); its file is in storage.
 CREATE TABLE Images (
     ImageId INT NOT NULL AUTO_INCREMENT,
@@ -654,6 +741,14 @@ CREATE TABLE InjectableType (
     ImageId INT NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (InjectableTypeId)
+);
+
+CREATE TABLE InsurancePlans (
+    InsurancePlanId INT NOT NULL AUTO_INCREMENT,
+    Company VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    InsurancePlanClassificationId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (InsurancePlanId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -781,6 +876,14 @@ CREATE TABLE MembershipPlanSalesPackage (
     Id INT NOT NULL AUTO_INCREMENT,
     SalesPackageId INT NOT NULL DEFAULT 0,
     MembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- When a patient's record was last sent to the patient portal.
+CREATE TABLE MyJaltaLioSyncHistory (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    `TimeStamp` DATETIME NULL,
     PRIMARY KEY (Id)
 );
 
@@ -1241,6 +1344,7 @@ CREATE TABLE PatientClinicalReminders (
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     ClinicalReminderId INT NOT NULL DEFAULT 0,
     ApptId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientClinicalReminderId)
 );
 
@@ -1280,6 +1384,7 @@ CREATE TABLE PatientConsent (
     Mail TINYINT(1) NOT NULL DEFAULT 0,
     Email TINYINT(1) NOT NULL DEFAULT 0,
     EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1360,6 +1465,14 @@ CREATE TABLE PatientEmployerAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientHandouts (
+    PatientHandoutId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientHandoutId)
+);
+
 CREATE TABLE PatientInsurance (
     PatientInsuranceId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1369,6 +1482,8 @@ CREATE TABLE PatientInsurance (
     InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     InsuranceId INT NOT NULL DEFAULT 0,
+    Company VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1448,6 +1563,7 @@ CREATE TABLE PatientPersonalInfo (
     NickName VARCHAR(100) NULL DEFAULT '',
     Church VARCHAR(100) NULL DEFAULT '',
     RequireInterpreter TINYINT(1) NOT NULL DEFAULT 0,
+    TransitionOfCare TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1481,6 +1597,16 @@ CREATE TABLE PatientPresentAddress (
     HomePhoneIntl VARCHAR(30) NULL DEFAULT '',
     Carrier VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientPrintouts (
+    PatientPrintoutId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    TemplateType INT NOT NULL DEFAULT 0,
+    PrintDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientPrintoutId)
 );
 
 CREATE TABLE PatientQuotes (
@@ -2228,6 +2354,21 @@ CREATE TABLE Tabs (
     PRIMARY KEY (TabId)
 );
 
+-- The practice's tasks (call back, send a summary, ...), by category, due at Deadline and done (Status 1) when Finished.
+CREATE TABLE Tasks (
+    TaskId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientApptId INT NOT NULL DEFAULT 0,
+    Category VARCHAR(100) NULL DEFAULT '',
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Deadline DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Finished DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    `Status` INT NOT NULL DEFAULT 0,
+    FaxId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TaskId)
+);
+
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (TaxTypeId)
@@ -2837,11 +2978,20 @@ CREATE TABLE Prescriptions (
 );
 
 CREATE TABLE PrescriptionDetails (
+    PrescriptionDetailId INT NOT NULL AUTO_INCREMENT,
     PharmacyGuId VARCHAR(64) NULL DEFAULT '',
     PrescriptionId INT NOT NULL DEFAULT 0,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     Provider VARCHAR(100) NULL DEFAULT '',
-    ProviderID INT NOT NULL DEFAULT 0
+    ProviderID INT NOT NULL DEFAULT 0,
+    PrescriberOrderNumber VARCHAR(100) NULL DEFAULT '',
+    SureScriptsVerified TINYINT(1) NOT NULL DEFAULT 0,
+    PrescriptionCancelled TINYINT(1) NOT NULL DEFAULT 0,
+    Status VARCHAR(100) NULL DEFAULT '',
+    Destination VARCHAR(100) NULL DEFAULT '',
+    ScheduleLevel VARCHAR(100) NULL DEFAULT '',
+    FaxJobId VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PrescriptionDetailId)
 );
 
 CREATE TABLE Prescribers (
@@ -2915,6 +3065,7 @@ CREATE TABLE OrderServices (
     Instructions TEXT NULL,
     Indications TEXT NULL,
     Active TINYINT(1) NOT NULL DEFAULT 0,
+    ReceivedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (OrderServiceId)
 );
 

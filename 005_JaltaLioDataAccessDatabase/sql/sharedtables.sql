@@ -64,6 +64,12 @@ CREATE TABLE ListImmRoutes (
     PRIMARY KEY (id)
 );
 
+CREATE TABLE ListInsurancePlanClassifications (
+    InsurancePlanClassificationId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (InsurancePlanClassificationId)
+);
+
 CREATE TABLE ListInsuredAssignBenefits (
     InsuredAssignBenefitId INT NOT NULL AUTO_INCREMENT,
     Code VARCHAR(10) NULL DEFAULT '',
@@ -129,6 +135,14 @@ CREATE TABLE ListTaxonomies (
     Code VARCHAR(20) NULL DEFAULT '',
     Type VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (TaxonomyId)
+);
+
+-- The codes of the value sets the quality measures name by OID.
+CREATE TABLE ListUMLSValueSets (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    UMLSSystemOID VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE Loinc (

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
 
 namespace JaltaLio.Example
@@ -220,6 +221,53 @@ namespace JaltaLio.Example
                     Console.WriteLine("pending steps:");
                     foreach (var row in client.PatientTPSteps.GetPendingSteps().Tables[0].Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["PatientId"]) == id))
                         Console.WriteLine("  " + row["PatientTPStepID"] + " | " + row["StepName"] + " | " + row["Status"] + " | " + row["ActionDate"]);
+                }
+                return 0;
+            });
+
+            Job("db-clinical-rules", "PATIENTID MINAGE REMINDER RULE YYYY-MM-DD YYYY-MM-DD [MEASURE]   (005 job 26: the clinical reminder REMINDER and the decision-support rule RULE for patients aged MINAGE or more, added when missing; the reminder given to the patient when the patient matches and the rule run for the patient; the patient's reminders; the CQM MEASURE (default CMS_0165_Controlling_High_Blood_Pressure) and the compliance dashboard's core objectives over the period, the decision-support item attested)", args =>
+            {
+                if (args.Length < 6) return 1;
+                var id = Int32.Parse(args[0]);
+                var age = args[1] + " yrs";
+                DateTime start = ParseDate(args[4]), end = ParseDate(args[5]);
+                Measures measure;
+                if (!Enum.TryParse(args.Length > 6 ? args[6] : "CMS_0165_Controlling_High_Blood_Pressure", out measure))
+                {
+                    Console.WriteLine("measures: " + String.Join(", ", Enum.GetNames(typeof(Measures)).Skip(1)));
+                    return 1;
+                }
+                using (var client = OpenDatabase())
+                {
+                    // Search field 1 is the age, compare type 3 "greater than or equal".
+                    var reminder = LookupId(client.ClinicalReminders.Get(), "ClinicalReminderId", "Name", args[2], () =>
+                    {
+                        var added = client.ClinicalReminders.Insert(args[2], args[2], client.LoggedUserId, 0, 0, false, true, 0, 0, false);
+                        client.ClinicalRemindersDetails.Insert(added, 0, 1, 3, age, "", "", "", 0, 0, 1, 0, 0);
+                        return added;
+                    });
+                    var rule = LookupId(client.CDSRules.Get(), "CDSRuleId", "RuleName", args[3], () =>
+                    {
+                        var added = client.CDSRules.Insert(args[3], "", false);
+                        client.CDSRuleDetails.Insert(added, 0, 1, 3, age, "", "", "", 0, 0, 1, 0, 0);
+                        return added;
+                    });
+                    Console.WriteLine("clinical reminder " + reminder + " " + args[2] + ", decision-support rule " + rule + " " + args[3] + ", for ages >= " + args[1]);
+                    // The reminder's patients: those it matches that were not reminded of it in the last year.
+                    if (client.ClinicalReminders.GetPatientsById(reminder).Tables[0].Rows.Cast<DataRow>().Any(r => Convert.ToInt32(r["PatientId"]) == id))
+                        client.PatientClinicalReminders.Insert(id, 0, reminder, DateTime.Today, client.LoggedUserId, args[2], reminder);
+                    Console.WriteLine("decision support for the patient:");
+                    Print(client.CDSRules.GetByPatientId(id, CDSRules.ClinicalDecisionSupportRuleType.Clinical_Decision_Support_Rules), "Decision");
+                    Console.WriteLine("the patient's reminders:");
+                    Print(new DataView(client.PatientClinicalReminders.GetForListView(true, true, 8, start, end, 0).Tables[0], "Tag2 = " + id, "", DataViewRowState.CurrentRows).ToTable(), "PatientClinicalReminderId", "DueDate", "Summary", "Status", "UserName");
+                    Console.WriteLine("CQM " + measure + ", " + args[4] + " to " + args[5] + ":");
+                    var cqm = client.CQM.GetCQMByDatesAndMeasure(start, end, 0, measure);
+                    Print(cqm, "PatientId", "PatientLastname", "PatientFirstname", "PatientAge", "Denominator", "DenominatorExclusions", "Numerator");
+                    Console.WriteLine("  population " + cqm.Rows.Count + ", denominator " + cqm.Rows.Cast<DataRow>().Count(r => Convert.ToInt32(r["Denominator"]) == 1) + ", numerator " + cqm.Rows.Cast<DataRow>().Count(r => Convert.ToInt32(r["Numerator"]) == 1));
+                    client.ComplianceDashboard.Update((Int32)Items.Clinical_Decision_Support, true, true, "", "");
+                    Console.WriteLine("compliance dashboard, core objectives:");
+                    foreach (DataRow row in client.ComplianceDashboard.GetCoreObjectivesRows(start, end, new System.Collections.Generic.List<Int32>(), new System.Collections.Generic.List<Int32>(), true, false).Tables[0].Rows)
+                        Console.WriteLine("  " + row["Item"] + " " + row["Name"] + ": " + (Convert.ToInt32(row["DenominatorCount"]) >= 0 ? row["NumeratorCount"] + "/" + row["DenominatorCount"] + " (needs " + Convert.ToDouble(row["AchievementThreshold"]).ToString("P0", CultureInfo.InvariantCulture) + ")" : "attested " + row["Attest"] + ", enabled " + row["Enable"]));
                 }
                 return 0;
             });
