@@ -385,6 +385,7 @@ CREATE TABLE ClinicalProcedures (
     Icd9Cm_Code VARCHAR(100) NULL DEFAULT '',
     Comments TEXT NULL,
     IsDefault TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CProcedureId)
 );
 
