@@ -101,6 +101,34 @@ CREATE TABLE BillingPriceMode (
     PRIMARY KEY (BillingPriceModeId)
 );
 
+-- The search rows of a rule: SearchField 1 is the age, CompareType 0 =, 1 >, 2 <, 3 >=, 4 <=, 5 and up between.
+CREATE TABLE CDSRuleDetails (
+    CDSRuleDetailId INT NOT NULL AUTO_INCREMENT,
+    CDSRuleId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (CDSRuleDetailId)
+);
+
+-- Clinical decision support rules; a rule matches a patient when the search rows of its details all hold.
+CREATE TABLE CDSRules (
+    CDSRuleId INT NOT NULL AUTO_INCREMENT,
+    RuleName VARCHAR(100) NULL DEFAULT '',
+    PopupText TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (CDSRuleId)
+);
+
 CREATE TABLE ClaimBatch (
     ClaimBatchId INT NOT NULL AUTO_INCREMENT,
     CreationDate DATETIME NULL,
@@ -141,6 +169,39 @@ CREATE TABLE ClinicalAuditTrail (
     PRIMARY KEY (ClinicalAuditTrailId)
 );
 
+-- A patient's care plan: a goal and its instructions (Instruccions, as the SQL spells it).
+CREATE TABLE ClinicalCarePlans (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Goal TEXT NULL,
+    Instruccions TEXT NULL,
+    SNOMED VARCHAR(100) NULL DEFAULT '',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ClinicalCognitiveFunctioningStatus (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    NoImpairment TINYINT(1) NOT NULL DEFAULT 0,
+    Seeing VARCHAR(100) NULL DEFAULT '',
+    Hearing VARCHAR(100) NULL DEFAULT '',
+    Walking VARCHAR(100) NULL DEFAULT '',
+    Remembering VARCHAR(100) NULL DEFAULT '',
+    SelfCare VARCHAR(100) NULL DEFAULT '',
+    Communicating VARCHAR(100) NULL DEFAULT '',
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalDiagnoses (
     CDiagnosisId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -151,7 +212,26 @@ CREATE TABLE ClinicalDiagnoses (
     LongTerm TINYINT(1) NOT NULL DEFAULT 0,
     Description TEXT NULL,
     DiagCode VARCHAR(100) NULL DEFAULT '',
+    IsDefault TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    HealthStatusId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CDiagnosisId)
+);
+
+CREATE TABLE ClinicalDiagTestsPending (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 -- A patient's document: its type, the tab it is filed under and the id of its file's Storage
@@ -192,12 +272,41 @@ CREATE TABLE ClinicalDocumentsPages (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ClinicalFutureScheduledTests (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TestName VARCHAR(100) NULL DEFAULT '',
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    Cpt VARCHAR(100) NULL DEFAULT '',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalHospitalizations (
     CHospitalizationId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CHospitalizationId)
+);
+
+CREATE TABLE ClinicalInstructions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClinicalInstruccion TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
 );
 
 -- MedicationId: the CCD's medication section reads it from the row, though no SQL here writes it.
@@ -241,6 +350,19 @@ CREATE TABLE ClinicalPastSurgeries (
     PatientId INT NOT NULL DEFAULT 0,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedUserId INT NOT NULL DEFAULT 0,
+    Type VARCHAR(100) NULL DEFAULT '',
+    MultiSiteCare TINYINT(1) NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    ZipCode VARCHAR(100) NULL DEFAULT '',
+    Other VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Fax VARCHAR(100) NULL DEFAULT '',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Reason TEXT NULL,
+    Comment TEXT NULL,
     PRIMARY KEY (CPastSurgeryId)
 );
 
@@ -294,6 +416,12 @@ CREATE TABLE ClinicalProcedures (
     Modifier3 VARCHAR(100) NULL DEFAULT '',
     Modifier4 VARCHAR(100) NULL DEFAULT '',
     ShortDescription TEXT NULL,
+    GSPreOpDays INT NOT NULL DEFAULT 0,
+    GSPostOpDays INT NOT NULL DEFAULT 0,
+    Icd9Cm_Code VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    IsDefault TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CProcedureId)
 );
 
@@ -318,6 +446,59 @@ CREATE TABLE ClinicalProducts (
     LotNumber VARCHAR(100) NULL DEFAULT '',
     SerialNumber VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CProductId)
+);
+
+CREATE TABLE ClinicalReferralsOtherProviders (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ReferredTo VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Reason TEXT NULL,
+    CreateUserId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
+-- Clinical reminders; the patients a reminder is for are those its details' search rows match.
+CREATE TABLE ClinicalReminders (
+    ClinicalReminderId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Summary TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    RemindedTime INT NOT NULL DEFAULT 0,
+    RemindedInterval INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ComplianceDashboard TINYINT(1) NOT NULL DEFAULT 0,
+    AddDateTime INT NOT NULL DEFAULT 0,
+    AddDateInterval INT NOT NULL DEFAULT 0,
+    RequirePreviousAppt TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClinicalReminderId)
+);
+
+CREATE TABLE ClinicalRemindersDetails (
+    ClinicalRemindersDetailId INT NOT NULL AUTO_INCREMENT,
+    ClinicalReminderId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClinicalRemindersDetailId)
 );
 
 CREATE TABLE ClinicalVitalSigns (
@@ -350,8 +531,20 @@ CREATE TABLE ClinicalVitalSigns (
     PRIMARY KEY (CVitalSignId)
 );
 
+-- The attest and enable flags of a compliance dashboard item, for the providers and facilities it was shown for.
+CREATE TABLE ComplianceDashboard (
+    ComplianceDashboardId INT NOT NULL AUTO_INCREMENT,
+    Item INT NOT NULL DEFAULT 0,
+    Attest TINYINT(1) NOT NULL DEFAULT 0,
+    Enable TINYINT(1) NOT NULL DEFAULT 0,
+    Providers VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilities VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ComplianceDashboardId)
+);
+
 CREATE TABLE Coordinators (
     CoordinatorId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CoordinatorId)
 );
 
@@ -489,6 +682,13 @@ CREATE TABLE EventTypeRemindersSent (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE Faxes (
+    FaxId INT NOT NULL AUTO_INCREMENT,
+    `Table` VARCHAR(100) NULL DEFAULT '',
+    RecordId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (FaxId)
+);
+
 CREATE TABLE FlatDiscountPct (
     DiscountPct DECIMAL(12,2) NOT NULL DEFAULT 0,
     DiscountPctId INT NOT NULL AUTO_INCREMENT,
@@ -558,6 +758,7 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    AutoSkipStepsWithoutConsent TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -574,6 +775,32 @@ CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
+);
+
+-- The lab results filed from HL7 messages.
+CREATE TABLE Hl7OrderLabResults (
+    Hl7OrderLabResultId INT NOT NULL AUTO_INCREMENT,
+    LabResultsId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Hl7OrderLabResultId)
+);
+
+-- A picture a treatment is marked up on (injection sites, laser areas); its file is in storage.
+CREATE TABLE Images (
+    ImageId INT NOT NULL AUTO_INCREMENT,
+    ImageName VARCHAR(100) NULL DEFAULT '',
+    DefaultMarkupTool INT NOT NULL DEFAULT 0,
+    ImageCategoryId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ImageId)
+);
+
+CREATE TABLE InjectableType (
+    InjectableTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    ImageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (InjectableTypeId)
 );
 
 CREATE TABLE InsurancePlans (
@@ -705,6 +932,14 @@ CREATE TABLE LabResults (
     PRIMARY KEY (LabResultId)
 );
 
+CREATE TABLE LaserTreatmentType (
+    LaserTreatmentTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    ImageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (LaserTreatmentTypeId)
+);
+
 CREATE TABLE MembershipPlanPromotionalDiscount (
     Id INT NOT NULL AUTO_INCREMENT,
     PromotionalDiscountId INT NOT NULL DEFAULT 0,
@@ -721,6 +956,14 @@ CREATE TABLE MembershipPlanSalesPackage (
     Id INT NOT NULL AUTO_INCREMENT,
     SalesPackageId INT NOT NULL DEFAULT 0,
     MembershipPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- When a patient's record was last sent to the patient portal.
+CREATE TABLE MyJaltaLioSyncHistory (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    `TimeStamp` DATETIME NULL,
     PRIMARY KEY (Id)
 );
 
@@ -742,6 +985,19 @@ CREATE TABLE ORCost (
     ORCostId INT NOT NULL AUTO_INCREMENT,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ORCostId)
+);
+
+-- The kinds of order a practice sends (a lab's requisition); an order names its template.
+CREATE TABLE OrderTemplates (
+    OrderTemplateId INT NOT NULL AUTO_INCREMENT,
+    TemplateName VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
+    TemplateType INT NOT NULL DEFAULT 0,
+    ServiceColumn1Name VARCHAR(100) NULL DEFAULT '',
+    ServiceColumn2Name VARCHAR(100) NULL DEFAULT '',
+    SelectDiags TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (OrderTemplateId)
 );
 
 -- The history of an appointment: a copy of its PatientAppointments row at each change.
@@ -1198,6 +1454,7 @@ CREATE TABLE PatientClinicalReminders (
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     ClinicalReminderId INT NOT NULL DEFAULT 0,
     ApptId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientClinicalReminderId)
 );
 
@@ -1234,6 +1491,10 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    Mail TINYINT(1) NOT NULL DEFAULT 0,
+    Email TINYINT(1) NOT NULL DEFAULT 0,
+    EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1312,6 +1573,14 @@ CREATE TABLE PatientEmployerAddress (
     RetiredDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Zip4 VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientHandouts (
+    PatientHandoutId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientHandoutId)
 );
 
 CREATE TABLE PatientInsurance (
@@ -1445,6 +1714,7 @@ CREATE TABLE PatientPersonalInfo (
     NickName VARCHAR(100) NULL DEFAULT '',
     Church VARCHAR(100) NULL DEFAULT '',
     RequireInterpreter TINYINT(1) NOT NULL DEFAULT 0,
+    TransitionOfCare TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1478,6 +1748,16 @@ CREATE TABLE PatientPresentAddress (
     HomePhoneIntl VARCHAR(30) NULL DEFAULT '',
     Carrier VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientPrintouts (
+    PatientPrintoutId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    TemplateType INT NOT NULL DEFAULT 0,
+    PrintDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientPrintoutId)
 );
 
 CREATE TABLE PatientQuotes (
@@ -1567,6 +1847,24 @@ CREATE TABLE Patients (
     PRIMARY KEY (PatientId)
 );
 
+-- The steps of a patient's treatment plan: Status 0 new, 1 scheduled (ActionDate), 2 done, 3 skipped, 4 performed-scheduled, 5 cleared.
+CREATE TABLE PatientTPSteps (
+    PatientTPStepId INT NOT NULL AUTO_INCREMENT,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    ApptId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    Status INT NOT NULL DEFAULT 0,
+    ActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    DatePerformed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ActionUserId INT NOT NULL DEFAULT 0,
+    AssignedToUserId INT NOT NULL DEFAULT 0,
+    AutomaticallyPerformed INT NOT NULL DEFAULT 0,
+    PostponeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientTPStepId)
+);
+
 CREATE TABLE PatientTreatmentPlans (
     DeletedUserId INT NOT NULL DEFAULT 0,
     PatientTreatmentPlanId INT NOT NULL AUTO_INCREMENT,
@@ -1576,7 +1874,67 @@ CREATE TABLE PatientTreatmentPlans (
     PatientId INT NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    RefSourceObjId2 INT NOT NULL DEFAULT 0,
+    RefSourceDetail2 VARCHAR(100) NULL DEFAULT '',
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
+    RefSourceObjId3 INT NOT NULL DEFAULT 0,
+    RefSourceDetail3 VARCHAR(100) NULL DEFAULT '',
+    TreatmentPlanName VARCHAR(100) NULL DEFAULT '',
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    NextActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TreatmentStepId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientTreatmentPlanId)
+);
+
+-- A copy of a patient's treatment plan row at each change of its stage.
+CREATE TABLE PatientTreatmentStageLog (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ChangeUserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NULL,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Status INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    ProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiologistId INT NOT NULL DEFAULT 0,
+    NurseId INT NOT NULL DEFAULT 0,
+    CoordinatorId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    ProcFacilityId INT NOT NULL DEFAULT 0,
+    RecoveryFacilityId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    NextApptDateId INT NOT NULL DEFAULT 0,
+    ProcedureDateId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT '',
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    RefSourceObjId2 INT NOT NULL DEFAULT 0,
+    RefSourceDetail2 VARCHAR(100) NULL DEFAULT '',
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
+    RefSourceObjId3 INT NOT NULL DEFAULT 0,
+    RefSourceDetail3 VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PaymentMethods (
@@ -1862,6 +2220,9 @@ CREATE TABLE Providers (
     HL7OutgoingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
     HL7IncomingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
     Gender VARCHAR(10) NULL DEFAULT '',
+    Country VARCHAR(100) NULL DEFAULT '',
+    CountryId INT NOT NULL DEFAULT 0,
+    TaxonomyId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProviderId)
 );
 
@@ -2101,6 +2462,15 @@ CREATE TABLE SmsReceivedImages (
     PRIMARY KEY (SmsReceivedImageId)
 );
 
+-- The tests a lab panel (TestNames) reports one by one.
+CREATE TABLE SubTestNames (
+    SubTestNameId INT NOT NULL AUTO_INCREMENT,
+    SubTestName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Loinc VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (SubTestNameId)
+);
+
 CREATE TABLE SwellIntegration (
     Id INT NOT NULL AUTO_INCREMENT,
     ApiToken VARCHAR(100) NULL DEFAULT '',
@@ -2147,9 +2517,32 @@ CREATE TABLE Tabs (
     PRIMARY KEY (TabId)
 );
 
+-- The practice's tasks (call back, send a summary, ...), by category, due at Deadline and done (Status 1) when Finished.
+CREATE TABLE Tasks (
+    TaskId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientApptId INT NOT NULL DEFAULT 0,
+    Category VARCHAR(100) NULL DEFAULT '',
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Deadline DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Finished DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    `Status` INT NOT NULL DEFAULT 0,
+    FaxId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TaskId)
+);
+
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (TaxTypeId)
+);
+
+CREATE TABLE TestNames (
+    TestNameId INT NOT NULL AUTO_INCREMENT,
+    TestName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (TestNameId)
 );
 
 CREATE TABLE TestResults (
@@ -2177,6 +2570,89 @@ CREATE TABLE TestResults (
     Guid VARCHAR(64) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (TestResultId)
+);
+
+-- Treatment plan templates (pathways): a plan given to a patient starts at StarterTreatmentStageId.
+CREATE TABLE TreatmentPlans (
+    TreatmentPlanId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    DefaultProviderId INT NOT NULL DEFAULT 0,
+    DefaultAnesthId INT NOT NULL DEFAULT 0,
+    DefaultNurseId INT NOT NULL DEFAULT 0,
+    DefaultCoordinatorId INT NOT NULL DEFAULT 0,
+    DefaultFacilityId INT NOT NULL DEFAULT 0,
+    DefaultProcFacilityId INT NOT NULL DEFAULT 0,
+    DefaultRecoveryFacilityId INT NOT NULL DEFAULT 0,
+    StarterTreatmentStageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    IsProviderRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsAnesthRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsNurseRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsCoordinatorRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsProcFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    IsRecoveryFacilityRequired TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanId)
+);
+
+CREATE TABLE TreatmentPlanStages (
+    TreatmentPlanStageId INT NOT NULL AUTO_INCREMENT,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanStageId)
+);
+
+CREATE TABLE TreatmentPlanSteps (
+    TreatmentPlanStepId INT NOT NULL AUTO_INCREMENT,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentPlanStepId)
+);
+
+CREATE TABLE TreatmentStage (
+    TreatmentStageId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    Name VARCHAR(100) NULL DEFAULT '',
+    ChangePlanStatus INT NOT NULL DEFAULT 0,
+    PlanCancelType INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    MarkAsSkipped TINYINT(1) NOT NULL DEFAULT 0,
+    Inquiry TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentStageId)
+);
+
+-- The steps a stage adds to a patient's plan, by Type: 0 when the patient has no e-mail consent, 1 with it.
+CREATE TABLE TreatmentStageSteps (
+    Id INT NOT NULL AUTO_INCREMENT,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    TreatmentStepId INT NOT NULL DEFAULT 0,
+    Type INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE TreatmentSteps (
+    TreatmentStepId INT NOT NULL AUTO_INCREMENT,
+    StepName VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
+    StepType INT NOT NULL DEFAULT 0,
+    ObjectId INT NOT NULL DEFAULT 0,
+    ObjectId2 INT NOT NULL DEFAULT 0,
+    DaysAfter INT NOT NULL DEFAULT 0,
+    DaysRelation INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    AssignedToId INT NOT NULL DEFAULT 0,
+    TreatmentStageId INT NOT NULL DEFAULT 0,
+    StepCategory INT NOT NULL DEFAULT 0,
+    AutomaticallyPerform TINYINT(1) NOT NULL DEFAULT 0,
+    Message TEXT NULL,
+    SkipManualStep TINYINT(1) NOT NULL DEFAULT 0,
+    SkipManualStepAfterValue INT NOT NULL DEFAULT 0,
+    ChangePlanStatus INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (TreatmentStepId)
 );
 
 CREATE TABLE Triggers (
@@ -2294,7 +2770,22 @@ CREATE TABLE ClinicalSurgeries (
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     SurgeryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    Reason TEXT NULL
+    Reason TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Anesthesiologist VARCHAR(100) NULL DEFAULT '',
+    Nurse VARCHAR(100) NULL DEFAULT '',
+    Coordinator VARCHAR(100) NULL DEFAULT '',
+    RefProvider VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    CRefProviderId INT NOT NULL DEFAULT 0,
+    AnesthesiaType VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    SurgeryDuration INT NOT NULL DEFAULT 0,
+    CustomProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    CustomDiagnosis TINYINT(1) NOT NULL DEFAULT 0,
+    CSurgeryId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (CSurgeryId)
 );
 
 CREATE TABLE PatientPreCertifications (
@@ -2373,6 +2864,9 @@ CREATE TABLE ClinicalSocialHistory (
 CREATE TABLE socialhistorydescriptions (
     socialhistorydescriptionid INT NOT NULL AUTO_INCREMENT,
     label TEXT NULL,
+    Comments TEXT NULL,
+    IsSmokingStatus TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (socialhistorydescriptionid)
 );
 
@@ -2381,6 +2875,8 @@ CREATE TABLE smokingstatus (
     Snomed VARCHAR(100) NULL DEFAULT '',
     recode VARCHAR(100) NULL DEFAULT '',
     label TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    SocialHistoryDescriptionId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (smokingstatusid)
 );
 
@@ -2398,6 +2894,9 @@ CREATE TABLE ClinicalFamilyHistory (
 CREATE TABLE familyhistorydescription (
     familyhistorydescriptionID INT NOT NULL AUTO_INCREMENT,
     label TEXT NULL,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Snomed VARCHAR(100) NULL DEFAULT '',
+    SyncToMpn TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (familyhistorydescriptionID)
 );
 
@@ -2414,6 +2913,7 @@ CREATE TABLE ClinicalChiefComplaints (
     ChiefComplaintId INT NOT NULL DEFAULT 0,
     chiefcomplaintsizeid INT NOT NULL DEFAULT 0,
     chiefcomplaintlocationid INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CChiefComplaintId)
 );
 
@@ -2432,6 +2932,12 @@ CREATE TABLE PathologyTypes (
 CREATE TABLE ChiefComplaints (
     ChiefComplaintId INT NOT NULL AUTO_INCREMENT,
     Complaint TEXT NULL,
+    Icd9_Code VARCHAR(100) NULL DEFAULT '',
+    Snomed_Code VARCHAR(100) NULL DEFAULT '',
+    Loinc_Code VARCHAR(100) NULL DEFAULT '',
+    HPITemplateId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ChiefComplaintId)
 );
 
@@ -2460,6 +2966,13 @@ CREATE TABLE ClinicalInjectables (
     TotalUnits DECIMAL(12,2) NOT NULL DEFAULT 0,
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Resize TINYINT(1) NOT NULL DEFAULT 0,
+    ResizeMaxWidth INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    LastToolUsed INT NOT NULL DEFAULT 0,
+    InjectionSitesImage LONGBLOB NULL,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CInjectableId)
 );
 
@@ -2470,7 +2983,11 @@ CREATE TABLE ClinicalInjectionSites (
     PatientId INT NOT NULL DEFAULT 0,
     CInjectableId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
-    CInjectableLotId INT NOT NULL DEFAULT 0
+    CInjectableLotId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    CInjectionSiteId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (CInjectionSiteId)
 );
 
 CREATE TABLE ClinicalInjectableLots (
@@ -2478,6 +2995,11 @@ CREATE TABLE ClinicalInjectableLots (
     LotNumber VARCHAR(100) NULL DEFAULT '',
     ExpirationDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Dilution VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL DEFAULT 0,
+    CInjectableId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CInjectableLotId)
 );
 
@@ -2486,6 +3008,22 @@ CREATE TABLE ClinicalLaserTreatments (
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Tech VARCHAR(100) NULL DEFAULT '',
+    TreatmentType VARCHAR(100) NULL DEFAULT '',
+    Tattoos VARCHAR(100) NULL DEFAULT '',
+    PermMakeup VARCHAR(100) NULL DEFAULT '',
+    SkinType VARCHAR(100) NULL DEFAULT '',
+    SkinTypeLevel VARCHAR(100) NULL DEFAULT '',
+    CosmeticsRemoved VARCHAR(100) NULL DEFAULT '',
+    PhotosTaken VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    Resize TINYINT(1) NOT NULL DEFAULT 0,
+    ResizeMaxWidth INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    LastToolUsed INT NOT NULL DEFAULT 0,
+    LaserTreatmentSitesImage LONGBLOB NULL,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (CLaserTreatmentId)
 );
 
@@ -2494,7 +3032,23 @@ CREATE TABLE ClinicalLaserTreatmentAreas (
     CLaserTreatmentId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     Area VARCHAR(100) NULL DEFAULT '',
-    TreatmentNumber INT NOT NULL DEFAULT 0
+    TreatmentNumber INT NOT NULL DEFAULT 0,
+    Jcm2 VARCHAR(100) NULL DEFAULT '',
+    MSec VARCHAR(100) NULL DEFAULT '',
+    Htz VARCHAR(100) NULL DEFAULT '',
+    Spots INT NOT NULL DEFAULT 0,
+    SpotSize VARCHAR(100) NULL DEFAULT '',
+    Pulse DECIMAL(12,2) NOT NULL DEFAULT 0,
+    EyeWearWorn VARCHAR(100) NULL DEFAULT '',
+    Erythema VARCHAR(100) NULL DEFAULT '',
+    DiscomfortLevel INT NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    FollowUp VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    Complications TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    CLaserTreatmentAreaId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (CLaserTreatmentAreaId)
 );
 
 CREATE TABLE ClinicalLipoMeasurements (
@@ -2536,6 +3090,19 @@ CREATE TABLE ClinicalImplants (
     Side VARCHAR(100) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Surgeon VARCHAR(100) NULL DEFAULT '',
+    Manufacturer VARCHAR(100) NULL DEFAULT '',
+    Product VARCHAR(100) NULL DEFAULT '',
+    Volume VARCHAR(100) NULL DEFAULT '',
+    Style VARCHAR(100) NULL DEFAULT '',
+    CatalogNumber VARCHAR(100) NULL DEFAULT '',
+    LotNumber VARCHAR(100) NULL DEFAULT '',
+    SerialNumber VARCHAR(100) NULL DEFAULT '',
+    Implanted TINYINT(1) NOT NULL DEFAULT 0,
+    FillVolume VARCHAR(100) NULL DEFAULT '',
+    Comments TEXT NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CImplantId)
 );
 
@@ -2596,7 +3163,16 @@ CREATE TABLE PrescriptionDetails (
     PrescriptionId INT NOT NULL DEFAULT 0,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     Provider VARCHAR(100) NULL DEFAULT '',
-    ProviderID INT NOT NULL DEFAULT 0
+    ProviderID INT NOT NULL DEFAULT 0,
+    PrescriberOrderNumber VARCHAR(100) NULL DEFAULT '',
+    SureScriptsVerified TINYINT(1) NOT NULL DEFAULT 0,
+    PrescriptionCancelled TINYINT(1) NOT NULL DEFAULT 0,
+    Status VARCHAR(100) NULL DEFAULT '',
+    Destination VARCHAR(100) NULL DEFAULT '',
+    ScheduleLevel VARCHAR(100) NULL DEFAULT '',
+    FaxJobId VARCHAR(100) NULL DEFAULT '',
+    PrescriptionDetailId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (PrescriptionDetailId)
 );
 
 CREATE TABLE Prescribers (
@@ -2658,7 +3234,20 @@ CREATE TABLE OrderDiagnoses (
 );
 
 CREATE TABLE OrderServices (
-    OrderId INT NOT NULL DEFAULT 0
+    OrderId INT NOT NULL DEFAULT 0,
+    ServiceName VARCHAR(100) NULL DEFAULT '',
+    ServiceDetails TEXT NULL,
+    ResultTimeUnits INT NOT NULL DEFAULT 0,
+    ResultTimeType INT NOT NULL DEFAULT 0,
+    ServiceId INT NOT NULL DEFAULT 0,
+    Deadline DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LoincId INT NOT NULL DEFAULT 0,
+    Instructions TEXT NULL,
+    Indications TEXT NULL,
+    Active TINYINT(1) NOT NULL DEFAULT 0,
+    ReceivedUserId INT NOT NULL DEFAULT 0,
+    OrderServiceId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (OrderServiceId)
 );
 
 CREATE TABLE OrderHistology (

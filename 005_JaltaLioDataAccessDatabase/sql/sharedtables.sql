@@ -35,10 +35,39 @@ CREATE TABLE CPT_Set11 (
     PRIMARY KEY (cpt_code)
 );
 
+-- The SNOMED CT concept of an ICD code; a diagnosis with a code found here goes into the CCD under SNOMED CT.
+CREATE TABLE ICD_SNOMED (
+    Icd_Code VARCHAR(20) NOT NULL,
+    Icd_Name VARCHAR(255) NULL DEFAULT '',
+    Snomed_Cid VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (Icd_Code)
+);
+
 CREATE TABLE ListCommunicationMethods (
     CommMethodId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CommMethodId)
+);
+
+-- The health status of a diagnosis (ClinicalDiagnoses.HealthStatusId): SNOMED CT codes of the HL7 HealthStatus value set.
+CREATE TABLE ListHealthStatus (
+    id INT NOT NULL AUTO_INCREMENT,
+    code VARCHAR(20) NULL DEFAULT '',
+    description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (id)
+);
+
+CREATE TABLE ListImmRoutes (
+    id INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (id)
+);
+
+CREATE TABLE ListInsurancePlanClassifications (
+    InsurancePlanClassificationId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    PRIMARY KEY (InsurancePlanClassificationId)
 );
 
 CREATE TABLE ListInsuredAssignBenefits (
@@ -108,6 +137,14 @@ CREATE TABLE ListTaxonomies (
     Code VARCHAR(20) NULL DEFAULT '',
     Type VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (TaxonomyId)
+);
+
+-- The codes of the value sets the quality measures name by OID.
+CREATE TABLE ListUMLSValueSets (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    UMLSSystemOID VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE Loinc (
@@ -188,6 +225,11 @@ CREATE TABLE TelnyxEvents (
 -- The ways a patient communication goes: the mail and text jobs log theirs under these.
 INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');
 
+-- The health statuses a diagnosis can have.
+INSERT INTO ListHealthStatus (id, code, description) VALUES (1, '81323004', 'Alive and well'), (2, '313386006', 'In remission'),
+    (3, '162467007', 'Symptom free'), (4, '161901003', 'Chronically ill'), (5, '271593001', 'Severely ill'), (6, '21134002', 'Disabled'),
+    (7, '161045001', 'Severely disabled');
+
 -- The shared data sets' change stamps, read beside the practice's own (DataSetCaching.Get, GetServerLastModifiedByName).
 CREATE TABLE DataSetCaching (
     DataSetId INT NOT NULL AUTO_INCREMENT,
@@ -200,5 +242,12 @@ CREATE TABLE DataSetCaching (
 CREATE TABLE Vaccines (
     VaccineId INT NOT NULL AUTO_INCREMENT,
     VaccineName VARCHAR(100) NULL DEFAULT '',
+    CVXCode VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (VaccineId)
 );
+
+-- Vaccines by their CVX codes.
+INSERT INTO Vaccines (VaccineId, VaccineName, CVXCode, Description) VALUES (1, 'Influenza', '141', 'Influenza, seasonal, injectable'),
+    (2, 'Tdap', '115', 'Tdap'), (3, 'Hepatitis B', '08', 'Hep B, adolescent or pediatric'), (4, 'MMR', '03', 'MMR'),
+    (5, 'Pneumococcal', '33', 'pneumococcal polysaccharide PPV23'), (6, 'Varicella', '21', 'varicella');
