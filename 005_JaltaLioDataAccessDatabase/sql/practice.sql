@@ -314,6 +314,14 @@ CREATE TABLE ClinicalVitalSigns (
     PRIMARY KEY (CVitalSignId)
 );
 
+-- The online booking settings row: when the booking service last took the practice's catalogs.
+CREATE TABLE ConfigMyAppointmentNOW (
+    Id INT NOT NULL,
+    LastSynched DATETIME NULL,
+    OnlineBookingLastSynched DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE Coordinators (
     CoordinatorId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (CoordinatorId)
@@ -513,7 +521,53 @@ CREATE TABLE GroupedSalesPackages (
 -- The HL7 interfaces of the practice; chart changes build messages for each one that is not disabled.
 CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
+    ServiceName VARCHAR(100) NULL DEFAULT '',
+    ServiceType INT NOT NULL DEFAULT 0,
+    MessageType INT NOT NULL DEFAULT 0,
+    MappingsHL7MessageServiceId INT NOT NULL DEFAULT 0,
+    ExternalInfo VARCHAR(255) NULL DEFAULT '',
+    PracticeInfo VARCHAR(255) NULL DEFAULT '',
+    LaunchCode VARCHAR(255) NULL DEFAULT '',
+    UseADT TINYINT(1) NOT NULL DEFAULT 0,
+    UseSCH TINYINT(1) NOT NULL DEFAULT 0,
+    UseZZZ TINYINT(1) NOT NULL DEFAULT 0,
+    UseDFT TINYINT(1) NOT NULL DEFAULT 0,
+    UseORM TINYINT(1) NOT NULL DEFAULT 0,
+    UseORB TINYINT(1) NOT NULL DEFAULT 0,
+    UseVXU TINYINT(1) NOT NULL DEFAULT 0,
+    UseREF TINYINT(1) NOT NULL DEFAULT 0,
+    UseMDM TINYINT(1) NOT NULL DEFAULT 0,
+    UseQBP TINYINT(1) NOT NULL DEFAULT 0,
+    UseZIN TINYINT(1) NOT NULL DEFAULT 0,
+    UseZBA TINYINT(1) NOT NULL DEFAULT 0,
+    SaveChargesToChargeCapture TINYINT(1) NOT NULL DEFAULT 0,
+    SendChargeType TINYINT(1) NOT NULL DEFAULT 0,
+    ExportEmail TINYINT(1) NOT NULL DEFAULT 0,
+    IgnoreReferringDoctors TINYINT(1) NOT NULL DEFAULT 0,
+    SendADTBeforeDFT TINYINT(1) NOT NULL DEFAULT 0,
+    CollaborateMDInsurance TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessPV1 TINYINT(1) NOT NULL DEFAULT 0,
+    UsingXlink TINYINT(1) NOT NULL DEFAULT 0,
+    HL7Certification TINYINT(1) NOT NULL DEFAULT 0,
+    ADTPatientCreate VARCHAR(20) NULL DEFAULT '',
+    ADTPatientModify VARCHAR(20) NULL DEFAULT '',
+    Username VARCHAR(255) NULL DEFAULT '',
+    Password VARCHAR(255) NULL DEFAULT '',
+    HostAddress VARCHAR(255) NULL DEFAULT '',
+    HostPort INT NOT NULL DEFAULT 0,
+    Directory VARCHAR(255) NULL DEFAULT '',
+    Domain VARCHAR(255) NULL DEFAULT '',
+    Url VARCHAR(255) NULL DEFAULT '',
+    DefaultUserId INT NOT NULL DEFAULT 0,
+    QueueMessages INT NOT NULL DEFAULT 0,
+    PollingTime INT NOT NULL DEFAULT 0,
+    OnlySendWithButton TINYINT(1) NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PingTime INT NOT NULL DEFAULT 0,
+    ManualSyncPort INT NOT NULL DEFAULT 0,
+    ManualSyncHost VARCHAR(255) NULL DEFAULT '',
+    RemoveProcessedMessage TINYINT(1) NOT NULL DEFAULT 0,
+    RemoveProcessedMessageAfterDays INT NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
 );
 
@@ -564,6 +618,8 @@ CREATE TABLE InventoryByLocationChanges (
 -- service has as the practice's.
 CREATE TABLE JaltaLioCloud (
     Id INT NOT NULL,
+    MembershipUserName VARCHAR(50) NULL DEFAULT '',
+    MembershipPassword VARCHAR(255) NULL DEFAULT '',
     PrescribeServiceFacilityId INT NOT NULL DEFAULT 0,
     ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
@@ -2493,6 +2549,13 @@ INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching',
 INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
 INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
+
+-- The practice's cloud settings row: the practice it belongs to (a restored database is told its new one).
+INSERT INTO JaltaLioCloud (Id, MembershipUserName) VALUES (1, 'demo');
+INSERT INTO ConfigMyAppointmentNOW (Id, OnlineBookingLastSynched) VALUES (1, '2000-01-01');
+
+-- The version the database is at (the upgrade scripts change it; practices.sql names the same version).
+INSERT INTO Versions (Id, JaltaLio) VALUES (1, '1.0.0.0');
 
 -- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails,
 -- lab reports (PDF).

@@ -17,12 +17,15 @@ CREATE TABLE Practices (
     PracticeId INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(100) NULL DEFAULT '',
     MembershipUserName VARCHAR(50) NOT NULL,
+    MembershipPassword VARCHAR(255) NULL DEFAULT '',
     TimeZone VARCHAR(64) NULL DEFAULT '',
     Cloud TINYINT(1) NOT NULL DEFAULT 0,
     GroupId INT NOT NULL DEFAULT 0,
     DBClusterId INT NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     AuthenticationEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    AuthenticationLastSynched DATETIME NULL,
+    OnlineBookingLastSynched DATETIME NULL,
     PRIMARY KEY (PracticeId),
     UNIQUE KEY (MembershipUserName)
 );
@@ -56,6 +59,21 @@ CREATE TABLE PracticesVersions (
     PRIMARY KEY (Id)
 );
 
+-- A release bundles one version of each program: a practice moved to a version moves to its release's versions.
+CREATE TABLE Releases (
+    Id INT NOT NULL AUTO_INCREMENT,
+    VersionId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ReleasesVersions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ReleaseId INT NOT NULL DEFAULT 0,
+    ProgramId INT NOT NULL DEFAULT 0,
+    VersionId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- A practice file: its path under the practice folder of the storage client and its extension.
 -- The tables that own files keep the Id in a storage id column.
 CREATE TABLE Storage (
@@ -66,10 +84,51 @@ CREATE TABLE Storage (
     PRIMARY KEY (Id)
 );
 
+-- The practice actions that the upgrade service performs (backups, restores, upgrades, cluster switches): the
+-- live row has Id = OriginalId, and each change of it is copied into a row of its history.
+CREATE TABLE UpgradeActions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    OriginalId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Action INT NOT NULL DEFAULT 0,
+    BaseDatabase VARCHAR(100) NULL DEFAULT '',
+    StoragePath VARCHAR(255) NULL DEFAULT '',
+    Practice VARCHAR(50) NULL DEFAULT '',
+    KeepThirdPartyIds TINYINT(1) NOT NULL DEFAULT 0,
+    Version VARCHAR(50) NULL DEFAULT '',
+    ScheduleDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Started TINYINT(1) NOT NULL DEFAULT 0,
+    StartedDate DATETIME NULL,
+    StatusProgress INT NOT NULL DEFAULT 0,
+    StatusMessage TEXT NULL,
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    CompletedDate DATETIME NULL,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorDate DATETIME NULL,
+    ErrorMessage TEXT NULL,
+    Canceled TINYINT(1) NOT NULL DEFAULT 0,
+    CanceledDate DATETIME NULL,
+    ModifiedUsername VARCHAR(50) NULL DEFAULT '',
+    ModifiedDate DATETIME NULL,
+    DBClusterId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The service addresses that a practice's cloud settings row takes (JaltaLioCloud.Reset copies those it has).
+CREATE TABLE Urls (
+    Id INT NOT NULL,
+    ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
+    MyJaltaLioPlusUrl VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
 -- One cluster on the server the connection string names, the program a sign-in reads its version
 -- from, and the practice demo (practice.sql holds its database).
 INSERT INTO DBClusters (Id, ConnectionStringParam, ReadOnlyConnectionStringParam) VALUES (1, '', '');
+INSERT INTO Urls (Id, ReminderServiceApplicationUrl) VALUES (1, '');
 INSERT INTO Programs (Id, Name) VALUES (1, 'JaltaLio');
 INSERT INTO Versions (Id, Name, SortableName) VALUES (1, '1.0.0.0', '0001.0000.0000.0000');
+INSERT INTO Releases (Id, VersionId) VALUES (1, 1);
+INSERT INTO ReleasesVersions (ReleaseId, ProgramId, VersionId) VALUES (1, 1, 1);
 INSERT INTO Practices (PracticeId, Name, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
 INSERT INTO PracticesVersions (PracticeId, ProgramId, VersionId) VALUES (1, 1, 1);
