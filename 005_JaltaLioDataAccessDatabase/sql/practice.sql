@@ -350,6 +350,23 @@ CREATE TABLE DataSetCaching (
     PRIMARY KEY (DataSetId)
 );
 
+-- The database scripts run on the practice database (an upgrade runs those after the last one named DIS...).
+CREATE TABLE DBScripts (
+    EntryId INT NOT NULL AUTO_INCREMENT,
+    ScriptName VARCHAR(255) NOT NULL DEFAULT '',
+    DateExecuted DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Deleted INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (EntryId)
+);
+
+-- Document headers, templates, images, pivot tables and reports kept their content in the database before the
+-- storage held it: an upgrade moves what is left into the storage.
+CREATE TABLE DocumentHeaders (
+    DocumentHeaderId INT NOT NULL AUTO_INCREMENT,
+    Header TEXT NULL,
+    PRIMARY KEY (DocumentHeaderId)
+);
+
 -- A document template (a report, a form, a mail); its RTF is a file in storage (TemplateRtfStorageId).
 CREATE TABLE DocumentTemplates (
     DocumentTemplateId INT NOT NULL AUTO_INCREMENT,
@@ -376,6 +393,10 @@ CREATE TABLE DocumentTemplates (
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     TemplateHtmlStorageId INT NOT NULL DEFAULT 0,
     TemplatePdfStorageId INT NOT NULL DEFAULT 0,
+    TemplateRtf LONGTEXT NULL,
+    FileName VARCHAR(255) NULL DEFAULT '',
+    Annotation TEXT NULL,
+    TemplatePdf LONGBLOB NULL,
     PRIMARY KEY (DocumentTemplateId)
 );
 
@@ -507,6 +528,10 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    FieldsEncrypted TINYINT(1) NOT NULL DEFAULT 0,
+    SMTPPassword VARCHAR(255) NULL DEFAULT '',
+    MyFaxPassword VARCHAR(255) NULL DEFAULT '',
+    MyFaxAPISecret VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -569,6 +594,12 @@ CREATE TABLE HL7MessageServers (
     RemoveProcessedMessage TINYINT(1) NOT NULL DEFAULT 0,
     RemoveProcessedMessageAfterDays INT NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
+);
+
+CREATE TABLE Images (
+    ImageId INT NOT NULL AUTO_INCREMENT,
+    ImageData LONGBLOB NULL,
+    PRIMARY KEY (ImageId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -1521,11 +1552,26 @@ CREATE TABLE PharmaciesFromPrescribeService (
     PRIMARY KEY (PharmacyGuid)
 );
 
+CREATE TABLE PivotTables35 (
+    PivotTableId INT NOT NULL AUTO_INCREMENT,
+    PivotTable LONGBLOB NULL,
+    PivotTableSql TEXT NULL,
+    PRIMARY KEY (PivotTableId)
+);
+
 CREATE TABLE Problems (
     Problem VARCHAR(100) NULL DEFAULT '',
     ProblemId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProblemId)
+);
+
+CREATE TABLE ProcedureCategories (
+    ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    ProcedureOfInterest TINYINT(1) NOT NULL DEFAULT 0,
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureCategoryId)
 );
 
 CREATE TABLE ProcedureFeesByLocation (
@@ -1764,12 +1810,28 @@ CREATE TABLE ReferringDoctors (
     PRIMARY KEY (ReferringDoctorId)
 );
 
+CREATE TABLE Reports35 (
+    ReportId INT NOT NULL AUTO_INCREMENT,
+    Report LONGBLOB NULL,
+    ReportSql TEXT NULL,
+    PRIMARY KEY (ReportId)
+);
+
 CREATE TABLE RefSource (
     RefSourceType INT NOT NULL DEFAULT 0,
     RefSourceId INT NOT NULL AUTO_INCREMENT,
     Label VARCHAR(100) NULL DEFAULT '',
     Description VARCHAR(255) NULL DEFAULT '',
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RefSourceId)
+);
+
+CREATE TABLE RefSourceItems (
+    RefSourceItemId INT NOT NULL AUTO_INCREMENT,
+    RefSourceId INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(100) NULL DEFAULT '',
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (RefSourceItemId)
 );
 
 CREATE TABLE Roles (
@@ -2081,6 +2143,9 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    TermsAndConditionsAgree TINYINT(1) NOT NULL DEFAULT 0,
+    Signature LONGBLOB NULL,
+    EmailNowSignature LONGBLOB NULL,
     PRIMARY KEY (UserId)
 );
 

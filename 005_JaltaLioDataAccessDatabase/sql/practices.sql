@@ -26,6 +26,7 @@ CREATE TABLE Practices (
     AuthenticationEnabled TINYINT(1) NOT NULL DEFAULT 0,
     AuthenticationLastSynched DATETIME NULL,
     OnlineBookingLastSynched DATETIME NULL,
+    SupportStatus VARCHAR(50) NULL DEFAULT '',
     PRIMARY KEY (PracticeId),
     UNIQUE KEY (MembershipUserName)
 );

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
@@ -26,7 +27,9 @@ namespace JaltaLio.Example
             var detail = client.UpgradeActions.GetDetailById(id);
             foreach (DataRow row in detail.Tables[1].Rows.Cast<DataRow>().Reverse().Where(r => r["StatusMessage"].ToString() != "" && !r["StatusMessage"].ToString().Contains(" starting")))
                 Console.WriteLine("  " + row["StatusProgress"] + "% " + row["StatusMessage"].ToString().Split('\n')[0].Trim());
-            Console.WriteLine("action " + id + ": " + detail.Tables[0].Rows[0]["ActionDescription"]);
+            var action = client.UpgradeActions.GetById(id);
+            var description = Convert.ToString(detail.Tables[0].Rows[0]["ActionDescription"]);
+            Console.WriteLine("action " + id + ": " + (description != "" ? description : Convert.ToBoolean(action["Completed"]) ? "completed" : "failed: " + action["ErrorMessage"]));
             return ok;
         }
 
@@ -71,6 +74,58 @@ namespace JaltaLio.Example
                         var same = source.Rows.Count == restored.Rows.Count && source.Rows.Cast<DataRow>().Zip(restored.Rows.Cast<DataRow>(), (a, b) => a.ItemArray.SequenceEqual(b.ItemArray)).All(x => x);
                         Console.WriteLine(args[3] + ": " + source.Rows.Count + " rows in " + practice + ", " + restored.Rows.Count + " in " + target + ", the same: " + same);
                         return same ? 0 : 1;
+                    }
+                }
+                finally
+                {
+                    StopServer(server);
+                }
+            });
+
+            Job("db-upgrade", "local|s3 VERSION SCRIPT.sql...   (005: publish VERSION, put the database scripts where the upgrade looks for them, and upgrade the practice; the old version's stack is removed)", args =>
+            {
+                if (args.Length < 3) return 1;
+                var storage = PracticeStorage(args[0], out Process server);
+                try
+                {
+                    using (var client = OpenDatabase(storage: storage))
+                    {
+                        var practice = client.LoggedPracticeMembershipUserName;
+                        var old = client.PracticesVersions.GetJaltaLioVersionByPracticeId(client.LoggedPracticeId);
+                        // The version as the release tool publishes it: its sortable name and its release of the program.
+                        if (client.Practices_Versions.GetIdByName(args[1]) <= 0)
+                        {
+                            var sortable = String.Join(".", args[1].Split('.').Select(p => Int32.Parse(p).ToString("0000")));
+                            var version = client.Execute("INSERT INTO {PracticesPrefix}Versions (Name, SortableName) VALUES (?name, ?sortable)", new Dictionary<String, Object> { { "?name", args[1] }, { "?sortable", sortable } });
+                            var release = client.Execute("INSERT INTO {PracticesPrefix}Releases (VersionId) VALUES (?version)", new Dictionary<String, Object> { { "?version", version } });
+                            client.Execute("INSERT INTO {PracticesPrefix}ReleasesVersions (ReleaseId, ProgramId, VersionId) SELECT ?release, Id, ?version FROM {PracticesPrefix}Programs WHERE Name = 'JaltaLio'",
+                                new Dictionary<String, Object> { { "?release", release }, { "?version", version } });
+                        }
+                        foreach (var script in args.Skip(2))
+                        {
+                            client.StorageClient.Upload(new JaltaLio.Storage.UploadRequest { StorageFolder = JaltaLio.Storage.StorageFolder.Database, Path = client.StorageClient.GetDatabaseScriptsPath() + System.IO.Path.GetFileName(script), Bytes = System.IO.File.ReadAllBytes(script) });
+                            Console.WriteLine("script " + System.IO.Path.GetFileName(script) + " put to " + client.StorageClient.GetDatabaseScriptsPath());
+                        }
+                        // The version's stack as it was deployed, in the CloudFormation stand-in's folder.
+                        var stacks = ConfigurationManager.AppSettings["CloudFormationFolder"] ?? Environment.GetEnvironmentVariable("CloudFormationFolder") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaltalio-stubs", "cloudformation");
+                        var stack = System.IO.Path.Combine(stacks, "jaltaLio-dev-" + old.Replace(".", "-") + ".json");
+                        System.IO.Directory.CreateDirectory(stacks);
+                        if (!System.IO.File.Exists(stack)) System.IO.File.WriteAllText(stack, "{\"StackName\": \"jaltaLio-dev-" + old.Replace(".", "-") + "\", \"StackStatus\": \"CREATE_COMPLETE\"}");
+                        client.RemoveVersionAfterUpgrade = true;
+
+                        client.UpgradeActions.InsertUpgradeToVersion(new[] { practice }, args[1], client.LoggedUserName);
+                        var pending = client.UpgradeActions.GetPendingByMembershipUserName(practice);
+                        if (pending.Rows.Count == 0)
+                        {
+                            Console.WriteLine("not queued: " + practice + " is at " + old + ", not before " + args[1]);
+                            return 2;
+                        }
+                        var id = Convert.ToInt32(pending.Rows[0]["Id"]);
+                        Console.WriteLine("queued upgrade of " + practice + " from " + old + " to " + args[1] + " as action " + id);
+                        var ok = PerformAction(client, id);
+                        Console.WriteLine(practice + " is at version " + client.PracticesVersions.GetJaltaLioVersionByPracticeId(client.LoggedPracticeId) + ", its database at " + client.Versions.GetJaltaLio());
+                        Console.WriteLine("stack " + System.IO.Path.GetFileNameWithoutExtension(stack) + ": " + Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(stack))["StackStatus"]);
+                        return ok ? 0 : 1;
                     }
                 }
                 finally
