@@ -2146,6 +2146,23 @@ CREATE TABLE Users (
     TermsAndConditionsAgree TINYINT(1) NOT NULL DEFAULT 0,
     Signature LONGBLOB NULL,
     EmailNowSignature LONGBLOB NULL,
+    UserTitle VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(255) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(50) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    WorkPhone VARCHAR(50) NULL DEFAULT '',
+    PhoneNumber VARCHAR(50) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    DefaultWorkflowView INT NOT NULL DEFAULT 0,
+    DefaultPatientView INT NOT NULL DEFAULT 0,
+    DefaultDocumentTab INT NOT NULL DEFAULT 0,
+    PathwayScheduleView INT NOT NULL DEFAULT 0,
+    UserLanguage VARCHAR(20) NULL DEFAULT '',
+    AutoTimeout INT NOT NULL DEFAULT 0,
+    CommunicationAdmin TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 

@@ -27,8 +27,17 @@ CREATE TABLE Practices (
     AuthenticationLastSynched DATETIME NULL,
     OnlineBookingLastSynched DATETIME NULL,
     SupportStatus VARCHAR(50) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL,
     PRIMARY KEY (PracticeId),
     UNIQUE KEY (MembershipUserName)
+);
+
+-- Groups of practices that share their staff (a password changed in one is changed in all).
+CREATE TABLE `Groups` (
+    GroupId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (GroupId)
 );
 
 CREATE TABLE MyJaltaLioAutoSync (

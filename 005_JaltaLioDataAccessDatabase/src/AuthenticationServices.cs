@@ -1,22 +1,52 @@
 // Stands for the remote sign-in services: the Cognito user pool (CognitoInterface) and the
 // authentication service (AuthenticationServiceInterface). They can't be had here, so these are
-// plain in-process stand-ins: users, practices and tokens live in this process only.
+// plain stand-ins: their users and practices are JSON files in a folder of each (the setting
+// "CognitoFolder" or "AuthenticationServiceFolder", app setting or environment variable, else
+// <temp>/jaltalio-stubs/cognito and .../authenticationservice), so that a later run finds the users
+// of an earlier one. Tokens live in this process only.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace JaltaLio.DataAccess.Database
 {
+    /// <summary>The state files of the sign-in stand-ins: one JSON file a collection, read and written whole under a lock.</summary>
+    internal static class StandInState
+    {
+        private static string file(string service, string name)
+        {
+            string folder = ConfigurationManager.AppSettings[service + "Folder"] ?? Environment.GetEnvironmentVariable(service + "Folder")
+                ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", service.ToLowerInvariant());
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name + ".json");
+        }
+
+        public static Dictionary<string, T> Load<T>(string service, string name)
+        {
+            string path = file(service, name);
+            var loaded = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, T>>(File.ReadAllText(path)) : null;
+            return new Dictionary<string, T>(loaded ?? new Dictionary<string, T>(), StringComparer.OrdinalIgnoreCase);
+        }
+
+        public static void Save<T>(string service, string name, Dictionary<string, T> values)
+        {
+            File.WriteAllText(file(service, name), JsonConvert.SerializeObject(values, Formatting.Indented));
+        }
+    }
+
     public class CognitoInterface
     {
-        private class PoolUser
+        public class PoolUser
         {
             public string Password;
             public List<string> Groups;
             public bool Enabled;
         }
 
-        private static readonly Dictionary<string, PoolUser> users = new Dictionary<string, PoolUser>(StringComparer.OrdinalIgnoreCase);
+        private static readonly object pool = new object();
         private static readonly string token = Guid.NewGuid().ToString("N");
 
         public DataAccessClient Client { get; set; }
@@ -33,32 +63,38 @@ namespace JaltaLio.DataAccess.Database
 
         public void CreateUser(string practice, string user, string password, List<string> groups, bool enabled)
         {
-            lock (users)
+            lock (pool)
             {
+                var users = StandInState.Load<PoolUser>("Cognito", "users");
                 if (users.ContainsKey(poolName(practice, user))) throw new InvalidOperationException("User already exists: " + poolName(practice, user));
                 users[poolName(practice, user)] = new PoolUser { Password = password, Groups = groups ?? new List<string>(), Enabled = enabled };
+                StandInState.Save("Cognito", "users", users);
             }
         }
 
         public void UpdateUser(string practice, string user, string password, List<string> groups, bool enabled)
         {
-            lock (users)
+            lock (pool)
             {
+                var users = StandInState.Load<PoolUser>("Cognito", "users");
                 PoolUser poolUser;
                 if (!users.TryGetValue(poolName(practice, user), out poolUser)) throw new InvalidOperationException("User not found: " + poolName(practice, user));
                 poolUser.Password = password;
                 poolUser.Groups = groups ?? new List<string>();
                 poolUser.Enabled = enabled;
+                StandInState.Save("Cognito", "users", users);
             }
         }
 
         public void EnableUser(string practice, string user, bool enabled)
         {
-            lock (users)
+            lock (pool)
             {
+                var users = StandInState.Load<PoolUser>("Cognito", "users");
                 PoolUser poolUser;
                 if (!users.TryGetValue(poolName(practice, user), out poolUser)) throw new InvalidOperationException("User not found: " + poolName(practice, user));
                 poolUser.Enabled = enabled;
+                StandInState.Save("Cognito", "users", users);
             }
         }
 
@@ -91,8 +127,7 @@ namespace JaltaLio.DataAccess.Database
             public PracticeUserInfo PracticeUser { get; set; }
         }
 
-        private static readonly Dictionary<string, User> users = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
-        private static readonly Dictionary<string, int> practices = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private static readonly object service = new object();
         private static readonly string token = Guid.NewGuid().ToString("N");
 
         public DataAccessClient Client { get; set; }
@@ -105,12 +140,16 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void AddUser(User user)
         {
-            lock (users)
+            lock (service)
             {
+                var users = StandInState.Load<User>("AuthenticationService", "users");
+                var practices = StandInState.Load<int>("AuthenticationService", "practices");
                 User old;
                 if (users.TryGetValue(user.UserId, out old) && user.PracticeUser == null) user.PracticeUser = old.PracticeUser;
                 users[user.UserId] = user;
-                if (!practices.ContainsKey(user.MembershipUserName)) practices[user.MembershipUserName] = practices.Count + 1;
+                if (!practices.ContainsKey(user.MembershipUserName)) practices[user.MembershipUserName] = practices.Count == 0 ? 1 : practices.Values.Max() + 1;
+                StandInState.Save("AuthenticationService", "users", users);
+                StandInState.Save("AuthenticationService", "practices", practices);
             }
         }
 
@@ -119,10 +158,10 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public User GetLastLoginUser(string userId)
         {
-            lock (users)
+            lock (service)
             {
                 User user;
-                return users.TryGetValue(userId, out user) ? user : null;
+                return StandInState.Load<User>("AuthenticationService", "users").TryGetValue(userId, out user) ? user : null;
             }
         }
 
@@ -131,10 +170,10 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public int GetPracticeIdByByMembershipUserName(string membershipUserName)
         {
-            lock (users)
+            lock (service)
             {
                 int id;
-                return practices.TryGetValue(membershipUserName, out id) ? id : 0;
+                return StandInState.Load<int>("AuthenticationService", "practices").TryGetValue(membershipUserName, out id) ? id : 0;
             }
         }
 
@@ -143,13 +182,17 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void DeletePractice(int practiceId)
         {
-            lock (users)
+            lock (service)
             {
+                var users = StandInState.Load<User>("AuthenticationService", "users");
+                var practices = StandInState.Load<int>("AuthenticationService", "practices");
                 var name = practices.FirstOrDefault(p => p.Value == practiceId).Key;
                 if (name == null) return;
                 practices.Remove(name);
                 foreach (var key in users.Where(u => string.Equals(u.Value.MembershipUserName, name, StringComparison.OrdinalIgnoreCase)).Select(u => u.Key).ToList())
                     users.Remove(key);
+                StandInState.Save("AuthenticationService", "users", users);
+                StandInState.Save("AuthenticationService", "practices", practices);
             }
         }
     }

@@ -27,6 +27,19 @@ namespace JaltaLio.Example
             system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
         }
 
+        /// <summary>The identity database of the appSettings value above; when it is missing, jaltalio_identity on the server of JALTALIO_DB is made and written there.</summary>
+        static void IdentityDatabase()
+        {
+            if (ConfigurationManager.AppSettings[IdentitySetting] != null) return;
+            var server = Environment.GetEnvironmentVariable("JALTALIO_DB") ?? "Server=127.0.0.1;Port=3307;Uid=jaltalio;Pwd=jaltalio;";
+            using (var connection = new MySqlConnection(server + "SslMode=None;"))
+            {
+                connection.Open();
+                new MySqlCommand("CREATE DATABASE IF NOT EXISTS jaltalio_identity", connection).ExecuteNonQuery();
+            }
+            SetAppSetting(IdentitySetting, server + "Database=jaltalio_identity;SslMode=None;");
+        }
+
         // Job 18, 010: identity users on MySQL. The identity database is the appSettings value above; when it is
         // missing, database jaltalio_identity on the server of JALTALIO_DB is made and written there.
         static void RegisterIdentity()
@@ -34,16 +47,7 @@ namespace JaltaLio.Example
             Job("identity-user", "PRACTICE USER PASSWORD NEWPASSWORD   (010: create an identity user on MariaDB, change and check its password, generate one)", args =>
             {
                 if (args.Length < 4) return 1;
-                if (ConfigurationManager.AppSettings[IdentitySetting] == null)
-                {
-                    var server = Environment.GetEnvironmentVariable("JALTALIO_DB") ?? "Server=127.0.0.1;Port=3307;Uid=jaltalio;Pwd=jaltalio;";
-                    using (var connection = new MySqlConnection(server + "SslMode=None;"))
-                    {
-                        connection.Open();
-                        new MySqlCommand("CREATE DATABASE IF NOT EXISTS jaltalio_identity", connection).ExecuteNonQuery();
-                    }
-                    SetAppSetting(IdentitySetting, server + "Database=jaltalio_identity;SslMode=None;");
-                }
+                IdentityDatabase();
                 var manager = new MySqlUserManager(new UserStore<MySqlIdentityUser>(new MySqlIdentityDbContext()));
                 manager.AddOrEditIdentityUser(args[0], args[1], args[1], args[2]);
                 var user = manager.FindByName(manager.GetIdentityUserName(args[0], args[1]));

@@ -5,7 +5,9 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
+using JaltaLio.DataAccess.TeamManagement;
 
 namespace JaltaLio.Example
 {
@@ -33,6 +35,24 @@ namespace JaltaLio.Example
             return ok;
         }
 
+        /// <summary>
+        /// A practice as the practices application adds it: its row in the practices database (on the first cluster, in
+        /// the time zone of the practice signed in to) and in the application's own list (database practices).
+        /// </summary>
+        static void AddPractice(DataAccessClient client, String name)
+        {
+            var parameters = new Dictionary<String, Object> { { "?name", name }, { "?timeZone", client.Practices.GetTimeZoneByMembershipUserName(client.LoggedPracticeMembershipUserName) } };
+            if (client.Practices.GetIdByMembershipUserName(name) <= 0)
+                client.Execute("INSERT INTO {PracticesPrefix}Practices (Name, MembershipUserName, TimeZone, DBClusterId) VALUES (?name, ?name, ?timeZone, 1)", parameters);
+            client.Execute("INSERT INTO practices.Practices (Name, MembershipUserName, TimeZone) SELECT ?name, ?name, ?timeZone FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM practices.Practices WHERE MembershipUserName = ?name)", parameters);
+        }
+
+        static void PrintStaff(DataAccessClient client, Int32 userId)
+        {
+            var user = client.TeamManagement.GetUser(new GetUserInputDto { UserId = userId });
+            Console.WriteLine("user " + user.UserId + " " + user.UserName + ": " + user.FirstName + " " + user.LastName + ", " + user.Title + ", " + user.Email + ", cell " + user.CellPhone + ", " + (user.Active ? "active" : "inactive"));
+        }
+
         // Job 29, 005: operations on the practices: backups, restores and upgrades queued and performed.
         static void RegisterOperations()
         {
@@ -57,9 +77,7 @@ namespace JaltaLio.Example
 
                         // The practice restored into: its row in the practices database, on the first cluster.
                         var target = args[2];
-                        if (client.Practices.GetIdByMembershipUserName(target) <= 0)
-                            client.Execute("INSERT INTO {PracticesPrefix}Practices (Name, MembershipUserName, TimeZone, DBClusterId) VALUES (?name, ?name, ?timeZone, 1)",
-                                new Dictionary<String, Object> { { "?name", target }, { "?timeZone", client.Practices.GetTimeZoneByMembershipUserName(practice) } });
+                        AddPractice(client, target);
                         var source = client.GetDataTable("SELECT * FROM " + args[3]);
                         id = client.UpgradeActions.InsertRestoreFromStorage(target, args[1], true, client.LoggedUserName, 1);
                         if (id == 0)
@@ -132,6 +150,66 @@ namespace JaltaLio.Example
                 {
                     StopServer(server);
                 }
+            });
+            Job("db-staff", "add USERNAME EMAIL FIRST LAST | edit ID FIRST LAST EMAIL CELLPHONE TITLE | inactivate ID | activate ID | get ID | password ID PASSWORD PRACTICE   (005: the practice's staff accounts through team management, kept by the sign-in services; a password changed across the practice's group, PRACTICE joined to it)", args =>
+            {
+                if (args.Length < 2) return 1;
+                using (var client = OpenDatabase())
+                {
+                    client.PasswordHashes = true;
+                    try
+                    {
+                        var id = args[0] == "add" ? 0 : Int32.Parse(args[1]);
+                        if (args[0] == "add" && args.Length >= 5)
+                            id = client.TeamManagement.CreateUser(new CreateUserInputDto { UserName = args[1], Email = args[2], FirstName = args[3], LastName = args[4] }).UserId;
+                        else if (args[0] == "edit" && args.Length >= 7)
+                        {
+                            var user = client.TeamManagement.GetUser(new GetUserInputDto { UserId = id });
+                            client.TeamManagement.EditUser(new EditUserInputDto { UserId = id, FirstName = args[2], LastName = args[3], Email = args[4], CellPhone = args[5], Title = args[6],
+                                Address = user.Address, City = user.City, State = user.State, Zip = user.Zip, Zip4 = user.Zip4, WorkPhone = user.WorkPhone, Fax = user.Fax, ProviderId = user.ProviderId });
+                        }
+                        else if (args[0] == "inactivate")
+                            client.TeamManagement.InactivateUser(new InactivateUserInputDto { PracticeMembershipUserName = client.LoggedPracticeMembershipUserName, PracticeUser = client.LoggedUserName, UserId = id });
+                        else if (args[0] == "activate")
+                            client.TeamManagement.ActivateUser(new ActivateUserInputDto { PracticeMembershipUserName = client.LoggedPracticeMembershipUserName, PracticeUser = client.LoggedUserName, UserId = id });
+                        else if (args[0] == "password" && args.Length >= 4)
+                        {
+                            // The group: the practice and PRACTICE, whose databases are on the one cluster.
+                            IdentityDatabase();
+                            var practice = client.LoggedPracticeMembershipUserName;
+                            AddPractice(client, args[3]);
+                            if (client.LoggedGroupId <= 0)
+                            {
+                                var group = client.PracticesGroups.GetByName(practice + " group");
+                                client.Practices.UpdateGroupId(client.LoggedPracticeId, group == null ? client.PracticesGroups.Insert(practice + " group") : Convert.ToInt32(group["GroupId"]));
+                                client.ChangeTo(practice, client.LoggedUserName);
+                            }
+                            client.Practices.UpdateGroupId(client.Practices.GetIdByMembershipUserName(args[3]), client.LoggedGroupId);
+                            var userName = Convert.ToString(client.Users.GetById(id)["UserName"]);
+                            client.Users.UpdatePasswordInAllGroupPractices(id, args[2], new Dictionary<String, String> { { "", client.ConnectionStringBase } });
+                            foreach (DataRow row in client.Practices.GetByGroupId().Rows)
+                            {
+                                var name = Convert.ToString(row["MembershipUserName"]);
+                                try
+                                {
+                                    client.ChangeTo(name, null);
+                                    client.Login(name, userName, args[2]);
+                                    Console.WriteLine("  " + name + ": " + userName + " signs in with the new password");
+                                }
+                                catch (DataAccessLoginException e) { Console.WriteLine("  " + name + ": " + e.Message); }
+                            }
+                            client.ChangeTo(practice, client.LoggedUserName);
+                        }
+                        else if (args[0] != "get") return 1;
+                        PrintStaff(client, id);
+                    }
+                    catch (BadRequestException e)
+                    {
+                        Console.WriteLine("refused: " + e.Message);
+                        return 2;
+                    }
+                }
+                return 0;
             });
         }
     }
