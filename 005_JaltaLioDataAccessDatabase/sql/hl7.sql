@@ -60,7 +60,11 @@ CREATE TABLE MessageResponses (
     PRIMARY KEY (Id)
 );
 
--- The practice demo and the Compass partner (found by its name JaltaLio_Compass).
+-- The practice demo and the partners (each found by its name: JaltaLio_Compass, JaltaLio_TouchMD, JaltaLio_PelraTo,
+-- and JaltaLio_MML for DravaRen).
 INSERT INTO Practices (Id, Name, MembershipUserName, ThirdParty, ThirdPartyAppId, AppId) VALUES
     (1, 'Demo Practice', 'demo', 0, '', ''),
-    (2, 'JaltaLio_Compass', 'compass', 1, 'COMPASS', 'JALTALIO');
+    (2, 'JaltaLio_Compass', 'compass', 1, 'COMPASS', 'JALTALIO'),
+    (3, 'JaltaLio_TouchMD', 'touchmd', 1, 'TOUCHMD', 'JALTALIO'),
+    (4, 'JaltaLio_PelraTo', 'pelrato', 1, 'PELRATO', 'JALTALIO'),
+    (5, 'JaltaLio_MML', 'dravaren', 1, 'DRAVAREN', 'JALTALIO');

@@ -431,6 +431,7 @@ CREATE TABLE Ethnics (
     EthnicValueCompass VARCHAR(100) NULL DEFAULT '',
     DescriptionPelraTo VARCHAR(100) NULL DEFAULT '',
     EthnicValuePelraTo VARCHAR(100) NULL DEFAULT '',
+    CompassCode VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (EthnicId)
 );
 
@@ -543,6 +544,23 @@ CREATE TABLE GroupedSalesPackages (
     PRIMARY KEY (GroupedSalesPackageId)
 );
 
+-- Patient messages queued from a message server for the practice to import, their text a file of the storage.
+CREATE TABLE HL7MessageServerQueueMessages (
+    QueueMessageId INT NOT NULL AUTO_INCREMENT,
+    HL7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientFirstName VARCHAR(100) NULL DEFAULT '',
+    PatientLastName VARCHAR(100) NULL DEFAULT '',
+    PatientDob DATETIME NULL,
+    ApptDate DATETIME NULL,
+    MessageText2 LONGBLOB NULL,
+    LastUpdated DATETIME NULL,
+    HiddenDate DATETIME NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (QueueMessageId)
+);
+
 -- The HL7 interfaces of the practice; chart changes build messages for each one that is not disabled.
 CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
@@ -593,6 +611,25 @@ CREATE TABLE HL7MessageServers (
     ManualSyncHost VARCHAR(255) NULL DEFAULT '',
     RemoveProcessedMessage TINYINT(1) NOT NULL DEFAULT 0,
     RemoveProcessedMessageAfterDays INT NOT NULL DEFAULT 0,
+    MMLDocumentTemplateId INT NOT NULL DEFAULT 0,
+    MMLTreatmentPlanId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineMacAddress VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePassword VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePort INT NOT NULL DEFAULT 0,
+    ModernizingMedicinePracticeId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineResponseHL7MessageServerId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineServer VARCHAR(100) NULL DEFAULT '',
+    MyJaltaLioPracticeId INT NOT NULL DEFAULT 0,
+    ResponseHL7MessageServerId INT NOT NULL DEFAULT 0,
+    TemplateIdClinSumNotification INT NOT NULL DEFAULT 0,
+    TemplateIdInvite INT NOT NULL DEFAULT 0,
+    TemplateIdNotification INT NOT NULL DEFAULT 0,
+    TouchMDImageTemplateId INT NOT NULL DEFAULT 0,
+    TouchMDPdfTemplateId INT NOT NULL DEFAULT 0,
+    TouchMDTreatmentPlanId INT NOT NULL DEFAULT 0,
+    UrlInvite VARCHAR(100) NULL DEFAULT '',
+    UrlInviteLabel VARCHAR(100) NULL DEFAULT '',
+    TotalMessages INT NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
 );
 
@@ -600,6 +637,13 @@ CREATE TABLE Images (
     ImageId INT NOT NULL AUTO_INCREMENT,
     ImageData LONGBLOB NULL,
     PRIMARY KEY (ImageId)
+);
+
+CREATE TABLE InsurancePlans (
+    InsurancePlanId INT NOT NULL AUTO_INCREMENT,
+    IngenixPlanId INT NOT NULL DEFAULT 0,
+    PlanClassificationId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (InsurancePlanId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -1069,6 +1113,13 @@ CREATE TABLE PatientBillWriteOffDetail (
     PRIMARY KEY (PatientBillWriteOffDetailId)
 );
 
+CREATE TABLE PatientCharges (
+    PatientChargeId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    SentDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PatientChargeId)
+);
+
 CREATE TABLE PatientChargeDetail (
     PatientChargeDetailId INT NOT NULL AUTO_INCREMENT,
     TaxAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1293,6 +1344,40 @@ CREATE TABLE PatientInsurance (
     InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     InsuranceId INT NOT NULL DEFAULT 0,
+    InsuredType VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    Company VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    InsGroup VARCHAR(100) NULL DEFAULT '',
+    GroupName VARCHAR(100) NULL DEFAULT '',
+    iLastname VARCHAR(100) NULL DEFAULT '',
+    iFirstname VARCHAR(100) NULL DEFAULT '',
+    iMiddleInitial VARCHAR(100) NULL DEFAULT '',
+    iRelationship VARCHAR(100) NULL DEFAULT '',
+    iDob DATETIME NULL,
+    iAddress VARCHAR(100) NULL DEFAULT '',
+    iApt VARCHAR(100) NULL DEFAULT '',
+    iCity VARCHAR(100) NULL DEFAULT '',
+    iState INT NOT NULL DEFAULT 0,
+    iZip VARCHAR(100) NULL DEFAULT '',
+    iZip4 VARCHAR(100) NULL DEFAULT '',
+    Policy VARCHAR(100) NULL DEFAULT '',
+    Sex VARCHAR(100) NULL DEFAULT '',
+    iEmployerAddress VARCHAR(100) NULL DEFAULT '',
+    iEmployerCity VARCHAR(100) NULL DEFAULT '',
+    iEmployerState VARCHAR(100) NULL DEFAULT '',
+    iEmployerZip VARCHAR(100) NULL DEFAULT '',
+    iEmployerZip4 VARCHAR(100) NULL DEFAULT '',
+    iSsn INT NOT NULL DEFAULT 0,
+    iEmployer VARCHAR(100) NULL DEFAULT '',
+    iEmployerPhone VARCHAR(100) NULL DEFAULT '',
+    iHomePhone VARCHAR(100) NULL DEFAULT '',
+    EmployeeStatus VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1405,6 +1490,13 @@ CREATE TABLE PatientPresentAddress (
     HomePhoneIntl VARCHAR(30) NULL DEFAULT '',
     Carrier VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientProceduresOfInterest2 (
+    PatientProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientProcedureOfInterestId)
 );
 
 CREATE TABLE PatientQuotes (
@@ -1807,6 +1899,8 @@ CREATE TABLE ReferringDoctors (
     Name VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
+    Middle VARCHAR(100) NULL DEFAULT '',
+    NPI VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
 );
 
@@ -1960,6 +2054,7 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    external_Id INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ServiceFacilityId)
 );
 
@@ -2106,6 +2201,16 @@ CREATE TABLE Triggers (
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     PatientChargeId INT NOT NULL DEFAULT 0,
     PatientBillId INT NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    LastPatientIdProcessed VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE TriggersPelraToPatientProviders (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 

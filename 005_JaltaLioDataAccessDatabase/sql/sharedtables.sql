@@ -41,6 +41,13 @@ CREATE TABLE ListCommunicationMethods (
     PRIMARY KEY (CommMethodId)
 );
 
+CREATE TABLE ListInsurancePlanClassifications (
+    InsurancePlanClassificationId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(100) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (InsurancePlanClassificationId)
+);
+
 CREATE TABLE ListInsuredAssignBenefits (
     InsuredAssignBenefitId INT NOT NULL AUTO_INCREMENT,
     Code VARCHAR(10) NULL DEFAULT '',
@@ -79,6 +86,7 @@ CREATE TABLE ListMedicationDrugClass (
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
     PatientInsuranceTypeId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceTypeId)
 );
 
@@ -132,6 +140,13 @@ CREATE TABLE MedicareFees (
     Note VARCHAR(100) NULL DEFAULT '',
     MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE MaritalStatus (
+    MaritalStatusId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (MaritalStatusId)
 );
 
 CREATE TABLE PatientLanguages (

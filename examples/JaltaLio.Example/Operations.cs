@@ -211,6 +211,59 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+            Job("db-hl7-send", "LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (005: a new patient and appointment with the practice's partners on: the HL7 messages queued for TouchMD, PelraTo, DravaRen and Compass, the events sent to the integrations API, and an ADT message of a message server queued and read back)", args =>
+            {
+                if (args.Length < 4) return 1;
+                using (var integrations = new PartnerServices.IntegrationsService(ConfigurationManager.AppSettings["JaltaLioIntegrationsApiUrl"]))
+                using (var client = OpenDatabase(storage: new JaltaLio.Storage.LocalStorageClient { InitialPath = System.IO.Path.GetFullPath("storage") }))
+                {
+                    var practice = client.LoggedPracticeMembershipUserName;
+                    // The practice's integrations role, as the membership service grants it.
+                    var role = new Dictionary<String, Object> { { "?practice", practice }, { "?role", "Integrations" } };
+                    client.Execute("INSERT INTO membership.my_aspnet_roles (Name) SELECT ?role FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM membership.my_aspnet_roles WHERE Name = ?role)", role);
+                    client.Execute("INSERT IGNORE INTO membership.my_aspnet_usersinroles (UserId, RoleId) SELECT Users.Id, Roles.Id FROM membership.my_aspnet_users AS Users, membership.my_aspnet_roles AS Roles WHERE Users.Name = ?practice AND Roles.Name = ?role", role);
+                    // Each partner connected with the practice's facility id at the partner and the partner's own.
+                    var config = client.HL7.GetConfig();
+                    config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
+                    config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = practice.ToUpperInvariant();
+                    config.TouchMDThirdPartyFacilityId = "TOUCHMD1";
+                    config.PelraToThirdPartyFacilityId = "PELRATO1";
+                    config.DravaRenThirdPartyFacilityId = "DRAVAREN1";
+                    config.CompassThirdPartyFacilityId = "COMPASS1";
+                    client.HL7.UpdateConfig(config);
+                    config = client.HL7.GetConfig();
+                    Console.WriteLine("partners on: TouchMD " + config.TouchMDEnabled + ", PelraTo " + config.PelraToEnabled + ", DravaRen " + config.DravaRenEnabled + ", Compass " + config.CompassEnabled);
+
+                    var sent = integrations.SyncOuts(practice).Count;
+                    var patientId = client.Patients.Add(new JaltaLio.DataAccess.Patients.Add.AddRequest { LastName = args[0], FirstName = args[1], DOB = ParseDate(args[2]), UserId = client.LoggedUserId, Email = "", Gender = "", Cell = "" }).PatientId;
+                    var appointmentId = client.PatientAppointments.Insert(patientId, "", ParseDate(args[3]), 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
+                    client.Practices.ExportAllPatientsCompass(practice);
+                    Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
+                    client.Triggers.Run();
+                    foreach (var partner in new[] { "touchmd", "pelrato", "dravaren", "compass" })
+                        using (var partnerClient = PartnerClient(client, partner))
+                            foreach (DataRow row in partnerClient.HL7.GetMessages(0).Rows)
+                                Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
+                    foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
+                        Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
+
+                    // A message server of the practice: the patient's ADT message made for it, queued, and read back.
+                    var serverId = client.HL7MessageServers.Insert("Outbound ADT", 1, 0, 0, "", practice.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
+                        "A04", "A08", "", "", "", 0, "", "", "", client.LoggedUserId, 0, 0, false, false, 0, 0, "", false, 0);
+                    var adt = client.HL7Messages.CreateADTMessage(serverId, "A04", patientId, false, false, false, new Dictionary<String, Object>());
+                    if (!Convert.ToBoolean(adt["First"]))
+                    {
+                        Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
+                        return 1;
+                    }
+                    var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], ParseDate(args[2]), DateTime.Now);
+                    client.Storage.Upload(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId), System.Text.Encoding.ASCII.GetBytes(Convert.ToString(adt["Second"])));
+                    var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
+                    Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
+                    foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
+                    return 0;
+                }
+            });
         }
     }
 }
