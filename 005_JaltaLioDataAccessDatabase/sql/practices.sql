@@ -84,6 +84,16 @@ CREATE TABLE ReleasesVersions (
     PRIMARY KEY (Id)
 );
 
+-- The release package of each program version, a file of the deployment storage (Storage.Id).
+CREATE TABLE PublishedVersions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ProgramId INT NOT NULL DEFAULT 0,
+    VersionId INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- A practice file: its path under the practice folder of the storage client and its extension.
 -- The tables that own files keep the Id in a storage id column.
 CREATE TABLE Storage (

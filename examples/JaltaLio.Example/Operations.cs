@@ -264,6 +264,88 @@ namespace JaltaLio.Example
                     return 0;
                 }
             });
+            Job("db-log-send", "TEXT...   (005: log lines a client sends for the practice, written through NLog by 011's target to the CloudWatch Logs stand-in)", args =>
+            {
+                if (args.Length < 1) return 1;
+                using (var client = OpenDatabase())
+                {
+                    var since = DateTime.Now.AddSeconds(-1);
+                    client.Log.SendMessages(args.Select((text, i) => new LogEvent { Timestamp = DateTime.Now.AddMilliseconds(i), Message = text, LogLevelOrdinal = NLog.LogLevel.Info.Ordinal }).ToList());
+                    Console.WriteLine(args.Length + " lines sent for " + client.LoggedPracticeMembershipUserName + "; the target sends them after five quiet seconds");
+                    var group = System.IO.Path.Combine(Environment.GetEnvironmentVariable("CloudWatchLogsFolder") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaltalio-stubs", "cloudwatchlogs"), "us-east-1", "JaltaLio");
+                    for (int i = 0; i < 40; i++)
+                    {
+                        Thread.Sleep(500);
+                        var stream = System.IO.Directory.Exists(group) ? new System.IO.DirectoryInfo(group).GetFiles("*.log").Where(f => f.LastWriteTime >= since && System.IO.File.ReadAllText(f.FullName).Contains("|" + client.LoggedPracticeMembershipUserName + "|" + args.Last())).FirstOrDefault() : null;
+                        if (stream == null) continue;
+                        Console.WriteLine("stream " + Uri.UnescapeDataString(System.IO.Path.GetFileNameWithoutExtension(stream.Name)) + ":");
+                        foreach (var line in System.IO.File.ReadAllLines(stream.FullName).Where(l => l.Contains("|" + client.LoggedPracticeMembershipUserName + "|"))) Console.WriteLine("  " + line);
+                        return 0;
+                    }
+                    Console.WriteLine("nothing reached the log stand-in");
+                    return 1;
+                }
+            });
+
+            Job("db-release", "PROGRAM VERSION FILE   (005: a release package of PROGRAM at VERSION put to the deployment storage on S3 in parts, published, and fetched back through its presigned URL)", args =>
+            {
+                if (args.Length < 3) return 1;
+                var server = StartS3();
+                try
+                {
+                    var bucket = Environment.GetEnvironmentVariable("JALTALIO_DEPLOYMENT_BUCKET") ?? "jaltalio-deployment";
+                    using (var s3 = new Amazon.S3.AmazonS3Client())
+                        if (!Amazon.S3.Util.AmazonS3Util.DoesS3BucketExistV2(s3, bucket)) s3.PutBucket(bucket);
+                    using (var client = OpenDatabase())
+                    {
+                        client.DeploymentStorageClient = new JaltaLio.Storage.AmazonStorageClient { BucketName = bucket, PrefixKeyBase = "" };
+                        client.DeploymentStorageClient.ChangeTo("");
+                        var key = args[0] + "/" + args[1] + "/" + System.IO.Path.GetFileName(args[2]);
+                        var bytes = System.IO.File.ReadAllBytes(args[2]);
+                        // In parts of 5 MB, as the release tool sends a package.
+                        var uploadId = client.DeploymentStorage.UploadPartInitiate(key);
+                        var checkSums = new List<String>();
+                        const Int32 partSize = 5 * 1024 * 1024;
+                        for (int part = 0; part == 0 || part * partSize < bytes.Length; part++)
+                        {
+                            var partBytes = bytes.Skip(part * partSize).Take(partSize).ToArray();
+                            checkSums.Add(client.DeploymentStorage.UploadPart(key, uploadId, part + 1, partBytes, (part + 1) * partSize >= bytes.Length));
+                        }
+                        client.DeploymentStorage.UploadPartComplete(key, uploadId, checkSums.ToArray());
+                        Console.WriteLine("put " + key + " (" + bytes.Length + " bytes, " + checkSums.Count + " parts) to the deployment storage");
+
+                        // Published as the release tool does: its file in the storage list and the program's version pointing at it.
+                        var programId = client.Programs.GetIdByName(args[0]);
+                        var versionId = client.Practices_Versions.GetIdByName(args[1]);
+                        if (programId <= 0 || versionId <= 0)
+                        {
+                            Console.WriteLine("no program " + args[0] + " at version " + args[1]);
+                            return 2;
+                        }
+                        var storageId = client.Execute("INSERT INTO {PracticesPrefix}Storage (Path, Extension) VALUES (?path, ?extension)",
+                            new Dictionary<String, Object> { { "?path", ">backups/" + key }, { "?extension", System.IO.Path.GetExtension(args[2]).TrimStart('.') } });
+                        client.Execute("INSERT INTO {PracticesPrefix}PublishedVersions (ProgramId, VersionId, StorageId) VALUES (?program, ?version, ?storage)",
+                            new Dictionary<String, Object> { { "?program", programId }, { "?version", versionId }, { "?storage", storageId } });
+
+                        var published = client.Practices.GetStorageIdByProgram(args[0]);
+                        var url = client.DeploymentStorage.GetPresignedUrl(published);
+                        Console.WriteLine("the practice's " + args[0] + " package: storage " + published + ", " + client.DeploymentStorage.GetPathById(published));
+                        Console.WriteLine("presigned URL " + url);
+                        using (var web = new System.Net.WebClient())
+                        {
+                            // The URL is signed for HTTPS as on S3; the local S3 server of AWS_ENDPOINT_URL_S3 answers the same URL over plain HTTP.
+                            if (Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3").StartsWith("http://")) url = "http://" + url.Substring("https://".Length);
+                            var back = web.DownloadData(url);
+                            Console.WriteLine("fetched " + back.Length + " bytes, same as put: " + back.SequenceEqual(bytes));
+                            return back.SequenceEqual(bytes) ? 0 : 1;
+                        }
+                    }
+                }
+                finally
+                {
+                    StopServer(server);
+                }
+            });
         }
     }
 }
