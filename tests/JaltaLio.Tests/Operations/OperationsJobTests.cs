@@ -144,6 +144,7 @@ namespace JaltaLio.Tests.Operations
             Assert.Equal("kim", kept.LoginName);
             Assert.False(kept.Disabled);
             Assert.Equal(1, new AuthenticationServiceInterface().GetPracticeIdByByMembershipUserName("demo"));
+            Assert.Contains("\"demo:" + id + "\"", File.ReadAllText(Path.Combine(folder, "auth", "users.json")));
 
             Assert.Equal("User Name kim is used by other user", Assert.Throws<BadRequestException>(() => client.TeamManagement.CreateUser(new CreateUserInputDto { UserName = "kim", Email = "k2@demo.test", FirstName = "K", LastName = "L" })).Message);
             Assert.Equal("User Email kim@demo.test is used by other user", Assert.Throws<BadRequestException>(() => client.TeamManagement.CreateUser(new CreateUserInputDto { UserName = "kim2", Email = "kim@demo.test", FirstName = "K", LastName = "L" })).Message);
