@@ -239,10 +239,13 @@ namespace JaltaLio.Example
                     var appointmentId = client.PatientAppointments.Insert(patientId, "", ParseDate(args[3]), 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
                     client.Practices.ExportAllPatientsCompass(practice);
                     Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
+                    // Each partner reads the messages after the last one it had.
+                    var partners = new[] { "touchmd", "pelrato", "dravaren", "compass" };
+                    var read = partners.ToDictionary(p => p, p => { using (var partnerClient = PartnerClient(client, p)) return partnerClient.HL7.GetMessages(0).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["Id"])).DefaultIfEmpty(0).Max(); });
                     client.Triggers.Run();
-                    foreach (var partner in new[] { "touchmd", "pelrato", "dravaren", "compass" })
+                    foreach (var partner in partners)
                         using (var partnerClient = PartnerClient(client, partner))
-                            foreach (DataRow row in partnerClient.HL7.GetMessages(0).Rows)
+                            foreach (DataRow row in partnerClient.HL7.GetMessages(read[partner]).Rows)
                                 Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
                     foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
                         Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
