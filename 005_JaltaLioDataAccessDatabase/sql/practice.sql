@@ -531,6 +531,14 @@ CREATE TABLE ClinicalVitalSigns (
     PRIMARY KEY (CVitalSignId)
 );
 
+-- The online booking settings row: when the booking service last took the practice's catalogs.
+CREATE TABLE ConfigMyAppointmentNOW (
+    Id INT NOT NULL,
+    LastSynched DATETIME NULL,
+    OnlineBookingLastSynched DATETIME NULL,
+    PRIMARY KEY (Id)
+);
+
 -- The attest and enable flags of a compliance dashboard item, for the providers and facilities it was shown for.
 CREATE TABLE ComplianceDashboard (
     ComplianceDashboardId INT NOT NULL AUTO_INCREMENT,
@@ -571,6 +579,23 @@ CREATE TABLE DataSetCaching (
     PRIMARY KEY (DataSetId)
 );
 
+-- The database scripts run on the practice database (an upgrade runs those after the last one named DIS...).
+CREATE TABLE DBScripts (
+    EntryId INT NOT NULL AUTO_INCREMENT,
+    ScriptName VARCHAR(255) NOT NULL DEFAULT '',
+    DateExecuted DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Deleted INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (EntryId)
+);
+
+-- Document headers, templates, images, pivot tables and reports kept their content in the database before the
+-- storage held it: an upgrade moves what is left into the storage.
+CREATE TABLE DocumentHeaders (
+    DocumentHeaderId INT NOT NULL AUTO_INCREMENT,
+    Header TEXT NULL,
+    PRIMARY KEY (DocumentHeaderId)
+);
+
 -- A document template (a report, a form, a mail); its RTF is a file in storage (TemplateRtfStorageId).
 CREATE TABLE DocumentTemplates (
     DocumentTemplateId INT NOT NULL AUTO_INCREMENT,
@@ -597,6 +622,10 @@ CREATE TABLE DocumentTemplates (
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     TemplateHtmlStorageId INT NOT NULL DEFAULT 0,
     TemplatePdfStorageId INT NOT NULL DEFAULT 0,
+    TemplateRtf LONGTEXT NULL,
+    FileName VARCHAR(255) NULL DEFAULT '',
+    Annotation TEXT NULL,
+    TemplatePdf LONGBLOB NULL,
     PRIMARY KEY (DocumentTemplateId)
 );
 
@@ -654,6 +683,7 @@ CREATE TABLE Ethnics (
     EthnicValueCompass VARCHAR(100) NULL DEFAULT '',
     DescriptionPelraTo VARCHAR(100) NULL DEFAULT '',
     EthnicValuePelraTo VARCHAR(100) NULL DEFAULT '',
+    CompassCode VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (EthnicId)
 );
 
@@ -758,6 +788,10 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    FieldsEncrypted TINYINT(1) NOT NULL DEFAULT 0,
+    SMTPPassword VARCHAR(255) NULL DEFAULT '',
+    MyFaxPassword VARCHAR(255) NULL DEFAULT '',
+    MyFaxAPISecret VARCHAR(255) NULL DEFAULT '',
     AutoSkipStepsWithoutConsent TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
@@ -770,10 +804,92 @@ CREATE TABLE GroupedSalesPackages (
     PRIMARY KEY (GroupedSalesPackageId)
 );
 
+-- Patient messages queued from a message server for the practice to import, their text a file of the storage.
+CREATE TABLE HL7MessageServerQueueMessages (
+    QueueMessageId INT NOT NULL AUTO_INCREMENT,
+    HL7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientFirstName VARCHAR(100) NULL DEFAULT '',
+    PatientLastName VARCHAR(100) NULL DEFAULT '',
+    PatientDob DATETIME NULL,
+    ApptDate DATETIME NULL,
+    MessageText2 LONGBLOB NULL,
+    LastUpdated DATETIME NULL,
+    HiddenDate DATETIME NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (QueueMessageId)
+);
+
 -- The HL7 interfaces of the practice; chart changes build messages for each one that is not disabled.
 CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
+    ServiceName VARCHAR(100) NULL DEFAULT '',
+    ServiceType INT NOT NULL DEFAULT 0,
+    MessageType INT NOT NULL DEFAULT 0,
+    MappingsHL7MessageServiceId INT NOT NULL DEFAULT 0,
+    ExternalInfo VARCHAR(255) NULL DEFAULT '',
+    PracticeInfo VARCHAR(255) NULL DEFAULT '',
+    LaunchCode VARCHAR(255) NULL DEFAULT '',
+    UseADT TINYINT(1) NOT NULL DEFAULT 0,
+    UseSCH TINYINT(1) NOT NULL DEFAULT 0,
+    UseZZZ TINYINT(1) NOT NULL DEFAULT 0,
+    UseDFT TINYINT(1) NOT NULL DEFAULT 0,
+    UseORM TINYINT(1) NOT NULL DEFAULT 0,
+    UseORB TINYINT(1) NOT NULL DEFAULT 0,
+    UseVXU TINYINT(1) NOT NULL DEFAULT 0,
+    UseREF TINYINT(1) NOT NULL DEFAULT 0,
+    UseMDM TINYINT(1) NOT NULL DEFAULT 0,
+    UseQBP TINYINT(1) NOT NULL DEFAULT 0,
+    UseZIN TINYINT(1) NOT NULL DEFAULT 0,
+    UseZBA TINYINT(1) NOT NULL DEFAULT 0,
+    SaveChargesToChargeCapture TINYINT(1) NOT NULL DEFAULT 0,
+    SendChargeType TINYINT(1) NOT NULL DEFAULT 0,
+    ExportEmail TINYINT(1) NOT NULL DEFAULT 0,
+    IgnoreReferringDoctors TINYINT(1) NOT NULL DEFAULT 0,
+    SendADTBeforeDFT TINYINT(1) NOT NULL DEFAULT 0,
+    CollaborateMDInsurance TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessPV1 TINYINT(1) NOT NULL DEFAULT 0,
+    UsingXlink TINYINT(1) NOT NULL DEFAULT 0,
+    HL7Certification TINYINT(1) NOT NULL DEFAULT 0,
+    ADTPatientCreate VARCHAR(20) NULL DEFAULT '',
+    ADTPatientModify VARCHAR(20) NULL DEFAULT '',
+    Username VARCHAR(255) NULL DEFAULT '',
+    Password VARCHAR(255) NULL DEFAULT '',
+    HostAddress VARCHAR(255) NULL DEFAULT '',
+    HostPort INT NOT NULL DEFAULT 0,
+    Directory VARCHAR(255) NULL DEFAULT '',
+    Domain VARCHAR(255) NULL DEFAULT '',
+    Url VARCHAR(255) NULL DEFAULT '',
+    DefaultUserId INT NOT NULL DEFAULT 0,
+    QueueMessages INT NOT NULL DEFAULT 0,
+    PollingTime INT NOT NULL DEFAULT 0,
+    OnlySendWithButton TINYINT(1) NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PingTime INT NOT NULL DEFAULT 0,
+    ManualSyncPort INT NOT NULL DEFAULT 0,
+    ManualSyncHost VARCHAR(255) NULL DEFAULT '',
+    RemoveProcessedMessage TINYINT(1) NOT NULL DEFAULT 0,
+    RemoveProcessedMessageAfterDays INT NOT NULL DEFAULT 0,
+    MMLDocumentTemplateId INT NOT NULL DEFAULT 0,
+    MMLTreatmentPlanId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineMacAddress VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePassword VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePort INT NOT NULL DEFAULT 0,
+    ModernizingMedicinePracticeId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineResponseHL7MessageServerId INT NOT NULL DEFAULT 0,
+    ModernizingMedicineServer VARCHAR(100) NULL DEFAULT '',
+    MyJaltaLioPracticeId INT NOT NULL DEFAULT 0,
+    ResponseHL7MessageServerId INT NOT NULL DEFAULT 0,
+    TemplateIdClinSumNotification INT NOT NULL DEFAULT 0,
+    TemplateIdInvite INT NOT NULL DEFAULT 0,
+    TemplateIdNotification INT NOT NULL DEFAULT 0,
+    TouchMDImageTemplateId INT NOT NULL DEFAULT 0,
+    TouchMDPdfTemplateId INT NOT NULL DEFAULT 0,
+    TouchMDTreatmentPlanId INT NOT NULL DEFAULT 0,
+    UrlInvite VARCHAR(100) NULL DEFAULT '',
+    UrlInviteLabel VARCHAR(100) NULL DEFAULT '',
+    TotalMessages INT NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
 );
 
@@ -878,6 +994,8 @@ CREATE TABLE InventoryByLocationChanges (
 -- service has as the practice's.
 CREATE TABLE JaltaLioCloud (
     Id INT NOT NULL,
+    MembershipUserName VARCHAR(50) NULL DEFAULT '',
+    MembershipPassword VARCHAR(255) NULL DEFAULT '',
     PrescribeServiceFacilityId INT NOT NULL DEFAULT 0,
     ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
@@ -1350,6 +1468,13 @@ CREATE TABLE PatientBillWriteOffDetail (
     PRIMARY KEY (PatientBillWriteOffDetailId)
 );
 
+CREATE TABLE PatientCharges (
+    PatientChargeId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    SentDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PatientChargeId)
+);
+
 -- Zero is the always-0 column that the insurance payment items select as their running totals.
 CREATE TABLE PatientChargeDetail (
     PatientChargeDetailId INT NOT NULL AUTO_INCREMENT,
@@ -1750,6 +1875,13 @@ CREATE TABLE PatientPresentAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientProceduresOfInterest2 (
+    PatientProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientProcedureOfInterestId)
+);
+
 CREATE TABLE PatientPrintouts (
     PatientPrintoutId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1983,11 +2115,26 @@ CREATE TABLE PharmaciesFromPrescribeService (
     PRIMARY KEY (PharmacyGuid)
 );
 
+CREATE TABLE PivotTables35 (
+    PivotTableId INT NOT NULL AUTO_INCREMENT,
+    PivotTable LONGBLOB NULL,
+    PivotTableSql TEXT NULL,
+    PRIMARY KEY (PivotTableId)
+);
+
 CREATE TABLE Problems (
     Problem VARCHAR(100) NULL DEFAULT '',
     ProblemId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProblemId)
+);
+
+CREATE TABLE ProcedureCategories (
+    ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    ProcedureOfInterest TINYINT(1) NOT NULL DEFAULT 0,
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureCategoryId)
 );
 
 CREATE TABLE ProcedureFeesByLocation (
@@ -2252,7 +2399,16 @@ CREATE TABLE ReferringDoctors (
     Name VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
+    Middle VARCHAR(100) NULL DEFAULT '',
+    NPI VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
+);
+
+CREATE TABLE Reports35 (
+    ReportId INT NOT NULL AUTO_INCREMENT,
+    Report LONGBLOB NULL,
+    ReportSql TEXT NULL,
+    PRIMARY KEY (ReportId)
 );
 
 CREATE TABLE RefSource (
@@ -2260,7 +2416,16 @@ CREATE TABLE RefSource (
     RefSourceId INT NOT NULL AUTO_INCREMENT,
     Label VARCHAR(100) NULL DEFAULT '',
     Description VARCHAR(255) NULL DEFAULT '',
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RefSourceId)
+);
+
+CREATE TABLE RefSourceItems (
+    RefSourceItemId INT NOT NULL AUTO_INCREMENT,
+    RefSourceId INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(100) NULL DEFAULT '',
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (RefSourceItemId)
 );
 
 CREATE TABLE Roles (
@@ -2663,6 +2828,16 @@ CREATE TABLE Triggers (
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     PatientChargeId INT NOT NULL DEFAULT 0,
     PatientBillId INT NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    LastPatientIdProcessed VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE TriggersPelraToPatientProviders (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -2700,6 +2875,26 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    TermsAndConditionsAgree TINYINT(1) NOT NULL DEFAULT 0,
+    Signature LONGBLOB NULL,
+    EmailNowSignature LONGBLOB NULL,
+    UserTitle VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(255) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(50) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    WorkPhone VARCHAR(50) NULL DEFAULT '',
+    PhoneNumber VARCHAR(50) NULL DEFAULT '',
+    Fax VARCHAR(50) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    DefaultWorkflowView INT NOT NULL DEFAULT 0,
+    DefaultPatientView INT NOT NULL DEFAULT 0,
+    DefaultDocumentTab INT NOT NULL DEFAULT 0,
+    PathwayScheduleView INT NOT NULL DEFAULT 0,
+    UserLanguage VARCHAR(20) NULL DEFAULT '',
+    AutoTimeout INT NOT NULL DEFAULT 0,
+    CommunicationAdmin TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 
@@ -3323,6 +3518,13 @@ INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching',
 INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
 INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
+
+-- The practice's cloud settings row: the practice it belongs to (a restored database is told its new one).
+INSERT INTO JaltaLioCloud (Id, MembershipUserName) VALUES (1, 'demo');
+INSERT INTO ConfigMyAppointmentNOW (Id, OnlineBookingLastSynched) VALUES (1, '2000-01-01');
+
+-- The version the database is at (the upgrade scripts change it; practices.sql names the same version).
+INSERT INTO Versions (Id, JaltaLio) VALUES (1, '1.0.0.0');
 
 -- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails,
 -- lab reports (PDF).

@@ -109,6 +109,7 @@ CREATE TABLE ListMedicationDrugClass (
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
     PatientInsuranceTypeId INT NOT NULL,
+    Code VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceTypeId)
 );
 INSERT INTO ListPatientInsuranceTypes (PatientInsuranceTypeId, Description) VALUES (0, 'Primary'), (1, 'Secondary');
@@ -171,6 +172,13 @@ CREATE TABLE MedicareFees (
     Note VARCHAR(100) NULL DEFAULT '',
     MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE MaritalStatus (
+    MaritalStatusId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (MaritalStatusId)
 );
 
 CREATE TABLE PatientLanguages (
