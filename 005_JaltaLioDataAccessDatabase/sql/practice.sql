@@ -47,6 +47,34 @@ CREATE TABLE appointmentsync (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE BatchMessageDetails (
+    BatchMessageDetailId INT NOT NULL AUTO_INCREMENT,
+    BatchMessageId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    Attempts INT NOT NULL DEFAULT 0,
+    DatePerformed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ErrorDetail TEXT NULL,
+    PRIMARY KEY (BatchMessageDetailId)
+);
+
+CREATE TABLE BatchMessages (
+    BatchMessageId INT NOT NULL AUTO_INCREMENT,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    DocumentTemplateName VARCHAR(100) NULL DEFAULT '',
+    Type TINYINT(1) NOT NULL DEFAULT 0,
+    Status VARCHAR(20) NULL DEFAULT '',
+    CancelUserId INT NOT NULL DEFAULT 0,
+    Message LONGBLOB NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (BatchMessageId)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -71,6 +99,26 @@ CREATE TABLE BillingPriceMode (
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (BillingPriceModeId)
+);
+
+CREATE TABLE BirthdayEmails (
+    Id INT NOT NULL,
+    TimePriorToSendType INT NOT NULL DEFAULT 0,
+    TimePriorToSendValue INT NOT NULL DEFAULT 0,
+    FemaleTemplateId INT NOT NULL DEFAULT 0,
+    MaleTemplateId INT NOT NULL DEFAULT 0,
+    EmailSubject VARCHAR(255) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE BirthdayEmailsSent (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    BirthdayYear INT NOT NULL DEFAULT 0,
+    DateTimeSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClinicalDocumentId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE ClinicalAllergies (
@@ -312,6 +360,18 @@ CREATE TABLE ClinicalVitalSigns (
     PH DECIMAL(12,2) NOT NULL DEFAULT 0,
     OSPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (CVitalSignId)
+);
+
+CREATE TABLE ConfigRamp (
+    Id INT NOT NULL,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    UseDefaultPathway TINYINT(1) NOT NULL DEFAULT 0,
+    CheckInTemplatePackageId INT NOT NULL DEFAULT 0,
+    EmailTemplateId INT NOT NULL DEFAULT 0,
+    UseProcedureOfInterests TINYINT(1) NOT NULL DEFAULT 0,
+    TextTemplate TEXT NULL,
+    LastSynced DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE Coordinators (
@@ -1117,6 +1177,14 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    Cell TINYINT(1) NOT NULL DEFAULT 0,
+    Email TINYINT(1) NOT NULL DEFAULT 0,
+    EmailReminder TINYINT(1) NOT NULL DEFAULT 0,
+    EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    EmailMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageReminder TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1197,6 +1265,13 @@ CREATE TABLE PatientEmployerAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientFamily (
+    PatientFamilyId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    FamilyMember VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientFamilyId)
+);
+
 CREATE TABLE PatientInsurance (
     PatientInsuranceId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1207,6 +1282,31 @@ CREATE TABLE PatientInsurance (
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     InsuranceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientInsuranceId)
+);
+
+CREATE TABLE PatientListRuleDetails (
+    PatientListRuleDetailId INT NOT NULL AUTO_INCREMENT,
+    PatientListRuleId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientListRuleDetailId)
+);
+
+CREATE TABLE PatientListRules (
+    PatientListRuleId INT NOT NULL AUTO_INCREMENT,
+    RuleName VARCHAR(100) NULL DEFAULT '',
+    Type INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientListRuleId)
 );
 
 CREATE TABLE PatientMembershipPlans (
@@ -1320,6 +1420,14 @@ CREATE TABLE PatientPresentAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientProceduresOfInterest2 (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientQuotes (
     ProcFacilityId INT NOT NULL DEFAULT 0,
     PatientQuoteId INT NOT NULL AUTO_INCREMENT,
@@ -1347,6 +1455,20 @@ CREATE TABLE PatientRaces (
     PatientId INT NOT NULL,
     RaceId INT NOT NULL,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientReferrals (
+    PatientReferralId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientReferredId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientReferralId)
+);
+
+CREATE TABLE PatientRegNotes (
+    PatientId INT NOT NULL,
+    RTFNotes TEXT NULL,
+    PRIMARY KEY (PatientId)
 );
 
 CREATE TABLE PatientRespParty (
@@ -1416,6 +1538,9 @@ CREATE TABLE PatientTreatmentPlans (
     PatientId INT NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientTreatmentPlanId)
 );
 
@@ -1448,6 +1573,7 @@ CREATE TABLE Pharmacies (
     PharmPhone VARCHAR(30) NULL DEFAULT '',
     PharmFax VARCHAR(30) NULL DEFAULT '',
     NCPDPID VARCHAR(20) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PharmacyId)
 );
 
@@ -1470,6 +1596,20 @@ CREATE TABLE Problems (
     ProblemId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProblemId)
+);
+
+CREATE TABLE ProcedureCategories (
+    ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    CreationTriggerId INT NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    ProcedureOfInterest TINYINT(1) NOT NULL DEFAULT 0,
+    CheckInTemplatePackageId INT NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    ImportId INT NOT NULL DEFAULT 0,
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureCategoryId)
 );
 
 CREATE TABLE ProcedureFeesByLocation (
@@ -1679,6 +1819,38 @@ CREATE TABLE Providers (
     PRIMARY KEY (ProviderId)
 );
 
+CREATE TABLE RampLeads (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    ReceivedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ResponseDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ResponseMinutes INT NOT NULL DEFAULT 0,
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    MiddleName VARCHAR(100) NULL DEFAULT '',
+    DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Cell VARCHAR(20) NULL DEFAULT '',
+    Email VARCHAR(100) NULL DEFAULT '',
+    RefSourceId INT NOT NULL DEFAULT 0,
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    PatientNumber VARCHAR(100) NULL DEFAULT '',
+    ChartId VARCHAR(100) NULL DEFAULT '',
+    Gender VARCHAR(10) NULL DEFAULT '',
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
+    OpenedByUserId INT NOT NULL DEFAULT 0,
+    OpenedOnComputer VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE RampLeadsProceduresOfInterest (
+    Id INT NOT NULL AUTO_INCREMENT,
+    RampLeadId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ReasonDiscount (
     Label VARCHAR(100) NULL DEFAULT '',
     ReasonDiscountId INT NOT NULL AUTO_INCREMENT,
@@ -1705,6 +1877,11 @@ CREATE TABLE ReferringDoctors (
     Name VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
 );
 
@@ -1713,7 +1890,21 @@ CREATE TABLE RefSource (
     RefSourceId INT NOT NULL AUTO_INCREMENT,
     Label VARCHAR(100) NULL DEFAULT '',
     Description VARCHAR(255) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RefSourceId)
+);
+
+CREATE TABLE RefSourceItems (
+    RefSourceItemId INT NOT NULL AUTO_INCREMENT,
+    RefSourceId INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(100) NULL DEFAULT '',
+    OrderNum INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    mktContactId INT NOT NULL DEFAULT 0,
+    mktConversation TEXT NULL,
+    SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (RefSourceItemId)
 );
 
 CREATE TABLE Roles (
@@ -2468,6 +2659,14 @@ CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
     FROM PatientChargeDetail
     INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
 
+-- Referral sources of a bill: the source that referred its patient, 'None Selected' when none did.
+CREATE VIEW vPatientBillsReferralSourceData AS
+    SELECT PatientBills.PatientBillId, PatientBills.PatientId, IFNULL(PatientPersonalInfo.RefSourceId, 0) AS RefSourceId,
+        IFNULL(RefSource.Label, 'None Selected') AS RefSourceLabel, IFNULL(PatientPersonalInfo.RefSourceDetail, '') AS RefSourceDetail
+    FROM PatientBills
+    LEFT JOIN PatientPersonalInfo ON (PatientPersonalInfo.PatientId = PatientBills.PatientId)
+    LEFT JOIN RefSource ON (RefSource.RefSourceId = PatientPersonalInfo.RefSourceId);
+
 -- Tax settings of a bill line: no tax types and no rates are kept in this schema, so every line
 -- comes out untaxed.
 CREATE VIEW vPatientChargeDetailTaxes AS
@@ -2492,6 +2691,15 @@ INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching',
 -- Users.UpdatePassword sets one.
 INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
 INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
+-- The system lists: the charge item types (their ids are the code's ChargeTypes) and the
+-- commission types.
+INSERT INTO SystemList (SystemListId, SystemListGroupId, Systemlistgrouplabel, Systemlistlabel) VALUES
+    (5, 2, 'Charge Item Type', 'Procedure'), (6, 2, 'Charge Item Type', 'Product'), (7, 2, 'Charge Item Type', 'OR Fee'),
+    (8, 2, 'Charge Item Type', 'Anesthesia'), (9, 2, 'Charge Item Type', 'Recovery'), (10, 2, 'Charge Item Type', 'Consignment'),
+    (11, 2, 'Charge Item Type', 'Assistant'), (12, 2, 'Charge Item Type', 'Package'), (25, 2, 'Charge Item Type', 'Gift Certificate'),
+    (40, 2, 'Charge Item Type', 'Membership'), (41, 9, 'Commission Type', 'Seller'), (42, 9, 'Commission Type', 'Provider');
+-- The settings of the web lead form (ConfigRamp.Update changes its one row).
+INSERT INTO ConfigRamp (Id) VALUES (1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
 -- Document types that documents are filed under: scanned PDFs, pictures (texted ones too), mails,

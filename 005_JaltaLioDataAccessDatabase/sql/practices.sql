@@ -3,6 +3,8 @@
 -- the name of this database and a dot (jaltalio_practices.). Load it into an empty database.
 -- One SQL text names this database as jaltalio_practices instead of the prefix
 -- (PracticesVersions.GetJaltaLioVersionByPracticeId), so it reaches it only under that name.
+-- Others name it practices (Practices.Practices: the practice's display name), so it is loaded
+-- under that name as well.
 
 CREATE TABLE DBClusters (
     Id INT NOT NULL AUTO_INCREMENT,
@@ -16,6 +18,7 @@ CREATE TABLE DBClusters (
 CREATE TABLE Practices (
     PracticeId INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(100) NULL DEFAULT '',
+    DisplayName VARCHAR(100) NULL DEFAULT '',
     MembershipUserName VARCHAR(50) NOT NULL,
     TimeZone VARCHAR(64) NULL DEFAULT '',
     Cloud TINYINT(1) NOT NULL DEFAULT 0,
@@ -66,10 +69,26 @@ CREATE TABLE Storage (
     PRIMARY KEY (Id)
 );
 
+-- Cherry (patient financing) accounts and the practices connected to them; a patient's
+-- registration reads whether the practice is connected.
+CREATE TABLE CherryApiKeys (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ApiKey VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE CherryJaltaLioPractices (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- One cluster on the server the connection string names, the program a sign-in reads its version
 -- from, and the practice demo (practice.sql holds its database).
 INSERT INTO DBClusters (Id, ConnectionStringParam, ReadOnlyConnectionStringParam) VALUES (1, '', '');
 INSERT INTO Programs (Id, Name) VALUES (1, 'JaltaLio');
 INSERT INTO Versions (Id, Name, SortableName) VALUES (1, '1.0.0.0', '0001.0000.0000.0000');
-INSERT INTO Practices (PracticeId, Name, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
+INSERT INTO Practices (PracticeId, Name, DisplayName, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
 INSERT INTO PracticesVersions (PracticeId, ProgramId, VersionId) VALUES (1, 1, 1);

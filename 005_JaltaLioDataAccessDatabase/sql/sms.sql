@@ -45,6 +45,22 @@ CREATE TABLE imagemessages (
     PRIMARY KEY (Id)
 );
 
+-- The numbers a practice ordered at Telnyx: Status 0 while pending, then the carrier's status
+-- (1 when the number is the practice's).
+CREATE TABLE orders (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    TelnyxId VARCHAR(40) NULL DEFAULT '',
+    CreatedDate DATETIME NOT NULL,
+    PhoneNumber VARCHAR(20) NULL DEFAULT '',
+    Status INT NOT NULL DEFAULT 0,
+    StatusDate DATETIME NOT NULL,
+    StatusDescription VARCHAR(255) NULL DEFAULT '',
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NOT NULL,
+    PRIMARY KEY (Id)
+);
+
 -- LastDate: the newest incoming Twilio text already downloaded.
 CREATE TABLE globalconfigurations (
     Id INT NOT NULL,
