@@ -329,6 +329,9 @@ CREATE TABLE ClinicalProducts (
     Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
     LotNumber VARCHAR(100) NULL DEFAULT '',
     SerialNumber VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    IncomeUserId INT NOT NULL DEFAULT 0,
+    SellerUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CProductId)
 );
 
@@ -1007,6 +1010,8 @@ CREATE TABLE PatientBills (
     ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
     ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
     CreatedSource INT NULL,
+    AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1030,6 +1035,9 @@ CREATE TABLE PatientBillsLocksLog (
     PatientBillsLockId INT NOT NULL AUTO_INCREMENT,
     PatientBillId INT NOT NULL DEFAULT 0,
     Action INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PC VARCHAR(100) NULL DEFAULT '',
+    ActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientBillsLockId)
 );
 
@@ -1102,6 +1110,7 @@ CREATE TABLE PatientChargeDetail (
     ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
     Quickbooksbatchid INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientChargeDetailId)
 );
 
@@ -2033,6 +2042,20 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    External_Id VARCHAR(100) NULL DEFAULT '',
+    NpiNumber VARCHAR(100) NULL DEFAULT '',
+    TaxId VARCHAR(100) NULL DEFAULT '',
+    CliaNumber VARCHAR(100) NULL DEFAULT '',
+    VAHealthNumber VARCHAR(100) NULL DEFAULT '',
+    CPLAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LabTechAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LabCorpAccountNumber VARCHAR(100) NULL DEFAULT '',
+    BioRefAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LocationCode VARCHAR(100) NULL DEFAULT '',
+    ProductTaxType1 INT NOT NULL DEFAULT 0,
+    ProductTaxType2 INT NOT NULL DEFAULT 0,
+    DefaultTaxProduct1 TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultTaxProduct2 TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ServiceFacilityId)
 );
 
@@ -2424,6 +2447,22 @@ CREATE TABLE chiefcomplaintlocation (
 CREATE TABLE Recipients (
     RecipientId INT NOT NULL AUTO_INCREMENT,
     RecipientOrganization VARCHAR(100) NULL DEFAULT '',
+    RecipientName VARCHAR(100) NULL DEFAULT '',
+    RecipientEmail VARCHAR(100) NULL DEFAULT '',
+    RecipientPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientFax VARCHAR(100) NULL DEFAULT '',
+    RecipientAddress VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    RecipientAltWorkPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientHomePhone VARCHAR(100) NULL DEFAULT '',
+    RecipientCellPhone VARCHAR(100) NULL DEFAULT '',
+    Notes TEXT NULL,
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    ExternalId INT NOT NULL DEFAULT 0,
+    Vendor TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RecipientId)
 );
 
@@ -2656,6 +2695,15 @@ CREATE TABLE ClinicalVitaminsSupplements (
 -- the bill and the income facility of the line.
 CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
     SELECT PatientChargeDetail.PatientChargeDetailId, PatientBills.ProviderId, PatientChargeDetail.IncomeFacilityId AS ServiceFacilityId
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
+
+-- Location of a bill line: its income facility, else the bill's product facility for a product
+-- and its procedure facility for any other line.
+CREATE VIEW vPatientChargeDetailLocations AS
+    SELECT PatientChargeDetail.PatientChargeDetailId,
+        IF(PatientChargeDetail.IncomeFacilityId > 0, PatientChargeDetail.IncomeFacilityId,
+            IF(PatientChargeDetail.ChargeTypeId = 6, PatientBills.ProductFacilityId, PatientBills.ProcFacilityId)) AS FacilityId
     FROM PatientChargeDetail
     INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
 

@@ -85,6 +85,23 @@ CREATE TABLE CherryJaltaLioPractices (
     PRIMARY KEY (Id)
 );
 
+-- Card-payment merchants and the practice locations they take payments for; adding a location
+-- tells the booking service which locations take cards.
+CREATE TABLE PayrixMerchants (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE MerchantsMapping (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    MerchantId INT NOT NULL DEFAULT 0,
+    Platform INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- One cluster on the server the connection string names, the program a sign-in reads its version
 -- from, and the practice demo (practice.sql holds its database).
 INSERT INTO DBClusters (Id, ConnectionStringParam, ReadOnlyConnectionStringParam) VALUES (1, '', '');
