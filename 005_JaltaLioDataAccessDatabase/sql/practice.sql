@@ -885,6 +885,14 @@ CREATE TABLE PatientBillPaymentDetailAdjustments (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE PatientBillPaymentGratuity (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientBillPayments (
     PatientBillPaymentId INT NOT NULL AUTO_INCREMENT,
     Gratuity DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1809,6 +1817,12 @@ CREATE TABLE PromotionalDiscounts (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ProviderPhotos (
+    ProviderId INT NOT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProviderId)
+);
+
 CREATE TABLE Providers (
     ProviderId INT NOT NULL AUTO_INCREMENT,
     Provider VARCHAR(100) NULL DEFAULT '',
@@ -1825,6 +1839,26 @@ CREATE TABLE Providers (
     DEA VARCHAR(30) NULL DEFAULT '',
     Email VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    UPIN VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Fax VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    defaultProcedureFacilityId INT NOT NULL DEFAULT 0,
+    dafaultProductFacilityId INT NOT NULL DEFAULT 0,
+    TaxId VARCHAR(100) NULL DEFAULT '',
+    CellPhone VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    AltWorkPhone VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7IncomingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    HL7IncomingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    Gender VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (ProviderId)
 );
 
@@ -2194,6 +2228,29 @@ CREATE TABLE TestResults (
     PRIMARY KEY (TestResultId)
 );
 
+CREATE TABLE TimeClockPayRates (
+    TimeClockPayRateId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    PayRate DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TimeClockPayRateId)
+);
+
+CREATE TABLE TimeClockSesions (
+    TimeClockSesionId INT NOT NULL AUTO_INCREMENT,
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    StopTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    WorkedTime INT NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PayRate DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPay DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TimeClockSesionId)
+);
+
 CREATE TABLE Triggers (
     Id INT NOT NULL AUTO_INCREMENT,
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
@@ -2215,6 +2272,62 @@ CREATE TABLE UserApptViewConfiguration (
     showOfficeFacility TINYINT(1) NOT NULL DEFAULT 0,
     showOfficeComments TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
+);
+
+CREATE TABLE UserCommissionFacilities (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionInvoiceTypes (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    InvoiceTypeId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionProcedures (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionProducts (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissions (
+    UserCommissionId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    CommissionTypeId INT NOT NULL DEFAULT 0,
+    AllInvoiceTypes TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    AllProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    AllProducts TINYINT(1) NOT NULL DEFAULT 0,
+    `From` INT NOT NULL DEFAULT 0,
+    Calc INT NOT NULL DEFAULT 0,
+    Percent DECIMAL(7,
+    3) NOT NULL DEFAULT 0 ,
+    Flat DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DateStart DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    HasDateEnd TINYINT(1) NOT NULL DEFAULT 0,
+    DateEnd DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    OriginalUserCommissionId INT NOT NULL DEFAULT 0,
+    Version INT NOT NULL DEFAULT 0,
+    Category INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserCommissionId)
+);
+
+CREATE TABLE UserCommissionSliding (
+    UserCommissionSlidingId INT NOT NULL AUTO_INCREMENT,
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    Percent DECIMAL(7,
+    3) NOT NULL DEFAULT 0 ,
+    SlidingStart DECIMAL(12,2) NOT NULL DEFAULT 0,
+    SlidingEnd DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserCommissionSlidingId)
 );
 
 CREATE TABLE UserRoles (

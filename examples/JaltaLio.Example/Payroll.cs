@@ -103,7 +103,7 @@ namespace JaltaLio.Example
                     {
                         client.Billing.AssignInvoiceGratuity(client.LoggedPracticeMembershipUserName, client.LoggedUserName, bill, patient, shares);
                     }
-                    catch (Exception e)
+                    catch (Exception e) when (e.GetType() == typeof(Exception))
                     {
                         Console.WriteLine("refused: " + e.Message);
                         return 2;
