@@ -1950,6 +1950,22 @@ CREATE TABLE RefSourceItems (
     PRIMARY KEY (RefSourceItemId)
 );
 
+CREATE TABLE Reports35 (
+    ReportId INT NOT NULL AUTO_INCREMENT,
+    ReportName VARCHAR(100) NULL DEFAULT '',
+    ReportType INT NOT NULL DEFAULT 0,
+    ReportSubType INT NOT NULL DEFAULT 0,
+    ReportHelp TEXT NULL,
+    ReportSortSql VARCHAR(255) NULL DEFAULT '',
+    ReportLanguage VARCHAR(10) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ReportSql MEDIUMTEXT NULL,
+    Report LONGBLOB NULL,
+    ReportStorageId INT NOT NULL DEFAULT 0,
+    ReportSqlStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ReportId)
+);
+
 CREATE TABLE Roles (
     RoleName VARCHAR(100) NULL DEFAULT '',
     Description TEXT NULL,
@@ -2352,6 +2368,8 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    LimitProviderReportData TINYINT(1) NOT NULL DEFAULT 0,
+    LimitFacilityReportData TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 

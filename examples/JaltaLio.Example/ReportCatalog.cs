@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -22,8 +21,7 @@ namespace JaltaLio.Example
 
         // Job 28, 005: the report catalog. A report of the catalog (Reports35) has its SQL kept in the practice's file
         // storage; Reports.GetData runs it over the practice's data with the filters of its type and sub type. The SQL of
-        // the catalog's reports ships in 005_JaltaLioDataAccessDatabase/sql/reports/. The practice and conversion
-        // scorecards are figures of their own.
+        // the catalog's reports ships in 005_JaltaLioDataAccessDatabase/sql/reports/.
         static void RegisterReportCatalog()
         {
             Job("db-report-catalog", "NAME TYPE SUBTYPE SQLFILE YYYY-MM-DD YYYY-MM-DD [FILTER=VALUE...]   (005: a catalog report whose SQL is kept in storage, run over the period; TYPE and SUBTYPE as README numbers them)", args =>
@@ -41,22 +39,6 @@ namespace JaltaLio.Example
                     foreach (var filter in args.Skip(6).Select(f => f.Split(new[] { '=' }, 2)))
                         filters[filter[0]] = Boolean.TryParse(filter[1], out Boolean flag) ? flag : Int32.TryParse(filter[1], out Int32 number) ? (Object)number : filter[1];
                     PrintReport(client.Reports.GetData(report, ParseDate(args[4]), ParseDate(args[5]), DateTime.Now, filters));
-                }
-                return 0;
-            });
-
-            Job("db-scorecards", "YYYY-MM-DD YYYY-MM-DD YYYY-MM-DD YYYY-MM-DD   (005: the practice scorecards of the first period and the conversion scorecard of both periods)", args =>
-            {
-                if (args.Length < 4) return 1;
-                using (var client = OpenDatabase())
-                {
-                    DateTime start = ParseDate(args[0]), end = ParseDate(args[1]);
-                    Console.WriteLine("practice scorecards:");
-                    PrintReport(client.Reports.GetPracticeScoreCards(start, end, false, "", "", 0));
-                    Console.WriteLine("conversion scorecard:");
-                    var conversion = client.Reports.GetConversionScoreCard(start, end, ParseDate(args[2]), ParseDate(args[3]), new List<int>(), new List<int>(), new List<int>(), new List<int>(), new List<int>(), "");
-                    foreach (DataColumn column in conversion.Columns)
-                        Console.WriteLine("  " + column.ColumnName + " " + Convert.ToString(conversion.Rows[0][column], CultureInfo.InvariantCulture));
                 }
                 return 0;
             });
