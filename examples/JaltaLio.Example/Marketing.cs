@@ -62,14 +62,17 @@ namespace JaltaLio.Example
                     else if (args[0] == "accept")
                     {
                         var lead = Int32.Parse(args[1]);
-                        var row = client.RampLeads.GetAllById(lead);
-                        if (row == null)
+                        TextingPractice(client);
+                        try
                         {
-                            Console.WriteLine("refused: no lead " + lead);
+                            client.RampLeads.AcceptById(lead, Environment.MachineName, Environment.UserName);
+                        }
+                        catch (Exception e) when (e.GetType() == typeof(Exception))
+                        {
+                            Console.WriteLine("refused: " + e.Message);
                             return 2;
                         }
-                        TextingPractice(client);
-                        client.RampLeads.AcceptById(lead, Environment.MachineName, Environment.UserName);
+                        var row = client.RampLeads.GetAllById(lead);
                         var accepted = client.RampLeads.GetForUltraGrid(Convert.ToDateTime(row["ReceivedDateTime"]), Convert.ToDateTime(row["ReceivedDateTime"]), false, true, false).Tables[0]
                             .Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["Id"]) == lead);
                         var patient = Convert.ToInt32(accepted["PatientId"]);
