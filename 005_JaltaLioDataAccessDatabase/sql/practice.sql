@@ -61,6 +61,34 @@ CREATE TABLE BatchChecks (
     PRIMARY KEY (BatchCheckId)
 );
 
+CREATE TABLE BatchMessageDetails (
+    BatchMessageDetailId INT NOT NULL AUTO_INCREMENT,
+    BatchMessageId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    Attempts INT NOT NULL DEFAULT 0,
+    DatePerformed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ErrorDetail TEXT NULL,
+    PRIMARY KEY (BatchMessageDetailId)
+);
+
+CREATE TABLE BatchMessages (
+    BatchMessageId INT NOT NULL AUTO_INCREMENT,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    DocumentTemplateName VARCHAR(100) NULL DEFAULT '',
+    Type TINYINT(1) NOT NULL DEFAULT 0,
+    Status VARCHAR(20) NULL DEFAULT '',
+    CancelUserId INT NOT NULL DEFAULT 0,
+    Message LONGBLOB NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (BatchMessageId)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -99,6 +127,26 @@ CREATE TABLE BillingPriceMode (
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (BillingPriceModeId)
+);
+
+CREATE TABLE BirthdayEmails (
+    Id INT NOT NULL,
+    TimePriorToSendType INT NOT NULL DEFAULT 0,
+    TimePriorToSendValue INT NOT NULL DEFAULT 0,
+    FemaleTemplateId INT NOT NULL DEFAULT 0,
+    MaleTemplateId INT NOT NULL DEFAULT 0,
+    EmailSubject VARCHAR(255) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE BirthdayEmailsSent (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    BirthdayYear INT NOT NULL DEFAULT 0,
+    DateTimeSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ClinicalDocumentId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 -- The search rows of a rule: SearchField 1 is the age, CompareType 0 =, 1 >, 2 <, 3 >=, 4 <=, 5 and up between.
@@ -445,6 +493,9 @@ CREATE TABLE ClinicalProducts (
     Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
     LotNumber VARCHAR(100) NULL DEFAULT '',
     SerialNumber VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    IncomeUserId INT NOT NULL DEFAULT 0,
+    SellerUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CProductId)
 );
 
@@ -529,6 +580,18 @@ CREATE TABLE ClinicalVitalSigns (
     PH DECIMAL(12,2) NOT NULL DEFAULT 0,
     OSPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (CVitalSignId)
+);
+
+CREATE TABLE ConfigRamp (
+    Id INT NOT NULL,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    UseDefaultPathway TINYINT(1) NOT NULL DEFAULT 0,
+    CheckInTemplatePackageId INT NOT NULL DEFAULT 0,
+    EmailTemplateId INT NOT NULL DEFAULT 0,
+    UseProcedureOfInterests TINYINT(1) NOT NULL DEFAULT 0,
+    TextTemplate TEXT NULL,
+    LastSynced DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (Id)
 );
 
 -- The online booking settings row: when the booking service last took the practice's catalogs.
@@ -1284,6 +1347,14 @@ CREATE TABLE PatientBillPaymentDetailAdjustments (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE PatientBillPaymentGratuity (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientBillPayments (
     PatientBillPaymentId INT NOT NULL AUTO_INCREMENT,
     Gratuity DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1616,9 +1687,14 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    Cell TINYINT(1) NOT NULL DEFAULT 0,
     Mail TINYINT(1) NOT NULL DEFAULT 0,
     Email TINYINT(1) NOT NULL DEFAULT 0,
+    EmailReminder TINYINT(1) NOT NULL DEFAULT 0,
     EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    EmailMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageReminder TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageMarketing TINYINT(1) NOT NULL DEFAULT 0,
     PreferredContactMethod INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
@@ -1700,6 +1776,13 @@ CREATE TABLE PatientEmployerAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientFamily (
+    PatientFamilyId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    FamilyMember VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (PatientFamilyId)
+);
+
 CREATE TABLE PatientHandouts (
     PatientHandoutId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1761,6 +1844,31 @@ CREATE TABLE PatientInsurance (
     Notes TEXT NULL,
     GroupName VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceId)
+);
+
+CREATE TABLE PatientListRuleDetails (
+    PatientListRuleDetailId INT NOT NULL AUTO_INCREMENT,
+    PatientListRuleId INT NOT NULL DEFAULT 0,
+    OpenParen INT NOT NULL DEFAULT 0,
+    SearchField INT NOT NULL DEFAULT 0,
+    CompareType INT NOT NULL DEFAULT 0,
+    RangeField1String VARCHAR(100) NULL DEFAULT '',
+    RangeField1String2 VARCHAR(100) NULL DEFAULT '',
+    RangeField2String VARCHAR(100) NULL DEFAULT '',
+    RangeField2String2 VARCHAR(100) NULL DEFAULT '',
+    CloseParen INT NOT NULL DEFAULT 0,
+    AndOr INT NOT NULL DEFAULT 0,
+    SearchOrder INT NOT NULL DEFAULT 0,
+    SearchNameId INT NOT NULL DEFAULT 0,
+    diagCodeIcdVersion INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientListRuleDetailId)
+);
+
+CREATE TABLE PatientListRules (
+    PatientListRuleId INT NOT NULL AUTO_INCREMENT,
+    RuleName VARCHAR(100) NULL DEFAULT '',
+    Type INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientListRuleId)
 );
 
 CREATE TABLE PatientMembershipPlans (
@@ -1919,6 +2027,20 @@ CREATE TABLE PatientRaces (
     PatientId INT NOT NULL,
     RaceId INT NOT NULL,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientReferrals (
+    PatientReferralId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientReferredId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientReferralId)
+);
+
+CREATE TABLE PatientRegNotes (
+    PatientId INT NOT NULL,
+    RTFNotes TEXT NULL,
+    PRIMARY KEY (PatientId)
 );
 
 CREATE TABLE PatientRespParty (
@@ -2098,6 +2220,7 @@ CREATE TABLE Pharmacies (
     PharmPhone VARCHAR(30) NULL DEFAULT '',
     PharmFax VARCHAR(30) NULL DEFAULT '',
     NCPDPID VARCHAR(20) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PharmacyId)
 );
 
@@ -2373,6 +2496,38 @@ CREATE TABLE Providers (
     PRIMARY KEY (ProviderId)
 );
 
+CREATE TABLE RampLeads (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    ReceivedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ResponseDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ResponseMinutes INT NOT NULL DEFAULT 0,
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    MiddleName VARCHAR(100) NULL DEFAULT '',
+    DOB DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    Cell VARCHAR(20) NULL DEFAULT '',
+    Email VARCHAR(100) NULL DEFAULT '',
+    RefSourceId INT NOT NULL DEFAULT 0,
+    RefSourceObjId INT NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    PatientNumber VARCHAR(100) NULL DEFAULT '',
+    ChartId VARCHAR(100) NULL DEFAULT '',
+    Gender VARCHAR(10) NULL DEFAULT '',
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
+    OpenedByUserId INT NOT NULL DEFAULT 0,
+    OpenedOnComputer VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE RampLeadsProceduresOfInterest (
+    Id INT NOT NULL AUTO_INCREMENT,
+    RampLeadId INT NOT NULL DEFAULT 0,
+    ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ReasonDiscount (
     Label VARCHAR(100) NULL DEFAULT '',
     ReasonDiscountId INT NOT NULL AUTO_INCREMENT,
@@ -2399,6 +2554,11 @@ CREATE TABLE ReferringDoctors (
     Name VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
     Middle VARCHAR(100) NULL DEFAULT '',
     NPI VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
@@ -2416,6 +2576,7 @@ CREATE TABLE RefSource (
     RefSourceId INT NOT NULL AUTO_INCREMENT,
     Label VARCHAR(100) NULL DEFAULT '',
     Description VARCHAR(255) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RefSourceId)
 );
@@ -2564,6 +2725,10 @@ CREATE TABLE ServiceFacilities (
     LabCorpAccountNumber VARCHAR(30) NULL DEFAULT '',
     BioRefAccountNumber VARCHAR(30) NULL DEFAULT '',
     LocationCode VARCHAR(30) NULL DEFAULT '',
+    ProductTaxType1 INT NOT NULL DEFAULT 0,
+    ProductTaxType2 INT NOT NULL DEFAULT 0,
+    DefaultTaxProduct1 TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultTaxProduct2 TINYINT(1) NOT NULL DEFAULT 0,
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
     MedicaidAgencyId INT NOT NULL DEFAULT 0,
@@ -2737,6 +2902,29 @@ CREATE TABLE TestResults (
     PRIMARY KEY (TestResultId)
 );
 
+CREATE TABLE TimeClockPayRates (
+    TimeClockPayRateId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    PayRate DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TimeClockPayRateId)
+);
+
+CREATE TABLE TimeClockSesions (
+    TimeClockSesionId INT NOT NULL AUTO_INCREMENT,
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    StopTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    WorkedTime INT NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PayRate DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalPay DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TimeClockSesionId)
+);
+
 -- Treatment plan templates (pathways): a plan given to a patient starts at StarterTreatmentStageId.
 CREATE TABLE TreatmentPlans (
     TreatmentPlanId INT NOT NULL AUTO_INCREMENT,
@@ -2853,6 +3041,62 @@ CREATE TABLE UserApptViewConfiguration (
     PRIMARY KEY (UserId)
 );
 
+CREATE TABLE UserCommissionFacilities (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionInvoiceTypes (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    InvoiceTypeId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionProcedures (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissionProducts (
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UserCommissions (
+    UserCommissionId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    CommissionTypeId INT NOT NULL DEFAULT 0,
+    AllInvoiceTypes TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    AllProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    AllProducts TINYINT(1) NOT NULL DEFAULT 0,
+    `From` INT NOT NULL DEFAULT 0,
+    Calc INT NOT NULL DEFAULT 0,
+    Percent DECIMAL(7,
+    3) NOT NULL DEFAULT 0 ,
+    Flat DECIMAL(12,2) NOT NULL DEFAULT 0,
+    DateStart DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    HasDateEnd TINYINT(1) NOT NULL DEFAULT 0,
+    DateEnd DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreateUserId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    OriginalUserCommissionId INT NOT NULL DEFAULT 0,
+    Version INT NOT NULL DEFAULT 0,
+    Category INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserCommissionId)
+);
+
+CREATE TABLE UserCommissionSliding (
+    UserCommissionSlidingId INT NOT NULL AUTO_INCREMENT,
+    UserCommissionId INT NOT NULL DEFAULT 0,
+    Percent DECIMAL(7,
+    3) NOT NULL DEFAULT 0 ,
+    SlidingStart DECIMAL(12,2) NOT NULL DEFAULT 0,
+    SlidingEnd DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserCommissionSlidingId)
+);
+
 CREATE TABLE UserRoles (
     UserId INT NOT NULL,
     RoleId INT NOT NULL,
@@ -2875,6 +3119,8 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    LimitProviderReportData TINYINT(1) NOT NULL DEFAULT 0,
+    LimitFacilityReportData TINYINT(1) NOT NULL DEFAULT 0,
     TermsAndConditionsAgree TINYINT(1) NOT NULL DEFAULT 0,
     Signature LONGBLOB NULL,
     EmailNowSignature LONGBLOB NULL,
@@ -3151,6 +3397,22 @@ CREATE TABLE chiefcomplaintlocation (
 CREATE TABLE Recipients (
     RecipientId INT NOT NULL AUTO_INCREMENT,
     RecipientOrganization VARCHAR(100) NULL DEFAULT '',
+    RecipientName VARCHAR(100) NULL DEFAULT '',
+    RecipientEmail VARCHAR(100) NULL DEFAULT '',
+    RecipientPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientFax VARCHAR(100) NULL DEFAULT '',
+    RecipientAddress VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    RecipientAltWorkPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientHomePhone VARCHAR(100) NULL DEFAULT '',
+    RecipientCellPhone VARCHAR(100) NULL DEFAULT '',
+    Notes TEXT NULL,
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    ExternalId INT NOT NULL DEFAULT 0,
+    Vendor TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (RecipientId)
 );
 
@@ -3485,6 +3747,14 @@ CREATE VIEW vPatientChargeDetailLocations AS
     FROM PatientChargeDetail
     INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
 
+-- Referral sources of a bill: the source that referred its patient, 'None Selected' when none did.
+CREATE VIEW vPatientBillsReferralSourceData AS
+    SELECT PatientBills.PatientBillId, PatientBills.PatientId, IFNULL(PatientPersonalInfo.RefSourceId, 0) AS RefSourceId,
+        IFNULL(RefSource.Label, 'None Selected') AS RefSourceLabel, IFNULL(PatientPersonalInfo.RefSourceDetail, '') AS RefSourceDetail
+    FROM PatientBills
+    LEFT JOIN PatientPersonalInfo ON (PatientPersonalInfo.PatientId = PatientBills.PatientId)
+    LEFT JOIN RefSource ON (RefSource.RefSourceId = PatientPersonalInfo.RefSourceId);
+
 -- What has been paid on a bill line: the payments of its live payments (insurance or patient) made
 -- to it.
 CREATE VIEW vPatientChargeDetailTotalPaid AS
@@ -3517,6 +3787,15 @@ INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching',
 -- Users.UpdatePassword sets one.
 INSERT INTO Cultures (CultureId, Code) VALUES (1, 'en-US');
 INSERT INTO GlobalSettings (GlobalSettingsId, CultureId) VALUES (1, 1);
+-- The system lists: the charge item types (their ids are the code's ChargeTypes) and the
+-- commission types.
+INSERT INTO SystemList (SystemListId, SystemListGroupId, Systemlistgrouplabel, Systemlistlabel) VALUES
+    (5, 2, 'Charge Item Type', 'Procedure'), (6, 2, 'Charge Item Type', 'Product'), (7, 2, 'Charge Item Type', 'OR Fee'),
+    (8, 2, 'Charge Item Type', 'Anesthesia'), (9, 2, 'Charge Item Type', 'Recovery'), (10, 2, 'Charge Item Type', 'Consignment'),
+    (11, 2, 'Charge Item Type', 'Assistant'), (12, 2, 'Charge Item Type', 'Package'), (25, 2, 'Charge Item Type', 'Gift Certificate'),
+    (40, 2, 'Charge Item Type', 'Membership'), (41, 9, 'Commission Type', 'Seller'), (42, 9, 'Commission Type', 'Provider');
+-- The settings of the web lead form (ConfigRamp.Update changes its one row).
+INSERT INTO ConfigRamp (Id) VALUES (1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
 -- The practice's cloud settings row: the practice it belongs to (a restored database is told its new one).

@@ -3,6 +3,24 @@
 -- the name of this database and a dot (jaltalio_practices.). Load it into an empty database.
 -- One SQL text names this database as jaltalio_practices instead of the prefix
 -- (PracticesVersions.GetJaltaLioVersionByPracticeId), so it reaches it only under that name.
+-- Others name it practices (Practices.Practices: the practice's display name), so it is loaded
+-- under that name as well.
+
+-- Cherry (patient financing) accounts and the practices connected to them; a patient's
+-- registration reads whether the practice is connected.
+CREATE TABLE CherryApiKeys (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ApiKey VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE CherryJaltaLioPractices (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
 
 CREATE TABLE DBClusters (
     Id INT NOT NULL AUTO_INCREMENT,
@@ -172,5 +190,5 @@ INSERT INTO Programs (Id, Name) VALUES (1, 'JaltaLio');
 INSERT INTO Versions (Id, Name, SortableName) VALUES (1, '1.0.0.0', '0001.0000.0000.0000');
 INSERT INTO Releases (Id, VersionId) VALUES (1, 1);
 INSERT INTO ReleasesVersions (ReleaseId, ProgramId, VersionId) VALUES (1, 1, 1);
-INSERT INTO Practices (PracticeId, Name, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
+INSERT INTO Practices (PracticeId, Name, DisplayName, MembershipUserName, TimeZone, Cloud, GroupId, DBClusterId) VALUES (1, 'Demo Practice', 'Demo Practice', 'demo', '+00:00', 0, 0, 1);
 INSERT INTO PracticesVersions (PracticeId, ProgramId, VersionId) VALUES (1, 1, 1);
