@@ -947,6 +947,8 @@ CREATE TABLE PatientBills (
     ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
     ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
     CreatedSource INT NULL,
+    ENSAccountId2 INT NOT NULL DEFAULT 0,
+    PatientQuoteId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1339,6 +1341,18 @@ CREATE TABLE PatientQuotes (
     RecoveryFacilityNights INT NOT NULL DEFAULT 0,
     Comments TEXT NULL,
     QuoteExpires DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    QuoteName VARCHAR(100) NULL DEFAULT '',
+    QuoteDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LastChanged DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    QuoteActive TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    QuoteType INT NOT NULL DEFAULT 0,
+    SellerId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientQuoteId)
 );
 
@@ -1416,6 +1430,7 @@ CREATE TABLE PatientTreatmentPlans (
     PatientId INT NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TreatmentPlanName VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientTreatmentPlanId)
 );
 
@@ -2475,12 +2490,21 @@ CREATE VIEW vPatientChargeDetailTaxes AS
         0 AS TaxType1Rate, 0 AS TaxType2Rate, 0 AS TaxRate
     FROM PatientChargeDetail;
 
--- Description of a sales package line: the name of the procedure or product it sells.
+-- Description of a bill or quote line: its own description where it has one (memberships, manual
+-- descriptions), else the name of the procedure (charge type 5) or product (6) it sells.
+CREATE VIEW vPatientChargeDetailDescriptions AS
+    SELECT PatientChargeDetail.PatientChargeDetailId,
+        COALESCE(NULLIF(PatientChargeDetail.Description, ''), Procedures.Name, Products.ProductName, '') AS Description
+    FROM PatientChargeDetail
+    LEFT JOIN Procedures ON (PatientChargeDetail.ChargeTypeId = 5 AND Procedures.ProcedureId = PatientChargeDetail.ProcedureProductId)
+    LEFT JOIN Products ON (PatientChargeDetail.ChargeTypeId = 6 AND Products.ProductId = PatientChargeDetail.ProcedureProductId);
+
+-- Description of a sales package line: the name of the procedure (charge type 5) or product (6) it sells.
 CREATE VIEW vSalesPackageDetailDescriptions AS
     SELECT SalesPackageDetails.SalesPackageDetailId, COALESCE(Procedures.Name, Products.ProductName, '') AS Description
     FROM SalesPackageDetails
-    LEFT JOIN Procedures ON (Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
-    LEFT JOIN Products ON (Products.ProductId = SalesPackageDetails.ProcedureProductId);
+    LEFT JOIN Procedures ON (SalesPackageDetails.ChargeTypeId = 5 AND Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
+    LEFT JOIN Products ON (SalesPackageDetails.ChargeTypeId = 6 AND Products.ProductId = SalesPackageDetails.ProcedureProductId);
 
 -- DataSetCaching.Update adds a data set name only by copying a row of the table itself, so the
 -- table starts with the row of its own name.

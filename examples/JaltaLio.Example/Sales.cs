@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using JaltaLio.DataAccess;
+using JaltaLio.DataAccess.Database;
+
+namespace JaltaLio.Example
+{
+    static partial class Program
+    {
+        static Double ParseAmount(String text) => Double.Parse(text, CultureInfo.InvariantCulture);
+
+        /// <summary>A product sold at PRICE (its client cost), added as the product list adds one.</summary>
+        static Int32 InsertProduct(DataAccessClient client, String name, Double price) =>
+            client.Products.Insert(0, 0, 0, name, "", false, false, false, false, 0, 0, 0, "", "", false, 0, false, price, 0, 0, "",
+                0, 1, "", 1, 0, "", false, false, client.LoggedUserId, null, null, Environment.MachineName, Environment.UserName);
+
+        /// <summary>The discounts of a line as the bill and quote forms hand them in: (type, value, note) each, types as PatientDiscountType numbers them.</summary>
+        static DataTable LineDiscounts(params Tuple<PatientDiscountType, Double, String>[] discounts)
+        {
+            var table = new DataTable();
+            foreach (var column in new[] { "DiscountType", "DiscountValue", "DiscountReasonId", "DiscountNote", "DiscountUserEntry", "PatientMembershipPlanId", "PromotionalDiscountId" })
+                table.Columns.Add(column);
+            foreach (var discount in discounts) table.Rows.Add((Int32)discount.Item1, discount.Item2, 0, discount.Item3, true, 0, 0);
+            return table;
+        }
+
+        static void PrintBill(DataAccessClient client, Int32 bill)
+        {
+            var row = client.PatientBills.GetById(bill);
+            Console.WriteLine(row["BillName"] + " (bill " + bill + "): total " + row["TotalCost"] + ", paid " + row["TotalPaid"] + ", balance due " + client.PatientBills.GetBalanceDueById(bill));
+        }
+
+        // Job 23, 005: sales and billing beyond one bill.
+        static void RegisterSales()
+        {
+            Job("db-quote", "PATIENTID PROCEDURE PRICE PRODUCT PRICE [QUANTITY]   (005 job 23: a quote with a procedure and a product, calculated, read back with its details, then invoiced)", args =>
+            {
+                if (args.Length < 5) return 1;
+                var id = Int32.Parse(args[0]);
+                var quantity = args.Length > 5 ? ParseAmount(args[5]) : 1;
+                var procedurePrice = ParseAmount(args[2]);
+                var productPrice = ParseAmount(args[4]);
+                using (var client = OpenDatabase())
+                {
+                    var procedure = client.Procedures.Insert(0, args[1], "", true, "", false, false, 0, procedurePrice, 0, 0, 0, "", false);
+                    var product = InsertProduct(client, args[3], productPrice);
+                    var quote = client.PatientQuotes.Insert(id, 0, DateTime.Now, 0, "Quote", QuoteTypes.ImmediateSale, 0, 0, 0, MembershipPlanPaymentPlan.None, Environment.MachineName, Environment.UserName);
+                    client.PatientChargeDetail.InsertQuoteProcedure(quote, procedure, quantity, 0, procedurePrice, procedurePrice * quantity, 0, procedurePrice * quantity, false, false, "", 0, 0, 0,
+                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                    client.PatientChargeDetail.InsertQuoteProduct(quote, product, quantity, productPrice, 0, productPrice * quantity, 0, productPrice * quantity, false, false, "", 0, 0, 0,
+                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                    client.PatientQuotes.Calculate(quote, false, false, false, false, false, false, false, false, Environment.MachineName, Environment.UserName);
+
+                    var details = client.PatientQuotes.GetByIdWithDetails(quote, BillQuoteFlags.Quote);
+                    var header = details.Tables[0].Rows[0];
+                    Console.WriteLine(header["QuoteName"] + " (quote " + quote + "): total " + header["TotalCost"]);
+                    Print(details.Tables[1], "patientchargedetailid", "description", "quantity", "totalprice", "totaldiscount", "totalamount");
+
+                    var bill = client.PatientBills.InsertFromQuote(quote, DateTime.Now, "Invoice from " + header["QuoteName"], PatientQuotes.GetInvoiceTypeFromQuoteType(QuoteTypes.ImmediateSale), 0,
+                        Convert.ToInt32(header["IncomeFacilityId"]), Convert.ToInt32(header["ProviderId"]), false);
+                    PrintBill(client, bill);
+                    Print(client.PatientChargeDetail.GetQuoteItemsForSalesPackages(bill, BillQuoteFlags.Bill).Tables[0], "patientchargedetailid", "description", "quantity", "totalprice", "totalamount");
+                }
+                return 0;
+            });
+        }
+    }
+}
