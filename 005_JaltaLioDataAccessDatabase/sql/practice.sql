@@ -627,6 +627,17 @@ CREATE TABLE MembershipPlanPromotionalDiscount (
 
 CREATE TABLE MembershipPlans (
     Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    AnnualCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AddSalesPackagesMonthly TINYINT(1) NOT NULL DEFAULT 0,
+    MonthlyCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CreateMonthlyInvoice TINYINT(1) NOT NULL DEFAULT 0,
+    MonthlyAwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    Tax1 TINYINT(1) NOT NULL DEFAULT 0,
+    Tax2 TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -949,6 +960,7 @@ CREATE TABLE PatientBills (
     CreatedSource INT NULL,
     ENSAccountId2 INT NOT NULL DEFAULT 0,
     PatientQuoteId INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1241,6 +1253,11 @@ CREATE TABLE PatientMembershipPlans (
     CreatedUserId INT NOT NULL DEFAULT 0,
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     AddSalesPackageAtZeroCost TINYINT(1) NULL,
+    AutoPayUserId INT NULL DEFAULT NULL,
+    AutoPayDate DATETIME NULL,
+    CancelledDate DATETIME NULL,
+    CancelledUserId INT NOT NULL DEFAULT 0,
+    CancelledReason VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 

@@ -66,6 +66,36 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-membership", "PATIENTID PLAN MONTHLYCOST MONTHS [YYYY-MM-DD]   (005 job 23: a monthly membership plan given to the patient on a paid invoice, the monthly invoices due by the date added, the active plans read back)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var id = Int32.Parse(args[0]);
+                var monthly = ParseAmount(args[2]);
+                var through = args.Length > 4 ? ParseDate(args[4]) : DateTime.Today.AddMonths(1);
+                using (var client = OpenDatabase())
+                {
+                    var plan = client.MembershipPlans.Insert(args[1], args[1].ToUpperInvariant(), monthly * 12, false, monthly, true, 0, "", false, false, false, new DataTable());
+                    var bill = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.Membership), 0, "");
+                    client.PatientMembershipPlans.InsertToPatient(id, BillQuoteFlags.Bill, bill, client.LoggedUserId, 0, 0, DateTime.Today, 1, Int32.Parse(args[3]), plan, MembershipPlanPaymentPlan.Monthly, DateTime.Today.Day, true, false);
+                    client.PatientBills.Calculate(bill, false, false, false, false, false, false, false, false, false, true, true, false, Environment.MachineName, Environment.UserName);
+                    // The first month is paid in cash, which makes the membership active.
+                    client.PatientBillPayments.Insert(0, bill, DateTime.Now, client.PaymentTypes.Insert("Payment", 0, false, false, ""), client.PaymentMethods.Insert("Cash", 0, false, false, false, false),
+                        client.PatientBills.GetBalanceDueById(bill), "", 0, 0, 0, 0, 0, 0, "", "", "", 0, "", 0, "", 0);
+                    client.PatientBills.UpdateTotalPaidById(bill, id, BillQuoteFlags.Bill, true, false);
+                    PrintBill(client, bill);
+
+                    // The monthly run, as the practice's scheduler makes it on each day a period ends, through the date.
+                    for (var day = DateTime.Today.AddMonths(1); day <= through; day = day.AddMonths(1))
+                        client.PatientBills.AddMonthlyMemberships(day, BillQuoteFlags.Bill, false);
+                    Console.WriteLine("membership invoices through " + through.ToString("yyyy-MM-dd") + ":");
+                    Print(client.PatientMembershipPlans.GetForUltraGrid(MembershipStatus.None, DateTime.Today, through, new List<Int32>(), new List<Int32> { plan }).Tables[0],
+                        "PatientBillId", "InvoiceDate", "MembershipPlan", "PaymentPlan", "Status", "BalanceDue", "NextDateToApplyPayment");
+                    Console.WriteLine("active plans:");
+                    Print(client.PatientMembershipPlans.GetActiveByPatientId(id), "Id", "Name", "Renewal", "Status", "StartDate", "EndDate");
+                }
+                return 0;
+            });
         }
     }
 }
