@@ -281,6 +281,9 @@ CREATE TABLE ClinicalProducts (
     Cost DECIMAL(12,2) NOT NULL DEFAULT 0,
     LotNumber VARCHAR(100) NULL DEFAULT '',
     SerialNumber VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    IncomeUserId INT NOT NULL DEFAULT 0,
+    SellerUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CProductId)
 );
 
@@ -961,6 +964,8 @@ CREATE TABLE PatientBills (
     ENSAccountId2 INT NOT NULL DEFAULT 0,
     PatientQuoteId INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -984,7 +989,36 @@ CREATE TABLE PatientBillsLocksLog (
     PatientBillsLockId INT NOT NULL AUTO_INCREMENT,
     PatientBillId INT NOT NULL DEFAULT 0,
     Action INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PC VARCHAR(100) NULL DEFAULT '',
+    ActionDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientBillsLockId)
+);
+
+CREATE TABLE PatientBillsPrepaidItems (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    ItemType INT NOT NULL DEFAULT 0,
+    ItemId INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(100) NULL DEFAULT '',
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RemainingQuantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RedeemDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProviderId INT NOT NULL DEFAULT 0,
+    SellerId INT NOT NULL DEFAULT 0,
+    PartiallyRedeemEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientBillsPrepaidItemsDetails (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillsPrepaidItemId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ReceivedPatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientBillWriteOffDetail (
@@ -1056,6 +1090,13 @@ CREATE TABLE PatientChargeDetail (
     ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
     Quickbooksbatchid INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
+    ForfeitItemId INT NOT NULL DEFAULT 0,
+    ForfeitedItemId INT NOT NULL DEFAULT 0,
+    ReceivedProviderId INT NOT NULL DEFAULT 0,
+    PartialReceive TINYINT(1) NOT NULL DEFAULT 0,
+    PartialReceiveItemId INT NOT NULL DEFAULT 0,
+    PartialReceived TINYINT(1) NULL DEFAULT NULL,
     PRIMARY KEY (PatientChargeDetailId)
 );
 
@@ -1504,6 +1545,12 @@ CREATE TABLE Problems (
     PRIMARY KEY (ProblemId)
 );
 
+CREATE TABLE ProcedureCategories (
+    ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ProcedureCategoryId)
+);
+
 CREATE TABLE ProcedureFeesByLocation (
     Id INT NOT NULL AUTO_INCREMENT,
     Hours DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1549,6 +1596,12 @@ CREATE TABLE ProcedureSalesPackages (
     ProcedureId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProcedureSalesPackageId)
+);
+
+CREATE TABLE ProductCategories (
+    ProductCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ProductCategoryId)
 );
 
 CREATE TABLE ProductChanges (
@@ -1874,6 +1927,7 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    LocationCode VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ServiceFacilityId)
 );
 
@@ -1982,6 +2036,8 @@ CREATE TABLE Tabs (
 
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    Value DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (TaxTypeId)
 );
 
@@ -2515,6 +2571,13 @@ CREATE VIEW vPatientChargeDetailDescriptions AS
     FROM PatientChargeDetail
     LEFT JOIN Procedures ON (PatientChargeDetail.ChargeTypeId = 5 AND Procedures.ProcedureId = PatientChargeDetail.ProcedureProductId)
     LEFT JOIN Products ON (PatientChargeDetail.ChargeTypeId = 6 AND Products.ProductId = PatientChargeDetail.ProcedureProductId);
+
+-- Location of a bill or quote line: the income location of its bill (flag 0) or quote (flag 1).
+CREATE VIEW vPatientChargeDetailLocations AS
+    SELECT PatientChargeDetail.PatientChargeDetailId, IFNULL(IF(PatientChargeDetail.BillQuoteFlag = 0, PatientBills.IncomeFacilityId, PatientQuotes.IncomeFacilityId), 0) AS FacilityId
+    FROM PatientChargeDetail
+    LEFT JOIN PatientBills ON (PatientChargeDetail.BillQuoteFlag = 0 AND PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId)
+    LEFT JOIN PatientQuotes ON (PatientChargeDetail.BillQuoteFlag = 1 AND PatientQuotes.PatientQuoteId = PatientChargeDetail.PatientBillQuoteId);
 
 -- Description of a sales package line: the name of the procedure (charge type 5) or product (6) it sells.
 CREATE VIEW vSalesPackageDetailDescriptions AS

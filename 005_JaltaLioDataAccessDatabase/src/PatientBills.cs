@@ -8,7 +8,10 @@ namespace JaltaLio.DataAccess.Database
     {
         // Invoice type ids under the names the charge-detail code gives them (see InvoiceTypes).
         public const int AccountingEstimate = InvoiceTypes.Sale, CashReceipt = InvoiceTypes.SalesPackage;
-        public const int PaymentsRefundsAdjustments = InvoiceTypes.SalesPackage, ReversingEntries = InvoiceTypes.Service;
+        // Payment, refund and adjustment invoices and reversing entries are types of their own, beyond the seven
+        // and Expense: the items of prepaid (1), surgery (2) and membership (6) invoices stay unreceived when
+        // locked, to be redeemed on a later invoice.
+        public const int PaymentsRefundsAdjustments = InvoiceTypes.Expense + 1, ReversingEntries = InvoiceTypes.Expense + 2;
 
         /// <summary>
         /// Lists invoices that are not deleted, locked or voided, for patients that are not

@@ -80,9 +80,7 @@ namespace JaltaLio.Example
                     client.PatientMembershipPlans.InsertToPatient(id, BillQuoteFlags.Bill, bill, client.LoggedUserId, 0, 0, DateTime.Today, 1, Int32.Parse(args[3]), plan, MembershipPlanPaymentPlan.Monthly, DateTime.Today.Day, true, false);
                     client.PatientBills.Calculate(bill, false, false, false, false, false, false, false, false, false, true, true, false, Environment.MachineName, Environment.UserName);
                     // The first month is paid in cash, which makes the membership active.
-                    client.PatientBillPayments.Insert(0, bill, DateTime.Now, client.PaymentTypes.Insert("Payment", 0, false, false, ""), client.PaymentMethods.Insert("Cash", 0, false, false, false, false),
-                        client.PatientBills.GetBalanceDueById(bill), "", 0, 0, 0, 0, 0, 0, "", "", "", 0, "", 0, "", 0);
-                    client.PatientBills.UpdateTotalPaidById(bill, id, BillQuoteFlags.Bill, true, false);
+                    CashPayment(client, id, bill, client.PatientBills.GetBalanceDueById(bill));
                     PrintBill(client, bill);
 
                     // The monthly run, as the practice's scheduler makes it on each day a period ends, through the date.
@@ -96,6 +94,76 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-package", "sell PATIENTID PACKAGE PROCEDURE PRICE QUANTITY PRODUCT PRICE QUANTITY | redeem PATIENTID PRODUCTID QUANTITY   (005 job 23: a package of a procedure and a product sold on a paid prepaid invoice; a later invoice redeems some of the product)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var id = Int32.Parse(args[1]);
+                using (var client = OpenDatabase())
+                {
+                    if (args[0] == "sell" && args.Length >= 9)
+                    {
+                        double procedurePrice = ParseAmount(args[4]), procedureQuantity = ParseAmount(args[5]), productPrice = ParseAmount(args[7]), productQuantity = ParseAmount(args[8]);
+                        var procedure = client.Procedures.Insert(0, args[3], "", true, "", false, false, 0, procedurePrice, 0, 0, 0, "", false);
+                        var product = InsertProduct(client, args[6], productPrice);
+                        var package = client.SalesPackages.Insert(args[2], 0);
+                        client.SalesPackageDetails.InsertProcedure(package, procedure, procedureQuantity, 0, procedurePrice, procedurePrice * procedureQuantity, 0, procedurePrice * procedureQuantity, false, false, "", ChargeTypes.Procedure);
+                        client.SalesPackageDetails.InsertProduct(package, product, productQuantity, productPrice, 0, productPrice * productQuantity, 0, productPrice * productQuantity, false, false, ChargeTypes.Product);
+                        Console.WriteLine("package " + package + " " + args[2] + ": procedure " + procedure + " " + args[3] + " x" + args[5] + ", product " + product + " " + args[6] + " x" + args[8]);
+
+                        // Sold on a prepaid invoice, paid and locked: its items wait to be redeemed.
+                        var prepaidType = BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.PrepaidPackages);
+                        var sale = client.PatientBills.InsertFromBilling(id, DateTime.Today, prepaidType, 0, "");
+                        client.PatientBills.AddSalesPackage(sale, DateTime.Today, package, false, Environment.MachineName, Environment.UserName);
+                        CashPayment(client, id, sale, client.PatientBills.GetBalanceDueById(sale));
+                        client.PatientBills.LockInvoiceProcess(id, sale, prepaidType, DateTime.Today, true, Environment.MachineName, Environment.UserName, false);
+                        PrintBill(client, sale);
+                    }
+                    else if (args[0] == "redeem")
+                    {
+                        // A later invoice takes the product from what the patient prepaid; locking it redeems the items.
+                        var product = Int32.Parse(args[2]);
+                        var later = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.ImmediateSale), 0, "");
+                        try
+                        {
+                            client.Billing.AddInvoicePrepaidItem(new BillingAddInvoicePrepaidItemRequest
+                            {
+                                InvoiceId = later, PartiallyRedeemEnabled = true, ItemType = "product", ItemId = product, ItemName = Convert.ToString(client.Products.GetById(product)["ProductName"]),
+                                Quantity = ParseAmount(args[3]), RedeemDate = DateTime.Today, SellerId = client.LoggedUserId
+                            });
+                        }
+                        catch (Exception e) when (!(e is MySql.Data.MySqlClient.MySqlException))
+                        {
+                            Console.WriteLine("refused: " + e.Message);
+                            return 2;
+                        }
+                        client.PatientBills.LockInvoiceProcess(id, later, 0, DateTime.Today, true, Environment.MachineName, Environment.UserName, false);
+                        client.PatientBills.RedeemPrePaidItems(later, Environment.MachineName, Environment.UserName);
+                        PrintBill(client, later);
+                        Console.WriteLine("redeemed:");
+                        Print(client.PatientBillsPrepaidItems.GetByPatientBillId(later).Tables[0], "ItemName", "Quantity", "RedeemDate");
+                    }
+                    else return 1;
+                    PrintPrepaidItems(client, id);
+                }
+                return 0;
+            });
+        }
+
+        /// <summary>A cash payment of AMOUNT on the bill, and the bill's totals paid and due made anew.</summary>
+        static void CashPayment(DataAccessClient client, Int32 patientId, Int32 bill, Double amount)
+        {
+            var type = client.PaymentTypes.GetIdByLabel("Payment");
+            if (type <= 0) type = client.PaymentTypes.Insert("Payment", 0, false, false, "");
+            client.PatientBillPayments.Insert(0, bill, DateTime.Now, type, client.PaymentMethods.GetIdByLabel("Cash", "Cash", false, false, false), amount, "", 0, 0, 0, 0, 0, 0, "", "", "", 0, "", 0, "", 0);
+            client.PatientBills.UpdateTotalPaidById(bill, patientId, BillQuoteFlags.Bill, true, false);
+        }
+
+        static void PrintPrepaidItems(DataAccessClient client, Int32 patientId)
+        {
+            Console.WriteLine("prepaid items:");
+            var items = client.PatientChargeDetail.GetPrepaidItemsByPatientId(patientId);
+            if (items != null) Print(items.Tables[0], "ItemDate", "ItemName", "QuantityPurchased", "QuantityUsed", "QuantityRemaining");
         }
     }
 }
