@@ -1729,6 +1729,34 @@ CREATE TABLE PromotionalDiscountInvoiceTypes (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE PromotionalDiscountManufacturers (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ManufacturerId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProcedures (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProductCategories (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProductCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProducts (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PromotionalDiscounts (
     Id INT NOT NULL AUTO_INCREMENT,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
@@ -1742,6 +1770,19 @@ CREATE TABLE PromotionalDiscounts (
     AllInvoiceTypes TINYINT(1) NOT NULL DEFAULT 0,
     AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
     MembershipOnly TINYINT(1) NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    AllProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    AllProducts TINYINT(1) NOT NULL DEFAULT 0,
+    AllVendors TINYINT(1) NOT NULL DEFAULT 0,
+    AllManufacturers TINYINT(1) NOT NULL DEFAULT 0,
+    AllProductCategories TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountVendors (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    VendorId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -1767,6 +1808,7 @@ CREATE TABLE Providers (
 CREATE TABLE ReasonDiscount (
     Label VARCHAR(100) NULL DEFAULT '',
     ReasonDiscountId INT NOT NULL AUTO_INCREMENT,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ReasonDiscountId)
 );
 

@@ -21,14 +21,15 @@ namespace JaltaLio.DataAccess.Database
     }
 
     /// <summary>
-    /// Discount kinds as they come in; PatientDiscounts.Insert turns them into the stored
-    /// PatientDiscountScheme ids (2, 4, 6), so these take the odd values beside them.
+    /// Discount kinds as they come in, numbered as BillingDiscountTypes and the promotional
+    /// discount types number them (0 percent, 1 amount, 2 amount per item); PatientDiscounts.Insert
+    /// turns them into the stored PatientDiscountScheme ids (2, 4, 6).
     /// </summary>
     public enum PatientDiscountType
     {
-        Percent = 1,
-        Amount = 3,
-        PerItem = 5
+        Percent = 0,
+        Amount = 1,
+        PerItem = 2
     }
 
     /// <summary>

@@ -150,6 +150,55 @@ namespace JaltaLio.Example
             });
         }
 
+        // Job 23, discounts and promotions: registered with the other sales jobs.
+        static void RegisterDiscounts()
+        {
+            Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off every procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
+            {
+                if (args.Length < 8) return 1;
+                var id = Int32.Parse(args[0]);
+                double price = ParseAmount(args[2]), quantity = ParseAmount(args[3]);
+                using (var client = OpenDatabase())
+                {
+                    var procedure = client.Procedures.Insert(0, args[1], "", true, "", false, false, 0, price, 0, 0, 0, "", false);
+                    var promotion = client.PromotionalDiscounts.Insert(DateTime.Today, DateTime.Today.AddMonths(1), args[4], 0, false, (Int32)PatientDiscountType.Percent, ParseAmount(args[5]), 0, 0, "",
+                        true, true, true, true, true, true, true, new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>());
+                    Console.WriteLine("promotion " + promotion + " " + args[4] + ": " + args[5] + "% off");
+
+                    // The promotion on the quote's procedure line, then the quote turned into an invoice.
+                    var quote = client.PatientQuotes.Insert(id, 0, DateTime.Now, 0, "Quote", QuoteTypes.ImmediateSale, 0, 0, 0, MembershipPlanPaymentPlan.None, Environment.MachineName, Environment.UserName);
+                    var line = client.PatientChargeDetail.InsertQuoteProcedure(quote, procedure, quantity, 0, price, price * quantity, 0, price * quantity, false, false, "", 0, 0, 0,
+                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                    client.PromotionalDiscounts.AddQuoteInvoicePromotionalDiscounts(BillQuoteFlags.Quote, quote, new List<Int32> { line });
+                    client.PatientQuotes.Calculate(quote, false, false, false, false, false, false, false, false, Environment.MachineName, Environment.UserName);
+                    var details = client.PatientQuotes.GetByIdWithDetails(quote, BillQuoteFlags.Quote);
+                    Console.WriteLine(details.Tables[0].Rows[0]["QuoteName"] + " (quote " + quote + "): total " + details.Tables[0].Rows[0]["TotalCost"]);
+                    Print(details.Tables[1], "description", "quantity", "totalprice", "totaldiscount", "totalamount");
+                    var bill = client.PatientBills.InsertFromQuote(quote, DateTime.Now, "Invoice from quote " + quote, PatientQuotes.GetInvoiceTypeFromQuoteType(QuoteTypes.ImmediateSale), 0, 0, 0, false);
+
+                    // A discount on the invoice's line, by the reason given.
+                    var reason = client.ReasonDiscount.Insert(args.Length > 8 ? args[8] : "Courtesy", false);
+                    BillingInvoiceItemsTotalsResponse totals;
+                    try
+                    {
+                        var items = client.Billing.GetInvoice(client.LoggedPracticeMembershipUserName, bill).AllInvoiceItems.Select(item => item.Id).ToList();
+                        totals = client.Billing.AddInvoiceItemsDiscounts(client.LoggedPracticeMembershipUserName, client.LoggedUserName, bill, args[6], ParseAmount(args[7]), reason, "", items);
+                    }
+                    catch (Exception e) when (!(e is MySql.Data.MySqlClient.MySqlException))
+                    {
+                        Console.WriteLine("refused: " + e.Message);
+                        return 2;
+                    }
+                    foreach (var item in totals.AllInvoiceItems)
+                        Console.WriteLine("  " + item.Description + " | " + item.Quantity + " | " + item.TotalPrice + " | discount " + item.TotalDiscount + " (of the line's discounts: " +
+                            client.PatientDiscounts.CalculateTotalDiscountByPatientChargeDetailId(item.Id, BillQuoteFlags.Bill) + ") | " + item.TotalFee);
+                    Console.WriteLine(totals.Invoice.Name + " (bill " + bill + "): subtotal " + totals.Invoice.Subtotal + ", discount " + totals.Invoice.TotalDiscount + ", tax " + totals.Invoice.TotalTax
+                        + ", total " + totals.Invoice.Total + ", balance due " + totals.Invoice.BalanceDue);
+                }
+                return 0;
+            });
+        }
+
         /// <summary>A cash payment of AMOUNT on the bill, and the bill's totals paid and due made anew.</summary>
         static void CashPayment(DataAccessClient client, Int32 patientId, Int32 bill, Double amount)
         {
