@@ -73,6 +73,22 @@ CREATE TABLE BillingPriceMode (
     PRIMARY KEY (BillingPriceModeId)
 );
 
+CREATE TABLE CashDrawer (
+    CashDrawerId INT NOT NULL AUTO_INCREMENT,
+    CashDrawerOpenDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CashDrawerCloseDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CashDrawerDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    OpenBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RunningBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CloseBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdjustmentAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OpenUserId INT NOT NULL DEFAULT 0,
+    ClosedUserId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    MachineName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CashDrawerId)
+);
+
 CREATE TABLE ClinicalAllergies (
     PatientId INT NOT NULL DEFAULT 0,
     CAllergyId INT NOT NULL AUTO_INCREMENT,
@@ -457,7 +473,7 @@ CREATE TABLE GiftCards (
 );
 
 CREATE TABLE GiftCardsHistory (
-    GiftCardsHistoryId INT NOT NULL AUTO_INCREMENT,
+    GiftCardHistoryId INT NOT NULL AUTO_INCREMENT,
     MoneyGiftCertificateId VARCHAR(100) NULL DEFAULT '',
     Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -467,7 +483,7 @@ CREATE TABLE GiftCardsHistory (
     Action INT NOT NULL DEFAULT 0,
     UserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    PRIMARY KEY (GiftCardsHistoryId)
+    PRIMARY KEY (GiftCardHistoryId)
 );
 
 CREATE TABLE GlobalSettings (
@@ -502,6 +518,7 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    AutoCloseCashDrawer TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
 

@@ -80,7 +80,7 @@ namespace JaltaLio.Example
                     client.PatientMembershipPlans.InsertToPatient(id, BillQuoteFlags.Bill, bill, client.LoggedUserId, 0, 0, DateTime.Today, 1, Int32.Parse(args[3]), plan, MembershipPlanPaymentPlan.Monthly, DateTime.Today.Day, true, false);
                     client.PatientBills.Calculate(bill, false, false, false, false, false, false, false, false, false, true, true, false, Environment.MachineName, Environment.UserName);
                     // The first month is paid in cash, which makes the membership active.
-                    CashPayment(client, id, bill, client.PatientBills.GetBalanceDueById(bill));
+                    Pay(client, id, bill, "Cash", client.PatientBills.GetBalanceDueById(bill));
                     PrintBill(client, bill);
 
                     // The monthly run, as the practice's scheduler makes it on each day a period ends, through the date.
@@ -115,7 +115,7 @@ namespace JaltaLio.Example
                         var prepaidType = BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.PrepaidPackages);
                         var sale = client.PatientBills.InsertFromBilling(id, DateTime.Today, prepaidType, 0, "");
                         client.PatientBills.AddSalesPackage(sale, DateTime.Today, package, false, Environment.MachineName, Environment.UserName);
-                        CashPayment(client, id, sale, client.PatientBills.GetBalanceDueById(sale));
+                        Pay(client, id, sale, "Cash", client.PatientBills.GetBalanceDueById(sale));
                         client.PatientBills.LockInvoiceProcess(id, sale, prepaidType, DateTime.Today, true, Environment.MachineName, Environment.UserName, false);
                         PrintBill(client, sale);
                     }
@@ -199,13 +199,66 @@ namespace JaltaLio.Example
             });
         }
 
-        /// <summary>A cash payment of AMOUNT on the bill, and the bill's totals paid and due made anew.</summary>
-        static void CashPayment(DataAccessClient client, Int32 patientId, Int32 bill, Double amount)
+        // Job 23, gift cards.
+        static void RegisterGiftCards()
         {
-            var type = client.PaymentTypes.GetIdByLabel("Payment");
-            if (type <= 0) type = client.PaymentTypes.Insert("Payment", 0, false, false, "");
-            client.PatientBillPayments.Insert(0, bill, DateTime.Now, type, client.PaymentMethods.GetIdByLabel("Cash", "Cash", false, false, false), amount, "", 0, 0, 0, 0, 0, 0, "", "", "", 0, "", 0, "", 0);
-            client.PatientBills.UpdateTotalPaidById(bill, patientId, BillQuoteFlags.Bill, true, false);
+            Job("db-giftcard", "sell PATIENTID CARD AMOUNT | add PATIENTID CARD AMOUNT | use PATIENTID CARD PROCEDURE PRICE   (005 job 23: a gift card sold on a gift card invoice and activated by its cash payment, funds added to it, or an invoice paid with it; balance and history)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var id = Int32.Parse(args[1]);
+                var card = args[2];
+                using (var client = OpenDatabase())
+                {
+                    if (args[0] == "sell")
+                    {
+                        var amount = ParseAmount(args[3]);
+                        var bill = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.GiftCard), 0, "");
+                        client.PatientChargeDetail.InsertGiftCard(bill, DateTime.Today, card, amount, id, false, Environment.MachineName, Environment.UserName);
+                        Pay(client, id, bill, "Cash", client.PatientBills.GetBalanceDueById(bill));
+                        PrintBill(client, bill);
+                    }
+                    else if (args[0] == "add")
+                    {
+                        // The funds come on an invoice of their own; paying it activates them.
+                        var bill = client.GiftCards.AddFundsByMoneyGiftCardCertificateId(card, id, DateTime.Today, ParseAmount(args[3]), false, Environment.MachineName, Environment.UserName);
+                        Pay(client, id, bill, "Cash", client.PatientBills.GetBalanceDueById(bill));
+                        PrintBill(client, bill);
+                    }
+                    else if (args[0] == "use" && args.Length >= 5)
+                    {
+                        // The card must be active, not deleted and have money left for this patient.
+                        var found = client.GiftCards.GetByMoneyGiftCertificateIdAndPatientId(card, id).Tables[0];
+                        if (found.Rows.Count == 0)
+                        {
+                            Console.WriteLine("refused: gift card " + card + " has no balance this patient can use");
+                            return 2;
+                        }
+                        var price = ParseAmount(args[4]);
+                        var procedure = client.Procedures.Insert(0, args[3], "", true, "", false, false, 0, price, 0, 0, 0, "", false);
+                        var bill = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.ImmediateSale), 0, "");
+                        client.PatientChargeDetail.InsertInvoiceProcedure(bill, procedure, DateTime.Now, DateTime.Now, 1, 0, price, client.LoggedUserId, 0, client.LoggedUserId, false, Environment.MachineName, Environment.UserName, true);
+                        var amount = Math.Min(Convert.ToDouble(found.Rows[0]["RemainingAmount"]), client.PatientBills.GetBalanceDueById(bill));
+                        Pay(client, id, bill, "Gift Card", amount, Convert.ToInt32(found.Rows[0]["PatientMoneyGiftCertificateId"]));
+                        PrintBill(client, bill);
+                    }
+                    else return 1;
+                    Console.WriteLine("gift card " + card + ": balance " + client.GiftCards.GetFullBalanceByMoneyGiftCertificateId(card) + "; the patient's available gift card balance " + client.GiftCards.GetAvailableBalanceByPatientId(id));
+                    Print(client.GiftCardsHistory.GetForListView(card).Tables[0], "date", "billname", "amount", "balance", "GiftCardActionString");
+                }
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// A payment of AMOUNT on the bill as the payment form saves it: by method label (Cash goes into this machine's open cash
+        /// drawer, Gift Card comes off the card GIFTCARDID, Award Points and Credit off the patient's), the bill's totals made anew.
+        /// </summary>
+        static Int32 Pay(DataAccessClient client, Int32 patientId, Int32 bill, String method, Double amount, Int32 giftCardId = 0, DataTable credits = null)
+        {
+            var invoiceType = Convert.ToInt32(client.PatientBills.GetById(bill)["InvoiceType"]);
+            return client.PatientBillPayments.Insert(0, bill, patientId, invoiceType, DateTime.Now, client.PaymentTypes.GetIdOrCreateByLabel("Payment"),
+                client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash"), method, amount, "", giftCardId, 0, 0, 0, 0, 0, "", "", "", 0, 0, credits,
+                Environment.MachineName, false, false, false, null, false, Environment.MachineName, Environment.UserName, false, 0, null, "", 0, "", 0);
         }
 
         static void PrintPrepaidItems(DataAccessClient client, Int32 patientId)
