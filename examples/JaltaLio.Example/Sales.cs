@@ -249,6 +249,44 @@ namespace JaltaLio.Example
             });
         }
 
+        // Job 23, award points.
+        static void RegisterAwardPoints()
+        {
+            Job("db-awardpoints", "earn PATIENTID POINTS AMOUNT [DESCRIPTION] | use PATIENTID PROCEDURE PRICE AMOUNT   (005 job 23: award points worth AMOUNT given to the patient; or an invoice paid with AMOUNT of the patient's points; totals)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var id = Int32.Parse(args[1]);
+                using (var client = OpenDatabase())
+                {
+                    if (args[0] == "earn")
+                    {
+                        double points = ParseAmount(args[2]), amount = ParseAmount(args[3]);
+                        client.PatientAwardPoints.Insert(id, args.Length > 4 ? args[4] : "Award points", 0, 0, DateTime.Today, points, amount, 0, points == 0 ? 0 : amount / points, true);
+                    }
+                    else if (args[0] == "use" && args.Length >= 5)
+                    {
+                        // The payment form offers what is left of the patient's points.
+                        double price = ParseAmount(args[3]), amount = ParseAmount(args[4]), left = client.PatientAwardPoints.GetAmountRemainingByPatientId(id);
+                        if (amount > left)
+                        {
+                            Console.WriteLine("refused: award points worth " + amount + " asked, " + left + " left");
+                            return 2;
+                        }
+                        var procedure = client.Procedures.Insert(0, args[2], "", true, "", false, false, 0, price, 0, 0, 0, "", false);
+                        var bill = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.ImmediateSale), 0, "");
+                        client.PatientChargeDetail.InsertInvoiceProcedure(bill, procedure, DateTime.Now, DateTime.Now, 1, 0, price, client.LoggedUserId, 0, client.LoggedUserId, false, Environment.MachineName, Environment.UserName, true);
+                        Pay(client, id, bill, "Award Points", amount);
+                        PrintBill(client, bill);
+                    }
+                    else return 1;
+                    var totals = client.PatientAwardPoints.GetTotalsByPatientId(id);
+                    Console.WriteLine("award points: " + totals["AwardPoints"] + " points worth " + totals["AwardPointsAmount"] + ", " + totals["AwardPointsAmountRemaining"] + " left (" + client.PatientAwardPoints.GetAmountRemainingByPatientId(id) + ")");
+                    Print(client.PatientAwardPoints.GetByPatientId(id, true).Tables[0], "Date", "Description", "AwardPoints", "AwardPointsAmount", "AwardPointsAmountUsed");
+                }
+                return 0;
+            });
+        }
+
         /// <summary>
         /// A payment of AMOUNT on the bill as the payment form saves it: by method label (Cash goes into this machine's open cash
         /// drawer, Gift Card comes off the card GIFTCARDID, Award Points and Credit off the patient's), the bill's totals made anew.
