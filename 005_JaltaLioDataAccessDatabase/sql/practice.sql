@@ -883,6 +883,13 @@ CREATE TABLE PatientBillPayments (
     CherryJaltaLioId INT NOT NULL DEFAULT 0,
     PaymentStatus VARCHAR(100) NULL DEFAULT '',
     WalnutJaltaLioId INT NOT NULL DEFAULT 0,
+    RefundCreditAmount TINYINT(1) NOT NULL DEFAULT 0,
+    RefundAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PayeezyTransactionId INT NOT NULL DEFAULT 0,
+    PayrixTransactionId INT NOT NULL DEFAULT 0,
+    PayeezyRefundTransactionId INT NOT NULL DEFAULT 0,
+    PayrixRefundTransactionId INT NOT NULL DEFAULT 0,
+    RefundFromTrade TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillPaymentId)
 );
 
@@ -983,6 +990,7 @@ CREATE TABLE PatientBills (
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
     AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    Version INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1518,6 +1526,16 @@ CREATE TABLE PaymentMethods (
     OtherPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
     RefundPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PaymentMethodId)
+);
+
+CREATE TABLE PaymentProcessingMgmt (
+    PaymentProcessingMgmtId INT NOT NULL AUTO_INCREMENT,
+    PaymentType INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    MachineName VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PaymentProcessingMgmtId)
 );
 
 CREATE TABLE PaymentTypes (

@@ -287,6 +287,81 @@ namespace JaltaLio.Example
             });
         }
 
+        // Job 23, refunds, write-offs, credits and the cash drawer of this machine.
+        static void RegisterRefunds()
+        {
+            Job("db-refund", "PATIENTID PROCEDURE PRICE PAID REFUND Cash|Credit WRITEOFF   (005 job 23: an invoice paid in cash and locked, REFUND of it given back in cash or as credit, WRITEOFF written off; the patient's credit balance)", args =>
+            {
+                if (args.Length < 7) return 1;
+                var id = Int32.Parse(args[0]);
+                double price = ParseAmount(args[2]), paid = ParseAmount(args[3]), refund = ParseAmount(args[4]), writeOff = ParseAmount(args[6]);
+                var method = args[5];
+                using (var client = OpenDatabase())
+                {
+                    var procedure = client.Procedures.Insert(0, args[1], "", true, "", false, false, 0, price, 0, 0, 0, "", false);
+                    var bill = client.PatientBills.InsertFromBilling(id, DateTime.Today, BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.ImmediateSale), 0, "");
+                    client.PatientChargeDetail.InsertInvoiceProcedure(bill, procedure, DateTime.Now, DateTime.Now, 1, 0, price, client.LoggedUserId, 0, client.LoggedUserId, false, Environment.MachineName, Environment.UserName, true);
+                    var payment = Pay(client, id, bill, "Cash", paid);
+                    client.PatientBills.LockInvoiceProcess(id, bill, 0, DateTime.Today, true, Environment.MachineName, Environment.UserName, false);
+                    PrintBill(client, bill);
+
+                    var refunded = client.PatientBillPayments.InsertRefund(bill, payment, client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash"), method, DateTime.Now, refund, "Refund",
+                        method == "Credit", 0, "", "", "", 0, 0, 0, null, false, Environment.MachineName, Environment.MachineName, Environment.UserName, false, "");
+                    if (!Convert.ToBoolean(refunded["Refunded"]))
+                    {
+                        Console.WriteLine("refused: " + refunded["Message"]);
+                        return 2;
+                    }
+                    Console.WriteLine("refunded " + refund + " (" + method + ")");
+                    if (writeOff > 0)
+                    {
+                        client.PatientBillPayments.InsertWriteOff(bill, DateTime.Now, writeOff, "Write-off", false, false, id, false, null);
+                        Console.WriteLine("written off " + writeOff);
+                    }
+                    PrintBill(client, bill);
+                    Console.WriteLine("credit balance of the patient: " + client.PatientCreditDetail.GetCreditBalance(id));
+                }
+                return 0;
+            });
+
+            Job("db-cashdrawer", "open AMOUNT | close COUNTED   (005 job 23: this machine's cash drawer opened for invoice payments with AMOUNT, or closed with the cash COUNTED and the day reconciled)", args =>
+            {
+                if (args.Length < 2) return 1;
+                using (var client = OpenDatabase())
+                {
+                    var machine = Environment.MachineName;
+                    int drawer;
+                    if (args[0] == "open")
+                    {
+                        // Cash of invoice payments and refunds goes through the drawer from now on.
+                        client.PaymentProcessingMgmt.Insert((Int32)PaymentProcessingMgmt.PaymentProcessingModes.Pre, PaymentProcessingMgmt.PaymentTypeAsInvoicePayment, machine);
+                        drawer = client.CashDrawer.Insert(args[1], machine);
+                    }
+                    else if (args[0] == "close")
+                    {
+                        drawer = client.CashDrawer.GetIdByStatus(Convert.ToBoolean(client.GlobalSettings.GetById()["AutoCloseCashDrawer"]), machine);
+                        if (drawer <= 0)
+                        {
+                            Console.WriteLine("refused: no cash drawer is open on " + machine);
+                            return 2;
+                        }
+                        var counted = ParseAmount(args[1]);
+                        var running = Convert.ToDouble(client.CashDrawer.GetById(drawer)["RunningBalance"]);
+                        client.CashDrawer.UpdateClose(drawer, counted.ToString(CultureInfo.InvariantCulture), (counted - running).ToString(CultureInfo.InvariantCulture));
+                        var opened = Convert.ToDateTime(client.CashDrawer.GetById(drawer)["CashDrawerOpenDate"]).Date;
+                        var day = client.FinancialReconciliations.GetForListViews(opened, DateTime.Today, 0, 0);
+                        Console.WriteLine("payments collected:");
+                        Print(day.Tables["PaymentsAmountCollected"], "Label", "AmountCollected");
+                        Console.WriteLine("totals:");
+                        Print(day.Tables["Totals"], "ChargeType", "TotalTax", "TotalFees");
+                    }
+                    else return 1;
+                    PrintRow("cash drawer " + drawer, client.CashDrawer.GetById(drawer), "MachineName", "Status", "OpenBalance", "RunningBalance", "CloseBalance", "AdjustmentAmount");
+                }
+                return 0;
+            });
+        }
+
         /// <summary>
         /// A payment of AMOUNT on the bill as the payment form saves it: by method label (Cash goes into this machine's open cash
         /// drawer, Gift Card comes off the card GIFTCARDID, Award Points and Credit off the patient's), the bill's totals made anew.
