@@ -11,13 +11,15 @@ namespace JaltaLio.Tests.SalesJobs
 {
     /// <summary>
     /// Job 23, sales and billing beyond one bill, as the example's db-quote, db-membership, db-package, db-discount,
-    /// db-giftcard, db-awardpoints, db-refund and db-cashdrawer run it on the practice database.
+    /// db-giftcard, db-awardpoints, db-refund and db-cashdrawer run it on the practice database; a line added to an
+    /// invoice asks the membership database whether the practice sells memberships.
     /// </summary>
+    [Collection("service databases")]
     public class SalesJobTests : PracticeJobTest
     {
         readonly Int32 patient;
 
-        public SalesJobTests() : base("t023s")
+        public SalesJobTests() : base("t023s", "membership")
         {
             patient = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
         }
