@@ -82,12 +82,13 @@ namespace JaltaLio.Tests.SalesJobs
             var active = client.PatientMembershipPlans.GetActiveByPatientId(patient).Rows.Cast<DataRow>().Single();
             Assert.Equal("Monthly Gold", active["Name"]);
 
+            // The monthly runs a month and two months on each add the invoice of the month after the membership's last one.
             client.PatientBills.AddMonthlyMemberships(DateTime.Today.AddMonths(1), BillQuoteFlags.Bill, false);
-            var invoices = client.PatientMembershipPlans.GetForUltraGrid(MembershipStatus.None, DateTime.Today, DateTime.Today, new List<Int32>(), new List<Int32> { plan }).Tables[0].Rows.Cast<DataRow>().ToList();
-            Assert.Equal(2, invoices.Count);
-            var next = invoices.Single(r => Convert.ToInt32(r["PatientBillId"]) != bill);
-            Assert.Equal(DateTime.Today.AddMonths(1), Convert.ToDateTime(next["InvoiceDate"]));
-            Assert.Equal(30, Total(Convert.ToInt32(next["PatientBillId"]), "BalanceDue"));
+            client.PatientBills.AddMonthlyMemberships(DateTime.Today.AddMonths(2), BillQuoteFlags.Bill, false);
+            var invoices = client.PatientMembershipPlans.GetForUltraGrid(MembershipStatus.None, DateTime.Today, DateTime.Today, new List<Int32>(), new List<Int32> { plan }).Tables[0].Rows.Cast<DataRow>()
+                .Where(r => Convert.ToInt32(r["PatientBillId"]) != bill).OrderBy(r => Convert.ToDateTime(r["InvoiceDate"])).ToList();
+            Assert.Equal(new[] { DateTime.Today.AddMonths(1), DateTime.Today.AddMonths(2) }, invoices.Select(r => Convert.ToDateTime(r["InvoiceDate"])));
+            Assert.Equal(30, Total(Convert.ToInt32(invoices[0]["PatientBillId"]), "BalanceDue"));
         }
 
         [Fact]
