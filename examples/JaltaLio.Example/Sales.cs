@@ -17,13 +17,12 @@ namespace JaltaLio.Example
             client.Products.Insert(0, 0, 0, name, "", false, false, false, false, 0, 0, 0, "", "", false, 0, false, price, 0, 0, "",
                 0, 1, "", 1, 0, "", false, false, client.LoggedUserId, null, null, Environment.MachineName, Environment.UserName);
 
-        /// <summary>The discounts of a line as the bill and quote forms hand them in: (type, value, note) each, types as PatientDiscountType numbers them.</summary>
-        static DataTable LineDiscounts(params Tuple<PatientDiscountType, Double, String>[] discounts)
+        /// <summary>The discounts of a new line as the quote and invoice forms hand them in: none.</summary>
+        static DataTable NoDiscounts()
         {
             var table = new DataTable();
             foreach (var column in new[] { "DiscountType", "DiscountValue", "DiscountReasonId", "DiscountNote", "DiscountUserEntry", "PatientMembershipPlanId", "PromotionalDiscountId" })
                 table.Columns.Add(column);
-            foreach (var discount in discounts) table.Rows.Add((Int32)discount.Item1, discount.Item2, 0, discount.Item3, true, 0, 0);
             return table;
         }
 
@@ -33,7 +32,7 @@ namespace JaltaLio.Example
             Console.WriteLine(row["BillName"] + " (bill " + bill + "): total " + row["TotalCost"] + ", paid " + row["TotalPaid"] + ", balance due " + client.PatientBills.GetBalanceDueById(bill));
         }
 
-        // Job 23, 005: sales and billing beyond one bill.
+        // Job 23, 005: sales and billing beyond one bill: quotes, memberships and prepaid packages.
         static void RegisterSales()
         {
             Job("db-quote", "PATIENTID PROCEDURE PRICE PRODUCT PRICE [QUANTITY]   (005 job 23: a quote with a procedure and a product, calculated, read back with its details, then invoiced)", args =>
@@ -49,9 +48,9 @@ namespace JaltaLio.Example
                     var product = InsertProduct(client, args[3], productPrice);
                     var quote = client.PatientQuotes.Insert(id, 0, DateTime.Now, 0, "Quote", QuoteTypes.ImmediateSale, 0, 0, 0, MembershipPlanPaymentPlan.None, Environment.MachineName, Environment.UserName);
                     client.PatientChargeDetail.InsertQuoteProcedure(quote, procedure, quantity, 0, procedurePrice, procedurePrice * quantity, 0, procedurePrice * quantity, false, false, "", 0, 0, 0,
-                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                        client.LoggedUserId, 0, client.LoggedUserId, NoDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
                     client.PatientChargeDetail.InsertQuoteProduct(quote, product, quantity, productPrice, 0, productPrice * quantity, 0, productPrice * quantity, false, false, "", 0, 0, 0,
-                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                        client.LoggedUserId, 0, client.LoggedUserId, NoDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
                     client.PatientQuotes.Calculate(quote, false, false, false, false, false, false, false, false, Environment.MachineName, Environment.UserName);
 
                     var details = client.PatientQuotes.GetByIdWithDetails(quote, BillQuoteFlags.Quote);
@@ -150,7 +149,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 23, discounts and promotions: registered with the other sales jobs.
+        // Job 23, discounts and promotions.
         static void RegisterDiscounts()
         {
             Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off every procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
@@ -168,7 +167,7 @@ namespace JaltaLio.Example
                     // The promotion on the quote's procedure line, then the quote turned into an invoice.
                     var quote = client.PatientQuotes.Insert(id, 0, DateTime.Now, 0, "Quote", QuoteTypes.ImmediateSale, 0, 0, 0, MembershipPlanPaymentPlan.None, Environment.MachineName, Environment.UserName);
                     var line = client.PatientChargeDetail.InsertQuoteProcedure(quote, procedure, quantity, 0, price, price * quantity, 0, price * quantity, false, false, "", 0, 0, 0,
-                        client.LoggedUserId, 0, client.LoggedUserId, LineDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
+                        client.LoggedUserId, 0, client.LoggedUserId, NoDiscounts(), new List<Int32>(), Environment.MachineName, Environment.UserName);
                     client.PromotionalDiscounts.AddQuoteInvoicePromotionalDiscounts(BillQuoteFlags.Quote, quote, new List<Int32> { line });
                     client.PatientQuotes.Calculate(quote, false, false, false, false, false, false, false, false, Environment.MachineName, Environment.UserName);
                     var details = client.PatientQuotes.GetByIdWithDetails(quote, BillQuoteFlags.Quote);
