@@ -149,6 +149,22 @@ CREATE TABLE BirthdayEmailsSent (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE CashDrawer (
+    CashDrawerId INT NOT NULL AUTO_INCREMENT,
+    CashDrawerOpenDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CashDrawerCloseDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CashDrawerDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    OpenBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RunningBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CloseBalance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AdjustmentAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    OpenUserId INT NOT NULL DEFAULT 0,
+    ClosedUserId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    MachineName VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (CashDrawerId)
+);
+
 -- The search rows of a rule: SearchField 1 is the age, CompareType 0 =, 1 >, 2 <, 3 >=, 4 <=, 5 and up between.
 CREATE TABLE CDSRuleDetails (
     CDSRuleDetailId INT NOT NULL AUTO_INCREMENT,
@@ -806,7 +822,7 @@ CREATE TABLE GiftCards (
 );
 
 CREATE TABLE GiftCardsHistory (
-    GiftCardsHistoryId INT NOT NULL AUTO_INCREMENT,
+    GiftCardHistoryId INT NOT NULL AUTO_INCREMENT,
     MoneyGiftCertificateId VARCHAR(100) NULL DEFAULT '',
     Date DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -816,7 +832,7 @@ CREATE TABLE GiftCardsHistory (
     Action INT NOT NULL DEFAULT 0,
     UserId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
-    PRIMARY KEY (GiftCardsHistoryId)
+    PRIMARY KEY (GiftCardHistoryId)
 );
 
 CREATE TABLE GlobalSettings (
@@ -851,6 +867,7 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    AutoCloseCashDrawer TINYINT(1) NOT NULL DEFAULT 0,
     FieldsEncrypted TINYINT(1) NOT NULL DEFAULT 0,
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     MyFaxPassword VARCHAR(255) NULL DEFAULT '',
@@ -1130,6 +1147,17 @@ CREATE TABLE MembershipPlanPromotionalDiscount (
 
 CREATE TABLE MembershipPlans (
     Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    Code VARCHAR(100) NULL DEFAULT '',
+    AnnualCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AddSalesPackagesMonthly TINYINT(1) NOT NULL DEFAULT 0,
+    MonthlyCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CreateMonthlyInvoice TINYINT(1) NOT NULL DEFAULT 0,
+    MonthlyAwardPoints DECIMAL(12,2) NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    Tax1 TINYINT(1) NOT NULL DEFAULT 0,
+    Tax2 TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -1385,6 +1413,13 @@ CREATE TABLE PatientBillPayments (
     CherryJaltaLioId INT NOT NULL DEFAULT 0,
     PaymentStatus VARCHAR(100) NULL DEFAULT '',
     WalnutJaltaLioId INT NOT NULL DEFAULT 0,
+    RefundCreditAmount TINYINT(1) NOT NULL DEFAULT 0,
+    RefundAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PayeezyTransactionId INT NOT NULL DEFAULT 0,
+    PayrixTransactionId INT NOT NULL DEFAULT 0,
+    PayeezyRefundTransactionId INT NOT NULL DEFAULT 0,
+    PayrixRefundTransactionId INT NOT NULL DEFAULT 0,
+    RefundFromTrade TINYINT(1) NOT NULL DEFAULT 0,
     Edited TINYINT(1) NOT NULL DEFAULT 0,
     CheckDate DATETIME NULL,
     CheckNumber VARCHAR(100) NULL DEFAULT '',
@@ -1493,6 +1528,8 @@ CREATE TABLE PatientBills (
     CreatedSource INT NULL,
     BillToPatient TINYINT(1) NOT NULL DEFAULT 0,
     ENSAccountId2 INT NOT NULL DEFAULT 0,
+    PatientQuoteId INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
     ClaimResult VARCHAR(100) NULL DEFAULT '',
     ClaimResult2 VARCHAR(100) NULL DEFAULT '',
     ClaimBatchId INT NOT NULL DEFAULT 0,
@@ -1501,6 +1538,7 @@ CREATE TABLE PatientBills (
     PatientPrecertificationId INT NOT NULL DEFAULT 0,
     AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    Version INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1528,6 +1566,32 @@ CREATE TABLE PatientBillsLocksLog (
     PC VARCHAR(100) NULL DEFAULT '',
     ActionDate DATETIME NULL,
     PRIMARY KEY (PatientBillsLockId)
+);
+
+CREATE TABLE PatientBillsPrepaidItems (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    ItemType INT NOT NULL DEFAULT 0,
+    ItemId INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(100) NULL DEFAULT '',
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RemainingQuantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    RedeemDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ProviderId INT NOT NULL DEFAULT 0,
+    SellerId INT NOT NULL DEFAULT 0,
+    PartiallyRedeemEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientBillsPrepaidItemsDetails (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillsPrepaidItemId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    Quantity DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ReceivedPatientChargeDetailId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientBillWriteOffDetail (
@@ -1609,7 +1673,12 @@ CREATE TABLE PatientChargeDetail (
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
+    ForfeitItemId INT NOT NULL DEFAULT 0,
+    ForfeitedItemId INT NOT NULL DEFAULT 0,
     ReceivedProviderId INT NOT NULL DEFAULT 0,
+    PartialReceive TINYINT(1) NOT NULL DEFAULT 0,
+    PartialReceiveItemId INT NOT NULL DEFAULT 0,
+    PartialReceived TINYINT(1) NULL DEFAULT NULL,
     Zero DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientChargeDetailId)
 );
@@ -1901,6 +1970,11 @@ CREATE TABLE PatientMembershipPlans (
     CreatedUserId INT NOT NULL DEFAULT 0,
     CreatedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     AddSalesPackageAtZeroCost TINYINT(1) NULL,
+    AutoPayUserId INT NULL DEFAULT NULL,
+    AutoPayDate DATETIME NULL,
+    CancelledDate DATETIME NULL,
+    CancelledUserId INT NOT NULL DEFAULT 0,
+    CancelledReason VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 
@@ -2019,6 +2093,18 @@ CREATE TABLE PatientQuotes (
     RecoveryFacilityNights INT NOT NULL DEFAULT 0,
     Comments TEXT NULL,
     QuoteExpires DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    QuoteName VARCHAR(100) NULL DEFAULT '',
+    QuoteDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    LastChanged DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    QuoteActive TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    QuoteType INT NOT NULL DEFAULT 0,
+    SellerId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientQuoteId)
 );
 
@@ -2202,6 +2288,16 @@ CREATE TABLE PaymentMethods (
     PRIMARY KEY (PaymentMethodId)
 );
 
+CREATE TABLE PaymentProcessingMgmt (
+    PaymentProcessingMgmtId INT NOT NULL AUTO_INCREMENT,
+    PaymentType INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    MachineName VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PaymentProcessingMgmtId)
+);
+
 CREATE TABLE PaymentTypes (
     Label VARCHAR(100) NULL DEFAULT '',
     PaymentTypeId INT NOT NULL AUTO_INCREMENT,
@@ -2305,6 +2401,12 @@ CREATE TABLE ProcedureSalesPackages (
     ProcedureId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProcedureSalesPackageId)
+);
+
+CREATE TABLE ProductCategories (
+    ProductCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (ProductCategoryId)
 );
 
 CREATE TABLE ProductChanges (
@@ -2432,6 +2534,34 @@ CREATE TABLE PromotionalDiscountInvoiceTypes (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE PromotionalDiscountManufacturers (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ManufacturerId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProcedures (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProcedureId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProductCategories (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProductCategoryId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountProducts (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PromotionalDiscounts (
     Id INT NOT NULL AUTO_INCREMENT,
     StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
@@ -2445,6 +2575,19 @@ CREATE TABLE PromotionalDiscounts (
     AllInvoiceTypes TINYINT(1) NOT NULL DEFAULT 0,
     AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
     MembershipOnly TINYINT(1) NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    AllProcedures TINYINT(1) NOT NULL DEFAULT 0,
+    AllProducts TINYINT(1) NOT NULL DEFAULT 0,
+    AllVendors TINYINT(1) NOT NULL DEFAULT 0,
+    AllManufacturers TINYINT(1) NOT NULL DEFAULT 0,
+    AllProductCategories TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PromotionalDiscountVendors (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PromotionalDiscountId INT NOT NULL DEFAULT 0,
+    VendorId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -2531,6 +2674,7 @@ CREATE TABLE RampLeadsProceduresOfInterest (
 CREATE TABLE ReasonDiscount (
     Label VARCHAR(100) NULL DEFAULT '',
     ReasonDiscountId INT NOT NULL AUTO_INCREMENT,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ReasonDiscountId)
 );
 
@@ -2864,6 +3008,8 @@ CREATE TABLE Tasks (
 
 CREATE TABLE TaxTypes (
     TaxTypeId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    Value DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (TaxTypeId)
 );
 
@@ -3731,21 +3877,23 @@ CREATE VIEW vPatientChargeDetailProcedureAndFacility AS
     FROM PatientChargeDetail
     INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
 
--- Description of a bill line: its own text, else the name of the procedure (charge type 5) or
--- product (charge type 6) it sells.
+-- Description of a bill or quote line: its own description where it has one (memberships, manual
+-- descriptions), else the name of the procedure (charge type 5) or product (6) it sells.
 CREATE VIEW vPatientChargeDetailDescriptions AS
     SELECT PatientChargeDetail.PatientChargeDetailId,
-        COALESCE(NULLIF(PatientChargeDetail.Description, ''), IF(PatientChargeDetail.ChargeTypeId = 6, Products.ProductName, Procedures.Name), '') AS Description
+        COALESCE(NULLIF(PatientChargeDetail.Description, ''), Procedures.Name, Products.ProductName, '') AS Description
     FROM PatientChargeDetail
-    LEFT JOIN Procedures ON (Procedures.ProcedureId = PatientChargeDetail.ProcedureProductId)
-    LEFT JOIN Products ON (Products.ProductId = PatientChargeDetail.ProcedureProductId);
+    LEFT JOIN Procedures ON (PatientChargeDetail.ChargeTypeId = 5 AND Procedures.ProcedureId = PatientChargeDetail.ProcedureProductId)
+    LEFT JOIN Products ON (PatientChargeDetail.ChargeTypeId = 6 AND Products.ProductId = PatientChargeDetail.ProcedureProductId);
 
--- Location of a bill line: the bill's product location for a product (charge type 6), its
--- procedure location otherwise.
+-- Location of a bill or quote line: for a bill (flag 0) its product location for a product (charge
+-- type 6), its procedure location otherwise; for a quote (flag 1) the quote's income location.
 CREATE VIEW vPatientChargeDetailLocations AS
-    SELECT PatientChargeDetail.PatientChargeDetailId, IF(PatientChargeDetail.ChargeTypeId = 6, PatientBills.ProductFacilityId, PatientBills.ProcFacilityId) AS FacilityId
+    SELECT PatientChargeDetail.PatientChargeDetailId,
+        IFNULL(IF(PatientChargeDetail.BillQuoteFlag = 0, IF(PatientChargeDetail.ChargeTypeId = 6, PatientBills.ProductFacilityId, PatientBills.ProcFacilityId), PatientQuotes.IncomeFacilityId), 0) AS FacilityId
     FROM PatientChargeDetail
-    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0);
+    LEFT JOIN PatientBills ON (PatientChargeDetail.BillQuoteFlag = 0 AND PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId)
+    LEFT JOIN PatientQuotes ON (PatientChargeDetail.BillQuoteFlag = 1 AND PatientQuotes.PatientQuoteId = PatientChargeDetail.PatientBillQuoteId);
 
 -- Referral sources of a bill: the source that referred its patient, 'None Selected' when none did.
 CREATE VIEW vPatientBillsReferralSourceData AS
@@ -3770,12 +3918,12 @@ CREATE VIEW vPatientChargeDetailTaxes AS
         0 AS TaxType1Rate, 0 AS TaxType2Rate, 0 AS TaxRate
     FROM PatientChargeDetail;
 
--- Description of a sales package line: the name of the procedure or product it sells.
+-- Description of a sales package line: the name of the procedure (charge type 5) or product (6) it sells.
 CREATE VIEW vSalesPackageDetailDescriptions AS
     SELECT SalesPackageDetails.SalesPackageDetailId, COALESCE(Procedures.Name, Products.ProductName, '') AS Description
     FROM SalesPackageDetails
-    LEFT JOIN Procedures ON (Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
-    LEFT JOIN Products ON (Products.ProductId = SalesPackageDetails.ProcedureProductId);
+    LEFT JOIN Procedures ON (SalesPackageDetails.ChargeTypeId = 5 AND Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
+    LEFT JOIN Products ON (SalesPackageDetails.ChargeTypeId = 6 AND Products.ProductId = SalesPackageDetails.ProcedureProductId);
 
 -- DataSetCaching.Update adds a data set name only by copying a row of the table itself, so the
 -- table starts with the row of its own name.
