@@ -499,6 +499,8 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    UseDocumentHeadersFrom INT NOT NULL DEFAULT 0,
+    DefaultDocumentHeaderId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -1105,8 +1107,8 @@ CREATE TABLE PatientCommunications (
     AssignedTo INT NOT NULL DEFAULT 0,
     UserId INT NOT NULL DEFAULT 0,
     ClinicalDocumentId INT NOT NULL DEFAULT 0,
-    RelatedToObjectType INT NOT NULL DEFAULT 0,
-    RelatedToObjectId INT NOT NULL DEFAULT 0,
+    RelatedToObjectType INT NULL,
+    RelatedToObjectId INT NULL,
     SmsMessageId INT NOT NULL DEFAULT 0,
     NoteCreated TINYINT(1) NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
@@ -1197,6 +1199,43 @@ CREATE TABLE PatientEmployerAddress (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientEncounterNotes (
+    PatientEncounterNoteId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    UserCreateId INT NOT NULL DEFAULT 0,
+    UserOwnerId INT NOT NULL DEFAULT 0,
+    CreateTime DATETIME NULL,
+    ServiceDate DATETIME NULL,
+    ChiefComplaintId1 INT NOT NULL DEFAULT 0,
+    ChiefComplaintId2 INT NOT NULL DEFAULT 0,
+    ChiefComplaintId3 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId1 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId2 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId3 INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ReferringDoctorId INT NOT NULL DEFAULT 0,
+    NoteType INT NOT NULL DEFAULT 0,
+    strDescription VARCHAR(255) NULL DEFAULT '',
+    DocumentType VARCHAR(100) NULL DEFAULT '',
+    TabValue VARCHAR(100) NULL DEFAULT '',
+    NoteRtfStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientEncounterNoteId)
+);
+
+CREATE TABLE PatientHandouts (
+    PatientHandoutId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NULL,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    ClinicalDocumentId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (PatientHandoutId)
+);
+
 CREATE TABLE PatientInsurance (
     PatientInsuranceId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1285,6 +1324,7 @@ CREATE TABLE PatientPersonalInfo (
     NickName VARCHAR(100) NULL DEFAULT '',
     Church VARCHAR(100) NULL DEFAULT '',
     RequireInterpreter TINYINT(1) NOT NULL DEFAULT 0,
+    QuickBooksId VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
 );
 
@@ -1945,6 +1985,8 @@ CREATE TABLE SystemList (
 CREATE TABLE Tabs (
     TabId INT NOT NULL AUTO_INCREMENT,
     TabName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (TabId)
 );
 

@@ -208,7 +208,8 @@ namespace JaltaLio.Storage
 
         public string GetPracticePath()
         {
-            throw new NotImplementedException();
+            // ChangeTo keeps no practice folder here: the files of the practice are those under InitialPath.
+            return InitialPath;
         }
 
         public void ChangeTo(string practice)
