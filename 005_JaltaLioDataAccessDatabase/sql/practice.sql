@@ -144,6 +144,8 @@ CREATE TABLE ClinicalDocuments (
     FileStorageId INT NOT NULL DEFAULT 0,
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     FilePath VARCHAR(255) NULL DEFAULT '',
+    Header TEXT NULL,
+    Pages INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CDocumentId)
 );
 
@@ -368,6 +370,10 @@ CREATE TABLE DocumentTemplates (
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     TemplateHtmlStorageId INT NOT NULL DEFAULT 0,
     TemplatePdfStorageId INT NOT NULL DEFAULT 0,
+    UploadedToMyJaltaLio TINYINT(1) NOT NULL DEFAULT 0,
+    LastUploadToMyJaltaLio DATETIME NULL,
+    SyncToMyPN TINYINT(1) NOT NULL DEFAULT 0,
+    SyncToMyPNRequired TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (DocumentTemplateId)
 );
 
@@ -378,6 +384,9 @@ CREATE TABLE DocumentTypes (
     Extension VARCHAR(20) NULL DEFAULT '',
     DocumentStorageLocationId INT NOT NULL DEFAULT 0,
     MetaDataStorageLocationId INT NOT NULL DEFAULT 0,
+    DocumentType INT NOT NULL DEFAULT 0,
+    OpenInExternalApp TINYINT(1) NOT NULL DEFAULT 0,
+    AutoPreview TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (DocumentTypeId)
 );
 
@@ -1119,6 +1128,32 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    MailAddressType INT NOT NULL DEFAULT 0,
+    Mail TINYINT(1) NOT NULL DEFAULT 0,
+    Email TINYINT(1) NOT NULL DEFAULT 0,
+    Home TINYINT(1) NOT NULL DEFAULT 0,
+    Cell TINYINT(1) NOT NULL DEFAULT 0,
+    Work TINYINT(1) NOT NULL DEFAULT 0,
+    EmailReminder TINYINT(1) NOT NULL DEFAULT 0,
+    EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    WorkVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    WorkMessage TINYINT(1) NOT NULL DEFAULT 0,
+    CellVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    CellMessage TINYINT(1) NOT NULL DEFAULT 0,
+    HomeVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    HomeMessage TINYINT(1) NOT NULL DEFAULT 0,
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
+    WorkBTCId INT NOT NULL DEFAULT 0,
+    HomeBTCId INT NOT NULL DEFAULT 0,
+    CellBTCId INT NOT NULL DEFAULT 0,
+    EmailMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageReminder TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosMedical TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosOffice TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosInternet TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosDate DATETIME NULL,
+    PhotoLimitation VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
 );
 
@@ -1152,6 +1187,14 @@ CREATE TABLE PatientDiscounts (
     SalesPackageId INT NOT NULL DEFAULT 0,
     SalesPackageDetailId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientDiscountId)
+);
+
+CREATE TABLE PatientDocumentViews (
+    PatientDocumentViewId INT NOT NULL AUTO_INCREMENT,
+    TabName VARCHAR(100) NULL DEFAULT '',
+    TabValues TEXT NULL,
+    Photos TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientDocumentViewId)
 );
 
 CREATE TABLE PatientEmergencyContact (
@@ -2067,6 +2110,7 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    SignatureStorageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (UserId)
 );
 

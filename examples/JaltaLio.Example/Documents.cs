@@ -64,6 +64,73 @@ namespace JaltaLio.Example
             });
         }
 
+        /// <summary>The consent fields of PatientConsent.Update, in the order of its change flags (flag 0 is not used).</summary>
+        static readonly String[] ConsentFields = { "", "mailaddresstype", "mail", "email", "home", "cell", "work", "emailreminder", "emailotherinfo", "workvoicemail", "workmessage",
+            "cellvoicemail", "cellmessage", "homevoicemail", "homemessage", "preferredcontactmethod", "workbtcid", "homebtcid", "cellbtcid", "emailmarketing", "textpage",
+            "textpagereminder", "textpagemarketing", "photosmedical", "photosoffice", "photosinternet", "photosdate", "photolimitation", "textmedicalandscheduling" };
+
+        // Job 27, 005: a consent form (a template shared with the patient portal) is made into the patient's signature
+        // document, filed as a PDF, listed among the patient's consent documents and signed with the user's signature; the
+        // patient's communication consents are given and read back.
+        static void RegisterConsents()
+        {
+            Job("db-consent", "PATIENTID TEMPLATE.rtf SIGNATURE.png CONSENT[,CONSENT...]   (005: sign a consent form made for the patient; CONSENT: email, emailreminder, emailotherinfo, emailmarketing, textpage, ... given)", args =>
+            {
+                if (args.Length < 4) return 1;
+                int patientId = Int32.Parse(args[0]);
+                var given = args[3].ToLowerInvariant().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                var unknown = given.Where(c => Array.IndexOf(ConsentFields, c) < 1).ToList();
+                if (unknown.Count > 0)
+                {
+                    Console.WriteLine("unknown consent: " + String.Join(", ", unknown));
+                    return 1;
+                }
+                using (var client = OpenDatabase())
+                {
+                    var name = Path.GetFileNameWithoutExtension(args[1]);
+                    var templateId = InsertTemplate(client, 1, name, "PDF Document", "Consents", args[1]);
+                    client.DocumentTemplates.UpdateSyncToMyJaltaLio(templateId, true, true);
+
+                    // The signature documents: the form filled for the patient, filed as a PDF document of the form.
+                    var rpn = client.GetCalvoTiaRpn();
+                    foreach (DataRow row in client.PatientEncounterNotes.CreateSignatureDocuments(patientId, new List<Int32> { templateId }, 0, 0, 0, 1).Tables[0].Rows)
+                    {
+                        var document = client.ClinicalDocuments.Insert(patientId, "PDF Document", "Consents", name, DateTime.Now, 0, "", 0, Convert.ToInt32(row["DocumentTemplateId"]));
+                        if (document["Error"].ToString() != "")
+                        {
+                            Console.WriteLine(document["Error"]);
+                            return 1;
+                        }
+                        client.Storage.Upload(Convert.ToInt32(document["StorageId"]), rpn.RpsStrToBytes(rpn.RpsConvertBuffer(row["RTF"].ToString())));
+                    }
+                    Console.WriteLine("consent documents:");
+                    var consents = client.ClinicalDocuments.GetConsentDocumentsByPatientId(patientId).Tables[0];
+                    Print(consents, "CDocumentId", "Description", "FormId", "createddate");
+                    if (consents.Rows.Count == 0) return 1;
+
+                    // Signed by the user: the signature image goes into the user's signature file.
+                    client.Storage.Upload(client.Users.GetSignatureStorageIdById(client.LoggedUserId), File.ReadAllBytes(args[2]));
+                    var documentId = Convert.ToInt32(consents.Rows[0]["CDocumentId"]);
+                    var storageId = client.ClinicalDocuments.GetFileStorageIdById(documentId);
+                    var before = client.Storage.Download(storageId).Length;
+                    client.ClinicalDocuments.ApplySignatureById(documentId, false);
+                    var signed = client.Storage.Download(storageId);
+                    Console.WriteLine("document " + documentId + " signed: " + before + " bytes before, " + signed.Length + " after, " + new ExpertPdf.PdfCreator.Document(new MemoryStream(signed)).Pages.Count + " page(s)");
+
+                    // The communication consents the patient gave.
+                    var changed = new Boolean[ConsentFields.Length];
+                    foreach (var consent in given) changed[Array.IndexOf(ConsentFields, consent)] = true;
+                    Func<String, Boolean> on = field => changed[Array.IndexOf(ConsentFields, field)];
+                    client.PatientConsent.Update(patientId, 0, on("mail"), on("email"), on("home"), on("cell"), on("work"), on("emailreminder"), on("emailotherinfo"), on("workvoicemail"), on("workmessage"),
+                        on("cellvoicemail"), on("cellmessage"), on("homevoicemail"), on("homemessage"), 0, 0, 0, 0, on("emailmarketing"), on("textpage"), on("textpagereminder"), on("textpagemarketing"),
+                        on("photosmedical"), on("photosoffice"), on("photosinternet"), DateTime.Today, "", on("textmedicalandscheduling"), changed);
+                    PrintRow("consents", client.PatientConsent.GetById(patientId), "Email", "EmailReminder", "EmailOtherInfo", "EmailMarketing", "TextPage", "TextPageReminder", "TextPageMarketing");
+                    Console.WriteLine("  e-mail for marketing: " + client.PatientConsent.HasEmailConsentForMarketing(patientId) + ", e-mail for medical and scheduling: " + client.PatientConsent.HasEmailMedicalScheduleConsent(patientId));
+                    return 0;
+                }
+            });
+        }
+
         /// <summary>The text an HTML page shows, on one line.</summary>
         static String HtmlText(String html)
         {
