@@ -439,6 +439,33 @@ CREATE TABLE EventTypeRemindersSent (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE Faxes (
+    FaxId INT NOT NULL AUTO_INCREMENT,
+    TransactionId VARCHAR(100) NULL DEFAULT '',
+    `Table` VARCHAR(100) NULL DEFAULT '',
+    RecordId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    `To` VARCHAR(50) NULL DEFAULT '',
+    Fax_Id VARCHAR(100) NULL DEFAULT '',
+    Status INT NOT NULL DEFAULT 0,
+    SentDate DATETIME NULL,
+    ErrorDate DATETIME NULL,
+    ReturnMessage TEXT NULL,
+    PRIMARY KEY (FaxId)
+);
+
+CREATE TABLE FaxesDownload (
+    FaxDownloadId INT NOT NULL AUTO_INCREMENT,
+    FaxId VARCHAR(100) NULL DEFAULT '',
+    ReceivedDate DATETIME NULL,
+    SendingFax VARCHAR(50) NULL DEFAULT '',
+    FileName VARCHAR(255) NOT NULL DEFAULT '',
+    Downloaded TINYINT(1) NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (FaxDownloadId)
+);
+
 CREATE TABLE FlatDiscountPct (
     DiscountPct DECIMAL(12,2) NOT NULL DEFAULT 0,
     DiscountPctId INT NOT NULL AUTO_INCREMENT,
@@ -2031,6 +2058,36 @@ CREATE TABLE Tabs (
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     ExternalId VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (TabId)
+);
+
+CREATE TABLE TaskCategories (
+    TaskCategoryId INT NOT NULL AUTO_INCREMENT,
+    CategoryName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TaskCategoryId)
+);
+
+CREATE TABLE Tasks (
+    TaskId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    Category VARCHAR(100) NULL DEFAULT '',
+    Method VARCHAR(100) NULL DEFAULT '',
+    Priority INT NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    AssignedTo INT NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    Deadline DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    EnteredBy VARCHAR(100) NULL DEFAULT '',
+    PatientApptId INT NOT NULL DEFAULT 0,
+    FaxId INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    Finished DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
+    TaskViewed TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (TaskId)
 );
 
 CREATE TABLE TaxTypes (

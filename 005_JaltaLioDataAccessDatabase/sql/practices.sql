@@ -13,6 +13,30 @@ CREATE TABLE DBClusters (
 
 -- MembershipUserName is the practice name a sign-in gives. Its database is the connection
 -- string base with {practice} replaced by that name in lower case.
+CREATE TABLE EFaxEvents (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Content TEXT NULL,
+    CreatedDate DATETIME NULL,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Type INT NOT NULL DEFAULT 0,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE EFaxPractices (
+    PracticeId INT NOT NULL,
+    EFaxUserId VARCHAR(100) NULL DEFAULT '',
+    EFaxNumber VARCHAR(50) NULL DEFAULT '',
+    EFaxEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    MyFaxUser VARCHAR(100) NULL DEFAULT '',
+    MyFaxPassword VARCHAR(255) NULL DEFAULT '',
+    MyFaxEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PracticeId)
+);
+
 CREATE TABLE Practices (
     PracticeId INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(100) NULL DEFAULT '',

@@ -131,6 +131,45 @@ namespace JaltaLio.Example
             });
         }
 
+        // Job 27, 005: an outgoing fax of the patient is queued with its task, listed as pending and marked sent; an
+        // incoming fax reaches the practice as the eFax webhook's event (the JSON given), which is routed to the practice by
+        // its fax number and turned into a fax to download.
+        static void RegisterFax()
+        {
+            Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (005: queue, list and send a fax; take the eFax event of a received fax to the practice's number)", args =>
+            {
+                if (args.Length < 4) return 1;
+                int patientId = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    client.EFax.UpdateConfiguration(client.LoggedPracticeMembershipUserName + "-efax", args[2], true, "", "", false);
+
+                    // Outgoing: the fax and the task that follows it until it is sent.
+                    var faxId = client.Faxes.Insert(Guid.NewGuid().ToString("N"), "Patients", patientId, args[1], "out-" + DateTime.Now.Ticks);
+                    var taskId = client.Tasks.Insert(patientId, "Fax", "Fax", 1, "Fax to " + args[1], client.LoggedUserId, DateTime.Now, DateTime.Now.AddDays(1), client.LoggedUserName, 0, false);
+                    client.Tasks.UpdatePriorityDeadline(taskId, 1, DateTime.Now.AddDays(1), faxId);
+                    Console.WriteLine("fax " + faxId + " to " + args[1] + " queued with task " + taskId + "; pending faxes:");
+                    Print(client.Faxes.GetPendingFaxes().Tables[0], "FaxId", "TransactionId", "Fax_Id");
+                    client.Faxes.UpdateAsSent(faxId, DateTime.Now);
+                    PrintRow("sent", client.Faxes.GetById(faxId), "FaxId", "To", "Status", "SentDate", "deadline");
+                    Console.WriteLine("  still pending: " + client.Faxes.GetPendingFaxes().Tables[0].Rows.Count);
+
+                    // Incoming: the webhook's event, routed to a practice, then taken by the practice.
+                    var eventText = File.ReadAllText(args[3]);
+                    var eventId = client.EFaxEvents.Insert(eventText);
+                    client.EFaxEvents.Process();
+                    client.EFaxEvents.ProcessPractice();
+                    var faxEvent = client.GetDataRow("SELECT * FROM {PracticesPrefix}EFaxEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
+                    PrintRow("eFax event", faxEvent, "Id", "PracticeId", "Type", "Processed", "Error", "ErrorMessage");
+                    Console.WriteLine("received faxes to download:");
+                    Print(client.FaxesDownload.GetNotProcessedNotDownloaded().Tables[0], "FaxDownloadId", "FaxId", "FileName", "ReceivedDate");
+                    Console.WriteLine("downloaded, not yet processed:");
+                    Print(client.FaxesDownload.GetNotProcessed().Tables[0], "FaxDownloadId", "FaxId", "FileName", "ReceivedDate");
+                    return Convert.ToBoolean(faxEvent["Error"]) ? 1 : 0;
+                }
+            });
+        }
+
         /// <summary>The text an HTML page shows, on one line.</summary>
         static String HtmlText(String html)
         {
