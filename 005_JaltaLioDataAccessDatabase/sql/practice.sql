@@ -555,6 +555,23 @@ CREATE TABLE HL7MessageServers (
     PRIMARY KEY (HL7MessageServerId)
 );
 
+CREATE TABLE IncomingCareSummaries (
+    IncomingCareSummaryId INT NOT NULL AUTO_INCREMENT,
+    ExternalId INT NOT NULL DEFAULT 0,
+    `From` VARCHAR(255) NULL DEFAULT '',
+    `To` VARCHAR(255) NULL DEFAULT '',
+    MailDate DATETIME NULL,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    Body TEXT NULL,
+    AttachmentCount INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(255) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    DownloadedUserId INT NOT NULL DEFAULT 0,
+    AssignedByUserId INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (IncomingCareSummaryId)
+);
+
 CREATE TABLE InventoryAdjustments (
     InventoryAdjustmentId INT NOT NULL AUTO_INCREMENT,
     ProductId INT NOT NULL DEFAULT 0,
@@ -696,6 +713,33 @@ CREATE TABLE ORCost (
 );
 
 -- The history of an appointment: a copy of its PatientAppointments row at each change.
+CREATE TABLE PatientAlertByPatient (
+    PatientId INT NOT NULL,
+    Date DATE NOT NULL,
+    chiefcomplaints TINYINT(1) NOT NULL DEFAULT 0,
+    problemlist TINYINT(1) NOT NULL DEFAULT 0,
+    vitalsigns TINYINT(1) NOT NULL DEFAULT 0,
+    allergies TINYINT(1) NOT NULL DEFAULT 0,
+    medications TINYINT(1) NOT NULL DEFAULT 0,
+    immunizations TINYINT(1) NOT NULL DEFAULT 0,
+    injectables TINYINT(1) NOT NULL DEFAULT 0,
+    measurements TINYINT(1) NOT NULL DEFAULT 0,
+    tissueexpanders TINYINT(1) NOT NULL DEFAULT 0,
+    implants TINYINT(1) NOT NULL DEFAULT 0,
+    massages TINYINT(1) NOT NULL DEFAULT 0,
+    aesthetics TINYINT(1) NOT NULL DEFAULT 0,
+    diagnoses TINYINT(1) NOT NULL DEFAULT 0,
+    procedures TINYINT(1) NOT NULL DEFAULT 0,
+    surgeries TINYINT(1) NOT NULL DEFAULT 0,
+    pastsurgicalhistory TINYINT(1) NOT NULL DEFAULT 0,
+    hospitalizations TINYINT(1) NOT NULL DEFAULT 0,
+    productsused TINYINT(1) NOT NULL DEFAULT 0,
+    familyhistory TINYINT(1) NOT NULL DEFAULT 0,
+    lasertreatments TINYINT(1) NOT NULL DEFAULT 0,
+    SocialHistory TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientId, Date)
+);
+
 CREATE TABLE PatientAppointmentChanges (
     ApptChangeId INT NOT NULL AUTO_INCREMENT,
     ChangeUserId INT NOT NULL DEFAULT 0,
@@ -1967,6 +2011,24 @@ CREATE TABLE ServiceFacilityProcedures (
 
 -- The practice's texts, sent (Sent) and received, by patient and by the two phone numbers;
 -- sms_messages_id is the id of a received text in the SMS service's messages.
+CREATE TABLE Slides (
+    SlideId INT NOT NULL AUTO_INCREMENT,
+    SlideShowId INT NOT NULL DEFAULT 0,
+    SlideTitle VARCHAR(100) NULL DEFAULT '',
+    Style INT NOT NULL DEFAULT 0,
+    Transition INT NOT NULL DEFAULT 0,
+    ShowTime INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    SlideStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (SlideId)
+);
+
+CREATE TABLE SlideShows (
+    SlideShowId INT NOT NULL AUTO_INCREMENT,
+    Title VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (SlideShowId)
+);
+
 CREATE TABLE SmsMessages (
     Id INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,

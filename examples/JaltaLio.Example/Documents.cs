@@ -170,6 +170,99 @@ namespace JaltaLio.Example
             });
         }
 
+        // Job 27, 005: a task about the patient assigned to a user, as that user's task list shows it, and a chart section
+        // of the patient marked as checked today (so that its "no data" alert is not shown).
+        static void RegisterTasks()
+        {
+            Job("db-task", "PATIENTID USERNAME CATEGORY NOTE SECTION   (005: assign a task about the patient to USERNAME, list it; mark the chart SECTION, e.g. allergies, as checked today)", args =>
+            {
+                if (args.Length < 5) return 1;
+                int patientId = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    var userId = client.Users.GetIdByUsername(args[1]);
+                    if (userId <= 0)
+                    {
+                        Console.WriteLine("no user " + args[1]);
+                        return 1;
+                    }
+                    var taskId = client.Tasks.Insert(patientId, args[2], "Phone", 1, args[3], userId, DateTime.Now, DateTime.Now.AddDays(2), client.LoggedUserName, 0, false);
+                    Console.WriteLine("task " + taskId + " assigned to " + args[1]);
+                    Console.WriteLine("tasks of the patient:");
+                    Print(client.Tasks.GetByPatientForListView(patientId).Tables[0], "TaskId", "Category", "Priority", "Notes", "UserFullName", "DeadLine", "Status");
+
+                    client.PatientAlertByPatient.InsertUpdate(patientId, DateTime.Today, new List<String> { args[4] });
+                    Console.WriteLine("chart sections checked today: " + String.Join(", ", client.PatientAlertByPatient.GetByPatientId(patientId, DateTime.Today)));
+                }
+
+                // The user's own task list, signed in as that user.
+                using (var user = OpenDatabase(false))
+                {
+                    user.ChangeTo(Environment.GetEnvironmentVariable("JALTALIO_PRACTICE") ?? "demo", args[1]);
+                    Console.WriteLine("pending tasks of " + user.LoggedUserName + ":");
+                    var tasks = user.Tasks.GetByAssignedToUserForListView(true, 0, 0).Tables[0];
+                    Print(tasks, "TaskId", "PatientFullName", "Category", "Priority", "Notes", "DeadLine", "Bolded");
+                    return tasks.Rows.Count > 0 ? 0 : 1;
+                }
+            });
+        }
+
+        // Job 27, 005: the patient's photo stored and read back, and a slide show with the photo as its slide.
+        static void RegisterPhotos()
+        {
+            Job("db-photo", "PATIENTID IMAGE SLIDESHOWTITLE   (005: store the patient's photo and read it back; a slide show with it as a slide)", args =>
+            {
+                if (args.Length < 3) return 1;
+                int patientId = Int32.Parse(args[0]);
+                var image = File.ReadAllBytes(args[1]);
+                using (var client = OpenDatabase())
+                {
+                    client.PatientPhotos.InsertByPatientId(patientId);
+                    var storageId = client.PatientPhotos.GetStorageIdByPatientId(patientId);
+                    client.Storage.Upload(storageId, image);
+                    var back = client.Storage.Download(client.PatientPhotos.GetStorageIdByPatientId(patientId));
+                    Console.WriteLine("photo of patient " + patientId + " stored: " + client.PatientPhotos.ExistsByPatientId(patientId) + ", " + client.Storage.GetPathById(storageId) + ", read back " + back.Length + " bytes, same: " + back.SequenceEqual(image));
+
+                    var slideShowId = client.SlideShows.Insert(args[2]);
+                    var slideId = client.Slides.Insert(slideShowId, Path.GetFileName(args[1]), 0, 0, 5);
+                    client.Storage.Upload(client.Slides.GetSlideStorageIdById(slideId), image);
+                    Console.WriteLine("slide shows:");
+                    Print(client.SlideShows.GetForComboBox().Tables[0], "SlideShowId", "Title");
+                    Console.WriteLine("slides of " + args[2] + ":");
+                    foreach (DataRow slide in client.Slides.GetBySlideShowId(slideShowId).Tables[0].Rows)
+                        Console.WriteLine("  " + slide["SlideId"] + " | " + slide["SlideTitle"] + " | " + slide["OrderNum"] + " | " + client.Storage.Download(client.Slides.GetSlideStorageIdById(Convert.ToInt32(slide["SlideId"]))).Length + " bytes");
+                    return back.SequenceEqual(image) ? 0 : 1;
+                }
+            });
+        }
+
+        // Job 27, 005: a care summary received by Direct secure message is stored for the user's Direct account and listed.
+        static void RegisterCareSummaries()
+        {
+            Job("db-care-summary", "FILE FROM TO SUBJECT   (005: store a care summary received from FROM for the Direct address TO and list the user's incoming summaries)", args =>
+            {
+                if (args.Length < 4) return 1;
+                var bytes = File.ReadAllBytes(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    // The message id the Direct service gives; the same message received again is not stored twice.
+                    var externalId = BitConverter.ToInt32(System.Security.Cryptography.SHA1.Create().ComputeHash(bytes), 0) & Int32.MaxValue;
+                    var id = client.IncomingCareSummaries.Insert(externalId, args[1], args[2], DateTime.Now, args[3], "Care summary attached", 1, Path.GetFileName(args[0]), client.LoggedUserId, client.LoggedUserId, 0);
+                    if (id > 0)
+                    {
+                        client.Storage.Upload(client.IncomingCareSummaries.GetStorageIdById(id), bytes);
+                        Console.WriteLine("care summary " + id + " stored (" + bytes.Length + " bytes)");
+                    }
+                    else
+                        Console.WriteLine("care summary " + externalId + " was received before");
+                    Console.WriteLine("incoming care summaries:");
+                    foreach (DataRow row in client.IncomingCareSummaries.GetByUserForListView(client.LoggedUserId).Tables[0].Rows)
+                        Console.WriteLine("  " + row["IncomingCareSummaryId"] + " | " + row["From"] + " | " + row["Subject"] + " | " + row["MailDate"] + " | " + client.Storage.Download(client.IncomingCareSummaries.GetStorageIdById(Convert.ToInt32(row["IncomingCareSummaryId"]))).Length + " bytes");
+                    return 0;
+                }
+            });
+        }
+
         /// <summary>The text an HTML page shows, on one line.</summary>
         static String HtmlText(String html)
         {
