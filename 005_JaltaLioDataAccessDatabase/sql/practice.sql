@@ -418,6 +418,7 @@ CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     EventTypeId INT NOT NULL AUTO_INCREMENT,
+    DefaultDuration INT NOT NULL DEFAULT 0,
     PRIMARY KEY (EventTypeId)
 );
 
@@ -706,6 +707,13 @@ CREATE TABLE Occupation (
     PRIMARY KEY (OccupationId)
 );
 
+CREATE TABLE OnlineAppointments (
+    OnlineAppointmentId INT NOT NULL AUTO_INCREMENT,
+    JaltaLioPatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (OnlineAppointmentId)
+);
+
 CREATE TABLE ORCost (
     ORCostId INT NOT NULL AUTO_INCREMENT,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
@@ -804,11 +812,11 @@ CREATE TABLE PatientAppointmentConfirmationCode (
 );
 
 CREATE TABLE PatientAppointmentProcedureOfInterests (
-    Id INT NOT NULL AUTO_INCREMENT,
+    PatientAppointmentProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
     PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     ProcedureCategoryId INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (Id)
+    PRIMARY KEY (PatientAppointmentProcedureOfInterestId)
 );
 
 CREATE TABLE PatientAppointments (
@@ -853,7 +861,15 @@ CREATE TABLE PatientAppointments (
     Confirmed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
+    MyAppointmentNowId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ApptId)
+);
+
+CREATE TABLE PatientApptResources (
+    PatientApptResourceId INT NOT NULL AUTO_INCREMENT,
+    PatientApptId INT NOT NULL DEFAULT 0,
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientApptResourceId)
 );
 
 CREATE TABLE PatientAspire (
@@ -1561,6 +1577,23 @@ CREATE TABLE Patients (
     PRIMARY KEY (PatientId)
 );
 
+CREATE TABLE PatientSecureMessages (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ExternalId INT NOT NULL DEFAULT 0,
+    Date DATETIME NULL,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    Message TEXT NULL,
+    FromPatient TINYINT(1) NOT NULL DEFAULT 0,
+    FromPractice TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    UserName VARCHAR(100) NULL DEFAULT '',
+    Viewed TINYINT(1) NOT NULL DEFAULT 0,
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    AssignedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientTreatmentPlans (
     DeletedUserId INT NOT NULL DEFAULT 0,
     PatientTreatmentPlanId INT NOT NULL AUTO_INCREMENT,
@@ -1830,6 +1863,7 @@ CREATE TABLE Providers (
     DEA VARCHAR(30) NULL DEFAULT '',
     Email VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ApptResourceId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProviderId)
 );
 

@@ -47,6 +47,7 @@ CREATE TABLE Practices (
     DBClusterId INT NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     AuthenticationEnabled TINYINT(1) NOT NULL DEFAULT 0,
+    MyJaltaLioPracticeId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PracticeId),
     UNIQUE KEY (MembershipUserName)
 );

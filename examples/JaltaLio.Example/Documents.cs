@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
 using MimeKit;
 
@@ -259,6 +260,66 @@ namespace JaltaLio.Example
                     foreach (DataRow row in client.IncomingCareSummaries.GetByUserForListView(client.LoggedUserId).Tables[0].Rows)
                         Console.WriteLine("  " + row["IncomingCareSummaryId"] + " | " + row["From"] + " | " + row["Subject"] + " | " + row["MailDate"] + " | " + client.Storage.Download(client.IncomingCareSummaries.GetStorageIdById(Convert.ToInt32(row["IncomingCareSummaryId"]))).Length + " bytes");
                     return 0;
+                }
+            });
+        }
+
+        // Job 27, 005: the patient portal registers a patient with the practice (matched to a patient of the practice, or
+        // added) and books an appointment for it; the patient writes a message in the portal, which reaches the practice as
+        // a secure message of the patient; the practice answers it, and the answer goes back to the portal.
+        static void RegisterPortalMessages()
+        {
+            Job("db-portal", "LAST FIRST YYYY-MM-DD EMAIL CELLPHONE \"YYYY-MM-DD HH:MM\" REASON SUBJECT MESSAGE REPLY [TYPEID LOCATIONID RESOURCEID]   (005: a portal patient and appointment of the type, location and resource given, else none, a message from the patient and the practice's answer)", args =>
+            {
+                if (args.Length < 10) return 1;
+                using (var client = OpenDatabase())
+                {
+                    // The practice's account in the portal carries the number the portal knows it by.
+                    var portalPracticeId = client.LoggedPracticeId;
+                    var practice = client.LoggedPracticeMembershipUserName;
+                    client.Practices.UpdateMyJaltaLioPracticeIdByMembershipUserName(practice, portalPracticeId);
+
+                    var patient = client.MyJaltaLio.InsertPatient(new MyJaltaLioPatient
+                    {
+                        PracticeId = portalPracticeId, LastName = args[0], FirstName = args[1], DateOfBirth = ParseDate(args[2]), Email = args[3], CellPhone = args[4], PatientCreationEnabled = true
+                    });
+                    if (patient.Error)
+                    {
+                        Console.WriteLine(patient.ErrorMessage);
+                        return 2;
+                    }
+                    // A patient new to the portal gets the portal's number for it, which the practice keeps.
+                    if (patient.MyJaltaLioId <= 0)
+                    {
+                        patient.MyJaltaLioId = 1000 + patient.JaltaLioId;
+                        client.MyJaltaLio.UpdatePatient(patient);
+                    }
+                    Console.WriteLine("portal patient " + patient.MyJaltaLioId + " is patient " + patient.JaltaLioId + " of " + client.LoggedPracticeName);
+
+                    var portalAppointmentId = (Int32)(DateTime.Now.Ticks % 1000000);
+                    Func<Int32, Int32> id = i => args.Length > i ? Int32.Parse(args[i]) : 0;
+                    client.MyJaltaLio.InsertAppointment(portalPracticeId, patient.MyJaltaLioId, portalAppointmentId, 0, ParseDate(args[5]), id(11), id(12), id(10), "Booked in the portal", args[6]);
+                    Console.WriteLine("appointments:");
+                    Print(client.PatientAppointments.GetByPatientId(patient.JaltaLioId).Tables[0], "apptid", "apptdate", "apptduration", "provider", "reason");
+
+                    // The patient's message, written in the portal, taken by the practice as a secure message.
+                    client.MyJaltaLioMessages.InsertMessage(portalPracticeId, patient.MyJaltaLioId, DateTime.Now, args[7], args[8], 0, args[1] + " " + args[0], true, false);
+                    var lastMessageId = 0;
+                    foreach (DataRow message in client.MyJaltaLioMessages.GetMessagesFromPatient(portalPracticeId, patient.MyJaltaLioId).Tables[0].Rows)
+                    {
+                        client.PatientSecureMessages.Insert(patient.JaltaLioId, Convert.ToDateTime(message["Date"]), message["Subject"].ToString(), message["MessageContent"].ToString(), true, false, 0, message["UserName"].ToString());
+                        lastMessageId = Convert.ToInt32(message["Id"]);
+                    }
+                    client.MyJaltaLioMessages.ClearMessagesFromPatient(portalPracticeId, patient.MyJaltaLioId, lastMessageId);
+                    Console.WriteLine("messages from the patient waiting in the portal: " + client.MyJaltaLioMessages.GetMessagesFromPatient(portalPracticeId, patient.MyJaltaLioId).Tables[0].Rows.Count);
+
+                    // The answer, kept with the patient and sent to the portal.
+                    client.PatientSecureMessages.Insert(patient.JaltaLioId, DateTime.Now, "RE: " + args[7], args[9], false, true, client.LoggedUserId, client.LoggedUserName);
+                    client.MyJaltaLioMessages.InsertMessage(portalPracticeId, patient.MyJaltaLioId, DateTime.Now, "RE: " + args[7], args[9], client.LoggedUserId, client.LoggedUserName, false, true);
+                    Console.WriteLine("secure messages of the patient:");
+                    var messages = client.PatientSecureMessages.GetByPatientForMessageListBox(patient.JaltaLioId, true).Tables[0];
+                    Print(messages, "id", "Date", "Subject", "Message", "FromPatient", "UserName", "Viewed");
+                    return messages.Rows.Count > 1 ? 0 : 1;
                 }
             });
         }
