@@ -538,6 +538,16 @@ CREATE TABLE GlobalSettings (
     TextNowAutoResponseMessage TEXT NULL,
     UseDocumentHeadersFrom INT NOT NULL DEFAULT 0,
     DefaultDocumentHeaderId INT NOT NULL DEFAULT 0,
+    EmailFrom VARCHAR(100) NULL DEFAULT '',
+    EmailDisplayName VARCHAR(100) NULL DEFAULT '',
+    SMTPUserName VARCHAR(100) NULL DEFAULT '',
+    SMTPPort INT NOT NULL DEFAULT 0,
+    SMTPServer VARCHAR(100) NULL DEFAULT '',
+    SMTPEnableSsl INT NOT NULL DEFAULT 0,
+    SMTPPassword VARCHAR(255) NULL DEFAULT '',
+    ReminderActionReferToFriendTemplateId INT NOT NULL DEFAULT 0,
+    ApptReminderIncludeConfirmedAppointments TINYINT(1) NOT NULL DEFAULT 0,
+    EmailServerId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (GlobalSettingsId)
 );
 
@@ -2264,6 +2274,7 @@ CREATE TABLE Users (
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
     SignatureStorageId INT NOT NULL DEFAULT 0,
+    UserTitle VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (UserId)
 );
 

@@ -11,10 +11,14 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        /// <summary>A document template of the practice: its row, and its RTF (with merge fields) in the practice storage.</summary>
+        /// <summary>
+        /// A document template of the practice: its row (the one of that name, else a new one), and its RTF (with merge
+        /// fields) in the practice storage.
+        /// </summary>
         static Int32 InsertTemplate(DataAccessClient client, Int32 templateType, String name, String documentType, String tab, String rtfFile)
         {
-            var templateId = client.DocumentTemplates.Insert(templateType, name, name, documentType, tab, false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
+            var row = client.DocumentTemplates.GetByTemplateName(name);
+            var templateId = row != null ? Convert.ToInt32(row["DocumentTemplateId"]) : client.DocumentTemplates.Insert(templateType, name, name, documentType, tab, false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
             client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId), File.ReadAllText(rtfFile));
             return templateId;
         }
@@ -320,6 +324,63 @@ namespace JaltaLio.Example
                     var messages = client.PatientSecureMessages.GetByPatientForMessageListBox(patient.JaltaLioId, true).Tables[0];
                     Print(messages, "id", "Date", "Subject", "Message", "FromPatient", "UserName", "Viewed");
                     return messages.Rows.Count > 1 ? 0 : 1;
+                }
+            });
+        }
+
+        // Job 27, 005: template mail. The practice's mail server (the SMTP stand-in) is set in its settings, which also
+        // registers it with the e-mail sending service (its stand-in at JaltaLioEmailSendingApiUrl); the user who may design
+        // templates is set up there; an HTML template made in the service's template builder is listed among the
+        // practice's templates and read, and filled for the patient; then a letter template of the practice and the
+        // service's template are sent by mail through the practice's mail server, which keeps each mail.
+        static void RegisterTemplateMail()
+        {
+            Job("db-template-mail", "PATIENTID TO TEMPLATE.rtf TEMPLATE.html   (005: set up e-mail sending, read and fill the service's HTML template, mail both templates over SMTP)", args =>
+            {
+                if (args.Length < 4) return 1;
+                int patientId = Int32.Parse(args[0]);
+                if (Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null) DefaultAppSettings("JaltaLio.CryptoKey=JaltaLio.Example");
+                using (var smtp = new SmtpServer.SmtpMailServer(FreePort()))
+                using (var sending = new PartnerServices.EmailSendingService(System.Configuration.ConfigurationManager.AppSettings["JaltaLioEmailSendingApiUrl"]))
+                using (var client = OpenDatabase())
+                {
+                    var from = "office@" + client.LoggedPracticeMembershipUserName + ".test";
+                    client.GlobalSettings.UpdateApptReminderSettings(from, client.LoggedPracticeName, "office", smtp.Port.ToString(), "127.0.0.1", 0, JaltaLio.Cryptography.Crypto.EncryptString("office-password"), 0, false);
+                    Console.WriteLine("mail server 127.0.0.1:" + smtp.Port + ", mails kept in " + smtp.Folder);
+
+                    // The user who designs e-mail templates, set up with the sending service.
+                    foreach (var right in new[] { "Back Office - Design Studio", "Back Office - Design Studio - Email Template Builder - Add", "Back Office - Design Studio - Email Template Builder - Edit" })
+                        if (!client.AccessRights.GetByUserId(client.LoggedUserId, right).Contains(right)) client.AccessRights.Insert(0, client.LoggedUserId, right, 1);
+                    client.Users.SetupEmailSending();
+                    Console.WriteLine("e-mail sending account " + client.EmailSendingInterface.GetDefaultAccountId(client.LoggedPracticeMembershipUserName) + " for " + client.LoggedUserName);
+
+                    // The HTML template, saved in the service's template builder, and the practice's letter template.
+                    var html = File.ReadAllText(args[3]);
+                    var title = System.Text.RegularExpressions.Regex.Match(html, "(?is)<title>(.*?)</title>").Groups[1].Value;
+                    var serviceTemplateId = sending.SaveTemplate(client.LoggedPracticeMembershipUserName, Path.GetFileNameWithoutExtension(args[3]), title, html, "Mail");
+                    var letterId = InsertTemplate(client, 1, Path.GetFileNameWithoutExtension(args[2]), "Email", "Letters", args[2]);
+                    Console.WriteLine("templates:");
+                    Print(client.DocumentTemplates.Get().Tables[0], "documenttemplateid", "templatename", "documenttype", "tabvalue");
+                    var stored = client.DocumentTemplates.GetEmailBodyHTML(serviceTemplateId);
+                    Console.WriteLine("service template " + serviceTemplateId + " as kept: \"" + stored["subject"] + "\" " + HtmlText(stored["body"].ToString()));
+                    // As the practice's template list numbers it: a service template is listed under its id negated.
+                    var filled = client.PatientEncounterNotes.GetEmailBodyHTML(patientId, -serviceTemplateId, 0);
+                    Console.WriteLine("filled for patient " + patientId + ": \"" + filled["strBody"] + "\" " + HtmlText(filled["strFooter"].ToString()));
+
+                    // Both templates mailed through the practice's mail server; the letter is also filed with the patient.
+                    var email = new Email(client);
+                    email.SendEmail(letterId, new List<Int32>(), false, args[1], "", new DataPointControls(client), nPatientId: patientId, addToPatientDocuments: true,
+                        patientCommunications: "Letter mailed", patientCommunicationsSubject: "Letter", bReplacePatientLinkFields: true);
+                    email.SendEmail(-serviceTemplateId, new List<Int32>(), false, args[1], title, nPatientId: patientId);
+                    var mails = Directory.GetFiles(smtp.Folder, "*.eml").OrderBy(f => f).ToList();
+                    Console.WriteLine("mails kept by the mail server: " + mails.Count);
+                    foreach (var file in mails.Skip(Math.Max(0, mails.Count - 2)))
+                    {
+                        var mail = MimeMessage.Load(file);
+                        Console.WriteLine("  " + Path.GetFileName(file) + ": from " + mail.From + " to " + mail.To + ", \"" + mail.Subject + "\" " + HtmlText(mail.HtmlBody));
+                    }
+                    PrintRow("filed", client.ClinicalDocuments.GetByPatientIdAndDescription(patientId, client.DocumentTemplates.GetEmailSubjectById(letterId)), "CDocumentId", "Description", "DocumentTemplateId");
+                    return 0;
                 }
             });
         }
