@@ -136,12 +136,13 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: an outgoing fax of the patient is queued with its task, listed as pending and marked sent; an
-        // incoming fax reaches the practice as the eFax webhook's event (the JSON given), which is routed to the practice by
-        // its fax number and turned into a fax to download.
+        // Job 27, 005: an outgoing fax of the patient is queued with its task and listed as pending. The eFax service posts
+        // an event to the practice's webhook for each fax: the one that the outgoing fax was delivered (made here, as the
+        // service sends it) and the one of a fax received at the practice's number (the JSON given). The events are routed
+        // to the practice and taken: the fax is marked sent and its task done, the received fax waits to be downloaded.
         static void RegisterFax()
         {
-            Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (005: queue, list and send a fax; take the eFax event of a received fax to the practice's number)", args =>
+            Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (005: queue a fax and have it marked sent by the eFax event; take the eFax event of a fax received at the practice's number)", args =>
             {
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -150,27 +151,37 @@ namespace JaltaLio.Example
                     client.EFax.UpdateConfiguration(client.LoggedPracticeMembershipUserName + "-efax", args[2], true, "", "", false);
 
                     // Outgoing: the fax and the task that follows it until it is sent.
-                    var faxId = client.Faxes.Insert(Guid.NewGuid().ToString("N"), "Patients", patientId, args[1], "out-" + DateTime.Now.Ticks);
+                    var faxNumber = "out" + DateTime.Now.Ticks;
+                    var faxId = client.Faxes.Insert(Guid.NewGuid().ToString("N"), "Patients", patientId, args[1], faxNumber);
                     var taskId = client.Tasks.Insert(patientId, "Fax", "Fax", 1, "Fax to " + args[1], client.LoggedUserId, DateTime.Now, DateTime.Now.AddDays(1), client.LoggedUserName, 0, false);
                     client.Tasks.UpdatePriorityDeadline(taskId, 1, DateTime.Now.AddDays(1), faxId);
                     Console.WriteLine("fax " + faxId + " to " + args[1] + " queued with task " + taskId + "; pending faxes:");
                     Print(client.Faxes.GetPendingFaxes().Tables[0], "FaxId", "TransactionId", "Fax_Id");
-                    client.Faxes.UpdateAsSent(faxId, DateTime.Now);
-                    PrintRow("sent", client.Faxes.GetById(faxId), "FaxId", "To", "Status", "SentDate", "deadline");
-                    Console.WriteLine("  still pending: " + client.Faxes.GetPendingFaxes().Tables[0].Rows.Count);
 
-                    // Incoming: the webhook's event, routed to a practice, then taken by the practice.
-                    var eventText = File.ReadAllText(args[3]);
-                    var eventId = client.EFaxEvents.Insert(eventText);
+                    // The webhook's events: the outgoing fax delivered, and the fax received.
+                    var sent = client.EFaxEvents.Insert(Newtonsoft.Json.JsonConvert.SerializeObject(new
+                    {
+                        direction = "OUTBOUND", fax_id = faxNumber, status = "complete", completed_timestamp = DateTime.UtcNow,
+                        client_data = new { client_id = client.LoggedPracticeId.ToString(), client_reference_id = client.LoggedPracticeId.ToString() }
+                    }));
+                    var received = client.EFaxEvents.Insert(File.ReadAllText(args[3]));
                     client.EFaxEvents.Process();
                     client.EFaxEvents.ProcessPractice();
-                    var faxEvent = client.GetDataRow("SELECT * FROM {PracticesPrefix}EFaxEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
-                    PrintRow("eFax event", faxEvent, "Id", "PracticeId", "Type", "Processed", "Error", "ErrorMessage");
+                    var error = false;
+                    foreach (var eventId in new[] { sent, received })
+                    {
+                        var faxEvent = client.GetDataRow("SELECT * FROM {PracticesPrefix}EFaxEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
+                        PrintRow("eFax event", faxEvent, "Id", "PracticeId", "Type", "Processed", "Error", "ErrorMessage");
+                        error |= Convert.ToBoolean(faxEvent["Error"]);
+                    }
+                    PrintRow("fax", client.Faxes.GetById(faxId), "FaxId", "To", "Status", "SentDate");
+                    PrintRow("task", client.Tasks.GetById(taskId), "TaskId", "Notes", "Status", "Finished");
+                    Console.WriteLine("still pending: " + client.Faxes.GetPendingFaxes().Tables[0].Rows.Count);
                     Console.WriteLine("received faxes to download:");
                     Print(client.FaxesDownload.GetNotProcessedNotDownloaded().Tables[0], "FaxDownloadId", "FaxId", "FileName", "ReceivedDate");
                     Console.WriteLine("downloaded, not yet processed:");
                     Print(client.FaxesDownload.GetNotProcessed().Tables[0], "FaxDownloadId", "FaxId", "FileName", "ReceivedDate");
-                    return Convert.ToBoolean(faxEvent["Error"]) ? 1 : 0;
+                    return error ? 1 : 0;
                 }
             });
         }

@@ -31,15 +31,17 @@ namespace JaltaLio.Tests.Documents
             var taskId = client.Tasks.Insert(patientId, "Fax", "Fax", 1, "Fax", client.LoggedUserId, DateTime.Now, DateTime.Now.AddDays(1), "admin", 0, false);
             client.Tasks.UpdatePriorityDeadline(taskId, 1, DateTime.Now.AddDays(1), faxId);
             Assert.Equal(faxId, Convert.ToInt32(client.Faxes.GetPendingFaxes().Tables[0].Rows.Cast<DataRow>().Single()["FaxId"]));
-            client.Faxes.UpdateAsSent(faxId, DateTime.Now);
-            Assert.Empty(client.Faxes.GetPendingFaxes().Tables[0].Rows);
-            Assert.Equal(1, Convert.ToInt32(client.Faxes.GetById(faxId)["Status"]));
 
             client.EFax.UpdateConfiguration("user", PracticeFax, true, "", "", false);
+            client.EFaxEvents.Insert("{\"direction\": \"OUTBOUND\", \"fax_id\": \"F1\", \"status\": \"complete\", \"completed_timestamp\": \"2026-03-02T10:00:00\", " +
+                "\"client_data\": {\"client_id\": \"1\", \"client_reference_id\": \"1\"}}");
             var eventId = client.EFaxEvents.Insert(Inbound(PracticeFax, "abc1"));
             client.EFaxEvents.Insert(Inbound(PracticeFax, "abc1"));
             client.EFaxEvents.Process();
             client.EFaxEvents.ProcessPractice();
+            Assert.Empty(client.Faxes.GetPendingFaxes().Tables[0].Rows);
+            Assert.Equal(new DateTime(2026, 3, 2, 10, 0, 0), Convert.ToDateTime(client.Faxes.GetById(faxId)["SentDate"]));
+            Assert.Equal(1, Convert.ToInt32(client.Tasks.GetById(taskId)["Status"]));
             Assert.True(Convert.ToBoolean(Event(eventId)["Processed"]));
             var download = client.FaxesDownload.GetNotProcessedNotDownloaded().Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal("abc1", download["FaxId"]);
