@@ -84,7 +84,8 @@ namespace JaltaLio.Example
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);
                 var given = args[3].ToLowerInvariant().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                var unknown = given.Where(c => Array.IndexOf(ConsentFields, c) < 1).ToList();
+                var valued = new[] { "mailaddresstype", "preferredcontactmethod", "workbtcid", "homebtcid", "cellbtcid", "photosdate", "photolimitation" };
+                var unknown = given.Where(c => Array.IndexOf(ConsentFields, c) < 1 || valued.Contains(c)).ToList();
                 if (unknown.Count > 0)
                 {
                     Console.WriteLine("unknown consent: " + String.Join(", ", unknown));
