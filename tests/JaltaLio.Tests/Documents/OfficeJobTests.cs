@@ -9,6 +9,7 @@ using Xunit;
 namespace JaltaLio.Tests.Documents
 {
     /// <summary>Faxes, tasks and chart checks, photos and slide shows, incoming care summaries (db-fax, db-task, db-photo, db-care-summary).</summary>
+    [Collection("document jobs")]
     public class OfficeJobTests : PracticeJobTest
     {
         const String PracticeFax = "+15555550100";

@@ -13,7 +13,7 @@ namespace JaltaLio.Tests.Documents
     {
         const Int32 PortalPracticeId = 77;
 
-        public PortalJobTests() : base("t027c", "myjaltaliomessage")
+        public PortalJobTests() : base("t027c", "membership", "myjaltaliomessage")
         {
             client.Practices.UpdateMyJaltaLioPracticeIdByMembershipUserName("demo", PortalPracticeId);
         }

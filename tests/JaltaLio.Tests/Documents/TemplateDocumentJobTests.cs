@@ -12,6 +12,7 @@ using Xunit;
 namespace JaltaLio.Tests.Documents
 {
     /// <summary>Letters, encounter notes, handouts and consent forms from the practice's templates (db-letter, db-consent).</summary>
+    [Collection("document jobs")]
     public class TemplateDocumentJobTests : PracticeJobTest
     {
         readonly Int32 patientId;

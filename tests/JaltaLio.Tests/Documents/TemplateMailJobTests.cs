@@ -14,6 +14,7 @@ namespace JaltaLio.Tests.Documents
     /// Template mail (db-template-mail): the practice's mail server is the SMTP stand-in, the e-mail sending service its
     /// stand-in at the address of App.config (read once per process).
     /// </summary>
+    [Collection("document jobs")]
     public class TemplateMailJobTests : PracticeJobTest
     {
         readonly SmtpServer.SmtpMailServer smtp;
