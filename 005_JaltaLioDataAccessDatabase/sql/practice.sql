@@ -324,6 +324,8 @@ CREATE TABLE ClinicalDocuments (
     FileStorageId INT NOT NULL DEFAULT 0,
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     FilePath VARCHAR(255) NULL DEFAULT '',
+    Header TEXT NULL,
+    Pages INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CDocumentId)
 );
 
@@ -701,6 +703,10 @@ CREATE TABLE DocumentTemplates (
     AnnotationStorageId INT NOT NULL DEFAULT 0,
     TemplateHtmlStorageId INT NOT NULL DEFAULT 0,
     TemplatePdfStorageId INT NOT NULL DEFAULT 0,
+    UploadedToMyJaltaLio TINYINT(1) NOT NULL DEFAULT 0,
+    LastUploadToMyJaltaLio DATETIME NULL,
+    SyncToMyPN TINYINT(1) NOT NULL DEFAULT 0,
+    SyncToMyPNRequired TINYINT(1) NOT NULL DEFAULT 0,
     TemplateRtf LONGTEXT NULL,
     FileName VARCHAR(255) NULL DEFAULT '',
     Annotation TEXT NULL,
@@ -715,6 +721,9 @@ CREATE TABLE DocumentTypes (
     Extension VARCHAR(20) NULL DEFAULT '',
     DocumentStorageLocationId INT NOT NULL DEFAULT 0,
     MetaDataStorageLocationId INT NOT NULL DEFAULT 0,
+    DocumentType INT NOT NULL DEFAULT 0,
+    OpenInExternalApp TINYINT(1) NOT NULL DEFAULT 0,
+    AutoPreview TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (DocumentTypeId)
 );
 
@@ -770,6 +779,7 @@ CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     EventTypeId INT NOT NULL AUTO_INCREMENT,
+    DefaultDuration INT NOT NULL DEFAULT 0,
     PRIMARY KEY (EventTypeId)
 );
 
@@ -796,6 +806,17 @@ CREATE TABLE Faxes (
     `Table` VARCHAR(100) NULL DEFAULT '',
     RecordId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (FaxId)
+);
+
+CREATE TABLE FaxesDownload (
+    FaxDownloadId INT NOT NULL AUTO_INCREMENT,
+    FaxId VARCHAR(100) NULL DEFAULT '',
+    ReceivedDate DATETIME NULL,
+    SendingFax VARCHAR(50) NULL DEFAULT '',
+    FileName VARCHAR(255) NOT NULL DEFAULT '',
+    Downloaded TINYINT(1) NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (FaxDownloadId)
 );
 
 CREATE TABLE FlatDiscountPct (
@@ -867,9 +888,20 @@ CREATE TABLE GlobalSettings (
     DefaultMetaDataStorageLocationId INT NOT NULL DEFAULT 0,
     DefaultTextReminderActionApptConfirmId INT NOT NULL DEFAULT 0,
     TextNowAutoResponseMessage TEXT NULL,
+    UseDocumentHeadersFrom INT NOT NULL DEFAULT 0,
+    DefaultDocumentHeaderId INT NOT NULL DEFAULT 0,
+    EmailFrom VARCHAR(100) NULL DEFAULT '',
+    EmailDisplayName VARCHAR(100) NULL DEFAULT '',
+    SMTPUserName VARCHAR(100) NULL DEFAULT '',
+    SMTPPort INT NOT NULL DEFAULT 0,
+    SMTPServer VARCHAR(100) NULL DEFAULT '',
+    SMTPEnableSsl INT NOT NULL DEFAULT 0,
     AutoCloseCashDrawer TINYINT(1) NOT NULL DEFAULT 0,
     FieldsEncrypted TINYINT(1) NOT NULL DEFAULT 0,
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
+    ReminderActionReferToFriendTemplateId INT NOT NULL DEFAULT 0,
+    ApptReminderIncludeConfirmedAppointments TINYINT(1) NOT NULL DEFAULT 0,
+    EmailServerId INT NOT NULL DEFAULT 0,
     MyFaxPassword VARCHAR(255) NULL DEFAULT '',
     MyFaxAPISecret VARCHAR(255) NULL DEFAULT '',
     AutoSkipStepsWithoutConsent TINYINT(1) NOT NULL DEFAULT 0,
@@ -971,6 +1003,23 @@ CREATE TABLE HL7MessageServers (
     UrlInviteLabel VARCHAR(100) NULL DEFAULT '',
     TotalMessages INT NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
+);
+
+CREATE TABLE IncomingCareSummaries (
+    IncomingCareSummaryId INT NOT NULL AUTO_INCREMENT,
+    ExternalId INT NOT NULL DEFAULT 0,
+    `From` VARCHAR(255) NULL DEFAULT '',
+    `To` VARCHAR(255) NULL DEFAULT '',
+    MailDate DATETIME NULL,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    Body TEXT NULL,
+    AttachmentCount INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(255) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    DownloadedUserId INT NOT NULL DEFAULT 0,
+    AssignedByUserId INT NOT NULL DEFAULT 0,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (IncomingCareSummaryId)
 );
 
 -- The lab results filed from HL7 messages.
@@ -1190,10 +1239,45 @@ CREATE TABLE Occupation (
     PRIMARY KEY (OccupationId)
 );
 
+CREATE TABLE OnlineAppointments (
+    OnlineAppointmentId INT NOT NULL AUTO_INCREMENT,
+    JaltaLioPatientId INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (OnlineAppointmentId)
+);
+
 CREATE TABLE ORCost (
     ORCostId INT NOT NULL AUTO_INCREMENT,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ORCostId)
+);
+
+-- The history of an appointment: a copy of its PatientAppointments row at each change.
+CREATE TABLE PatientAlertByPatient (
+    PatientId INT NOT NULL,
+    Date DATE NOT NULL,
+    chiefcomplaints TINYINT(1) NOT NULL DEFAULT 0,
+    problemlist TINYINT(1) NOT NULL DEFAULT 0,
+    vitalsigns TINYINT(1) NOT NULL DEFAULT 0,
+    allergies TINYINT(1) NOT NULL DEFAULT 0,
+    medications TINYINT(1) NOT NULL DEFAULT 0,
+    immunizations TINYINT(1) NOT NULL DEFAULT 0,
+    injectables TINYINT(1) NOT NULL DEFAULT 0,
+    measurements TINYINT(1) NOT NULL DEFAULT 0,
+    tissueexpanders TINYINT(1) NOT NULL DEFAULT 0,
+    implants TINYINT(1) NOT NULL DEFAULT 0,
+    massages TINYINT(1) NOT NULL DEFAULT 0,
+    aesthetics TINYINT(1) NOT NULL DEFAULT 0,
+    diagnoses TINYINT(1) NOT NULL DEFAULT 0,
+    procedures TINYINT(1) NOT NULL DEFAULT 0,
+    surgeries TINYINT(1) NOT NULL DEFAULT 0,
+    pastsurgicalhistory TINYINT(1) NOT NULL DEFAULT 0,
+    hospitalizations TINYINT(1) NOT NULL DEFAULT 0,
+    productsused TINYINT(1) NOT NULL DEFAULT 0,
+    familyhistory TINYINT(1) NOT NULL DEFAULT 0,
+    lasertreatments TINYINT(1) NOT NULL DEFAULT 0,
+    SocialHistory TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientId, Date)
 );
 
 -- The kinds of order a practice sends (a lab's requisition); an order names its template.
@@ -1274,11 +1358,11 @@ CREATE TABLE PatientAppointmentConfirmationCode (
 );
 
 CREATE TABLE PatientAppointmentProcedureOfInterests (
-    Id INT NOT NULL AUTO_INCREMENT,
     PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     ProcedureCategoryId INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (Id)
+    PatientAppointmentProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (PatientAppointmentProcedureOfInterestId)
 );
 
 CREATE TABLE PatientAppointments (
@@ -1323,7 +1407,15 @@ CREATE TABLE PatientAppointments (
     Confirmed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
+    MyAppointmentNowId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ApptId)
+);
+
+CREATE TABLE PatientApptResources (
+    PatientApptResourceId INT NOT NULL AUTO_INCREMENT,
+    PatientApptId INT NOT NULL DEFAULT 0,
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientApptResourceId)
 );
 
 CREATE TABLE PatientAspire (
@@ -1744,8 +1836,8 @@ CREATE TABLE PatientCommunications (
     AssignedTo INT NOT NULL DEFAULT 0,
     UserId INT NOT NULL DEFAULT 0,
     ClinicalDocumentId INT NOT NULL DEFAULT 0,
-    RelatedToObjectType INT NOT NULL DEFAULT 0,
-    RelatedToObjectId INT NOT NULL DEFAULT 0,
+    RelatedToObjectType INT NULL,
+    RelatedToObjectId INT NULL,
     SmsMessageId INT NOT NULL DEFAULT 0,
     NoteCreated TINYINT(1) NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
@@ -1756,15 +1848,32 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    MailAddressType INT NOT NULL DEFAULT 0,
     Cell TINYINT(1) NOT NULL DEFAULT 0,
+    Work TINYINT(1) NOT NULL DEFAULT 0,
     Mail TINYINT(1) NOT NULL DEFAULT 0,
     Email TINYINT(1) NOT NULL DEFAULT 0,
+    Home TINYINT(1) NOT NULL DEFAULT 0,
     EmailReminder TINYINT(1) NOT NULL DEFAULT 0,
     EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    WorkVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    WorkMessage TINYINT(1) NOT NULL DEFAULT 0,
+    CellVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    CellMessage TINYINT(1) NOT NULL DEFAULT 0,
+    HomeVoicemail TINYINT(1) NOT NULL DEFAULT 0,
+    HomeMessage TINYINT(1) NOT NULL DEFAULT 0,
     EmailMarketing TINYINT(1) NOT NULL DEFAULT 0,
     TextPageReminder TINYINT(1) NOT NULL DEFAULT 0,
     TextPageMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosMedical TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosOffice TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosInternet TINYINT(1) NOT NULL DEFAULT 0,
+    PhotosDate DATETIME NULL,
+    PhotoLimitation VARCHAR(255) NULL DEFAULT '',
     PreferredContactMethod INT NOT NULL DEFAULT 0,
+    WorkBTCId INT NOT NULL DEFAULT 0,
+    HomeBTCId INT NOT NULL DEFAULT 0,
+    CellBTCId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1798,6 +1907,14 @@ CREATE TABLE PatientDiscounts (
     SalesPackageId INT NOT NULL DEFAULT 0,
     SalesPackageDetailId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientDiscountId)
+);
+
+CREATE TABLE PatientDocumentViews (
+    PatientDocumentViewId INT NOT NULL AUTO_INCREMENT,
+    TabName VARCHAR(100) NULL DEFAULT '',
+    TabValues TEXT NULL,
+    Photos TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientDocumentViewId)
 );
 
 CREATE TABLE PatientEmergencyContact (
@@ -1843,6 +1960,30 @@ CREATE TABLE PatientEmployerAddress (
     RetiredDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Zip4 VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientEncounterNotes (
+    PatientEncounterNoteId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    UserCreateId INT NOT NULL DEFAULT 0,
+    UserOwnerId INT NOT NULL DEFAULT 0,
+    CreateTime DATETIME NULL,
+    ServiceDate DATETIME NULL,
+    ChiefComplaintId1 INT NOT NULL DEFAULT 0,
+    ChiefComplaintId2 INT NOT NULL DEFAULT 0,
+    ChiefComplaintId3 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId1 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId2 INT NOT NULL DEFAULT 0,
+    PatientChiefComplaintId3 INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ReferringDoctorId INT NOT NULL DEFAULT 0,
+    NoteType INT NOT NULL DEFAULT 0,
+    strDescription VARCHAR(255) NULL DEFAULT '',
+    DocumentType VARCHAR(100) NULL DEFAULT '',
+    TabValue VARCHAR(100) NULL DEFAULT '',
+    NoteRtfStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientEncounterNoteId)
 );
 
 CREATE TABLE PatientFamily (
@@ -2021,6 +2162,7 @@ CREATE TABLE PatientPersonalInfo (
     NickName VARCHAR(100) NULL DEFAULT '',
     Church VARCHAR(100) NULL DEFAULT '',
     RequireInterpreter TINYINT(1) NOT NULL DEFAULT 0,
+    QuickBooksId VARCHAR(100) NULL DEFAULT '',
     TransitionOfCare TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
@@ -2185,6 +2327,23 @@ CREATE TABLE Patients (
     LastUpdated DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     LastSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientId)
+);
+
+CREATE TABLE PatientSecureMessages (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    ExternalId INT NOT NULL DEFAULT 0,
+    Date DATETIME NULL,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    Message TEXT NULL,
+    FromPatient TINYINT(1) NOT NULL DEFAULT 0,
+    FromPractice TINYINT(1) NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    UserName VARCHAR(100) NULL DEFAULT '',
+    Viewed TINYINT(1) NOT NULL DEFAULT 0,
+    Completed TINYINT(1) NOT NULL DEFAULT 0,
+    AssignedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 -- The steps of a patient's treatment plan: Status 0 new, 1 scheduled (ActionDate), 2 done, 3 skipped, 4 performed-scheduled, 5 cleared.
@@ -2891,6 +3050,26 @@ CREATE TABLE ServiceFacilityProcedures (
 
 -- The practice's texts, sent (Sent) and received, by patient and by the two phone numbers;
 -- sms_messages_id is the id of a received text in the SMS service's messages.
+CREATE TABLE Slides (
+    SlideId INT NOT NULL AUTO_INCREMENT,
+    SlideShowId INT NOT NULL DEFAULT 0,
+    SlideTitle VARCHAR(100) NULL DEFAULT '',
+    Style INT NOT NULL DEFAULT 0,
+    Transition INT NOT NULL DEFAULT 0,
+    ShowTime INT NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    SlideStorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (SlideId)
+);
+
+CREATE TABLE SlideShows (
+    SlideShowId INT NOT NULL AUTO_INCREMENT,
+    Title VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (SlideShowId)
+);
+
+-- The practice's texts, sent (Sent) and received, by patient and by the two phone numbers;
+-- sms_messages_id is the id of a received text in the SMS service's messages.
 CREATE TABLE SmsMessages (
     Id INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -2988,7 +3167,16 @@ CREATE TABLE SystemList (
 CREATE TABLE Tabs (
     TabId INT NOT NULL AUTO_INCREMENT,
     TabName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (TabId)
+);
+
+CREATE TABLE TaskCategories (
+    TaskCategoryId INT NOT NULL AUTO_INCREMENT,
+    CategoryName VARCHAR(100) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (TaskCategoryId)
 );
 
 -- The practice's tasks (call back, send a summary, ...), by category, due at Deadline and done (Status 1) when Finished.
@@ -3265,6 +3453,7 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    SignatureStorageId INT NOT NULL DEFAULT 0,
     LimitProviderReportData TINYINT(1) NOT NULL DEFAULT 0,
     LimitFacilityReportData TINYINT(1) NOT NULL DEFAULT 0,
     TermsAndConditionsAgree TINYINT(1) NOT NULL DEFAULT 0,
