@@ -805,6 +805,15 @@ CREATE TABLE Faxes (
     FaxId INT NOT NULL AUTO_INCREMENT,
     `Table` VARCHAR(100) NULL DEFAULT '',
     RecordId INT NOT NULL DEFAULT 0,
+    TransactionId VARCHAR(100) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    `To` VARCHAR(50) NULL DEFAULT '',
+    Fax_Id VARCHAR(100) NULL DEFAULT '',
+    Status INT NOT NULL DEFAULT 0,
+    SentDate DATETIME NULL,
+    ErrorDate DATETIME NULL,
+    ReturnMessage TEXT NULL,
     PRIMARY KEY (FaxId)
 );
 
@@ -1037,6 +1046,7 @@ CREATE TABLE Images (
     ImageCategoryId INT NOT NULL DEFAULT 0,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     StorageId INT NOT NULL DEFAULT 0,
+    ImageData LONGBLOB NULL,
     PRIMARY KEY (ImageId)
 );
 
@@ -1073,6 +1083,7 @@ CREATE TABLE InsurancePlans (
     NotSendHCPCSClaim TINYINT(1) NOT NULL DEFAULT 0,
     SendOriginalClaim TINYINT(1) NOT NULL DEFAULT 0,
     LabCorpPayerCode VARCHAR(50) NULL DEFAULT '',
+    PlanClassificationId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (InsurancePlanId)
 );
 
@@ -1998,6 +2009,11 @@ CREATE TABLE PatientHandouts (
     PatientId INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     DeletedUserId INT NOT NULL DEFAULT 0,
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    ClinicalDocumentId INT NOT NULL DEFAULT 0,
+    ProductId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (PatientHandoutId)
 );
 
@@ -2203,6 +2219,7 @@ CREATE TABLE PatientProceduresOfInterest2 (
     PatientProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     ProcedureCategoryId INT NOT NULL DEFAULT 0,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (PatientProcedureOfInterestId)
 );
 
@@ -2512,6 +2529,12 @@ CREATE TABLE ProcedureCategories (
     Name VARCHAR(100) NULL DEFAULT '',
     ProcedureOfInterest TINYINT(1) NOT NULL DEFAULT 0,
     SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    CreationTriggerId INT NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    CheckInTemplatePackageId INT NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    ImportId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ProcedureCategoryId)
 );
 
@@ -2871,6 +2894,15 @@ CREATE TABLE Reports35 (
     ReportId INT NOT NULL AUTO_INCREMENT,
     Report LONGBLOB NULL,
     ReportSql TEXT NULL,
+    ReportName VARCHAR(100) NULL DEFAULT '',
+    ReportType INT NOT NULL DEFAULT 0,
+    ReportSubType INT NOT NULL DEFAULT 0,
+    ReportHelp TEXT NULL,
+    ReportSortSql VARCHAR(255) NULL DEFAULT '',
+    ReportLanguage VARCHAR(10) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    ReportStorageId INT NOT NULL DEFAULT 0,
+    ReportSqlStorageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ReportId)
 );
 
@@ -2889,6 +2921,10 @@ CREATE TABLE RefSourceItems (
     RefSourceId INT NOT NULL DEFAULT 0,
     ItemName VARCHAR(100) NULL DEFAULT '',
     SyncToRamp TINYINT(1) NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    mktContactId INT NOT NULL DEFAULT 0,
+    mktConversation TEXT NULL,
     PRIMARY KEY (RefSourceItemId)
 );
 
@@ -3191,6 +3227,15 @@ CREATE TABLE Tasks (
     `Status` INT NOT NULL DEFAULT 0,
     FaxId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
+    Method VARCHAR(100) NULL DEFAULT '',
+    Priority INT NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    AssignedTo INT NOT NULL DEFAULT 0,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    EnteredBy VARCHAR(100) NULL DEFAULT '',
+    TaskViewed TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (TaskId)
 );
 

@@ -67,6 +67,7 @@ CREATE TABLE ListImmRoutes (
 CREATE TABLE ListInsurancePlanClassifications (
     InsurancePlanClassificationId INT NOT NULL AUTO_INCREMENT,
     Code VARCHAR(20) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (InsurancePlanClassificationId)
 );
 
