@@ -16,11 +16,12 @@ namespace JaltaLio.Tests.MarketingJobs
     /// The time clock, commission and gratuity jobs (db-timeclock, db-commission, db-gratuity) and the report catalog
     /// (db-report-catalog) running the commission and payroll reports that ship in 005's sql/reports.
     /// </summary>
+    [Collection("service databases")]
     public class PayrollJobTests : PracticeJobTest
     {
         readonly int location, nurse;
 
-        public PayrollJobTests() : base("t028p")
+        public PayrollJobTests() : base("t028p", "membership")
         {
             location = client.ServiceFacilities.Insert("Main Office", "", "", "", "", "", "", "", "", false, true, "", "", "", "", "", "", "", "", "");
             nurse = client.Users.Insert("nurse", "N#1", "");
