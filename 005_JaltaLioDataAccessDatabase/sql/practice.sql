@@ -47,6 +47,23 @@ CREATE TABLE appointmentsync (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ApptResources (
+    ApptResourceId INT NOT NULL AUTO_INCREMENT,
+    ResourceName VARCHAR(100) NULL DEFAULT '',
+    ResourceDesc VARCHAR(255) NULL DEFAULT '',
+    ResourceType INT NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    EmailAddress VARCHAR(100) NULL DEFAULT '',
+    ResourceColor VARCHAR(30) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    ApptBackground VARCHAR(30) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    ScheduleId INT NOT NULL DEFAULT 0,
+    SyncToMyApptNow TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ApptResourceId)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -409,6 +426,49 @@ CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     EventTypeId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
+    DefaultDuration INT NOT NULL DEFAULT 0,
+    DefaultNote TEXT NULL,
+    Timeless TINYINT(1) NOT NULL DEFAULT 0,
+    ConflictWithCallCoverage TINYINT(1) NOT NULL DEFAULT 0,
+    BackgroundColor VARCHAR(30) NULL DEFAULT '',
+    TextColor VARCHAR(30) NULL DEFAULT '',
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    CreationTriggerId INT NOT NULL DEFAULT 0,
+    CheckInTriggerId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Surgery TINYINT(1) NOT NULL DEFAULT 0,
+    Consult TINYINT(1) NOT NULL DEFAULT 0,
+    ApptType INT NOT NULL DEFAULT 0,
+    EmailNotification TINYINT(1) NOT NULL DEFAULT 0,
+    EmailDocumentTemplateId INT NOT NULL DEFAULT 0,
+    PrintNotification TINYINT(1) NOT NULL DEFAULT 0,
+    PrintDocumentTemplateId INT NOT NULL DEFAULT 0,
+    DefaultPrinter VARCHAR(100) NULL DEFAULT '',
+    DefaultPrinterTray VARCHAR(100) NULL DEFAULT '',
+    TextNotification TINYINT(1) NOT NULL DEFAULT 0,
+    TextContents TEXT NULL,
+    EmailDays INT NOT NULL DEFAULT 0,
+    TextDays INT NOT NULL DEFAULT 0,
+    TextHours INT NOT NULL DEFAULT 0,
+    TextFrom DATETIME NULL,
+    TextTo DATETIME NULL,
+    PrintDays INT NOT NULL DEFAULT 0,
+    PrintPaper VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelope INT NOT NULL DEFAULT 0,
+    PrintEnvelopePrinter VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelopeSource VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelopePaper VARCHAR(100) NULL DEFAULT '',
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    PrintIncludeReturnAddress TINYINT(1) NOT NULL DEFAULT 0,
+    Proc TINYINT(1) NOT NULL DEFAULT 0,
+    SurveyCheckOutTemplateId INT NOT NULL DEFAULT 0,
+    SurveyCheckOutTimePriorToSendType INT NOT NULL DEFAULT 0,
+    SurveyCheckOutTimePriorToSendValue INT NOT NULL DEFAULT 0,
+    EmailSubject VARCHAR(100) NULL DEFAULT '',
+    CancelTriggerId INT NOT NULL DEFAULT 0,
+    NoShowTriggerId INT NOT NULL DEFAULT 0,
+    AppointmentCategoryId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (EventTypeId)
 );
 
@@ -428,6 +488,19 @@ CREATE TABLE EventTypeRemindersSent (
     EventTypeReminderId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE EventTypeResources (
+    EventTypeId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    Required TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (EventTypeId, ApptResourceId)
+);
+
+CREATE TABLE EventTypeServiceFacilities (
+    EventTypeId INT NOT NULL,
+    ServiceFacilityId INT NOT NULL,
+    PRIMARY KEY (EventTypeId, ServiceFacilityId)
 );
 
 CREATE TABLE FlatDiscountPct (
@@ -651,6 +724,108 @@ CREATE TABLE Occupation (
     PRIMARY KEY (OccupationId)
 );
 
+-- Each change of an office appointment: a copy of its row, who changed it and where.
+CREATE TABLE OfficeAppointmentChanges (
+    ApptChangeId INT NOT NULL AUTO_INCREMENT,
+    ChangeUserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NULL,
+    ApptId INT NOT NULL DEFAULT 0,
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Reason VARCHAR(255) NULL DEFAULT '',
+    CreateUserID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    CreateDate DATETIME NULL,
+    Comments TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Recurring TINYINT(1) NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    EndDate DATETIME NULL,
+    RangeMaxOccurrences INT NOT NULL DEFAULT 0,
+    RangeLimit INT NOT NULL DEFAULT 0,
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (ApptChangeId)
+);
+
+-- Appointments of the office's staff (meetings, time out), once or recurring. PatternDaysOfWeek
+-- here has its own layout (1 every day, 2 weekdays, 4 weekend, 8 Monday up to 512 Sunday).
+CREATE TABLE OfficeAppointments (
+    ApptId INT NOT NULL AUTO_INCREMENT,
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Reason VARCHAR(255) NULL DEFAULT '',
+    CreateUserID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    CreateDate DATETIME NULL,
+    Comments TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Recurring TINYINT(1) NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    EndDate DATETIME NULL,
+    RangeMaxOccurrences INT NOT NULL DEFAULT 0,
+    RangeLimit INT NOT NULL DEFAULT 0,
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (ApptId)
+);
+
+-- Dates left out of (AdditionalDate 0) or added to (1) a recurring office appointment.
+CREATE TABLE OfficeApptExceptions (
+    OfficeApptId INT NOT NULL,
+    ExceptionDate DATETIME NOT NULL,
+    AdditionalDate TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (OfficeApptId, ExceptionDate, AdditionalDate)
+);
+
+CREATE TABLE OfficeApptResources (
+    OfficeApptId INT NOT NULL,
+    ApptResourceId INT NOT NULL
+);
+
+-- Times held while a patient books online (a device, or a portal patient), until ExpiredDate.
+CREATE TABLE OnlineAppointments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    JaltaLioPatientId INT NOT NULL DEFAULT 0,
+    DeviceId VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    ApptDate DATETIME NULL,
+    ApptTime DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    ExpiredDate DATETIME NULL,
+    ConnectionId VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ORCost (
     ORCostId INT NOT NULL AUTO_INCREMENT,
     ServiceFacilityId INT NOT NULL DEFAULT 0,
@@ -772,6 +947,13 @@ CREATE TABLE PatientAppointments (
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
     PRIMARY KEY (ApptId)
+);
+
+-- The resources an appointment books. One SQL text (PatientAppointments.GetByDatesAndResourceIds)
+-- selects ApptId from it, which names the outer query's appointment.
+CREATE TABLE PatientApptResources (
+    PatientApptId INT NOT NULL,
+    ApptResourceId INT NOT NULL
 );
 
 CREATE TABLE PatientAspire (
@@ -1660,6 +1842,12 @@ CREATE TABLE PromotionalDiscounts (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE ProviderPhotos (
+    ProviderId INT NOT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProviderId)
+);
+
 CREATE TABLE Providers (
     ProviderId INT NOT NULL AUTO_INCREMENT,
     Provider VARCHAR(100) NULL DEFAULT '',
@@ -1676,6 +1864,26 @@ CREATE TABLE Providers (
     DEA VARCHAR(30) NULL DEFAULT '',
     Email VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    UPIN VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
+    Phone VARCHAR(100) NULL DEFAULT '',
+    Fax VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    defaultProcedureFacilityId INT NOT NULL DEFAULT 0,
+    dafaultProductFacilityId INT NOT NULL DEFAULT 0,
+    TaxId VARCHAR(100) NULL DEFAULT '',
+    CellPhone VARCHAR(100) NULL DEFAULT '',
+    HomePhone VARCHAR(100) NULL DEFAULT '',
+    AltWorkPhone VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7IncomingFolder VARCHAR(100) NULL DEFAULT '',
+    HL7OutgoingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    HL7IncomingFolderDefault TINYINT(1) NOT NULL DEFAULT 0,
+    Gender VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (ProviderId)
 );
 
@@ -1815,6 +2023,90 @@ CREATE TABLE SalesPackagesTypes (
     PRIMARY KEY (SalesPackagesTypeId)
 );
 
+-- Working hours of appointment resources: a recurrence pattern (frequency, days of week as
+-- RecurrencePatternDaysOfWeek, interval), the times of day, and the resources and locations it
+-- applies to (or all of them).
+CREATE TABLE Schedule (
+    Id INT NOT NULL AUTO_INCREMENT,
+    StartDate DATE NULL,
+    EndDate DATE NULL,
+    Closed TINYINT(1) NOT NULL DEFAULT 0,
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    ModifiedDate DATETIME NULL,
+    AllApptResources TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ScheduleApptResources (
+    ScheduleId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (ScheduleId, ApptResourceId)
+);
+
+-- Time of a schedule kept for some appointment types (or none), in the same pattern form as
+-- Schedule.
+CREATE TABLE ScheduleBlock (
+    Id INT NOT NULL AUTO_INCREMENT,
+    StartDate DATE NULL,
+    EndDate DATE NULL,
+    Name VARCHAR(100) NULL DEFAULT '',
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TimeSlotColor VARCHAR(30) NULL DEFAULT '',
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    InMyAppointmentNow TINYINT(1) NOT NULL DEFAULT 0,
+    OverrideAllowed TINYINT(1) NOT NULL DEFAULT 0,
+    ModifiedDate DATETIME NULL,
+    AllApptResources TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ScheduleBlockApptResources (
+    ScheduleBlockId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, ApptResourceId)
+);
+
+CREATE TABLE ScheduleBlockEventTypes (
+    ScheduleBlockId INT NOT NULL,
+    EventTypeId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, EventTypeId)
+);
+
+CREATE TABLE ScheduleBlockExceptions (
+    ScheduleBlockId INT NOT NULL,
+    ExceptionDate DATE NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, ExceptionDate)
+);
+
+CREATE TABLE ScheduleBlockFacilities (
+    ScheduleBlockId INT NOT NULL,
+    FacilityId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, FacilityId)
+);
+
+CREATE TABLE ScheduleFacilities (
+    ScheduleId INT NOT NULL,
+    FacilityId INT NOT NULL,
+    PRIMARY KEY (ScheduleId, FacilityId)
+);
+
 CREATE TABLE ServiceFacilities (
     Address VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
@@ -1842,6 +2134,16 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    External_Id VARCHAR(100) NULL DEFAULT '',
+    NpiNumber VARCHAR(100) NULL DEFAULT '',
+    TaxId VARCHAR(100) NULL DEFAULT '',
+    CliaNumber VARCHAR(100) NULL DEFAULT '',
+    VAHealthNumber VARCHAR(100) NULL DEFAULT '',
+    CPLAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LabTechAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LabCorpAccountNumber VARCHAR(100) NULL DEFAULT '',
+    BioRefAccountNumber VARCHAR(100) NULL DEFAULT '',
+    LocationCode VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ServiceFacilityId)
 );
 
@@ -2035,6 +2337,30 @@ CREATE TABLE Versions (
     Id INT NOT NULL AUTO_INCREMENT,
     JaltaLio VARCHAR(20) NULL DEFAULT '',
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE WaitListScheduleResource (
+    WaitListId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (WaitListId, ApptResourceId)
+);
+
+-- Patients waiting for an earlier or another time: the days of week (1 Monday up to 64 Sunday)
+-- and times of day (1 before 8:00 up to 64 after 18:00) they can come, 127 for any.
+CREATE TABLE WaitList (
+    WaitListId INT NOT NULL AUTO_INCREMENT,
+    ApptId INT NOT NULL DEFAULT 0,
+    StartTime DATETIME NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    DayOfWeek INT NOT NULL DEFAULT 0,
+    TimeOfDay INT NOT NULL DEFAULT 0,
+    DateFrom DATETIME NULL,
+    DateTo DATETIME NULL,
+    Comments TEXT NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    Archived TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (WaitListId)
 );
 
 -- What the data points that fill a patient's document template read (DataPoints.GetByPatientIdAndOthers2,

@@ -56,6 +56,23 @@ CREATE TABLE PracticesVersions (
     PRIMARY KEY (Id)
 );
 
+-- The payment processor's merchants of the practices and the locations (or providers) each one
+-- takes payments for; a location with a merchant is reported to the booking service.
+CREATE TABLE MerchantsMapping (
+    Id INT NOT NULL AUTO_INCREMENT,
+    MerchantId INT NOT NULL DEFAULT 0,
+    Platform INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    FacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PayrixMerchants (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- A practice file: its path under the practice folder of the storage client and its extension.
 -- The tables that own files keep the Id in a storage id column.
 CREATE TABLE Storage (

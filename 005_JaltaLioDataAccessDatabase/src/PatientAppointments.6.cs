@@ -115,7 +115,7 @@ namespace JaltaLio.DataAccess.Database
             var body = name ?? "";
             var subtitle = "Checked In";
 
-            this.Client.Notifications.AddNotification(userId, title, body, subtitle, "iOS", data); 
+            this.Client.Notifications.AddNotification(userId, title, subtitle, body, "iOS", data);
         }
 
         /// <summary>
