@@ -331,6 +331,16 @@ CREATE TABLE ClinicalVitalSigns (
     PRIMARY KEY (CVitalSignId)
 );
 
+-- The online booking settings (row 1); without a row the booking buffer is 0 hours.
+CREATE TABLE ConfigMyAppointmentNOW (
+    Id INT NOT NULL AUTO_INCREMENT,
+    DaysOfTheWeek INT NOT NULL DEFAULT 0,
+    TimesOfDay INT NOT NULL DEFAULT 0,
+    LastSynched DATETIME NULL,
+    ScheduleBufferInHours INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE Coordinators (
     CoordinatorId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (CoordinatorId)
@@ -897,11 +907,11 @@ CREATE TABLE PatientAppointmentConfirmationCode (
 );
 
 CREATE TABLE PatientAppointmentProcedureOfInterests (
-    Id INT NOT NULL AUTO_INCREMENT,
+    PatientAppointmentProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
     PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     ProcedureCategoryId INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (Id)
+    PRIMARY KEY (PatientAppointmentProcedureOfInterestId)
 );
 
 CREATE TABLE PatientAppointments (
@@ -946,6 +956,7 @@ CREATE TABLE PatientAppointments (
     Confirmed DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
+    MyAppointmentNowId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (ApptId)
 );
 
@@ -1299,6 +1310,16 @@ CREATE TABLE PatientConsent (
     PatientId INT NOT NULL,
     TextPage TINYINT(1) NOT NULL DEFAULT 0,
     TextMedicalAndScheduling TINYINT(1) NOT NULL DEFAULT 0,
+    PreferredContactMethod INT NOT NULL DEFAULT 0,
+    Cell TINYINT(1) NOT NULL DEFAULT 0,
+    Work TINYINT(1) NOT NULL DEFAULT 0,
+    Home TINYINT(1) NOT NULL DEFAULT 0,
+    Email TINYINT(1) NOT NULL DEFAULT 0,
+    EmailReminder TINYINT(1) NOT NULL DEFAULT 0,
+    EmailOtherInfo TINYINT(1) NOT NULL DEFAULT 0,
+    EmailMarketing TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageReminder TINYINT(1) NOT NULL DEFAULT 0,
+    TextPageMarketing TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -1377,6 +1398,18 @@ CREATE TABLE PatientEmployerAddress (
     RetiredDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Zip4 VARCHAR(10) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+-- Family members a patient names, with the release of results to them.
+CREATE TABLE PatientFamily (
+    FamilyMemberId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    FamilyMember VARCHAR(100) NULL DEFAULT '',
+    DOB DATETIME NULL,
+    Relationship VARCHAR(100) NULL DEFAULT '',
+    ReleaseResults TINYINT(1) NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    PRIMARY KEY (FamilyMemberId)
 );
 
 CREATE TABLE PatientInsurance (
@@ -1531,6 +1564,21 @@ CREATE TABLE PatientRaces (
     PRIMARY KEY (Id)
 );
 
+-- Patients a patient referred (PatientId referred PatientReferredId).
+CREATE TABLE PatientReferrals (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientReferredId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PatientRegNotes (
+    PatientId INT NOT NULL,
+    RTFNotes MEDIUMTEXT NULL,
+    PRIMARY KEY (PatientId)
+);
+
 CREATE TABLE PatientRespParty (
     PatientId INT NOT NULL,
     Relationship VARCHAR(100) NULL DEFAULT '',
@@ -1598,6 +1646,10 @@ CREATE TABLE PatientTreatmentPlans (
     PatientId INT NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
     EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    ReferralSourceId INT NOT NULL DEFAULT 0,
+    ReferralSourceId2 INT NOT NULL DEFAULT 0,
+    ReferralSourceId3 INT NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientTreatmentPlanId)
 );
 
@@ -1630,6 +1682,7 @@ CREATE TABLE Pharmacies (
     PharmPhone VARCHAR(30) NULL DEFAULT '',
     PharmFax VARCHAR(30) NULL DEFAULT '',
     NCPDPID VARCHAR(20) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PharmacyId)
 );
 
@@ -1913,6 +1966,11 @@ CREATE TABLE ReferringDoctors (
     Name VARCHAR(100) NULL DEFAULT '',
     LastName VARCHAR(100) NULL DEFAULT '',
     FirstName VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(100) NULL DEFAULT '',
+    Zip VARCHAR(100) NULL DEFAULT '',
+    Zip4 VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
 );
 

@@ -56,6 +56,22 @@ CREATE TABLE PracticesVersions (
     PRIMARY KEY (Id)
 );
 
+-- The practices' keys with the Cherry financing service (a practice without one has no Cherry
+-- patients to read).
+CREATE TABLE CherryApiKeys (
+    Id INT NOT NULL AUTO_INCREMENT,
+    ApiKey VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE CherryJaltaLioPractices (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- The payment processor's merchants of the practices and the locations (or providers) each one
 -- takes payments for; a location with a merchant is reported to the booking service.
 CREATE TABLE MerchantsMapping (

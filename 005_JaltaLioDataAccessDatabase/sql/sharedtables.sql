@@ -183,6 +183,16 @@ CREATE TABLE TelnyxEvents (
     PRIMARY KEY (Id)
 );
 
+-- Texting pairs (practice number, patient cell) that stopped texts or proved invalid; REPLACE keeps one row a pair.
+CREATE TABLE TextPageUnsuscribed (
+    Sender VARCHAR(20) NOT NULL,
+    Receiver VARCHAR(20) NOT NULL,
+    Unsuscribed TINYINT(1) NOT NULL DEFAULT 0,
+    UnsubscribedDate DATETIME NULL,
+    Invalid TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Sender, Receiver)
+);
+
 -- The ways a patient communication goes: the mail and text jobs log theirs under these.
 INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');
 

@@ -245,7 +245,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-booking", "PROVIDER LOCATION TYPE FIRST LAST YYYY-MM-DD CELL EMAIL   (005: online booking: the provider's available times for TYPE at LOCATION (see db-schedule), the first held for this device, the new patient, the appointment saved, and the online appointments of that day)", args =>
+            Job("db-booking", "PROVIDER LOCATION TYPE FIRST LAST YYYY-MM-DD CELL EMAIL [PRACTICEPHONE]   (005: online booking: the provider's available times for TYPE at LOCATION (see db-schedule), the first held for this device, the new patient, the appointment saved, and the online appointments of that day)", args =>
             {
                 if (args.Length < 8) return 1;
                 using (var client = OpenDatabase())
@@ -266,16 +266,27 @@ namespace JaltaLio.Example
                     }
                     Console.WriteLine("available times of provider " + slots.ProviderId + ": " + String.Join(", ", slots.Slots.Select(s => s.ToString("yyyy-MM-dd HH:mm"))) + (slots.MoreSlots ? " and more" : ""));
                     var slot = slots.Slots.First();
-                    var held = client.Booking.BlockSlot(client.LoggedPracticeMembershipUserName, device, setup.LocationId, setup.TypeId, setup.ProviderId, slot, 10);
-                    Console.WriteLine("held " + slot.ToString("yyyy-MM-dd HH:mm") + " for 10 minutes" + (held.Error ? ": " + held.ErrorMessage : ""));
+                    var hold = client.Booking.BlockSlot(client.LoggedPracticeMembershipUserName, device, setup.LocationId, setup.TypeId, setup.ProviderId, slot, 10);
+                    Console.WriteLine("held " + slot.ToString("yyyy-MM-dd HH:mm") + " for 10 minutes" + (hold.Error ? ": " + hold.ErrorMessage : ""));
                     Action online = () =>
                     {
-                        Console.WriteLine("online appointments on " + slot.ToString("yyyy-MM-dd") + ":");
-                        foreach (DataRow row in client.OnlineAppointments.GetByRange(slot.Date, slot.Date, setup.ResourceId.ToString(), "").Tables[0].Rows)
-                            Console.WriteLine("  " + row["Id"] + " " + Convert.ToDateTime(row["ApptTime"]).ToString("HH:mm") + " for " + row["ApptDuration"] + " minutes, resource " + row["ApptResourceId"] + ", locations " + row["ServiceFacilityIds"] + ", device " + row["DeviceId"]);
+                        var held = client.OnlineAppointments.GetByRange(slot.Date, slot.Date, setup.ResourceId.ToString(), "").Tables[0];
+                        Console.WriteLine("online appointments on " + slot.ToString("yyyy-MM-dd") + ":" + (held.Rows.Count == 0 ? " none" : ""));
+                        foreach (DataRow row in held.Rows)
+                            Console.WriteLine("  " + row["Id"] + " " + Convert.ToDateTime(row["ApptTime"]).ToString("HH:mm") + " for " + row["ApptDuration"] + " minutes, resource " + row["ApptResourceId"] + ", locations " + row["ServiceFacilityIds"]);
                     };
                     online();
 
+                    // A new patient's consents are read back with the practice's texting numbers: texting is set up with
+                    // PRACTICEPHONE (Twilio) unless the practice has it already.
+                    if (client.Practices.IsSmsEnabled() && client.Sms.GetPracticeById(client.LoggedPracticeId) == null)
+                    {
+                        DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
+                            "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
+                        var phone = args.Length > 8 ? args[8] : "+15555550100";
+                        client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, client.LoggedPracticeName, client.LoggedPracticeMembershipUserName, phone, false, (Int32)SmsMessagesInterfaceType.Twilio, phone, phone,
+                            client.Sms.GetGlobalConfigurationMessagePageLimitMaximum(), client.LoggedUserName);
+                    }
                     var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email");
                     if (patient.Error)
                     {
