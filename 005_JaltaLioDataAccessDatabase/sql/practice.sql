@@ -957,6 +957,8 @@ CREATE TABLE PatientAppointments (
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
     MyAppointmentNowId INT NOT NULL DEFAULT 0,
+    ReasonId INT NOT NULL DEFAULT 0,
+    ConfirmationCleared DATETIME NULL,
     PRIMARY KEY (ApptId)
 );
 
