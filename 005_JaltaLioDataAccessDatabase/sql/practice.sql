@@ -429,6 +429,7 @@ CREATE TABLE Ethnics (
     EthnicValueCompass VARCHAR(100) NULL DEFAULT '',
     DescriptionPelraTo VARCHAR(100) NULL DEFAULT '',
     EthnicValuePelraTo VARCHAR(100) NULL DEFAULT '',
+    CompassCode VARCHAR(20) NULL DEFAULT '',
     PRIMARY KEY (EthnicId)
 );
 
@@ -487,6 +488,17 @@ CREATE TABLE EventTypeReminders (
     Deleted TINYINT(1) NOT NULL DEFAULT 0,
     Id INT NOT NULL AUTO_INCREMENT,
     OrderNum INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    SendText TINYINT(1) NOT NULL DEFAULT 0,
+    SendEmail TINYINT(1) NOT NULL DEFAULT 0,
+    TimePriorToSendDaysType INT NOT NULL DEFAULT 0,
+    TimePriorToSendDaysValue INT NOT NULL DEFAULT 0,
+    TimePriorToSendHoursValue INT NOT NULL DEFAULT 0,
+    TimePriorToSendHoursType INT NOT NULL DEFAULT 0,
+    TextComments TEXT NULL,
+    EmailDocumentTemplateId INT NOT NULL DEFAULT 0,
+    EmailDocumentTemplatePackageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -497,6 +509,12 @@ CREATE TABLE EventTypeRemindersSent (
     DeletedDateTime DATETIME NULL,
     EventTypeReminderId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    SentType INT NOT NULL DEFAULT 0,
+    SentDateTime DATETIME NULL,
+    ReminderText TEXT NULL,
+    ReminderVersion INT NOT NULL DEFAULT 0,
+    ErrorDescription TEXT NULL,
     PRIMARY KEY (Id)
 );
 
@@ -598,6 +616,13 @@ CREATE TABLE HL7MessageServers (
     HL7MessageServerId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (HL7MessageServerId)
+);
+
+CREATE TABLE InsurancePlans (
+    InsurancePlanId INT NOT NULL AUTO_INCREMENT,
+    IngenixPlanId INT NOT NULL DEFAULT 0,
+    PlanClassificationId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (InsurancePlanId)
 );
 
 CREATE TABLE InventoryAdjustments (
@@ -1247,6 +1272,14 @@ CREATE TABLE PatientChargeDetailSkipPatientDiscounts (
     PRIMARY KEY (Id)
 );
 
+-- A patient's charges (visits with their diagnoses) and when each was sent on.
+CREATE TABLE PatientCharges (
+    PatientChargeId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    SentDate DATETIME NULL,
+    PRIMARY KEY (PatientChargeId)
+);
+
 CREATE TABLE PatientChargeTotals (
     PatientChargeTotalId INT NOT NULL AUTO_INCREMENT,
     PatientBillId INT NOT NULL DEFAULT 0,
@@ -1423,6 +1456,40 @@ CREATE TABLE PatientInsurance (
     InsuredAssignBenefitId INT NOT NULL DEFAULT 0,
     PatientReleaseInformationId INT NOT NULL DEFAULT 0,
     InsuranceId INT NOT NULL DEFAULT 0,
+    InsuredType INT NOT NULL DEFAULT 0,
+    Code VARCHAR(100) NULL DEFAULT '',
+    Company VARCHAR(100) NULL DEFAULT '',
+    Address VARCHAR(100) NULL DEFAULT '',
+    City VARCHAR(100) NULL DEFAULT '',
+    State VARCHAR(20) NULL DEFAULT '',
+    Zip VARCHAR(20) NULL DEFAULT '',
+    Zip4 VARCHAR(10) NULL DEFAULT '',
+    Phone VARCHAR(30) NULL DEFAULT '',
+    InsGroup VARCHAR(100) NULL DEFAULT '',
+    GroupName VARCHAR(100) NULL DEFAULT '',
+    iLastname VARCHAR(100) NULL DEFAULT '',
+    iFirstname VARCHAR(100) NULL DEFAULT '',
+    iMiddleInitial VARCHAR(100) NULL DEFAULT '',
+    iRelationship VARCHAR(100) NULL DEFAULT '',
+    iDob DATETIME NULL,
+    iAddress VARCHAR(100) NULL DEFAULT '',
+    iApt VARCHAR(100) NULL DEFAULT '',
+    iCity VARCHAR(100) NULL DEFAULT '',
+    iState VARCHAR(20) NULL DEFAULT '',
+    iZip VARCHAR(20) NULL DEFAULT '',
+    iZip4 VARCHAR(10) NULL DEFAULT '',
+    Policy VARCHAR(100) NULL DEFAULT '',
+    Sex VARCHAR(10) NULL DEFAULT '',
+    iEmployerAddress VARCHAR(100) NULL DEFAULT '',
+    iEmployerCity VARCHAR(100) NULL DEFAULT '',
+    iEmployerState VARCHAR(20) NULL DEFAULT '',
+    iEmployerZip VARCHAR(20) NULL DEFAULT '',
+    iEmployerZip4 VARCHAR(10) NULL DEFAULT '',
+    iSsn VARCHAR(20) NULL DEFAULT '',
+    iEmployer VARCHAR(100) NULL DEFAULT '',
+    iEmployerPhone VARCHAR(30) NULL DEFAULT '',
+    iHomePhone VARCHAR(30) NULL DEFAULT '',
+    EmployeeStatus VARCHAR(1) NULL DEFAULT '',
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -1535,6 +1602,14 @@ CREATE TABLE PatientPresentAddress (
     HomePhoneIntl VARCHAR(30) NULL DEFAULT '',
     Carrier VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PatientId)
+);
+
+-- The procedure categories a patient is interested in.
+CREATE TABLE PatientProceduresOfInterest2 (
+    PatientId INT NOT NULL,
+    ProcedureCategoryId INT NOT NULL,
+    EntryDate DATETIME NULL,
+    PRIMARY KEY (PatientId, ProcedureCategoryId)
 );
 
 CREATE TABLE PatientQuotes (
@@ -1707,6 +1782,16 @@ CREATE TABLE Problems (
     ProblemId INT NOT NULL AUTO_INCREMENT,
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProblemId)
+);
+
+-- Procedure categories, which a patient's procedures of interest name.
+CREATE TABLE ProcedureCategories (
+    ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(100) NULL DEFAULT '',
+    ProcedureOfInterest TINYINT(1) NOT NULL DEFAULT 0,
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcedureCategoryId)
 );
 
 CREATE TABLE ProcedureFeesByLocation (
@@ -1973,6 +2058,8 @@ CREATE TABLE ReferringDoctors (
     State VARCHAR(100) NULL DEFAULT '',
     Zip VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    Middle VARCHAR(100) NULL DEFAULT '',
+    NPI VARCHAR(30) NULL DEFAULT '',
     PRIMARY KEY (ReferringDoctorId)
 );
 
@@ -2350,7 +2437,16 @@ CREATE TABLE Triggers (
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     PatientChargeId INT NOT NULL DEFAULT 0,
     PatientBillId INT NOT NULL DEFAULT 0,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
     PRIMARY KEY (Id)
+);
+
+-- The providers last sent to the PelraTo partner with each patient.
+CREATE TABLE TriggersPelraToPatientProviders (
+    PatientId INT NOT NULL,
+    ProviderId INT NOT NULL,
+    PRIMARY KEY (PatientId, ProviderId)
 );
 
 CREATE TABLE UserApptViewConfiguration (

@@ -41,6 +41,13 @@ CREATE TABLE ListCommunicationMethods (
     PRIMARY KEY (CommMethodId)
 );
 
+CREATE TABLE ListInsurancePlanClassifications (
+    InsurancePlanClassificationId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(10) NULL DEFAULT '',
+    Description VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (InsurancePlanClassificationId)
+);
+
 CREATE TABLE ListInsuredAssignBenefits (
     InsuredAssignBenefitId INT NOT NULL AUTO_INCREMENT,
     Code VARCHAR(10) NULL DEFAULT '',
@@ -78,6 +85,7 @@ CREATE TABLE ListMedicationDrugClass (
 
 CREATE TABLE ListPatientInsuranceTypes (
     Description TEXT NULL,
+    Code VARCHAR(10) NULL DEFAULT '',
     PatientInsuranceTypeId INT NOT NULL AUTO_INCREMENT,
     PRIMARY KEY (PatientInsuranceTypeId)
 );
@@ -113,6 +121,13 @@ CREATE TABLE Loinc (
     LOINC_NUM VARCHAR(20) NULL DEFAULT '',
     LONG_COMMON_NAME VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (LoincId)
+);
+
+CREATE TABLE MaritalStatus (
+    MaritalStatusId INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(50) NULL DEFAULT '',
+    Code VARCHAR(10) NULL DEFAULT '',
+    PRIMARY KEY (MaritalStatusId)
 );
 
 CREATE TABLE MedicaidFees (

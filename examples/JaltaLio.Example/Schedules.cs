@@ -235,12 +235,16 @@ namespace JaltaLio.Example
                     Console.WriteLine("confirmation token " + token + (token == "" ? " (the practice is not one of the reminder service's)" : ""));
 
                     client.Triggers.AppointmentCreated(patientId, apptId);
-                    var triggers = new Dictionary<String, Object> { { "?apptId", apptId } };
+                    Action triggers = () =>
+                    {
+                        foreach (DataRow row in client.GetDataTable("SELECT Id, Type, Processed FROM Triggers WHERE PatientAppointmentId = ?apptId", new Dictionary<String, Object> { { "?apptId", apptId } }).Rows)
+                            Console.WriteLine("  trigger " + row["Id"] + " " + (TriggerType)Convert.ToInt32(row["Type"]) + (Convert.ToBoolean(row["Processed"]) ? " processed" : " pending"));
+                    };
                     Console.WriteLine("triggers of the appointment before the run:");
-                    Print(client.GetDataTable("SELECT Id, Type, Processed FROM Triggers WHERE PatientAppointmentId = ?apptId", triggers), "Id", "Type", "Processed");
+                    triggers();
                     client.Triggers.Run();
                     Console.WriteLine("after:");
-                    Print(client.GetDataTable("SELECT Id, Type, Processed FROM Triggers WHERE PatientAppointmentId = ?apptId", triggers), "Id", "Type", "Processed");
+                    triggers();
                 }
                 return 0;
             });
