@@ -8,8 +8,16 @@ CREATE TABLE my_aspnet_users (
     PRIMARY KEY (Id)
 );
 
+-- The applications that roles belong to (Practices.insertRole adds a role to 'membership').
+CREATE TABLE my_aspnet_applications (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(256) NOT NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE my_aspnet_roles (
     Id INT NOT NULL AUTO_INCREMENT,
+    ApplicationId INT NULL,
     Name VARCHAR(255) NOT NULL,
     PRIMARY KEY (Id)
 );
@@ -21,6 +29,7 @@ CREATE TABLE my_aspnet_usersinroles (
 );
 
 -- The practice demo with texting and the HL7 interfaces switched on.
+INSERT INTO my_aspnet_applications (Id, Name) VALUES (1, 'membership');
 INSERT INTO my_aspnet_users (Id, Name) VALUES (1, 'demo');
-INSERT INTO my_aspnet_roles (Id, Name) VALUES (1, 'SmsService'), (2, 'HL7Service');
+INSERT INTO my_aspnet_roles (Id, ApplicationId, Name) VALUES (1, 1, 'SmsService'), (2, 1, 'HL7Service');
 INSERT INTO my_aspnet_usersinroles (UserId, RoleId) VALUES (1, 1), (1, 2);

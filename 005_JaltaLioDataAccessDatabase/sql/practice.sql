@@ -2483,6 +2483,22 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    TelehealthFirstName VARCHAR(100) NULL DEFAULT '',
+    TelehealthLastName VARCHAR(100) NULL DEFAULT '',
+    TelehealthEmailAddress VARCHAR(100) NULL DEFAULT '',
+    CalendarName VARCHAR(100) NULL DEFAULT '',
+    GoogleAddress VARCHAR(100) NULL DEFAULT '',
+    IsEnrolled TINYINT(1) NOT NULL DEFAULT 0,
+    SyncAdditionalFields TINYINT(1) NOT NULL DEFAULT 0,
+    AllSyncAppointmentResources TINYINT(1) NOT NULL DEFAULT 0,
+    TopsUserId VARCHAR(100) NULL DEFAULT '',
+    TopsPassword VARCHAR(100) NULL DEFAULT '',
+    TopsPracticeCode VARCHAR(100) NULL DEFAULT '',
+    DravaRenUsername VARCHAR(100) NULL DEFAULT '',
+    DravaRenPassword VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicineUser VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePassword VARCHAR(100) NULL DEFAULT '',
+    DirectMessageEmail VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (UserId)
 );
 

@@ -89,6 +89,54 @@ CREATE TABLE PayrixMerchants (
     PRIMARY KEY (Id)
 );
 
+-- Telehealth: each practice's group with the meeting service, its users' organizer accounts
+-- (Key, the token of their sign-in, Status as GoToMeetingUserStatus) and the meeting of each
+-- telehealth appointment (soft-deleted with Deleted).
+CREATE TABLE PracticeThirdParties (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    GoToMeetingKey VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE UsersGoToMeeting (
+    PracticeId INT NOT NULL,
+    UserId INT NOT NULL,
+    `Key` VARCHAR(100) NULL DEFAULT '',
+    Token VARCHAR(255) NULL DEFAULT '',
+    TokenExpirationDate DATETIME NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PracticeId, UserId)
+);
+
+CREATE TABLE PatientAppointmentsTelehealth (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    ThirdPartyId INT NOT NULL DEFAULT 0,
+    ThirdPartyAppointmentId VARCHAR(100) NULL DEFAULT '',
+    JoinURL VARCHAR(255) NULL DEFAULT '',
+    HostURL VARCHAR(255) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    StartTime DATETIME NULL,
+    EndTime DATETIME NULL,
+    Duration INT NULL DEFAULT 0,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    OrganizerId INT NULL DEFAULT 0,
+    OrganizerLastName VARCHAR(100) NULL DEFAULT '',
+    OrganizerFirstName VARCHAR(100) NULL DEFAULT '',
+    DownloadUrl VARCHAR(255) NULL DEFAULT '',
+    DownloadUrlValidUntil DATETIME NULL,
+    ShareUrl VARCHAR(255) NULL DEFAULT '',
+    FileSize INT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 -- A practice file: its path under the practice folder of the storage client and its extension.
 -- The tables that own files keep the Id in a storage id column.
 CREATE TABLE Storage (

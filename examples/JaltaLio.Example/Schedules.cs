@@ -332,17 +332,38 @@ namespace JaltaLio.Example
                             client.UsersGoToMeeting.UpdateToken(client.LoggedPracticeId, setup.UserId, Guid.NewGuid().ToString("N"), DateTime.Now.AddYears(1));
                             client.Users.TelehealthEnable(setup.UserId);
                         }
-                        PrintRow("organizer", client.UsersGoToMeeting.GetByUserId(setup.UserId), "UserId", "Key", "Status");
+                        var organizer = client.UsersGoToMeeting.GetByUserId(setup.UserId);
+                        Console.WriteLine("organizer: user " + organizer["UserId"] + ", key " + organizer["Key"] + ", " + (GoToMeetingUserStatus)Convert.ToInt32(organizer["Status"]));
                         var patientId = Int32.Parse(args[3]);
                         var at = ParseDate(args[4]);
-                        var apptId = client.PatientAppointments.Insert(patientId, "", at, 30, args[1], "Video visit", true, "JaltaLio.Example", "", args[2], setup.TypeId, 0, new DateTime(1900, 1, 1), 0, setup.LocationId, 0,
-                            Environment.MachineName, Environment.UserName, setup.ProviderId, DateTime.Now, 0, false, 0, new List<Int32>(), new List<Int32>(), 0, 0);
+                        Int32 apptId;
+                        try
+                        {
+                            apptId = client.PatientAppointments.Insert(patientId, "", at, 30, args[1], "Video visit", true, "JaltaLio.Example", "", args[2], setup.TypeId, 0, new DateTime(1900, 1, 1), 0, setup.LocationId, 0,
+                                Environment.MachineName, Environment.UserName, setup.ProviderId, DateTime.Now, 0, false, 0, new List<Int32>(), new List<Int32>(), 0, 0);
+                        }
+                        catch (Exception e)
+                        {
+                            // The visit's checks: telehealth on, a time to come, a provider enrolled with the meeting service.
+                            Console.WriteLine(e.Message);
+                            return 2;
+                        }
                         Console.Write("booked: ");
                         PrintAppointment(client, apptId);
                         PrintRow("meeting", client.PatientAppointmentTelehealth.GetByPatientAppointmentId(apptId), "ThirdPartyAppointmentId", "JoinURL", "StartTime", "EndTime", "Subject");
                     }
                     else if (args[0] == "start")
-                        Console.WriteLine("host link: " + client.PatientAppointmentTelehealth.StartByPatientAppointmentId(Int32.Parse(args[1]))["Result"]);
+                    {
+                        try
+                        {
+                            Console.WriteLine("host link: " + client.PatientAppointmentTelehealth.StartByPatientAppointmentId(Int32.Parse(args[1]))["Result"]);
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine(e.Message);
+                            return 2;
+                        }
+                    }
                     else if (args[0] == "cancel")
                     {
                         var apptId = Int32.Parse(args[1]);
