@@ -44,6 +44,8 @@ CREATE TABLE appointmentsync (
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     OfficeAppointmentId INT NOT NULL DEFAULT 0,
     LastModifiedDate DATETIME NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    LastSyncedDate DATETIME NULL,
     PRIMARY KEY (Id)
 );
 
@@ -2500,6 +2502,13 @@ CREATE TABLE Users (
     ModernizingMedicinePassword VARCHAR(100) NULL DEFAULT '',
     DirectMessageEmail VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (UserId)
+);
+
+-- The resources whose appointments a user's calendar is synced with.
+CREATE TABLE UserSyncAppointmentResources (
+    UserId INT NOT NULL,
+    AppointmentResourceId INT NOT NULL,
+    PRIMARY KEY (UserId, AppointmentResourceId)
 );
 
 -- The practice-local version row the installed-version fallback reads (Versions.GetJaltaLio).

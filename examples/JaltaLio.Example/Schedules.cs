@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -121,7 +122,7 @@ namespace JaltaLio.Example
                         client.ScheduleBlockApptResources.Insert(lunch, new ArrayList { setup.ResourceId });
                         Console.WriteLine("working hours: schedule " + hours + ", lunch block " + lunch);
                     }
-                    var meeting = client.OfficeAppointments.Insert("", day.AddHours(15), 30, "Staff meeting", "JaltaLio.Example", "", args[1], 0, false, day, 30, day, 0, 0, 0, 1, 0, 1, 1, 0, 0,
+                    var meeting = client.OfficeAppointments.Insert("", day.AddHours(15), 30, "Staff meeting", "JaltaLio.Example", "", args[1], 0, false, day.AddHours(15), 30, day.AddHours(15), 0, 0, 0, 1, 0, 1, 1, 0, 0,
                         resources, Environment.MachineName, Environment.UserName);
                     Console.WriteLine("office appointment " + meeting + ": staff meeting at 15:00");
                     var waiting = client.Waitlist.Insert(0, patientId, setup.TypeId, 127, 127, day, day.AddDays(14), "Any earlier time", 30, resources);
@@ -403,12 +404,18 @@ namespace JaltaLio.Example
                         client.AppointmentSync.UpdateLastSync(userId, Convert.ToInt32(row["PatientAppointmentId"]), Convert.ToInt32(row["OfficeAppointmentId"]));
                     var synced = client.Calendar.GetAppointments(userId).Tables["Appointments"];
                     Console.WriteLine("synced " + synced.Rows.Count + " of " + toSync.Tables["Appointments"].Rows.Count + " to the calendar of " + args[1] + ":");
-                    PrintCalendar(client, userId);
+                    var calendarId = client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?userId", new Dictionary<String, Object> { { "?userId", userId } }, null, true);
+                    var events = client.GetDataTable("SELECT GoogleAppointmentId FROM Calendar.Appointments WHERE UserId = ?userId", new Dictionary<String, Object> { { "?userId", userId } }, null, true)
+                        .Rows.Cast<DataRow>().Select(r => Convert.ToString(r["GoogleAppointmentId"])).ToList();
+                    PrintCalendar(calendarId, events);
 
                     foreach (DataRow row in client.Calendar.RemoveAppointments(userId, synced).Tables[0].Rows)
+                    {
                         Console.WriteLine("  removed appointment " + row["PatientAppointmentId"] + ", office appointment " + row["OfficeAppointmentId"] + ": " + row["Deleted"] + " " + row["DeletedError"]);
-                    Console.WriteLine("left tracked: " + client.Calendar.GetAppointments(userId).Tables["Appointments"].Rows.Count + "; the calendar now:");
-                    PrintCalendar(client, userId);
+                        if (Convert.ToBoolean(row["Deleted"])) client.AppointmentSync.Delete(userId, Convert.ToInt32(row["PatientAppointmentId"]), Convert.ToInt32(row["OfficeAppointmentId"]));
+                    }
+                    Console.WriteLine("left synced: " + client.Calendar.GetAppointments(userId).Tables["Appointments"].Rows.Count + "; the calendar now:");
+                    PrintCalendar(calendarId, events);
                 }
                 return 0;
             });
@@ -461,18 +468,16 @@ namespace JaltaLio.Example
             return ds;
         }
 
-        /// <summary>The events of the user's calendar as the calendar service keeps them, read through its API.</summary>
-        static void PrintCalendar(DataAccessClient client, Int32 userId)
+        /// <summary>The calendar and the events given, read back through the calendar service's API.</summary>
+        static void PrintCalendar(String calendarId, IEnumerable<String> events)
         {
-            var calendarId = Convert.ToString(client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?userId", new Dictionary<String, Object> { { "?userId", userId } }, null, true));
-            var events = client.GetDataTable("SELECT PatientAppointmentId, OfficeAppointmentId, GoogleAppointmentId FROM Calendar.Appointments WHERE UserId = ?userId", new Dictionary<String, Object> { { "?userId", userId } }, null, true);
-            using (var calendar = new Google.Apis.Calendar.v3.CalendarService(new Google.Apis.Services.BaseClientService.Initializer { ApplicationName = "JaltaLio" }))
+            using (var calendar = new Google.Apis.Calendar.v3.CalendarService(new Google.Apis.Services.BaseClientService.Initializer { ApplicationName = ConfigurationManager.AppSettings["GoogleApplicationName"] }))
             {
                 var summary = calendar.Calendars.Get(calendarId).Execute();
                 Console.WriteLine("  calendar " + summary.Summary + " (" + summary.TimeZone + ")");
-                foreach (DataRow row in events.Rows)
+                foreach (var id in events)
                 {
-                    var item = calendar.Events.Get(calendarId, Convert.ToString(row["GoogleAppointmentId"])).Execute();
+                    var item = calendar.Events.Get(calendarId, id).Execute();
                     Console.WriteLine("  " + item.Start.DateTimeRaw + " - " + item.End.DateTimeRaw + " " + item.Summary + " [" + item.Description + "] at " + item.Location + ", " + item.Status);
                 }
             }
@@ -485,15 +490,24 @@ namespace JaltaLio.Example
         /// </summary>
         static void CalendarCertificate()
         {
-            var file = AppDomain.CurrentDomain.BaseDirectory + System.Configuration.ConfigurationManager.AppSettings["GoogleCertificateName"];
+            var file = AppDomain.CurrentDomain.BaseDirectory + ConfigurationManager.AppSettings["GoogleCertificateName"];
             if (File.Exists(file)) return;
-            using (var rsa = System.Security.Cryptography.RSA.Create(2048))
-            {
-                var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=" + System.Configuration.ConfigurationManager.AppSettings["GoogleServiceAccountEmail"], rsa,
-                    System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
-                using (var certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)))
-                    File.WriteAllBytes(file, certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12, System.Configuration.ConfigurationManager.AppSettings["GoogleCertificatePassword"]));
-            }
+            var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
+            var pair = keys.GenerateKeyPair();
+            var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + ConfigurationManager.AppSettings["GoogleServiceAccountEmail"]);
+            var generator = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            generator.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            generator.SetIssuerDN(name);
+            generator.SetSubjectDN(name);
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddYears(1));
+            generator.SetPublicKey(pair.Public);
+            var certificate = generator.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", pair.Private));
+            var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("key", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(certificate) });
+            using (var stream = File.Create(file))
+                store.Save(stream, ConfigurationManager.AppSettings["GoogleCertificatePassword"].ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
         }
     }
 }
