@@ -29,15 +29,7 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
                 client.AmazonSNSTopic = sns.CreateTopic("t016j-inbox").TopicArn;
 
             // Texts are dated in the practice's time zone, which the database server must know by name as well.
-            using (var connection = new MySqlConnection(Database.ConnectionString("mysql")))
-            {
-                connection.Open();
-                if (Convert.ToInt32(new MySqlCommand("SELECT COUNT(*) FROM time_zone_name WHERE Name = 'UTC'", connection).ExecuteScalar()) == 0)
-                    new MySqlScript(connection, "INSERT INTO time_zone (Use_leap_seconds) VALUES ('N'); SET @id = LAST_INSERT_ID(); INSERT INTO time_zone_name (Name, Time_zone_id) VALUES ('UTC', @id); " +
-                        "INSERT INTO time_zone_transition_type (Time_zone_id, Transition_type_id, `Offset`, Is_DST, Abbreviation) VALUES (@id, 0, 0, 0, 'UTC');").Execute();
-            }
-            Database.Run("UPDATE Practices SET TimeZone = 'UTC'; ", "t016j9_practices");
-            client.ChangeTo("demo");
+            PracticeTimeZoneUtc("t016j9");
 
             // The patient, with the cell phone a reply comes from, and the practice's Google mailbox as a sign-in left it.
             Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName) VALUES (7, 'Doe', 'Jane'); INSERT INTO PatientPresentAddress (PatientId, Cell, CellIntl) VALUES (7, '5555550199', '1');" +

@@ -45,6 +45,23 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             client.ChangeTo("demo");
         }
 
+        /// <summary>
+        /// Names the practice's time zone UTC (the code converts times by the zone's name), and has the database server know
+        /// that name too.
+        /// </summary>
+        protected void PracticeTimeZoneUtc(String prefix)
+        {
+            using (var connection = new MySql.Data.MySqlClient.MySqlConnection(Database.ConnectionString("mysql")))
+            {
+                connection.Open();
+                if (Convert.ToInt32(new MySql.Data.MySqlClient.MySqlCommand("SELECT COUNT(*) FROM time_zone_name WHERE Name = 'UTC'", connection).ExecuteScalar()) == 0)
+                    new MySql.Data.MySqlClient.MySqlScript(connection, "INSERT INTO time_zone (Use_leap_seconds) VALUES ('N'); SET @id = LAST_INSERT_ID(); INSERT INTO time_zone_name (Name, Time_zone_id) VALUES ('UTC', @id); " +
+                        "INSERT INTO time_zone_transition_type (Time_zone_id, Transition_type_id, `Offset`, Is_DST, Abbreviation) VALUES (@id, 0, 0, 0, 'UTC');").Execute();
+            }
+            Database.Run("UPDATE Practices SET TimeZone = 'UTC'; ", prefix + "_practices");
+            client.ChangeTo("demo");
+        }
+
         static String Sql(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", name + ".sql"));
 
         /// <summary>
