@@ -10,7 +10,7 @@ namespace JaltaLio.Tests.Schedules
     {
         readonly Int32 appointment, step;
 
-        public ReminderTests() : base("t025r", "membership", "reminder")
+        public ReminderTests() : base("t025r", "membership", "reminder", "hl7")
         {
             step = client.EventTypeReminders.Insert(type, 1, "Reminder");
             client.EventTypeReminders.Update(step, true, true, true, 0, 1, 0, 0, 0, 0, "See you soon");
