@@ -199,7 +199,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-reminders", "APPTID   (005: the appointment type's reminder step, the appointments due a reminder, the reminder recorded as sent, the confirmation token, and a trigger run for the appointment as a new one)", args =>
+            Job("db-reminders", "APPTID   (005: a reminder step on the appointment's type, the appointments due a reminder (booked five minutes ago or more), the appointment's reminder recorded as sent with its confirmation token, and the trigger run that hands on the appointment's pending triggers (its creation first))", args =>
             {
                 if (args.Length < 1) return 1;
                 var apptId = Int32.Parse(args[0]);
@@ -212,30 +212,36 @@ namespace JaltaLio.Example
                         return 2;
                     }
                     var typeId = Convert.ToInt32(appointment["EventTypeId"]);
-                    var patientId = Convert.ToInt32(appointment["PatientId"]);
                     if (client.EventTypeReminders.GetCountByEventTypeId(typeId) == 0)
                     {
                         var step = client.EventTypeReminders.Insert(typeId, 1, "Reminder");
                         client.EventTypeReminders.Update(step, true, true, true, 0, 1, 0, 0, 0, 0, "See you soon");
                     }
-                    Action due = () =>
+                    Func<DataRow> due = () =>
                     {
                         Console.WriteLine("due a reminder:");
+                        DataRow found = null;
                         foreach (DataRow row in client.PatientAppointments.GetToSendReminder(true).Tables[0].Rows)
+                        {
                             Console.WriteLine("  appointment " + row["ApptID"] + " " + Convert.ToDateTime(row["ApptDate"]).ToString("yyyy-MM-dd HH:mm") + " " + row["PatientFirstName"] + " " + row["PatientLastName"] +
                                 ": step " + row["EventTypeRemindersOrderNum"] + (Convert.ToInt32(row["EventTypeRemindersSentId"]) > 0 ? " sent " + Convert.ToDateTime(row["SentDateTime"]).ToString("yyyy-MM-dd HH:mm") : " not sent") + ", next " + row["NextReminder"]);
+                            if (Convert.ToInt32(row["ApptID"]) == apptId && Convert.ToInt32(row["NextReminder"]) == 1) found = row;
+                        }
+                        return found;
                     };
-                    due();
-                    var reminder = client.EventTypeReminders.GetEnableWhereEventTypeId(typeId).Rows.Cast<DataRow>().First();
-                    var text = "Reminder: your " + appointment["Reason"] + " on " + Convert.ToDateTime(appointment["ApptDate"]).ToString("yyyy-MM-dd HH:mm");
-                    client.EventTypeRemindersSent.Insert(apptId, typeId, Convert.ToInt32(reminder["Id"]), 0, DateTime.Now, text, 1);
-                    Console.WriteLine("sent: " + text);
-                    due();
-                    var token = client.ReminderActions.CreateToken(apptId, Convert.ToDateTime(appointment["ApptDate"]), DateTime.MinValue, Convert.ToString(appointment["Provider"]), "",
-                        Convert.ToString(client.PatientPersonalInfo.GetByPatientId(patientId)?["Email"] ?? ""), Convert.ToString(appointment["Facility"]), Convert.ToString(appointment["Reason"]), Convert.ToInt32(appointment["ApptDuration"]));
-                    Console.WriteLine("confirmation token " + token + (token == "" ? " (the practice is not one of the reminder service's)" : ""));
+                    var next = due();
+                    if (next == null) Console.WriteLine("appointment " + apptId + " has no reminder to send");
+                    else
+                    {
+                        // The reminder service's part: the text goes out (SentType 0) with the patient's confirmation link.
+                        var token = client.ReminderActions.CreateToken(apptId, Convert.ToDateTime(next["ApptDate"]), DateTime.MinValue, Convert.ToString(appointment["Provider"]), "",
+                            Convert.ToString(next["PatientEmail"]), Convert.ToString(appointment["Facility"]), Convert.ToString(appointment["Reason"]), Convert.ToInt32(appointment["ApptDuration"]));
+                        var text = next["TextComments"] + " Your " + appointment["Reason"] + " is on " + Convert.ToDateTime(next["ApptDate"]).ToString("yyyy-MM-dd HH:mm") + ", confirmation token " + token;
+                        client.EventTypeRemindersSent.Insert(apptId, typeId, Convert.ToInt32(next["EventTypeRemindersId"]), 0, DateTime.Now, text, 1);
+                        Console.WriteLine("sent: " + text + (token == "" ? " (the practice is not one of the reminder service's)" : ""));
+                        due();
+                    }
 
-                    client.Triggers.AppointmentCreated(patientId, apptId);
                     Action triggers = () =>
                     {
                         foreach (DataRow row in client.GetDataTable("SELECT Id, Type, Processed FROM Triggers WHERE PatientAppointmentId = ?apptId", new Dictionary<String, Object> { { "?apptId", apptId } }).Rows)
