@@ -236,7 +236,7 @@ namespace JaltaLio.Example
                         // The reminder service's part: the text goes out (SentType 0) with the patient's confirmation link.
                         var token = client.ReminderActions.CreateToken(apptId, Convert.ToDateTime(next["ApptDate"]), DateTime.MinValue, Convert.ToString(appointment["Provider"]), "",
                             Convert.ToString(next["PatientEmail"]), Convert.ToString(appointment["Facility"]), Convert.ToString(appointment["Reason"]), Convert.ToInt32(appointment["ApptDuration"]));
-                        var text = next["TextComments"] + " Your " + appointment["Reason"] + " is on " + Convert.ToDateTime(next["ApptDate"]).ToString("yyyy-MM-dd HH:mm") + ", confirmation token " + token;
+                        var text = Convert.ToString(next["TextComments"]).TrimEnd('.') + ". Your " + appointment["Reason"] + " is on " + Convert.ToDateTime(next["ApptDate"]).ToString("yyyy-MM-dd HH:mm") + ", confirmation token " + token;
                         client.EventTypeRemindersSent.Insert(apptId, typeId, Convert.ToInt32(next["EventTypeRemindersId"]), 0, DateTime.Now, text, 1);
                         Console.WriteLine("sent: " + text + (token == "" ? " (the practice is not one of the reminder service's)" : ""));
                         due();
