@@ -155,46 +155,53 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 1) return 1;
                 var apptId = Int32.Parse(args[0]);
-                StartS3();
+                var server = StartS3();
                 if (Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_SNS") == null)
                     Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SNS", Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3"));
-                using (var client = OpenDatabase())
-                using (var sns = new AmazonSimpleNotificationServiceClient())
+                try
                 {
-                    client.AmazonSNSTopic = sns.CreateTopic("jaltalio-notifications").TopicArn;
-                    var row = client.PatientAppointments.GetById(apptId);
-                    if (row == null)
+                    using (var client = OpenDatabase())
+                    using (var sns = new AmazonSimpleNotificationServiceClient())
                     {
-                        Console.WriteLine("appointment " + apptId + " not found");
-                        return 2;
-                    }
-                    var patientId = Convert.ToInt32(row["PatientId"]);
-                    foreach (var step in args.Skip(1))
-                    {
-                        if (step == "confirm") client.PatientAppointments.UpdateConfirmed(apptId, 0, Environment.MachineName, Environment.UserName);
-                        else if (step == "checkin")
+                        client.AmazonSNSTopic = sns.CreateTopic("jaltalio-notifications").TopicArn;
+                        var row = client.PatientAppointments.GetById(apptId);
+                        if (row == null)
                         {
-                            var notified = new List<JObject>();
-                            using (new TopicListener(sns, client.AmazonSNSTopic, n => { lock (notified) notified.Add(n); }))
-                            {
-                                var checkedIn = client.PatientAppointments.CheckIn(patientId, apptId, "Checked In", Environment.MachineName, Environment.UserName, patientId, 0, null);
-                                Console.WriteLine("checked in: provider " + checkedIn["providerId"] + ", user " + checkedIn["userId"]);
-                            }
-                            foreach (var notification in notified)
-                            {
-                                var attributes = JObject.Parse((String)notification["Message"]);
-                                Console.WriteLine("  notification to " + attributes["UserId"]?["StringValue"] + " (" + attributes["DeviceTypeTarget"]?["StringValue"] + "): " + attributes["Title"]["StringValue"] + " / " + attributes["SubTitle"]?["StringValue"] + " / " + attributes["Body"]["StringValue"]);
-                            }
-                            if (notified.Count == 0) Console.WriteLine("  no notification (the appointment's provider or type is not one of the practice's)");
+                            Console.WriteLine("appointment " + apptId + " not found");
+                            return 2;
                         }
-                        else if (step == "checkout") client.PatientAppointments.CheckOut(apptId, Environment.MachineName, Environment.UserName, patientId);
-                        else if (step == "noshow") client.PatientAppointments.Cancel(apptId, true, 0, false, Environment.MachineName, Environment.UserName, patientId);
-                        else if (step == "clear-noshow") client.PatientAppointments.ClearNoShowFlag(apptId, Environment.MachineName, Environment.UserName);
-                        else return 1;
-                        Console.Write(step + ": ");
-                        PrintAppointment(client, apptId);
+                        var patientId = Convert.ToInt32(row["PatientId"]);
+                        foreach (var step in args.Skip(1))
+                        {
+                            if (step == "confirm") client.PatientAppointments.UpdateConfirmed(apptId, 0, Environment.MachineName, Environment.UserName);
+                            else if (step == "checkin")
+                            {
+                                var notified = new List<JObject>();
+                                using (new TopicListener(sns, client.AmazonSNSTopic, n => { lock (notified) notified.Add(n); }))
+                                {
+                                    var checkedIn = client.PatientAppointments.CheckIn(patientId, apptId, "Checked In", Environment.MachineName, Environment.UserName, patientId, 0, null);
+                                    Console.WriteLine("checked in: provider " + checkedIn["providerId"] + ", user " + checkedIn["userId"]);
+                                }
+                                foreach (var notification in notified)
+                                {
+                                    var attributes = JObject.Parse((String)notification["Message"]);
+                                    Console.WriteLine("  notification to " + attributes["UserId"]?["StringValue"] + " (" + attributes["DeviceTypeTarget"]?["StringValue"] + "): " + attributes["Title"]["StringValue"] + " / " + attributes["SubTitle"]?["StringValue"] + " / " + attributes["Body"]["StringValue"]);
+                                }
+                                if (notified.Count == 0) Console.WriteLine("  no notification (the appointment's provider or type is not one of the practice's)");
+                            }
+                            else if (step == "checkout") client.PatientAppointments.CheckOut(apptId, Environment.MachineName, Environment.UserName, patientId);
+                            else if (step == "noshow") client.PatientAppointments.Cancel(apptId, true, 0, false, Environment.MachineName, Environment.UserName, patientId);
+                            else if (step == "clear-noshow") client.PatientAppointments.ClearNoShowFlag(apptId, Environment.MachineName, Environment.UserName);
+                            else return 1;
+                            Console.Write(step + ": ");
+                            PrintAppointment(client, apptId);
+                        }
+                        if (args.Length == 1) PrintAppointment(client, apptId);
                     }
-                    if (args.Length == 1) PrintAppointment(client, apptId);
+                }
+                finally
+                {
+                    StopServer(server);
                 }
                 return 0;
             });
