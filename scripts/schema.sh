@@ -2,7 +2,7 @@
 # started (source this file after it).
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
 # jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them, and
-# membership.sql, sms.sql, hl7.sql, prescribeservice.sql, ramp.sql and myjaltaliomessage.sql into the databases of those names, and
+# membership.sql, sms.sql, hl7.sql, prescribeservice.sql, ramp.sql, myjaltaliomessage.sql, reminder.sql and calendar.sql into the databases of those names, and
 # practices.sql also into the database practices, the name some of the given SQL uses.
 # The practices file holds the practice "demo", so PRACTICE must be PRACTICES with "practices" replaced by "demo":
 # that is where a connection string base "...;Database=<prefix>{practice};" finds it.
@@ -19,7 +19,7 @@ schema_load() {
     done
     # The service databases keep the fixed names the code gives them; some given SQL names the practices database
     # by its fixed name "practices" as well.
-    for db in membership sms hl7 prescribeservice ramp myjaltaliomessage; do
+    for db in membership sms hl7 prescribeservice ramp myjaltaliomessage reminder calendar; do
         "${client[@]}" -e "DROP DATABASE IF EXISTS $db; CREATE DATABASE $db;" || return 1
         "${client[@]}" "$db" < "$dir/$db.sql" || return 1
     done

@@ -44,7 +44,26 @@ CREATE TABLE appointmentsync (
     PatientAppointmentId INT NOT NULL DEFAULT 0,
     OfficeAppointmentId INT NOT NULL DEFAULT 0,
     LastModifiedDate DATETIME NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    LastSyncedDate DATETIME NULL,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE ApptResources (
+    ApptResourceId INT NOT NULL AUTO_INCREMENT,
+    ResourceName VARCHAR(100) NULL DEFAULT '',
+    ResourceDesc VARCHAR(255) NULL DEFAULT '',
+    ResourceType INT NOT NULL DEFAULT 0,
+    ExternalId VARCHAR(100) NULL DEFAULT '',
+    EmailAddress VARCHAR(100) NULL DEFAULT '',
+    ResourceColor VARCHAR(30) NULL DEFAULT '',
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    OrderNum INT NOT NULL DEFAULT 0,
+    ApptBackground VARCHAR(30) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    ScheduleId INT NOT NULL DEFAULT 0,
+    SyncToMyApptNow TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ApptResourceId)
 );
 
 CREATE TABLE BatchChecks (
@@ -613,9 +632,13 @@ CREATE TABLE ConfigRamp (
 );
 
 -- The online booking settings row: when the booking service last took the practice's catalogs.
+-- The online booking settings (row 1); without a row the booking buffer is 0 hours.
 CREATE TABLE ConfigMyAppointmentNOW (
     Id INT NOT NULL,
+    DaysOfTheWeek INT NOT NULL DEFAULT 0,
+    TimesOfDay INT NOT NULL DEFAULT 0,
     LastSynched DATETIME NULL,
+    ScheduleBufferInHours INT NOT NULL DEFAULT 0,
     OnlineBookingLastSynched DATETIME NULL,
     PRIMARY KEY (Id)
 );
@@ -779,7 +802,49 @@ CREATE TABLE EventType (
     TeleHealth TINYINT(1) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     EventTypeId INT NOT NULL AUTO_INCREMENT,
+    Code VARCHAR(20) NULL DEFAULT '',
     DefaultDuration INT NOT NULL DEFAULT 0,
+    DefaultNote TEXT NULL,
+    Timeless TINYINT(1) NOT NULL DEFAULT 0,
+    ConflictWithCallCoverage TINYINT(1) NOT NULL DEFAULT 0,
+    BackgroundColor VARCHAR(30) NULL DEFAULT '',
+    TextColor VARCHAR(30) NULL DEFAULT '',
+    TreatmentPlanId INT NOT NULL DEFAULT 0,
+    CreationTriggerId INT NOT NULL DEFAULT 0,
+    CheckInTriggerId INT NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
+    Surgery TINYINT(1) NOT NULL DEFAULT 0,
+    Consult TINYINT(1) NOT NULL DEFAULT 0,
+    ApptType INT NOT NULL DEFAULT 0,
+    EmailNotification TINYINT(1) NOT NULL DEFAULT 0,
+    EmailDocumentTemplateId INT NOT NULL DEFAULT 0,
+    PrintNotification TINYINT(1) NOT NULL DEFAULT 0,
+    PrintDocumentTemplateId INT NOT NULL DEFAULT 0,
+    DefaultPrinter VARCHAR(100) NULL DEFAULT '',
+    DefaultPrinterTray VARCHAR(100) NULL DEFAULT '',
+    TextNotification TINYINT(1) NOT NULL DEFAULT 0,
+    TextContents TEXT NULL,
+    EmailDays INT NOT NULL DEFAULT 0,
+    TextDays INT NOT NULL DEFAULT 0,
+    TextHours INT NOT NULL DEFAULT 0,
+    TextFrom DATETIME NULL,
+    TextTo DATETIME NULL,
+    PrintDays INT NOT NULL DEFAULT 0,
+    PrintPaper VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelope INT NOT NULL DEFAULT 0,
+    PrintEnvelopePrinter VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelopeSource VARCHAR(100) NULL DEFAULT '',
+    PrintEnvelopePaper VARCHAR(100) NULL DEFAULT '',
+    DocumentTemplateId INT NOT NULL DEFAULT 0,
+    PrintIncludeReturnAddress TINYINT(1) NOT NULL DEFAULT 0,
+    Proc TINYINT(1) NOT NULL DEFAULT 0,
+    SurveyCheckOutTemplateId INT NOT NULL DEFAULT 0,
+    SurveyCheckOutTimePriorToSendType INT NOT NULL DEFAULT 0,
+    SurveyCheckOutTimePriorToSendValue INT NOT NULL DEFAULT 0,
+    EmailSubject VARCHAR(100) NULL DEFAULT '',
+    CancelTriggerId INT NOT NULL DEFAULT 0,
+    NoShowTriggerId INT NOT NULL DEFAULT 0,
+    AppointmentCategoryId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (EventTypeId)
 );
 
@@ -788,6 +853,17 @@ CREATE TABLE EventTypeReminders (
     Deleted TINYINT(1) NOT NULL DEFAULT 0,
     Id INT NOT NULL AUTO_INCREMENT,
     OrderNum INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    SendText TINYINT(1) NOT NULL DEFAULT 0,
+    SendEmail TINYINT(1) NOT NULL DEFAULT 0,
+    TimePriorToSendDaysType INT NOT NULL DEFAULT 0,
+    TimePriorToSendDaysValue INT NOT NULL DEFAULT 0,
+    TimePriorToSendHoursValue INT NOT NULL DEFAULT 0,
+    TimePriorToSendHoursType INT NOT NULL DEFAULT 0,
+    TextComments TEXT NULL,
+    EmailDocumentTemplateId INT NOT NULL DEFAULT 0,
+    EmailDocumentTemplatePackageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -798,7 +874,26 @@ CREATE TABLE EventTypeRemindersSent (
     DeletedDateTime DATETIME NULL,
     EventTypeReminderId INT NOT NULL DEFAULT 0,
     PatientAppointmentId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    SentType INT NOT NULL DEFAULT 0,
+    SentDateTime DATETIME NULL,
+    ReminderText TEXT NULL,
+    ReminderVersion INT NOT NULL DEFAULT 0,
+    ErrorDescription TEXT NULL,
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE EventTypeResources (
+    EventTypeId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    Required TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (EventTypeId, ApptResourceId)
+);
+
+CREATE TABLE EventTypeServiceFacilities (
+    EventTypeId INT NOT NULL,
+    ServiceFacilityId INT NOT NULL,
+    PRIMARY KEY (EventTypeId, ServiceFacilityId)
 );
 
 CREATE TABLE Faxes (
@@ -1250,11 +1345,106 @@ CREATE TABLE Occupation (
     PRIMARY KEY (OccupationId)
 );
 
-CREATE TABLE OnlineAppointments (
-    OnlineAppointmentId INT NOT NULL AUTO_INCREMENT,
-    JaltaLioPatientId INT NOT NULL DEFAULT 0,
+-- Each change of an office appointment: a copy of its row, who changed it and where.
+CREATE TABLE OfficeAppointmentChanges (
+    ApptChangeId INT NOT NULL AUTO_INCREMENT,
+    ChangeUserId INT NOT NULL DEFAULT 0,
+    Computer VARCHAR(100) NULL DEFAULT '',
+    OSUser VARCHAR(100) NULL DEFAULT '',
+    ChangeTime DATETIME NULL,
+    ApptId INT NOT NULL DEFAULT 0,
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Reason VARCHAR(255) NULL DEFAULT '',
+    CreateUserID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    CreateDate DATETIME NULL,
+    Comments TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Recurring TINYINT(1) NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    EndDate DATETIME NULL,
+    RangeMaxOccurrences INT NOT NULL DEFAULT 0,
+    RangeLimit INT NOT NULL DEFAULT 0,
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (OnlineAppointmentId)
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (ApptChangeId)
+);
+
+-- Appointments of the office's staff (meetings, time out), once or recurring. PatternDaysOfWeek
+-- here has its own layout (1 every day, 2 weekdays, 4 weekend, 8 Monday up to 512 Sunday).
+CREATE TABLE OfficeAppointments (
+    ApptId INT NOT NULL AUTO_INCREMENT,
+    External_ApptId VARCHAR(100) NULL DEFAULT '',
+    ApptDate DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    Reason VARCHAR(255) NULL DEFAULT '',
+    CreateUserID INT NOT NULL DEFAULT 0,
+    CreateSystem VARCHAR(100) NULL DEFAULT '',
+    CreateDate DATETIME NULL,
+    Comments TEXT NULL,
+    Facility VARCHAR(100) NULL DEFAULT '',
+    EventTypeId INT NOT NULL DEFAULT 0,
+    Recurring TINYINT(1) NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    EndDate DATETIME NULL,
+    RangeMaxOccurrences INT NOT NULL DEFAULT 0,
+    RangeLimit INT NOT NULL DEFAULT 0,
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    PRIMARY KEY (ApptId)
+);
+
+-- Dates left out of (AdditionalDate 0) or added to (1) a recurring office appointment.
+CREATE TABLE OfficeApptExceptions (
+    OfficeApptId INT NOT NULL,
+    ExceptionDate DATETIME NOT NULL,
+    AdditionalDate TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (OfficeApptId, ExceptionDate, AdditionalDate)
+);
+
+CREATE TABLE OfficeApptResources (
+    OfficeApptId INT NOT NULL,
+    ApptResourceId INT NOT NULL
+);
+
+-- Times held while a patient books online (a device, or a portal patient), until ExpiredDate.
+CREATE TABLE OnlineAppointments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    JaltaLioPatientId INT NOT NULL DEFAULT 0,
+    DeviceId VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    ApptDate DATETIME NULL,
+    ApptTime DATETIME NULL,
+    ApptDuration INT NOT NULL DEFAULT 0,
+    CreatedDate DATETIME NULL,
+    ExpiredDate DATETIME NULL,
+    ConnectionId VARCHAR(100) NULL DEFAULT '',
+    DeletedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE ORCost (
@@ -1419,9 +1609,13 @@ CREATE TABLE PatientAppointments (
     EmailReminderDate DATETIME NULL,
     TextReminderDate DATETIME NULL,
     MyAppointmentNowId INT NOT NULL DEFAULT 0,
+    ReasonId INT NOT NULL DEFAULT 0,
+    ConfirmationCleared DATETIME NULL,
     PRIMARY KEY (ApptId)
 );
 
+-- The resources an appointment books. One SQL text (PatientAppointments.GetByDatesAndResourceIds)
+-- selects ApptId from it, which names the outer query's appointment.
 CREATE TABLE PatientApptResources (
     PatientApptResourceId INT NOT NULL AUTO_INCREMENT,
     PatientApptId INT NOT NULL DEFAULT 0,
@@ -1706,6 +1900,7 @@ CREATE TABLE PatientBillWriteOffDetail (
     PRIMARY KEY (PatientBillWriteOffDetailId)
 );
 
+-- A patient's charges (visits with their diagnoses) and when each was sent on.
 CREATE TABLE PatientCharges (
     PatientChargeId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -1997,11 +2192,16 @@ CREATE TABLE PatientEncounterNotes (
     PRIMARY KEY (PatientEncounterNoteId)
 );
 
+-- Family members a patient names, with the release of results to them.
 CREATE TABLE PatientFamily (
-    PatientFamilyId INT NOT NULL AUTO_INCREMENT,
+    FamilyMemberId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     FamilyMember VARCHAR(100) NULL DEFAULT '',
-    PRIMARY KEY (PatientFamilyId)
+    DOB DATETIME NULL,
+    Relationship VARCHAR(100) NULL DEFAULT '',
+    ReleaseResults TINYINT(1) NOT NULL DEFAULT 0,
+    Comments TEXT NULL,
+    PRIMARY KEY (FamilyMemberId)
 );
 
 CREATE TABLE PatientHandouts (
@@ -2215,6 +2415,7 @@ CREATE TABLE PatientPresentAddress (
     PRIMARY KEY (PatientId)
 );
 
+-- The procedure categories a patient is interested in.
 CREATE TABLE PatientProceduresOfInterest2 (
     PatientProcedureOfInterestId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -2274,6 +2475,7 @@ CREATE TABLE PatientRaces (
     PRIMARY KEY (Id)
 );
 
+-- Patients a patient referred (PatientId referred PatientReferredId).
 CREATE TABLE PatientReferrals (
     PatientReferralId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
@@ -2524,6 +2726,7 @@ CREATE TABLE Problems (
     PRIMARY KEY (ProblemId)
 );
 
+-- Procedure categories, which a patient's procedures of interest name.
 CREATE TABLE ProcedureCategories (
     ProcedureCategoryId INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(100) NULL DEFAULT '',
@@ -3027,6 +3230,90 @@ CREATE TABLE SalesPackagesTypes (
     PRIMARY KEY (SalesPackagesTypeId)
 );
 
+-- Working hours of appointment resources: a recurrence pattern (frequency, days of week as
+-- RecurrencePatternDaysOfWeek, interval), the times of day, and the resources and locations it
+-- applies to (or all of them).
+CREATE TABLE Schedule (
+    Id INT NOT NULL AUTO_INCREMENT,
+    StartDate DATE NULL,
+    EndDate DATE NULL,
+    Closed TINYINT(1) NOT NULL DEFAULT 0,
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    ModifiedDate DATETIME NULL,
+    AllApptResources TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ScheduleApptResources (
+    ScheduleId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (ScheduleId, ApptResourceId)
+);
+
+-- Time of a schedule kept for some appointment types (or none), in the same pattern form as
+-- Schedule.
+CREATE TABLE ScheduleBlock (
+    Id INT NOT NULL AUTO_INCREMENT,
+    StartDate DATE NULL,
+    EndDate DATE NULL,
+    Name VARCHAR(100) NULL DEFAULT '',
+    StartTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    TimeSlotColor VARCHAR(30) NULL DEFAULT '',
+    PatternFrequency INT NOT NULL DEFAULT 0,
+    PatternType INT NOT NULL DEFAULT 0,
+    PatternDaysOfWeek INT NOT NULL DEFAULT 0,
+    PatternDayOfMonth INT NOT NULL DEFAULT 0,
+    PatternMonthOfYear INT NOT NULL DEFAULT 0,
+    PatternOccurrenceInMonth INT NOT NULL DEFAULT 0,
+    PatternInterval INT NOT NULL DEFAULT 0,
+    InMyAppointmentNow TINYINT(1) NOT NULL DEFAULT 0,
+    OverrideAllowed TINYINT(1) NOT NULL DEFAULT 0,
+    ModifiedDate DATETIME NULL,
+    AllApptResources TINYINT(1) NOT NULL DEFAULT 0,
+    AllFacilities TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE ScheduleBlockApptResources (
+    ScheduleBlockId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, ApptResourceId)
+);
+
+CREATE TABLE ScheduleBlockEventTypes (
+    ScheduleBlockId INT NOT NULL,
+    EventTypeId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, EventTypeId)
+);
+
+CREATE TABLE ScheduleBlockExceptions (
+    ScheduleBlockId INT NOT NULL,
+    ExceptionDate DATE NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, ExceptionDate)
+);
+
+CREATE TABLE ScheduleBlockFacilities (
+    ScheduleBlockId INT NOT NULL,
+    FacilityId INT NOT NULL,
+    PRIMARY KEY (ScheduleBlockId, FacilityId)
+);
+
+CREATE TABLE ScheduleFacilities (
+    ScheduleId INT NOT NULL,
+    FacilityId INT NOT NULL,
+    PRIMARY KEY (ScheduleId, FacilityId)
+);
+
 CREATE TABLE ServiceFacilities (
     Address VARCHAR(100) NULL DEFAULT '',
     Disabled TINYINT(1) NOT NULL DEFAULT 0,
@@ -3401,11 +3688,11 @@ CREATE TABLE Triggers (
     PRIMARY KEY (Id)
 );
 
+-- The providers last sent to the PelraTo partner with each patient.
 CREATE TABLE TriggersPelraToPatientProviders (
-    Id INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     ProviderId INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (Id)
+    PRIMARY KEY (PatientId, ProviderId)
 );
 
 CREATE TABLE UserApptViewConfiguration (
@@ -3498,6 +3785,22 @@ CREATE TABLE Users (
     SMTPPassword VARCHAR(255) NULL DEFAULT '',
     EmailServerId INT NOT NULL DEFAULT 0,
     CultureId INT NOT NULL DEFAULT 0,
+    TelehealthFirstName VARCHAR(100) NULL DEFAULT '',
+    TelehealthLastName VARCHAR(100) NULL DEFAULT '',
+    TelehealthEmailAddress VARCHAR(100) NULL DEFAULT '',
+    CalendarName VARCHAR(100) NULL DEFAULT '',
+    GoogleAddress VARCHAR(100) NULL DEFAULT '',
+    IsEnrolled TINYINT(1) NOT NULL DEFAULT 0,
+    SyncAdditionalFields TINYINT(1) NOT NULL DEFAULT 0,
+    AllSyncAppointmentResources TINYINT(1) NOT NULL DEFAULT 0,
+    TopsUserId VARCHAR(100) NULL DEFAULT '',
+    TopsPassword VARCHAR(100) NULL DEFAULT '',
+    TopsPracticeCode VARCHAR(100) NULL DEFAULT '',
+    DravaRenUsername VARCHAR(100) NULL DEFAULT '',
+    DravaRenPassword VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicineUser VARCHAR(100) NULL DEFAULT '',
+    ModernizingMedicinePassword VARCHAR(100) NULL DEFAULT '',
+    DirectMessageEmail VARCHAR(100) NULL DEFAULT '',
     SignatureStorageId INT NOT NULL DEFAULT 0,
     LimitProviderReportData TINYINT(1) NOT NULL DEFAULT 0,
     LimitFacilityReportData TINYINT(1) NOT NULL DEFAULT 0,
@@ -3524,6 +3827,13 @@ CREATE TABLE Users (
     PRIMARY KEY (UserId)
 );
 
+-- The resources whose appointments a user's calendar is synced with.
+CREATE TABLE UserSyncAppointmentResources (
+    UserId INT NOT NULL,
+    AppointmentResourceId INT NOT NULL,
+    PRIMARY KEY (UserId, AppointmentResourceId)
+);
+
 -- The practice-local version row the installed-version fallback reads (Versions.GetJaltaLio).
 -- The SQL names two different tables Versions: this one (SELECT * FROM versions, column
 -- JaltaLio) and the version names of the practices database ({PracticesPrefix}Versions).
@@ -3531,6 +3841,30 @@ CREATE TABLE Versions (
     Id INT NOT NULL AUTO_INCREMENT,
     JaltaLio VARCHAR(20) NULL DEFAULT '',
     PRIMARY KEY (Id)
+);
+
+CREATE TABLE WaitListScheduleResource (
+    WaitListId INT NOT NULL,
+    ApptResourceId INT NOT NULL,
+    PRIMARY KEY (WaitListId, ApptResourceId)
+);
+
+-- Patients waiting for an earlier or another time: the days of week (1 Monday up to 64 Sunday)
+-- and times of day (1 before 8:00 up to 64 after 18:00) they can come, 127 for any.
+CREATE TABLE WaitList (
+    WaitListId INT NOT NULL AUTO_INCREMENT,
+    ApptId INT NOT NULL DEFAULT 0,
+    StartTime DATETIME NULL,
+    PatientId INT NOT NULL DEFAULT 0,
+    EventTypeId INT NOT NULL DEFAULT 0,
+    DayOfWeek INT NOT NULL DEFAULT 0,
+    TimeOfDay INT NOT NULL DEFAULT 0,
+    DateFrom DATETIME NULL,
+    DateTo DATETIME NULL,
+    Comments TEXT NULL,
+    Duration INT NOT NULL DEFAULT 0,
+    Archived TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (WaitListId)
 );
 
 -- What the data points that fill a patient's document template read (DataPoints.GetByPatientIdAndOthers2,

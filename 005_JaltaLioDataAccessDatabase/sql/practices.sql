@@ -8,6 +8,8 @@
 
 -- Cherry (patient financing) accounts and the practices connected to them; a patient's
 -- registration reads whether the practice is connected.
+-- The practices' keys with the Cherry financing service (a practice without one has no Cherry
+-- patients to read).
 CREATE TABLE CherryApiKeys (
     Id INT NOT NULL AUTO_INCREMENT,
     ApiKey VARCHAR(255) NULL DEFAULT '',
@@ -86,6 +88,8 @@ CREATE TABLE Practices (
 );
 
 -- Which locations (FacilityId, 0 for all) of a practice take card payments through which merchant account.
+-- The payment processor's merchants of the practices and the locations (or providers) each one
+-- takes payments for; a location with a merchant is reported to the booking service.
 CREATE TABLE MerchantsMapping (
     Id INT NOT NULL AUTO_INCREMENT,
     MerchantId INT NOT NULL DEFAULT 0,
@@ -110,6 +114,54 @@ CREATE TABLE PayrixMerchants (
     Name VARCHAR(100) NULL DEFAULT '',
     CreatedDate DATETIME NULL,
     Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- Telehealth: each practice's group with the meeting service, its users' organizer accounts
+-- (Key, the token of their sign-in, Status as GoToMeetingUserStatus) and the meeting of each
+-- telehealth appointment (soft-deleted with Deleted).
+CREATE TABLE PracticeThirdParties (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    GoToMeetingKey VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE UsersGoToMeeting (
+    PracticeId INT NOT NULL,
+    UserId INT NOT NULL,
+    `Key` VARCHAR(100) NULL DEFAULT '',
+    Token VARCHAR(255) NULL DEFAULT '',
+    TokenExpirationDate DATETIME NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PracticeId, UserId)
+);
+
+CREATE TABLE PatientAppointmentsTelehealth (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientAppointmentId INT NOT NULL DEFAULT 0,
+    ThirdPartyId INT NOT NULL DEFAULT 0,
+    ThirdPartyAppointmentId VARCHAR(100) NULL DEFAULT '',
+    JoinURL VARCHAR(255) NULL DEFAULT '',
+    HostURL VARCHAR(255) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    StartTime DATETIME NULL,
+    EndTime DATETIME NULL,
+    Duration INT NULL DEFAULT 0,
+    Subject VARCHAR(255) NULL DEFAULT '',
+    OrganizerId INT NULL DEFAULT 0,
+    OrganizerLastName VARCHAR(100) NULL DEFAULT '',
+    OrganizerFirstName VARCHAR(100) NULL DEFAULT '',
+    DownloadUrl VARCHAR(255) NULL DEFAULT '',
+    DownloadUrlValidUntil DATETIME NULL,
+    ShareUrl VARCHAR(255) NULL DEFAULT '',
+    FileSize INT NULL DEFAULT 0,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 

@@ -231,6 +231,7 @@ CREATE TABLE TelnyxEvents (
     PRIMARY KEY (Id)
 );
 
+-- Texting pairs (practice number, patient cell) that stopped texts or proved invalid; REPLACE keeps one row a pair.
 CREATE TABLE TextPageUnsuscribed (
     Sender VARCHAR(20) NOT NULL,
     Receiver VARCHAR(20) NOT NULL,
