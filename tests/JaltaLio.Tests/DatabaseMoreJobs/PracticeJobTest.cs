@@ -24,6 +24,7 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
         protected PracticeJobTest(String prefix, params String[] services)
         {
+            SetAppSettings(Services.AppConfig);
             database.Create(prefix + "_practices", Sql("practices"));
             database.Create(prefix + "_sharedtables", Sql("sharedtables"));
             database.Create(prefix + "_demo", Sql("practice"));

@@ -26,7 +26,7 @@ namespace JaltaLio.Tests.Documents
             SetAppSettings("SmtpServerFolder=" + Path.Combine(folder, "smtp"), "EmailSendingServiceFolder=" + Path.Combine(folder, "sending"));
             if (Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null && ConfigurationManager.AppSettings["JaltaLio.CryptoKey"] == null) SetAppSettings("JaltaLio.CryptoKey=t027d");
             smtp = new SmtpServer.SmtpMailServer(0);
-            sending = new PartnerServices.EmailSendingService(ConfigurationManager.AppSettings["JaltaLioEmailSendingApiUrl"]);
+            sending = new PartnerServices.EmailSendingService(Services.Setting("JaltaLioEmailSendingApiUrl"));
             patientId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
             client.GlobalSettings.UpdateApptReminderSettings("office@demo.test", "Demo Practice", "office", smtp.Port.ToString(), "127.0.0.1", 0, JaltaLio.Cryptography.Crypto.EncryptString("secret"), 0, false);
         }

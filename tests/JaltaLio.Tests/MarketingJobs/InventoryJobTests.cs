@@ -9,11 +9,12 @@ using Xunit;
 namespace JaltaLio.Tests.MarketingJobs
 {
     /// <summary>The inventory job (db-inventory): stock of a product at a location, ordered, received and sold.</summary>
+    [Collection("service databases")]
     public class InventoryJobTests : PracticeJobTest
     {
         readonly int location, product;
 
-        public InventoryJobTests() : base("t028i")
+        public InventoryJobTests() : base("t028i", "membership")
         {
             var vendor = client.Recipients.InsertVendor("Derm Supply", "", "", "", "Derm Supply", "", false, "", "", "", "", "", "", "", "", 0);
             location = client.ServiceFacilities.Insert("Main Office", "", "", "", "", "", "", "", "", false, true, "", "", "", "", "", "", "", "", "");

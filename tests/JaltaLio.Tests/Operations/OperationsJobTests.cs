@@ -162,7 +162,7 @@ namespace JaltaLio.Tests.Operations
         [Fact]
         public void NewPatientAndAppointmentReachThePartners()
         {
-            using (var integrations = new PartnerServices.IntegrationsService(ConfigurationManager.AppSettings["JaltaLioIntegrationsApiUrl"]))
+            using (var integrations = new PartnerServices.IntegrationsService(Services.Setting("JaltaLioIntegrationsApiUrl")))
             {
                 client.Execute("INSERT INTO membership.my_aspnet_roles (Name) VALUES ('Integrations'); INSERT INTO membership.my_aspnet_usersinroles (UserId, RoleId) SELECT 1, Id FROM membership.my_aspnet_roles WHERE Name = 'Integrations';");
                 var config = client.HL7.GetConfig();
