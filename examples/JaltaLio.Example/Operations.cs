@@ -218,10 +218,8 @@ namespace JaltaLio.Example
                 using (var client = OpenDatabase(storage: new JaltaLio.Storage.LocalStorageClient { InitialPath = System.IO.Path.GetFullPath("storage") }))
                 {
                     var practice = client.LoggedPracticeMembershipUserName;
-                    // The practice's integrations role, as the membership service grants it.
-                    var role = new Dictionary<String, Object> { { "?practice", practice }, { "?role", "Integrations" } };
-                    client.Execute("INSERT INTO membership.my_aspnet_roles (Name) SELECT ?role FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM membership.my_aspnet_roles WHERE Name = ?role)", role);
-                    client.Execute("INSERT IGNORE INTO membership.my_aspnet_usersinroles (UserId, RoleId) SELECT Users.Id, Roles.Id FROM membership.my_aspnet_users AS Users, membership.my_aspnet_roles AS Roles WHERE Users.Name = ?practice AND Roles.Name = ?role", role);
+                    // The practice's integrations role, as the suite's administration turns it on.
+                    client.Practices.insertRole(true, "Integrations");
                     // Each partner connected with the practice's facility id at the partner and the partner's own.
                     var config = client.HL7.GetConfig();
                     config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;

@@ -164,7 +164,7 @@ namespace JaltaLio.Tests.Operations
         {
             using (var integrations = new PartnerServices.IntegrationsService(Services.Setting("JaltaLioIntegrationsApiUrl")))
             {
-                client.Execute("INSERT INTO membership.my_aspnet_roles (Name) VALUES ('Integrations'); INSERT INTO membership.my_aspnet_usersinroles (UserId, RoleId) SELECT 1, Id FROM membership.my_aspnet_roles WHERE Name = 'Integrations';");
+                client.Practices.insertRole(true, "Integrations");
                 var config = client.HL7.GetConfig();
                 config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
                 config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = "DEMO";
