@@ -208,8 +208,7 @@ namespace JaltaLio.Storage
 
         public string GetPracticePath()
         {
-            // ChangeTo keeps no practice folder here: the files of the practice are those under InitialPath.
-            return InitialPath;
+            throw new NotImplementedException();
         }
 
         public void ChangeTo(string practice)

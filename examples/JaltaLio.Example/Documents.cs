@@ -27,44 +27,52 @@ namespace JaltaLio.Example
         // mail it would be sent as), an encounter note is made from it and read back as HTML, and it is given as a handout.
         static void RegisterTemplateDocuments()
         {
-            Job("db-letter", "PATIENTID TEMPLATE.rtf PATIENTEMAIL   (005: file a letter template filled for the patient, make an encounter note from it and give it as a handout)", args =>
+            Job("db-letter", "PATIENTID TEMPLATE.rtf PATIENTEMAIL   (005: file a letter template filled for the patient, make an encounter note from it and give it as a handout; files on the local S3 server, whose practice folder the note's pictures go under)", args =>
             {
                 if (args.Length < 3) return 1;
                 int patientId = Int32.Parse(args[0]);
-                using (var client = OpenDatabase())
+                var storage = PracticeStorage("s3", out System.Diagnostics.Process server);
+                try
                 {
-                    var name = Path.GetFileNameWithoutExtension(args[1]);
-                    var templateId = InsertTemplate(client, 1, name, "Email", "Letters", args[1]);
-                    Console.WriteLine("template " + templateId + " \"" + name + "\"");
-
-                    // The letter: its merge fields filled for the patient, the mail it makes filed as a patient document.
-                    client.DocumentTemplates.AddToPatientDocuments(templateId, patientId, -1, args[2], client.LoggedPracticeName, "office@" + client.LoggedPracticeMembershipUserName + ".test",
-                        client.DocumentTemplates.GetEmailSubjectById(templateId), true, "Letter " + name, name, "");
-                    var letter = client.ClinicalDocuments.GetByPatientIdAndDescription(patientId, name);
-                    if (letter == null) return 1;
-                    PrintRow("letter", letter, "CDocumentId", "Description", "DocumentTypeId");
-                    using (var stream = new MemoryStream(client.Storage.Download(Convert.ToInt32(letter["FileStorageId"]))))
+                    using (var client = OpenDatabase(storage: storage))
                     {
-                        var mail = MimeMessage.Load(stream);
-                        Console.WriteLine("  to " + mail.To + ", subject \"" + mail.Subject + "\"");
-                        Console.WriteLine("  " + HtmlText(mail.HtmlBody));
+                        var name = Path.GetFileNameWithoutExtension(args[1]);
+                        var templateId = InsertTemplate(client, 1, name, "Email", "Letters", args[1]);
+                        Console.WriteLine("template " + templateId + " \"" + name + "\"");
+    
+                        // The letter: its merge fields filled for the patient, the mail it makes filed as a patient document.
+                        client.DocumentTemplates.AddToPatientDocuments(templateId, patientId, -1, args[2], client.LoggedPracticeName, "office@" + client.LoggedPracticeMembershipUserName + ".test",
+                            client.DocumentTemplates.GetEmailSubjectById(templateId), true, "Letter " + name, name, "");
+                        var letter = client.ClinicalDocuments.GetByPatientIdAndDescription(patientId, name);
+                        if (letter == null) return 1;
+                        PrintRow("letter", letter, "CDocumentId", "Description", "DocumentTypeId");
+                        using (var stream = new MemoryStream(client.Storage.Download(Convert.ToInt32(letter["FileStorageId"]))))
+                        {
+                            var mail = MimeMessage.Load(stream);
+                            Console.WriteLine("  to " + mail.To + ", subject \"" + mail.Subject + "\"");
+                            Console.WriteLine("  " + HtmlText(mail.HtmlBody));
+                        }
+    
+                        // The encounter note made from the same template, read back as HTML.
+                        var noteId = client.PatientEncounterNotes.InsertForEncounterNote(patientId, new List<Int32> { templateId }, client.LoggedUserId, client.LoggedUserId, DateTime.Now, DateTime.Today,
+                            0, 0, 0, 0, 0, 0, false);
+                        Console.WriteLine("encounter note " + noteId + ": " + HtmlText(client.PatientEncounterNotes.GetNoteRtfAsHtmlById(noteId)));
+    
+                        // The handout: the template given to the patient, filed as a document of its own.
+                        var handout = client.PatientHandouts.Insert(patientId, DateTime.Now, templateId, "PDF Document", "Handouts", name + " (handout)", DateTime.Now, DateTime.Now, true);
+                        var rpn = client.GetCalvoTiaRpn();
+                        var pdf = rpn.RpsStrToBytes(rpn.RpsConvertBuffer(client.DocumentTemplates.GetTemplateRtfLabs(templateId, patientId)));
+                        client.Storage.Upload(Convert.ToInt32(handout["StorageId"]), pdf);
+                        PrintRow("handout", handout, "PatientHandoutId", "CDocumentId", "StorageId");
+                        Console.WriteLine("  printed for the patient: " + pdf.Length + " bytes of PDF");
+                        Console.WriteLine("handouts:");
+                        Print(client.PatientHandouts.GetByPatientForListView(patientId).Tables[0], "PatientHandoutId", "EntryDate", "DisplayName", "Username", "Tag1");
+                        return 0;
                     }
-
-                    // The encounter note made from the same template, read back as HTML.
-                    var noteId = client.PatientEncounterNotes.InsertForEncounterNote(patientId, new List<Int32> { templateId }, client.LoggedUserId, client.LoggedUserId, DateTime.Now, DateTime.Today,
-                        0, 0, 0, 0, 0, 0, false);
-                    Console.WriteLine("encounter note " + noteId + ": " + HtmlText(client.PatientEncounterNotes.GetNoteRtfAsHtmlById(noteId)));
-
-                    // The handout: the template given to the patient, filed as a document of its own.
-                    var handout = client.PatientHandouts.Insert(patientId, DateTime.Now, templateId, "PDF Document", "Handouts", name + " (handout)", DateTime.Now, DateTime.Now, true);
-                    var rpn = client.GetCalvoTiaRpn();
-                    var pdf = rpn.RpsStrToBytes(rpn.RpsConvertBuffer(client.DocumentTemplates.GetTemplateRtfLabs(templateId, patientId)));
-                    client.Storage.Upload(Convert.ToInt32(handout["StorageId"]), pdf);
-                    PrintRow("handout", handout, "PatientHandoutId", "CDocumentId", "StorageId");
-                    Console.WriteLine("  printed for the patient: " + pdf.Length + " bytes of PDF");
-                    Console.WriteLine("handouts:");
-                    Print(client.PatientHandouts.GetByPatientForListView(patientId).Tables[0], "PatientHandoutId", "EntryDate", "DisplayName", "Username", "Tag1");
-                    return 0;
+                }
+                finally
+                {
+                    StopServer(server);
                 }
             });
         }

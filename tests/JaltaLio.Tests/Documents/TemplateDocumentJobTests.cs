@@ -35,6 +35,11 @@ namespace JaltaLio.Tests.Documents
         [Fact]
         public void LetterIsFiledWithItsFieldsFilledAndMadeIntoANoteAndAHandout()
         {
+            // The files on the local S3 server: the note's pictures go under its practice folder (the local storage has none).
+            using (var s3 = new Amazon.S3.AmazonS3Client())
+                if (!Amazon.S3.Util.AmazonS3Util.DoesS3BucketExistV2(s3, "t027a")) s3.PutBucket("t027a");
+            client.StorageClient = new JaltaLio.Storage.AmazonStorageClient { BucketName = "t027a", PrefixKeyBase = folder + "/{practice}/" };
+            client.StorageClient.ChangeTo("demo");
             var templateId = Template("letter", "Email", "letter.rtf");
             client.DocumentTemplates.AddToPatientDocuments(templateId, patientId, -1, "jane@example.test", "Demo Practice", "office@demo.test", "Your letter", true, "Letter", "letter", "");
 

@@ -23,8 +23,10 @@ namespace JaltaLio.Tests.Documents
 
         public TemplateMailJobTests() : base("t027d")
         {
-            SetAppSettings("SmtpServerFolder=" + Path.Combine(folder, "smtp"), "EmailSendingServiceFolder=" + Path.Combine(folder, "sending"));
-            if (Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null && ConfigurationManager.AppSettings["JaltaLio.CryptoKey"] == null) SetAppSettings("JaltaLio.CryptoKey=t027d");
+            // One call: a later one would drop these once System.Web has taken over the configuration.
+            var cryptoKey = Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null ? ConfigurationManager.AppSettings["JaltaLio.CryptoKey"] ?? "t027d" : null;
+            SetAppSettings(new[] { "SmtpServerFolder=" + Path.Combine(folder, "smtp"), "EmailSendingServiceFolder=" + Path.Combine(folder, "sending") }
+                .Concat(cryptoKey == null ? new String[0] : new[] { "JaltaLio.CryptoKey=" + cryptoKey }).ToArray());
             smtp = new SmtpServer.SmtpMailServer(0);
             sending = new PartnerServices.EmailSendingService(Services.Setting("JaltaLioEmailSendingApiUrl"));
             patientId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
