@@ -1,6 +1,7 @@
 -- The membership database: the practices as members of the service and the roles that switch
 -- services on for them (Practices.hasRole: SmsService for texting, HL7Service for the HL7
--- interfaces). 005 names it membership. Load it into an empty database of that name.
+-- interfaces; CreditCardSecurePayNow and CreditCardSecurePayNowPayrix for cards on file, CreditCardNowPayrix for
+-- card-in-hand payments on the Payrix terminal). 005 names it membership. Load it into an empty database of that name.
 
 CREATE TABLE my_aspnet_users (
     Id INT NOT NULL AUTO_INCREMENT,
@@ -8,8 +9,16 @@ CREATE TABLE my_aspnet_users (
     PRIMARY KEY (Id)
 );
 
+-- A role that a practice switches on for itself (Practices.insertRole) is made for the application "membership".
+CREATE TABLE my_aspnet_applications (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Name VARCHAR(256) NOT NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE my_aspnet_roles (
     Id INT NOT NULL AUTO_INCREMENT,
+    ApplicationId INT NOT NULL DEFAULT 0,
     Name VARCHAR(255) NOT NULL,
     PRIMARY KEY (Id)
 );
@@ -20,7 +29,8 @@ CREATE TABLE my_aspnet_usersinroles (
     PRIMARY KEY (UserId, RoleId)
 );
 
--- The practice demo with texting and the HL7 interfaces switched on.
+-- The practice demo with texting, the HL7 interfaces and the Payrix card payments switched on.
+INSERT INTO my_aspnet_applications (Id, Name) VALUES (1, 'membership');
 INSERT INTO my_aspnet_users (Id, Name) VALUES (1, 'demo');
-INSERT INTO my_aspnet_roles (Id, Name) VALUES (1, 'SmsService'), (2, 'HL7Service');
-INSERT INTO my_aspnet_usersinroles (UserId, RoleId) VALUES (1, 1), (1, 2);
+INSERT INTO my_aspnet_roles (Id, Name) VALUES (1, 'SmsService'), (2, 'HL7Service'), (3, 'CreditCardSecurePayNow'), (4, 'CreditCardSecurePayNowPayrix'), (5, 'CreditCardNowPayrix');
+INSERT INTO my_aspnet_usersinroles (UserId, RoleId) VALUES (1, 1), (1, 2), (1, 3), (1, 4), (1, 5);

@@ -852,6 +852,14 @@ CREATE TABLE PatientBillPayments (
     CherryJaltaLioId INT NOT NULL DEFAULT 0,
     PaymentStatus VARCHAR(100) NULL DEFAULT '',
     WalnutJaltaLioId INT NOT NULL DEFAULT 0,
+    RefundCreditAmount TINYINT(1) NOT NULL DEFAULT 0,
+    RefundAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PayeezyTransactionId INT NOT NULL DEFAULT 0,
+    PayrixTransactionId INT NOT NULL DEFAULT 0,
+    PayeezyRefundTransactionId INT NOT NULL DEFAULT 0,
+    PayrixRefundTransactionId INT NOT NULL DEFAULT 0,
+    RefundFromTrade TINYINT(1) NOT NULL DEFAULT 0,
+    PayrixVoidTransactionId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillPaymentId)
 );
 
@@ -947,6 +955,7 @@ CREATE TABLE PatientBills (
     ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
     ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
     CreatedSource INT NULL,
+    Version INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
 
@@ -1042,6 +1051,7 @@ CREATE TABLE PatientChargeDetail (
     ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
     Quickbooksbatchid INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientChargeDetailId)
 );
 

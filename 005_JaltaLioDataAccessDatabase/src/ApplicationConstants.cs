@@ -18,7 +18,8 @@ namespace JaltaLio.DataAccess.Database
         public static class WalnutBill
         {
             /// <summary>
-            /// Bill statuses as Walnut.Bills.BillStatus stores them (a new bill starts as INCOMPLETE).
+            /// Bill statuses as Walnut sends them and Walnut.Bills.BillStatus stores them, spelled as 003's WalnutBillStatuses
+            /// (a new bill starts as INCOMPLETE).
             /// </summary>
             public static class Status
             {
@@ -28,7 +29,7 @@ namespace JaltaLio.DataAccess.Database
                 public const string Completed = "COMPLETED";
                 public const string PartiallyRefunded = "PARTIALLY_REFUNDED";
                 public const string Refunded = "REFUNDED";
-                public const string Cancelled = "CANCELLED";
+                public const string Cancelled = "CANCELED";
             }
         }
     }

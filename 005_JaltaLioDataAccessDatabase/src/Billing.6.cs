@@ -195,7 +195,7 @@ namespace JaltaLio.DataAccess.Database
             // SecurePayNOW refunds.
             DataRow insertRefundResult = Client.PatientBillPayments.InsertRefund(invoiceId, paymentId, refundMethodId, refundMethod, refundDate, amount, notes, false, ccRefund, "", "", "", giftCardReferenceNumber, payrixTransactionId, 0, refundItemsDataTableSchema, false, machineName, computerName, computerUserName, false, "");
 
-            if (!Convert.ToBoolean(insertRefundResult["Result"]))
+            if (!Convert.ToBoolean(insertRefundResult["Refunded"]))
             {
                 string exceptionErrorMessage = "Refund not applied";
                 string resultMessage = Convert.ToString(insertRefundResult["Message"]);

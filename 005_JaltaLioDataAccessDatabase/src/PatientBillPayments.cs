@@ -1096,7 +1096,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 Client.BatchChecks.UpdateAmount(nBatchCheckId, (dAmount + dGratuity));
             }
-            else if (strPaymentMethod == "SecurePayNOW" || strPaymentMethod == "Credit Card")
+            else if (strPaymentMethod == "SecurePayNOW" || strPaymentMethod == "Credit Card" || strPaymentMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardOnFile) || strPaymentMethod == BillingPaymentMethods.GetLabel(BillingPaymentMethods.PayrixCardInHand))
             {
                 // At most one processor is linked. Payeezy takes precedence when both ids are set.
                 if (nPayeezyTransactionId > 0 || nPayrixTransactionId > 0)

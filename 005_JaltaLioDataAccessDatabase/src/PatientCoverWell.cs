@@ -187,11 +187,11 @@ namespace JaltaLio.DataAccess.Database
             // the outcome.
             if (drResult != null)
             {
-                string strCoverWellId = Convert.ToString(drResult["CoverwellId"]);
+                string strCoverWellId = Convert.ToString(drResult["eventId"]);
                 bool bSuccess = Convert.ToBoolean(drResult["Success"]);
                 string strErrorMessage = Convert.ToString(drResult["ErrorMessage"]);
-                string strPayload = Convert.ToString(drResult["Payload"]);
-                string strResponse = Convert.ToString(drResult["Response"]);
+                string strPayload = Convert.ToString(drResult["payloadJson"]);
+                string strResponse = Convert.ToString(drResult["responseString"]);
 
                 this.Insert(nBillId, strCoverWellId, bSuccess, strErrorMessage, strPayload, strResponse, strEvent, payload.Guid);
             }

@@ -8,7 +8,7 @@ namespace JaltaLio.DataAccess.Database
     /// <summary>
     /// Data access for card payments, refunds, voids and terminal payments on patient bills. Each
     /// operation has a bool overload with out parameters and a DataRow overload that packs those
-    /// results into columns b, payrixTransactionId and errors.
+    /// results into columns Result, payrixTransactionId and errors.
     /// </summary>
     public class Payrix :
 
@@ -48,7 +48,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 
@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 
@@ -208,7 +208,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 
@@ -356,7 +356,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 
@@ -429,7 +429,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 status,
                 statusDescription = Client.PayrixInterface.GetStatusDescription(status),
@@ -510,7 +510,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 
@@ -593,7 +593,7 @@ namespace JaltaLio.DataAccess.Database
 
             return (new
             {
-                b,
+                Result = b,
                 payrixTransactionId,
                 errors
 

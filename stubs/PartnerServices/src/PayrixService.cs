@@ -5,11 +5,12 @@
 // practice's sign-up with the processor does. The cards:
 // - a card number that fails the Luhn check, or an expiration (MMYY) before the current month, is not tokenized;
 // - the test card 4000000000000002 is tokenized, but every charge on it is declined ("Transaction declined");
-// - a sale (type 1) charges a token of the processor; a refund (type 5) or a reverse (type 4) names the sale in
+// - a sale (type 1) charges a token of the processor, named by its token or its id; a refund (type 5) or a reverse (type 4) names the sale in
 //   fortxn and may not exceed what is left of it; a sale can be reversed only on the day it was made (UTC), and
 //   refunded only from the next day on, when it has settled;
 // - a terminal transaction waits (status 0) until a card is presented at its terminal (PresentCard): the test card
-//   fails it (status 2), another card approves it (status 1, with a sale of the processor as its txn).
+//   fails it (status 2), another card approves it (status 1, with a sale of the processor as its txn); a new terminal
+//   transaction fails one still waiting at the same terminal.
 // The state is one JSON file per kind (customers, tokens, entities, merchants, terminals, txns, terminalTxns).
 using System;
 using System.Collections.Generic;
@@ -182,7 +183,7 @@ namespace PartnerServices
             if (type == 1)
             {
                 if (!Kind("merchants").ContainsKey((string)sent["merchant"] ?? "")) return Error("Merchant not found");
-                var token = Kind("tokens").Values.FirstOrDefault(t => (string)t["token"] == (string)sent["token"]);
+                var token = Kind("tokens").Values.FirstOrDefault(t => (string)t["token"] == (string)sent["token"] || (string)t["id"] == (string)sent["token"]);
                 if (token == null) return Error("Token not found");
                 if ((bool)token["payment"]["declined"])
                 {
@@ -221,6 +222,12 @@ namespace PartnerServices
                 sale["refunded"] = (int)sale["refunded"] + total;
                 Put("txns", sale);
                 return Reply(new[] { Add("terminalTxns", "ttx", new JObject { ["merchant"] = sent["merchant"], ["terminal"] = sent["terminal"], ["type"] = 4, ["paymentId"] = payment["id"], ["total"] = total, ["status"] = 1, ["approved"] = total, ["signature"] = 0, ["tip"] = 0 }) });
+            }
+            // The terminal takes one payment at a time: one still waiting there fails.
+            foreach (var waiting in Kind("terminalTxns").Values.Where(t => (string)t["terminal"] == (string)sent["terminal"] && (int)t["status"] == 0))
+            {
+                waiting["status"] = 2;
+                Put("terminalTxns", waiting);
             }
             return Reply(new[] { Add("terminalTxns", "ttx", new JObject { ["merchant"] = sent["merchant"], ["terminal"] = sent["terminal"], ["type"] = type, ["total"] = total, ["status"] = 0, ["approved"] = 0, ["signature"] = 0, ["tip"] = 0 }) });
         }
