@@ -73,6 +73,22 @@ CREATE TABLE BillingPriceMode (
     PRIMARY KEY (BillingPriceModeId)
 );
 
+CREATE TABLE CareCreditLog (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CreatedDateTime DATETIME NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Method VARCHAR(100) NULL DEFAULT '',
+    RequestUri VARCHAR(255) NULL DEFAULT '',
+    Service VARCHAR(100) NULL DEFAULT '',
+    Request TEXT NULL,
+    ResponseStatusCode VARCHAR(50) NULL DEFAULT '',
+    ResponseReasonPhrase VARCHAR(255) NULL DEFAULT '',
+    Response TEXT NULL,
+    ReturnedUrl TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ClinicalAllergies (
     PatientId INT NOT NULL DEFAULT 0,
     CAllergyId INT NOT NULL AUTO_INCREMENT,
@@ -859,6 +875,10 @@ CREATE TABLE PatientBillPayments (
     PayeezyRefundTransactionId INT NOT NULL DEFAULT 0,
     PayrixRefundTransactionId INT NOT NULL DEFAULT 0,
     RefundFromTrade TINYINT(1) NOT NULL DEFAULT 0,
+    Edited TINYINT(1) NOT NULL DEFAULT 0,
+    CheckDate DATETIME NULL,
+    CheckNumber VARCHAR(100) NULL DEFAULT '',
+    PaymentMethod INT NOT NULL DEFAULT 0,
     PayrixVoidTransactionId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillPaymentId)
 );
@@ -955,6 +975,18 @@ CREATE TABLE PatientBills (
     ClaimFrequencyId1 INT NOT NULL DEFAULT 0,
     ClaimFrequencyId2 INT NOT NULL DEFAULT 0,
     CreatedSource INT NULL,
+    BillToPatient TINYINT(1) NOT NULL DEFAULT 0,
+    ENSAccountId2 INT NOT NULL DEFAULT 0,
+    PatientQuoteId INT NOT NULL DEFAULT 0,
+    PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    ClaimResult VARCHAR(100) NULL DEFAULT '',
+    ClaimResult2 VARCHAR(100) NULL DEFAULT '',
+    ClaimBatchId INT NOT NULL DEFAULT 0,
+    ClaimSent TINYINT(1) NOT NULL DEFAULT 0,
+    OpenedOnComputers TEXT NULL,
+    PatientPrecertificationId INT NOT NULL DEFAULT 0,
+    AttendingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
+    OrderingPhysicianCOtherProviderId INT NOT NULL DEFAULT 0,
     Version INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientBillId)
 );
@@ -991,6 +1023,7 @@ CREATE TABLE PatientBillWriteOffDetail (
     PRIMARY KEY (PatientBillWriteOffDetailId)
 );
 
+-- Zero is the always-0 column that the insurance payment items select as their running totals.
 CREATE TABLE PatientChargeDetail (
     PatientChargeDetailId INT NOT NULL AUTO_INCREMENT,
     TaxAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
@@ -1051,7 +1084,15 @@ CREATE TABLE PatientChargeDetail (
     ForfeitedItem TINYINT(1) NOT NULL DEFAULT 0,
     Quickbooksbatchid INT NOT NULL DEFAULT 0,
     PatientMembershipPlanId INT NOT NULL DEFAULT 0,
+    PlaceOfServiceId INT NOT NULL DEFAULT 0,
     AddBackInventory TINYINT(1) NOT NULL DEFAULT 0,
+    ForfeitItemId INT NOT NULL DEFAULT 0,
+    ForfeitedItemId INT NOT NULL DEFAULT 0,
+    ReceivedProviderId INT NOT NULL DEFAULT 0,
+    PartialReceive TINYINT(1) NOT NULL DEFAULT 0,
+    PartialReceiveItemId INT NOT NULL DEFAULT 0,
+    PartialReceived TINYINT(1) NULL DEFAULT NULL,
+    Zero DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientChargeDetailId)
 );
 
@@ -1438,6 +1479,16 @@ CREATE TABLE PaymentMethods (
     OtherPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
     RefundPaymentMethod TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (PaymentMethodId)
+);
+
+CREATE TABLE PaymentProcessingMgmt (
+    PaymentProcessingMgmtId INT NOT NULL AUTO_INCREMENT,
+    PaymentType INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    MachineName VARCHAR(100) NULL DEFAULT '',
+    UserId INT NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PRIMARY KEY (PaymentProcessingMgmtId)
 );
 
 CREATE TABLE PaymentTypes (
@@ -1852,6 +1903,27 @@ CREATE TABLE ServiceFacilities (
     AnesthesiaDiscount5 DECIMAL(12,2) NOT NULL DEFAULT 0,
     Name VARCHAR(100) NULL DEFAULT '',
     Zip4 VARCHAR(100) NULL DEFAULT '',
+    External_Id VARCHAR(100) NULL DEFAULT '',
+    NpiNumber VARCHAR(30) NULL DEFAULT '',
+    TaxId VARCHAR(30) NULL DEFAULT '',
+    CliaNumber VARCHAR(30) NULL DEFAULT '',
+    VAHealthNumber VARCHAR(30) NULL DEFAULT '',
+    CPLAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LabTechAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LabCorpAccountNumber VARCHAR(30) NULL DEFAULT '',
+    BioRefAccountNumber VARCHAR(30) NULL DEFAULT '',
+    LocationCode VARCHAR(30) NULL DEFAULT '',
+    ProductTaxType1 INT NOT NULL DEFAULT 0,
+    ProductTaxType2 INT NOT NULL DEFAULT 0,
+    DefaultTaxProduct1 TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultTaxProduct2 TINYINT(1) NOT NULL DEFAULT 0,
+    PlaceOfServiceId INT NOT NULL DEFAULT 0,
+    MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
+    MedicaidAgencyId INT NOT NULL DEFAULT 0,
+    ProcedureTaxType1 INT NOT NULL DEFAULT 0,
+    ProcedureTaxType2 INT NOT NULL DEFAULT 0,
+    DefaultTaxProcedure1 TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultTaxProcedure2 TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ServiceFacilityId)
 );
 

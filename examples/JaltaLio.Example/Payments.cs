@@ -176,6 +176,172 @@ namespace JaltaLio.Example
                 }
                 return 1;
             });
+
+            Job("db-carecredit", "PATIENTID CELLPHONE MERCHANTNUMBER AMOUNT [INVOICEID]   (005: the practice's CareCredit account, a patient's application prefilled and pulled back, through the CareCredit stand-in)", args =>
+            {
+                if (args.Length < 4) return 1;
+                DefaultAppSettings("CareCreditUserName=jaltalio", "CareCreditPassword=" + Guid.NewGuid().ToString("N"), "CareCreditPracticeCode=JALTALIO");
+                var service = StandIn(ref careCredit, "CareCreditUrl", a => new PartnerServices.CareCreditService(a));
+                // The partner credentials CareCredit issued to the suite.
+                service.Partner(ConfigurationManager.AppSettings["CareCreditUserName"], ConfigurationManager.AppSettings["CareCreditPassword"]);
+                int patientId = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    // The practice's CareCredit account (once), mapped to all providers and locations.
+                    client.CareCredit.UpdateEnable(true);
+                    var account = client.CareCredit.GetServicesForListView().Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r["MerchantNumber"]) == args[2]);
+                    int serviceId = 0;
+                    var code = Refused(() => serviceId = account != null ? Convert.ToInt32(account["Id"]) : client.CareCredit.InsertService(args[2]));
+                    if (code != 0) return code;
+                    if (!client.MerchantsMapping.Exists(serviceId, MerchantsMappingPlatform.CareCredit, client.LoggedPracticeId))
+                        client.MerchantsMapping.Insert(serviceId, MerchantsMappingPlatform.CareCredit, 0, 0);
+                    Console.WriteLine("CareCredit account " + serviceId + ": " + String.Join(", ", client.CareCredit.GetServicesForComboBox().Tables[0].Rows.Cast<DataRow>().Select(r => r["MerchantId"])));
+
+                    // The patient's cell phone as the front desk confirms it.
+                    client.PatientPresentAddress.InsertIfNotExits(patientId);
+                    client.PatientPresentAddress.UpdateCell(patientId, new String(args[1].Where(Char.IsDigit).ToArray()));
+                    DataSet pullback = null;
+                    code = Refused(() => pullback = client.CareCredit.GetDataForPullback(patientId, args.Length > 4 ? Int32.Parse(args[4]) : 0, "APPLY", "Cosmetic", args[3], "", null, 0));
+                    if (code != 0) return code;
+                    var data = pullback.Tables["DataForPullback"].Rows[0];
+                    Console.WriteLine("prefilled: reference " + data["strPrefillReferenceId"] + ", token " + Convert.ToString(data["AuthToken"]).Substring(0, 8) + "...");
+                    Console.WriteLine("patient's page: " + data["strCareCreditHomeUrl"]);
+
+                    var response = client.CareCredit.GetPullbackResponse(Convert.ToString(data["strPrefillReferenceId"]), patientId);
+                    var answer = response.Tables["PullbackResponse"].Rows[0];
+                    Console.WriteLine("pulled back: " + String.Join(", ", answer.Table.Columns.Cast<DataColumn>().Where(c => Convert.ToString(answer[c]) != "").Select(c => c.ColumnName + "=" + answer[c])));
+                    if (response.Tables.Contains("TransactionDetails"))
+                        foreach (DataRow row in response.Tables["TransactionDetails"].Rows) Console.WriteLine("  transaction " + String.Join(" | ", row.ItemArray));
+                    return 0;
+                }
+            });
+
+            Job("db-walnut", "connect PROVIDERNAME WALNUTLOCATION LOCATION | bill PATIENTID CELLPHONE PROCEDURE PRICE | pay WALNUTBILLID CARDNUMBER | status WALNUTBILLID | cancel WALNUTBILLID | refund WALNUTBILLID AMOUNT REASON | disconnect   (005: pay-over-time bills through the Walnut stand-in)", args =>
+            {
+                if (args.Length < 1) return 1;
+                var service = StandIn(ref walnut, "WalnutApiUrl", a => new PartnerServices.WalnutService(a));
+                WalnutPlatform(service);
+                WebHostContext();
+                using (var client = OpenDatabase())
+                {
+                    if (args[0] == "connect" && args.Length >= 4)
+                    {
+                        // The practice's Walnut account (its sign-up, once), connected and its location mapped to the practice's.
+                        var code = Refused(() => client.Walnut.Connect(service.SignUp(args[1], args[2])));
+                        if (code != 0) return code;
+                        var location = client.ServiceFacilities.GetIdByName(args[3]);
+                        if (location == 0) location = client.ServiceFacilities.Insert(args[3], "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
+                        foreach (DataRow row in client.Walnut.GetLocations().Rows.Cast<DataRow>().Where(r => Convert.ToString(r["WalnutPracticeName"]) == args[2]).ToList())
+                            client.Walnut.UpdateFacility(Convert.ToInt32(row["Id"]), location);
+                        Console.WriteLine("connected to Walnut with key " + client.Walnut.Get()["PublicKey"]);
+                        Print(client.Walnut.GetLocations(), "Id", "WalnutPracticeName", "FacilityId");
+                        return 0;
+                    }
+                    if (args[0] == "bill" && args.Length >= 5)
+                    {
+                        int patientId = Int32.Parse(args[1]);
+                        client.PatientPresentAddress.InsertIfNotExits(patientId);
+                        client.PatientPresentAddress.UpdateCell(patientId, new String(args[2].Where(Char.IsDigit).ToArray()));
+                        // The bill is made at the practice's location that Walnut's location is mapped to.
+                        var location = client.Walnut.GetLocations().Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["FacilityId"])).FirstOrDefault(f => f > 0);
+                        var bill = ProcedureBill(client, patientId, args[3], Amount(args[4]), location);
+                        DataSet result = null;
+                        var code = Refused(() => result = client.Walnut.AddBill(bill, Environment.MachineName, Environment.MachineName, Environment.UserName));
+                        if (code != 0) return code;
+                        var row = result.Tables["Result"].Rows[0];
+                        if (Convert.ToBoolean(row["PatientDataIncomplete"]) || Convert.ToBoolean(row["PendingError"]))
+                        {
+                            Console.WriteLine("refused: " + row["PatientIncompleteError"] + row["Error"]);
+                            return 2;
+                        }
+                        var walnutBill = client.GetValue<Int32>("SELECT Id FROM walnut.Bills WHERE JaltaLioPatientBillId = ?bill", new Dictionary<String, Object> { { "?bill", bill } });
+                        PrintWalnutBill(client, walnutBill);
+                        return 0;
+                    }
+                    if (args[0] == "pay" && args.Length >= 3)
+                    {
+                        // The patient pays the first part on Walnut's side; the practice reads the bill's status.
+                        var walnutId = client.GetValue<String>("SELECT WalnutId FROM walnut.Bills WHERE Id = ?id", new Dictionary<String, Object> { { "?id", Int32.Parse(args[1]) } });
+                        Console.WriteLine("patient paid with the card: Walnut bill " + (walnutId == null ? "not found" : service.PatientPays(walnutId, args[2])));
+                        args = new[] { "status", args[1] };
+                    }
+                    if (args[0] == "status" || args[0] == "cancel" || args[0] == "refund")
+                    {
+                        int walnutBill = Int32.Parse(args[1]);
+                        DataSet result = null;
+                        int code;
+                        if (args[0] == "status") code = Refused(() => client.Walnut.CheckBillStatusById(walnutBill));
+                        else if (args[0] == "cancel") code = Refused(() => result = client.Walnut.CancelBill(walnutBill));
+                        else if (args.Length >= 4) code = Refused(() => result = client.Walnut.RefundBill(walnutBill, Amount(args[2]), args[3]));
+                        else return 1;
+                        if (code == 0 && result != null && !Convert.ToBoolean(result.Tables["Result"].Rows[0]["Success"]))
+                        {
+                            Console.WriteLine("refused: " + result.Tables["Result"].Rows[0]["ErrorMessage"]);
+                            code = 2;
+                        }
+                        PrintWalnutBill(client, walnutBill);
+                        return code;
+                    }
+                    if (args[0] == "disconnect")
+                    {
+                        var row = client.Walnut.Disconnect().Tables["Result"].Rows[0];
+                        Console.WriteLine(Convert.ToBoolean(row["Success"]) ? "disconnected from Walnut" : "refused: " + row["ErrorMessage"]);
+                        return Convert.ToBoolean(row["Success"]) ? 0 : 2;
+                    }
+                }
+                return 1;
+            });
+        }
+
+        /// <summary>
+        /// The client id and secret that Walnut issued to the suite, kept in SSM under the names of the settings
+        /// WalnutClientId and WalnutSecretKey (made once in the SSM stand-in's folder, as the operator stores them).
+        /// </summary>
+        static void WalnutPlatform(PartnerServices.WalnutService service)
+        {
+            DefaultAppSettings("WalnutClientId=/jaltalio/local/walnut/client-id", "WalnutSecretKey=/jaltalio/local/walnut/secret-key");
+            var folder = ConfigurationManager.AppSettings["SimpleSystemsManagementFolder"] ?? Environment.GetEnvironmentVariable("SimpleSystemsManagementFolder") ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", "ssm");
+            var values = new List<String>();
+            foreach (var setting in new[] { "WalnutClientId", "WalnutSecretKey" })
+            {
+                var file = Path.Combine(folder, ConfigurationManager.AppSettings[setting].TrimStart('/'));
+                if (!File.Exists(file))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    File.WriteAllText(file, (setting == "WalnutClientId" ? "jaltalio-" : "") + Guid.NewGuid().ToString("N"));
+                }
+                values.Add(File.ReadAllText(file).Trim());
+            }
+            service.Platform(values[0], values[1]);
+        }
+
+        /// <summary>
+        /// The request context that the web host gives the code (its cache keeps the parameters read from SSM): the
+        /// application's folder and virtual path, as the host records them for the app domain, and a request to it.
+        /// </summary>
+        static void WebHostContext()
+        {
+            if (HttpContext.Current != null) return;
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+        }
+
+        /// <summary>A Walnut bill as the practice keeps it, with its invoice payment.</summary>
+        static void PrintWalnutBill(DataAccessClient client, Int32 walnutBill)
+        {
+            var bill = client.GetDataRow("SELECT Id, WalnutId, AmountDue, BillStatus, JaltaLioPatientBillId, JaltaLioPatientBillPaymentId FROM walnut.Bills WHERE Id = ?id", new Dictionary<String, Object> { { "?id", walnutBill } });
+            if (bill == null)
+            {
+                Console.WriteLine("there is no Walnut bill " + walnutBill);
+                return;
+            }
+            var payment = client.PatientBillPayments.GetById(Convert.ToInt32(bill["JaltaLioPatientBillPaymentId"]));
+            Console.WriteLine("Walnut bill " + bill["Id"] + " (Walnut id " + bill["WalnutId"] + "): " + bill["AmountDue"] + " " + bill["BillStatus"] + "; invoice payment " + bill["JaltaLioPatientBillPaymentId"]
+                + (payment == null ? "" : ": " + payment["Amount"] + " " + payment["PaymentStatus"] + " (" + payment["Comments"] + ")"));
+            PrintBill(client, Convert.ToInt32(bill["JaltaLioPatientBillId"]));
         }
 
         /// <summary>The card brand of a number, as the card type the practice enters.</summary>

@@ -1,7 +1,7 @@
 // Stands for the Walnut pay-over-time API (setting WalnutApiUrl): session tokens (oauth/token), a provider read by its
 // public key, and the bills of a provider: create, fetch, void and refund. Session tokens are given for the platform's
 // client id and secret (Platform) or for a provider's public and secret key; any other pair is refused. A provider and
-// its locations exist once the practice has signed up with Walnut (SignUp, which gives the public key). A provider's
+// its locations exist once the practice has signed up with Walnut (SignUp, once for a name, which gives the public key). A provider's
 // calls carry its session token in the sessionToken header ("Bearer ..."); an unknown or expired token is refused with
 // 401. A bill needs a location of the provider, an amount above 0, and the patient's name, date of birth, e-mail and
 // phone; it starts INCOMPLETE. The patient completes it on Walnut's side by paying its first part with a card
@@ -33,12 +33,14 @@ namespace PartnerServices
             lock (this) Save("platform", new JObject { ["clientId"] = clientId, ["clientSecret"] = clientSecret });
         }
 
-        /// <summary>A practice's sign-up: a provider with its locations. Returns the provider's public key.</summary>
+        /// <summary>A practice's sign-up: a provider with its locations (once for a name). Returns the provider's public key.</summary>
         public string SignUp(string providerName, params string[] locations)
         {
             lock (this)
             {
                 var providers = Providers();
+                var known = providers.Values.FirstOrDefault(p => (string)p["providerName"] == providerName);
+                if (known != null) return (string)known["publicKey"];
                 var number = providers.Count + 1;
                 var provider = new JObject
                 {
