@@ -792,6 +792,10 @@ CREATE TABLE PatientAppointments (
 
 CREATE TABLE PatientAspire (
     PatientId INT NOT NULL,
+    Enrolled TINYINT(1) NOT NULL DEFAULT 0,
+    EnrolledDate DATETIME NULL,
+    Balance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BalanceDate DATETIME NULL,
     PRIMARY KEY (PatientId)
 );
 
@@ -813,6 +817,22 @@ CREATE TABLE PatientAwardPoints (
     AwardPointsValue DECIMAL(12,2) NOT NULL DEFAULT 0,
     CreatedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientAwardPointId)
+);
+
+-- Each send of an invoice's coverage data to CoverWell: the event id CoverWell answered (the time of the send when
+-- it answered none), the outcome, and what was sent and answered.
+CREATE TABLE PatientBillCoverWell (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    CoverWellId VARCHAR(100) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    Success TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    Payload MEDIUMTEXT NULL,
+    Response TEXT NULL,
+    `Event` VARCHAR(100) NULL DEFAULT '',
+    Guid VARCHAR(50) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientBillPaymentDetail (
@@ -880,6 +900,7 @@ CREATE TABLE PatientBillPayments (
     CheckNumber VARCHAR(100) NULL DEFAULT '',
     PaymentMethod INT NOT NULL DEFAULT 0,
     PayrixVoidTransactionId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (PatientBillPaymentId)
 );
 
@@ -1680,6 +1701,7 @@ CREATE TABLE Products (
     Consignment TINYINT(1) NOT NULL DEFAULT 0,
     AssociatedWithCoverWell TINYINT(1) NOT NULL DEFAULT 0,
     AllowManualDescription TINYINT(1) NOT NULL DEFAULT 0,
+    CoverWellPercentCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProductId)
 );
 

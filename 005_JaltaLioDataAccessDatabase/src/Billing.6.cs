@@ -571,7 +571,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // The SMS is sent before the communication is logged. If the insert then fails,
                 // the text has already gone out with no communication record.
-                int smsMessageId = Convert.ToInt32(Client.Sms.SendCorrespondenceMessage(cellPhoneTo, message, true)["SmsMessageId"]);
+                int smsMessageId = Convert.ToInt32(Client.Sms.SendCorrespondenceMessage(cellPhoneTo, message, true)["messageId"]);
 
                 string systemLabel = "Text";
                 int communicationMethodId = Client.ListCommunicationMethods.GetIdByDescription(systemLabel);

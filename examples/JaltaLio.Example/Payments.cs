@@ -291,6 +291,133 @@ namespace JaltaLio.Example
                 }
                 return 1;
             });
+
+            Job("db-cherry", "pay PATIENTID CELLPHONE PROCEDURE PRICE CHERRYPAYMENTID | event FILE.json   (005: a bill paid through Cherry, and a Cherry webhook event applied to it)", args =>
+            {
+                if (args.Length < 2) return 1;
+                using (var client = OpenDatabase())
+                {
+                    if (args[0] == "pay" && args.Length >= 6)
+                    {
+                        int patientId = Int32.Parse(args[1]);
+                        var phone = new String(args[2].Where(Char.IsDigit).ToArray());
+                        // The practice's Cherry connection (its API key, the link and its Cherry practice, mapped to all
+                        // providers and locations), once.
+                        var apiKey = "cherry-" + client.LoggedPracticeMembershipUserName;
+                        var keyId = client.Cherry.GetCherryApikeyIdByApiKey(apiKey);
+                        if (keyId <= 0) keyId = client.Cherry.InsertCherryApikey(apiKey);
+                        if (client.Cherry.GetCherryJaltaLioPracticeByCherryApiKeyId(keyId) == null) client.Cherry.InsertCherryJaltaLioPractice(keyId, client.LoggedPracticeId, client.LoggedUserId);
+                        var cherryPractice = client.Cherry.GetCherryPractice(keyId, "1", client.LoggedPracticeId);
+                        var cherryPracticeId = cherryPractice != null ? Convert.ToInt32(cherryPractice["Id"]) : client.Cherry.InsertCherryPractice(keyId, "1", client.LoggedPracticeName, "", client.LoggedPracticeId, client.LoggedUserId);
+                        if (!client.MerchantsMapping.Exists(cherryPracticeId, MerchantsMappingPlatform.Cherry, client.LoggedPracticeId))
+                            client.MerchantsMapping.Insert(cherryPracticeId, MerchantsMappingPlatform.Cherry, 0, 0);
+                        // The patient as Cherry knows it (by cell phone until Cherry names it), the bill and its payment
+                        // through Cherry, which Cherry's API numbered CHERRYPAYMENTID.
+                        var cherryPatient = client.Cherry.GetCherryPatient(patientId).Tables[0].Rows.Cast<DataRow>().FirstOrDefault();
+                        var cherryPatientId = cherryPatient != null ? Convert.ToInt32(cherryPatient["Id"]) : client.Cherry.InsertCherryPatient(patientId, "", phone, "PENDING", 0, "PENDING", DateTime.Today, client.LoggedUserId);
+                        var price = Amount(args[4]);
+                        var bill = ProcedureBill(client, patientId, args[3], price);
+                        var payment = client.Cherry.InsertCherryPayment(keyId, client.LoggedPracticeId, cherryPracticeId, cherryPatientId, patientId, bill, 0, 0, price, "Payment Creation Request Accepted", args[5], client.LoggedUserId);
+                        var method = client.PaymentMethods.GetIdOrCreateByLabel("Cherry", "Cherry", false);
+                        client.PatientBillPayments.Insert(0, bill, DateTime.Now, client.PaymentTypes.GetIdOrCreateByLabel("Payment"), method, "Cherry", price, "", 0, 0, 0, 0, 0, 0, "", "", "", 0, 0, null,
+                            Environment.MachineName, false, false, false, null, false, Environment.MachineName, Environment.UserName, false, 0, null, "", payment, CherryExtensions.FormatPaymentStatus(client.Cherry, "", "Payment Creation Request Accepted"));
+                        PrintCherryPayment(client, args[5]);
+                        return 0;
+                    }
+                    if (args[0] == "event")
+                    {
+                        // The webhook's event as Cherry posted it; the service's pass files it under its practice, the
+                        // practice's pass applies it.
+                        var eventId = client.CherryEvents.Insert(File.ReadAllText(args[1]));
+                        client.CherryEvents.Process();
+                        client.CherryEvents.ProcessPractice();
+                        var row = client.GetDataRow("SELECT Processed, Error, ErrorMessage, PracticeId FROM {PracticesPrefix}CherryEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
+                        Console.WriteLine("event " + eventId + ": " + (Convert.ToBoolean(row["Error"]) ? "not applied: " + row["ErrorMessage"] : Convert.ToBoolean(row["Processed"]) ? "applied for practice " + row["PracticeId"] : "waiting"));
+                        dynamic sent = JsonConvert.DeserializeObject(File.ReadAllText(args[1]));
+                        if (sent?.data?.patient?.payment?.id != null) PrintCherryPayment(client, (String)sent.data.patient.payment.id);
+                        return Convert.ToBoolean(row["Error"]) ? 2 : 0;
+                    }
+                }
+                return 1;
+            });
+
+            Job("db-receipt", "INVOICEID PATIENTID PRACTICEPHONE CELLPHONE [MESSAGE]   (005: an invoice's receipt token from the payments API stand-in, texted to the patient through the Twilio stand-in)", args =>
+            {
+                if (args.Length < 4) return 1;
+                DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
+                    "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
+                StandIn(ref paymentsApi, "JaltaLioApiUrl", a => new PartnerServices.PaymentsApi(a));
+                int invoiceId = Int32.Parse(args[0]), patientId = Int32.Parse(args[1]);
+                using (var client = OpenDatabase())
+                {
+                    var practice = client.LoggedPracticeMembershipUserName;
+                    // The practice texts through Twilio from PRACTICEPHONE.
+                    client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, client.LoggedPracticeName, practice, args[2], false, (int)SmsMessagesInterfaceType.Twilio, args[2], args[2],
+                        client.Sms.GetGlobalConfigurationMessagePageLimitMaximum(), client.LoggedUserName);
+                    BillingGetReceiptTokenResponse receipt = null;
+                    var code = Refused(() => receipt = client.Billing.GetReceiptToken(practice, client.LoggedUserName, invoiceId, patientId));
+                    if (code != 0) return code;
+                    var token = receipt.ReceiptToken.Token;
+                    Console.WriteLine("receipt token of invoice " + invoiceId + ": " + token);
+                    // The cell phone without its country code, which the code puts before it.
+                    var countryCode = client.Cultures.GetDefaultCountryPhoneCode();
+                    var cell = SmsNumber(args[3]);
+                    cell = cell.StartsWith("+" + countryCode) ? cell.Substring(countryCode.Length + 1) : cell.TrimStart('+');
+                    var message = (args.Length > 4 ? args[4] : "Your receipt from [PracticeDisplayName], [InvoiceLocation]") + ": receipt " + token;
+                    code = Refused(() => client.Billing.SendReceiptByText(practice, client.LoggedUserName, invoiceId, patientId, cell, true, "Receipt", message, "Receipt sent by text: " + message));
+                    if (code != 0) return code;
+                    Console.WriteLine("texted to " + args[3] + " from " + client.Sms.GetCorrespondencePhoneNumber());
+                    foreach (DataRow row in client.PatientCommunications.GetByPatientForMessageListBox(patientId).Tables[0].Rows)
+                        Console.WriteLine("  communication " + String.Join(" | ", row.ItemArray));
+                    return 0;
+                }
+            });
+
+            Job("db-aspire", "PATIENTID   (005: the patient enrolled in Aspire rewards by e-mail through the Aspire stand-in, and the points kept)", args =>
+            {
+                if (args.Length < 1) return 1;
+                DefaultAppSettings("AspireClientId=jaltalio", "AspireClientSecret=" + Guid.NewGuid().ToString("N"));
+                var service = StandIn(ref aspire, "AspireApiUrl", a => new PartnerServices.AspireService(a));
+                // The client id and secret that Aspire issued to the suite.
+                service.Client(ConfigurationManager.AppSettings["AspireClientId"], ConfigurationManager.AppSettings["AspireClientSecret"]);
+                using (var client = OpenDatabase())
+                {
+                    DataSet enrolled = null;
+                    var code = Refused(() => enrolled = client.PatientAspire.Enroll(Int32.Parse(args[0])));
+                    if (code != 0) return code;
+                    PrintRow("Aspire", enrolled.Tables["PatientAspire"].Rows[0], "PatientId", "Enrolled", "EnrolledDate", "Balance", "BalanceDate");
+                    return 0;
+                }
+            });
+
+            Job("db-coverwell", "INVOICEID EVENT [PERCENT]   (005: the coverage data of an invoice sent to the CoverWell stand-in, and the send logged)", args =>
+            {
+                if (args.Length < 2) return 1;
+                DefaultAppSettings("CoverWellApiKey=" + Guid.NewGuid().ToString("N"));
+                var service = StandIn(ref coverWell, "CoverWellApiUrl", a => new PartnerServices.CoverWellService(a));
+                int invoiceId = Int32.Parse(args[0]);
+                using (var client = OpenDatabase())
+                {
+                    if (client.PatientBills.GetById(invoiceId) == null)
+                    {
+                        Console.WriteLine("there is no invoice " + invoiceId);
+                        return 1;
+                    }
+                    // The key that CoverWell issued to the practice, and the practice's CoverWell product (once), its
+                    // percentage charged on the invoices' eligible items.
+                    service.Key(ConfigurationManager.AppSettings["CoverWellApiKey"], client.LoggedPracticeMembershipUserName);
+                    var product = client.Products.GetCoverWellProduct();
+                    var productId = product != null ? Convert.ToInt32(product["ProductId"]) : client.Products.Insert(0, 0, 0, CoverWellInterface.CoverWellProductName, "", false, false, false, false, 0, 0, 0, "", "", false, 0, false, 0, 0, 0, "",
+                        0, 1, "", 1, 0, "", false, false, client.LoggedUserId, new List<Tuple<Int32, Boolean>>(), new List<Tuple<Int32, Double, Double, Double>>(), Environment.MachineName, Environment.UserName);
+                    if (args.Length > 2) client.Products.UpdateCoverWellPercentCharge(productId, Amount(args[2]));
+                    var code = Refused(() => client.PatientCoverWell.SendData(invoiceId, args[1]));
+                    if (code != 0) return code;
+                    foreach (DataRow row in client.GetDataTable("SELECT CreatedDate, `Event`, Success, CoverWellId, ErrorMessage, Response FROM PatientBillCoverWell WHERE PatientBillId = ?id ORDER BY Id", new Dictionary<String, Object> { { "?id", invoiceId } }).Rows)
+                        Console.WriteLine("  sent " + row["Event"] + ": " + (Convert.ToBoolean(row["Success"]) ? "event " + row["CoverWellId"] : "refused: " + row["ErrorMessage"]));
+                    Console.WriteLine("invoice " + invoiceId + " sent to CoverWell: " + client.PatientCoverWell.IsSentByPatientBillId(invoiceId));
+                    return 0;
+                }
+            });
         }
 
         /// <summary>
@@ -327,6 +454,22 @@ namespace JaltaLio.Example
             AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
             AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+        }
+
+        /// <summary>A Cherry payment as the practice keeps it, with its invoice payment.</summary>
+        static void PrintCherryPayment(DataAccessClient client, String cherryPaymentId)
+        {
+            var cherry = client.Cherry.GetCherryPaymentByCherryPaymentId(cherryPaymentId);
+            if (cherry == null)
+            {
+                Console.WriteLine("there is no Cherry payment " + cherryPaymentId);
+                return;
+            }
+            var payment = client.Cherry.GetCherryPaymentById(Convert.ToInt32(cherry["Id"]));
+            var invoicePayment = client.GetDataRow("SELECT PatientBillPaymentId, Amount, PaymentStatus, DeletedUserId FROM PatientBillPayments WHERE CherryJaltaLioId = ?id", new Dictionary<String, Object> { { "?id", Convert.ToInt32(cherry["Id"]) } });
+            Console.WriteLine("Cherry payment " + cherryPaymentId + " (" + payment["Id"] + "): " + (payment["CherryPaymentStatus"].ToString() == "" ? "requested" : payment["CherryPaymentStatus"]) + "; invoice payment " + invoicePayment["PatientBillPaymentId"] + ": "
+                + invoicePayment["Amount"] + " " + invoicePayment["PaymentStatus"] + (Convert.ToInt32(invoicePayment["DeletedUserId"]) != 0 ? " (deleted)" : ""));
+            PrintBill(client, Convert.ToInt32(payment["PatientBillId"]));
         }
 
         /// <summary>A Walnut bill as the practice keeps it, with its invoice payment.</summary>

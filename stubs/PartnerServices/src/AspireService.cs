@@ -4,7 +4,7 @@
 // (GET /participant/search). Participant calls need a bearer token the stand-in gave out. A participant needs a first
 // and last name, a date of birth and an e-mail address, and an e-mail address is enrolled once (409 for a second
 // time); a new participant has 0 points, and points are earned only through Aspire's own purchases, which are not part
-// of this stand-in. A search for an address nobody enrolled with answers no address. State: clients, tokens and
+// of this stand-in. A search for an address nobody enrolled with answers an empty address. State: clients, tokens and
 // participants (by e-mail address, in lower case).
 using System;
 using System.Collections.Generic;
@@ -64,7 +64,7 @@ namespace PartnerServices
             {
                 if (participants.TryGetValue((request.Value("emailAddress") ?? "").ToLowerInvariant(), out JObject participant))
                     return new JObject { ["emailAddress"] = participant["emailAddress"], ["firstName"] = participant["firstName"], ["lastName"] = participant["lastName"], ["pointsTotal"] = participant["pointsTotal"] };
-                return new JObject { ["emailAddress"] = null, ["pointsTotal"] = 0 };
+                return new JObject { ["emailAddress"] = "", ["pointsTotal"] = 0 };
             }
             throw new StandInException(404, new JObject { ["message"] = "No resource " + request.Path }.ToString());
         }
