@@ -125,10 +125,11 @@ namespace JaltaLio.Example
                         int patientId = Int32.Parse(args[1]);
                         var price = Amount(args[3]);
                         var bill = ProcedureBill(client, patientId, args[2], price);
-                        var merchant = client.Payrix.getMerchant(0, 0);
-                        var terminal = service.Terminals(merchant).First();
+                        // The terminal of the practice's merchant.
+                        String terminal = null;
                         BillingPayrixCardInHandPaymentRequestResponse requested = null;
-                        var code = Refused(() => requested = client.Billing.RequestPayrixCardInHandPayment(practice, user, bill, patientId, terminal, price));
+                        var code = Refused(() => terminal = service.Terminals(client.Payrix.getMerchant(0, 0)).First());
+                        if (code == 0) code = Refused(() => requested = client.Billing.RequestPayrixCardInHandPayment(practice, user, bill, patientId, terminal, price));
                         if (code != 0) return code;
                         var transaction = requested.Response.PayrixTransactionId;
                         var status = client.Billing.GetPayrixCardInHandPaymentStatus(practice, user, transaction).Response;
