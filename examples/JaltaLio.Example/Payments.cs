@@ -56,7 +56,6 @@ namespace JaltaLio.Example
             catch (Exception e)
             {
                 Console.WriteLine("refused: " + e.Message);
-                if (Environment.GetEnvironmentVariable("J30DEBUG") != null) Console.WriteLine(e);
                 return 2;
             }
         }

@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Web;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
@@ -43,24 +42,14 @@ namespace JaltaLio.Tests.PaymentJobs
             paymentsApi = new PartnerServices.PaymentsApi(ConfigurationManager.AppSettings["JaltaLioApiUrl"]);
             aspire = new PartnerServices.AspireService(ConfigurationManager.AppSettings["AspireApiUrl"]);
             coverWell = new PartnerServices.CoverWellService(ConfigurationManager.AppSettings["CoverWellApiUrl"]);
-            // The web host that 005 runs in: its application folder and virtual path as the host records them for the
-            // app domain.
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
-            AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
         }
 
         readonly String practice, user;
 
         public PaymentJobTests() : base("t030p", "membership", "practices", "carecredit", "walnut", "sms")
         {
-            // A request of the web host (the Walnut keys read from SSM are kept in its cache). Making it hands the
-            // configuration to System.Web, which reads no web.config in the test's app domain: the test program's stays.
-            var configuration = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var system = configuration.GetValue(null);
+            // A request of the web host (WebHost), whose cache keeps the Walnut keys read from SSM.
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
-            configuration.SetValue(null, system);
             SetAppSettings("CareCreditUserName=t030p", "CareCreditPassword=t030p-secret", "CareCreditPracticeCode=T030P",
                 "WalnutClientId=/t030p/walnut/client-id", "WalnutSecretKey=/t030p/walnut/secret-key",
                 "AspireClientId=t030p", "AspireClientSecret=t030p-secret", "CoverWellApiKey=t030p-key",

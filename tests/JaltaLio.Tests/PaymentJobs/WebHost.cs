@@ -1,0 +1,42 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Web;
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a method the runtime calls when the test assembly is loaded (C# module initializers).</summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
+namespace JaltaLio.Tests.PaymentJobs
+{
+    /// <summary>
+    /// The web host that 005 runs in, for this test program: the application folder and virtual path that a host records
+    /// for the app domain, which System.Web's cache reads its settings by. System.Web takes the configuration over when
+    /// it starts (the web parts' tests and a request context start it), and in the test's app domain it then reads no
+    /// appSettings: it is started here first, and the test program's configuration is kept, so that the settings that
+    /// 005 reads once per process are there whenever it reads them.
+    /// </summary>
+    static class WebHost
+    {
+        [ModuleInitializer]
+        internal static void Start()
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
+            var configuration = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var appSettings = ConfigurationManager.AppSettings;
+            var system = configuration.GetValue(null);
+            RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
+            configuration.SetValue(null, system);
+        }
+    }
+}
