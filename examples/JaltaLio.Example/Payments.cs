@@ -163,10 +163,14 @@ namespace JaltaLio.Example
                         else
                         {
                             // A card-in-hand payment is reversed on its terminal, a card-on-file one through the processor.
-                            var voided = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX
-                                ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2]));
-                            code = Convert.ToBoolean(voided["Result"]) ? 0 : 2;
-                            Console.WriteLine(code == 0 ? "voided " + args[2] + " of payment " + paymentId + ", Payrix transaction " + voided["payrixTransactionId"] : "refused: " + voided["errors"]);
+                            DataRow voided = null;
+                            code = Refused(() => voided = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX
+                                ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2])));
+                            if (code == 0)
+                            {
+                                code = Convert.ToBoolean(voided["Result"]) ? 0 : 2;
+                                Console.WriteLine(code == 0 ? "voided " + args[2] + " of payment " + paymentId + ", Payrix transaction " + voided["payrixTransactionId"] : "refused: " + voided["errors"]);
+                            }
                         }
                         PrintBill(client, Convert.ToInt32(payment["PatientBillId"]));
                         var after = client.PatientBillPayments.GetById(paymentId);
