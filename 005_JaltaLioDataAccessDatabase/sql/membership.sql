@@ -9,7 +9,7 @@ CREATE TABLE my_aspnet_users (
     PRIMARY KEY (Id)
 );
 
--- A role that a practice switches on for itself (Practices.insertRole) is made for the application "membership".
+-- The applications that roles belong to (Practices.insertRole adds a role to 'membership').
 CREATE TABLE my_aspnet_applications (
     Id INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(256) NOT NULL,
@@ -18,7 +18,7 @@ CREATE TABLE my_aspnet_applications (
 
 CREATE TABLE my_aspnet_roles (
     Id INT NOT NULL AUTO_INCREMENT,
-    ApplicationId INT NOT NULL DEFAULT 0,
+    ApplicationId INT NULL,
     Name VARCHAR(255) NOT NULL,
     PRIMARY KEY (Id)
 );
@@ -32,5 +32,5 @@ CREATE TABLE my_aspnet_usersinroles (
 -- The practice demo with texting, the HL7 interfaces and the Payrix card payments switched on.
 INSERT INTO my_aspnet_applications (Id, Name) VALUES (1, 'membership');
 INSERT INTO my_aspnet_users (Id, Name) VALUES (1, 'demo');
-INSERT INTO my_aspnet_roles (Id, Name) VALUES (1, 'SmsService'), (2, 'HL7Service'), (3, 'CreditCardSecurePayNow'), (4, 'CreditCardSecurePayNowPayrix'), (5, 'CreditCardNowPayrix');
+INSERT INTO my_aspnet_roles (Id, ApplicationId, Name) VALUES (1, 1, 'SmsService'), (2, 1, 'HL7Service'), (3, 1, 'CreditCardSecurePayNow'), (4, 1, 'CreditCardSecurePayNowPayrix'), (5, 1, 'CreditCardNowPayrix');
 INSERT INTO my_aspnet_usersinroles (UserId, RoleId) VALUES (1, 1), (1, 2), (1, 3), (1, 4), (1, 5);
