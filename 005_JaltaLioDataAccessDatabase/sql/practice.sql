@@ -168,6 +168,22 @@ CREATE TABLE BirthdayEmailsSent (
     PRIMARY KEY (Id)
 );
 
+CREATE TABLE CareCreditLog (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CreatedDateTime DATETIME NULL,
+    UserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Method VARCHAR(100) NULL DEFAULT '',
+    RequestUri VARCHAR(255) NULL DEFAULT '',
+    Service VARCHAR(100) NULL DEFAULT '',
+    Request TEXT NULL,
+    ResponseStatusCode VARCHAR(50) NULL DEFAULT '',
+    ResponseReasonPhrase VARCHAR(255) NULL DEFAULT '',
+    Response TEXT NULL,
+    ReturnedUrl TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE CashDrawer (
     CashDrawerId INT NOT NULL AUTO_INCREMENT,
     CashDrawerOpenDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
@@ -1625,6 +1641,10 @@ CREATE TABLE PatientApptResources (
 
 CREATE TABLE PatientAspire (
     PatientId INT NOT NULL,
+    Enrolled TINYINT(1) NOT NULL DEFAULT 0,
+    EnrolledDate DATETIME NULL,
+    Balance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BalanceDate DATETIME NULL,
     PRIMARY KEY (PatientId)
 );
 
@@ -1646,6 +1666,22 @@ CREATE TABLE PatientAwardPoints (
     AwardPointsValue DECIMAL(12,2) NOT NULL DEFAULT 0,
     CreatedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientAwardPointId)
+);
+
+-- Each send of an invoice's coverage data to CoverWell: the event id CoverWell answered (the time of the send when
+-- it answered none), the outcome, and what was sent and answered.
+CREATE TABLE PatientBillCoverWell (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    CoverWellId VARCHAR(100) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    Success TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    Payload MEDIUMTEXT NULL,
+    Response TEXT NULL,
+    `Event` VARCHAR(100) NULL DEFAULT '',
+    Guid VARCHAR(50) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientBillPaymentDetail (
@@ -1721,6 +1757,8 @@ CREATE TABLE PatientBillPayments (
     CheckDate DATETIME NULL,
     CheckNumber VARCHAR(100) NULL DEFAULT '',
     PaymentMethod INT NOT NULL DEFAULT 0,
+    PayrixVoidTransactionId INT NOT NULL DEFAULT 0,
+    DeletedDate DATETIME NULL,
     PRIMARY KEY (PatientBillPaymentId)
 );
 
@@ -2894,6 +2932,7 @@ CREATE TABLE Products (
     Consignment TINYINT(1) NOT NULL DEFAULT 0,
     AssociatedWithCoverWell TINYINT(1) NOT NULL DEFAULT 0,
     AllowManualDescription TINYINT(1) NOT NULL DEFAULT 0,
+    CoverWellPercentCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (ProductId)
 );
 
@@ -3358,6 +3397,10 @@ CREATE TABLE ServiceFacilities (
     PlaceOfServiceId INT NOT NULL DEFAULT 0,
     MedicareFeeScheduleId INT NOT NULL DEFAULT 0,
     MedicaidAgencyId INT NOT NULL DEFAULT 0,
+    ProcedureTaxType1 INT NOT NULL DEFAULT 0,
+    ProcedureTaxType2 INT NOT NULL DEFAULT 0,
+    DefaultTaxProcedure1 TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultTaxProcedure2 TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (ServiceFacilityId)
 );
 

@@ -16,11 +16,92 @@ CREATE TABLE CherryApiKeys (
     PRIMARY KEY (Id)
 );
 
+-- The webhook's events as Cherry posted them (PracticeId 0 until the event's payment has named its practice).
+CREATE TABLE CherryEvents (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Content MEDIUMTEXT NULL,
+    CreatedDate DATETIME NOT NULL,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage VARCHAR(300) NULL,
+    PracticeId INT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE CherryJaltaLioPractices (
     Id INT NOT NULL AUTO_INCREMENT,
     CherryApiKeyId INT NOT NULL DEFAULT 0,
     PracticeId INT NOT NULL DEFAULT 0,
     Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    DeletedDateTime DATETIME NULL,
+    DeletedUserId INT NULL,
+    PRIMARY KEY (Id)
+);
+
+-- The patients and payments of a practice's Cherry connection, and its Cherry practices.
+CREATE TABLE CherryPatients (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    CherryPatientId VARCHAR(50) NULL DEFAULT '',
+    PhoneNumber VARCHAR(50) NULL DEFAULT '',
+    PatientStatus VARCHAR(50) NULL DEFAULT '',
+    Balance DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BalanceStatus VARCHAR(50) NULL DEFAULT '',
+    BalanceValidUntil DATETIME NULL,
+    CreatedDateTime DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    LastUpdatedDateTime DATETIME NULL,
+    LastUpdatedUserId INT NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NULL,
+    DeletedDateTime DATETIME NULL,
+    DeletedUserId INT NULL,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE CherryPayments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    PracticeId INT NOT NULL DEFAULT 0,
+    CherryPracticeId INT NOT NULL DEFAULT 0,
+    CherryPatientId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    ProviderId INT NOT NULL DEFAULT 0,
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    CherryResponse TEXT NULL,
+    CherryPaymentId VARCHAR(50) NULL,
+    CherryPaymentResponse VARCHAR(100) NULL,
+    CherryPractice VARCHAR(255) NULL,
+    CherryDateCreated DATETIME NULL,
+    CherryPurchaseAmount VARCHAR(50) NULL,
+    CherryPaymentStatus VARCHAR(50) NULL,
+    CherryDateProcessed DATETIME NULL,
+    CherryContractId VARCHAR(50) NULL,
+    CreatedDateTime DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    LastUpdatedDateTime DATETIME NULL,
+    LastUpdatedUserId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE CherryPractices (
+    Id INT NOT NULL AUTO_INCREMENT,
+    CherryApiKeyId INT NOT NULL DEFAULT 0,
+    CherryPracticeId VARCHAR(50) NULL DEFAULT '',
+    CherryPracticeName VARCHAR(255) NULL DEFAULT '',
+    CherryPracticeKey VARCHAR(255) NULL DEFAULT '',
+    PracticeId INT NOT NULL DEFAULT 0,
+    CreatedDateTime DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    Deleted TINYINT(1) NULL,
+    DeletedDateTime DATETIME NULL,
+    DeletedUserId INT NULL,
     PRIMARY KEY (Id)
 );
 
@@ -114,6 +195,56 @@ CREATE TABLE PayrixMerchants (
     Name VARCHAR(100) NULL DEFAULT '',
     CreatedDate DATETIME NULL,
     Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The cards on file (the processor's token and the masked number), and the log of every call to the card processor
+-- with what it answered.
+CREATE TABLE PayrixCreditCards (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    FirstName VARCHAR(100) NULL DEFAULT '',
+    LastName VARCHAR(100) NULL DEFAULT '',
+    Email VARCHAR(255) NULL DEFAULT '',
+    Type VARCHAR(50) NULL DEFAULT '',
+    NumberMasked VARCHAR(50) NULL DEFAULT '',
+    Token VARCHAR(100) NULL DEFAULT '',
+    CreatedDate DATETIME NULL,
+    TokenId VARCHAR(50) NULL DEFAULT '',
+    ExpirationDate VARCHAR(4) NULL DEFAULT '',
+    NameOnCard VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+CREATE TABLE PayrixTransactions (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    RequestDate DATETIME NULL,
+    RequestType VARCHAR(50) NULL DEFAULT '',
+    RequestFirst VARCHAR(100) NULL DEFAULT '',
+    RequestLast VARCHAR(100) NULL DEFAULT '',
+    RequestEmail VARCHAR(255) NULL DEFAULT '',
+    RequestCustomerId VARCHAR(50) NULL DEFAULT '',
+    RequestPaymentMethod VARCHAR(50) NULL DEFAULT '',
+    RequestPaymentNumberMasked VARCHAR(50) NULL DEFAULT '',
+    RequestMerchant VARCHAR(50) NULL DEFAULT '',
+    RequestTerminal VARCHAR(50) NULL DEFAULT '',
+    RequestCreditCardToken VARCHAR(100) NULL DEFAULT '',
+    RequestTransactionId VARCHAR(50) NULL DEFAULT '',
+    RequestTotal DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ResponseDate DATETIME NULL,
+    ResponseId VARCHAR(50) NULL DEFAULT '',
+    ResponseToken VARCHAR(100) NULL DEFAULT '',
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PatientBillPaymentId INT NOT NULL DEFAULT 0,
+    ResponseStatus INT NOT NULL DEFAULT 0,
+    ResponseApproved INT NOT NULL DEFAULT 0,
+    ResponseSignature INT NOT NULL DEFAULT 0,
+    ResponseTip INT NOT NULL DEFAULT 0,
+    ResponseTxn VARCHAR(50) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 

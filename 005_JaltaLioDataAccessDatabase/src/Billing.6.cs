@@ -195,7 +195,7 @@ namespace JaltaLio.DataAccess.Database
             // SecurePayNOW refunds.
             DataRow insertRefundResult = Client.PatientBillPayments.InsertRefund(invoiceId, paymentId, refundMethodId, refundMethod, refundDate, amount, notes, false, ccRefund, "", "", "", giftCardReferenceNumber, payrixTransactionId, 0, refundItemsDataTableSchema, false, machineName, computerName, computerUserName, false, "");
 
-            if (!Convert.ToBoolean(insertRefundResult["Result"]))
+            if (!Convert.ToBoolean(insertRefundResult["Refunded"]))
             {
                 string exceptionErrorMessage = "Refund not applied";
                 string resultMessage = Convert.ToString(insertRefundResult["Message"]);
@@ -571,7 +571,7 @@ namespace JaltaLio.DataAccess.Database
 
                 // The SMS is sent before the communication is logged. If the insert then fails,
                 // the text has already gone out with no communication record.
-                int smsMessageId = Convert.ToInt32(Client.Sms.SendCorrespondenceMessage(cellPhoneTo, message, true)["SmsMessageId"]);
+                int smsMessageId = Convert.ToInt32(Client.Sms.SendCorrespondenceMessage(cellPhoneTo, message, true)["messageId"]);
 
                 string systemLabel = "Text";
                 int communicationMethodId = Client.ListCommunicationMethods.GetIdByDescription(systemLabel);

@@ -33,6 +33,7 @@ namespace JaltaLio.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Start()
         {
+            PaymentJobs.WebHost.Start();
             AppConfig = ConfigurationManager.AppSettings.AllKeys.Select(k => k + "=" + ConfigurationManager.AppSettings[k]).ToArray();
             Booking = new PartnerServices.BookingService(ConfigurationManager.AppSettings["JaltaLioBookingApiUrl"]);
             new DataAccessClient().Dispose();
