@@ -2307,6 +2307,11 @@ CREATE TABLE PatientInsurance (
     InbVerifyStaff VARCHAR(100) NULL DEFAULT '',
     Notes TEXT NULL,
     GroupName VARCHAR(100) NULL DEFAULT '',
+    Extension VARCHAR(20) NULL DEFAULT '',
+    InbDeductibleMet DECIMAL(12,2) NOT NULL DEFAULT 0,
+    iCell VARCHAR(50) NULL DEFAULT '',
+    iEmployerFax VARCHAR(50) NULL DEFAULT '',
+    ExternalId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientInsuranceId)
 );
 
@@ -2941,6 +2946,7 @@ CREATE TABLE ProductVendors (
     ProductId INT NOT NULL DEFAULT 0,
     RecipientID INT NOT NULL DEFAULT 0,
     `Default` TINYINT(1) NOT NULL DEFAULT 0,
+    Disabled TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 

@@ -48,6 +48,11 @@ namespace JaltaLio.Example
             Job("db-document", "local|s3 PATIENTID FILE [DOCUMENTTYPE]   (005: file FILE as a document of the patient, store it through the practice storage and fetch it back)", args =>
             {
                 if (args.Length < 3) return 1;
+                if (!File.Exists(args[2]))
+                {
+                    Console.WriteLine("there is no file " + args[2]);
+                    return 1;
+                }
                 var storage = PracticeStorage(args[0], out Process server);
                 try
                 {

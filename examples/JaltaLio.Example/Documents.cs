@@ -366,6 +366,8 @@ namespace JaltaLio.Example
                 {
                     var from = "office@" + client.LoggedPracticeMembershipUserName + ".test";
                     client.GlobalSettings.UpdateApptReminderSettings(from, client.LoggedPracticeName, "office", smtp.Port.ToString(), "127.0.0.1", 0, JaltaLio.Cryptography.Crypto.EncryptString("office-password"), 0, false);
+                    // The practice sends through this server: a Google or Microsoft mailbox of the practice (job 9) would be used instead.
+                    client.EmailServers.ClearByUserId(0);
                     Console.WriteLine("mail server 127.0.0.1:" + smtp.Port + ", mails kept in " + smtp.Folder);
 
                     // The user who designs e-mail templates, set up with the sending service.

@@ -48,12 +48,9 @@ namespace JaltaLio.Example
             var account = client.EnsAccounts.Get().Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["EnsAccountId"])).FirstOrDefault();
             if (account == 0)
                 account = client.EnsAccounts.Insert("ENS", client.LoggedPracticeName, client.LoggedPracticeMembershipUserName, "", false, client.LoggedPracticeName, client.LoggedUserName, "", "", "", "", "", 0, 0, 0, 0, 0, "");
-            var provider = client.Providers.GetIdByName(args[2]);
-            if (provider == 0)
-                provider = client.Providers.Insert(args[2], "", "", "", args[2], "", "", "", "", "", "", "", "", "", "", false, 0, 0, 0, 0, "", "", "", "", "", "", 0, 0, false, "", "", false, false, "");
-            var location = client.ServiceFacilities.GetIdByName(args[3]);
-            if (location == 0)
-                location = client.ServiceFacilities.Insert(args[3], "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
+            // The provider and location as the schedule jobs set them up (with the provider's user and calendar resource).
+            var setup = ProviderAt(client, args[2], args[3], "Consult", 30);
+            int provider = setup.ProviderId, location = setup.LocationId;
             if (client.BillingPrice.GetProcedureCodePrice(cpt, provider, location, 0, 0) == null)
                 client.BillingPrice.Insert(cpt, "Procedure " + cpt, "", "", "", "", "Procedure " + cpt, "", "", Double.Parse(args[8], CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture),
                     "", "", "", 0, false, false, false, false, "", "", 0);
@@ -192,6 +189,12 @@ namespace JaltaLio.Example
         // invoice is given, its claim names the pre-certification.
         static int PreCertification(DataAccessClient client, int patientId, String name, String icd, String reason, int invoice)
         {
+            var bill = invoice > 0 ? client.PatientBills.GetById(invoice) : null;
+            if (invoice > 0 && (bill == null || Convert.ToInt32(bill["PatientInsuranceId"]) == 0))
+            {
+                Console.WriteLine("invoice " + invoice + " not found or without insurance");
+                return 1;
+            }
             var policyId = client.PatientInsurance.GetPrimaryDefautlIdByPatientId(patientId);
             var company = policyId > 0 ? Convert.ToString(client.PatientInsurance.GetById(policyId)["Company"]) : "";
             var id = client.PatientPreCertifications.Insert(patientId, name, DateTime.Now, 0, false, false, true, company, reason, "1 day", "", "", policyId, 0, false, false, DateTime.Today, DateTime.Today);

@@ -39,12 +39,6 @@ namespace JaltaLio.Example
             return bill;
         }
 
-        static void PrintBill(DataAccessClient client, Int32 bill)
-        {
-            var row = client.PatientBills.GetById(bill);
-            Console.WriteLine("  " + row["BillName"] + ": total " + row["TotalCost"] + ", paid " + row["TotalPaid"] + ", balance due " + client.PatientBills.GetBalanceDueById(bill));
-        }
-
         /// <summary>Runs a step of the code and prints its own message when it refuses.</summary>
         static Int32 Refused(Action step)
         {
