@@ -6,6 +6,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -79,6 +80,20 @@ namespace PartnerServices
             var file = Path.Combine(Folder, name + ".json");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, JsonConvert.SerializeObject(value, Formatting.Indented));
+        }
+
+        /// <summary>Whether a card number passes the Luhn check that card numbers carry.</summary>
+        protected static bool Luhn(string number)
+        {
+            if (string.IsNullOrEmpty(number) || number.Length < 12 || !number.All(char.IsDigit)) return false;
+            int sum = 0;
+            for (int i = 0; i < number.Length; i++)
+            {
+                int digit = number[number.Length - 1 - i] - '0';
+                if (i % 2 == 1) digit = digit * 2 > 9 ? digit * 2 - 9 : digit * 2;
+                sum += digit;
+            }
+            return sum % 10 == 0;
         }
 
         public void Dispose()

@@ -73,19 +73,6 @@ namespace PartnerServices
             }
         }
 
-        static bool Luhn(string number)
-        {
-            if (string.IsNullOrEmpty(number) || number.Length < 12 || !number.All(char.IsDigit)) return false;
-            int sum = 0;
-            for (int i = 0; i < number.Length; i++)
-            {
-                int digit = number[number.Length - 1 - i] - '0';
-                if (i % 2 == 1) digit = digit * 2 > 9 ? digit * 2 - 9 : digit * 2;
-                sum += digit;
-            }
-            return sum % 10 == 0;
-        }
-
         Dictionary<string, JObject> Providers() => Load("providers", new Dictionary<string, JObject>());
 
         Dictionary<string, JObject> Bills() => Load("bills", new Dictionary<string, JObject>());
