@@ -31,8 +31,10 @@ namespace JaltaLio.DataAccess
         /// </summary>
         public static DataTable GetScheduleTable()
         {
-            // The tuple element names become the column names and their order sets the column
-            // order, so the tooltip arrays below must follow this same order.
+            // A tuple's element names are not kept at run time, so each table is built from the
+            // anonymous rows projected at its end: their members name the columns (the figures
+            // under the names that the fill methods write) and set the column order, which the
+            // tooltip arrays below follow.
             return (new (int Ordinal, string Concept,
                 string[] ToolTip,
                 string ScheduledAnyDateQuery, string ScheduledAnyDate,
@@ -71,7 +73,9 @@ namespace JaltaLio.DataAccess
                                                                                                           "-", String.Empty, "-",
                                                                                                           "-", String.Empty, "-",
                                                                                                           "-"),
-                }.ToDataTable());
+                }.Select(r => new { r.Ordinal, r.Concept, r.ToolTip, r.ScheduledAnyDateQuery, strScheduledAnyDate = r.ScheduledAnyDate, r.ScheduledQuery, strScheduledDateRange = r.Scheduled,
+                    r.CompletedQuery, strCompletedNum = r.Completed, strCompletedPerc = r.CompletedPercent, r.CancelledQuery, strCancelledNum = r.Cancelled, strCancelledPerc = r.CancelledPercent,
+                    r.NoShowQuery, strNoShowNum = r.NoShow, strNoShowPerc = r.NoShowPercent }).ToDataTable());
         }
 
         /// <summary>
@@ -199,7 +203,10 @@ namespace JaltaLio.DataAccess
                                                                                   String.Empty, "-",
                                                                                   String.Empty, "-",
                                                                                   "-"),
-            }.ToDataTable());
+            }.Select(r => new { r.Ordinal, r.Concept, r.ToolTip, r.PatientsQuery, strPatients = r.Patients, r.TreatmentPathwaysQuery, strTreatmentPathways = r.TreatmentPathways,
+                r.AverageAgeQuery, strAverageAge = r.AverageAge, r.InquiriesQuery, strInquiries = r.Inquiries, r.QuotesNumQuery, strQuotesNum = r.QuotesNum, r.QuotesMoneyQuery, strQuotesMoney = r.QuotesMoney,
+                strQuotesMoneyDivNum = r.QuotesMoneyDivNum, r.QuoteConversionsNumQuery, strQuoteConversionsNum = r.QuoteConversionsNum, r.QuoteConversionsMoneyQuery, strQuoteConversionsMoney = r.QuoteConversionsMoney,
+                strQuoteConversionsMoneyDivNum = r.QuoteConversionsMoneyDivNum }).ToDataTable());
         }
 
         /// <summary>
@@ -316,7 +323,9 @@ namespace JaltaLio.DataAccess
                                                                                   "-",
                                                                                   "-",
                                                                                   "-"),
-            }.ToDataTable());
+            }.Select(r => new { r.Ordinal, r.Concept, r.ToolTip, strBeginningAR = r.BeginningAR, strCharges = r.Charges, strPayments = r.Payments, strAdjusments = r.Adjusments, strRefunds = r.Refunds,
+                strEndAR = r.EndAR, strEndAR_Current = r.EndAR_Current, strEndAR_31_to_60 = r.EndAR_31_to_60, strEndAR_61_to_90 = r.EndAR_61_to_90, strEndAR_91_to_120 = r.EndAR_91_to_120,
+                strEndAR_More_120 = r.EndAR_More_120 }).ToDataTable());
         }
 
         /// <summary>
@@ -413,7 +422,10 @@ namespace JaltaLio.DataAccess
                                                                                   String.Empty, "-",
                                                                                   String.Empty, "-",
                                                                                   String.Empty, "-"),
-                }.ToDataTable());
+                }.Select(r => new { r.Ordinal, r.Concept, r.ToolTip, r.BeginningARQuery, strBeginningAR = r.BeginningAR, r.ChargesQuery, strCharges = r.Charges, r.PaymentsQuery, strPayments = r.Payments,
+                    r.AdjusmentsQuery, strAdjusments = r.Adjusments, r.RefundsQuery, strRefunds = r.Refunds, r.EndARQuery, strEndAR = r.EndAR, r.EndAR_CurrentQuery, strEndAR_Current = r.EndAR_Current,
+                    r.EndAR_31_to_60_Query, strEndAR_31_to_60 = r.EndAR_31_to_60, r.EndAR_61_to_90_Query, strEndAR_61_to_90 = r.EndAR_61_to_90, r.EndAR_91_to_120_Query, strEndAR_91_to_120 = r.EndAR_91_to_120,
+                    r.EndAR_More_120_Query, strEndAR_More_120 = r.EndAR_More_120 }).ToDataTable());
         }
 
         /// <summary>

@@ -1669,6 +1669,7 @@ CREATE TABLE PatientBillPaymentDetailAdjustments (
     Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
     PatientBillPaymentId INT NOT NULL DEFAULT 0,
     PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    ClaimAdjustmentReasonId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (Id)
 );
 
@@ -3591,6 +3592,32 @@ CREATE TABLE TimeClockSesions (
     PRIMARY KEY (TimeClockSesionId)
 );
 
+-- The insurance invoices' activity as it stood for the scorecards' last refresh (Reports.RefreshInsuranceActivityDetail
+-- copies vInsuranceActivityDetail into it), the invoices it leaves a balance on and who owes it.
+CREATE TABLE tInsuranceActivityDetail (
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PatientChargeDetailId INT NOT NULL DEFAULT 0,
+    DetailDate DATE NULL,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    PatientInsuranceId INT NOT NULL DEFAULT 0,
+    ModifiesBalance INT NOT NULL DEFAULT 0,
+    Insurance INT NOT NULL DEFAULT 0,
+    DetailType VARCHAR(50) NULL DEFAULT '',
+    RealDetailDate DATETIME NULL,
+    KEY (PatientChargeDetailId)
+);
+
+CREATE TABLE tInsuranceActivityDetailBills (
+    PatientBillId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PatientBillId)
+);
+
+CREATE TABLE tInsuranceDebtors (
+    PatientBillId INT NOT NULL DEFAULT 0,
+    Insurance INT NOT NULL DEFAULT 0,
+    Amount DECIMAL(12,2) NOT NULL DEFAULT 0
+);
+
 -- Treatment plan templates (pathways): a plan given to a patient starts at StarterTreatmentStageId.
 CREATE TABLE TreatmentPlans (
     TreatmentPlanId INT NOT NULL AUTO_INCREMENT,
@@ -3672,6 +3699,16 @@ CREATE TABLE TreatmentSteps (
     SkipManualStepAfterValue INT NOT NULL DEFAULT 0,
     ChangePlanStatus INT NOT NULL DEFAULT 0,
     PRIMARY KEY (TreatmentStepId)
+);
+
+-- The referral sources of the treatment plans, kept per user for the conversion reports' filters
+-- (Reports.RefreshResourceDataCache copies vReferralSourceData into it under the user signed in).
+CREATE TABLE tReferralSourceData (
+    UserId INT NOT NULL DEFAULT 0,
+    PatientTreatmentPlanId INT NOT NULL DEFAULT 0,
+    RefSourceId INT NOT NULL DEFAULT 0,
+    RefObjectId INT NOT NULL DEFAULT 0,
+    RefSourceDetail VARCHAR(100) NULL DEFAULT ''
 );
 
 CREATE TABLE Triggers (
@@ -3865,6 +3902,16 @@ CREATE TABLE WaitList (
     Duration INT NOT NULL DEFAULT 0,
     Archived TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (WaitListId)
+);
+
+-- The window of insurance activity that vInsuranceActivityDetail shows (Reports.UpdateZInsuranceActivityDetail replaces
+-- it; its callers keep theirs under user 1): activity dated from StartDate to EndDate, of one patient or of all (0).
+CREATE TABLE zInsuranceActivityDetail (
+    UserId INT NOT NULL DEFAULT 0,
+    StartDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    PatientId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserId)
 );
 
 -- What the data points that fill a patient's document template read (DataPoints.GetByPatientIdAndOthers2,
@@ -4492,6 +4539,110 @@ CREATE VIEW vSalesPackageDetailDescriptions AS
     FROM SalesPackageDetails
     LEFT JOIN Procedures ON (SalesPackageDetails.ChargeTypeId = 5 AND Procedures.ProcedureId = SalesPackageDetails.ProcedureProductId)
     LEFT JOIN Products ON (SalesPackageDetails.ChargeTypeId = 6 AND Products.ProductId = SalesPackageDetails.ProcedureProductId);
+
+-- The activity of the lines of insurance invoices (types 4 and 5), as PatientChargeDetail.GetInsuranceBalanceItems
+-- lists it for one invoice: the charge, the patient's once the invoice is billed to the patient (flagged so, or the
+-- patient's one active policy, the primary, has paid on it) and the insurance's before; what the insurance paid, moved from that charge to the insurance; every payment, the insurance's or the
+-- patient's; and the write-offs. Amounts add to the balance (payments are negative). DetailDate is the invoice's date,
+-- by which balances age; RealDetailDate is the day the activity took place.
+CREATE VIEW vInsuranceActivityDetailAll AS
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE) AS DetailDate,
+        PatientChargeDetail.TotalPrice AS Amount, PatientBills.PatientInsuranceId, 1 AS ModifiesBalance, IF(PatientBills.BillToPatient = 1 OR ((SELECT COUNT(*) FROM PatientInsurance WHERE PatientInsurance.PatientId = PatientBills.PatientId
+            AND (YEAR(PatientInsurance.ExpiresDt) <= 1900 OR DATE(PatientInsurance.ExpiresDt) >= CURDATE())) = 1 AND EXISTS (SELECT 1 FROM PatientBillPayments
+            INNER JOIN PatientInsurance ON (PatientInsurance.PatientInsuranceId = PatientBillPayments.PatientInsuranceId AND PatientInsurance.InsuranceType = 0)
+            WHERE PatientBillPayments.PatientBillId = PatientBills.PatientBillId AND PatientBillPayments.DeletedUserId = 0)), 0, 1) AS Insurance,
+        'Charge' AS DetailType, PatientBills.BillDate AS RealDetailDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5)
+    UNION ALL
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE),
+        -PatientBillPaymentDetail.Payment, PatientBills.PatientInsuranceId, 1, IF(PatientBills.BillToPatient = 1 OR ((SELECT COUNT(*) FROM PatientInsurance WHERE PatientInsurance.PatientId = PatientBills.PatientId
+            AND (YEAR(PatientInsurance.ExpiresDt) <= 1900 OR DATE(PatientInsurance.ExpiresDt) >= CURDATE())) = 1 AND EXISTS (SELECT 1 FROM PatientBillPayments
+            INNER JOIN PatientInsurance ON (PatientInsurance.PatientInsuranceId = PatientBillPayments.PatientInsuranceId AND PatientInsurance.InsuranceType = 0)
+            WHERE PatientBillPayments.PatientBillId = PatientBills.PatientBillId AND PatientBillPayments.DeletedUserId = 0)), 0, 1),
+        'Charge', PatientBillPayments.PaymentDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    INNER JOIN PatientBillPaymentDetail ON (PatientBillPaymentDetail.PatientChargeDetailId = PatientChargeDetail.PatientChargeDetailId)
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillPaymentDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0 AND PatientBillPayments.InsurancePayment = 1)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5)
+    UNION ALL
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE),
+        PatientBillPaymentDetail.Payment, PatientBillPayments.PatientInsuranceId, 1, 1,
+        'Insurance Charge', PatientBillPayments.PaymentDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    INNER JOIN PatientBillPaymentDetail ON (PatientBillPaymentDetail.PatientChargeDetailId = PatientChargeDetail.PatientChargeDetailId)
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillPaymentDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0 AND PatientBillPayments.InsurancePayment = 1)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5)
+    UNION ALL
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE),
+        -PatientBillPaymentDetail.Payment, PatientBillPayments.PatientInsuranceId, 1, PatientBillPayments.InsurancePayment,
+        'Payment', PatientBillPayments.PaymentDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    INNER JOIN PatientBillPaymentDetail ON (PatientBillPaymentDetail.PatientChargeDetailId = PatientChargeDetail.PatientChargeDetailId)
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillPaymentDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5)
+    UNION ALL
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE),
+        -PatientBillWriteOffDetail.PatientWriteOff, 0, 1, 0,
+        'Patient Write-Off', PatientBillPayments.PaymentDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    INNER JOIN PatientBillWriteOffDetail ON (PatientBillWriteOffDetail.PatientChargeDetailId = PatientChargeDetail.PatientChargeDetailId)
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillWriteOffDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5)
+    UNION ALL
+    SELECT PatientBills.PatientBillId, PatientChargeDetail.PatientChargeDetailId, CAST(PatientBills.BillDate AS DATE),
+        -PatientBillWriteOffDetail.InsuranceWriteOff, PatientBills.PatientInsuranceId, 1, 1,
+        'Insurance Write-Off', PatientBillPayments.PaymentDate
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    INNER JOIN PatientBillWriteOffDetail ON (PatientBillWriteOffDetail.PatientChargeDetailId = PatientChargeDetail.PatientChargeDetailId)
+    INNER JOIN PatientBillPayments ON (PatientBillPayments.PatientBillPaymentId = PatientBillWriteOffDetail.PatientBillPaymentId AND PatientBillPayments.DeletedUserId = 0)
+    WHERE PatientBills.DeletedUserId = 0 AND PatientBills.Voided = 0 AND PatientBills.InvoiceType IN (4, 5);
+
+-- That activity in the window of zInsuranceActivityDetail (user 1): taken place from the day of its StartDate to the
+-- day of its EndDate, of
+-- its patient or of all patients (0).
+CREATE VIEW vInsuranceActivityDetail AS
+    SELECT vInsuranceActivityDetailAll.*
+    FROM vInsuranceActivityDetailAll
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = vInsuranceActivityDetailAll.PatientBillId)
+    INNER JOIN zInsuranceActivityDetail ON (zInsuranceActivityDetail.UserId = 1)
+    WHERE DATE(vInsuranceActivityDetailAll.RealDetailDate) BETWEEN DATE(zInsuranceActivityDetail.StartDate) AND DATE(zInsuranceActivityDetail.EndDate)
+        AND (zInsuranceActivityDetail.PatientId = 0 OR PatientBills.PatientId = zInsuranceActivityDetail.PatientId);
+
+-- Who owes what on each insurance invoice: the patient (Insurance 0) and the insurance (1), from that activity.
+CREATE VIEW vInsuranceDebtors AS
+    SELECT PatientBillId, Insurance, SUM(Amount) AS Amount
+    FROM vInsuranceActivityDetail
+    WHERE ModifiesBalance = 1
+    GROUP BY PatientBillId, Insurance
+    HAVING ROUND(SUM(Amount), 2) != 0;
+
+-- The diagnosis of each line of an insurance invoice: the first of the invoice's codes DiagCode1..DiagCode8 that the
+-- line's Diagcode mask points at (bit n-1 for code n), '' when it points at none.
+CREATE VIEW vPatientBillInsuranceDiags2 AS
+    SELECT PatientChargeDetail.PatientChargeDetailId,
+        CASE WHEN PatientChargeDetail.Diagcode & 1 THEN PatientBills.DiagCode1 WHEN PatientChargeDetail.Diagcode & 2 THEN PatientBills.DiagCode2
+            WHEN PatientChargeDetail.Diagcode & 4 THEN PatientBills.DiagCode3 WHEN PatientChargeDetail.Diagcode & 8 THEN PatientBills.DiagCode4
+            WHEN PatientChargeDetail.Diagcode & 16 THEN PatientBills.DiagCode5 WHEN PatientChargeDetail.Diagcode & 32 THEN PatientBills.DiagCode6
+            WHEN PatientChargeDetail.Diagcode & 64 THEN PatientBills.DiagCode7 WHEN PatientChargeDetail.Diagcode & 128 THEN PatientBills.DiagCode8
+            ELSE '' END AS Diagnosis
+    FROM PatientChargeDetail
+    INNER JOIN PatientBills ON (PatientBills.PatientBillId = PatientChargeDetail.PatientBillQuoteId AND PatientChargeDetail.BillQuoteFlag = 0)
+    WHERE PatientBills.InvoiceType IN (4, 5);
+
+-- The referral sources of each treatment plan: its first, second and third source with their detail.
+CREATE VIEW vReferralSourceData AS
+    SELECT PatientTreatmentPlanId, ReferralSourceId AS RefSourceId, RefSourceObjId AS RefObjectId, RefSourceDetail FROM PatientTreatmentPlans WHERE ReferralSourceId > 0
+    UNION ALL
+    SELECT PatientTreatmentPlanId, ReferralSourceId2, RefSourceObjId2, RefSourceDetail2 FROM PatientTreatmentPlans WHERE ReferralSourceId2 > 0
+    UNION ALL
+    SELECT PatientTreatmentPlanId, ReferralSourceId3, RefSourceObjId3, RefSourceDetail3 FROM PatientTreatmentPlans WHERE ReferralSourceId3 > 0;
 
 -- DataSetCaching.Update adds a data set name only by copying a row of the table itself, so the
 -- table starts with the row of its own name.

@@ -43,6 +43,11 @@ CREATE TABLE ICD_SNOMED (
     PRIMARY KEY (Icd_Code)
 );
 
+CREATE TABLE ListClaimAdjustmentReasons (
+    ClaimAdjustmentReasonId INT NOT NULL AUTO_INCREMENT,
+    PRIMARY KEY (ClaimAdjustmentReasonId)
+);
+
 CREATE TABLE ListCommunicationMethods (
     CommMethodId INT NOT NULL AUTO_INCREMENT,
     Description VARCHAR(100) NULL DEFAULT '',

@@ -54,6 +54,9 @@ namespace JaltaLio.DataAccess.Database
 
             switch (queryId)
             {
+                // Leads are the treatment plans entered in the range, counted through <COUNT> with
+                // the consult and surgery intervals joined by plan id.
+                case ConversionQueries.LeadCount:
                 case ConversionQueries.ConsultsSummary:
 
                     query = @"
@@ -116,6 +119,8 @@ namespace JaltaLio.DataAccess.Database
 
                     break;
 
+                // Consults are the plans of the range with a consult, counted by plan id.
+                case ConversionQueries.ConsultCount:
                 case ConversionQueries.ConsultsInterval:
 
                     query = @"
@@ -314,6 +319,9 @@ namespace JaltaLio.DataAccess.Database
 
                     break;
 
+                // Each consult of the range, joined to the surgery that followed it through the
+                // ConApptId alias.
+                case ConversionQueries.WinLostsCountConsult:
                 case ConversionQueries.ConsultsImmediateSurgery:
 
                     query = @"
@@ -485,6 +493,23 @@ namespace JaltaLio.DataAccess.Database
                     }
 
                     query += Environment.NewLine + "GROUP BY Consults.ApptId, Surgeries.ApptId) X ";
+
+                    break;
+
+                // Consults of the range with a surgery booked within 30 days or within a year of
+                // the consult, counted from the consult's date as the days to convert are.
+                case ConversionQueries.Surgeries30dCount:
+                case ConversionQueries.Surgeries1yCount:
+
+                    query = getConversionQuery(ConversionQueries.ConsultsJoinSurgery,
+                            nCoordinatorIds,
+                            nProviderIds,
+                            nRefSourceIds,
+                            nRefDetailIds,
+                            nProceduresOfinterestIds,
+                            RefDetailNames, nUserID);
+
+                    query = query.Replace("0=0", "DATE(Surgeries.createdate) <= DATE_ADD(DATE(Consults.apptdate), INTERVAL " + (queryId == ConversionQueries.Surgeries30dCount ? "30 DAY" : "1 YEAR") + ") ");
 
                     break;
 

@@ -52,6 +52,7 @@ namespace JaltaLio.DataAccess.Database
 
                 case ConversionQueries.xODPCASSurgConvertedCasesConsultVaried:
                 case ConversionQueries.xODPCASSurgConvertedCasesSurgVaried:
+                case ConversionQueries.Surgeries30dCount:
                     // For surgery conversions the count starts at the consult's appointment date,
                     // not at the treatment plan entry, and runs to when the surgery was booked.
                     strQuery = strQuery.Replace("<EXTENDEDFIELDS>", "IFNULL(SUM(DATEDIFF(DATE(Surgeries.createdate), DATE(Consults.apptdate))), 0) As DaysToConvert");
@@ -336,11 +337,11 @@ namespace JaltaLio.DataAccess.Database
                 DataRow ResultItem = dtResults.Rows[i];
                 if (ResultItem != null)
                 {
-                    int nScheduledAnyDate = Convert.ToInt32(Results["nScheduledAnyDate"]);
-                    int nScheduledDateRange = Convert.ToInt32(Results["nScheduledDateRange"]);
-                    int nCompletedNum = Convert.ToInt32(Results["nCompletedNum"]);
-                    int nCancelledNum = Convert.ToInt32(Results["nCancelledNum"]);
-                    int nNoShowNum = Convert.ToInt32(Results["nNoShowNum"]);
+                    int nScheduledAnyDate = Convert.ToInt32(Results["Sched"]);
+                    int nScheduledDateRange = Convert.ToInt32(Results["CancelJust"]);
+                    int nCompletedNum = Convert.ToInt32(Results["Check"]);
+                    int nCancelledNum = Convert.ToInt32(Results["Cancel"]);
+                    int nNoShowNum = Convert.ToInt32(Results["NoShow"]);
                     double nCompletedPerc = 0;
                     double nCancelledPerc = 0;
                     double nNoShowPerc = 0;
@@ -374,7 +375,7 @@ namespace JaltaLio.DataAccess.Database
             return dtResults;
         }
         /// <summary>
-        /// Fills template rows 0, 1 and 2 with the Evaluation, ODP and ASP marketing figures. The
+        /// Fills template rows 0, 1 and 2 with the New, Active and Total marketing figures. The
         /// row order in the template has to match these items.
         /// </summary>
         public DataTable FillPracticeScoreCardMarketing(DateTime dtStart, DateTime dtEnd, bool bAnyDate, string strProviders, string strServiceFacilities)
@@ -385,7 +386,7 @@ namespace JaltaLio.DataAccess.Database
             DataRow ResultItem1 = dtResults.Rows[0];
             if (ResultItem1 != null)
             {
-                DataTable _DataTable1 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.Evaluation, Marketing_Columns.All);
+                DataTable _DataTable1 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.ReceivedOfferedStarted, Marketing_Columns.MarketingTotals);
                 // Each marketing query must return at least one row. Rows[0] throws on an empty
                 // result.
                 DataRow Results1 = _DataTable1.Rows[0];
@@ -397,7 +398,7 @@ namespace JaltaLio.DataAccess.Database
             ResultItem1 = dtResults.Rows[1];
             if (ResultItem1 != null)
             {
-                DataTable _DataTable2 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.ODP, Marketing_Columns.All);
+                DataTable _DataTable2 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.ReceivedOffered, Marketing_Columns.MarketingTotals);
                 DataRow Results2 = _DataTable2.Rows[0];
 
                 setValuesMarketingTable(ref ResultItem1, Results2);
@@ -407,7 +408,7 @@ namespace JaltaLio.DataAccess.Database
             ResultItem1 = dtResults.Rows[2];
             if (ResultItem1 != null)
             {
-                DataTable _DataTable3 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.ASP, Marketing_Columns.All);
+                DataTable _DataTable3 = GetPracticeScoreCardMarketing(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Marketing_Items.All, Marketing_Columns.MarketingTotals);
                 DataRow Results3 = _DataTable3.Rows[0];
 
                 setValuesMarketingTable(ref ResultItem1, Results3);
@@ -587,7 +588,7 @@ namespace JaltaLio.DataAccess.Database
 
         }
         /// <summary>
-        /// Fills the single cosmetic surgery row straight from the query's first result row. An
+        /// Fills the single cosmetic Total row straight from the query's first result row. An
         /// empty result throws at Rows[0].
         /// </summary>
         public DataTable FillPracticeScoreCardCosmetic(DateTime dtStart, DateTime dtEnd, bool bAnyDate, string strProviders, string strServiceFacilities)
@@ -595,22 +596,22 @@ namespace JaltaLio.DataAccess.Database
             DataTable dtResults = PracticeScoreCardTables.GetCosmeticTable();
 
 
-            DataTable _DataTable = GetPracticeScoreCardCosmetic(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Cosmetic_Items.Surgery, Cosmetic_Columns.All, -1);
+            DataTable _DataTable = GetPracticeScoreCardCosmetic(dtStart, dtEnd, strProviders, strServiceFacilities, bAnyDate, Cosmetic_Items.Total, Cosmetic_Columns.No_Column, -1);
             DataRow Results1 = _DataTable.Rows[0];
             DataRow ResultItem1 = dtResults.Rows[0];
             // The query returns the amounts already split into beginning AR, flows and age
             // brackets, so here they are only formatted.
-            ResultItem1["strBeginningAR"] = Convert.ToDouble(Results1["dBeginningAR"]).ToString("#,##0;-#,##0");
-            ResultItem1["strCharges"] = Convert.ToDouble(Results1["dCharges"]).ToString("#,##0;-#,##0");
-            ResultItem1["strPayments"] = Convert.ToDouble(Results1["dPayments"]).ToString("#,##0;-#,##0");
-            ResultItem1["strAdjusments"] = Convert.ToDouble(Results1["dAdjusments"]).ToString("#,##0;-#,##0");
-            ResultItem1["strRefunds"] = Convert.ToDouble(Results1["dRefunds"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR"] = Convert.ToDouble(Results1["dEndAR"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR_Current"] = Convert.ToDouble(Results1["dEndAR_Current"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR_31_to_60"] = Convert.ToDouble(Results1["dEndAR_31_to_60"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR_61_to_90"] = Convert.ToDouble(Results1["dEndAR_61_to_90"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR_91_to_120"] = Convert.ToDouble(Results1["dEndAR_91_to_120"]).ToString("#,##0;-#,##0");
-            ResultItem1["strEndAR_More_120"] = Convert.ToDouble(Results1["dEndAR_More_120"]).ToString("#,##0;-#,##0");
+            ResultItem1["strBeginningAR"] = Convert.ToDouble(Results1["PreviousBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strCharges"] = Convert.ToDouble(Results1["SumChargesBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strPayments"] = Convert.ToDouble(Results1["SumPaymentsBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strAdjusments"] = Convert.ToDouble(Results1["AdjustmentsBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strRefunds"] = Convert.ToDouble(Results1["SumRefundsBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR"] = Convert.ToDouble(Results1["PatientBalance"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR_Current"] = Convert.ToDouble(Results1["Payments0To30Amount"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR_31_to_60"] = Convert.ToDouble(Results1["Payments31To60Amount"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR_61_to_90"] = Convert.ToDouble(Results1["Payments61To90"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR_91_to_120"] = Convert.ToDouble(Results1["Payments91To120"]).ToString("#,##0;-#,##0");
+            ResultItem1["strEndAR_More_120"] = Convert.ToDouble(Results1["SumChargesOver120"]).ToString("#,##0;-#,##0");
 
 
             return dtResults;
@@ -623,16 +624,16 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         private void setValuesMarketingTable(ref System.Data.DataRow item, System.Data.DataRow dataRow)
         {
-            int nPatients = Convert.ToInt32(dataRow["nPatients"]);
+            int nPatients = Convert.ToInt32(dataRow["NewPatients"]);
             item["strPatients"] = nPatients.ToString("#,##0;-#,##0");
-            int nTreatmentPathways = Convert.ToInt32(dataRow["nTreatmentPathways"]);
+            int nTreatmentPathways = Convert.ToInt32(dataRow["TreatmentsStarted"]);
             item["strTreatmentPathways"] = nTreatmentPathways.ToString("#,##0;-#,##0");
-            int nAverageAge = Convert.ToInt32(dataRow["nAverageAge"]);
+            int nAverageAge = Convert.ToInt32(dataRow["NewPatientsAvgAge"]);
             item["strAverageAge"] = nAverageAge.ToString("#,##0;-#,##0");
 
-            int nQuotesNum = Convert.ToInt32(dataRow["nQuotesNum"]);
+            int nQuotesNum = Convert.ToInt32(dataRow["QuotesAccepted"]);
             item["strQuotesNum"] = nQuotesNum.ToString("#,##0;-#,##0");
-            double nQuotesMoney = Convert.ToDouble(dataRow["dQuotesMoney"]);
+            double nQuotesMoney = Convert.ToDouble(dataRow["QuotesAcceptedTotal"]);
             item["strQuotesMoney"] = nQuotesMoney.ToString("#,##0;-#,##0");
             double nQuotesMoneyDivNum = 0;
             // Ten quotes totalling 25,000 give an average of 2,500. With no quotes the average
@@ -640,9 +641,9 @@ namespace JaltaLio.DataAccess.Database
             if (nQuotesNum > 0)
                 nQuotesMoneyDivNum = nQuotesMoney / nQuotesNum;
             item["strQuotesMoneyDivNum"] = nQuotesMoneyDivNum.ToString("#,##0;-#,##0");
-            int nQuoteConversionsNum = Convert.ToInt32(dataRow["nQuoteConversionsNum"]);
+            int nQuoteConversionsNum = Convert.ToInt32(dataRow["FinancialAccepted"]);
             item["strQuoteConversionsNum"] = nQuoteConversionsNum.ToString("#,##0;-#,##0");
-            double nQuoteConversionsMoney = Convert.ToDouble(dataRow["dQuoteConversionsMoney"]);
+            double nQuoteConversionsMoney = Convert.ToDouble(dataRow["FinancialAcceptedTotal"]);
             item["strQuoteConversionsMoney"] = nQuoteConversionsMoney.ToString("#,##0;-#,##0");
             double dQuoteConversionsMoneyDivNum = 0;
             // The average uses conversions as the divisor, not the quote count. With no
