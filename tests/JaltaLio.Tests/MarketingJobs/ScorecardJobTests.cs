@@ -12,13 +12,14 @@ namespace JaltaLio.Tests.MarketingJobs
     /// <summary>
     /// The scorecards of db-scorecards over yesterday and today: a consult and a surgery of one pathway, booked and checked in, an
     /// invoice partly paid and an insurance invoice, both locked; the practice scorecards and the conversion counts that
-    /// have SQL.
+    /// have SQL. Booking reads the practice's roles in the membership database.
     /// </summary>
+    [Collection("service databases")]
     public class ScorecardJobTests : PracticeJobTest
     {
         readonly int patient, location;
 
-        public ScorecardJobTests() : base("t028s")
+        public ScorecardJobTests() : base("t028s", "membership")
         {
             PracticeTimeZoneUtc("t028s");
             patient = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
