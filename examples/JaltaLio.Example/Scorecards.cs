@@ -42,9 +42,10 @@ namespace JaltaLio.Example
                         var card = client.Reports.GetConversionScoreCard(start, end, start2, end2, all, all, all, all, all, "");
                         Print(card, card.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
                     }
-                    catch (Exception error)
+                    catch (InvalidOperationException error)
                     {
-                        // The scorecard stops at its first count without SQL; the counts that have SQL, as it runs them.
+                        // The scorecard stops at its first count without SQL (a command without text); the counts that
+                        // have SQL, as it runs them.
                         Console.WriteLine("  not built: " + error.Message);
                         foreach (var period in new[] { (start, end), (start2, end2) })
                         {
