@@ -106,12 +106,23 @@ namespace MySql.Data.MySqlClient
                     }
                 }
 
-                foreach (string view in stop ? new List<string>() : views)
+                // A view is written after the views that it reads.
+                var created = views.ToDictionary(v => v, v => Convert.ToString(Row("SHOW CREATE VIEW " + Quote(v))[1]));
+                var ordered = new List<string>();
+                void Order(string view)
+                {
+                    if (ordered.Contains(view)) return;
+                    foreach (string other in views)
+                        if (other != view && created[view].IndexOf(Quote(other), StringComparison.OrdinalIgnoreCase) >= 0) Order(other);
+                    ordered.Add(view);
+                }
+                views.ForEach(Order);
+                foreach (string view in stop ? new List<string>() : ordered)
                 {
                     writer.WriteLine();
                     writer.WriteLine("DROP TABLE IF EXISTS " + Quote(view) + ";");
                     writer.WriteLine("DROP VIEW IF EXISTS " + Quote(view) + ";");
-                    writer.WriteLine(Convert.ToString(Row("SHOW CREATE VIEW " + Quote(view))[1]) + ";");
+                    writer.WriteLine(created[view] + ";");
                 }
 
                 // Routine and trigger bodies hold semicolons, so they are written under another delimiter.

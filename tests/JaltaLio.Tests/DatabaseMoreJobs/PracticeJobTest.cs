@@ -24,7 +24,6 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
         protected PracticeJobTest(String prefix, params String[] services)
         {
-            SetAppSettings();
             database.Create(prefix + "_practices", Sql("practices"));
             database.Create(prefix + "_sharedtables", Sql("sharedtables"));
             database.Create(prefix + "_demo", Sql("practice"));
@@ -64,12 +63,10 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
         /// <summary>
         /// Sets appSettings values as IdentityTests.SetAppSetting does. Once System.Web has taken over the configuration,
-        /// each of its refreshes drops the values set in place before it (App.config's among them), so they are all set in
-        /// place again at the end, with App.config's that the call does not name.
+        /// each of its refreshes drops the values set in place before it, so they are all set in place again at the end.
         /// </summary>
         protected static void SetAppSettings(params String[] settings)
         {
-            settings = Services.AppConfig.Where(a => !settings.Any(s => s.Split('=')[0] == a.Split('=')[0])).Concat(settings).ToArray();
             foreach (var setting in settings) Identity.IdentityTests.SetAppSetting(setting.Split('=')[0], setting.Substring(setting.IndexOf('=') + 1));
             var appSettings = ConfigurationManager.AppSettings;
             if (settings.All(s => appSettings[s.Split('=')[0]] == s.Substring(s.IndexOf('=') + 1))) return;

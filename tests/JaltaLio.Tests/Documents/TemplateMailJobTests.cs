@@ -28,7 +28,7 @@ namespace JaltaLio.Tests.Documents
             SetAppSettings(new[] { "SmtpServerFolder=" + Path.Combine(folder, "smtp"), "EmailSendingServiceFolder=" + Path.Combine(folder, "sending") }
                 .Concat(cryptoKey == null ? new String[0] : new[] { "JaltaLio.CryptoKey=" + cryptoKey }).ToArray());
             smtp = new SmtpServer.SmtpMailServer(0);
-            sending = new PartnerServices.EmailSendingService(Services.Setting("JaltaLioEmailSendingApiUrl"));
+            sending = new PartnerServices.EmailSendingService(ConfigurationManager.AppSettings["JaltaLioEmailSendingApiUrl"]);
             patientId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
             client.GlobalSettings.UpdateApptReminderSettings("office@demo.test", "Demo Practice", "office", smtp.Port.ToString(), "127.0.0.1", 0, JaltaLio.Cryptography.Crypto.EncryptString("secret"), 0, false);
         }

@@ -162,7 +162,7 @@ namespace JaltaLio.Tests.Operations
         [Fact]
         public void NewPatientAndAppointmentReachThePartners()
         {
-            using (var integrations = new PartnerServices.IntegrationsService(Services.Setting("JaltaLioIntegrationsApiUrl")))
+            using (var integrations = new PartnerServices.IntegrationsService(ConfigurationManager.AppSettings["JaltaLioIntegrationsApiUrl"]))
             {
                 client.Practices.insertRole(true, "Integrations");
                 var config = client.HL7.GetConfig();
