@@ -619,6 +619,15 @@ CREATE TABLE ClinicalVitalSigns (
     PRIMARY KEY (CVitalSignId)
 );
 
+-- The medical coding service the practice looks codes up in (one row, Id 1): its address (ending in a slash), user and password.
+CREATE TABLE ConfigOptumCodeService (
+    Id INT NOT NULL,
+    Url VARCHAR(255) NULL DEFAULT '',
+    User VARCHAR(100) NULL DEFAULT '',
+    Password VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE ConfigRamp (
     Id INT NOT NULL,
     TreatmentPlanId INT NOT NULL DEFAULT 0,
@@ -4512,6 +4521,8 @@ INSERT INTO SystemList (SystemListId, SystemListGroupId, Systemlistgrouplabel, S
     (40, 2, 'Charge Item Type', 'Membership'), (41, 9, 'Commission Type', 'Seller'), (42, 9, 'Commission Type', 'Provider');
 -- The settings of the web lead form (ConfigRamp.Update changes its one row).
 INSERT INTO ConfigRamp (Id) VALUES (1);
+-- The coding service settings (ConfigOptumCodeService.Update changes its one row).
+INSERT INTO ConfigOptumCodeService (Id) VALUES (1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
 -- The practice's cloud settings row: the practice it belongs to (a restored database is told its new one).

@@ -32,6 +32,61 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-optum", "CODES.tsv PATIENTID CPTCODE ICD10CODE TERM   (005: the coding service (stand-in, publishing the codes of CODES.tsv) named in the practice's settings; the codes looked up, the ICD-10 code with the codes of its range, a term search and its choices when a word is unknown, the CPT code's modifiers and pre/post-op days; the procedure recorded for the patient with the diagnosis)", args =>
+            {
+                if (args.Length < 5) return 1;
+                DefaultAppSettings("OptumUser=demo", "OptumPassword=demo");
+                using (var service = new PartnerServices.OptumService("http://127.0.0.1:" + FreePort() + "/rest/", ConfigurationManager.AppSettings["OptumUser"], ConfigurationManager.AppSettings["OptumPassword"]))
+                using (var client = OpenDatabase())
+                {
+                    service.Publish(args[0]);
+                    PartnerServices.RedirectAsError.Register(service.Address);
+                    client.OptumCodeService.SaveOptumCodeService(service.Address.ToString(), ConfigurationManager.AppSettings["OptumUser"], ConfigurationManager.AppSettings["OptumPassword"]);
+                    var patientId = Int32.Parse(args[1]);
+                    void PrintCodes(String indent, IEnumerable<OptumCodeService.OptumCode> codes)
+                    {
+                        foreach (var code in codes ?? Enumerable.Empty<OptumCodeService.OptumCode>())
+                        {
+                            Console.WriteLine(indent + client.OptumCodeService.getCodeTypeName(code.Type) + " " + code.Code + ": " + code.Description);
+                            PrintCodes(indent + "  ", code.Codes);
+                        }
+                    }
+                    var procedure = client.OptumCodeService.GetCode(args[2], OptumCodeService.OptumCodeType.CPT).Codes?.FirstOrDefault();
+                    var diagnosis = client.OptumCodeService.GetCode(args[3], OptumCodeService.OptumCodeType.ICD10cm).Codes?.FirstOrDefault();
+                    if (procedure == null || diagnosis == null)
+                    {
+                        Console.WriteLine("not found: " + (procedure == null ? "CPT " + args[2] : "ICD-10 " + args[3]));
+                        return 2;
+                    }
+                    Console.WriteLine("lookup:");
+                    PrintCodes("  ", new[] { procedure, diagnosis });
+                    var search = client.OptumCodeService.GetCodesByTermSearch(args[4], OptumCodeService.OptumCodeType.All, 25);
+                    Console.WriteLine("term search \"" + args[4] + "\":" + (search.MultipleChoices ? " several choices" : search.Error ? " " + search.ErrorMessage : search.Forbidden ? " forbidden" : (search.Codes?.Count ?? 0) == 0 ? " none" : ""));
+                    PrintCodes("  ", search.Codes);
+                    var choices = client.OptumCodeService.GetChoices(args[4]);
+                    Console.WriteLine("choices:" + (choices.MultipleChoices ? "" : choices.Error ? " " + choices.ErrorMessage : " none, every word is known"));
+                    foreach (var choice in choices.Choices ?? new List<OptumCodeService.OptumChioce>()) Console.WriteLine("  " + choice.Target + ": " + String.Join(", ", choice.Choices));
+                    var modifiers = client.OptumCodeService.GetModifiers(procedure.Code, OptumCodeService.OptumCodeType.CPT).Codes;
+                    Console.WriteLine("modifiers of " + procedure.Code + ":");
+                    PrintCodes("  ", modifiers);
+                    client.OptumCodeService.GetPrePostOpDays(procedure.Code, "CPT", out Int32 preOp, out Int32 postOp);
+                    Console.WriteLine("pre-op days " + preOp + ", post-op days " + postOp);
+
+                    var diagnoses = new DataTable();
+                    diagnoses.Columns.Add("Code");
+                    diagnoses.Columns.Add("Version", typeof(Int32));
+                    diagnoses.Columns.Add("Description");
+                    diagnoses.Rows.Add(diagnosis.Code, 10, diagnosis.Description);
+                    var procedures = new DataTable();
+                    foreach (var column in new[] { "Code", "TypeName", "Description", "Modifier1", "Modifier2", "Modifier3", "Modifier4", "ShortDescription" }) procedures.Columns.Add(column);
+                    procedures.Rows.Add(procedure.Code, "CPT", procedure.Description, modifiers?.FirstOrDefault()?.Code ?? "", "", "", "", client.OptumCodeService.GetDescription(procedure.Code, OptumCodeService.OptumCodeType.CPT, OptumCodeService.OptumDescriptionLength.d35));
+                    var inserted = client.ClinicalProcedures.Insert(patientId, DateTime.Now, diagnoses, procedures);
+                    Console.WriteLine("recorded: diagnosis " + inserted["InsertedDiagnoses"] + ", procedures " + inserted["ProceduresIDs"]);
+                    Print(client.ClinicalProcedures.GetByPatientForListView(patientId).Tables[0], "cprocedureid", "entrydate", "proccode", "modifiers", "description", "gspreopdays", "gspostopdays", "icd9cm_code");
+                }
+                return 0;
+            });
         }
     }
 }

@@ -17,6 +17,9 @@ namespace PartnerServices
     {
         public int Status { get; }
 
+        /// <summary>Headers of the answer, such as the challenge of a 401.</summary>
+        public System.Collections.Generic.Dictionary<string, string> Headers { get; } = new System.Collections.Generic.Dictionary<string, string>();
+
         public StandInException(int status, string message) : base(message)
         {
             Status = status;
@@ -100,6 +103,7 @@ namespace PartnerServices
             listener.BeginGetContext(OnRequest, null);
             int status = 200;
             string body;
+            StandInException refused = null;
             try
             {
                 string text;
@@ -114,6 +118,7 @@ namespace PartnerServices
             {
                 status = ex.Status;
                 body = ex.Message;
+                refused = ex;
             }
             catch (Exception ex)
             {
@@ -122,6 +127,8 @@ namespace PartnerServices
             }
             var bytes = Encoding.UTF8.GetBytes(body);
             context.Response.StatusCode = status;
+            if (refused != null)
+                foreach (var header in refused.Headers) context.Response.AddHeader(header.Key, header.Value);
             context.Response.ContentType = body.StartsWith("{") || body.StartsWith("[") ? "application/json" : "text/plain";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
