@@ -87,6 +87,28 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-report-filters", "save REPORT NAME CRITERIA | remove REPORT NAME | backup NAME | restore NAME | from PRACTICE   (005: the practice's saved report filters, kept by the reports API (stand-in, ReportsServiceFolder): a filter saved or removed on a report's page, the filters backed up under NAME, restored from the backup NAME or from another practice's)", args =>
+            {
+                if (args.Length < 2) return 1;
+                DefaultAppSettings("JaltaLioReportsApiUrl=http://127.0.0.1:" + FreePort() + "/");
+                using (var service = new PartnerServices.ReportsService(ConfigurationManager.AppSettings["JaltaLioReportsApiUrl"]))
+                using (var client = OpenDatabase())
+                {
+                    var practice = client.LoggedPracticeMembershipUserName;
+                    Boolean done;
+                    if (args[0] == "save" && args.Length > 3) { service.SaveFilter(practice, args[1], args[2], args[3]); done = true; }
+                    else if (args[0] == "remove" && args.Length > 2) { service.RemoveFilter(practice, args[1], args[2]); done = true; }
+                    else if (args[0] == "backup") done = client.Reporting.CreateSavedFiltersBackup(practice, args[1]);
+                    else if (args[0] == "restore") done = client.Reporting.RestoreSavedFiltersFromBackup(practice, args[1]);
+                    else if (args[0] == "from") done = client.Reporting.RestoreSavedFiltersFromPractice(practice, args[1]);
+                    else return 1;
+                    Console.WriteLine(args[0] + " " + args[1] + ": " + (done ? "done" : "not done"));
+                    Console.WriteLine("saved filters of " + practice + ":" + (service.Filters(practice).Count == 0 ? " none" : ""));
+                    foreach (var filter in service.Filters(practice)) Console.WriteLine("  " + filter.Report + " / " + filter.Name + ": " + filter.Criteria);
+                    return done ? 0 : 2;
+                }
+            });
         }
     }
 }
