@@ -419,6 +419,7 @@ CREATE TABLE ClinicalMedications (
     RxNormCode VARCHAR(100) NULL DEFAULT '',
     DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
     MedicationId INT NOT NULL DEFAULT 0,
+    Guid VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CMedicationId)
 );
 
@@ -2554,6 +2555,7 @@ CREATE TABLE Patients (
     MyJaltaLioId INT NOT NULL DEFAULT 0,
     LastUpdated DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     LastSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    BookerId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -3138,6 +3140,32 @@ CREATE TABLE RefSourceItems (
     mktContactId INT NOT NULL DEFAULT 0,
     mktConversation TEXT NULL,
     PRIMARY KEY (RefSourceItemId)
+);
+
+-- The summaries released with a patient's records (ReleaseHistory): one row a release.
+CREATE TABLE ReleaseCCRs (
+    ReleaseCCRId INT NOT NULL AUTO_INCREMENT,
+    ReleaseHistoryId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    CCRText MEDIUMTEXT NULL,
+    PRIMARY KEY (ReleaseCCRId)
+);
+
+-- The releases of a patient's records: when, by whom, how and to whom.
+CREATE TABLE ReleaseHistory (
+    ReleaseHistoryId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    ReleaseMethod VARCHAR(100) NULL DEFAULT '',
+    ReleaseDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    RecipientName VARCHAR(100) NULL DEFAULT '',
+    RecipientEmail VARCHAR(100) NULL DEFAULT '',
+    RecipientPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientFax VARCHAR(100) NULL DEFAULT '',
+    RecipientOrganization VARCHAR(100) NULL DEFAULT '',
+    RecipientAddress VARCHAR(255) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ReleaseHistoryId)
 );
 
 CREATE TABLE Roles (
@@ -4261,6 +4289,7 @@ CREATE TABLE ClinicalTissueExpanders (
     catalognumber VARCHAR(100) NULL DEFAULT '',
     lotnumber VARCHAR(100) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CTissueExpanderId)
 );
 

@@ -2828,7 +2828,7 @@ namespace JaltaLio.DataAccess.Database
 			// Send rx merge signal
 			if (Client.PNServices.HasRxPhoto())
 			{
-				Client.RXIntegrationWebhookSignal.SendRxMergeSignal(nToPatientId, nFromPatientId);
+				Client.RXIntegrationWebhookSignal.SendRxMergeSignal(nFromPatientId, nToPatientId);
 			}
 		}
 

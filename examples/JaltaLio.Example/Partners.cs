@@ -13,6 +13,20 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
+        /// <summary>
+        /// The request that the web host gives the code (its cache keeps what the code has read from SSM): the application's
+        /// folder and virtual path, as the host records them for the app domain, and a request to it.
+        /// </summary>
+        static void WebHostRequest()
+        {
+            if (System.Web.HttpContext.Current != null) return;
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
+            AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(TextWriter.Null));
+        }
+
         // Job 31, 005: the suite's cloud services and its partners, each on its stand-in.
         static void RegisterPartners()
         {
@@ -108,6 +122,40 @@ namespace JaltaLio.Example
                     foreach (var filter in service.Filters(practice)) Console.WriteLine("  " + filter.Report + " / " + filter.Name + ": " + filter.Criteria);
                     return done ? 0 : 2;
                 }
+            });
+
+            Job("db-patient-merge", "FROMPATIENTID TOPATIENTID   (005: the patient FROM merged into TO, the practice having the pharmacy photo partner (role RxPhoto): the partner's webhook (stand-in, its address the SSM parameter that RXIntegration.WebhookSignal.Url names) is told the source and the target)", args =>
+            {
+                if (args.Length < 2) return 1;
+                Int32 from = Int32.Parse(args[0]), to = Int32.Parse(args[1]);
+                DefaultAppSettings("RXIntegration.WebhookSignal.Url=/jaltalio/local/rxintegration/webhook-signal-url");
+                using (var partner = new PartnerServices.RxPhotoService("http://127.0.0.1:" + FreePort() + "/webhooks/jaltalio"))
+                using (var client = OpenDatabase())
+                {
+                    // The deployment's parameter holds the partner's webhook address.
+                    var parameters = ConfigurationManager.AppSettings["SimpleSystemsManagementFolder"] ?? Environment.GetEnvironmentVariable("SimpleSystemsManagementFolder") ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", "ssm");
+                    var parameter = Path.Combine(parameters, ConfigurationManager.AppSettings["RXIntegration.WebhookSignal.Url"].TrimStart('/'));
+                    Directory.CreateDirectory(Path.GetDirectoryName(parameter));
+                    File.WriteAllText(parameter, partner.Address.ToString());
+                    client.Practices.insertRole(true, "RxPhoto");
+                    // The patients' text threads move with them, over the practice's texting numbers.
+                    PracticeTexting(client, "+15555550100");
+                    foreach (var id in new[] { from, to })
+                        if (client.Patients.GetById(id) == null) { Console.WriteLine("there is no patient " + id); return 2; }
+                    var check = client.Patients.GetPatientsMergeValidations(from, to);
+                    if (!Convert.ToBoolean(check["Result"]))
+                    {
+                        Console.WriteLine(check["Message"]);
+                        return 2;
+                    }
+                    WebHostRequest();
+                    client.Patients.UpdateMergePatient(from, to, DateTime.Now);
+                    Console.WriteLine("patient " + from + " merged into " + to + "; appointments of " + to + ":");
+                    Print(client.PatientAppointments.GetByPatientId(to).Tables[0], "apptid", "apptdate", "provider", "reason");
+                    Console.WriteLine("the photo partner's merges of " + client.LoggedPracticeName + ":");
+                    foreach (var merge in partner.Merges(client.LoggedPracticeName)) Console.WriteLine("  patient " + merge.Key + " is filed under " + merge.Value);
+                }
+                return 0;
             });
         }
     }

@@ -53,6 +53,18 @@ namespace JaltaLio.Example
             return setup;
         }
 
+        /// <summary>Texting set up for the practice with the number given (Twilio), unless the practice has it already.</summary>
+        static void PracticeTexting(DataAccessClient client, String phone)
+        {
+            if (client.Practices.IsSmsEnabled() && client.Sms.GetPracticeById(client.LoggedPracticeId) == null)
+            {
+                DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
+                    "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
+                client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, client.LoggedPracticeName, client.LoggedPracticeMembershipUserName, phone, false, (Int32)SmsMessagesInterfaceType.Twilio, phone, phone,
+                    client.Sms.GetGlobalConfigurationMessagePageLimitMaximum(), client.LoggedUserName);
+            }
+        }
+
         static void PrintAppointment(DataAccessClient client, Int32 apptId)
         {
             var row = client.PatientAppointments.GetById(apptId);
@@ -297,14 +309,7 @@ namespace JaltaLio.Example
 
                     // A new patient's consents are read back with the practice's texting numbers: texting is set up with
                     // PRACTICEPHONE (Twilio) unless the practice has it already.
-                    if (client.Practices.IsSmsEnabled() && client.Sms.GetPracticeById(client.LoggedPracticeId) == null)
-                    {
-                        DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
-                            "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
-                        var phone = args.Length > 8 ? args[8] : "+15555550100";
-                        client.Sms.InsertOrUpdatePractice(client.LoggedPracticeId, client.LoggedPracticeName, client.LoggedPracticeMembershipUserName, phone, false, (Int32)SmsMessagesInterfaceType.Twilio, phone, phone,
-                            client.Sms.GetGlobalConfigurationMessagePageLimitMaximum(), client.LoggedUserName);
-                    }
+                    PracticeTexting(client, args.Length > 8 ? args[8] : "+15555550100");
                     var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email");
                     if (patient.Error)
                     {
