@@ -157,6 +157,30 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-device", "add TOKEN TYPE DEVICEID | remove   (005: the signed-in user's device for push notifications added to, or the user's devices removed from, the notifications API (stand-in at NotificationsApiUrl); the devices it holds for the practice)", args =>
+            {
+                if (args.Length < 1 || args[0] == "add" && args.Length < 4) return 1;
+                using (var service = new PartnerServices.NotificationsService(ConfigurationManager.AppSettings["NotificationsApiUrl"]))
+                using (var client = OpenDatabase())
+                {
+                    try
+                    {
+                        if (args[0] == "add") client.Notifications.AddDeviceFromAdmin(args[1], args[2], args[3]);
+                        else if (args[0] == "remove") client.Notifications.DeleteDeviceFromAdmin();
+                        else return 1;
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        return 2;
+                    }
+                    Console.WriteLine("devices of " + client.LoggedPracticeMembershipUserName + "'s users:" + (service.Devices(client.LoggedPracticeMembershipUserName).Count == 0 ? " none" : ""));
+                    foreach (var user in service.Devices(client.LoggedPracticeMembershipUserName))
+                        foreach (var device in user.Value) Console.WriteLine("  " + user.Key + ": " + device.DeviceType + " " + device.DeviceId + ", token " + device.FirebaseDeviceToken);
+                }
+                return 0;
+            });
         }
     }
 }
