@@ -4468,12 +4468,26 @@ CREATE TABLE PatientPermAddress (
     PRIMARY KEY (PatientId)
 );
 
+-- A patient's vitamins and supplements; those recommended by a dispensary treatment plan keep its clinic, plan and
+-- variant, with the quantities recommended and purchased.
 CREATE TABLE ClinicalVitaminsSupplements (
+    Id INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     Active TINYINT(1) NOT NULL DEFAULT 0,
     Description TEXT NULL,
+    Brand VARCHAR(255) NULL DEFAULT '',
+    Instructions TEXT NULL,
     DeletedUserId INT NOT NULL DEFAULT 0,
-    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00'
+    DeletedDate DATETIME NULL,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    FullscriptClinicId VARCHAR(100) NULL DEFAULT '',
+    FullscriptTreatmentPlanId VARCHAR(100) NULL DEFAULT '',
+    FullscriptVariantId VARCHAR(100) NULL DEFAULT '',
+    FullscriptQuantityRecommended INT NULL,
+    FullscriptQuantityPurchased INT NULL,
+    PRIMARY KEY (Id)
 );
 
 -- Views the billing and report SQL joins. Provider and facility of a bill line: the provider of

@@ -57,6 +57,43 @@ CREATE TABLE EFaxPractices (
     PRIMARY KEY (PracticeId)
 );
 
+-- The supplement dispensary's webhook events, as received; each is given the practice whose clinic it names, then processed.
+CREATE TABLE FullscriptEvents (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Content TEXT NULL,
+    CreatedDate DATETIME NULL,
+    Processed TINYINT(1) NOT NULL DEFAULT 0,
+    ProcessedDate DATETIME NULL,
+    PracticeId INT NOT NULL DEFAULT 0,
+    Error TINYINT(1) NOT NULL DEFAULT 0,
+    ErrorMessage TEXT NULL,
+    PRIMARY KEY (Id)
+);
+
+-- The dispensary's patients that practice patients were linked to (by e-mail, in one clinic).
+CREATE TABLE FullscriptPatients (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    Email VARCHAR(100) NULL DEFAULT '',
+    FullscriptClinicId VARCHAR(100) NULL DEFAULT '',
+    FullscriptPatientId VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
+-- A practice user's connection to a dispensary clinic: its name and the user's tokens (expiry in UTC).
+CREATE TABLE FullscriptTokens (
+    Id INT NOT NULL AUTO_INCREMENT,
+    PracticeId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    Name VARCHAR(100) NULL DEFAULT '',
+    FullscriptClinicId VARCHAR(100) NULL DEFAULT '',
+    AccessToken VARCHAR(255) NULL DEFAULT '',
+    AccessTokenExpiration DATETIME NULL,
+    RefreshToken VARCHAR(255) NULL DEFAULT '',
+    PRIMARY KEY (Id)
+);
+
 -- Groups of practices that share their staff (a password changed in one is changed in all).
 CREATE TABLE `Groups` (
     GroupId INT NOT NULL AUTO_INCREMENT,

@@ -121,7 +121,7 @@ namespace JaltaLio.DataAccess.Database
                                         // " meal" is pluralised.
                                         if (!string.IsNullOrEmpty(instructions) && !instructions.ToLower().Contains(" meals") && instructions.ToLower().Contains(" meal"))
                                         {
-                                            instructions = instructions.Replace(" a meal", " meals");
+                                            instructions = instructions.Replace(" a meal", " meal");
                                             instructions = instructions.Replace(" meal", " meals");
                                         }
                                     }

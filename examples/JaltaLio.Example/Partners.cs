@@ -181,6 +181,71 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-fullscript", "connect CLINIC FIRST LAST | plan PATIENTID PRODUCT BRAND AMOUNT FORMAT FREQUENCY DAYS [INSTRUCTIONS]   (005: the supplement dispensary (stand-in, FullscriptServiceFolder): connect: its authorization address, the practitioner FIRST LAST of CLINIC signed in there, the code it hands back exchanged for the user's tokens, the clinic's practitioners; plan: a treatment plan link for the patient, the practitioner's recommendation on its page, and the event it sends processed into the patient's vitamins and supplements)", args =>
+            {
+                if (args.Length < 4 || args[0] == "plan" && args.Length < 8) return 1;
+                DefaultAppSettings("Fullscript.us.ApiUrl=http://127.0.0.1:" + FreePort(), "Fullscript.us.ClientId=jaltalio", "Fullscript.us.ClientSecret=" + Guid.NewGuid().ToString("N"),
+                    "Fullscript.us.RedirectUrl=http://127.0.0.1/fullscript/authorized");
+                var settings = ConfigurationManager.AppSettings;
+                using (var service = new PartnerServices.FullscriptService(settings["Fullscript.us.ApiUrl"], settings["Fullscript.us.ClientId"], settings["Fullscript.us.ClientSecret"], settings["Fullscript.us.RedirectUrl"]))
+                using (var client = OpenDatabase())
+                {
+                    try
+                    {
+                        if (args[0] == "connect")
+                        {
+                            var urls = client.Fullscript.GetAuthorizationUrls();
+                            Console.WriteLine("authorization page " + urls["AuthorizationCodesUrl"] + ", back to " + urls["TreatmentsUrl"]);
+                            // The practitioner signs in on the page, which sends the browser back with the code.
+                            var page = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(Convert.ToString(urls["AuthorizationCodesUrl"]));
+                            page.Method = "POST";
+                            page.AllowAutoRedirect = false;
+                            page.ContentType = "application/x-www-form-urlencoded";
+                            var form = System.Text.Encoding.UTF8.GetBytes("clinic=" + Uri.EscapeDataString(args[1]) + "&first_name=" + Uri.EscapeDataString(args[2]) + "&last_name=" + Uri.EscapeDataString(args[3]));
+                            using (var body = page.GetRequestStream()) body.Write(form, 0, form.Length);
+                            String back;
+                            using (var answer = (System.Net.HttpWebResponse)page.GetResponse()) back = answer.Headers["Location"];
+                            var code = System.Web.HttpUtility.ParseQueryString(new Uri(back).Query)["code"];
+                            Console.WriteLine("signed in, sent back to " + back);
+                            var account = client.Fullscript.AuthorizeByLoggedUserId(code);
+                            Console.WriteLine("connected to clinic " + account["Name"] + " (" + account["FullscriptClinicId"] + ")");
+                        }
+                        else if (args[0] == "plan")
+                        {
+                            var patientId = Int32.Parse(args[1]);
+                            var practitioner = client.Fullscript.GetPractitioners().Tables[0].Rows[0];
+                            var link = client.Fullscript.GetTreatmentPlanLink(patientId, Convert.ToString(practitioner[0]));
+                            Console.WriteLine("treatment plan link for patient " + patientId + " by " + practitioner[1] + ": " + link);
+                            using (var web = new System.Net.WebClient())
+                            {
+                                var form = new System.Collections.Specialized.NameValueCollection { { "product", args[2] }, { "brand", args[3] }, { "amount", args[4] }, { "format", args[5] }, { "frequency", args[6] },
+                                    { "duration", args[7] }, { "info", args.Length > 8 ? args[8] : "" }, { "units", "1" }, { "refill", "false" } };
+                                web.UploadValues(link, form);
+                            }
+                            // The clinic's webhook takes the events the dispensary sends; they are processed for the practice they belong to.
+                            foreach (var sent in service.TakeEvents())
+                                Console.WriteLine("event " + client.FullscriptEvents.Insert(sent) + " received: " + JObject.Parse(sent)["event"]["type"]);
+                            client.FullscriptEvents.UpdatePracticeId();
+                            client.FullscriptEvents.Process();
+                            foreach (DataRow row in client.GetDataTable("SELECT Id, PracticeId, Processed, Error, ErrorMessage FROM {PracticesPrefix}FullscriptEvents ORDER BY Id").Rows)
+                                Console.WriteLine("  event " + row["Id"] + ": practice " + row["PracticeId"] + ", processed " + row["Processed"] + (Convert.ToBoolean(row["Error"]) ? ", error: " + row["ErrorMessage"] : ""));
+                            Console.WriteLine("vitamins and supplements of patient " + patientId + ":");
+                            Print(client.ClinicalVitaminsSupplements.GetByPatientIdForListView(patientId).Tables[0], "Id", "EntryDate", "Description", "Brand", "Instructions", "FullscriptQuantityRecommended", "FullscriptStatus");
+                        }
+                        else return 1;
+                    }
+                    catch (Exception e) when (!(e is NullReferenceException))
+                    {
+                        Console.WriteLine(e.Message);
+                        return 2;
+                    }
+                    PrintRow("account", client.Fullscript.GetAccount(), "Name", "FullscriptClinicId");
+                    Console.WriteLine("practitioners:");
+                    Print(client.Fullscript.GetPractitioners().Tables[0], "Key", "Value");
+                }
+                return 0;
+            });
         }
     }
 }
