@@ -246,6 +246,45 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-swell", "connect COMPANY | sync | change APPTID \"YYYY-MM-DD HH:MM\"   (005: the patient messaging partner (stand-in at SwellApiUrl, SwellServiceFolder): connect with the API token of COMPANY's account; sync the practice's providers and locations; an appointment moved to the time given, sent, or queued when it cannot be; the partner's records and the queue; needs a named practice time zone)", args =>
+            {
+                if (args.Length < 1 || args[0] == "connect" && args.Length < 2 || args[0] == "change" && args.Length < 3) return 1;
+                using (var service = new PartnerServices.SwellService(ConfigurationManager.AppSettings["SwellApiUrl"]))
+                using (var client = OpenDatabase())
+                {
+                    try
+                    {
+                        if (args[0] == "connect")
+                            Console.WriteLine("connected: " + client.SwellIntegration.Connect(service.Account(args[1])));
+                        else if (args[0] == "sync")
+                            client.SwellIntegration.SyncData();
+                        else if (args[0] == "change")
+                        {
+                            var row = client.PatientAppointments.GetById(Int32.Parse(args[1]));
+                            if (row == null) { Console.WriteLine("there is no appointment " + args[1]); return 2; }
+                            client.PatientAppointments.UpdateInfo(Int32.Parse(args[1]), ParseDate(args[2]), Convert.ToInt32(row["ApptDuration"]), Convert.ToString(row["Provider"]), Convert.ToString(row["Reason"]),
+                                Convert.ToBoolean(row["Approved"]), Convert.ToString(row["Comments"]), Convert.ToString(row["Facility"]), Convert.ToInt32(row["ServiceFacilityId"]));
+                            PrintAppointment(client, Int32.Parse(args[1]));
+                        }
+                        else return 1;
+                    }
+                    catch (Exception e) when (!(e is NullReferenceException))
+                    {
+                        Console.WriteLine(e.Message);
+                        return 2;
+                    }
+                    Console.WriteLine("company " + client.SwellIntegration.GetCompanyId() + ", user " + client.SwellIntegration.GetUserId() + ", connected " + client.SwellIntegration.IsConnected());
+                    var records = service.Of(client.SwellIntegration.GetCompanyId());
+                    Console.WriteLine("the partner's providers: " + String.Join(", ", records.Providers.Select(p => p.Key + " " + p.Value)) + "; locations: " + String.Join(", ", records.Locations.Select(l => l.Key + " " + l.Value)));
+                    foreach (var appointment in records.Appointments.Values)
+                        Console.WriteLine("  appointment " + appointment["appt_id"] + " " + appointment["status"] + ": " + appointment["start_time"] + " with " + appointment["provider"]["name"] + " at " + appointment["location"]["name"] + " for " + appointment["patient"]["name"]);
+                    Console.WriteLine("queue:" + (client.SwellQueue.GetPending().Count == 0 ? " empty" : ""));
+                    foreach (var queued in client.SwellQueue.GetPending())
+                        Console.WriteLine("  " + queued.Id + ": appointment " + queued.ApptId + " " + queued.Status + " " + queued.StartTime.ToString("yyyy-MM-dd HH:mm") + " (" + queued.Timezone + "), " + queued.LastError);
+                }
+                return 0;
+            });
         }
     }
 }
