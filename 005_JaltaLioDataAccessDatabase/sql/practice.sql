@@ -108,6 +108,48 @@ CREATE TABLE BatchMessages (
     PRIMARY KEY (BatchMessageId)
 );
 
+-- The Booker merchant's employees imported, each with the appointment resource it books.
+CREATE TABLE BookerEmployees (
+    Id INT NOT NULL AUTO_INCREMENT,
+    EmployeeId INT NOT NULL DEFAULT 0,
+    EmployeeFirstName VARCHAR(100) NULL DEFAULT '',
+    EmployeeLastName VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The Booker merchant's locations imported, each with the practice location it is.
+CREATE TABLE BookerLocations (
+    Id INT NOT NULL AUTO_INCREMENT,
+    LocationId INT NOT NULL DEFAULT 0,
+    LocationName VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- How far the import of a Booker location has come, one row per location and kind of records.
+CREATE TABLE BookerSync (
+    Id INT NOT NULL AUTO_INCREMENT,
+    LocationId INT NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    FromDate DATETIME NULL,
+    ToDate DATETIME NULL,
+    PageNumber INT NOT NULL DEFAULT 0,
+    PageSize INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The Booker merchant's treatments imported, each with the appointment type it is.
+CREATE TABLE BookerTreatments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    TreatmentId INT NOT NULL DEFAULT 0,
+    TreatmentCategoryName VARCHAR(100) NULL DEFAULT '',
+    TreatmentSubCategoryName VARCHAR(100) NULL DEFAULT '',
+    TreatmentName VARCHAR(100) NULL DEFAULT '',
+    ApptTypeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -1579,6 +1621,7 @@ CREATE TABLE PatientAppointmentProcedureOfInterests (
 CREATE TABLE PatientAppointments (
     PatientId INT NOT NULL DEFAULT 0,
     ApptId INT NOT NULL AUTO_INCREMENT,
+    BookerId INT NOT NULL DEFAULT 0,
     Provider VARCHAR(100) NULL DEFAULT '',
     Facility VARCHAR(100) NULL DEFAULT '',
     External_ApptId VARCHAR(100) NULL DEFAULT '',

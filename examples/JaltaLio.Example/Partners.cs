@@ -27,6 +27,67 @@ namespace JaltaLio.Example
             System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(TextWriter.Null));
         }
 
+        /// <summary>
+        /// What the practice's Booker import does for one Booker location: the customers created and the appointments
+        /// modified since the location's last import (BookerSync: type 1 customers, 2 appointments) read a page at a
+        /// time, each customer made or found as the patient of its Booker id, each appointment made or changed as the
+        /// appointment of its Booker id, with its employee's resource at the location's practice location.
+        /// </summary>
+        static void BookerImport(DataAccessClient client, Int32 location, Int32 serviceFacilityId, String facility)
+        {
+            const Int32 pageSize = 50;
+            Int32 Patient(DataRow customer)
+            {
+                var patientId = client.Patients.GetIdByBookerId(Convert.ToInt32(customer["Id"]));
+                if (patientId <= 0)
+                {
+                    patientId = client.Patients.InsertBooker(Convert.ToString(customer["LastName"]), Convert.ToString(customer["FirstName"]), Convert.ToDateTime(customer["DateOfBirth"]), true, false, Convert.ToInt32(customer["Id"]));
+                    Console.WriteLine("  patient " + patientId + ": " + customer["FirstName"] + " " + customer["LastName"] + " (Booker customer " + customer["Id"] + ")");
+                }
+                else client.Patients.Update(patientId, Convert.ToString(customer["LastName"]), Convert.ToString(customer["FirstName"]), Convert.ToDateTime(customer["DateOfBirth"]));
+                client.PatientPersonalInfo.UpdateBooker(patientId, Convert.ToString(customer["Email"]), Convert.ToString(customer["Gender"]).StartsWith("F") ? "F" : Convert.ToString(customer["Gender"]).StartsWith("M") ? "M" : "", "");
+                client.PatientPresentAddress.UpdateBooker(patientId, Convert.ToString(customer["Street1"]), Convert.ToString(customer["Street2"]), Convert.ToString(customer["City"]), Convert.ToString(customer["State"]),
+                    Convert.ToString(customer["Zip"]), "", Convert.ToString(customer["HomePhone"]), Convert.ToString(customer["CellPhone"]), Convert.ToString(customer["Country"]));
+                client.PatientConsent.UpdateBooker(patientId, true, true, true, Convert.ToBoolean(customer["AllowReceiveEmails"]), Convert.ToBoolean(customer["AllowReceiveSMS"]), 0);
+                return patientId;
+            }
+            foreach (var type in new[] { 1, 2 })
+            {
+                var sync = client.BookerSync.GetByLocationAndType(location, type);
+                var from = sync == null ? new DateTime(2000, 1, 1) : Convert.ToDateTime(sync["ToDate"]);
+                var to = client.JaltaLioClock.GetServerDateTime();
+                var page = 1;
+                for (; ; page++)
+                {
+                    var read = type == 1 ? client.Booker.GetCustomersCreated(location, from, to, page, pageSize) : client.Booker.GetAppointmentsModified(location, from, to, page, pageSize);
+                    var customers = read.Tables["Customers"].Rows.Cast<DataRow>().ToList();
+                    if (type == 1) foreach (var customer in customers) Patient(customer);
+                    else
+                        foreach (DataRow appointment in read.Tables["Appointments"].Rows)
+                        {
+                            var patientId = Patient(customers.First(c => Convert.ToInt32(c["AppointmentId"]) == Convert.ToInt32(appointment["Id"])));
+                            var resourceId = client.BookerEmployees.GetApptResourceIdByBookerId(Convert.ToInt32(appointment["EmployeeId"]));
+                            var provider = resourceId > 0 ? Convert.ToString(client.ApptResources.GetById(resourceId)["ResourceName"]) : appointment["EmployeeFirstName"] + " " + appointment["EmployeeLastName"];
+                            DateTime start = Convert.ToDateTime(appointment["StartDateTime"]), end = Convert.ToDateTime(appointment["EndDateTime"]);
+                            var apptId = client.PatientAppointments.GetIdByBookerId(Convert.ToInt32(appointment["Id"]));
+                            if (apptId <= 0)
+                                apptId = client.PatientAppointments.InsertBooker(patientId, Convert.ToString(appointment["Id"]), start, (Int32)(end - start).TotalMinutes, provider, Convert.ToString(appointment["TreatmentName"]), true,
+                                    client.LoggedUserId, "Booker", Convert.ToString(appointment["Notes"]), facility, 0, 0, new DateTime(1900, 1, 1), 0, serviceFacilityId, 0, Convert.ToInt32(appointment["Id"]));
+                            else
+                                client.PatientAppointments.Update(apptId, start, (Int32)(end - start).TotalMinutes, provider, Convert.ToString(appointment["TreatmentName"]), true, Convert.ToString(appointment["Notes"]), facility, 0, 0,
+                                    new DateTime(1900, 1, 1), 0, patientId, serviceFacilityId);
+                            if (Convert.ToBoolean(appointment["IsCancelled"]) && !Convert.ToBoolean(client.PatientAppointments.GetById(apptId)["Cancelled"]))
+                                client.PatientAppointments.Cancel(apptId, Convert.ToBoolean(appointment["IsNoShow"]), 0, false);
+                            Console.Write("  Booker appointment " + appointment["Id"] + " (" + appointment["Status"] + ") is ");
+                            PrintAppointment(client, apptId);
+                        }
+                    if (customers.Count < pageSize) break;
+                }
+                if (sync == null) client.BookerSync.Insert(location, type, from, page, pageSize);
+                client.BookerSync.Update(location, type, from, to, page, pageSize);
+            }
+        }
+
         // Job 31, 005: the suite's cloud services and its partners, each on its stand-in.
         static void RegisterPartners()
         {
@@ -282,6 +343,64 @@ namespace JaltaLio.Example
                     Console.WriteLine("queue:" + (client.SwellQueue.GetPending().Count == 0 ? " empty" : ""));
                     foreach (var queued in client.SwellQueue.GetPending())
                         Console.WriteLine("  " + queued.Id + ": appointment " + queued.ApptId + " " + queued.Status + " " + queued.StartTime.ToString("yyyy-MM-dd HH:mm") + " (" + queued.Timezone + "), " + queued.LastError);
+                }
+                return 0;
+            });
+
+            Job("db-booker", "book MERCHANT LOCATION EMPLOYEE FIRST LAST YYYY-MM-DD CELL EMAIL \"YYYY-MM-DD HH:MM\" MINUTES TREATMENT | cancel MERCHANT BOOKERAPPTID | import MERCHANT   (005: Booker (stand-in at Booker.BaseUrl, BookerServiceFolder): book and cancel are what the spa does in Booker itself; import: the practice connected to the merchant's account (the booker database), its locations as practice locations, its employees as appointment resources, the customers created and the appointments modified since the last import as patients and appointments)", args =>
+            {
+                if (args.Length < 2 || args[0] == "book" && args.Length < 12 || args[0] == "cancel" && args.Length < 3) return 1;
+                DefaultAppSettings("Booker.BaseUrl=http://127.0.0.1:" + FreePort(), "Booker.SubscriptionKey=" + Guid.NewGuid().ToString("N"));
+                using (var booker = new PartnerServices.BookerService(ConfigurationManager.AppSettings["Booker.BaseUrl"], ConfigurationManager.AppSettings["Booker.SubscriptionKey"]))
+                {
+                    if (args[0] == "book")
+                    {
+                        var location = booker.Location(args[1], args[2]);
+                        var employee = booker.Employee(args[1], location, args[3].Split(' ').First(), args[3].Split(' ').Last());
+                        var customer = booker.Customer(args[1], location, args[4], args[5], ParseDate(args[6]), args[7], args[8]);
+                        Console.WriteLine("Booker appointment " + booker.Book(args[1], location, employee, customer, ParseDate(args[9]), Int32.Parse(args[10]), args[11]) + ": customer " + customer + " with employee " + employee + " at location " + location);
+                        return 0;
+                    }
+                    if (args[0] == "cancel")
+                    {
+                        booker.Cancel(args[1], Int32.Parse(args[2]));
+                        Console.WriteLine("Booker appointment " + args[2] + " cancelled");
+                        return 0;
+                    }
+                    if (args[0] != "import") return 1;
+                    using (var client = OpenDatabase())
+                    {
+                        // The practice's connection to the merchant's account, as the import service keeps it.
+                        var account = booker.Merchant(args[1]);
+                        client.Execute("DELETE FROM booker.Practices WHERE PracticeId = ?practiceId; INSERT INTO booker.Practices (PracticeId, MembershipUserName, BookerId, AccessToken) VALUES (?practiceId, ?membershipUserName, ?bookerId, ?accessToken)",
+                            new Dictionary<String, Object> { { "?practiceId", client.LoggedPracticeId }, { "?membershipUserName", client.LoggedPracticeMembershipUserName }, { "?bookerId", account.Item1.ToString() }, { "?accessToken", account.Item2 } }, 30, false, null, true);
+                        Console.WriteLine("practice " + client.LoggedPracticeMembershipUserName + " imports Booker merchant " + client.Booker.GetClientId());
+                        try
+                        {
+                            foreach (DataRow location in client.Booker.GetLocations().Rows)
+                            {
+                                var name = Convert.ToString(location["BusinessName"]);
+                                var serviceFacilityId = client.ServiceFacilities.GetIdByName(name);
+                                if (serviceFacilityId <= 0) serviceFacilityId = client.ServiceFacilities.Insert(name, "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
+                                client.BookerLocations.Insert(serviceFacilityId, location.Table.Clone().Rows.Add(location.ItemArray).Table);
+                                Console.WriteLine("location " + location["ID"] + " " + name + " is practice location " + client.BookerLocations.GetServiceFacilityIdByLocationId(Convert.ToInt32(location["ID"])));
+                                foreach (DataRow employee in client.Booker.GetEmployees(Convert.ToInt32(location["ID"])).Rows)
+                                {
+                                    var resource = employee["FirstName"] + " " + employee["LastName"];
+                                    var resourceId = client.ApptResources.GetIdByName(resource);
+                                    if (resourceId <= 0) resourceId = client.ApptResources.InsertDetail(resource, "", (Int32)ApptResourceType.Person, "", "", "", false, 0, "", serviceFacilityId);
+                                    client.BookerEmployees.Insert(resourceId, employee.Table.Clone().Rows.Add(employee.ItemArray).Table);
+                                    Console.WriteLine("  employee " + employee["ID"] + " " + resource + " books appointment resource " + client.BookerEmployees.GetApptResourceIdByBookerId(Convert.ToInt32(employee["ID"])));
+                                }
+                                BookerImport(client, Convert.ToInt32(location["ID"]), serviceFacilityId, name);
+                            }
+                        }
+                        catch (Exception e) when (!(e is NullReferenceException))
+                        {
+                            Console.WriteLine(e.Message);
+                            return 2;
+                        }
+                    }
                 }
                 return 0;
             });
