@@ -1278,13 +1278,15 @@ CREATE TABLE InventoryByLocationChanges (
 );
 
 -- The practice's cloud settings (one row, Id 1): the service facility whose address the prescribe
--- service has as the practice's.
+-- service has as the practice's, the addresses of the cloud's Direct message and portal sync services.
 CREATE TABLE JaltaLioCloud (
     Id INT NOT NULL,
     MembershipUserName VARCHAR(50) NULL DEFAULT '',
     MembershipPassword VARCHAR(255) NULL DEFAULT '',
     PrescribeServiceFacilityId INT NOT NULL DEFAULT 0,
     ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
+    DirectMessageServiceUrl VARCHAR(255) NULL DEFAULT '',
+    MyJaltaLioMyJaltaLioSyncServiceUrl VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 

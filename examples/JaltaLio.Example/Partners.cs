@@ -404,6 +404,52 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-direct", "FROM TO SUMMARY.xml SUBJECT   (005: a care summary that FROM sends to the Direct address TO through the Direct network (the cloud's Direct message service, stand-in, DirectMessageServiceFolder); the list of TO's messages downloaded, the message stored as an incoming care summary of the signed-in user and removed from the service)", args =>
+            {
+                if (args.Length < 4) return 1;
+                // The sending provider's mail: a text and the care summary attached.
+                var mail = new MimeKit.MimeMessage();
+                mail.From.Add(MimeKit.MailboxAddress.Parse(args[0]));
+                mail.To.Add(MimeKit.MailboxAddress.Parse(args[1]));
+                mail.Subject = args[3];
+                var parts = new MimeKit.BodyBuilder { TextBody = "Care summary attached." };
+                parts.Attachments.Add(Path.GetFileName(args[2]), File.ReadAllBytes(args[2]), new MimeKit.ContentType("application", "xml"));
+                mail.Body = parts.ToMessageBody();
+                byte[] bytes;
+                using (var stream = new MemoryStream()) { mail.WriteTo(stream); bytes = stream.ToArray(); }
+
+                PartnerServices.DirectMessageService service = null;
+                // Mono's service host leaves an ambient transaction on the thread that opens it (see StartUpdate1).
+                var thread = new System.Threading.Thread(() => service = new PartnerServices.DirectMessageService(FreePort()));
+                thread.Start();
+                thread.Join();
+                using (service)
+                using (var client = OpenDatabase())
+                {
+                    client.JaltaLioCloud.UpdateDirectMessageService(service.Address.ToString());
+                    Console.WriteLine("Direct message " + service.Deliver(bytes) + " delivered to " + args[1] + " (" + bytes.Length + " bytes)");
+                    try
+                    {
+                        client.IncomingCareSummaries.DownloadDirectMessagesList(client.LoggedUserId, args[1]);
+                        var listed = client.IncomingCareSummaries.GetByUserForListView(client.LoggedUserId).Tables[0].Rows.Cast<DataRow>().ToList();
+                        Console.WriteLine("messages to " + args[1] + ":");
+                        foreach (var row in listed) Console.WriteLine("  " + row["IncomingCareSummaryId"] + " | message " + row["ExternalId"] + " | " + row["From"] + " | " + row["Subject"] + " | " + row["AttachmentCount"] + " attachment(s)");
+                        foreach (var row in listed.Where(r => Convert.ToInt32(client.GetValue<Int32>("SELECT DownloadedUserId FROM IncomingCareSummaries WHERE IncomingCareSummaryId = ?id", new Dictionary<String, Object> { { "?id", r["IncomingCareSummaryId"] } })) == 0))
+                        {
+                            var storageId = client.IncomingCareSummaries.DownloadDirectMailMessage(Convert.ToInt32(row["IncomingCareSummaryId"]), Convert.ToInt32(row["ExternalId"]));
+                            Console.WriteLine("  care summary " + row["IncomingCareSummaryId"] + " stored: " + client.Storage.Download(storageId).Length + " bytes");
+                        }
+                    }
+                    catch (Exception e) when (!(e is NullReferenceException))
+                    {
+                        Console.WriteLine(e.Message);
+                        return 2;
+                    }
+                    Console.WriteLine("left at the service for " + args[1] + ": " + service.GetToAll(args[1]).Length + " message(s)");
+                }
+                return 0;
+            });
         }
     }
 }

@@ -12,7 +12,7 @@ namespace JaltaLio.Tests.Partners
         readonly PartnerServices.SwellService service;
         readonly Int32 location;
 
-        public SwellTests() : base("t031s")
+        public SwellTests() : base("t031s", "membership")
         {
             PracticeTimeZoneUtc("t031s");
             SetAppSettings("SwellServiceFolder=" + Path.Combine(folder, "swell"));
