@@ -2742,6 +2742,36 @@ CREATE TABLE PaymentTypes (
     PRIMARY KEY (PaymentTypeId)
 );
 
+-- The e-prescribing messages waiting for the prescriber: the pharmacies' renewal requests, and then the answers
+-- the service reports for them (kept until the answer is downloaded, then marked deleted).
+CREATE TABLE PendingPrescriptionMessages (
+    PendingMessageId INT NOT NULL AUTO_INCREMENT,
+    MessageDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    MessageTypeName VARCHAR(100) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    Location VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientLastName VARCHAR(100) NULL DEFAULT '',
+    PatientFirstName VARCHAR(100) NULL DEFAULT '',
+    PatientDOB DATETIME NULL,
+    MedicationName VARCHAR(255) NULL DEFAULT '',
+    PharmacyGuid VARCHAR(64) NULL DEFAULT '',
+    PharmacyNCPDPID VARCHAR(50) NULL DEFAULT '',
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    RefillRequestGuid VARCHAR(64) NULL DEFAULT '',
+    Status VARCHAR(100) NULL DEFAULT '',
+    Dispense VARCHAR(100) NULL DEFAULT '',
+    Refills VARCHAR(100) NULL DEFAULT '',
+    ResponseCode VARCHAR(10) NULL DEFAULT '',
+    ResponseFreeText TEXT NULL,
+    ResponseDateTime DATETIME NULL,
+    SentStatusMessage TEXT NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PendingMessageId)
+);
+
 CREATE TABLE Pharmacies (
     PharmacyId INT NOT NULL AUTO_INCREMENT,
     PharmName VARCHAR(100) NULL DEFAULT '',
@@ -4413,6 +4443,9 @@ CREATE TABLE Prescriptions (
     PrescribedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Allergies TEXT NULL,
     Comments TEXT NULL,
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    RefillRequestGuid VARCHAR(64) NULL DEFAULT '',
+    Type VARCHAR(50) NULL DEFAULT '',
     PRIMARY KEY (PrescriptionId)
 );
 
@@ -4430,6 +4463,22 @@ CREATE TABLE PrescriptionDetails (
     ScheduleLevel VARCHAR(100) NULL DEFAULT '',
     FaxJobId VARCHAR(100) NULL DEFAULT '',
     PrescriptionDetailId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    Location VARCHAR(100) NULL DEFAULT '',
+    DrugId INT NOT NULL DEFAULT 0,
+    MedName VARCHAR(255) NULL DEFAULT '',
+    Dispense VARCHAR(100) NULL DEFAULT '',
+    Instructions TEXT NULL,
+    Refills VARCHAR(100) NULL DEFAULT '',
+    Archive VARCHAR(10) NULL DEFAULT '',
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    CMedicationId INT NOT NULL DEFAULT 0,
+    ScheduleLevel2 VARCHAR(100) NULL DEFAULT '',
+    PrintLeaflet VARCHAR(10) NULL DEFAULT '',
+    ResponseCode VARCHAR(10) NULL DEFAULT '',
+    ResponseFreeText TEXT NULL,
+    SentStatusMessage TEXT NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PrescriptionDetailId)
 );
 

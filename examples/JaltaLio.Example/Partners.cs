@@ -450,6 +450,56 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
+
+            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
+            {
+                if (args.Length < 5 || args[4] != "approve" && args[4] != "deny") return 1;
+                // The stand-in keeps this machine's time, in its zone.
+                DefaultAppSettings("NewCropPartnerName=JaltaLio", "NewCropName=demo", "NewCropPassword=demo", "NewCropProductName=JaltaLio", "NewCropProductVersion=1.0", "NewCropTimeZone=" + TimeZoneInfo.Local.Id);
+                using (var service = StartUpdate1(ConfigurationManager.AppSettings["NewCropPartnerName"], ConfigurationManager.AppSettings["NewCropName"], ConfigurationManager.AppSettings["NewCropPassword"]))
+                {
+                    SetUpdate1Endpoint(service.Address);
+                    using (var client = OpenDatabase())
+                    using (var web = new System.Net.WebClient())
+                    {
+                        Int32 providerId = Int32.Parse(args[0]), locationId = Int32.Parse(args[1]), patientId = Int32.Parse(args[2]);
+                        String Post(String script, String drug, String response) => System.Text.Encoding.UTF8.GetString(web.UploadValues(service.ComposeAddress,
+                            new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response } }));
+                        var request = client.RXOrderXmlRequests.InsertPrescriptionScript(providerId, locationId, patientId);
+                        if (Convert.ToBoolean(request["ErrorReceived"]) || !Convert.ToBoolean(request["IsPatientInformationValid"]))
+                        {
+                            Console.WriteLine(request["ErrorText"] + " " + request["ShowPatientInformationAlert"]);
+                            return 1;
+                        }
+                        var prescription = Post(request["Script"].ToString(), args[3], "");
+                        Console.WriteLine("prescribed " + args[3] + ": " + prescription + "; the pharmacy asks for its renewal: " + service.RequestRenewal(prescription));
+
+                        Console.WriteLine("renewal requests downloaded, new: " + client.Prescriptions.DownloadRefillRequest());
+                        var pending = client.PendingPrescriptionMessages.GetByUserId().Tables[0].Rows.Cast<DataRow>().ToList();
+                        foreach (var row in pending) Console.WriteLine("  pending " + row["MessageTypeName"] + " " + row["PendingMessageId"] + ": " + row["MedicationName"] + " for " + row["PatientName"] + " by " + row["Provider"] + " (" + row["Tag5"] + ")");
+                        foreach (var row in pending.Where(r => Convert.ToInt32(r["Tag4"]) == patientId))
+                        {
+                            var guid = Convert.ToString(row["Tag5"]);
+                            var response = client.RXOrderXmlRequests.InsertRefillResponseNewCropScript(providerId, locationId, patientId, guid);
+                            var renewed = Post(response["Script"].ToString(), "", args[4]);
+                            Console.WriteLine("renewal " + guid + " answered on the renewal page (script " + response["RxOrderXmlRequestId"] + "): " + args[4] + (renewed != "" ? ", prescription " + renewed : ""));
+                            Console.WriteLine("answer downloaded: " + (DownloadPatientRefillRequestResponse)client.Prescriptions.DownloadRefillRequest(patientId, guid));
+                            PrintRow("  status", client.Prescribe.GetRefillRequestStatus(guid), "ResponseCode", "ResponseCodeDetail", "ResponseFreeText", "SentStatus", "SentStatusMessage", "PrescriptionGuid");
+                        }
+                        Console.WriteLine("the day's script report:");
+                        Print(client.Prescribe.GetPrescriptions(DateTime.Today), "PrescriptionGuid", "Type", "PrescriptionDate", "RefillRequestGuid");
+                        Console.WriteLine("pending messages left: " + client.PendingPrescriptionMessages.GetByUserId().Tables[0].Rows.Count);
+                        foreach (DataRow row in client.Prescribe.GetPrescriptionDetails(patientId, DateTime.Today, DateTime.Today).Rows)
+                            Console.WriteLine("  medication " + row["DrugInfo"] + " (" + row["PrescriptionDate"] + ")");
+
+                        // The drug data the service publishes each month.
+                        service.PublishDownload(1, new Uri(service.ComposeAddress, "/downloads/1/" + DateTime.Today.ToString("yyyyMMdd") + ".zip").ToString(), DateTime.Today);
+                        client.NewCrop.GetMostRecentDownloadUrl(1, out String url, out String date);
+                        Console.WriteLine("latest download of data 1: " + url + " of " + date);
+                    }
+                }
+                return 0;
+            });
         }
     }
 }

@@ -1,8 +1,10 @@
 // Stands for the e-prescribing service (not to be had): the compose page a practice posts its
-// NCScript to, where the user writes a prescription; the pharmacy network sending renewal
-// requests for prescriptions written there; and the Update1 web service, which answers the
-// history, allergy and renewal queries from what it was sent. Everything is kept in memory per
-// account and site, and lost when the service is disposed.
+// NCScript to, where the user writes a prescription, or answers a renewal request (a renewal
+// script) by approving it (a renewal prescription is written and sent) or denying it; the pharmacy
+// network sending renewal requests for prescriptions written there; the data downloads it
+// publishes; and the Update1 web service, which answers the history, allergy, renewal, renewal
+// response and daily script report queries and the latest download from what it was sent.
+// Everything is kept in memory per account and site, and lost when the service is disposed.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -27,7 +29,11 @@ namespace NewCropWebServices
             public readonly Dictionary<string, PatientAllergyExtendedDetailV4[]> Allergies = new Dictionary<string, PatientAllergyExtendedDetailV4[]>();
             public readonly Dictionary<string, PatientFreeFormAllergyExtendedDetail[]> FreeFormAllergies = new Dictionary<string, PatientFreeFormAllergyExtendedDetail[]>();
             public readonly List<RenewalDetailV4> Renewals = new List<RenewalDetailV4>();
+            public readonly Dictionary<string, DataRow> RenewalResponses = new Dictionary<string, DataRow>();
         }
+
+        /// <summary>The data downloads published, by the kind of data: their address and date, the latest last.</summary>
+        readonly Dictionary<int, List<Tuple<string, DateTime>>> downloads = new Dictionary<int, List<Tuple<string, DateTime>>>();
 
         readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
         readonly Credentials partner;
@@ -78,6 +84,9 @@ namespace NewCropWebServices
                 table.Columns.Add(column, typeof(string)).DefaultValue = "";
             }
             table.Columns.Add("PrescriptionDate", typeof(DateTime));
+            // A renewal prescription answers the renewal request of its transaction id.
+            table.Columns.Add("PrescriptionType", typeof(string)).DefaultValue = "New";
+            table.Columns.Add("TransactionID", typeof(string)).DefaultValue = "";
             return table;
         }
 
@@ -106,7 +115,7 @@ namespace NewCropWebServices
         /// written on the page (drug given) is kept for the patient's pharmacy. Returns that
         /// prescription's guid, or null when none was written.
         /// </summary>
-        public string Compose(string ncScript, string drug, string dispense, string refills, string sig)
+        public string Compose(string ncScript, string drug, string dispense, string refills, string sig, string response = null)
         {
             XElement root = XDocument.Parse(ncScript).Root;
             XElement patient = root.Element(script + "Patient");
@@ -161,6 +170,11 @@ namespace NewCropWebServices
                     row["ExternalPrescriptionID"] = externalId;
                 }
 
+                XElement renewalResponse = root.Element(script + "PrescriptionRenewalResponse");
+                if (renewalResponse != null)
+                {
+                    return AnswerRenewal(account, root, patientId, (string)renewalResponse.Element(script + "renewalRequestIdentifier"), response, refills);
+                }
                 if (String.IsNullOrEmpty(drug))
                 {
                     return null;
@@ -205,6 +219,77 @@ namespace NewCropWebServices
             row["PatientDOB"] = (string)patient.Element(script + "PatientCharacteristics")?.Element(script + "dob") ?? "";
             account.Prescriptions.Rows.Add(row);
             return row;
+        }
+
+        /// <summary>
+        /// The prescriber's answer to a renewal request on the renewal page: "approve" writes the renewal
+        /// prescription of the requested drug (with the refills given, else those requested) and sends it to
+        /// the pharmacy that asked; "deny" refuses it. Either way the request is answered and leaves the
+        /// pending list. Returns the renewal prescription's guid, or "" for a denial.
+        /// </summary>
+        string AnswerRenewal(Account account, XElement root, string patientId, string renewalGuid, string response, string refills)
+        {
+            RenewalDetailV4 renewal = account.Renewals.FirstOrDefault(r => r.RenewalRequestGuid == renewalGuid);
+            if (renewal == null)
+            {
+                throw new ArgumentException("No pending renewal request " + renewalGuid);
+            }
+            if (response != "approve" && response != "deny")
+            {
+                throw new ArgumentException("Answer the renewal request with approve or deny");
+            }
+            DataRow answer = NewResponseTable().NewRow();
+            answer["ResponseTimestamp"] = DateTime.Now.ToString("s");
+            string guid = "";
+            if (response == "approve")
+            {
+                DataRow prescription = NewRow(account, root, patientId, null, DateTime.Now, renewal.DrugInfo, renewal.Quantity, String.IsNullOrEmpty(refills) ? renewal.NumberOfRefills : refills, "");
+                prescription["PrescriptionType"] = "Renewal";
+                prescription["TransactionID"] = renewalGuid;
+                prescription["PharmacyNCPDP"] = renewal.NcpdpId;
+                prescription["FinalDestinationType"] = "3";
+                guid = (string)prescription["PrescriptionGuid"];
+                answer["ResponseCode"] = "A";
+                answer["ResponseCodeDetail"] = "Approved";
+                answer["SentStatus"] = "Sent";
+                answer["SentStatusMessage"] = "Sent to pharmacy " + renewal.NcpdpId;
+            }
+            else
+            {
+                answer["ResponseCode"] = "D";
+                answer["ResponseCodeDetail"] = "Denied";
+                answer["ResponseFreeText"] = "Patient should be seen";
+                answer["SentStatus"] = "Sent";
+                answer["SentStatusMessage"] = "Denial sent to pharmacy " + renewal.NcpdpId;
+            }
+            answer["PrescriptionGuid"] = guid;
+            answer.Table.Rows.Add(answer);
+            account.RenewalResponses[renewalGuid] = answer;
+            account.Renewals.Remove(renewal);
+            return guid;
+        }
+
+        static DataTable NewResponseTable()
+        {
+            DataTable table = new DataTable("RenewalResponseStatus");
+            foreach (string column in new[] { "RenewalRequestGuid", "ResponseCode", "ResponseCodeDetail", "ResponseFreeText", "ResponseTimestamp", "SentStatus", "SentStatusMessage", "PrescriptionGuid" })
+            {
+                table.Columns.Add(column, typeof(string)).DefaultValue = "";
+            }
+            return table;
+        }
+
+        /// <summary>A data download of the kind given, published at the address given, dated as given.</summary>
+        public void PublishDownload(int desiredData, string url, DateTime date)
+        {
+            lock (accounts)
+            {
+                if (!downloads.TryGetValue(desiredData, out List<Tuple<string, DateTime>> published))
+                {
+                    downloads[desiredData] = published = new List<Tuple<string, DateTime>>();
+                }
+                published.Add(Tuple.Create(url, date));
+            }
         }
 
         /// <summary>
@@ -268,7 +353,8 @@ namespace NewCropWebServices
                 form.TryGetValue("dispense", out string dispense);
                 form.TryGetValue("refills", out string refills);
                 form.TryGetValue("sig", out string sig);
-                answer = Compose(form["RxInput"], drug, dispense, refills, sig) ?? "";
+                form.TryGetValue("response", out string response);
+                answer = Compose(form["RxInput"], drug, dispense, refills, sig, response) ?? "";
                 context.Response.StatusCode = 200;
             }
             catch (Exception ex)
@@ -344,6 +430,118 @@ namespace NewCropWebServices
                     .Where(r => String.IsNullOrEmpty(locationId) || r.ExternalLocationId == locationId)
                     .Where(r => String.IsNullOrEmpty(licensedPrescriberId) || r.ExternalDoctorId == licensedPrescriberId).ToArray();
                 return new RenewalListDetailResultV4 { result = refused ?? Ok(), renewalListDetailArray = refused == null ? renewals : null };
+            }
+        }
+
+        static string Encoded(DataTable table, string includeSchema)
+        {
+            if (table.Rows.Count == 0)
+            {
+                return "";
+            }
+            DataSet dataSet = new DataSet("NewDataSet");
+            dataSet.Tables.Add(table);
+            StringWriter writer = new StringWriter();
+            dataSet.WriteXml(writer, includeSchema == "Y" ? XmlWriteMode.WriteSchema : XmlWriteMode.IgnoreSchema);
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(writer.ToString()));
+        }
+
+        /// <summary>
+        /// The prescriptions of the account written on the day given (CCYYMMDD) from the start hour to
+        /// before the end hour, of the type asked ("All", "New" or "Renewal").
+        /// </summary>
+        public Result GetDailyScriptReportV3(Credentials credentials, AccountRequest accountRequest, string reportDateCCYYMMDD, int startHour, int endHour, string status, string transmissionType, string prescriptionType, string prescriptionSubType, string includeSchema)
+        {
+            Result refused = Refused(credentials);
+            if (refused != null)
+            {
+                return refused;
+            }
+            if (!DateTime.TryParseExact(reportDateCCYYMMDD, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out DateTime day))
+            {
+                return new Result { Status = StatusType.Fail, Message = "The report date is not CCYYMMDD: " + reportDateCCYYMMDD };
+            }
+            lock (accounts)
+            {
+                DataTable report = new DataTable("Table");
+                foreach (string column in new[] { "PrescriptionGuid", "PrescriptionType", "CreatedTimestamp", "TransactionID", "PatientID", "DrugInfo", "PharmacyNCPDP" })
+                {
+                    report.Columns.Add(column, typeof(string));
+                }
+                foreach (DataRow row in AccountOf(accountRequest.AccountId, accountRequest.SiteId).Prescriptions.Rows)
+                {
+                    DateTime date = (DateTime)row["PrescriptionDate"];
+                    if (date >= day.AddHours(startHour) && date < day.AddHours(endHour) && Matches(prescriptionType == "All" ? "%" : prescriptionType, (string)row["PrescriptionType"])
+                        && !String.IsNullOrEmpty((string)row["ExternalPhysicianID"]))
+                    {
+                        report.Rows.Add(row["PrescriptionGuid"], row["PrescriptionType"], date.ToString("s"), row["TransactionID"], row["PatientID"], row["DrugInfo"], row["PharmacyNCPDP"]);
+                    }
+                }
+                Result result = Ok();
+                result.XmlResponse = Encoded(report, includeSchema);
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// The answer to a renewal request: its response code, detail, text, time, sent status and the renewal
+        /// prescription. A request still pending has an empty response code; an unknown one, no rows.
+        /// </summary>
+        public Result GetRenewalResponseStatus(Credentials credentials, AccountRequest accountRequest, string renewalRequestIdentifier, string includeSchema)
+        {
+            Result refused = Refused(credentials);
+            if (refused != null)
+            {
+                return refused;
+            }
+            lock (accounts)
+            {
+                Account account = AccountOf(accountRequest.AccountId, accountRequest.SiteId);
+                DataTable status = NewResponseTable();
+                if (account.RenewalResponses.TryGetValue(renewalRequestIdentifier, out DataRow answer))
+                {
+                    status.ImportRow(answer);
+                }
+                else if (account.Renewals.Any(r => r.RenewalRequestGuid == renewalRequestIdentifier))
+                {
+                    status.Rows.Add(status.NewRow());
+                }
+                foreach (DataRow row in status.Rows)
+                {
+                    row["RenewalRequestGuid"] = renewalRequestIdentifier;
+                }
+                Result result = Ok();
+                result.XmlResponse = Encoded(status, includeSchema);
+                return result;
+            }
+        }
+
+        /// <summary>The latest data download of the kind asked; NotFound when none was published.</summary>
+        public DownloadDetailResult GetMostRecentDownloadUrl(Credentials credentials, AccountRequest accountRequest, int desiredData)
+        {
+            Result refused = Refused(credentials);
+            if (refused != null)
+            {
+                return new DownloadDetailResult { result = refused };
+            }
+            lock (accounts)
+            {
+                if (!downloads.TryGetValue(desiredData, out List<Tuple<string, DateTime>> published) || published.Count == 0)
+                {
+                    return new DownloadDetailResult { result = new Result { Status = StatusType.NotFound, Message = "No download of data " + desiredData } };
+                }
+                Tuple<string, DateTime> latest = published.OrderBy(d => d.Item2).Last();
+                return new DownloadDetailResult
+                {
+                    result = Ok(),
+                    downloadDetail = new DownloadDetail
+                    {
+                        LatestDownloadUrl = latest.Item1,
+                        LatestDownloadYear = latest.Item2.Year.ToString(),
+                        LatestDownloadMonth = latest.Item2.Month.ToString(),
+                        LatestDownloadDay = latest.Item2.Day.ToString(),
+                    },
+                };
             }
         }
 

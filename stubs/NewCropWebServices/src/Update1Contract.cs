@@ -25,6 +25,18 @@ namespace NewCropWebServices
         [XmlSerializerFormat(SupportFaults = true)]
         RenewalListDetailResultV4 GetAllRenewalRequestsDetailV4(Credentials credentials, AccountRequest accountRequest, string locationId, string licensedPrescriberId, string renewalRequestDate);
 
+        [OperationContract(Action = Update1.Namespace + "/GetDailyScriptReportV3", ReplyAction = "*")]
+        [XmlSerializerFormat(SupportFaults = true)]
+        Result GetDailyScriptReportV3(Credentials credentials, AccountRequest accountRequest, string reportDateCCYYMMDD, int startHour, int endHour, string status, string transmissionType, string prescriptionType, string prescriptionSubType, string includeSchema);
+
+        [OperationContract(Action = Update1.Namespace + "/GetRenewalResponseStatus", ReplyAction = "*")]
+        [XmlSerializerFormat(SupportFaults = true)]
+        Result GetRenewalResponseStatus(Credentials credentials, AccountRequest accountRequest, string renewalRequestIdentifier, string includeSchema);
+
+        [OperationContract(Action = Update1.Namespace + "/GetMostRecentDownloadUrl", ReplyAction = "*")]
+        [XmlSerializerFormat(SupportFaults = true)]
+        DownloadDetailResult GetMostRecentDownloadUrl(Credentials credentials, AccountRequest accountRequest, int desiredData);
+
         [OperationContract(Action = Update1.Namespace + "/RegisterLicensedPrescriberV2", ReplyAction = "*")]
         [XmlSerializerFormat(SupportFaults = true)]
         RegisterPrescriberDetailV2Result RegisterLicensedPrescriberV2(Credentials credentials, AccountRequest accountRequest, string xmlIn);
@@ -151,5 +163,21 @@ namespace NewCropWebServices
         [XmlElement(Order = 2)] public string RegistrationStatus { get; set; }
         [XmlElement(Order = 3)] public string StartDateTime { get; set; }
         [XmlElement(Order = 4)] public string StopDateTime { get; set; }
+    }
+
+    [XmlType(Namespace = Update1.Namespace)]
+    public class DownloadDetailResult
+    {
+        [XmlElement(Order = 0)] public Result result { get; set; }
+        [XmlElement(Order = 1)] public DownloadDetail downloadDetail { get; set; }
+    }
+
+    [XmlType(Namespace = Update1.Namespace)]
+    public class DownloadDetail
+    {
+        [XmlElement(Order = 0)] public string LatestDownloadUrl { get; set; }
+        [XmlElement(Order = 1)] public string LatestDownloadYear { get; set; }
+        [XmlElement(Order = 2)] public string LatestDownloadMonth { get; set; }
+        [XmlElement(Order = 3)] public string LatestDownloadDay { get; set; }
     }
 }
