@@ -1084,7 +1084,7 @@ CREATE TABLE HL7MessageServerQueueMessages (
     ApptDate DATETIME NULL,
     MessageText2 LONGBLOB NULL,
     LastUpdated DATETIME NULL,
-    HiddenDate DATETIME NULL,
+    HiddenDate DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
     StorageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (QueueMessageId)
 );
@@ -1158,7 +1158,28 @@ CREATE TABLE HL7MessageServers (
     UrlInvite VARCHAR(100) NULL DEFAULT '',
     UrlInviteLabel VARCHAR(100) NULL DEFAULT '',
     TotalMessages INT NOT NULL DEFAULT 0,
+    MyJaltaLioLastPatientsDownload DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
     PRIMARY KEY (HL7MessageServerId)
+);
+
+-- The messages a message server has sent (the start of each; the whole text in the storage).
+CREATE TABLE Hl7MessageServerOutgoingMessages (
+    OutgoingMessageId INT NOT NULL AUTO_INCREMENT,
+    Hl7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    MessageText TEXT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (OutgoingMessageId)
+);
+
+-- The messages a message server has processed (the portal sync's: one a patient synced, its text in the storage).
+CREATE TABLE Hl7MessageServerProcessedMessages (
+    ProcessedMessageId INT NOT NULL AUTO_INCREMENT,
+    Hl7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    MessageText MEDIUMTEXT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcessedMessageId)
 );
 
 CREATE TABLE IncomingCareSummaries (
@@ -2524,10 +2545,10 @@ CREATE TABLE PatientQuotes (
 );
 
 CREATE TABLE PatientRaces (
-    Id INT NOT NULL AUTO_INCREMENT,
+    PatientRaceId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL,
     RaceId INT NOT NULL,
-    PRIMARY KEY (Id)
+    PRIMARY KEY (PatientRaceId)
 );
 
 -- Patients a patient referred (PatientId referred PatientReferredId).
@@ -4028,6 +4049,7 @@ CREATE TABLE ClinicalImmunizations (
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     immunizationid INT NOT NULL DEFAULT 0,
+    ExternalID VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (cimmunizationid)
 );
 

@@ -287,12 +287,12 @@ namespace JaltaLio.DataAccess.Database
             var patientRecord = Client.Patients.GetMyJaltaLioSyncInformationById(patientId);
             // A database null turns into an empty string here, so a missing name or email reaches
             // the validation as length zero.
-            string strLN = patientRecord["PatientLastName"].ToString();
-            string strFN = patientRecord["PatientFirstName"].ToString();
+            string strLN = patientRecord["LastName"].ToString();
+            string strFN = patientRecord["FirstName"].ToString();
             // Convert.ToDateTime throws on a database null, so a patient with no stored birth date
             // raises an exception instead of reaching the date check.
-            DateTime DOB = Convert.ToDateTime(patientRecord["PatientDob"]);
-            string strEmail = patientRecord["PatientEmail"].ToString();
+            DateTime DOB = Convert.ToDateTime(patientRecord["DOB"]);
+            string strEmail = patientRecord["Email"].ToString();
 
             return new MyJaltaLioPatient
             {

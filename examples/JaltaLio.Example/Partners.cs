@@ -88,6 +88,27 @@ namespace JaltaLio.Example
             }
         }
 
+        /// <summary>
+        /// The practice's patient portal, as its setup leaves it: the portal account of the practice (the sync service
+        /// stand-in's; user "sync", its password kept encrypted), the portal's message server (service type 9, ADT) with
+        /// the account's member id, the practice's member id, and the sync service's address in the cloud row.
+        /// </summary>
+        static Int32 PortalServer(DataAccessClient client, PartnerServices.MyJaltaLioSyncService service)
+        {
+            client.JaltaLioCloud.UpdateMyJaltaLioSyncService(service.Address.ToString());
+            var serverId = client.HL7MessageServers.GetIdByServiceType(9);
+            if (serverId <= 0)
+            {
+                var password = Guid.NewGuid().ToString("N");
+                service.Practice(client.LoggedPracticeMembershipUserName, "sync", password);
+                serverId = client.HL7MessageServers.Insert("MyJaltaLio", 9, 0, 0, "", client.LoggedPracticeMembershipUserName.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
+                    false, false, false, false, false, false, "", "", "sync", JaltaLio.Cryptography.Crypto.EncryptString(password), "", 0, "", "", "", 0, 0, 0, false, false, 0, 0, "", false, 0);
+            }
+            var practiceId = Convert.ToInt32(client.HL7MessageServers.GetById(serverId)["MyJaltaLioPracticeId"]);
+            client.Practices.UpdateMyJaltaLioPracticeIdByMembershipUserName(client.LoggedPracticeMembershipUserName, practiceId);
+            return serverId;
+        }
+
         // Job 31, 005: the suite's cloud services and its partners, each on its stand-in.
         static void RegisterPartners()
         {
@@ -497,6 +518,72 @@ namespace JaltaLio.Example
                         client.NewCrop.GetMostRecentDownloadUrl(1, out String url, out String date);
                         Console.WriteLine("latest download of data 1: " + url + " of " + date);
                     }
+                }
+                return 0;
+            });
+
+            Job("db-portal-sync", "sync PATIENTID | online PATIENTID EMAIL CELL | info PATIENTID   (005: the patient portal (its sync service and auto-sync API on stand-ins, MyJaltaLioSyncServiceFolder, MyJaltaLioAutoSyncServiceFolder): sync: the patient's auto-sync asked for and run by the portal's worker, the patient synced to the portal; online: the patient changes e-mail and cell phone in the portal, the portal's changed patients downloaded; info: the patient's online information and a password reset)", args =>
+            {
+                if (args.Length < 2 || args[0] == "online" && args.Length < 4) return 1;
+                if (Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null) DefaultAppSettings("JaltaLio.CryptoKey=JaltaLio.Example");
+                DefaultAppSettings("JaltaLio.EnvironmentPreffix=example", "JaltaLio.RegionID=us-east-1");
+                // The deployment's parameters: the auto-sync user of the portal.
+                var parameters = ConfigurationManager.AppSettings["SimpleSystemsManagementFolder"] ?? Environment.GetEnvironmentVariable("SimpleSystemsManagementFolder") ?? Path.Combine(Path.GetTempPath(), "jaltalio-stubs", "ssm");
+                var autoSync = Path.Combine(parameters, "pn-myjaltalio", ConfigurationManager.AppSettings["JaltaLio.EnvironmentPreffix"], "MyJaltaLioAutoSync");
+                Directory.CreateDirectory(autoSync);
+                foreach (var parameter in new[] { "User=autosync", "Password=" + Guid.NewGuid().ToString("N"), "PracticeId=1" })
+                    if (!File.Exists(Path.Combine(autoSync, parameter.Split('=')[0]))) File.WriteAllText(Path.Combine(autoSync, parameter.Split('=')[0]), parameter.Split('=')[1]);
+                String Parameter(String name) => File.ReadAllText(Path.Combine(autoSync, name)).Trim();
+
+                PartnerServices.MyJaltaLioSyncService portal = null;
+                // Mono's service host leaves an ambient transaction on the thread that opens it (see StartUpdate1).
+                var thread = new System.Threading.Thread(() => portal = new PartnerServices.MyJaltaLioSyncService(FreePort()));
+                thread.Start();
+                thread.Join();
+                using (portal)
+                using (var api = new PartnerServices.MyJaltaLioAutoSyncService(ConfigurationManager.AppSettings["JaltaLioMyJaltaLioSyncApiUrl"], Parameter("User"), Parameter("Password"), Parameter("PracticeId")))
+                using (var client = OpenDatabase())
+                {
+                    var patientId = Int32.Parse(args[1]);
+                    var serverId = PortalServer(client, portal);
+                    var practiceId = Convert.ToInt32(client.HL7MessageServers.GetById(serverId)["MyJaltaLioPracticeId"]);
+                    Console.WriteLine("portal practice " + practiceId + ", message server " + serverId);
+                    try
+                    {
+                        if (args[0] == "sync")
+                        {
+                            // The patient's portal id, 0 before the first sync.
+                            client.PatientMyJaltaLioSync.SendSync(patientId, Convert.ToInt32(client.Patients.GetById(patientId)["MyJaltaLioId"]));
+                            // The portal's worker runs each sync asked for, through the practice's sync.
+                            foreach (var sync in api.TakeSyncs())
+                            {
+                                var response = client.PatientMyJaltaLioSync.Sync((String)sync["practiceMembershipUserName"], (Int32)sync["patientId"], (Int32)sync["patientMyJaltaLioId"]);
+                                Console.WriteLine("auto-sync of patient " + sync["patientId"] + ": " + (String.IsNullOrEmpty(response.ErrorMessage) ? "synced" : response.ErrorMessage));
+                            }
+                        }
+                        else if (args[0] == "online")
+                        {
+                            portal.UpdateOnline(practiceId, client.Patients.GetMyJaltaLioIdById(patientId), args[2], args[3]);
+                            client.MyJaltaLio.DownloadPatients(practiceId, Convert.ToDateTime(client.HL7MessageServers.GetById(serverId)["MyJaltaLioLastPatientsDownload"]), serverId);
+                            Console.WriteLine("patients downloaded from the portal:");
+                            Print(client.HL7MessageServerQueueMessages.GetMyJaltaLioDownloadedPatients().Tables[0], "QueueMessageId", "PatientName", "LastUpdated", "Tag2");
+                        }
+                        else if (args[0] == "info")
+                        {
+                            client.MyJaltaLio.GetPatientOnlineInfo(patientId);
+                            Console.WriteLine("online information read; password reset sent: " + client.MyJaltaLio.SendPasswordReset(patientId));
+                        }
+                        else return 1;
+                    }
+                    catch (Exception e) when (!(e is NullReferenceException))
+                    {
+                        Console.WriteLine(e.Message);
+                        return 2;
+                    }
+                    Console.WriteLine("patient " + patientId + ": portal id " + client.Patients.GetMyJaltaLioIdById(patientId));
+                    foreach (var record in portal.Records(practiceId).Where(r => r.JaltaLioId == patientId))
+                        Console.WriteLine("  the portal's record " + record.MyJaltaLioId + ": " + (record.LastUpdated.Year > 2000 ? "changed online " + record.LastUpdated.ToString("s") : "not changed online") + ", registered " + record.Registered + ", password resets " + record.PasswordResets.Count + ", "
+                            + record.Message.Split('\r').FirstOrDefault(l => l.StartsWith("PID|")));
                 }
                 return 0;
             });
