@@ -2566,6 +2566,16 @@ CREATE TABLE PatientRegNotes (
     PRIMARY KEY (PatientId)
 );
 
+-- The fields of the online registration (by system type) and whether each is shown and required.
+CREATE TABLE PatientRegistrationFields (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Field INT NOT NULL DEFAULT 0,
+    Visibility INT NOT NULL DEFAULT 0,
+    SystemType INT NOT NULL DEFAULT 0,
+    Value TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE PatientRespParty (
     PatientId INT NOT NULL,
     Relationship VARCHAR(100) NULL DEFAULT '',
