@@ -295,6 +295,8 @@ CREATE TABLE Urls (
     Id INT NOT NULL,
     ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
     MyJaltaLioPlusUrl VARCHAR(255) NULL DEFAULT '',
+    DirectMessageServiceUrl VARCHAR(255) NULL DEFAULT '',
+    MyJaltaLioMyJaltaLioSyncServiceUrl VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 
