@@ -2150,7 +2150,7 @@ CREATE TABLE PatientConsent (
     PhotosMedical TINYINT(1) NOT NULL DEFAULT 0,
     PhotosOffice TINYINT(1) NOT NULL DEFAULT 0,
     PhotosInternet TINYINT(1) NOT NULL DEFAULT 0,
-    PhotosDate DATETIME NULL,
+    PhotosDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PhotoLimitation VARCHAR(255) NULL DEFAULT '',
     PreferredContactMethod INT NOT NULL DEFAULT 0,
     WorkBTCId INT NOT NULL DEFAULT 0,

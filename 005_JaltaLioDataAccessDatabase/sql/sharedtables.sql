@@ -18,6 +18,13 @@ CREATE TABLE AllergySeverities (
 );
 
 -- The mobile carriers a patient's cell phone can be with.
+-- The times of day a patient would rather be called at, named in the patient's consents.
+CREATE TABLE BestTimeToCall (
+    BestTimeToCallId INT NOT NULL AUTO_INCREMENT,
+    Label VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (BestTimeToCallId)
+);
+
 CREATE TABLE Carriers (
     CarrierId INT NOT NULL AUTO_INCREMENT,
     Name VARCHAR(100) NULL DEFAULT '',

@@ -329,9 +329,9 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-swell", "connect COMPANY | sync | change APPTID \"YYYY-MM-DD HH:MM\"   (005: the patient messaging partner (stand-in at SwellApiUrl, SwellServiceFolder): connect with the API token of COMPANY's account; sync the practice's providers and locations; an appointment moved to the time given, sent, or queued when it cannot be; the partner's records and the queue; needs a named practice time zone)", args =>
+            Job("db-swell", "connect COMPANY | sync | change APPTID \"YYYY-MM-DD HH:MM\" LOCATION   (005: the patient messaging partner (stand-in at SwellApiUrl, SwellServiceFolder): connect with the API token of COMPANY's account; sync the practice's providers and locations; an appointment moved to the time and location given, sent, or queued when it cannot be; the partner's records and the queue; needs a named practice time zone)", args =>
             {
-                if (args.Length < 1 || args[0] == "connect" && args.Length < 2 || args[0] == "change" && args.Length < 3) return 1;
+                if (args.Length < 1 || args[0] == "connect" && args.Length < 2 || args[0] == "change" && args.Length < 4) return 1;
                 using (var service = new PartnerServices.SwellService(ConfigurationManager.AppSettings["SwellApiUrl"]))
                 using (var client = OpenDatabase())
                 {
@@ -345,8 +345,10 @@ namespace JaltaLio.Example
                         {
                             var row = client.PatientAppointments.GetById(Int32.Parse(args[1]));
                             if (row == null) { Console.WriteLine("there is no appointment " + args[1]); return 2; }
+                            var location = client.ServiceFacilities.GetIdByName(args[3]);
+                            if (location <= 0) { Console.WriteLine("there is no location " + args[3]); return 2; }
                             client.PatientAppointments.UpdateInfo(Int32.Parse(args[1]), ParseDate(args[2]), Convert.ToInt32(row["ApptDuration"]), Convert.ToString(row["Provider"]), Convert.ToString(row["Reason"]),
-                                Convert.ToBoolean(row["Approved"]), Convert.ToString(row["Comments"]), Convert.ToString(row["Facility"]), Convert.ToInt32(row["ServiceFacilityId"]));
+                                Convert.ToBoolean(row["Approved"]), Convert.ToString(row["Comments"]), args[3], location);
                             PrintAppointment(client, Int32.Parse(args[1]));
                         }
                         else return 1;
