@@ -108,6 +108,48 @@ CREATE TABLE BatchMessages (
     PRIMARY KEY (BatchMessageId)
 );
 
+-- The Booker merchant's employees imported, each with the appointment resource it books.
+CREATE TABLE BookerEmployees (
+    Id INT NOT NULL AUTO_INCREMENT,
+    EmployeeId INT NOT NULL DEFAULT 0,
+    EmployeeFirstName VARCHAR(100) NULL DEFAULT '',
+    EmployeeLastName VARCHAR(100) NULL DEFAULT '',
+    ApptResourceId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The Booker merchant's locations imported, each with the practice location it is.
+CREATE TABLE BookerLocations (
+    Id INT NOT NULL AUTO_INCREMENT,
+    LocationId INT NOT NULL DEFAULT 0,
+    LocationName VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- How far the import of a Booker location has come, one row per location and kind of records.
+CREATE TABLE BookerSync (
+    Id INT NOT NULL AUTO_INCREMENT,
+    LocationId INT NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    FromDate DATETIME NULL,
+    ToDate DATETIME NULL,
+    PageNumber INT NOT NULL DEFAULT 0,
+    PageSize INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
+-- The Booker merchant's treatments imported, each with the appointment type it is.
+CREATE TABLE BookerTreatments (
+    Id INT NOT NULL AUTO_INCREMENT,
+    TreatmentId INT NOT NULL DEFAULT 0,
+    TreatmentCategoryName VARCHAR(100) NULL DEFAULT '',
+    TreatmentSubCategoryName VARCHAR(100) NULL DEFAULT '',
+    TreatmentName VARCHAR(100) NULL DEFAULT '',
+    ApptTypeId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
+);
+
 CREATE TABLE BillingPrice (
     BillingPriceId INT NOT NULL AUTO_INCREMENT,
     CptHcpcs_Code VARCHAR(100) NULL DEFAULT '',
@@ -435,6 +477,7 @@ CREATE TABLE ClinicalMedications (
     RxNormCode VARCHAR(100) NULL DEFAULT '',
     DrugDBTypeID VARCHAR(100) NULL DEFAULT '',
     MedicationId INT NOT NULL DEFAULT 0,
+    Guid VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (CMedicationId)
 );
 
@@ -633,6 +676,15 @@ CREATE TABLE ClinicalVitalSigns (
     PH DECIMAL(12,2) NOT NULL DEFAULT 0,
     OSPercent DECIMAL(12,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (CVitalSignId)
+);
+
+-- The medical coding service the practice looks codes up in (one row, Id 1): its address (ending in a slash), user and password.
+CREATE TABLE ConfigOptumCodeService (
+    Id INT NOT NULL,
+    Url VARCHAR(255) NULL DEFAULT '',
+    User VARCHAR(100) NULL DEFAULT '',
+    Password VARCHAR(100) NULL DEFAULT '',
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE ConfigRamp (
@@ -1048,7 +1100,7 @@ CREATE TABLE HL7MessageServerQueueMessages (
     ApptDate DATETIME NULL,
     MessageText2 LONGBLOB NULL,
     LastUpdated DATETIME NULL,
-    HiddenDate DATETIME NULL,
+    HiddenDate DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
     StorageId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (QueueMessageId)
 );
@@ -1122,7 +1174,28 @@ CREATE TABLE HL7MessageServers (
     UrlInvite VARCHAR(100) NULL DEFAULT '',
     UrlInviteLabel VARCHAR(100) NULL DEFAULT '',
     TotalMessages INT NOT NULL DEFAULT 0,
+    MyJaltaLioLastPatientsDownload DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
     PRIMARY KEY (HL7MessageServerId)
+);
+
+-- The messages a message server has sent (the start of each; the whole text in the storage).
+CREATE TABLE Hl7MessageServerOutgoingMessages (
+    OutgoingMessageId INT NOT NULL AUTO_INCREMENT,
+    Hl7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    MessageText TEXT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (OutgoingMessageId)
+);
+
+-- The messages a message server has processed (the portal sync's: one a patient synced, its text in the storage).
+CREATE TABLE Hl7MessageServerProcessedMessages (
+    ProcessedMessageId INT NOT NULL AUTO_INCREMENT,
+    Hl7MessageServerId INT NOT NULL DEFAULT 0,
+    CreateDate DATETIME NULL,
+    MessageText MEDIUMTEXT NULL,
+    StorageId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProcessedMessageId)
 );
 
 CREATE TABLE IncomingCareSummaries (
@@ -1242,13 +1315,15 @@ CREATE TABLE InventoryByLocationChanges (
 );
 
 -- The practice's cloud settings (one row, Id 1): the service facility whose address the prescribe
--- service has as the practice's.
+-- service has as the practice's, the addresses of the cloud's Direct message and portal sync services.
 CREATE TABLE JaltaLioCloud (
     Id INT NOT NULL,
     MembershipUserName VARCHAR(50) NULL DEFAULT '',
     MembershipPassword VARCHAR(255) NULL DEFAULT '',
     PrescribeServiceFacilityId INT NOT NULL DEFAULT 0,
     ReminderServiceApplicationUrl VARCHAR(255) NULL DEFAULT '',
+    DirectMessageServiceUrl VARCHAR(255) NULL DEFAULT '',
+    MyJaltaLioMyJaltaLioSyncServiceUrl VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 
@@ -1585,6 +1660,7 @@ CREATE TABLE PatientAppointmentProcedureOfInterests (
 CREATE TABLE PatientAppointments (
     PatientId INT NOT NULL DEFAULT 0,
     ApptId INT NOT NULL AUTO_INCREMENT,
+    BookerId INT NOT NULL DEFAULT 0,
     Provider VARCHAR(100) NULL DEFAULT '',
     Facility VARCHAR(100) NULL DEFAULT '',
     External_ApptId VARCHAR(100) NULL DEFAULT '',
@@ -2113,7 +2189,7 @@ CREATE TABLE PatientConsent (
     PhotosMedical TINYINT(1) NOT NULL DEFAULT 0,
     PhotosOffice TINYINT(1) NOT NULL DEFAULT 0,
     PhotosInternet TINYINT(1) NOT NULL DEFAULT 0,
-    PhotosDate DATETIME NULL,
+    PhotosDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PhotoLimitation VARCHAR(255) NULL DEFAULT '',
     PreferredContactMethod INT NOT NULL DEFAULT 0,
     WorkBTCId INT NOT NULL DEFAULT 0,
@@ -2513,10 +2589,10 @@ CREATE TABLE PatientQuotes (
 );
 
 CREATE TABLE PatientRaces (
-    Id INT NOT NULL AUTO_INCREMENT,
+    PatientRaceId INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL,
     RaceId INT NOT NULL,
-    PRIMARY KEY (Id)
+    PRIMARY KEY (PatientRaceId)
 );
 
 -- Patients a patient referred (PatientId referred PatientReferredId).
@@ -2532,6 +2608,16 @@ CREATE TABLE PatientRegNotes (
     PatientId INT NOT NULL,
     RTFNotes TEXT NULL,
     PRIMARY KEY (PatientId)
+);
+
+-- The fields of the online registration (by system type) and whether each is shown and required.
+CREATE TABLE PatientRegistrationFields (
+    Id INT NOT NULL AUTO_INCREMENT,
+    Field INT NOT NULL DEFAULT 0,
+    Visibility INT NOT NULL DEFAULT 0,
+    SystemType INT NOT NULL DEFAULT 0,
+    Value TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (Id)
 );
 
 CREATE TABLE PatientRespParty (
@@ -2589,6 +2675,7 @@ CREATE TABLE Patients (
     MyJaltaLioId INT NOT NULL DEFAULT 0,
     LastUpdated DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     LastSent DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    BookerId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PatientId)
 );
 
@@ -2728,6 +2815,36 @@ CREATE TABLE PaymentTypes (
     SendHL7 TINYINT(1) NOT NULL DEFAULT 0,
     CodeHL7 VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (PaymentTypeId)
+);
+
+-- The e-prescribing messages waiting for the prescriber: the pharmacies' renewal requests, and then the answers
+-- the service reports for them (kept until the answer is downloaded, then marked deleted).
+CREATE TABLE PendingPrescriptionMessages (
+    PendingMessageId INT NOT NULL AUTO_INCREMENT,
+    MessageDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    MessageTypeName VARCHAR(100) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    Provider VARCHAR(100) NULL DEFAULT '',
+    ServiceFacilityId INT NOT NULL DEFAULT 0,
+    Location VARCHAR(100) NULL DEFAULT '',
+    PatientId INT NOT NULL DEFAULT 0,
+    PatientLastName VARCHAR(100) NULL DEFAULT '',
+    PatientFirstName VARCHAR(100) NULL DEFAULT '',
+    PatientDOB DATETIME NULL,
+    MedicationName VARCHAR(255) NULL DEFAULT '',
+    PharmacyGuid VARCHAR(64) NULL DEFAULT '',
+    PharmacyNCPDPID VARCHAR(50) NULL DEFAULT '',
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    RefillRequestGuid VARCHAR(64) NULL DEFAULT '',
+    Status VARCHAR(100) NULL DEFAULT '',
+    Dispense VARCHAR(100) NULL DEFAULT '',
+    Refills VARCHAR(100) NULL DEFAULT '',
+    ResponseCode VARCHAR(10) NULL DEFAULT '',
+    ResponseFreeText TEXT NULL,
+    ResponseDateTime DATETIME NULL,
+    SentStatusMessage TEXT NULL,
+    Deleted TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (PendingMessageId)
 );
 
 CREATE TABLE Pharmacies (
@@ -3177,6 +3294,32 @@ CREATE TABLE RefSourceItems (
     PRIMARY KEY (RefSourceItemId)
 );
 
+-- The summaries released with a patient's records (ReleaseHistory): one row a release.
+CREATE TABLE ReleaseCCRs (
+    ReleaseCCRId INT NOT NULL AUTO_INCREMENT,
+    ReleaseHistoryId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
+    CCRText MEDIUMTEXT NULL,
+    PRIMARY KEY (ReleaseCCRId)
+);
+
+-- The releases of a patient's records: when, by whom, how and to whom.
+CREATE TABLE ReleaseHistory (
+    ReleaseHistoryId INT NOT NULL AUTO_INCREMENT,
+    PatientId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    ReleaseMethod VARCHAR(100) NULL DEFAULT '',
+    ReleaseDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    RecipientName VARCHAR(100) NULL DEFAULT '',
+    RecipientEmail VARCHAR(100) NULL DEFAULT '',
+    RecipientPhone VARCHAR(100) NULL DEFAULT '',
+    RecipientFax VARCHAR(100) NULL DEFAULT '',
+    RecipientOrganization VARCHAR(100) NULL DEFAULT '',
+    RecipientAddress VARCHAR(255) NULL DEFAULT '',
+    ProviderId INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ReleaseHistoryId)
+);
+
 CREATE TABLE Roles (
     RoleName VARCHAR(100) NULL DEFAULT '',
     Description TEXT NULL,
@@ -3501,6 +3644,9 @@ CREATE TABLE SwellIntegration (
     Id INT NOT NULL AUTO_INCREMENT,
     ApiToken VARCHAR(100) NULL DEFAULT '',
     IsConnected TINYINT(1) NOT NULL DEFAULT 0,
+    CompanyId INT NOT NULL DEFAULT 0,
+    UserId INT NOT NULL DEFAULT 0,
+    SSOToken VARCHAR(255) NULL DEFAULT '',
     PRIMARY KEY (Id)
 );
 
@@ -3526,6 +3672,7 @@ CREATE TABLE SwellQueue (
     LocationName VARCHAR(100) NULL DEFAULT '',
     LastError VARCHAR(100) NULL DEFAULT '',
     LastErrorDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    SyncedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     PRIMARY KEY (Id)
 );
 
@@ -4008,6 +4155,7 @@ CREATE TABLE ClinicalImmunizations (
     PatientId INT NOT NULL DEFAULT 0,
     DeletedUserId INT NOT NULL DEFAULT 0,
     immunizationid INT NOT NULL DEFAULT 0,
+    ExternalID VARCHAR(100) NULL DEFAULT '',
     PRIMARY KEY (cimmunizationid)
 );
 
@@ -4348,6 +4496,7 @@ CREATE TABLE ClinicalTissueExpanders (
     catalognumber VARCHAR(100) NULL DEFAULT '',
     lotnumber VARCHAR(100) NULL DEFAULT '',
     DeletedUserId INT NOT NULL DEFAULT 0,
+    PatientId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CTissueExpanderId)
 );
 
@@ -4422,6 +4571,9 @@ CREATE TABLE Prescriptions (
     PrescribedDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Allergies TEXT NULL,
     Comments TEXT NULL,
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    RefillRequestGuid VARCHAR(64) NULL DEFAULT '',
+    Type VARCHAR(50) NULL DEFAULT '',
     PRIMARY KEY (PrescriptionId)
 );
 
@@ -4439,6 +4591,22 @@ CREATE TABLE PrescriptionDetails (
     ScheduleLevel VARCHAR(100) NULL DEFAULT '',
     FaxJobId VARCHAR(100) NULL DEFAULT '',
     PrescriptionDetailId INT NOT NULL AUTO_INCREMENT,
+    UserId INT NOT NULL DEFAULT 0,
+    Location VARCHAR(100) NULL DEFAULT '',
+    DrugId INT NOT NULL DEFAULT 0,
+    MedName VARCHAR(255) NULL DEFAULT '',
+    Dispense VARCHAR(100) NULL DEFAULT '',
+    Instructions TEXT NULL,
+    Refills VARCHAR(100) NULL DEFAULT '',
+    Archive VARCHAR(10) NULL DEFAULT '',
+    PrescriptionGuid VARCHAR(64) NULL DEFAULT '',
+    CMedicationId INT NOT NULL DEFAULT 0,
+    ScheduleLevel2 VARCHAR(100) NULL DEFAULT '',
+    PrintLeaflet VARCHAR(10) NULL DEFAULT '',
+    ResponseCode VARCHAR(10) NULL DEFAULT '',
+    ResponseFreeText TEXT NULL,
+    SentStatusMessage TEXT NULL,
+    DeletedUserId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (PrescriptionDetailId)
 );
 
@@ -4526,12 +4694,26 @@ CREATE TABLE PatientPermAddress (
     PRIMARY KEY (PatientId)
 );
 
+-- A patient's vitamins and supplements; those recommended by a dispensary treatment plan keep its clinic, plan and
+-- variant, with the quantities recommended and purchased.
 CREATE TABLE ClinicalVitaminsSupplements (
+    Id INT NOT NULL AUTO_INCREMENT,
     PatientId INT NOT NULL DEFAULT 0,
     Active TINYINT(1) NOT NULL DEFAULT 0,
     Description TEXT NULL,
+    Brand VARCHAR(255) NULL DEFAULT '',
+    Instructions TEXT NULL,
     DeletedUserId INT NOT NULL DEFAULT 0,
-    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00'
+    DeletedDate DATETIME NULL,
+    EntryDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
+    CreatedDate DATETIME NULL,
+    CreatedUserId INT NOT NULL DEFAULT 0,
+    FullscriptClinicId VARCHAR(100) NULL DEFAULT '',
+    FullscriptTreatmentPlanId VARCHAR(100) NULL DEFAULT '',
+    FullscriptVariantId VARCHAR(100) NULL DEFAULT '',
+    FullscriptQuantityRecommended INT NULL,
+    FullscriptQuantityPurchased INT NULL,
+    PRIMARY KEY (Id)
 );
 
 -- Views the billing and report SQL joins. Provider and facility of a bill line: the provider of
@@ -4712,6 +4894,8 @@ INSERT INTO SystemList (SystemListId, SystemListGroupId, Systemlistgrouplabel, S
     (40, 2, 'Charge Item Type', 'Membership'), (41, 9, 'Commission Type', 'Seller'), (42, 9, 'Commission Type', 'Provider');
 -- The settings of the web lead form (ConfigRamp.Update changes its one row).
 INSERT INTO ConfigRamp (Id) VALUES (1);
+-- The coding service settings (ConfigOptumCodeService.Update changes its one row).
+INSERT INTO ConfigOptumCodeService (Id) VALUES (1);
 INSERT INTO Users (UserId, Username, FirstName, LastName) VALUES (1, 'admin', 'Admin', '');
 
 -- The practice's cloud settings row: the practice it belongs to (a restored database is told its new one).
