@@ -3,7 +3,7 @@
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
 # jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them, and
 # membership.sql, sms.sql, hl7.sql, prescribeservice.sql, ramp.sql, myjaltaliomessage.sql, reminder.sql, calendar.sql,
-# carecredit.sql and walnut.sql into the databases of those names, and
+# carecredit.sql, walnut.sql and booker.sql into the databases of those names, and
 # practices.sql also into the database practices, the name some of the given SQL uses.
 # The practices file holds the practice "demo", so PRACTICE must be PRACTICES with "practices" replaced by "demo":
 # that is where a connection string base "...;Database=<prefix>{practice};" finds it.
@@ -20,7 +20,7 @@ schema_load() {
     done
     # The service databases keep the fixed names the code gives them; some given SQL names the practices database
     # by its fixed name "practices" as well.
-    for db in membership sms hl7 prescribeservice ramp myjaltaliomessage reminder calendar carecredit walnut; do
+    for db in membership sms hl7 prescribeservice ramp myjaltaliomessage reminder calendar carecredit walnut booker; do
         "${client[@]}" -e "DROP DATABASE IF EXISTS $db; CREATE DATABASE $db;" || return 1
         "${client[@]}" "$db" < "$dir/$db.sql" || return 1
     done

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using JaltaLio.Tests.DatabaseMoreJobs;
@@ -13,7 +14,7 @@ namespace JaltaLio.Tests.Partners
         public NotificationDeviceTests() : base("t031n")
         {
             SetAppSettings("NotificationsServiceFolder=" + Path.Combine(folder, "notifications"));
-            service = new PartnerServices.NotificationsService(Services.Setting("NotificationsApiUrl"));
+            service = new PartnerServices.NotificationsService(ConfigurationManager.AppSettings["NotificationsApiUrl"]);
         }
 
         public override void Dispose()

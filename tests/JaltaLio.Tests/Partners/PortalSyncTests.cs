@@ -34,7 +34,7 @@ namespace JaltaLio.Tests.Partners
             var thread = new System.Threading.Thread(() => portal = new PartnerServices.MyJaltaLioSyncService(port));
             thread.Start();
             thread.Join();
-            api = new PartnerServices.MyJaltaLioAutoSyncService(Services.Setting("JaltaLioMyJaltaLioSyncApiUrl"), "autosync", "secret", "1");
+            api = new PartnerServices.MyJaltaLioAutoSyncService(ConfigurationManager.AppSettings["JaltaLioMyJaltaLioSyncApiUrl"], "autosync", "secret", "1");
             CloudEndpoints.Ensure("MyJaltaLioMyJaltaLioSyncService", "MyJaltaLioMyJaltaLioSyncService.IMyJaltaLioMyJaltaLioSyncService");
 
             // The practice's portal: its account, message server (which asks the portal for the account's member id) and member id.

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using JaltaLio.Tests.DatabaseMoreJobs;
@@ -16,7 +17,7 @@ namespace JaltaLio.Tests.Partners
         {
             PracticeTimeZoneUtc("t031s");
             SetAppSettings("SwellServiceFolder=" + Path.Combine(folder, "swell"));
-            service = new PartnerServices.SwellService(Services.Setting("SwellApiUrl"));
+            service = new PartnerServices.SwellService(ConfigurationManager.AppSettings["SwellApiUrl"]);
             Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName, DOB) VALUES (7, 'Doe', 'Jane', '1980-02-15');", "t031s_demo");
             location = client.ServiceFacilities.Insert("Main Office", "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
             client.Providers.Insert("Dr Smith", "", "Dr", "", "Smith", "", "", "", "", "", "", "", "", "", "", false, 0, 0, 0, 0, "", "", "", "", "", "", 0, 0, false, "", "", false, false, "");
