@@ -14,20 +14,6 @@ namespace JaltaLio.Example
     static partial class Program
     {
         /// <summary>
-        /// The request that the web host gives the code (its cache keeps what the code has read from SSM): the application's
-        /// folder and virtual path, as the host records them for the app domain, and a request to it.
-        /// </summary>
-        static void WebHostRequest()
-        {
-            if (System.Web.HttpContext.Current != null) return;
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
-            AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(Object).Assembly.Location));
-            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(TextWriter.Null));
-        }
-
-        /// <summary>
         /// What the practice's Booker import does for one Booker location: the customers created and the appointments
         /// modified since the location's last import (BookerSync: type 1 customers, 2 appointments) read a page at a
         /// time, each customer made or found as the patient of its Booker id, each appointment made or changed as the
@@ -230,7 +216,7 @@ namespace JaltaLio.Example
                         Console.WriteLine(check["Message"]);
                         return 2;
                     }
-                    WebHostRequest();
+                    WebHostContext();
                     client.Patients.UpdateMergePatient(from, to, DateTime.Now);
                     Console.WriteLine("patient " + from + " merged into " + to + "; appointments of " + to + ":");
                     Print(client.PatientAppointments.GetByPatientId(to).Tables[0], "apptid", "apptdate", "provider", "reason");

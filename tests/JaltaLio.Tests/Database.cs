@@ -35,6 +35,8 @@ namespace JaltaLio.Tests
 
         public void Dispose()
         {
+            // The pooled connections of the class's databases would stay open, up to the server's limit over all classes.
+            MySqlConnection.ClearAllPools();
             foreach (var name in created) Run("DROP DATABASE IF EXISTS `" + name + "`;");
         }
     }

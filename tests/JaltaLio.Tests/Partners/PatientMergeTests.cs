@@ -31,8 +31,6 @@ namespace JaltaLio.Tests.Partners
             client.Practices.insertRole(true, "RxPhoto");
             Database.Run("INSERT INTO practices (Id, Name, MembershipUserName, PhoneNumber) VALUES (1, 'Demo Practice', 'demo', '+15555550100');", "sms");
             Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName, DOB) VALUES (7, 'Doe', 'Jane', '1980-02-15'), (8, 'Doe', 'Janet', '1980-02-15');", "t031m_demo");
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
             // The web host's configuration, taken over with the request, is given the settings again.
             SetAppSettings(settings);

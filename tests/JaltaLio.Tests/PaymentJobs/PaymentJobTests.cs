@@ -54,8 +54,7 @@ namespace JaltaLio.Tests.PaymentJobs
                 "WalnutClientId=/t030p/walnut/client-id", "WalnutSecretKey=/t030p/walnut/secret-key",
                 "AspireClientId=t030p", "AspireClientSecret=t030p-secret", "CoverWellApiKey=t030p-key",
                 "TwillioAccountSid=ACt030p", "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
-                "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio");
-            Environment.SetEnvironmentVariable("SimpleSystemsManagementFolder", Path.Combine(folder, "ssm"));
+                "TelnyxWebhookFailoverUrl=http://127.0.0.1/telnyx-failover", "TelnyxMessagingProfilePrefix=JaltaLio", "SimpleSystemsManagementFolder=" + Path.Combine(folder, "ssm"));
             Environment.SetEnvironmentVariable("TwilioFolder", Path.Combine(folder, "twilio"));
             practice = client.LoggedPracticeMembershipUserName;
             user = client.LoggedUserName;
