@@ -507,6 +507,7 @@ CREATE TABLE ClinicalPastSurgeries (
     EndDate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     Reason TEXT NULL,
     Comment TEXT NULL,
+    ExternalId INT NOT NULL DEFAULT 0,
     PRIMARY KEY (CPastSurgeryId)
 );
 

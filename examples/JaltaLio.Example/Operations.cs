@@ -255,6 +255,7 @@ namespace JaltaLio.Example
                     if (!Convert.ToBoolean(adt["First"]))
                     {
                         Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
+                        client.Practices.insertRole(false, "Integrations");
                         return 1;
                     }
                     var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], ParseDate(args[2]), DateTime.Now);
@@ -262,6 +263,8 @@ namespace JaltaLio.Example
                     var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
                     Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
                     foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
+                    // The integrations API stand-in serves only while this job runs, so the role goes off with it.
+                    client.Practices.insertRole(false, "Integrations");
                     return 0;
                 }
             });

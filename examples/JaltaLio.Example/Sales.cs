@@ -152,7 +152,7 @@ namespace JaltaLio.Example
         // Job 23, discounts and promotions.
         static void RegisterDiscounts()
         {
-            Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off every procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
+            Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off the procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
             {
                 if (args.Length < 8) return 1;
                 var id = Int32.Parse(args[0]);
@@ -161,7 +161,7 @@ namespace JaltaLio.Example
                 {
                     var procedure = client.Procedures.Insert(0, args[1], "", true, "", false, false, 0, price, 0, 0, 0, "", false);
                     var promotion = client.PromotionalDiscounts.Insert(DateTime.Today, DateTime.Today.AddMonths(1), args[4], 0, false, (Int32)PatientDiscountType.Percent, ParseAmount(args[5]), 0, 0, "",
-                        true, true, true, true, true, true, true, new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>());
+                        true, true, false, false, true, true, true, new List<Int32>(), new List<Int32>(), new List<Int32> { procedure }, new List<Int32>(), new List<Int32>(), new List<Int32>(), new List<Int32>());
                     Console.WriteLine("promotion " + promotion + " " + args[4] + ": " + args[5] + "% off");
 
                     // The promotion on the quote's procedure line, then the quote turned into an invoice.

@@ -30,7 +30,7 @@ namespace JaltaLio.Example
                     web.PatientNotes.Insert(id, DateTime.Now, "Added over HTTP", 0, 0, "", 0);
                     var patient = web.Patients.GetById(id);
                     var address = web.PatientPresentAddress.GetByPatientId(id);
-                    Console.WriteLine("patient " + web.Patients.GetIdByLastNameAndFirstNameAndDob(args[2], args[3], dob) + ": " + patient["FirstName"] + " " + patient["LastName"] + " " + Convert.ToDateTime(patient["DOB"]).ToString("yyyy-MM-dd") + " " + web.PatientPersonalInfo.GetEmailByPatientId(id) + ", " + address["Address"] + ", " + address["City"] + ", " + address["State"] + " " + address["Zip"]);
+                    Console.WriteLine("patient " + id + " (the first of that name and birth date: " + web.Patients.GetIdByLastNameAndFirstNameAndDob(args[2], args[3], dob) + "): " + patient["FirstName"] + " " + patient["LastName"] + " " + Convert.ToDateTime(patient["DOB"]).ToString("yyyy-MM-dd") + " " + web.PatientPersonalInfo.GetEmailByPatientId(id) + ", " + address["Address"] + ", " + address["City"] + ", " + address["State"] + " " + address["Zip"]);
                     Print(web.PatientNotes.GetByPatientForMessageListBox(id).Tables[0], "NoteDate", "Username", "Notes");
 
                     var when = ParseDate(args[5]);
