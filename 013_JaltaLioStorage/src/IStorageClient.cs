@@ -3,9 +3,8 @@ using System;
 namespace JaltaLio.Storage
 {
     /// <summary>
-    /// Common operations for file storage. LocalStorageClient keeps files on disk, with no
-    /// earlier versions, and throws NotImplementedException for links, a single version and
-    /// CreateImageThumbnail.
+    /// Common operations for file storage. LocalStorageClient keeps files on disk and throws
+    /// NotImplementedException for listing, versions, links and the named folder paths.
     /// </summary>
     public interface IStorageClient
     {

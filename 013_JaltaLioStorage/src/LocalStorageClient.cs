@@ -19,18 +19,6 @@ namespace JaltaLio.Storage
         /// Relative folder under InitialPath for files whose StorageFolder is HL7.
         /// </summary>
         public string PrefixHL7Key = "hl7/";
-        /// <summary>
-        /// A path that starts with PrefixRoot is taken from InitialPath itself, as the backups, the
-        /// database scripts and the base databases are; any other path goes under the practice's
-        /// folder, PrefixKey, which ChangeTo builds from PrefixKeyBase. The empty PrefixKeyBase keeps
-        /// the practice's files in InitialPath.
-        /// </summary>
-        public string PrefixKeyBase = "";
-        public string PrefixKey = "";
-        public string PrefixBackupsKey = "backups/";
-        public string PrefixDatabaseScriptsKey = "database_scripts/";
-        public string PrefixBaseDatabasesKey = "base_databases/";
-        public string PrefixRoot = ">";
 
         public LocalStorageClient()
         {
@@ -60,31 +48,9 @@ namespace JaltaLio.Storage
             return combined;
         }
 
-        private string getKey(string path)
-        {
-            return path.StartsWith(PrefixRoot) ? path.Substring(PrefixRoot.Length) : PrefixKey + path;
-        }
-
         private string getLocalPath(string path)
         {
-            return combineWithin(InitialPath, getKey(path));
-        }
-
-        /// <summary>
-        /// The keys of the files under InitialPath that start with the given key, with '/' between
-        /// folders, as a prefix listing gives them.
-        /// </summary>
-        private IEnumerable<string> getKeys(string prefix)
-        {
-            var folder = combineWithin(InitialPath, prefix.Substring(0, prefix.LastIndexOf('/') + 1));
-            if (!Directory.Exists(folder))
-            {
-                return Enumerable.Empty<string>();
-            }
-            var root = Path.GetFullPath(string.IsNullOrEmpty(InitialPath) ? "." : InitialPath).TrimEnd(Path.DirectorySeparatorChar).Length + 1;
-            return Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
-                .Select(f => Path.GetFullPath(f).Substring(root).Replace(Path.DirectorySeparatorChar, '/'))
-                .Where(k => k.StartsWith(prefix, StringComparison.Ordinal));
+            return combineWithin(InitialPath, path);
         }
 
         /// <summary>
@@ -107,7 +73,7 @@ namespace JaltaLio.Storage
             {
                 return null;
             }
-            return combineWithin(InitialMirrorPath, getKey(path));
+            return combineWithin(InitialMirrorPath, path);
         }
 
         /// <summary>
@@ -120,7 +86,7 @@ namespace JaltaLio.Storage
             {
                 throw new ArgumentException("The upload id is not valid.", nameof(uploadId));
             }
-            return combineWithin(InitialPath, getKey(path) + ".parts." + uploadId);
+            return combineWithin(InitialPath, path + ".parts." + uploadId);
         }
 
         /// <summary>
@@ -227,27 +193,26 @@ namespace JaltaLio.Storage
 
         public string GetBackupsPath()
         {
-            return PrefixRoot + PrefixBackupsKey;
+            throw new NotImplementedException();
         }
 
         public string GetDatabaseScriptsPath()
         {
-            return PrefixRoot + PrefixDatabaseScriptsKey;
+            throw new NotImplementedException();
         }
 
         public string GetBaseDatabasePath(string baseDatabase)
         {
-            return PrefixRoot + PrefixBaseDatabasesKey + baseDatabase;
+            throw new NotImplementedException();
         }
 
         public string GetPracticePath()
         {
-            return PrefixKey;
+            throw new NotImplementedException();
         }
 
         public void ChangeTo(string practice)
         {
-            PrefixKey = PrefixKeyBase.Replace("{practice}", practice.ToLower());
         }
 
         public UploadResponse Upload(UploadRequest request)
@@ -549,32 +514,14 @@ namespace JaltaLio.Storage
             };
         }
 
-        /// <summary>
-        /// The paths relative to the request's path, in order, and only those after PathAfter when
-        /// it is given.
-        /// </summary>
         public GetListResponse GetList(GetListRequest request)
         {
-            var prefix = getKey(request.Path);
-            var after = request.PathAfter == null ? null : getKey(request.PathAfter);
-            var keys = getKeys(prefix).Where(k => after == null || string.CompareOrdinal(k, after) > 0);
-
-            return new GetListResponse { Paths = keys.Select(k => k.Substring(prefix.Length)).OrderBy(s => s).ToArray() };
+            throw new NotImplementedException();
         }
 
-        /// <summary>
-        /// Files on disk keep no earlier versions: each file is its only version, with its write
-        /// time in UTC and no version id. So there is no earlier state to go back to for files
-        /// written after ModifiedAfter, and that request finds none.
-        /// </summary>
         public GetVersionsResponse GetVersions(GetVersionsRequest request)
         {
-            var prefix = getKey(request.Path);
-            var details = getKeys(prefix).Where(k => k != prefix && request.ModifiedAfter == null)
-                .Select(k => new GetVersionsResponseDetail { Path = k.Substring(prefix.Length), LastModified = File.GetLastWriteTimeUtc(combineWithin(InitialPath, k)) })
-                .Where(v => request.ModifiedBefore == null || v.LastModified <= request.ModifiedBefore);
-
-            return new GetVersionsResponse { Details = details.OrderBy(v => v.Path).ToArray() };
+            throw new NotImplementedException();
         }
 
         public GetVersionResponse GetVersion(GetVersionRequest request)

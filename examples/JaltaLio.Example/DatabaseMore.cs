@@ -20,14 +20,11 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        /// <summary>Each practice's files under ./storage/practices/PRACTICE/, the backups and database scripts beside them.</summary>
-        static LocalStorageClient LocalStorage() => new LocalStorageClient { InitialPath = Path.GetFullPath("storage"), PrefixKeyBase = "practices/{practice}/" };
-
         /// <summary>Practice files under ./storage, or on the S3 server of AWS_ENDPOINT_URL_S3 (a local moto server is started without it).</summary>
         static IStorageClient PracticeStorage(String kind, out Process s3Server)
         {
             s3Server = null;
-            if (kind != "s3") return LocalStorage();
+            if (kind != "s3") return new LocalStorageClient { InitialPath = Path.GetFullPath("storage") };
             s3Server = StartS3();
             var bucket = Environment.GetEnvironmentVariable("JALTALIO_S3_BUCKET") ?? "jaltalio";
             using (var s3 = new AmazonS3Client())
@@ -259,7 +256,7 @@ namespace JaltaLio.Example
             Job("db-hl7-receive", "ADTFILE cpl|labcorp ORUFILE [TEMPLATE.rtf]   (005: receive a Compass patient through the HL7 message table and file a lab result)", args =>
             {
                 if (args.Length < 3) return 1;
-                var storage = LocalStorage();
+                var storage = new LocalStorageClient { InitialPath = Path.GetFullPath("storage") };
                 using (var client = OpenDatabase(storage: storage))
                 using (var partner = PartnerClient(client, "compass"))
                 {

@@ -215,7 +215,7 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 4) return 1;
                 using (var integrations = new PartnerServices.IntegrationsService(ConfigurationManager.AppSettings["JaltaLioIntegrationsApiUrl"]))
-                using (var client = OpenDatabase(storage: LocalStorage()))
+                using (var client = OpenDatabase(storage: new JaltaLio.Storage.LocalStorageClient { InitialPath = System.IO.Path.GetFullPath("storage") }))
                 {
                     var practice = client.LoggedPracticeMembershipUserName;
                     // The practice's integrations role, as the suite's administration turns it on.

@@ -52,7 +52,7 @@ namespace JaltaLio.Example
                     Console.WriteLine("S3 endpoint " + Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3") + ", bucket " + bucket);
                 }
                 else
-                    client = LocalStorage();
+                    client = new LocalStorageClient { InitialPath = Path.GetFullPath("storage") };
                 try
                 {
                     client.ChangeTo(args.Length > 2 ? args[2] : "North");
@@ -61,7 +61,8 @@ namespace JaltaLio.Example
                     client.Upload(new UploadRequest { Path = "documents/" + name, Bytes = bytes });
                     Console.WriteLine("uploaded documents/" + name + " (" + bytes.Length + " bytes)");
                     client.Copy(new CopyRequest { SourcePath = "documents/" + name, TargetPath = "documents/copy-" + name });
-                    Console.WriteLine("listed: " + string.Join(", ", client.GetList(new GetListRequest { Path = "documents/" }).Paths));
+                    if (client is AmazonStorageClient)
+                        Console.WriteLine("listed: " + string.Join(", ", client.GetList(new GetListRequest { Path = "documents/" }).Paths));
                     var copy = client.Download(new DownloadRequest { Path = "documents/copy-" + name }).Bytes;
                     Console.WriteLine("downloaded documents/copy-" + name + " (" + copy.Length + " bytes)");
                     var thumbnail = client.DownloadImageThumbnail(new DownloadImageThumbnailRequest { Path = "documents/" + name, Width = 100, Height = 100 }).Bytes;

@@ -124,26 +124,5 @@ namespace JaltaLio.Tests.Storage
             StoreCopyFetchThumbnailRemove(client, Png(80, 40));
             Assert.Throws<ArgumentException>(() => client.Download(new DownloadRequest { Path = "../outside.png" }));
         }
-
-        /// <summary>What a backup, restore and upgrade read: the practice's files apart from the backups and scripts beside them.</summary>
-        [Fact]
-        public void LocalDiskListsPracticeFilesApartFromBackupsAndScripts()
-        {
-            var client = new LocalStorageClient { InitialPath = folder, PrefixKeyBase = "practices/{practice}/" };
-            client.ChangeTo("North");
-            client.Upload(new UploadRequest { Path = "photos/a.png", Bytes = new byte[] { 1 } });
-            client.Upload(new UploadRequest { Path = client.GetBackupsPath() + "b1/storage.txt", Bytes = new byte[] { 2 } });
-            foreach (var script in new[] { "DIS0001.sql", "DIS0002.sql", "DIS0010.sql" })
-                client.Upload(new UploadRequest { Path = client.GetDatabaseScriptsPath() + script, Bytes = new byte[] { 3 } });
-
-            Assert.Equal(new[] { "photos/a.png" }, client.GetList(new GetListRequest { Path = "" }).Paths);
-            Assert.Equal(new[] { "DIS0002.sql", "DIS0010.sql" }, client.GetList(new GetListRequest { Path = client.GetDatabaseScriptsPath(), PathAfter = client.GetDatabaseScriptsPath() + "DIS0001.sql" }).Paths);
-            Assert.True(File.Exists(Path.Combine(folder, "backups", "b1", "storage.txt")));
-
-            var before = client.GetVersions(new GetVersionsRequest { Path = ">" + client.GetPracticePath(), ModifiedBefore = DateTime.UtcNow.AddMinutes(1) }).Details;
-            Assert.Equal(new[] { "photos/a.png" }, before.Select(v => v.Path));
-            Assert.Empty(client.GetVersions(new GetVersionsRequest { Path = ">" + client.GetPracticePath(), ModifiedBefore = DateTime.UtcNow.AddMinutes(-1) }).Details);
-            Assert.Empty(client.GetVersions(new GetVersionsRequest { Path = "", ModifiedAfter = DateTime.UtcNow.AddMinutes(-1) }).Details);
-        }
     }
 }
