@@ -31,7 +31,40 @@ namespace JaltaLio.Example
                 foreach (var job in jobs.OrderBy(j => j.Key)) Console.WriteLine("  " + job.Key + " " + job.Value.Item1);
                 return 1;
             }
-            return jobs[args[0]].Item2(args.Skip(1).ToArray());
+            // A job that stops on its input without a word shows its usage; an exception it does not answer is one line.
+            var output = new NotingWriter(Console.Out);
+            Console.SetOut(System.IO.TextWriter.Synchronized(output));
+            try
+            {
+                var result = jobs[args[0]].Item2(args.Skip(1).ToArray());
+                return result == 1 && !output.Written ? Usage(args[0]) : result;
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(args[0] + ": " + e.GetBaseException().Message);
+                return 2;
+            }
+            finally
+            {
+                Console.SetOut(output.Inner);
+            }
+        }
+
+        /// <summary>Console output that notes whether anything was written to it.</summary>
+        sealed class NotingWriter : System.IO.TextWriter
+        {
+            public readonly System.IO.TextWriter Inner;
+            public Boolean Written;
+
+            public NotingWriter(System.IO.TextWriter inner) { Inner = inner; }
+
+            public override System.Text.Encoding Encoding => Inner.Encoding;
+
+            public override void Write(Char value) { Written = true; Inner.Write(value); }
+
+            public override void Write(String value) { Written = true; Inner.Write(value); }
+
+            public override void Flush() => Inner.Flush();
         }
     }
 }
