@@ -1,7 +1,8 @@
 # Loads the schema shipped beside 005 (005_JaltaLioDataAccessDatabase/sql) into the MariaDB that scripts/mariadb.sh
 # started (source this file after it).
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
-# jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them, and
+# jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them (and the
+# value sets of the quality measures, listumlsvaluesets.sql, into the shared tables after sharedtables.sql), and
 # membership.sql, sms.sql, hl7.sql, prescribeservice.sql, ramp.sql, myjaltaliomessage.sql, reminder.sql, calendar.sql,
 # carecredit.sql, walnut.sql and booker.sql into the databases of those names, and
 # practices.sql also into the database practices, the name some of the given SQL uses.
@@ -18,6 +19,7 @@ schema_load() {
         "${client[@]}" -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\`;" || return 1
         "${client[@]}" "$db" < "$dir/$file" || return 1
     done
+    "${client[@]}" "${names[1]}" < "$dir/listumlsvaluesets.sql" || return 1
     # The service databases keep the fixed names the code gives them; some given SQL names the practices database
     # by its fixed name "practices" as well.
     for db in membership sms hl7 prescribeservice ramp myjaltaliomessage reminder calendar carecredit walnut booker; do
