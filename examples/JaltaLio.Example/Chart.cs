@@ -232,9 +232,13 @@ namespace JaltaLio.Example
                 var age = args[1] + " yrs";
                 DateTime start = ParseDate(args[4]), end = ParseDate(args[5]);
                 Measures measure;
-                if (!Enum.TryParse(args.Length > 6 ? args[6] : "CMS_0165_Controlling_High_Blood_Pressure", out measure))
+                // The measures that 005's CQM computes; it has no query for the others.
+                var computed = new[] { Measures.CMS_0165_Controlling_High_Blood_Pressure, Measures.InfluenzaVaccination, Measures.PainAssessmentAndFollowUp, Measures.PneumococcalVaccination,
+                    Measures.FunctionalStatusAssessment_51_64, Measures.FunctionalStatusAssessment_65, Measures.FunctionalStatusAssessment_Over64, Measures.PreventiveCareAndScreening,
+                    Measures.ScreeningForDepressionAndFollowUpPlan_Over12, Measures.PatientSafetyAllMedicationsReviewed };
+                if (!Enum.TryParse(args.Length > 6 ? args[6] : "CMS_0165_Controlling_High_Blood_Pressure", out measure) || !computed.Contains(measure))
                 {
-                    Console.WriteLine("measures: " + String.Join(", ", Enum.GetNames(typeof(Measures)).Skip(1)));
+                    Console.WriteLine("measures: " + String.Join(", ", computed));
                     return 1;
                 }
                 using (var client = OpenDatabase())
