@@ -92,9 +92,11 @@ namespace JaltaLio.Example
                     var kind = args.Length > 1 ? args[1] : "";
                     if (kind == "injectable" && args.Length >= 7)
                     {
+                        var expires = ParseDate(args[4]);
+                        var units = Double.Parse(args[6], CultureInfo.InvariantCulture);
                         var injectable = client.ClinicalInjectables.Insert(id, now, args[2], 0);
-                        var lot = client.ClinicalInjectableLots.Insert(id, injectable, args[3], ParseDate(args[4]), "");
-                        client.ClinicalInjectionSites.Insert(id, injectable, lot, args[5], Double.Parse(args[6], CultureInfo.InvariantCulture), "");
+                        var lot = client.ClinicalInjectableLots.Insert(id, injectable, args[3], expires, "");
+                        client.ClinicalInjectionSites.Insert(id, injectable, lot, args[5], units, "");
                     }
                     else if (kind == "laser" && args.Length >= 6)
                     {
