@@ -75,7 +75,7 @@ namespace JaltaLio.Example
                     Console.WriteLine("social history:");
                     Print(client.ClinicalSocialHistory.GetByPatientId(id).Tables[0], "clinicalsocialhistoryid", "SocialHistoryName", "Detail");
                     Console.WriteLine("past surgeries:");
-                    Print(client.ClinicalPastSurgeries.GetByPatientForListView(id).Tables[0], "cpastsurgeryid", "startdate", "name", "reason");
+                    Print(client.ClinicalPastSurgeries.GetByPatientId(id).Tables[0], "cpastsurgeryid", "startdate", "type", "name", "reason");
                     Console.WriteLine("chief complaints:");
                     Print(client.ClinicalChiefComplaints.GetByPatientForListView(id).Tables[0], "CChiefComplaintId", "EntryDate", "Complaint", "Comments");
                 }
