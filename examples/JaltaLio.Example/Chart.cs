@@ -75,7 +75,7 @@ namespace JaltaLio.Example
                     Console.WriteLine("social history:");
                     Print(client.ClinicalSocialHistory.GetByPatientId(id).Tables[0], "clinicalsocialhistoryid", "SocialHistoryName", "Detail");
                     Console.WriteLine("past surgeries:");
-                    Print(client.ClinicalPastSurgeries.GetByPatientForListView(id).Tables[0], "cpastsurgeryid", "startdate", "name", "reason");
+                    Print(client.ClinicalPastSurgeries.GetByPatientId(id).Tables[0], "cpastsurgeryid", "startdate", "type", "name", "reason");
                     Console.WriteLine("chief complaints:");
                     Print(client.ClinicalChiefComplaints.GetByPatientForListView(id).Tables[0], "CChiefComplaintId", "EntryDate", "Complaint", "Comments");
                 }
@@ -92,9 +92,11 @@ namespace JaltaLio.Example
                     var kind = args.Length > 1 ? args[1] : "";
                     if (kind == "injectable" && args.Length >= 7)
                     {
+                        var expires = ParseDate(args[4]);
+                        var units = Double.Parse(args[6], CultureInfo.InvariantCulture);
                         var injectable = client.ClinicalInjectables.Insert(id, now, args[2], 0);
-                        var lot = client.ClinicalInjectableLots.Insert(id, injectable, args[3], ParseDate(args[4]), "");
-                        client.ClinicalInjectionSites.Insert(id, injectable, lot, args[5], Double.Parse(args[6], CultureInfo.InvariantCulture), "");
+                        var lot = client.ClinicalInjectableLots.Insert(id, injectable, args[3], expires, "");
+                        client.ClinicalInjectionSites.Insert(id, injectable, lot, args[5], units, "");
                     }
                     else if (kind == "laser" && args.Length >= 6)
                     {
@@ -232,9 +234,13 @@ namespace JaltaLio.Example
                 var age = args[1] + " yrs";
                 DateTime start = ParseDate(args[4]), end = ParseDate(args[5]);
                 Measures measure;
-                if (!Enum.TryParse(args.Length > 6 ? args[6] : "CMS_0165_Controlling_High_Blood_Pressure", out measure))
+                // The measures that 005's CQM computes; it has no query for the others.
+                var computed = new[] { Measures.CMS_0165_Controlling_High_Blood_Pressure, Measures.InfluenzaVaccination, Measures.PainAssessmentAndFollowUp, Measures.PneumococcalVaccination,
+                    Measures.FunctionalStatusAssessment_51_64, Measures.FunctionalStatusAssessment_65, Measures.FunctionalStatusAssessment_Over64, Measures.PreventiveCareAndScreening,
+                    Measures.ScreeningForDepressionAndFollowUpPlan_Over12, Measures.PatientSafetyAllMedicationsReviewed };
+                if (!Enum.TryParse(args.Length > 6 ? args[6] : "CMS_0165_Controlling_High_Blood_Pressure", out measure) || !computed.Contains(measure))
                 {
-                    Console.WriteLine("measures: " + String.Join(", ", Enum.GetNames(typeof(Measures)).Skip(1)));
+                    Console.WriteLine("measures: " + String.Join(", ", computed));
                     return 1;
                 }
                 using (var client = OpenDatabase())
