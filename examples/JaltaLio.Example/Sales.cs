@@ -304,13 +304,13 @@ namespace JaltaLio.Example
                     client.PatientBills.LockInvoiceProcess(id, bill, 0, DateTime.Today, true, Environment.MachineName, Environment.UserName, false);
                     PrintBill(client, bill);
 
-                    var refunded = client.PatientBillPayments.InsertRefund(bill, payment, client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash"), method, DateTime.Now, refund, "Refund",
-                        method == "Credit", 0, "", "", "", 0, 0, 0, null, false, Environment.MachineName, Environment.MachineName, Environment.UserName, false, "");
-                    if (!Convert.ToBoolean(refunded["Refunded"]))
-                    {
-                        Console.WriteLine("refused: " + refunded["Message"]);
-                        return 2;
-                    }
+                    // Cash or Credit marked as a refund method of the practice, as its payment methods setup does; the refund
+                    // goes the refund form's way, whose checks come before anything of it is written.
+                    var refundMethod = client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash");
+                    client.PaymentMethods.Update(refundMethod, method, 0, false, false, method != "Cash", true);
+                    var code = Refused(() => client.Billing.AddRefund(client.LoggedPracticeMembershipUserName, client.LoggedUserName, payment, DateTime.Now, refundMethod, refund, "Refund",
+                        new List<BillingRefundItem>(), Environment.MachineName, Environment.MachineName, Environment.UserName));
+                    if (code != 0) return code;
                     Console.WriteLine("refunded " + refund + " (" + method + ")");
                     if (writeOff > 0)
                     {

@@ -189,10 +189,17 @@ namespace JaltaLio.Tests.SalesJobs
             var payment = Pay(bill, "Cash", 100);
             client.PatientBills.LockInvoiceProcess(patient, bill, 0, DateTime.Today, true, "pc", "user", false);
 
-            DataRow Refund(String method, Double amount) => client.PatientBillPayments.InsertRefund(bill, payment, client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash"), method,
-                DateTime.Now, amount, "", method == "Credit", 0, "", "", "", 0, 0, 0, null, false, "pc", "pc", "user", false, "");
-            Assert.True(Convert.ToBoolean(Refund("Cash", 20)["Refunded"]));
-            Assert.True(Convert.ToBoolean(Refund("Credit", 10)["Refunded"]));
+            // Cash and Credit are refund methods of the practice; refunds go the refund form's way.
+            void Refund(String method, Double amount)
+            {
+                var refundMethod = client.PaymentMethods.GetIdByLabel(method, method, false, false, method != "Cash");
+                client.PaymentMethods.Update(refundMethod, method, 0, false, false, method != "Cash", true);
+                client.Billing.AddRefund("demo", "admin", payment, DateTime.Now, refundMethod, amount, "", new List<BillingRefundItem>(), "pc", "pc", "user");
+            }
+            Refund("Cash", 20);
+            Refund("Credit", 10);
+            // More than is left of the payment is refused and writes nothing: the totals, the credits and the drawer below stay.
+            Assert.Equal("Refund amount should not be greater than remaining payment amount", Assert.Throws<Exception>(() => Refund("Cash", 80)).Message);
             client.PatientBillPayments.InsertWriteOff(bill, DateTime.Now, 30, "", false, false, patient, false, null);
 
             Assert.Equal(new[] { 70.0, 0 }, new[] { Total(bill, "TotalPaid"), Total(bill, "BalanceDue") });
@@ -206,9 +213,7 @@ namespace JaltaLio.Tests.SalesJobs
             Assert.Equal(new Dictionary<String, Double> { { "Cash", 80 }, { "Credit", -10 }, { "Write-Off", 30 } }, collected);
 
             // With the drawer closed a cash refund is not made.
-            var refused = Refund("Cash", 5);
-            Assert.False(Convert.ToBoolean(refused["Refunded"]));
-            Assert.Contains("no cash drawer currently open", refused["Message"].ToString());
+            Assert.Contains("no cash drawer currently open", Assert.Throws<Exception>(() => Refund("Cash", 5)).Message);
         }
     }
 }
