@@ -127,7 +127,7 @@ namespace JaltaLio.Example
                         {
                             client.Billing.AddInvoicePrepaidItem(new BillingAddInvoicePrepaidItemRequest
                             {
-                                InvoiceId = later, PartiallyRedeemEnabled = true, ItemType = "product", ItemId = product, ItemName = Convert.ToString(client.Products.GetById(product)["ProductName"]),
+                                InvoiceId = later, PartiallyRedeemEnabled = true, ItemType = "product", ItemId = product, ItemName = Convert.ToString(client.Products.GetById(product)?["ProductName"]),
                                 Quantity = ParseAmount(args[3]), RedeemDate = DateTime.Today, SellerId = client.LoggedUserId
                             });
                         }
