@@ -157,14 +157,20 @@ namespace JaltaLio.Example
                         else
                         {
                             // A card-in-hand payment is reversed on its terminal, a card-on-file one through the processor.
+                            var terminal = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX;
                             DataRow voided = null;
-                            code = Refused(() => voided = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX
-                                ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2])));
+                            code = Refused(() => voided = terminal ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2])));
                             if (code == 0)
                             {
                                 code = Convert.ToBoolean(voided["Result"]) ? 0 : 2;
                                 Console.WriteLine(code == 0 ? "voided " + args[2] + " of payment " + paymentId + ", Payrix transaction " + voided["payrixTransactionId"] : "refused: " + voided["errors"]);
                             }
+                            // The voided amount comes off the invoice as a refund of the payment tied to the void's transaction,
+                            // in the method the refund form gives back such a payment with.
+                            var label = terminal ? "Credit Card" : "SecurePayNOW";
+                            if (code == 0)
+                                client.PatientBillPayments.InsertRefund(Convert.ToInt32(payment["PatientBillId"]), paymentId, client.PaymentMethods.GetIdByLabel(label, label, true, false, false), label, DateTime.Now, Amount(args[2]), "Void",
+                                    false, terminal ? 1 : 0, "", "", "", 0, Convert.ToInt32(voided["payrixTransactionId"]), 0, null, false, Environment.MachineName, Environment.MachineName, Environment.UserName, false, "");
                         }
                         PrintBill(client, Convert.ToInt32(payment["PatientBillId"]));
                         var after = client.PatientBillPayments.GetById(paymentId);
