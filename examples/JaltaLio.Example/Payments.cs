@@ -191,12 +191,13 @@ namespace JaltaLio.Example
                 int patientId = Int32.Parse(args[0]);
                 using (var client = OpenDatabase())
                 {
-                    // The practice's CareCredit account (once), mapped to all providers and locations.
+                    // The practice's CareCredit account (once), mapped to all providers and locations in place of any other.
                     client.CareCredit.UpdateEnable(true);
                     var account = client.CareCredit.GetServicesForListView().Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r["MerchantNumber"]) == args[2]);
                     int serviceId = 0;
                     var code = Refused(() => serviceId = account != null ? Convert.ToInt32(account["Id"]) : client.CareCredit.InsertService(args[2]));
                     if (code != 0) return code;
+                    client.MerchantsMapping.DeleteByPracticeIdAndPlatformAndNoMerchantIds(client.LoggedPracticeId, MerchantsMappingPlatform.CareCredit, new List<Int32> { serviceId });
                     if (!client.MerchantsMapping.Exists(serviceId, MerchantsMappingPlatform.CareCredit, client.LoggedPracticeId))
                         client.MerchantsMapping.Insert(serviceId, MerchantsMappingPlatform.CareCredit, 0, 0);
                     Console.WriteLine("CareCredit account " + serviceId + ": " + String.Join(", ", client.CareCredit.GetServicesForComboBox().Tables[0].Rows.Cast<DataRow>().Select(r => r["MerchantId"])));
