@@ -9,6 +9,7 @@ using System.Web;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace JaltaLio.Example
 {
@@ -331,14 +332,24 @@ namespace JaltaLio.Example
                     }
                     if (args[0] == "event")
                     {
-                        // The webhook's event as Cherry posted it; the service's pass files it under its practice, the
-                        // practice's pass applies it.
-                        var eventId = client.CherryEvents.Insert(File.ReadAllText(args[1]));
+                        // The webhook's event as Cherry posted it, a JSON object or refused before it is filed; the service's
+                        // pass files it under its practice, the practice's pass applies it.
+                        var posted = File.ReadAllText(args[1]);
+                        dynamic sent;
+                        try
+                        {
+                            sent = JObject.Parse(posted);
+                        }
+                        catch (JsonReaderException e)
+                        {
+                            Console.WriteLine("refused: " + args[1] + " is not a JSON event: " + e.Message);
+                            return 2;
+                        }
+                        var eventId = client.CherryEvents.Insert(posted);
                         client.CherryEvents.Process();
                         client.CherryEvents.ProcessPractice();
                         var row = client.GetDataRow("SELECT Processed, Error, ErrorMessage, PracticeId FROM {PracticesPrefix}CherryEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
                         Console.WriteLine("event " + eventId + ": " + (Convert.ToBoolean(row["Error"]) ? "not applied: " + row["ErrorMessage"] : Convert.ToBoolean(row["Processed"]) ? "applied for practice " + row["PracticeId"] : "waiting"));
-                        dynamic sent = JsonConvert.DeserializeObject(File.ReadAllText(args[1]));
                         if (sent?.data?.patient?.payment?.id != null) PrintCherryPayment(client, (String)sent.data.patient.payment.id);
                         return Convert.ToBoolean(row["Error"]) ? 2 : 0;
                     }
