@@ -9,6 +9,7 @@ using System.Web;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace JaltaLio.Example
 {
@@ -157,14 +158,20 @@ namespace JaltaLio.Example
                         else
                         {
                             // A card-in-hand payment is reversed on its terminal, a card-on-file one through the processor.
+                            var terminal = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX;
                             DataRow voided = null;
-                            code = Refused(() => voided = Convert.ToInt32(payment["CCPayment"]) == (int)PCCommentStatus.PaxChargePAYRIX
-                                ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2])));
+                            code = Refused(() => voided = terminal ? client.Payrix.CreateTerminalVoid(paymentId, Amount(args[2])) : client.Payrix.CreateVoid(paymentId, Amount(args[2])));
                             if (code == 0)
                             {
                                 code = Convert.ToBoolean(voided["Result"]) ? 0 : 2;
                                 Console.WriteLine(code == 0 ? "voided " + args[2] + " of payment " + paymentId + ", Payrix transaction " + voided["payrixTransactionId"] : "refused: " + voided["errors"]);
                             }
+                            // The voided amount comes off the invoice as a refund of the payment tied to the void's transaction,
+                            // in the method the refund form gives back such a payment with.
+                            var label = terminal ? "Credit Card" : "SecurePayNOW";
+                            if (code == 0)
+                                client.PatientBillPayments.InsertRefund(Convert.ToInt32(payment["PatientBillId"]), paymentId, client.PaymentMethods.GetIdByLabel(label, label, true, false, false), label, DateTime.Now, Amount(args[2]), "Void",
+                                    false, terminal ? 1 : 0, "", "", "", 0, Convert.ToInt32(voided["payrixTransactionId"]), 0, null, false, Environment.MachineName, Environment.MachineName, Environment.UserName, false, "");
                         }
                         PrintBill(client, Convert.ToInt32(payment["PatientBillId"]));
                         var after = client.PatientBillPayments.GetById(paymentId);
@@ -185,12 +192,13 @@ namespace JaltaLio.Example
                 int patientId = Int32.Parse(args[0]);
                 using (var client = OpenDatabase())
                 {
-                    // The practice's CareCredit account (once), mapped to all providers and locations.
+                    // The practice's CareCredit account (once), mapped to all providers and locations in place of any other.
                     client.CareCredit.UpdateEnable(true);
                     var account = client.CareCredit.GetServicesForListView().Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r["MerchantNumber"]) == args[2]);
                     int serviceId = 0;
                     var code = Refused(() => serviceId = account != null ? Convert.ToInt32(account["Id"]) : client.CareCredit.InsertService(args[2]));
                     if (code != 0) return code;
+                    client.MerchantsMapping.DeleteByPracticeIdAndPlatformAndNoMerchantIds(client.LoggedPracticeId, MerchantsMappingPlatform.CareCredit, new List<Int32> { serviceId });
                     if (!client.MerchantsMapping.Exists(serviceId, MerchantsMappingPlatform.CareCredit, client.LoggedPracticeId))
                         client.MerchantsMapping.Insert(serviceId, MerchantsMappingPlatform.CareCredit, 0, 0);
                     Console.WriteLine("CareCredit account " + serviceId + ": " + String.Join(", ", client.CareCredit.GetServicesForComboBox().Tables[0].Rows.Cast<DataRow>().Select(r => r["MerchantId"])));
@@ -324,14 +332,24 @@ namespace JaltaLio.Example
                     }
                     if (args[0] == "event")
                     {
-                        // The webhook's event as Cherry posted it; the service's pass files it under its practice, the
-                        // practice's pass applies it.
-                        var eventId = client.CherryEvents.Insert(File.ReadAllText(args[1]));
+                        // The webhook's event as Cherry posted it, a JSON object or refused before it is filed; the service's
+                        // pass files it under its practice, the practice's pass applies it.
+                        var posted = File.ReadAllText(args[1]);
+                        dynamic sent;
+                        try
+                        {
+                            sent = JObject.Parse(posted);
+                        }
+                        catch (JsonReaderException e)
+                        {
+                            Console.WriteLine("refused: " + args[1] + " is not a JSON event: " + e.Message);
+                            return 2;
+                        }
+                        var eventId = client.CherryEvents.Insert(posted);
                         client.CherryEvents.Process();
                         client.CherryEvents.ProcessPractice();
                         var row = client.GetDataRow("SELECT Processed, Error, ErrorMessage, PracticeId FROM {PracticesPrefix}CherryEvents WHERE Id = ?id", new Dictionary<String, Object> { { "?id", eventId } });
                         Console.WriteLine("event " + eventId + ": " + (Convert.ToBoolean(row["Error"]) ? "not applied: " + row["ErrorMessage"] : Convert.ToBoolean(row["Processed"]) ? "applied for practice " + row["PracticeId"] : "waiting"));
-                        dynamic sent = JsonConvert.DeserializeObject(File.ReadAllText(args[1]));
                         if (sent?.data?.patient?.payment?.id != null) PrintCherryPayment(client, (String)sent.data.patient.payment.id);
                         return Convert.ToBoolean(row["Error"]) ? 2 : 0;
                     }
