@@ -372,9 +372,9 @@ namespace JaltaLio.Example
                     }
                     if (args[0] == "cancel")
                     {
-                        booker.Cancel(args[1], Int32.Parse(args[2]));
-                        Console.WriteLine("Booker appointment " + args[2] + " cancelled");
-                        return 0;
+                        var cancelled = booker.Cancel(args[1], Int32.Parse(args[2]));
+                        Console.WriteLine((Boolean)cancelled["IsSuccess"] ? "Booker appointment " + args[2] + " cancelled" : (String)cancelled["ErrorMessage"]);
+                        return (Boolean)cancelled["IsSuccess"] ? 0 : 2;
                     }
                     if (args[0] != "import") return 1;
                     using (var client = OpenDatabase())
@@ -419,7 +419,8 @@ namespace JaltaLio.Example
                 if (args.Length < 4) return 1;
                 // The sending provider's mail: a text and the care summary attached.
                 var mail = new MimeKit.MimeMessage();
-                mail.From.Add(MimeKit.MailboxAddress.Parse(args[0]));
+                if (!MimeKit.MailboxAddress.TryParse(args[0], out var sender)) { Console.WriteLine("the sender \"" + args[0] + "\" is not an address"); return 2; }
+                mail.From.Add(sender);
                 mail.To.Add(MimeKit.MailboxAddress.Parse(args[1]));
                 mail.Subject = args[3];
                 var parts = new MimeKit.BodyBuilder { TextBody = "Care summary attached." };
@@ -474,6 +475,7 @@ namespace JaltaLio.Example
                         Int32 providerId = Int32.Parse(args[0]), locationId = Int32.Parse(args[1]), patientId = Int32.Parse(args[2]);
                         String Post(String script, String drug, String response) => System.Text.Encoding.UTF8.GetString(web.UploadValues(service.ComposeAddress,
                             new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response } }));
+                        if (client.Patients.GetById(patientId) == null) { Console.WriteLine("there is no patient " + patientId); return 2; }
                         var request = client.RXOrderXmlRequests.InsertPrescriptionScript(providerId, locationId, patientId);
                         if (Convert.ToBoolean(request["ErrorReceived"]) || !Convert.ToBoolean(request["IsPatientInformationValid"]))
                         {

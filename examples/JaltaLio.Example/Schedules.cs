@@ -386,6 +386,11 @@ namespace JaltaLio.Example
                     else if (args[0] == "cancel")
                     {
                         var apptId = Int32.Parse(args[1]);
+                        if (client.PatientAppointments.GetById(apptId) == null)
+                        {
+                            Console.WriteLine("appointment " + apptId + " not found");
+                            return 2;
+                        }
                         client.PatientAppointments.Cancel(apptId, false, 0, false, Environment.MachineName, Environment.UserName, client.PatientAppointments.GetPatientIdById(apptId));
                         Console.Write("cancelled: ");
                         PrintAppointment(client, apptId);

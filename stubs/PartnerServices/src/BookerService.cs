@@ -98,14 +98,15 @@ namespace PartnerServices
             return (int)appointment["ID"];
         });
 
-        /// <summary>The appointment cancelled.</summary>
-        public void Cancel(string merchant, int appointmentId) => Change(merchant, m =>
+        /// <summary>The appointment cancelled; answered as the API answers, an unknown appointment {"IsSuccess": false}.</summary>
+        public JObject Cancel(string merchant, int appointmentId) => Change(merchant, m =>
         {
-            var appointment = m["Appointments"].First(a => (int)a["ID"] == appointmentId);
+            var appointment = m["Appointments"].FirstOrDefault(a => (int)a["ID"] == appointmentId);
+            if (appointment == null) return Failed(404, "Appointment " + appointmentId + " not found.");
             appointment["IsCancelled"] = true;
             appointment["Status"] = new JObject { ["Name"] = "Cancelled" };
             appointment["DateModified"] = DateTime.Now;
-            return 0;
+            return new JObject { ["IsSuccess"] = true };
         });
 
         static JObject Failed(int code, string message) => new JObject { ["IsSuccess"] = false, ["ErrorCode"] = code, ["ErrorMessage"] = message };
