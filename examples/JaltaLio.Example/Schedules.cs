@@ -417,7 +417,8 @@ namespace JaltaLio.Example
                     }
                     client.Users.UpdateTOPSLoginTab(userId, "", "", "", "", "", "", "", "", args[0], true, args[1], false, "", "", "");
                     client.UserSyncAppointmentResources.Insert(userId, new List<Int32> { resourceId });
-                    client.Calendar.AddUpdateUser(userId, args[0], args[1], "UTC", false, false);
+                    // The calendar keeps the practice's time zone: an IANA name as it is, a Windows one mapped.
+                    client.Calendar.AddUpdateUser(userId, args[0], args[1], client.LoggedPracticeTimeZone, false, TimeZoneConverter.TZConvert.KnownIanaTimeZoneNames.Contains(client.LoggedPracticeTimeZone));
 
                     // The calendar service's run: the user's appointments to sync, each written to the calendar and marked synced.
                     var toSync = CalendarAppointments(client, userId);
