@@ -310,14 +310,14 @@ namespace JaltaLio.Example
                     // A new patient's consents are read back with the practice's texting numbers: texting is set up with
                     // PRACTICEPHONE (Twilio) unless the practice has it already.
                     PracticeTexting(client, args.Length > 8 ? args[8] : "+15555550100");
-                    var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email");
+                    var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "", false, args[6], args[7], "email");
                     if (patient.Error)
                     {
                         Console.WriteLine(patient.ErrorMessage);
                         return 2;
                     }
                     Console.WriteLine("patient " + patient.PatientId);
-                    var saved = client.Booking.SaveAppointment(client.LoggedPracticeMembershipUserName, device, setup.TypeId, args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email", setup.LocationId, setup.ProviderId, slot);
+                    var saved = client.Booking.SaveAppointment(client.LoggedPracticeMembershipUserName, device, setup.TypeId, args[3], args[4], ParseDate(args[5]), "", false, args[6], args[7], "email", setup.LocationId, setup.ProviderId, slot);
                     if (saved.Error)
                     {
                         Console.WriteLine(saved.ErrorMessage);
