@@ -324,7 +324,11 @@ namespace JaltaLio.Example
                     try
                     {
                         if (args[0] == "connect")
+                        {
+                            // The settings screen reads the settings first, which makes their row that Connect keeps.
+                            client.SwellIntegration.Get();
                             Console.WriteLine("connected: " + client.SwellIntegration.Connect(service.Account(args[1])));
+                        }
                         else if (args[0] == "sync")
                             client.SwellIntegration.SyncData();
                         else if (args[0] == "change")
