@@ -465,7 +465,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
+            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny [REASON]   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page with the prescriber's REASON, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
             {
                 if (args.Length < 5 || args[4] != "approve" && args[4] != "deny") return 1;
                 // The stand-in keeps this machine's time, in its zone.
@@ -478,7 +478,7 @@ namespace JaltaLio.Example
                     {
                         Int32 providerId = Int32.Parse(args[0]), locationId = Int32.Parse(args[1]), patientId = Int32.Parse(args[2]);
                         String Post(String script, String drug, String response) => System.Text.Encoding.UTF8.GetString(web.UploadValues(service.ComposeAddress,
-                            new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response } }));
+                            new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response }, { "reason", args.Length > 5 ? args[5] : "" } }));
                         if (client.Patients.GetById(patientId) == null) { Console.WriteLine("there is no patient " + patientId); return 2; }
                         var request = client.RXOrderXmlRequests.InsertPrescriptionScript(providerId, locationId, patientId);
                         if (Convert.ToBoolean(request["ErrorReceived"]) || !Convert.ToBoolean(request["IsPatientInformationValid"]))

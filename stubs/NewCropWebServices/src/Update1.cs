@@ -115,7 +115,7 @@ namespace NewCropWebServices
         /// written on the page (drug given) is kept for the patient's pharmacy. Returns that
         /// prescription's guid, or null when none was written.
         /// </summary>
-        public string Compose(string ncScript, string drug, string dispense, string refills, string sig, string response = null)
+        public string Compose(string ncScript, string drug, string dispense, string refills, string sig, string response = null, string reason = null)
         {
             XElement root = XDocument.Parse(ncScript).Root;
             XElement patient = root.Element(script + "Patient");
@@ -173,7 +173,7 @@ namespace NewCropWebServices
                 XElement renewalResponse = root.Element(script + "PrescriptionRenewalResponse");
                 if (renewalResponse != null)
                 {
-                    return AnswerRenewal(account, root, patientId, (string)renewalResponse.Element(script + "renewalRequestIdentifier"), response, refills);
+                    return AnswerRenewal(account, root, patientId, (string)renewalResponse.Element(script + "renewalRequestIdentifier"), response, refills, reason);
                 }
                 if (String.IsNullOrEmpty(drug))
                 {
@@ -225,9 +225,9 @@ namespace NewCropWebServices
         /// The prescriber's answer to a renewal request on the renewal page: "approve" writes the renewal
         /// prescription of the requested drug (with the refills given, else those requested) and sends it to
         /// the pharmacy that asked; "deny" refuses it. Either way the request is answered and leaves the
-        /// pending list. Returns the renewal prescription's guid, or "" for a denial.
+        /// pending list, with the reason the prescriber gave. Returns the renewal prescription's guid, or "" for a denial.
         /// </summary>
-        string AnswerRenewal(Account account, XElement root, string patientId, string renewalGuid, string response, string refills)
+        string AnswerRenewal(Account account, XElement root, string patientId, string renewalGuid, string response, string refills, string reason)
         {
             RenewalDetailV4 renewal = account.Renewals.FirstOrDefault(r => r.RenewalRequestGuid == renewalGuid);
             if (renewal == null)
@@ -258,7 +258,7 @@ namespace NewCropWebServices
             {
                 answer["ResponseCode"] = "D";
                 answer["ResponseCodeDetail"] = "Denied";
-                answer["ResponseFreeText"] = "Patient should be seen";
+                answer["ResponseFreeText"] = reason ?? "";
                 answer["SentStatus"] = "Sent";
                 answer["SentStatusMessage"] = "Denial sent to pharmacy " + renewal.NcpdpId;
             }
@@ -354,7 +354,8 @@ namespace NewCropWebServices
                 form.TryGetValue("refills", out string refills);
                 form.TryGetValue("sig", out string sig);
                 form.TryGetValue("response", out string response);
-                answer = Compose(form["RxInput"], drug, dispense, refills, sig, response) ?? "";
+                form.TryGetValue("reason", out string reason);
+                answer = Compose(form["RxInput"], drug, dispense, refills, sig, response, reason) ?? "";
                 context.Response.StatusCode = 200;
             }
             catch (Exception ex)
