@@ -102,9 +102,9 @@ namespace JaltaLio.DataAccess.Database
             }
             catch (Exception exc) 
             {
-                // Only a not-found error is turned into false, and it is detected by the text of
-                // the exception message. Any other failure is thrown again.
-                if (!exc.Message.Contains("Not Found [404]"))
+                // Only a not-found error is turned into false, and it is detected by the status
+                // code of the service's answer. Any other failure is thrown again.
+                if ((exc as Google.GoogleApiException)?.HttpStatusCode != System.Net.HttpStatusCode.NotFound)
                     throw;
             }
             return calendar != null;

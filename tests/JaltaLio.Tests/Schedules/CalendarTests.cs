@@ -87,5 +87,20 @@ namespace JaltaLio.Tests.Schedules
                 Assert.All(events, id => Assert.Equal("cancelled", calendar.Events.Get(calendarId, id).Execute().Status));
             }
         }
+
+        [Fact]
+        public void ACalendarGoneAtTheServiceIsMadeAnew()
+        {
+            Func<String> calendarId = () => client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?user", new Dictionary<String, Object> { { "?user", user } }, null, true);
+            client.Calendar.AddUpdateUser(user, "Dr Smith", "drsmith@example.test", "UTC", false, false);
+            var gone = calendarId();
+            using (var calendar = new CalendarService(new Google.Apis.Services.BaseClientService.Initializer()))
+            {
+                calendar.Calendars.Delete(gone).Execute();
+                client.Calendar.AddUpdateUser(user, "Dr Smith", "drsmith@example.test", "UTC", false, false);
+                Assert.NotEqual(gone, calendarId());
+                Assert.Equal("Dr Smith", calendar.Calendars.Get(calendarId()).Execute().Summary);
+            }
+        }
     }
 }
