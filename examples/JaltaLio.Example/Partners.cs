@@ -564,8 +564,10 @@ namespace JaltaLio.Example
                         }
                         else if (args[0] == "info")
                         {
-                            client.MyJaltaLio.GetPatientOnlineInfo(patientId);
-                            Console.WriteLine("online information read; password reset sent: " + client.MyJaltaLio.SendPasswordReset(patientId));
+                            var online = client.MyJaltaLio.GetPatientOnlineInfo(patientId);
+                            Console.WriteLine("online information: portal id " + online.MyJaltaLioId + ", e-mail " + online.Email + ", registered " + online.Registered + ", password resets " + online.PasswordResets
+                                + ", " + (online.LastUpdated.Year > 2000 ? "changed online " + online.LastUpdated.ToString("s") : "not changed online"));
+                            Console.WriteLine("password reset sent: " + client.MyJaltaLio.SendPasswordReset(patientId));
                         }
                         else return 1;
                     }

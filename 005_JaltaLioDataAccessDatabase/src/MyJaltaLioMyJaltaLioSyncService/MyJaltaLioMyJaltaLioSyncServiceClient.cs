@@ -104,6 +104,11 @@ namespace JaltaLio.DataAccess.Database.MyJaltaLioMyJaltaLioSyncService
     [DataContract(Name="PatientOnlineInformation", Namespace="http://schemas.datacontract.org/2004/07/MyJaltaLioMessageService")]
     public partial class PatientOnlineInformation
     {
+        [DataMember] public int MyJaltaLioId { get; set; }
+        [DataMember] public string Email { get; set; }
+        [DataMember] public bool Registered { get; set; }
+        [DataMember] public int PasswordResets { get; set; }
+        [DataMember] public System.DateTime LastUpdated { get; set; }
     }
 
     [DataContract(Name="PatientSync", Namespace="http://schemas.datacontract.org/2004/07/MyJaltaLioMessageService")]
