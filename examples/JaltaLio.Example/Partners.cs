@@ -324,7 +324,11 @@ namespace JaltaLio.Example
                     try
                     {
                         if (args[0] == "connect")
+                        {
+                            // The settings screen reads the settings first, which makes their row that Connect keeps.
+                            client.SwellIntegration.Get();
                             Console.WriteLine("connected: " + client.SwellIntegration.Connect(service.Account(args[1])));
+                        }
                         else if (args[0] == "sync")
                             client.SwellIntegration.SyncData();
                         else if (args[0] == "change")
@@ -372,9 +376,9 @@ namespace JaltaLio.Example
                     }
                     if (args[0] == "cancel")
                     {
-                        booker.Cancel(args[1], Int32.Parse(args[2]));
-                        Console.WriteLine("Booker appointment " + args[2] + " cancelled");
-                        return 0;
+                        var cancelled = booker.Cancel(args[1], Int32.Parse(args[2]));
+                        Console.WriteLine((Boolean)cancelled["IsSuccess"] ? "Booker appointment " + args[2] + " cancelled" : (String)cancelled["ErrorMessage"]);
+                        return (Boolean)cancelled["IsSuccess"] ? 0 : 2;
                     }
                     if (args[0] != "import") return 1;
                     using (var client = OpenDatabase())
@@ -419,7 +423,8 @@ namespace JaltaLio.Example
                 if (args.Length < 4) return 1;
                 // The sending provider's mail: a text and the care summary attached.
                 var mail = new MimeKit.MimeMessage();
-                mail.From.Add(MimeKit.MailboxAddress.Parse(args[0]));
+                if (!MimeKit.MailboxAddress.TryParse(args[0], out var sender)) { Console.WriteLine("the sender \"" + args[0] + "\" is not an address"); return 2; }
+                mail.From.Add(sender);
                 mail.To.Add(MimeKit.MailboxAddress.Parse(args[1]));
                 mail.Subject = args[3];
                 var parts = new MimeKit.BodyBuilder { TextBody = "Care summary attached." };
@@ -460,7 +465,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
+            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny [REASON]   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page with the prescriber's REASON, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
             {
                 if (args.Length < 5 || args[4] != "approve" && args[4] != "deny") return 1;
                 // The stand-in keeps this machine's time, in its zone.
@@ -473,7 +478,8 @@ namespace JaltaLio.Example
                     {
                         Int32 providerId = Int32.Parse(args[0]), locationId = Int32.Parse(args[1]), patientId = Int32.Parse(args[2]);
                         String Post(String script, String drug, String response) => System.Text.Encoding.UTF8.GetString(web.UploadValues(service.ComposeAddress,
-                            new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response } }));
+                            new System.Collections.Specialized.NameValueCollection { { "RxInput", script }, { "drug", drug }, { "dispense", "30" }, { "refills", "1" }, { "sig", "1 daily" }, { "response", response }, { "reason", args.Length > 5 ? args[5] : "" } }));
+                        if (client.Patients.GetById(patientId) == null) { Console.WriteLine("there is no patient " + patientId); return 2; }
                         var request = client.RXOrderXmlRequests.InsertPrescriptionScript(providerId, locationId, patientId);
                         if (Convert.ToBoolean(request["ErrorReceived"]) || !Convert.ToBoolean(request["IsPatientInformationValid"]))
                         {
@@ -558,8 +564,10 @@ namespace JaltaLio.Example
                         }
                         else if (args[0] == "info")
                         {
-                            client.MyJaltaLio.GetPatientOnlineInfo(patientId);
-                            Console.WriteLine("online information read; password reset sent: " + client.MyJaltaLio.SendPasswordReset(patientId));
+                            var online = client.MyJaltaLio.GetPatientOnlineInfo(patientId);
+                            Console.WriteLine("online information: portal id " + online.MyJaltaLioId + ", e-mail " + online.Email + ", registered " + online.Registered + ", password resets " + online.PasswordResets
+                                + ", " + (online.LastUpdated.Year > 2000 ? "changed online " + online.LastUpdated.ToString("s") : "not changed online"));
+                            Console.WriteLine("password reset sent: " + client.MyJaltaLio.SendPasswordReset(patientId));
                         }
                         else return 1;
                     }

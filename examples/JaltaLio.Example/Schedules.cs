@@ -310,14 +310,14 @@ namespace JaltaLio.Example
                     // A new patient's consents are read back with the practice's texting numbers: texting is set up with
                     // PRACTICEPHONE (Twilio) unless the practice has it already.
                     PracticeTexting(client, args.Length > 8 ? args[8] : "+15555550100");
-                    var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email");
+                    var patient = client.Booking.AddPatient(args[3], args[4], ParseDate(args[5]), "", false, args[6], args[7], "email");
                     if (patient.Error)
                     {
                         Console.WriteLine(patient.ErrorMessage);
                         return 2;
                     }
                     Console.WriteLine("patient " + patient.PatientId);
-                    var saved = client.Booking.SaveAppointment(client.LoggedPracticeMembershipUserName, device, setup.TypeId, args[3], args[4], ParseDate(args[5]), "F", false, args[6], args[7], "email", setup.LocationId, setup.ProviderId, slot);
+                    var saved = client.Booking.SaveAppointment(client.LoggedPracticeMembershipUserName, device, setup.TypeId, args[3], args[4], ParseDate(args[5]), "", false, args[6], args[7], "email", setup.LocationId, setup.ProviderId, slot);
                     if (saved.Error)
                     {
                         Console.WriteLine(saved.ErrorMessage);
@@ -386,6 +386,11 @@ namespace JaltaLio.Example
                     else if (args[0] == "cancel")
                     {
                         var apptId = Int32.Parse(args[1]);
+                        if (client.PatientAppointments.GetById(apptId) == null)
+                        {
+                            Console.WriteLine("appointment " + apptId + " not found");
+                            return 2;
+                        }
                         client.PatientAppointments.Cancel(apptId, false, 0, false, Environment.MachineName, Environment.UserName, client.PatientAppointments.GetPatientIdById(apptId));
                         Console.Write("cancelled: ");
                         PrintAppointment(client, apptId);
@@ -412,7 +417,8 @@ namespace JaltaLio.Example
                     }
                     client.Users.UpdateTOPSLoginTab(userId, "", "", "", "", "", "", "", "", args[0], true, args[1], false, "", "", "");
                     client.UserSyncAppointmentResources.Insert(userId, new List<Int32> { resourceId });
-                    client.Calendar.AddUpdateUser(userId, args[0], args[1], "UTC", false, false);
+                    // The calendar keeps the practice's time zone: an IANA name as it is, a Windows one mapped.
+                    client.Calendar.AddUpdateUser(userId, args[0], args[1], client.LoggedPracticeTimeZone, false, TimeZoneConverter.TZConvert.KnownIanaTimeZoneNames.Contains(client.LoggedPracticeTimeZone));
 
                     // The calendar service's run: the user's appointments to sync, each written to the calendar and marked synced.
                     var toSync = CalendarAppointments(client, userId);
