@@ -218,54 +218,61 @@ namespace JaltaLio.Example
                 using (var client = OpenDatabase(storage: new JaltaLio.Storage.LocalStorageClient { InitialPath = System.IO.Path.GetFullPath("storage") }))
                 {
                     var practice = client.LoggedPracticeMembershipUserName;
+                    var dateOfBirth = ParseDate(args[2]);
+                    var appointmentTime = ParseDate(args[3]);
                     // The practice's integrations role, as the suite's administration turns it on.
                     client.Practices.insertRole(true, "Integrations");
-                    // Each partner connected with the practice's facility id at the partner and the partner's own.
-                    var config = client.HL7.GetConfig();
-                    config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
-                    config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = practice.ToUpperInvariant();
-                    config.TouchMDThirdPartyFacilityId = "TOUCHMD1";
-                    config.PelraToThirdPartyFacilityId = "PELRATO1";
-                    config.DravaRenThirdPartyFacilityId = "DRAVAREN1";
-                    config.CompassThirdPartyFacilityId = "COMPASS1";
-                    client.HL7.UpdateConfig(config);
-                    config = client.HL7.GetConfig();
-                    Console.WriteLine("partners on: TouchMD " + config.TouchMDEnabled + ", PelraTo " + config.PelraToEnabled + ", DravaRen " + config.DravaRenEnabled + ", Compass " + config.CompassEnabled);
-
-                    var sent = integrations.SyncOuts(practice).Count;
-                    var patientId = client.Patients.Add(new JaltaLio.DataAccess.Patients.Add.AddRequest { LastName = args[0], FirstName = args[1], DOB = ParseDate(args[2]), UserId = client.LoggedUserId, Email = "", Gender = "", Cell = "" }).PatientId;
-                    var appointmentId = client.PatientAppointments.Insert(patientId, "", ParseDate(args[3]), 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
-                    client.Practices.ExportAllPatientsCompass(practice);
-                    Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
-                    // Each partner reads the messages after the last one it had.
-                    var partners = new[] { "touchmd", "pelrato", "dravaren", "compass" };
-                    var read = partners.ToDictionary(p => p, p => { using (var partnerClient = PartnerClient(client, p)) return partnerClient.HL7.GetMessages(0).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["Id"])).DefaultIfEmpty(0).Max(); });
-                    client.Triggers.Run();
-                    foreach (var partner in partners)
-                        using (var partnerClient = PartnerClient(client, partner))
-                            foreach (DataRow row in partnerClient.HL7.GetMessages(read[partner]).Rows)
-                                Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
-                    foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
-                        Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
-
-                    // A message server of the practice: the patient's ADT message made for it, queued, and read back.
-                    var serverId = client.HL7MessageServers.Insert("Outbound ADT", 1, 0, 0, "", practice.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
-                        "A04", "A08", "", "", "", 0, "", "", "", client.LoggedUserId, 0, 0, false, false, 0, 0, "", false, 0);
-                    var adt = client.HL7Messages.CreateADTMessage(serverId, "A04", patientId, false, false, false, new Dictionary<String, Object>());
-                    if (!Convert.ToBoolean(adt["First"]))
+                    try
                     {
-                        Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
-                        client.Practices.insertRole(false, "Integrations");
-                        return 1;
+                        // Each partner connected with the practice's facility id at the partner and the partner's own.
+                        var config = client.HL7.GetConfig();
+                        config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
+                        config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = practice.ToUpperInvariant();
+                        config.TouchMDThirdPartyFacilityId = "TOUCHMD1";
+                        config.PelraToThirdPartyFacilityId = "PELRATO1";
+                        config.DravaRenThirdPartyFacilityId = "DRAVAREN1";
+                        config.CompassThirdPartyFacilityId = "COMPASS1";
+                        client.HL7.UpdateConfig(config);
+                        config = client.HL7.GetConfig();
+                        Console.WriteLine("partners on: TouchMD " + config.TouchMDEnabled + ", PelraTo " + config.PelraToEnabled + ", DravaRen " + config.DravaRenEnabled + ", Compass " + config.CompassEnabled);
+
+                        var sent = integrations.SyncOuts(practice).Count;
+                        var patientId = client.Patients.Add(new JaltaLio.DataAccess.Patients.Add.AddRequest { LastName = args[0], FirstName = args[1], DOB = dateOfBirth, UserId = client.LoggedUserId, Email = "", Gender = "", Cell = "" }).PatientId;
+                        var appointmentId = client.PatientAppointments.Insert(patientId, "", appointmentTime, 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
+                        client.Practices.ExportAllPatientsCompass(practice);
+                        Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
+                        // Each partner reads the messages after the last one it had.
+                        var partners = new[] { "touchmd", "pelrato", "dravaren", "compass" };
+                        var read = partners.ToDictionary(p => p, p => { using (var partnerClient = PartnerClient(client, p)) return partnerClient.HL7.GetMessages(0).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["Id"])).DefaultIfEmpty(0).Max(); });
+                        client.Triggers.Run();
+                        foreach (var partner in partners)
+                            using (var partnerClient = PartnerClient(client, partner))
+                                foreach (DataRow row in partnerClient.HL7.GetMessages(read[partner]).Rows)
+                                    Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
+                        foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
+                            Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
+
+                        // A message server of the practice: the patient's ADT message made for it, queued, and read back.
+                        var serverId = client.HL7MessageServers.Insert("Outbound ADT", 1, 0, 0, "", practice.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
+                            "A04", "A08", "", "", "", 0, "", "", "", client.LoggedUserId, 0, 0, false, false, 0, 0, "", false, 0);
+                        var adt = client.HL7Messages.CreateADTMessage(serverId, "A04", patientId, false, false, false, new Dictionary<String, Object>());
+                        if (!Convert.ToBoolean(adt["First"]))
+                        {
+                            Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
+                            return 1;
+                        }
+                        var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], dateOfBirth, DateTime.Now);
+                        client.Storage.Upload(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId), System.Text.Encoding.ASCII.GetBytes(Convert.ToString(adt["Second"])));
+                        var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
+                        Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
+                        foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
+                        return 0;
                     }
-                    var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], ParseDate(args[2]), DateTime.Now);
-                    client.Storage.Upload(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId), System.Text.Encoding.ASCII.GetBytes(Convert.ToString(adt["Second"])));
-                    var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
-                    Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
-                    foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
-                    // The integrations API stand-in serves only while this job runs, so the role goes off with it.
-                    client.Practices.insertRole(false, "Integrations");
-                    return 0;
+                    finally
+                    {
+                        // The integrations API stand-in serves only while this job runs, so the role goes off with it, whatever happened.
+                        client.Practices.insertRole(false, "Integrations");
+                    }
                 }
             });
             Job("db-log-send", "TEXT...   (005: log lines a client sends for the practice, written through NLog by 011's target to the CloudWatch Logs stand-in)", args =>
