@@ -65,6 +65,8 @@ namespace JaltaLio.Example
                     using (var client = OpenDatabase(storage: storage))
                     {
                         var practice = client.LoggedPracticeMembershipUserName;
+                        // TABLE is read before anything is queued or added, so that a wrong one leaves nothing behind.
+                        var source = args.Length < 4 ? null : client.GetDataTable("SELECT * FROM " + args[3]);
                         var id = client.UpgradeActions.InsertBackupToStorage(practice, args[1], client.LoggedUserName);
                         if (id == 0)
                         {
@@ -78,7 +80,6 @@ namespace JaltaLio.Example
                         // The practice restored into: its row in the practices database, on the first cluster.
                         var target = args[2];
                         AddPractice(client, target);
-                        var source = client.GetDataTable("SELECT * FROM " + args[3]);
                         id = client.UpgradeActions.InsertRestoreFromStorage(target, args[1], true, client.LoggedUserName, 1);
                         if (id == 0)
                         {
