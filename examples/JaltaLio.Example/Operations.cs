@@ -175,6 +175,8 @@ namespace JaltaLio.Example
                             client.TeamManagement.ActivateUser(new ActivateUserInputDto { PracticeMembershipUserName = client.LoggedPracticeMembershipUserName, PracticeUser = client.LoggedUserName, UserId = id });
                         else if (args[0] == "password" && args.Length >= 4)
                         {
+                            // The user is looked up first (an unknown id is refused), before the group is changed.
+                            var userName = client.TeamManagement.GetUser(new GetUserInputDto { UserId = id }).UserName;
                             // The group: the practice and PRACTICE, whose databases are on the one cluster.
                             IdentityDatabase();
                             var practice = client.LoggedPracticeMembershipUserName;
@@ -186,7 +188,6 @@ namespace JaltaLio.Example
                                 client.ChangeTo(practice, client.LoggedUserName);
                             }
                             client.Practices.UpdateGroupId(client.Practices.GetIdByMembershipUserName(args[3]), client.LoggedGroupId);
-                            var userName = Convert.ToString(client.Users.GetById(id)["UserName"]);
                             client.Users.UpdatePasswordInAllGroupPractices(id, args[2], new Dictionary<String, String> { { "", client.ConnectionStringBase } });
                             foreach (DataRow row in client.Practices.GetByGroupId().Rows)
                             {
