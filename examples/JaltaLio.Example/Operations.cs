@@ -337,6 +337,9 @@ namespace JaltaLio.Example
                         }
                         var storageId = client.Execute("INSERT INTO {PracticesPrefix}Storage (Path, Extension) VALUES (?path, ?extension)",
                             new Dictionary<String, Object> { { "?path", ">backups/" + key }, { "?extension", System.IO.Path.GetExtension(args[2]).TrimStart('.') } });
+                        // A version published again replaces the package published before it.
+                        client.Execute("UPDATE {PracticesPrefix}PublishedVersions SET Disabled = 1 WHERE ProgramId = ?program AND VersionId = ?version",
+                            new Dictionary<String, Object> { { "?program", programId }, { "?version", versionId } });
                         client.Execute("INSERT INTO {PracticesPrefix}PublishedVersions (ProgramId, VersionId, StorageId) VALUES (?program, ?version, ?storage)",
                             new Dictionary<String, Object> { { "?program", programId }, { "?version", versionId }, { "?storage", storageId } });
 
