@@ -32,6 +32,8 @@ namespace JaltaLio.Example
             var action = client.UpgradeActions.GetById(id);
             var description = Convert.ToString(detail.Tables[0].Rows[0]["ActionDescription"]);
             Console.WriteLine("action " + id + ": " + (description != "" ? description : Convert.ToBoolean(action["Completed"]) ? "completed" : "failed: " + action["ErrorMessage"]));
+            // A failed action is closed, so that it does not stay open before the practice's next action.
+            if (!ok) client.UpgradeActions.CancelById(id, client.LoggedUserName);
             return ok;
         }
 
@@ -134,12 +136,14 @@ namespace JaltaLio.Example
 
                         client.UpgradeActions.InsertUpgradeToVersion(new[] { practice }, args[1], client.LoggedUserName);
                         var pending = client.UpgradeActions.GetPendingByMembershipUserName(practice);
-                        if (pending.Rows.Count == 0)
+                        // Only the upgrade asked for is taken, not another action the practice has open.
+                        var asked = pending.Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r["Version"]) == args[1] && !Convert.ToBoolean(r["Started"]));
+                        if (asked == null)
                         {
-                            Console.WriteLine("not queued: " + practice + " is at " + old + ", not before " + args[1]);
+                            Console.WriteLine("not queued: " + (pending.Rows.Count > 0 ? "practice " + practice + " has an open action" : practice + " is at " + old + ", not before " + args[1]));
                             return 2;
                         }
-                        var id = Convert.ToInt32(pending.Rows[0]["Id"]);
+                        var id = Convert.ToInt32(asked["Id"]);
                         Console.WriteLine("queued upgrade of " + practice + " from " + old + " to " + args[1] + " as action " + id);
                         var ok = PerformAction(client, id);
                         Console.WriteLine(practice + " is at version " + client.PracticesVersions.GetJaltaLioVersionByPracticeId(client.LoggedPracticeId) + ", its database at " + client.Versions.GetJaltaLio());
