@@ -504,7 +504,7 @@ namespace JaltaLio.DataAccess.Database
             bool oldValue = Convert.ToBoolean(row["disabled"]);
             bool newValue = true;
 
-            if (hascognito && newValue == false && oldValue != newValue)
+            if (hascognito && oldValue != newValue)
             {
                 var cognito = new CognitoInterface();
                 cognito.EnableUser(Client.LoggedPracticeMembershipUserName, Convert.ToString(row["UserName"]), !newValue);

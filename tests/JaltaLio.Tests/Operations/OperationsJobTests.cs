@@ -151,6 +151,18 @@ namespace JaltaLio.Tests.Operations
             Assert.Throws<BadRequestException>(() => client.TeamManagement.CreateUser(new CreateUserInputDto { UserName = "kim lee", Email = "k3@demo.test", FirstName = "K", LastName = "L" }));
         }
 
+        [Fact]
+        public void InactivatedUsersCognitoAccountIsDisabled()
+        {
+            var id = client.TeamManagement.CreateUser(new CreateUserInputDto { UserName = "lee", Email = "lee@demo.test", FirstName = "Lee", LastName = "Kim" }).UserId;
+            new CognitoInterface().CreateUser("demo", "lee", "L#1", new List<String> { "jaltalio" }, true);
+            client.Users.UpdateHasCognito(id, true);
+
+            client.TeamManagement.InactivateUser(new InactivateUserInputDto { UserId = id });
+
+            Assert.False((Boolean)JObject.Parse(File.ReadAllText(Path.Combine(folder, "cognito", "users.json")))["demo:lee"]["Enabled"]);
+        }
+
         DataAccessClient Partner(String name)
         {
             var partner = new DataAccessClient { ConnectionString = client.GetConnectionStringForPractices(), ConnectionStringReadOnly = client.GetConnectionStringReadOnlyForPractices(), ConnectionStringMain = client.ConnectionStringMain, ConnectionStringReadOnlyMain = client.ConnectionStringReadOnlyMain, StorageClient = client.StorageClient };
