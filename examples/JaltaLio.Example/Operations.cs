@@ -32,6 +32,8 @@ namespace JaltaLio.Example
             var action = client.UpgradeActions.GetById(id);
             var description = Convert.ToString(detail.Tables[0].Rows[0]["ActionDescription"]);
             Console.WriteLine("action " + id + ": " + (description != "" ? description : Convert.ToBoolean(action["Completed"]) ? "completed" : "failed: " + action["ErrorMessage"]));
+            // A failed action is closed, so that it does not stay open before the practice's next action.
+            if (!ok) client.UpgradeActions.CancelById(id, client.LoggedUserName);
             return ok;
         }
 
@@ -65,6 +67,8 @@ namespace JaltaLio.Example
                     using (var client = OpenDatabase(storage: storage))
                     {
                         var practice = client.LoggedPracticeMembershipUserName;
+                        // TABLE is read before anything is queued or added, so that a wrong one leaves nothing behind.
+                        var source = args.Length < 4 ? null : client.GetDataTable("SELECT * FROM " + args[3]);
                         var id = client.UpgradeActions.InsertBackupToStorage(practice, args[1], client.LoggedUserName);
                         if (id == 0)
                         {
@@ -78,7 +82,6 @@ namespace JaltaLio.Example
                         // The practice restored into: its row in the practices database, on the first cluster.
                         var target = args[2];
                         AddPractice(client, target);
-                        var source = client.GetDataTable("SELECT * FROM " + args[3]);
                         id = client.UpgradeActions.InsertRestoreFromStorage(target, args[1], true, client.LoggedUserName, 1);
                         if (id == 0)
                         {
@@ -133,12 +136,14 @@ namespace JaltaLio.Example
 
                         client.UpgradeActions.InsertUpgradeToVersion(new[] { practice }, args[1], client.LoggedUserName);
                         var pending = client.UpgradeActions.GetPendingByMembershipUserName(practice);
-                        if (pending.Rows.Count == 0)
+                        // Only the upgrade asked for is taken, not another action the practice has open.
+                        var asked = pending.Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r["Version"]) == args[1] && !Convert.ToBoolean(r["Started"]));
+                        if (asked == null)
                         {
-                            Console.WriteLine("not queued: " + practice + " is at " + old + ", not before " + args[1]);
+                            Console.WriteLine("not queued: " + (pending.Rows.Count > 0 ? "practice " + practice + " has an open action" : practice + " is at " + old + ", not before " + args[1]));
                             return 2;
                         }
-                        var id = Convert.ToInt32(pending.Rows[0]["Id"]);
+                        var id = Convert.ToInt32(asked["Id"]);
                         Console.WriteLine("queued upgrade of " + practice + " from " + old + " to " + args[1] + " as action " + id);
                         var ok = PerformAction(client, id);
                         Console.WriteLine(practice + " is at version " + client.PracticesVersions.GetJaltaLioVersionByPracticeId(client.LoggedPracticeId) + ", its database at " + client.Versions.GetJaltaLio());
@@ -174,6 +179,8 @@ namespace JaltaLio.Example
                             client.TeamManagement.ActivateUser(new ActivateUserInputDto { PracticeMembershipUserName = client.LoggedPracticeMembershipUserName, PracticeUser = client.LoggedUserName, UserId = id });
                         else if (args[0] == "password" && args.Length >= 4)
                         {
+                            // The user is looked up first (an unknown id is refused), before the group is changed.
+                            var userName = client.TeamManagement.GetUser(new GetUserInputDto { UserId = id }).UserName;
                             // The group: the practice and PRACTICE, whose databases are on the one cluster.
                             IdentityDatabase();
                             var practice = client.LoggedPracticeMembershipUserName;
@@ -185,7 +192,6 @@ namespace JaltaLio.Example
                                 client.ChangeTo(practice, client.LoggedUserName);
                             }
                             client.Practices.UpdateGroupId(client.Practices.GetIdByMembershipUserName(args[3]), client.LoggedGroupId);
-                            var userName = Convert.ToString(client.Users.GetById(id)["UserName"]);
                             client.Users.UpdatePasswordInAllGroupPractices(id, args[2], new Dictionary<String, String> { { "", client.ConnectionStringBase } });
                             foreach (DataRow row in client.Practices.GetByGroupId().Rows)
                             {
@@ -218,54 +224,61 @@ namespace JaltaLio.Example
                 using (var client = OpenDatabase(storage: new JaltaLio.Storage.LocalStorageClient { InitialPath = System.IO.Path.GetFullPath("storage") }))
                 {
                     var practice = client.LoggedPracticeMembershipUserName;
+                    var dateOfBirth = ParseDate(args[2]);
+                    var appointmentTime = ParseDate(args[3]);
                     // The practice's integrations role, as the suite's administration turns it on.
                     client.Practices.insertRole(true, "Integrations");
-                    // Each partner connected with the practice's facility id at the partner and the partner's own.
-                    var config = client.HL7.GetConfig();
-                    config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
-                    config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = practice.ToUpperInvariant();
-                    config.TouchMDThirdPartyFacilityId = "TOUCHMD1";
-                    config.PelraToThirdPartyFacilityId = "PELRATO1";
-                    config.DravaRenThirdPartyFacilityId = "DRAVAREN1";
-                    config.CompassThirdPartyFacilityId = "COMPASS1";
-                    client.HL7.UpdateConfig(config);
-                    config = client.HL7.GetConfig();
-                    Console.WriteLine("partners on: TouchMD " + config.TouchMDEnabled + ", PelraTo " + config.PelraToEnabled + ", DravaRen " + config.DravaRenEnabled + ", Compass " + config.CompassEnabled);
-
-                    var sent = integrations.SyncOuts(practice).Count;
-                    var patientId = client.Patients.Add(new JaltaLio.DataAccess.Patients.Add.AddRequest { LastName = args[0], FirstName = args[1], DOB = ParseDate(args[2]), UserId = client.LoggedUserId, Email = "", Gender = "", Cell = "" }).PatientId;
-                    var appointmentId = client.PatientAppointments.Insert(patientId, "", ParseDate(args[3]), 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
-                    client.Practices.ExportAllPatientsCompass(practice);
-                    Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
-                    // Each partner reads the messages after the last one it had.
-                    var partners = new[] { "touchmd", "pelrato", "dravaren", "compass" };
-                    var read = partners.ToDictionary(p => p, p => { using (var partnerClient = PartnerClient(client, p)) return partnerClient.HL7.GetMessages(0).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["Id"])).DefaultIfEmpty(0).Max(); });
-                    client.Triggers.Run();
-                    foreach (var partner in partners)
-                        using (var partnerClient = PartnerClient(client, partner))
-                            foreach (DataRow row in partnerClient.HL7.GetMessages(read[partner]).Rows)
-                                Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
-                    foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
-                        Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
-
-                    // A message server of the practice: the patient's ADT message made for it, queued, and read back.
-                    var serverId = client.HL7MessageServers.Insert("Outbound ADT", 1, 0, 0, "", practice.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
-                        "A04", "A08", "", "", "", 0, "", "", "", client.LoggedUserId, 0, 0, false, false, 0, 0, "", false, 0);
-                    var adt = client.HL7Messages.CreateADTMessage(serverId, "A04", patientId, false, false, false, new Dictionary<String, Object>());
-                    if (!Convert.ToBoolean(adt["First"]))
+                    try
                     {
-                        Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
-                        client.Practices.insertRole(false, "Integrations");
-                        return 1;
+                        // Each partner connected with the practice's facility id at the partner and the partner's own.
+                        var config = client.HL7.GetConfig();
+                        config.TouchMDEnabled = config.PelraToEnabled = config.DravaRenEnabled = config.CompassEnabled = true;
+                        config.TouchMDFacilityId = config.PelraToFacilityId = config.DravaRenFacilityId = config.CompassFacilityId = practice.ToUpperInvariant();
+                        config.TouchMDThirdPartyFacilityId = "TOUCHMD1";
+                        config.PelraToThirdPartyFacilityId = "PELRATO1";
+                        config.DravaRenThirdPartyFacilityId = "DRAVAREN1";
+                        config.CompassThirdPartyFacilityId = "COMPASS1";
+                        client.HL7.UpdateConfig(config);
+                        config = client.HL7.GetConfig();
+                        Console.WriteLine("partners on: TouchMD " + config.TouchMDEnabled + ", PelraTo " + config.PelraToEnabled + ", DravaRen " + config.DravaRenEnabled + ", Compass " + config.CompassEnabled);
+
+                        var sent = integrations.SyncOuts(practice).Count;
+                        var patientId = client.Patients.Add(new JaltaLio.DataAccess.Patients.Add.AddRequest { LastName = args[0], FirstName = args[1], DOB = dateOfBirth, UserId = client.LoggedUserId, Email = "", Gender = "", Cell = "" }).PatientId;
+                        var appointmentId = client.PatientAppointments.Insert(patientId, "", appointmentTime, 30, "", "Consult", true, "JaltaLio.Example", "", "", 0);
+                        client.Practices.ExportAllPatientsCompass(practice);
+                        Console.WriteLine("patient " + patientId + ", appointment " + appointmentId + ", Compass export queued");
+                        // Each partner reads the messages after the last one it had.
+                        var partners = new[] { "touchmd", "pelrato", "dravaren", "compass" };
+                        var read = partners.ToDictionary(p => p, p => { using (var partnerClient = PartnerClient(client, p)) return partnerClient.HL7.GetMessages(0).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["Id"])).DefaultIfEmpty(0).Max(); });
+                        client.Triggers.Run();
+                        foreach (var partner in partners)
+                            using (var partnerClient = PartnerClient(client, partner))
+                                foreach (DataRow row in partnerClient.HL7.GetMessages(read[partner]).Rows)
+                                    Console.WriteLine("  " + partner + " message " + row["Id"] + ": " + String.Join(" | ", row["Text"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Take(3)));
+                        foreach (var syncOut in integrations.SyncOuts(practice).Skip(sent))
+                            Console.WriteLine("  integrations: " + syncOut["type"] + " " + syncOut["event"] + ", patient " + syncOut["patientId"] + (syncOut["appointmentId"].Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : ", appointment " + syncOut["appointmentId"]));
+
+                        // A message server of the practice: the patient's ADT message made for it, queued, and read back.
+                        var serverId = client.HL7MessageServers.Insert("Outbound ADT", 1, 0, 0, "", practice.ToUpperInvariant(), "", true, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false,
+                            "A04", "A08", "", "", "", 0, "", "", "", client.LoggedUserId, 0, 0, false, false, 0, 0, "", false, 0);
+                        var adt = client.HL7Messages.CreateADTMessage(serverId, "A04", patientId, false, false, false, new Dictionary<String, Object>());
+                        if (!Convert.ToBoolean(adt["First"]))
+                        {
+                            Console.WriteLine("no ADT message for patient " + patientId + " on server " + serverId);
+                            return 1;
+                        }
+                        var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], dateOfBirth, DateTime.Now);
+                        client.Storage.Upload(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId), System.Text.Encoding.ASCII.GetBytes(Convert.ToString(adt["Second"])));
+                        var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
+                        Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
+                        foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
+                        return 0;
                     }
-                    var queueId = client.HL7MessageServerQueueMessages.Insert(serverId, patientId, args[1], args[0], ParseDate(args[2]), DateTime.Now);
-                    client.Storage.Upload(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId), System.Text.Encoding.ASCII.GetBytes(Convert.ToString(adt["Second"])));
-                    var text = System.Text.Encoding.ASCII.GetString(client.Storage.Download(client.HL7MessageServerQueueMessages.GetStorageIdById(queueId)));
-                    Console.WriteLine("message server " + serverId + ", queued message " + queueId + ":");
-                    foreach (var segment in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) Console.WriteLine("  " + segment);
-                    // The integrations API stand-in serves only while this job runs, so the role goes off with it.
-                    client.Practices.insertRole(false, "Integrations");
-                    return 0;
+                    finally
+                    {
+                        // The integrations API stand-in serves only while this job runs, so the role goes off with it, whatever happened.
+                        client.Practices.insertRole(false, "Integrations");
+                    }
                 }
             });
             Job("db-log-send", "TEXT...   (005: log lines a client sends for the practice, written through NLog by 011's target to the CloudWatch Logs stand-in)", args =>
@@ -328,6 +341,9 @@ namespace JaltaLio.Example
                         }
                         var storageId = client.Execute("INSERT INTO {PracticesPrefix}Storage (Path, Extension) VALUES (?path, ?extension)",
                             new Dictionary<String, Object> { { "?path", ">backups/" + key }, { "?extension", System.IO.Path.GetExtension(args[2]).TrimStart('.') } });
+                        // A version published again replaces the package published before it.
+                        client.Execute("UPDATE {PracticesPrefix}PublishedVersions SET Disabled = 1 WHERE ProgramId = ?program AND VersionId = ?version",
+                            new Dictionary<String, Object> { { "?program", programId }, { "?version", versionId } });
                         client.Execute("INSERT INTO {PracticesPrefix}PublishedVersions (ProgramId, VersionId, StorageId) VALUES (?program, ?version, ?storage)",
                             new Dictionary<String, Object> { { "?program", programId }, { "?version", versionId }, { "?storage", storageId } });
 
