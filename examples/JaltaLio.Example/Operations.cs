@@ -67,7 +67,9 @@ namespace JaltaLio.Example
                     using (var client = OpenDatabase(storage: storage))
                     {
                         var practice = client.LoggedPracticeMembershipUserName;
-                        // TABLE is read before anything is queued or added, so that a wrong one leaves nothing behind.
+                        // The storage's backups and TABLE are read before anything is queued or added, so that a storage
+                        // without backups (local storage answers NotImplementedException) or a wrong TABLE leaves nothing behind.
+                        storage.GetBackupsPath();
                         var source = args.Length < 4 ? null : client.GetDataTable("SELECT * FROM " + args[3]);
                         var id = client.UpgradeActions.InsertBackupToStorage(practice, args[1], client.LoggedUserName);
                         if (id == 0)
@@ -113,6 +115,8 @@ namespace JaltaLio.Example
                     {
                         var practice = client.LoggedPracticeMembershipUserName;
                         var old = client.PracticesVersions.GetJaltaLioVersionByPracticeId(client.LoggedPracticeId);
+                        // Where the upgrade looks for scripts, read before anything is written (local storage has no such place).
+                        var scripts = client.StorageClient.GetDatabaseScriptsPath();
                         // The version as the release tool publishes it: its sortable name and its release of the program.
                         if (client.Practices_Versions.GetIdByName(args[1]) <= 0)
                         {
@@ -124,8 +128,8 @@ namespace JaltaLio.Example
                         }
                         foreach (var script in args.Skip(2))
                         {
-                            client.StorageClient.Upload(new JaltaLio.Storage.UploadRequest { StorageFolder = JaltaLio.Storage.StorageFolder.Database, Path = client.StorageClient.GetDatabaseScriptsPath() + System.IO.Path.GetFileName(script), Bytes = System.IO.File.ReadAllBytes(script) });
-                            Console.WriteLine("script " + System.IO.Path.GetFileName(script) + " put to " + client.StorageClient.GetDatabaseScriptsPath());
+                            client.StorageClient.Upload(new JaltaLio.Storage.UploadRequest { StorageFolder = JaltaLio.Storage.StorageFolder.Database, Path = scripts + System.IO.Path.GetFileName(script), Bytes = System.IO.File.ReadAllBytes(script) });
+                            Console.WriteLine("script " + System.IO.Path.GetFileName(script) + " put to " + scripts);
                         }
                         // The version's stack as it was deployed, in the CloudFormation stand-in's folder.
                         var stacks = ConfigurationManager.AppSettings["CloudFormationFolder"] ?? Environment.GetEnvironmentVariable("CloudFormationFolder") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaltalio-stubs", "cloudformation");
