@@ -62,9 +62,16 @@ namespace JaltaLio.Example
                     else if (args[0] == "accept")
                     {
                         var lead = Int32.Parse(args[1]);
-                        TextingPractice(client);
                         try
                         {
+                            // Only a new lead is accepted: an accepted or dismissed one has had its answer.
+                            var status = (RampLeadsStatus)Convert.ToInt32(client.RampLeads.GetPatientsToAcceptLeadById(lead).Tables["Lead"].Rows[0]["Status"]);
+                            if (status != RampLeadsStatus.New)
+                            {
+                                Console.WriteLine("refused: lead " + lead + " is " + status);
+                                return 2;
+                            }
+                            TextingPractice(client);
                             client.RampLeads.AcceptById(lead, Environment.MachineName, Environment.UserName);
                         }
                         catch (Exception e) when (e.GetType() == typeof(Exception))
@@ -124,8 +131,17 @@ namespace JaltaLio.Example
                         Console.WriteLine("marketing number ordered");
                     }
                     // Reading the order asks the carrier for the status of the pending orders; a completed one gives its number to the practice.
-                    PrintRow("order", client.Sms.GetMarketingPhoneNumberOrder(client.LoggedPracticeId), "Id", "TelnyxId", "PhoneNumber", "Status");
-                    client.SmsMessages.SendMarketingMessage(patientId, args[1], args[2]);
+                    var order = client.Sms.GetMarketingPhoneNumberOrder(client.LoggedPracticeId);
+                    try
+                    {
+                        client.SmsMessages.SendMarketingMessage(patientId, args[1], args[2]);
+                    }
+                    catch (Exception e) when (e.GetType() == typeof(Exception))
+                    {
+                        Console.WriteLine("refused: " + e.Message);
+                        return 2;
+                    }
+                    PrintRow("order", order, "Id", "TelnyxId", "PhoneNumber", "Status");
                     Console.WriteLine("texted " + args[1] + " from " + client.Sms.GetMarketingPhoneNumber());
                     foreach (var message in client.SmsMessages.GetMessages(patientId, SmsNumber(args[1]), SmsNumber(client.Sms.GetMarketingPhoneNumber(false)), 0, Int32.MaxValue, 1, 50, true))
                         Console.WriteLine("  text " + message.messageEvent + " " + message.messageDateTime.ToString("s") + ": " + message.messageText);
