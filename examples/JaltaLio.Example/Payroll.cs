@@ -13,6 +13,14 @@ namespace JaltaLio.Example
         /// <summary>A user of the practice by user name; 0 when there is none.</summary>
         static int UserId(DataAccessClient client, String userName) => client.Users.GetIdByUsername(userName);
 
+        /// <summary>Prints the refusal of a user name that is not a user of the practice; true when it is not.</summary>
+        static bool RefusedUser(DataAccessClient client, String userName)
+        {
+            if (UserId(client, userName) > 0) return false;
+            Console.WriteLine("refused: " + userName + " is not a user of the practice");
+            return true;
+        }
+
         // Job 28, 005: time clock, payroll and commissions. Staff clock in and out at a location and are paid by the
         // hour at their pay rate there; a user earns a commission on what they sell or provide, flat or on a sliding
         // scale; the gratuity paid on an invoice is shared among the providers who earned it.
@@ -25,12 +33,14 @@ namespace JaltaLio.Example
                 {
                     if (args[0] == "rate" && args.Length >= 4)
                     {
+                        if (RefusedUser(client, args[1])) return 2;
                         var user = UserId(client, args[1]);
                         client.TimeClockPayRates.UpdateUserPayPerHour(user, Double.Parse(args[3], CultureInfo.InvariantCulture), Int32.Parse(args[2]));
                         Console.WriteLine(args[1] + " is paid " + client.TimeClockPayRates.GetPayRateByUserIdAndFacilityId(user, Int32.Parse(args[2])).ToString("0.00", CultureInfo.InvariantCulture) + " an hour at " + client.ServiceFacilities.GetNameById(Int32.Parse(args[2])));
                     }
                     else if (args[0] == "in" && args.Length >= 3)
                     {
+                        if (RefusedUser(client, args[1])) return 2;
                         var user = UserId(client, args[1]);
                         if (client.TimeClockSesions.GetUserLastSessionStillOpenOnSystem(user, Environment.MachineName))
                         {
@@ -42,6 +52,13 @@ namespace JaltaLio.Example
                     else if (args[0] == "out")
                     {
                         var session = Int32.Parse(args[1]);
+                        // Only an open session (its stop time still 1900) is clocked out.
+                        var open = client.TimeClockSesions.GetById(session);
+                        if (open == null || Convert.ToDateTime(open["StopTime"]).Year > 1900)
+                        {
+                            Console.WriteLine("refused: session " + session + " is not open");
+                            return 2;
+                        }
                         client.TimeClockSesions.UpdateStopTimeAndWorkedTime(session);
                         PrintRow("session", client.TimeClockSesions.GetById(session), "TimeClockSesionId", "StartTime", "StopTime", "WorkedTime", "PayRate", "TotalPay");
                     }
@@ -57,6 +74,7 @@ namespace JaltaLio.Example
                 if (args.Length < 3) return 1;
                 using (var client = OpenDatabase())
                 {
+                    if (RefusedUser(client, args[0])) return 2;
                     var user = UserId(client, args[0]);
                     var type = client.SystemList.GetIdBySystemListGroupIdAndSystemListLabel(SystemListGroup.CommissionType, args[1] == "seller" ? "Seller" : "Provider");
                     var tiers = args.Skip(3).Select(t => t.Split('=')).Select(t => new { Range = t[0].Split('-'), Percent = Double.Parse(t[1], CultureInfo.InvariantCulture) }).ToList();
@@ -82,6 +100,8 @@ namespace JaltaLio.Example
                 {
                     var computer = Environment.MachineName;
                     var shares = new List<BillingProvidersGratuity>();
+                    foreach (var share in args.Skip(4).Select(a => a.Split('=')))
+                        if (RefusedUser(client, share[0])) return 2;
                     foreach (var share in args.Skip(4).Select(a => a.Split('=')))
                     {
                         // Each user's provider, added the first time.
