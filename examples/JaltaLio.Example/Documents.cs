@@ -17,9 +17,10 @@ namespace JaltaLio.Example
         /// </summary>
         static Int32 InsertTemplate(DataAccessClient client, Int32 templateType, String name, String documentType, String tab, String rtfFile)
         {
+            var rtf = File.ReadAllText(rtfFile);
             var row = client.DocumentTemplates.GetByTemplateName(name);
             var templateId = row != null ? Convert.ToInt32(row["DocumentTemplateId"]) : client.DocumentTemplates.Insert(templateType, name, name, documentType, tab, false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
-            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId), File.ReadAllText(rtfFile));
+            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId), rtf);
             return templateId;
         }
 
@@ -155,6 +156,7 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);
+                var inbound = File.ReadAllText(args[3]);
                 using (var client = OpenDatabase())
                 {
                     client.EFax.UpdateConfiguration(client.LoggedPracticeMembershipUserName + "-efax", args[2], true, "", "", false);
@@ -173,7 +175,7 @@ namespace JaltaLio.Example
                         direction = "OUTBOUND", fax_id = faxNumber, status = "complete", completed_timestamp = DateTime.UtcNow,
                         client_data = new { client_id = client.LoggedPracticeId.ToString(), client_reference_id = client.LoggedPracticeId.ToString() }
                     }));
-                    var received = client.EFaxEvents.Insert(File.ReadAllText(args[3]));
+                    var received = client.EFaxEvents.Insert(inbound);
                     client.EFaxEvents.Process();
                     client.EFaxEvents.ProcessPractice();
                     var error = false;
@@ -195,6 +197,11 @@ namespace JaltaLio.Example
             });
         }
 
+        /// <summary>The chart sections whose "no data" alert PatientAlertByPatient.GetPatientAllAlerts reads.</summary>
+        static readonly String[] ChartSections = { "chiefcomplaints", "problemlist", "vitalsigns", "allergies", "medications", "immunizations", "injectables", "measurements",
+            "tissueexpanders", "implants", "massages", "aesthetics", "diagnoses", "procedures", "surgeries", "pastsurgicalhistory", "hospitalizations", "productsused",
+            "familyhistory", "lasertreatments", "SocialHistory" };
+
         // Job 27, 005: a task about the patient assigned to a user, as that user's task list shows it, and a chart section
         // of the patient marked as checked today (so that its "no data" alert is not shown).
         static void RegisterTasks()
@@ -203,6 +210,11 @@ namespace JaltaLio.Example
             {
                 if (args.Length < 5) return 1;
                 int patientId = Int32.Parse(args[0]);
+                if (!ChartSections.Contains(args[4], StringComparer.OrdinalIgnoreCase))
+                {
+                    Console.WriteLine("unknown chart section: " + args[4] + " (one of " + String.Join(", ", ChartSections) + ")");
+                    return 1;
+                }
                 using (var client = OpenDatabase())
                 {
                     var userId = client.Users.GetIdByUsername(args[1]);

@@ -30,9 +30,10 @@ namespace JaltaLio.Example
                 using (var client = OpenDatabase())
                 {
                     int type = Int32.Parse(args[1]), subType = Int32.Parse(args[2]);
+                    var sql = File.ReadAllText(args[3]);
                     var row = client.Reports35.GetByNameAndType(args[0], type);
                     var report = row != null ? Convert.ToInt32(row["ReportId"]) : client.Reports35.Insert(args[0], type, subType, "", "", "en-US", false);
-                    client.Storage.Upload(client.Reports35.GetReportSqlStorageIdById(report), Encoding.ASCII.GetBytes(File.ReadAllText(args[3])));
+                    client.Storage.Upload(client.Reports35.GetReportSqlStorageIdById(report), Encoding.ASCII.GetBytes(sql));
                     Console.WriteLine("report " + report + " " + args[0] + " (type " + type + ", sub type " + subType + ")");
                     // Filters are true/false, whole numbers or lists of ids as the report's sub type reads them.
                     var filters = new Dictionary<String, Object>();
