@@ -61,7 +61,7 @@ namespace JaltaLio.Example
             if (policyId == 0)
                 policyId = client.PatientInsurance.Insert(patientId, 0, "Self", 0, Convert.ToString(patient["LastName"]), Convert.ToString(patient["FirstName"]), "", Convert.ToDateTime(patient["DOB"]), "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
                     company, payerId, policy, "", "", "", "", "", "", "", "", "", DateTime.Today.AddYears(-1), new DateTime(1900, 1, 1), 0, DateTime.Today, client.LoggedUserName, plan, "", "", 0);
-            Console.WriteLine("plan " + plan + " " + company + " (payer " + payerId + ", clearinghouse account " + client.EnsAccounts.GetNameById(account) + "), policy " + policyId + " " + client.PatientInsurance.GetById(policyId)["Policy"]);
+            Console.WriteLine("plan " + plan + " " + company + " (payer " + client.InsurancePlans.GetById(plan)["Code"] + ", clearinghouse account " + client.EnsAccounts.GetNameById(account) + "), policy " + policyId + " " + client.PatientInsurance.GetById(policyId)["Policy"]);
 
             var invoice = InsuranceInvoice(client, patientId, provider, location, account, policyId, cpt, icd);
             var conflicts = client.ENSInterface.ValidateInvoice(invoice, Environment.MachineName);
@@ -123,6 +123,12 @@ namespace JaltaLio.Example
         // The claims of the invoices given, sent in one batch (the invoices are locked first).
         static int ClaimBatch(DataAccessClient client, List<int> invoices)
         {
+            var missing = invoices.Where(i => client.PatientBills.GetById(i) == null).ToList();
+            if (missing.Count > 0)
+            {
+                Console.WriteLine("invoice " + String.Join(", ", missing) + " not found");
+                return 1;
+            }
             var row = client.PatientBills.SendClaims(invoices, BillQuoteFlags.Bill, false, 0, false, Environment.MachineName, Environment.UserName, false).Tables[0].Rows[0];
             Console.WriteLine("batch sent: " + (Convert.ToBoolean(row["Result"]) ? "all invoices" : "not every invoice could be locked") + (Convert.ToBoolean(row["InvoiceLocked"]) ? ", invoices locked" : ""));
             foreach (var invoice in invoices)

@@ -47,7 +47,13 @@ namespace JaltaLio.Example
                         var location = Int32.Parse(args[2]);
                         var product = Int32.Parse(args[3]);
                         var quantity = Double.Parse(args[4], CultureInfo.InvariantCulture);
-                        var price = Convert.ToDouble(client.Products.GetToAddOnInvoiceById(product)["ClientCost"]);
+                        var item = client.Products.GetToAddOnInvoiceById(product);
+                        if (item == null)
+                        {
+                            Console.WriteLine("product " + product + " not found");
+                            return 1;
+                        }
+                        var price = Convert.ToDouble(item["ClientCost"]);
                         var type = BillingInvoiceTypes.GetInvoiceTypeNumber(BillingInvoiceTypes.ImmediateSale);
                         var bill = client.PatientBills.InsertFromBilling(patient, DateTime.Now, type, 0, "", "", 0);
                         client.PatientChargeDetail.InsertInvoiceProduct(bill, product, DateTime.Now, DateTime.Now, quantity, price, client.LoggedUserId, location, client.LoggedUserId, false, computer, user, false);
