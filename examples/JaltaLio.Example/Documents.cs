@@ -100,6 +100,7 @@ namespace JaltaLio.Example
                     Console.WriteLine("unknown consent: " + String.Join(", ", unknown));
                     return 1;
                 }
+                var signature = File.ReadAllBytes(args[2]);
                 using (var client = OpenDatabase())
                 {
                     var name = Path.GetFileNameWithoutExtension(args[1]);
@@ -124,7 +125,7 @@ namespace JaltaLio.Example
                     if (consents.Rows.Count == 0) return 1;
 
                     // Signed by the user: the signature image goes into the user's signature file.
-                    client.Storage.Upload(client.Users.GetSignatureStorageIdById(client.LoggedUserId), File.ReadAllBytes(args[2]));
+                    client.Storage.Upload(client.Users.GetSignatureStorageIdById(client.LoggedUserId), signature);
                     var documentId = Convert.ToInt32(consents.Rows[0]["CDocumentId"]);
                     var storageId = client.ClinicalDocuments.GetFileStorageIdById(documentId);
                     var before = client.Storage.Download(storageId).Length;
