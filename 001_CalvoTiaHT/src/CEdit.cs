@@ -255,9 +255,9 @@ namespace CalvoTia.HT
             // InRtfToHtml is set only for the duration of the reformat. Code reached from
             // HtsReformat can check it.
             this.e.InRtfToHtml = true;
-            this.e.HtsReformat();
+            bool reformatted = this.e.HtsReformat();
             this.e.InRtfToHtml = false;
-            return true;
+            return reformatted;
         }
 
         /// <summary>
@@ -852,6 +852,7 @@ namespace CalvoTia.HT
                         {
                             newSize = 7;
                         }
+                        newSize += 100;
                     }
                     else
                     {
@@ -1752,6 +1753,7 @@ namespace CalvoTia.HT
                 this.e.TempString = this.e.TempString + '"';
                 this.e.TempString = this.e.TempString + name;
                 this.e.TempString = this.e.TempString + '"';
+                writeComma = true;
             }
             if (target.Length > 0)
             {
@@ -1804,7 +1806,7 @@ namespace CalvoTia.HT
         {
             string str;
             this.e.TempString = link.code;
-            if (!this.ExtractHtmlAttrib(this.e.TempString, "HREF", out link.code) && (link.code.Length > 0))
+            if (!this.ExtractHtmlAttrib(this.e.TempString, "HREF", out link.code) || (link.code.Length == 0))
             {
                 return;
             }
@@ -2699,8 +2701,6 @@ namespace CalvoTia.HT
             {
                 return false;
             }
-            // The selection is cleared before the loop that checks TerLineSelected for each line.
-            this.tern.DeselectTerText(false);
             bool readOnly = this.tern.TerGetReadOnly();
             for (line = first; line <= last; line++)
             {
@@ -2735,6 +2735,8 @@ namespace CalvoTia.HT
                 newId = this.tern.TerCreateParaId(-1, true, leftIndent, rightIndent, firstIndent, tabId, borderId, paraId, shading, pflags, spaceBefore, spaceAfter, spaceBetween, paraFlags);
                 this.tern.TerSetParaId(line, line, newId);
             }
+            // The selection is cleared after the loop that checks TerLineSelected for each line.
+            this.tern.DeselectTerText(false);
             if (repaint)
             {
                 this.tern.TerRepaint(false);
