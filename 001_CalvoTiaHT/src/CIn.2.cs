@@ -28,6 +28,7 @@ namespace CalvoTia.HT
 			string infile;
 			bool oldGroupbegin;
 			string tmp = "";
+			string tmp_file = "";
 			char[] buf = null;
 			int buf_size = 0;
 
@@ -99,6 +100,7 @@ namespace CalvoTia.HT
 					// An IOException from opening the file makes the read fail quietly.
 					return false;
 				}
+				tmp_file = tmp;
 				e.FileName = infile;
 			}
 			else
@@ -424,7 +426,7 @@ namespace CalvoTia.HT
 			//
 
 			if (delete_tmp)
-				File.Delete(tmp);
+				File.Delete(tmp_file);
 
 			// Deallocate struct
 			//
