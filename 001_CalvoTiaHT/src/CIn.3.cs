@@ -865,7 +865,7 @@ namespace CalvoTia.HT
 								if( OurCmp( html.CurWord, "div" ) == true && group[g_level].PictId == 0 && !group[g_level].DivToTable)
 								{
 									int mar_left;
-									mar_left  = group[g_level].RightIndent;
+									mar_left  = group[g_level].LeftIndent;
 									// A negative first-line indent pulls the hanging edge out, so
 									// it is added to the margin value.
 									if ( group[g_level].FirstIndent < 0 ) mar_left += group[g_level].FirstIndent;
@@ -1393,7 +1393,7 @@ namespace CalvoTia.HT
 								}
 								if( ExtractHtmlAttrib( html.CtrlArgs, "cellspacing", out e.TempString ) == true )
 								{
-									tbl2.cell.OrigCellSpacing = tbl2.tbl.cellspacing = ToInt( e.TempString );
+									tbl2.tbl.OrigCellSpacing = tbl2.tbl.cellspacing = ToInt( e.TempString );
 									if( tbl2.tbl.cellspacing == 0 ) tbl2.tbl.Border3D = false;
 									if( tbl2.tbl.cellspacing > 0  ) has_spacing = true;
 									// When cellspacing is given without cellpadding, the spacing
