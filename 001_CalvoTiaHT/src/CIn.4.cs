@@ -862,8 +862,8 @@ namespace CalvoTia.HT
                 IsColor = false;
                 // The rgb() prefix must be lowercase with no space before the parenthesis. Each
                 // component is read up to ',' or ')', and scanning is limited to 50 characters. A
-                // missing component parses from an empty string, and values are not clamped before
-                // Color.FromArgb.
+                // missing component parses from an empty string, and values are clamped to 0..255
+                // before Color.FromArgb.
                 if (str.Length > 3 && str[0] == 'r' && str[1] == 'g' && str[2] == 'b' && str[3] == '(') {
                     rgb[0] = rgb[1] = rgb[2] = 255;
                     j = 4;
@@ -876,7 +876,7 @@ namespace CalvoTia.HT
                             }
                             buf += (str[i]);
                         }
-                        rgb[k] = ToInt(buf);
+                        rgb[k] = Math.Max(0, Math.Min(255, ToInt(buf)));
                         buf = "";
                         j = i + 1;
                     }
