@@ -424,7 +424,7 @@ namespace CalvoTia.HT {
                         else if (SpecWordToAnsi(html, s, j3, ref tmp2)) {
                             html.NewCharSet = 0;
                         }
-                        else if (s[0] == '#') {
+                        else if (s.Length > 0 && s[0] == '#') {
                             e.TempString = s.Substring(1);
                             char k = (char)ToInt(e.TempString);
 
@@ -720,11 +720,11 @@ namespace CalvoTia.HT {
                 // after the sequence. A truncated sequence at the end of the input stops the
                 // conversion and drops that sequence.
                 for (k = 0; k < nbytes; k++, n++) {
-                    if (n >= iLen) break;
+                    if (n + 1 >= iLen) break;
                     i = i << 6;
                     i += (uint)InStr[n + 1];
                 }
-                if (n >= iLen) break;
+                if (k < nbytes) break;
 
                 i -= offset[nbytes];
                 temp[o] = (char)i; o++;
