@@ -1063,13 +1063,14 @@ namespace CalvoTia.HT {
                 return false;
 
             // create new picture
+            int OldPict=pict;
             if((pict=tern.TerInsertPictureFile(PictFile,
                 false, align, false))==0)
                 return false;
 
             // detect width and height tag
             for( i=0; i<e.TotalTags; i++) {
-                if(e.TagTbl[i].type==2 && e.TagTbl[i].id==pict)
+                if(e.TagTbl[i].type==2 && e.TagTbl[i].id==OldPict)
                     break;
             }
 
