@@ -61,6 +61,7 @@ namespace CalvoTia.HT
             // it.
             k++; hc.SpcVal[k]=161; hc.SpcWord[k]="iexcl";
             k++; hc.SpcVal[k]=162; hc.SpcWord[k]="cent";
+            k++; hc.SpcVal[k]=163; hc.SpcWord[k]="pound";
             k++; hc.SpcVal[k]=164; hc.SpcWord[k]="curren";
             k++; hc.SpcVal[k]=165; hc.SpcWord[k]="yen";
             k++; hc.SpcVal[k]=166; hc.SpcWord[k]="brvbar";
