@@ -12,6 +12,8 @@ namespace CalvoTia.HT
     /// </summary>
     internal class CMisc : COp
     {
+        private static readonly object CacheLock = new object();
+
         internal CMisc(Htn Htn)
             : base(Htn)
         {
@@ -747,7 +749,7 @@ namespace CalvoTia.HT
                 return false;
 
             // search local cache
-            lock (hc.cache)
+            lock (CacheLock)
             {
                 for (i = 0; i < hc.TotalCache; i++)
                 {
