@@ -245,6 +245,7 @@ namespace CalvoTia
                             Quote++;
                             TempStr = e.TempString.Substring(Quote);
                             Quote = TempStr.IndexOf(sepChar);
+                            if (Quote < 0) Quote = TempStr.Length;
                             TempStr = TempStr.Substring(0, Quote);
                             if (TempStr.Length > 31)
                                 TempStr = TempStr.Substring(0, 31);
