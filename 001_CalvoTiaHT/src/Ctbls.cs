@@ -1008,6 +1008,7 @@ hc.ClsHtmlTable tbl = GetTablePtr(html);
 
     // The bullet's colour, size and style are applied only while the marker is sent, and restored
     // afterwards.
+    var oldFontFace = grp.FontFace;
     if (type == 2 || type == 1) { // override default point size and
                     //style and color for bullet character
         oldcol = grp.TextColor;
@@ -1033,6 +1034,7 @@ hc.ClsHtmlTable tbl = GetTablePtr(html);
         grp.FontSize = oldsz;
         grp.PointSize = oldPointSize;
         grp.style = oldsty;
+        grp.FontFace = oldFontFace;
         }
 
 
