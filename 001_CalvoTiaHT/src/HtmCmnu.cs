@@ -547,7 +547,8 @@ using CalvoTia.TE;
 						MenuId != HTM_EDIT_FORM_ID   && MenuId != HTM_TBL_INSERT_ROW &&
 						MenuId != HTM_TBL_INSERT_COL && MenuId != HTM_TBL_APPEND_ROW &&
 						MenuId != HTM_TBL_APPEND_COL && MenuId != HTM_TBL_DELETE_ROW && 
-						MenuId != HTM_TBL_DELETE_COL && MenuId != HTM_TBL_CELL_WIDTH_FLAG) return false;
+						MenuId != HTM_TBL_DELETE_COL && MenuId != HTM_TBL_CELL_WIDTH_FLAG &&
+						MenuId != HTM_TBL_CELL_COLOR) return false;
 				}
 
 				// These literal ids and Font Size are enabled only when the highlighted item is a
@@ -561,7 +562,7 @@ using CalvoTia.TE;
 				}
 				if (MenuId == HTM_EDIT_RULE) return True (tflags & TERF_IN_TABLE) ? true:false;
 				if (MenuId == HTM_INSERT_LINK) 
-					return (!True (flags & TE_CHR_HAS_LINK) && x != (int)HtlChetInfo.HIL_ICON) ? false:true;
+					return (!True (flags & TE_CHR_HAS_LINK) && x != (int)HtlChetInfo.HIL_ICON) ? true:false;
 				if (MenuId == HTM_EDIT_LINK) 
 					return (!True (flags & TE_CHR_HAS_LINK) && x != (int)HtlChetInfo.HIL_ICON) ? false:true;
 				if (MenuId == HTM_SET_FORM_ID) return True (blks & TE_PARF_FORM) ? true:false;
