@@ -28,7 +28,7 @@ namespace MsgReader
         public static String NOFileAttached { get { return NoAtt; } }
 
         private static string strEmailRegex
-            = @"[A-Za-z0-9_\-\+]+@[A-Za-z0-9\-]+\.([A-Za-z]{2,3})(?:\.[a-z]{2})?";
+            = @"[A-Za-z0-9_\-\+\.]+@(?:[A-Za-z0-9\-]+\.)+([A-Za-z]{2,3})(?:\.[a-z]{2})?";
 
         #endregion
 
@@ -229,14 +229,14 @@ namespace MsgReader
             }
 
             // The input counts 100-nanosecond units, so 10,000,000 units make one second. The
-            // parts below take the fractional remainder at each level. For example, 3661 seconds
+            // parts below take the whole remainder at each level. For example, 3661 seconds
             // gives 1 second, 1 minute and 1 hour.
             double l_Seconds = l_Val / 10000000.0;
             double l_SecondsPart = Math.Round((((l_Seconds / 60.0) - (long)(l_Seconds / 60.0)) * 60.0), 0);
             double l_Minutes = l_Seconds / 60.0;
-            double l_MinutesPart = Math.Round((((l_Minutes / 60.0) - (long)(l_Minutes / 60.0)) * 60.0), 0);
+            double l_MinutesPart = Math.Floor(l_Minutes) % 60.0;
             double l_Hours = l_Minutes / 60.0;
-            double l_HoursPart = Math.Round((((l_Hours / 24.0) - (long)(l_Hours / 24.0)) * 24.0), 0);
+            double l_HoursPart = Math.Floor(l_Hours) % 24.0;
             double l_Days = l_Hours / 24.0;
             // Dividing by a flat 365 only picks a starting year. The exact day offset from that
             // year's January 1 is computed from daysDiff below.
@@ -251,14 +251,10 @@ namespace MsgReader
             DateTime result = new DateTime((int)l_Year, 1, 1, 0, 0, 0, 0);
             // If the 365-day estimate lands in the following year, l_Days - daysDiff is negative.
             // TimeSpan accepts that, so the result moves back into the right year.
-            result = result.Add(new TimeSpan((int)(l_Days - daysDiff), (int)l_HoursPart, (int)l_MinutesPart, (int)l_SecondsPart));
+            result = result.Add(new TimeSpan((int)Math.Floor(l_Days - daysDiff), (int)l_HoursPart, (int)l_MinutesPart, (int)l_SecondsPart));
             // The result has an unspecified kind, and ToLocalTime treats an unspecified value as
             // UTC.
             result = result.ToLocalTime();
-            if (!TimeZone.IsDaylightSavingTime(result, TimeZone.CurrentTimeZone.GetDaylightChanges(result.Year)))
-            {
-                result -= new TimeSpan(1, 0, 0);
-            }
             if (l_Year < 1902)
             {
                 result = new DateTime(1901, 1, 1);
@@ -470,6 +466,17 @@ namespace MsgReader
         {
             for (int i = 0; i < attchList.Length; i++)
             {
+                // The name is read again from storage i, because the list passed in is ordered by
+                // rendering position rather than by storage number.
+                Storage stor = storage.OpenStorage(MsgProp.PR_AttachVersion + "_#" + i.ToString("X8"));
+                attchList[i] = GetPropertyCont(MsgProp.PR_AttachedFileName, stor);
+                if (attchList[i] == "")
+                {
+                    Storage stor2 = stor.OpenStorage(MsgProp.PR_AttachedStorageObj);
+                    attchList[i] = GetSubjectProperty(stor2) + ".msg";
+                    stor2.Close();
+                }
+                stor.Close();
                 //Handle inline: embedded images
                 string contentId = GetAttachCID(attchList[i], i);
 
@@ -506,6 +513,9 @@ namespace MsgReader
             //---------------
             int missing_mhtmltag = -1;
             //---------------
+            // A \'hh escape is a byte in the code page that \ansicpg names, 1252 when none is given.
+            Match cpg = Regex.Match(RTFBody, @"\\ansicpg(\d+)");
+            Encoding ansi = Encoding.GetEncoding(cpg.Success ? int.Parse(cpg.Groups[1].Value) : 1252);
 
             pos = RTFBody.IndexOf("{\\*\\htmltag");
             // Each branch advances pos by at least one, so the loop ends. When no htmltag group
@@ -594,11 +604,11 @@ namespace MsgReader
                     }
                     else if (c1 >= 'A' && c1 <= 'Z')
                     {
-                        c1 -= 'A';
+                        c1 = c1 - 'A' + 10;
                     }
                     else if (c1 >= 'a' && c1 <= 'z')
                     {
-                        c1 -= 'a';
+                        c1 = c1 - 'a' + 10;
                     }
 
 
@@ -608,12 +618,13 @@ namespace MsgReader
                     }
                     else if (c2 >= 'A' && c2 <= 'Z')
                     {
-                        c2 -= 'A';
+                        c2 = c2 - 'A' + 10;
                     }
                     else if (c2 >= 'a' && c2 <= 'z')
                     {
-                        c2 -= 'a';
+                        c2 = c2 - 'a' + 10;
                     }
+                    sb.Append(ansi.GetString(new byte[] { (byte)(c1 * 16 + c2) }));
                     pos += 4;
                 }
                 else if (pos + 7 < RTFBody.Length && RTFBody.Substring(pos, 7) == "\\pntext")
