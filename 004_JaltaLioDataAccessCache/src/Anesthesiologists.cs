@@ -54,9 +54,9 @@ namespace JaltaLio.DataAccess.Cache {
         public static int GetUserIdById(this IAnesthesiologists obj, int id) {
             var row = obj.GetById(id);
             if(row != null) {
-                // Convert.ToInt32 turns a DBNull UserId into 0, the same value returned for an
+                // A DBNull UserId gives 0, the same value returned for an
                 // unknown id.
-                return Convert.ToInt32(row["UserId"]);
+                return row.IsNull("UserId") ? 0 : Convert.ToInt32(row["UserId"]);
             }
 
             return 0;
