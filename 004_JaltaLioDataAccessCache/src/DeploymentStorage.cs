@@ -301,7 +301,7 @@ namespace JaltaLio.DataAccess.Cache
 
                 await Task.Run(() =>
                 {
-                    System.IO.Compression.ZipFile.ExtractToDirectory(strFileName, strFullPath);
+                    zipFile.ExtractAll(strFullPath);
                 });
             }
 
