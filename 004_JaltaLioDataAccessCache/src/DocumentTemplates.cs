@@ -178,8 +178,8 @@ namespace JaltaLio.DataAccess.Cache
                                     }).SingleOrDefault();
             // Modified reads hl7MessageServer.ConsentFormsLastSynched. hl7MessageServer is null
             // when no server row matches nHL7MessageServerId, or when the matching row is filtered
-            // out by the query above. In that case building the table throws a
-            // NullReferenceException as soon as any template passes the filter.
+            // out by the query above. In that case every template that passes the filter is
+            // marked Modified.
             var ds = ((DataAccessCacheObject.GetCacheDataRows(obj)).Where((rowDocumentTemplates) => (Convert.ToInt32(rowDocumentTemplates["TemplateType"]) == (int)DocumentTemplateTypes.SyncToMyJaltaLio)
                                                    && (Convert.ToBoolean(rowDocumentTemplates["SyncToMyPN"]) == true)
                                                    && (Convert.ToBoolean(rowDocumentTemplates["UploadedToMyJaltaLio"]) == false))
@@ -192,7 +192,7 @@ namespace JaltaLio.DataAccess.Cache
                               SyncToMyPN = Convert.ToBoolean(rowDocumentTemplates["SyncToMyPN"]),
                               SyncToMyPNRequired = Convert.ToBoolean(rowDocumentTemplates["SyncToMyPNRequired"]),
                               HasTemplateRtf = (Convert.ToInt32(rowDocumentTemplates["TemplateRtfStorageId"]) > 0),
-                              Modified = (hl7MessageServer.ConsentFormsLastSynched < Convert.ToDateTime(rowDocumentTemplates["LastModified"])),
+                              Modified = ((hl7MessageServer == null) || (hl7MessageServer.ConsentFormsLastSynched < Convert.ToDateTime(rowDocumentTemplates["LastModified"]))),
                               TemplateRtfStorageId = Convert.ToInt32(rowDocumentTemplates["TemplateRtfStorageId"])
                           }))
                               .ToDataTable();
