@@ -590,7 +590,7 @@ namespace JaltaLio.DataAccess.Cache
                 if (Convert.ToDouble(row["AwardProcedurePoints"]) != nAwardProcedurePoints ||
                     Convert.ToDouble(row["Awardproductspoints"]) != nAwardproductspoints ||
                     Convert.ToDouble(row["AwardorPoints"]) != nAwardorPoints ||
-                    Convert.ToInt32(row["AwardAnesthesiaPoints"]) != nAwardAnesthesiaPoints ||
+                    Convert.ToDouble(row["AwardAnesthesiaPoints"]) != nAwardAnesthesiaPoints ||
                     Convert.ToDouble(row["AwardAssistantPoints"]) != nAwardAssistantPoints ||
                     Convert.ToDouble(row["AwardRecoveryPoints"]) != nAwardRecoveryPoints ||
                     Convert.ToDouble(row["ReferralAwardPointsValue"]) != nReferralAwardPointsValue ||
