@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Cache
         static public DataSet GetSpecializationsForComboBox(this IListTaxonomies obj, string strType, string strClassification)
         {
             return obj.GetCacheDataRows()
-                .Where(row => (string.IsNullOrWhiteSpace(strType) && string.IsNullOrWhiteSpace(strType)) || (Convert.ToString(row["Type"]) == strType && string.IsNullOrWhiteSpace(strClassification) && string.IsNullOrWhiteSpace(strClassification)) || Convert.ToString(row["Classification"]) == strClassification)
+                .Where(row => (string.IsNullOrWhiteSpace(strType) && string.IsNullOrWhiteSpace(strType)) || (Convert.ToString(row["Type"]) == strType && ((string.IsNullOrWhiteSpace(strClassification) && string.IsNullOrWhiteSpace(strClassification)) || Convert.ToString(row["Classification"]) == strClassification)))
                 .OrderBy(row => row["Specialization"])
                 .Select(row => new IdNameItem<int, string>(0, (Convert.ToString(row["Specialization"]) != "") ? Convert.ToString(row["Specialization"]) : "No Specialization"))
                 .Distinct()
