@@ -12,7 +12,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForListView(this INurses obj)
         {
             return (from rowData in obj.GetCacheDataRows()
-                        orderby rowData["FirstName"], rowData["Middle"], rowData["LastName"], rowData["Suffix"]
+                        orderby Convert.ToString(rowData["FirstName"]), Convert.ToString(rowData["Middle"]), Convert.ToString(rowData["LastName"]), Convert.ToString(rowData["Suffix"])
                         select new
                         {
                             // Empty name parts leave doubled inner spaces; Trim only strips the
@@ -30,7 +30,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             return (from rowData in obj.GetCacheDataRows()
                     where !Convert.ToBoolean(rowData["Disabled"])
-                    orderby rowData["FirstName"], rowData["Middle"], rowData["LastName"], rowData["Suffix"]
+                    orderby Convert.ToString(rowData["FirstName"]), Convert.ToString(rowData["Middle"]), Convert.ToString(rowData["LastName"]), Convert.ToString(rowData["Suffix"])
                     select new
                     {
                         NurseId = Convert.ToInt32(rowData["NurseId"]),
