@@ -19,15 +19,15 @@ namespace JaltaLio.DataAccess.Cache {
 		}
 
 		public static string GetPhoneNumbersCache(this ISms obj) {
-			return Cache(() => obj.GetPhoneNumbers());
+			return Cache<string>(obj.GetPhoneNumbers);
 		}
 
 		public static string GetMarketingPhoneNumberCache(this ISms obj) {
-			return Cache(() => obj.GetMarketingPhoneNumber());
+			return Cache<string>(obj.GetMarketingPhoneNumber);
 		}
 
 		public static string GetCorrespondencePhoneNumberCache(this ISms obj) {
-			return Cache(() => obj.GetCorrespondencePhoneNumber());
+			return Cache<string>(obj.GetCorrespondencePhoneNumber);
 		}
 	}
 }
