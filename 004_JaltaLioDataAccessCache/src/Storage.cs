@@ -93,6 +93,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             bool bUpdateCache = false;
 
+            lock (DictionaryStorageInfo)
             if (DictionaryStorageInfo.ContainsKey(nStorageId))
             {
                 StorageInfo storageInfo = DictionaryStorageInfo[nStorageId];
@@ -118,7 +119,7 @@ namespace JaltaLio.DataAccess.Cache
                 DataRow dataRow = await task.ConfigureAwait(false);
                 if (dataRow != null)
                 {
-                    DictionaryStorageInfo[nStorageId] = new StorageInfo(dataRow);
+                    lock (DictionaryStorageInfo) DictionaryStorageInfo[nStorageId] = new StorageInfo(dataRow);
                 }
                 else
                     return null;
@@ -126,7 +127,7 @@ namespace JaltaLio.DataAccess.Cache
 
             // Reached either with a fresh entry or with one younger than 300 seconds. An id that
             // was never cached and came back null has already returned above.
-            return DictionaryStorageInfo[nStorageId].ToDataRow();
+            lock (DictionaryStorageInfo) return DictionaryStorageInfo[nStorageId].ToDataRow();
         }
 
         /// <summary>
@@ -146,19 +147,20 @@ namespace JaltaLio.DataAccess.Cache
                 string strExtension = Convert.ToString(dataRow["Extension"]);
                 DateTime dtTimestamp = Convert.ToDateTime(dataRow["Timestamp"]);
 
-                DictionaryStorageInfo[nStorageId] = new StorageInfo(nStorageId, strPath, strExtension, dtTimestamp);
+                lock (DictionaryStorageInfo) DictionaryStorageInfo[nStorageId] = new StorageInfo(nStorageId, strPath, strExtension, dtTimestamp);
             }
         }
 
         public static void RemoveCacheItem(this IStorage obj, int nStorageId)
         {
+            lock (DictionaryStorageInfo)
             if (DictionaryStorageInfo.ContainsKey(nStorageId))
                 DictionaryStorageInfo.Remove(nStorageId);
         }
 
         public static void ClearCacheItem(this IStorage obj)
         {
-            DictionaryStorageInfo.Clear();
+            lock (DictionaryStorageInfo) DictionaryStorageInfo.Clear();
         }
 
         /// <summary>
@@ -788,11 +790,9 @@ namespace JaltaLio.DataAccess.Cache
                 byte[] bytes = await obj.DownloadBytes(nStorageId, progress, cancellationTokenSource).ConfigureAwait(false);
                 if (bytes != null && bytes.Length > 0)
                 {
-                    // The stream is disposed once FromStream returns.
-                    using (MemoryStream memoryStream = new MemoryStream(bytes))
-                    {
-                        return Image.FromStream(memoryStream);
-                    }
+                    // The stream stays open for as long as the image uses it.
+                    MemoryStream memoryStream = new MemoryStream(bytes);
+                    return Image.FromStream(memoryStream);
                 }
             }
 
