@@ -28,7 +28,10 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static string GetKeyValue(this IUserKeyValues obj, int nUserId, string strKeyName, string strDefaultValue)
         {
-            string strKeyValue = GetByKeyName(obj, strKeyName);
+            string strKeyValue = DataAccessCacheObject.GetCacheDataRows(obj)
+                .Where(row => Convert.ToInt32(row["UserId"]) == nUserId && Convert.ToString(row["KeyName"]) == strKeyName)
+                .Select(row => Convert.ToString(row["KeyValue"]))
+                .FirstOrDefault();
             if (!String.IsNullOrEmpty(strKeyValue)) return strKeyValue;
 
             return strDefaultValue;
