@@ -281,7 +281,7 @@ namespace JaltaLio.DataAccess.Cache
 
             if (dr != null)
             {
-                if (dr["Timeclock"] != null)
+                if (dr["Timeclock"] != DBNull.Value)
                 {
                     return Convert.ToBoolean(dr["Timeclock"]);
                 }
@@ -410,7 +410,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             DataRow dr = obj.GetById(nUserId);
 
-            if (dr != null && dr["defaultSchedulerReport"] != null)
+            if (dr != null && dr["defaultSchedulerReport"] != DBNull.Value)
             {
                 return Convert.ToInt32(dr["defaultSchedulerReport"]);
             }
@@ -420,7 +420,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             DataRow dr = obj.GetById(nUserId);
 
-            if (dr != null && dr["DefaultFavoriteId"] != null)
+            if (dr != null && dr["DefaultFavoriteId"] != DBNull.Value)
             {
                 return Convert.ToInt32(dr["DefaultFavoriteId"]);
             }
