@@ -104,8 +104,8 @@ namespace JaltaLio.DataAccess.Database
                 {
                     httpRequestMessage.Headers.Add("Accept", "application/json");
                     httpRequestMessage.Headers.Add("Authorization", "Bearer " + getToken());
-                    // StringContent defaults to text/plain, not application/json.
-                    using (var content = new StringContent(strJson))
+                    // StringContent defaults to text/plain, so the JSON media type is set explicitly.
+                    using (var content = new StringContent(strJson, System.Text.Encoding.UTF8, "application/json"))
                     {
                         httpRequestMessage.Content = content;
                         var httpResponseMessage = httpClient.SendAsync(httpRequestMessage).GetAwaiter().GetResult();
