@@ -627,7 +627,7 @@ namespace JaltaLio.DataAccess.Database
                           AND Prod.Disabled = 0 
                           AND Prod.ProductName LIKE ?Name
                           UNION ALL
-                          SELECT COUNT(Proc.ProcedureId) AS TotalItems,
+                          SELECT COUNT(DISTINCT Proc.ProcedureId) AS TotalItems,
                           'Service' AS ItemType
                           FROM Procedures AS Proc
                           LEFT JOIN ProcedureCategories AS Cat ON(Cat.ProcedureCategoryId = Proc.ProcedureCategoryId)
