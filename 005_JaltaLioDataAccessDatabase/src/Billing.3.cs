@@ -99,7 +99,7 @@ namespace JaltaLio.DataAccess.Database
 
             // From this client version on, products and services report their own
             // AssociatedWithCoverWell value instead of a constant 0. The package ItemsNumber here
-            // counts joined rows without DISTINCT. Any edit to the anchors or the HAVING text must
+            // counts distinct detail rows. Any edit to the anchors or the HAVING text must
             // be made in both query strings.
             if (Client.Versions.IsVersionOrMajor("222.1"))
             {
@@ -165,7 +165,7 @@ namespace JaltaLio.DataAccess.Database
                             '' AS Manufacturer,
                             '' AS SKU,
                             SalesPackages.TotalCost AS Price,
-                            COUNT(SalesPackageDetails.SalesPackageId) AS ItemsNumber,
+                            COUNT(DISTINCT SalesPackageDetails.SalesPackageDetailId) AS ItemsNumber,
                             0 AS AssociatedWithCoverWell
                           FROM SalesPackages
                             INNER JOIN SalesPackageDetails ON SalesPackages.SalesPackageId = SalesPackageDetails.SalesPackageId
