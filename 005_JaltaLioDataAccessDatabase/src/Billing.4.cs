@@ -37,12 +37,15 @@ namespace JaltaLio.DataAccess.Database
                                                                 DateTime redeemDate, int providerId, int sellerId)
         {
             // The item id filter narrows the list to sales of this one item. Only the first row of
-            // "Table1" is used.
+            // "Table1" with the same item id and charge type is used.
             DataSet availableSales = Client.PatientBills.GetUnreceivedItemsWithFilter(patientId, invoiceId, null, null, itemId, "", true, false);
-            if (availableSales != null && availableSales.Tables.Contains("Table1")
-                && availableSales.Tables["Table1"].Rows.Count > 0)
+            DataRow[] matchingSales = availableSales != null && availableSales.Tables.Contains("Table1")
+                && availableSales.Tables["Table1"].Rows.Count > 0
+                ? availableSales.Tables["Table1"].Select(string.Format("procedureproductid = {0} AND ChargeTypeId = {1}", itemId, GetInvoiceItemChargeTypeId(itemType)))
+                : new DataRow[0];
+            if (matchingSales.Length > 0)
             {
-                DataRow itemInfo = availableSales.Tables["Table1"].Rows[0];
+                DataRow itemInfo = matchingSales[0];
                 string getUnreceivedItemsWithFilterParentItemDetails = Convert.ToString(itemInfo["billIdChargeDetailIdQty"]);
                 // Stored on the prepaid item as what stays redeemable after this redemption. For
                 // example, 10 remaining minus 4 redeemed stores 6. It can go negative if more is
