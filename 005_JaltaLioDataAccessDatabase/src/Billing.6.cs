@@ -420,7 +420,7 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Replaces the gratuity split of a single payment. The submitted total must equal the
-        /// stored Gratuity exactly, compared as doubles with no rounding, unlike the invoice-level
+        /// stored Gratuity after rounding both to 2 places, as in the invoice-level
         /// version.
         /// </summary>
         public void AssignPaymentGratuity(string practiceMembershipUserName, string user, int paymentId, List<BillingProvidersGratuity> providersGratuity)
@@ -451,7 +451,7 @@ namespace JaltaLio.DataAccess.Database
                 throw new Exception("All gratuities must be greater than 0");
             }
 
-            if (Convert.ToDouble(patientBillPayment["Gratuity"]) != providersGratuity.Sum(i => i.Gratuity))
+            if (Math.Round(Convert.ToDouble(patientBillPayment["Gratuity"]), 2) != Math.Round(providersGratuity.Sum(i => i.Gratuity), 2))
             {
                 throw new Exception("Previously allocated gratuity does not match with the total gratuity");
             }
