@@ -334,10 +334,10 @@ namespace JaltaLio.DataAccess.Database
 
 			if (isConvert)
 			{
-				// ConvertTime treats the input by its Kind, so an Unspecified or Local value is
-				// taken as machine local time, not as Eastern.
+				// The input is taken as Eastern time regardless of its Kind and converted to
+				// machine local time.
 				var tst = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
-				result = TimeZoneInfo.ConvertTime(dateTime, tst);
+				result = TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified), tst, TimeZoneInfo.Local);
 			}
 
 			return result;
