@@ -394,6 +394,13 @@ namespace JaltaLio.DataAccess.Database
                                                            out bAvailableEquipment,
                                                            dtAllApptResources);
 
+                if (isSlotUnavailable(DeviceId, LocationId, AppointmentTypeId, nApptResourceId, SlotDate, nDuration, bAvailablePerson, bAvailableRoom, bAvailableEquipment))
+                {
+                    result.Error = true;
+                    result.ErrorMessage = "The time selected is no longer available for booking";
+                    return result;
+                }
+
                 // Create appointment
                 int nScheduled_PatientAppointmentId = Client.PatientAppointments.InsertScheduled(nPatientId,
                               "",
@@ -549,6 +556,13 @@ namespace JaltaLio.DataAccess.Database
                                                            out bAvailableEquipment,
                                                            dtAllApptResources);
 
+                if (isSlotUnavailable(DeviceId, LocationId, AppointmentTypeId, nApptResourceId, SlotDate, nDuration, bAvailablePerson, bAvailableRoom, bAvailableEquipment))
+                {
+                    result.Error = true;
+                    result.ErrorMessage = "The time selected is no longer available for booking";
+                    return result;
+                }
+
                 // Create appointment
                 int nScheduled_PatientAppointmentId = Client.PatientAppointments.InsertScheduled(nPatientId,
                               "",
@@ -681,6 +695,13 @@ namespace JaltaLio.DataAccess.Database
                                                            out bAvailableRoom,
                                                            out bAvailableEquipment,
                                                            dtAllApptResources);
+
+                if (isSlotUnavailable(DeviceId, LocationId, AppointmentTypeId, nApptResourceId, SlotDate, nDuration, bAvailablePerson, bAvailableRoom, bAvailableEquipment))
+                {
+                    result.Error = true;
+                    result.ErrorMessage = "The time selected is no longer available for booking";
+                    return result;
+                }
 
                 // Create appointment
                 int nScheduled_PatientAppointmentId = Client.PatientAppointments.InsertScheduled(PatientId,
@@ -1115,6 +1136,27 @@ namespace JaltaLio.DataAccess.Database
             };
 
             return dtAvailableTimes;
+        }
+
+        private bool isSlotUnavailable(string DeviceId, int LocationId, int AppointmentTypeId, int nApptResourceId, DateTime SlotDate, int nDuration, bool bAvailablePerson, bool bAvailableRoom, bool bAvailableEquipment)
+        {
+            if (!(bAvailablePerson && bAvailableRoom && bAvailableEquipment))
+            {
+                return true;
+            }
+
+            // Release this device's held slot so it is not counted as a conflict
+            Client.OnlineAppointments.DeleteByDeviceId(DeviceId);
+
+            var conflicts = new List<Conflict>();
+            return Client.ScheduleManagement.GetConflicts(0, 0,
+                    new List<int> { nApptResourceId },
+                    LocationId,
+                    AppointmentTypeId,
+                    SlotDate.Date,
+                    SlotDate,
+                    nDuration,
+                    ref conflicts);
         }
 
         private List<int> setRequiredAndOptionalAppointmentResources(int nServiceFacilityId,
