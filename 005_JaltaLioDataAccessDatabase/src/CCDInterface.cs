@@ -985,10 +985,10 @@ namespace JaltaLio.DataAccess.Database
                     xmlElem.Attributes["code"].Value = "completed";
                     xmlSubObservation.AppendChild(xmlElem);
                     xmlElem = xmlDoc.CreateElement("value");
-                    // The attribute here is named "type" without the xsi prefix, unlike the other
-                    // value elements in this file.
-                    xmlElem.Attributes.Append(xmlDoc.CreateAttribute("type"));
-                    xmlElem.Attributes["type"].Value = "CD";
+                    // The attribute here is named "xsi:type", like the other value elements in
+                    // this file.
+                    xmlElem.Attributes.Append(xmlDoc.CreateAttribute("xsi:type"));
+                    xmlElem.Attributes["xsi:type"].Value = "CD";
                     xmlElem.Attributes.Append(xmlDoc.CreateAttribute("code"));
                     xmlElem.Attributes["code"].Value = sCode;
                     xmlElem.Attributes.Append(xmlDoc.CreateAttribute("codeSystem"));
