@@ -386,7 +386,7 @@ namespace JaltaLio.DataAccess.Database
                         // Height rules are entered as feet plus inches and compared in total
                         // inches.
                         int hFrom = intParse(strRangeField1String.Replace("'", "").Trim());
-                        int hFromIn = intParse(strRangeField2String.Replace("''", "").Trim());
+                        int hFromIn = intParse(strRangeField2String.Replace("''", "").Replace("\"", "").Trim());
                         int hTo = intParse(strRangeField1String2.Replace("'", "").Replace("\"", "").Trim());
                         int hToIn = intParse(strRangeField2String2.Replace("''", "").Replace("\"", "").Trim());
 
@@ -847,12 +847,12 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Accepts text made only of digits, '.' and '-', in any order and any count. Empty text
-        /// returns true because the loop never runs. A null value throws.
+        /// returns false. A null value throws.
         /// </summary>
         private bool IsNumeric(string NumericText)
         {
 
-            bool boolIsNumeric = true;
+            bool boolIsNumeric = NumericText.Length > 0;
             foreach (char s in NumericText.ToCharArray())
             {
                 boolIsNumeric = (char.IsNumber(s) || s.ToString().Equals(".") || s.ToString().Equals("-"));
