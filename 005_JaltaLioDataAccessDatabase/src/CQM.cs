@@ -281,7 +281,7 @@ namespace JaltaLio.DataAccess.Database
                                                                 IFNULL(
                                                                         (
                                                                             SELECT 
-                                                                                IF( ClinVitalSigns.CVitalSignId > 0 AND (ClinVitalSigns.BPSystolic < 140 OR ClinVitalSigns.BPDiastolic < 90), 1, 0 )
+                                                                                IF( ClinVitalSigns.CVitalSignId > 0 AND (ClinVitalSigns.BPSystolic < 140 AND ClinVitalSigns.BPDiastolic < 90), 1, 0 )
                                                                             FROM 
                                                                                 ClinicalVitalSigns AS ClinVitalSigns 
                                                                             WHERE 
@@ -575,6 +575,7 @@ namespace JaltaLio.DataAccess.Database
                                                             WHERE 
                                                                 DATE(ClinicalProcedures.EntryDate) BETWEEN DATE(?dtStart) AND DATE(?dtEnd) 
                                                                 AND ClinicalProcedures.DeletedUserId = 0 
+                                                            ORDER BY ClinicalProcedures.PatientId, ClinicalProcedures.EntryDate, ClinicalProcedures.CProcedureId 
                                                         ) AS Procedures INNER JOIN (SELECT @curRow := 0, @curPatient := 0) R on 1=1 
                                                       ) AS ProceduresIndexes ON (ProceduresIndexes.CProcedureId = ClinProc.CProcedureId) 
                                         WHERE 
@@ -1992,7 +1993,7 @@ namespace JaltaLio.DataAccess.Database
                                             ClinVitalSigns.DeletedUserId = 0 AND 
                                             DATE(ClinVitalSigns.EntryDate) BETWEEN DATE(?dtStart) AND DATE(?dtEnd) AND 
                                             ( 
-                                                ClinVitalSigns.BPSystolic < 140 OR ClinVitalSigns.BPDiastolic < 90 
+                                                ClinVitalSigns.BPSystolic < 140 AND ClinVitalSigns.BPDiastolic < 90 
                                             ) 
                                     ) 
                                     AS Records 
