@@ -70,6 +70,8 @@ namespace JaltaLio.DataAccess.Database
                     // above is used only for new users.
                     UpdateUser(drUser, CalendarName, GoogleAddress);
                 }
+
+                UpdateUserDisabled(UserId, PracticeId, Disabled);
             }
         }
 
@@ -135,7 +137,7 @@ namespace JaltaLio.DataAccess.Database
 
                     DataRow drUser = GetUser(UserId, PracticeId);
 
-                    if (drUser == null)
+                    if (drUser == null || Convert.ToBoolean(drUser["Disabled"]))
                     {
                         ErrorMessage = "The user is not enrolled or is not enabled.";
                         dtResult.Rows.Add(new Object[] { UserId,
@@ -563,6 +565,18 @@ namespace JaltaLio.DataAccess.Database
                 { "?UserId", UserId },
                 { "?PracticeId", PracticeId },
                 { "?GoogleCalendarId", GoogleCalendarId }
+            };
+
+            Client.Execute(query, dic, pointToMain: true);
+        }
+
+        private void UpdateUserDisabled(int UserId, int PracticeId, bool Disabled)
+        {
+            string query = "UPDATE Calendar.Users SET Disabled = ?Disabled WHERE UserId = ?UserId AND PracticeId = ?PracticeId";
+            var dic = new Dictionary<string, object> {
+                { "?UserId", UserId },
+                { "?PracticeId", PracticeId },
+                { "?Disabled", Disabled }
             };
 
             Client.Execute(query, dic, pointToMain: true);
