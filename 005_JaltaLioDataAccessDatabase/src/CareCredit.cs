@@ -120,10 +120,10 @@ namespace JaltaLio.DataAccess.Database
             DataSet dsPullbackResponse = new DataSet();
             dsPullbackResponse.AddDataTables(pullbackResponse.ToDataRow(), "PullbackResponse");
 
-            if (pullbackResponse.transactionDetails != null)
+            if (pullbackResponse.transactionDetails != null && pullbackResponse.transactionDetails.Any())
             {
                 // Only the first transaction detail is copied into the result; an empty array
-                // would throw here.
+                // adds no table.
                 dsPullbackResponse.AddDataTables(pullbackResponse.transactionDetails[0].ToDataRow(), "TransactionDetails");
             }
 
