@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using System.Data;
 
@@ -120,7 +121,7 @@ namespace JaltaLio.DataAccess.Database
                     jsonFormatter.SerializerSettings.NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore;
                     // Only the exact text of a fee of 10 is rewritten to two decimals, so 10.0 is
                     // sent as 10.00; other amounts are left as the formatter writes them.
-                    HttpContent httpContent = new System.Net.Http.StringContent(new ObjectContent<PrefillRequest>(prefillRequest, jsonFormatter).ReadAsStringAsync().Result.Replace("\"estimatedFeeAmount\":10.0","\"estimatedFeeAmount\":10.00"), System.Text.Encoding.UTF8, "application/json");
+                    HttpContent httpContent = new System.Net.Http.StringContent(Regex.Replace(new ObjectContent<PrefillRequest>(prefillRequest, jsonFormatter).ReadAsStringAsync().Result, "\"estimatedFeeAmount\":10\\.0(?![0-9])", "\"estimatedFeeAmount\":10.00"), System.Text.Encoding.UTF8, "application/json");
 
                     // The logged request is the exact body sent, including the patient data.
                     strPrefillRequest = httpContent.ReadAsStringAsync().Result;
