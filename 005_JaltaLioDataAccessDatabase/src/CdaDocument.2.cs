@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Database
                             new IVXB_TS() {value = _dtCurrentDateTime.ToString("yyyyMMdd") },
                             new IVXB_TS() {value = _dtCurrentDateTime.ToString("yyyyMMdd") }
                        },
-                        ItemsElementName = new ItemsChoiceType2[]{ ItemsChoiceType2.high, ItemsChoiceType2.low }
+                        ItemsElementName = new ItemsChoiceType2[]{ ItemsChoiceType2.low, ItemsChoiceType2.high }
                     },
                     associatedEntity = new POCD_MT000040AssociatedEntity()
                     {
@@ -318,9 +318,9 @@ namespace JaltaLio.DataAccess.Database
             cda.author = new POCD_MT000040Author[] {
                 new POCD_MT000040Author()
                 {
-                    // The pattern yields, for example, "20240305143007-0123": the text after the
-                    // dash is fractional seconds ("ffff"), not a time zone offset.
-                    time = new TS { value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff") },
+                    // The pattern yields, for example, "20240305143007.0123": the text after the
+                    // dot is fractional seconds ("ffff"); no time zone offset is written.
+                    time = new TS { value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff") },
                     assignedAuthor = new POCD_MT000040AssignedAuthor()
                     {
                         id = new II[] { new II() { root = "2.16.840.1.113883.4.6", extension =_ApptProviderNpi }  },
