@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using JaltaLio.DataAccess.Database;
 using JaltaLio.Cda;
 
@@ -69,7 +70,7 @@ namespace JaltaLio.DataAccess.Database
                 // The number goes through a double so the digit mask can lay it out. For example,
                 // 5551234567 becomes "tel:(555) 123-4567". Leading zeros are dropped, and digits
                 // beyond ten all land in the first group.
-                patientPhone = "tel:" + Convert.ToDouble(patientPhone).ToString("(###) ###-####");
+                patientPhone = "tel:" + Convert.ToDouble(Regex.Replace(patientPhone, @"\D", "")).ToString("(###) ###-####");
                 TEL telPhone = new TEL();
                 telPhone.use = new string[] { "HP" };
                 telPhone.value = patientPhone;
@@ -115,8 +116,8 @@ namespace JaltaLio.DataAccess.Database
                                                         code = new CE { code= _ApptProcedureCode, codeSystem = "2.16.840.1.113883.6.12", 
                                                                         codeSystemName = "CPT-4", displayName = _ApptProcedureDescription },
                                                         effectiveTime = new IVL_TS { ItemsElementName = new ItemsChoiceType2[] { ItemsChoiceType2.low, ItemsChoiceType2.high }, 
-                                                                                    Items = new QTY[] { new IVXB_TS { value = _dtApptDate.ToString("yyyyMMddHHmmss-ffff") },
-                                                                                                        new IVXB_TS { value = _dtApptDate.AddMinutes(_ApptDuration).ToString("yyyyMMddHHmmss-ffff")}}},
+                                                                                    Items = new QTY[] { new IVXB_TS { value = _dtApptDate.ToString("yyyyMMddHHmmss.ffff") },
+                                                                                                        new IVXB_TS { value = _dtApptDate.AddMinutes(_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}}},
                                                         location = new POCD_MT000040Location { healthCareFacility = 
                                                                                                 new POCD_MT000040HealthCareFacility { 
                                                                                                     id = new II[] { new II{ root = "2.16.540.1.113883.19.2",
@@ -331,7 +332,7 @@ namespace JaltaLio.DataAccess.Database
 
             cda.legalAuthenticator = new POCD_MT000040LegalAuthenticator
             {
-                time = new TS { value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss+ffff") },
+                time = new TS { value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff") },
                 signatureCode = new CS { code = "S" },
                 assignedEntity = new POCD_MT000040AssignedEntity
                 {
