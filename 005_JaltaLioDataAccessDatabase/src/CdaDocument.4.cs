@@ -166,8 +166,8 @@ namespace JaltaLio.DataAccess.Database
                         {
                             Items = new QTY[]
                             {
-                                new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss-ffff")},
-                                new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss-ffff")}
+                                new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss.ffff")},
+                                new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
                             },
                             ItemsElementName = new ItemsChoiceType2[]
                             {
@@ -196,8 +196,8 @@ namespace JaltaLio.DataAccess.Database
                                 {
                                     Items = new QTY[]
                                     {
-                                        new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss-ffff")},
-                                        new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss-ffff")}
+                                        new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss.ffff")},
+                                        new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
                                     },
                                     ItemsElementName = new ItemsChoiceType2[]
                                     {
