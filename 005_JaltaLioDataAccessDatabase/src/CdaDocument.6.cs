@@ -21,11 +21,11 @@ namespace JaltaLio.DataAccess.Database
             int i = 0;
             POCD_MT000040Component3 component3 = new POCD_MT000040Component3();
 
-            // One slot more than the row count because FieldId 4 emits two observations, systolic
-            // and diastolic. For example, rows with FieldIds 1, 2, 4 fill four slots of a
-            // four-slot array. A second FieldId 4 row, or any unknown FieldId, leaves a null slot
-            // behind.
-            POCD_MT000040Component4[] entry1 = new POCD_MT000040Component4[drVitalSigns.Count() + 1];
+            // One slot more than the row count for each FieldId 4 row, and at least one, because
+            // FieldId 4 emits two observations, systolic and diastolic. For example, rows with
+            // FieldIds 1, 2, 4 fill four slots of a four-slot array. Any unknown FieldId leaves a
+            // null slot behind.
+            POCD_MT000040Component4[] entry1 = new POCD_MT000040Component4[drVitalSigns.Count() + Math.Max(1, drVitalSigns.Count(r => Convert.ToInt32(r["FieldId"]) == 4))];
             POCD_MT000040Component4 component4;
             POCD_MT000040Observation observation;
 
@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Sized to match entry1 so that index i lines up between each coded entry and its
             // table row. The "#vitN" references rely on this pairing.
-            tbodyC = new StrucDocTr[drVitalSigns.Count() + 1];
+            tbodyC = new StrucDocTr[entry1.Length];
             // The "vit" prefix and the row index form the row id that each observation's text
             // reference points to. It must stay in step with the "#vit" strings below.
             idsC = new string[] { "vit", "" };
