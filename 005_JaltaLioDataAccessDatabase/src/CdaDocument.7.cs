@@ -102,7 +102,7 @@ namespace JaltaLio.DataAccess.Database
                                 {
                                     classCode = "SBADM",
                                     negationIndSpecified = true,
-                                    negationInd = true,
+                                    negationInd = false,
                                     moodCode = x_DocumentSubstanceMood.EVN,
 
                                     templateId = new II[]{new II{ root="2.16.840.1.113883.10.20.22.4.52"}},
@@ -114,7 +114,7 @@ namespace JaltaLio.DataAccess.Database
                                         codeSystemName="National Cancer Institute (NCI) Thesaurus",
                                         displayName=sRouteDescription},
                                    
-                                    doseQuantity = new IVL_PQ { value = sQty, unit = "ml" },
+                                    doseQuantity = new IVL_PQ { value = sQty, unit = sUnit },
                                     performer = new POCD_MT000040Performer2[] { 
                                                         new POCD_MT000040Performer2 
                                                             { 
@@ -350,7 +350,7 @@ namespace JaltaLio.DataAccess.Database
            // lands in.
            foreach (var item in drFutureScheduledTests)
            {
-               string sTestName = "", sSnomed = "", sLoinc = "", sCPT = "", sDate = "", sTimeSpan = "", st="";
+               string sTestName = "", sSnomed = "", sLoinc = "", sCPT = "", sDate = "", sTimeSpan = "", st="", sCodeSystem = "2.16.840.1.113883.6.1";
 
 
                DataRow drFutureScheduledTest = Client.ClinicalFutureScheduledTests.GetById(Convert.ToInt32(item["id"]));
@@ -370,11 +370,11 @@ namespace JaltaLio.DataAccess.Database
 
                    // When more than one code is present, the last non-empty code wins for st, in
                    // the order SNOMED, LOINC, CPT. For example, Snomed "X" and Cpt "Y" give st =
-                   // "Y" while the test name shows both tags. The entry's code system is always
-                   // the LOINC one, whichever code was chosen.
-                   if (sSnomed.Length > 0) { sTestName += string.Format("[SNOMED-CT:{0}]", sSnomed);  st=sSnomed;}
-                   if (sLoinc.Length > 0) { sTestName += string.Format("[LOINC:{0}]", sLoinc); st=sLoinc; }
-                   if (sCPT.Length > 0) { sTestName += string.Format("[CPT:{0}]", sCPT); st = sCPT; }
+                   // "Y" while the test name shows both tags. The entry's code system follows
+                   // the code that was chosen.
+                   if (sSnomed.Length > 0) { sTestName += string.Format("[SNOMED-CT:{0}]", sSnomed);  st=sSnomed; sCodeSystem = "2.16.840.1.113883.6.96"; }
+                   if (sLoinc.Length > 0) { sTestName += string.Format("[LOINC:{0}]", sLoinc); st=sLoinc; sCodeSystem = "2.16.840.1.113883.6.1"; }
+                   if (sCPT.Length > 0) { sTestName += string.Format("[CPT:{0}]", sCPT); st = sCPT; sCodeSystem = "2.16.840.1.113883.6.12"; }
                }
 
                //table body
@@ -393,7 +393,7 @@ namespace JaltaLio.DataAccess.Database
                        code = new CD
                        {
                            code = st,
-                           codeSystem = "2.16.840.1.113883.6.1",
+                           codeSystem = sCodeSystem,
                            displayName = sTestName,
 
                        },
