@@ -594,7 +594,7 @@ namespace JaltaLio.DataAccess.Database
                                         {
                                             reference = new TEL
                                             {
-                                                value = "#Med" + i.ToString()
+                                                value = "#Med" + _nCountMedication.ToString()
                                             },
                                         }
                                     },
