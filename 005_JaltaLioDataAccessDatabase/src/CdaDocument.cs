@@ -433,7 +433,7 @@ namespace JaltaLio.DataAccess.Database
             };
             cda.effectiveTime = new TS
             {
-                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff")
+                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff")
             };
             // Confidentiality is always "N" under code system 2.16.840.1.113883.5.25.
             cda.confidentialityCode = new CE
@@ -487,7 +487,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 codeSystem = "2.16.840.1.113883.6.1",
                 codeSystemName = "LOINC",
-                code = "11056-3",
+                code = "11506-3",
                 displayName = "Subsequent Evaluation Note"
             };
             cda.title = new ST
@@ -496,7 +496,7 @@ namespace JaltaLio.DataAccess.Database
             };
             cda.effectiveTime = new TS
             {
-                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff")
+                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff")
             };
             cda.confidentialityCode = new CE
             {
@@ -610,7 +610,7 @@ namespace JaltaLio.DataAccess.Database
             { 
                 new POCD_MT000040Authenticator
                 {
-                    time = new TS{ value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff") },
+                    time = new TS{ value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff") },
                     signatureCode = new CS{ code = "S" },
                     assignedEntity = new POCD_MT000040AssignedEntity
                     {
