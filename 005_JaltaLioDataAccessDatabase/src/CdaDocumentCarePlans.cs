@@ -159,6 +159,7 @@ namespace JaltaLio.DataAccess.Database
                 var date     = "";
                 var dt       = "";
                 var code     = "";
+                var codeSystem = "2.16.840.1.113883.6.1";
 
                 var dr_FutureScheduled_Tests = Client.ClinicalFutureScheduledTests.GetById(Convert.ToInt32(dr["id"]));
 
@@ -176,24 +177,27 @@ namespace JaltaLio.DataAccess.Database
                     code     = "";
                     // The code checks SNOMED, then LOINC, then CPT. Every present code is appended
                     // to the display name, but each later one overwrites code. So CPT wins over
-                    // LOINC, and LOINC wins over SNOMED. The entry's codeSystem is always the
-                    // LOINC OID whichever code is kept.
+                    // LOINC, and LOINC wins over SNOMED. The entry's codeSystem follows the
+                    // code that is kept.
                     if (snomed.Length > 0)
                     {
                         testName += string.Format("[SNOMED-CT:{0}]", snomed);
                         code     =  snomed;
+                        codeSystem = "2.16.840.1.113883.6.96";
                     }
 
                     if (loinc.Length > 0)
                     {
                         testName += string.Format("[LOINC:{0}]", loinc);
                         code     =  loinc;
+                        codeSystem = "2.16.840.1.113883.6.1";
                     }
 
                     if (cpt.Length > 0)
                     {
                         testName += string.Format("[CPT:{0}]", cpt);
                         code     =  cpt;
+                        codeSystem = "2.16.840.1.113883.6.12";
                     }
                 }
 
@@ -225,7 +229,7 @@ namespace JaltaLio.DataAccess.Database
                         },
                         code = new CD
                         {
-                            code         = code, codeSystem = "2.16.840.1.113883.6.1",
+                            code         = code, codeSystem = codeSystem,
                             displayName = testName
                         },
                         statusCode = new CS { code = "New" },
@@ -289,7 +293,7 @@ namespace JaltaLio.DataAccess.Database
                             new II
                             {
                                 root =
-                                    "2.16.840.1.113883.10.20.22.4.39"
+                                    "2.16.840.1.113883.10.20.22.4.40"
                             }
                         },
                         id = new[]
