@@ -43,8 +43,9 @@ namespace JaltaLio.DataAccess.Database
                 if (dr_ClinicalInstruction != null)
                 {
                     instructions = Convert.ToString(dr_ClinicalInstruction["ClinicalInstruccion"]);
-                    // This throws if the date is DBNull, which aborts the whole section.
-                    date   = Convert.ToDateTime(dr_ClinicalInstruction["date"]).ToString("yyyy-MM-dd");
+                    // A DBNull date leaves the date empty.
+                    if (!Convert.IsDBNull(dr_ClinicalInstruction["date"]))
+                        date   = Convert.ToDateTime(dr_ClinicalInstruction["date"]).ToString("yyyy-MM-dd");
                 }
 
                 strucDocTr[nCount] = getBody(string.Format("{0}|{1}", instructions,date), id, nCount);
