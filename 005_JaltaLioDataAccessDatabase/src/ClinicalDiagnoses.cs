@@ -359,7 +359,7 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// True when a non-deleted active row has the trimmed code and this version, and is
-        /// long-term or has an end date before today.
+        /// long-term or has an end date of today or later.
         /// </summary>
         public bool IsAlreadyAddedByPatientId(int nPatientId, string strDiagCode, int nIcdVersion)
         {
@@ -367,7 +367,7 @@ namespace JaltaLio.DataAccess.Database
                             WHERE PatientId = ?PatientId 
                                 AND DeletedUserId = 0 
                                 AND Active = 1 
-                                AND (LongTerm = 1 OR DATE(enddate) < CURDATE()) 
+                                AND (LongTerm = 1 OR DATE(enddate) >= CURDATE()) 
                                 AND DiagCode = ?DiagCode 
                                 AND diagCodeIcdVersion = ?diagCodeIcdVersion";
             var dbParams = new Dictionary<string, object>
