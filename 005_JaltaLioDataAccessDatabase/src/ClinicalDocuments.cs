@@ -54,9 +54,9 @@ namespace JaltaLio.DataAccess.Database
                             ClinicalDocuments.Pages AS Tag4,
                             ClinicalDocuments.Header AS Tag5,
                             ClinicalDocuments.AssignedUserId AS Tag6,
-                            IFNULL(GROUP_CONCAT(ClinicalDocumentsPages.Id ORDER BY ClinicalDocumentsPages.Id SEPARATOR ','), '') AS Tag7,
-                            IFNULL(GROUP_CONCAT(ClinicalDocumentsPages.PageStorageId ORDER BY ClinicalDocumentsPages.PageStorageId SEPARATOR ','), '') AS Tag8,
-                            (SELECT COUNT(ClinicalDocumentsHistory.Id)) AS Tag9,
+                            IFNULL(GROUP_CONCAT(DISTINCT ClinicalDocumentsPages.Id ORDER BY ClinicalDocumentsPages.Id SEPARATOR ','), '') AS Tag7,
+                            IFNULL(GROUP_CONCAT(DISTINCT ClinicalDocumentsPages.PageStorageId ORDER BY ClinicalDocumentsPages.PageStorageId SEPARATOR ','), '') AS Tag8,
+                            (SELECT COUNT(DISTINCT ClinicalDocumentsHistory.Id)) AS Tag9,
                             DocumentTypes.DocumentType AS Tag10
                         FROM ClinicalDocuments 
                             INNER JOIN DocumentTypes ON(DocumentTypes.DocumentTypeId=ClinicalDocuments.DocumentTypeId) 
@@ -1258,7 +1258,7 @@ namespace JaltaLio.DataAccess.Database
                                 return;
                             }
 
-                            PdfPage lastPage = doc.Pages[0];
+                            PdfPage lastPage = doc.Pages[doc.Pages.Count - 1];
 
                             ExpertPdf.PdfCreator.PageSize pz = lastPage.PageSize;
                             System.Drawing.Image img = System.Drawing.Image.FromStream(imageStream);
