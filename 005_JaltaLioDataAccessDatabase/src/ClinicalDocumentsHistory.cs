@@ -61,7 +61,7 @@ namespace JaltaLio.DataAccess.Database
                                 INNER JOIN Users ON(ClinicalDocuments.CreatedUserId = Users.UserId)
                                 WHERE ClinicalDocuments.CDocumentId = ?CDocumentId)
 
-                                ORDER BY RevisionDate ASC) AS History
+                                ORDER BY RevisionDate ASC LIMIT 18446744073709551615) AS History
 
                                 CROSS JOIN (SELECT @rowHistory := 0) AS Revisions
                             ) AS DocumentHistory
