@@ -81,9 +81,8 @@ namespace JaltaLio.DataAccess.Database
 
         public void Update(int Id, DateTime Date, string TestName, string Snomed, string Loinc, string Cpt)
         {
-            // Only TestName and the code columns are written. The row's Date keeps its stored
-            // value.
-            string strQuery = "UPDATE clinicalfuturescheduledtests SET TestName = ?TestName, Snomed = ?Snomed, Loinc = ?Loinc, Cpt = ?Cpt WHERE Id=?Id";
+            // Date, TestName and the code columns are written.
+            string strQuery = "UPDATE clinicalfuturescheduledtests SET Date = ?Date, TestName = ?TestName, Snomed = ?Snomed, Loinc = ?Loinc, Cpt = ?Cpt WHERE Id=?Id";
 
             Dictionary<string, object> parameters = new Dictionary<string, object>()
             {
