@@ -326,6 +326,7 @@ namespace JaltaLio.DataAccess.Database
             strSql += " FROM {SharedTablesPrefix}vaccines INNER JOIN clinicalimmunizations ON vaccines.VaccineId = clinicalimmunizations.VaccineId";
             strSql += " WHERE clinicalimmunizations.patientid=";
             strSql += iPatientID.ToString();
+            strSql += " AND clinicalimmunizations.deleteduserid = 0";
             strSql += " AND vaccines.VaccineName Like CONCAT(?VaccineName, '%')";
             strSql += " AND clinicalimmunizations.fecha1>=";
             strSql += "'";
