@@ -280,10 +280,8 @@ namespace JaltaLio.DataAccess.Database
 
             if (dr != null)
             {
-                // This reads the ReferringDoctorId column, so on a match it returns the doctor id
-                // that was passed in, not the COtherProviderId. The method only tells the caller
-                // whether a link exists (non-zero) or not (0).
-                return Convert.ToInt32(dr["ReferringDoctorId"]);
+                // On a match this returns the row's own COtherProviderId; 0 means no link exists.
+                return Convert.ToInt32(dr["COtherProviderId"]);
             }
 
             return 0;
