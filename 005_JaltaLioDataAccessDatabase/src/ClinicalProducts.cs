@@ -113,7 +113,7 @@ namespace JaltaLio.DataAccess.Database
             string strCommand = "SELECT CProductId FROM ClinicalProducts WHERE PatientId=?patientid AND DeletedUserId=0 ";
             if (strType == "current")
             {
-                strCommand += "AND DateUsed = CURDATE() ";
+                strCommand += "AND DATE(DateUsed) = CURDATE() ";
             }
             else
             {
@@ -147,7 +147,7 @@ namespace JaltaLio.DataAccess.Database
                          WHERE ClinicalProducts.PatientId=?patientid AND ClinicalProducts.DeletedUserId=0 AND Products.ProductID=ClinicalProducts.ProductID ";
             if (strType == "current")
             {
-                strCommand += "AND DateUsed = CURDATE() ";
+                strCommand += "AND DATE(DateUsed) = CURDATE() ";
             }
             else
             {
