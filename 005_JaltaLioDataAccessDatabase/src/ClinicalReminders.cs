@@ -104,7 +104,8 @@ namespace JaltaLio.DataAccess.Database
                                         "rangefield2string2, " +
                                         "diagCodeIcdVersion " +
                                     "FROM ClinicalRemindersDetails " +
-                                    "WHERE ClinicalReminderId=?ClinicalReminderId";
+                                    "WHERE ClinicalReminderId=?ClinicalReminderId " +
+                                    "ORDER BY searchorder";
 
             Dictionary<string, object> _params = new Dictionary<string, object>() { { "?ClinicalReminderId", nClinicalReminderId } };
             return Client.GetDataSet(strSQL, _params);
@@ -168,8 +169,8 @@ namespace JaltaLio.DataAccess.Database
                             break;
                     }
                     // A searchfield of 0, or any value not handled below, adds no condition and no
-                    // joiner, yet the andor switch below still runs and sets the joiner for the
-                    // next row.
+                    // joiner; the andor switch below sets the joiner for the next row only once a
+                    // rule has produced text.
                     nType = Convert.ToInt32(theRow["searchfield"]);
                     switch (nType)
                     {
@@ -564,6 +565,7 @@ namespace JaltaLio.DataAccess.Database
 
                     // This sets the joiner placed before the next rule; unknown values fall back
                     // to AND.
+                    if (strCriteria.Length > 0)
                     switch (Convert.ToInt32(theRow["andor"]))
                     {
                         case 0:
