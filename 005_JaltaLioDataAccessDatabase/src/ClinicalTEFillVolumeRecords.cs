@@ -92,13 +92,13 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Sums the fills up to and including the given day, leaving out the given entry id so that
-        /// an entry being edited is not counted twice. Only the date part is bound, so a DATETIME
-        /// entry later on that same day compares greater than midnight and is left out. The ORDER
+        /// an entry being edited is not counted twice. Only the date part of each entry is compared,
+        /// so an entry at any time on that same day is counted. The ORDER
         /// BY has no effect on a single SUM row. With no matching rows the result is 0.
         /// </summary>
         public double GetCumulativeByPatientId(int nPatientId, int nCTissueExpanderID, DateTime dtFecha, int nCTEFillVoluumeId)
         {
-            string strSQL = "SELECT IFNULL(SUM(CCFillVolume),0) AS CCFillVolume FROM ClinicalTEFillVolumeRecords WHERE PatientId=?patientid AND CTissueExpanderID=?ctissueexpanderid AND entrydate<=?entrydate AND ctefillvoluumeid!=?ctefillvoluumeid AND DeletedUserId=0 ORDER BY EntryDate Desc, CumulativeFillVolume Desc";
+            string strSQL = "SELECT IFNULL(SUM(CCFillVolume),0) AS CCFillVolume FROM ClinicalTEFillVolumeRecords WHERE PatientId=?patientid AND CTissueExpanderID=?ctissueexpanderid AND DATE(entrydate)<=?entrydate AND ctefillvoluumeid!=?ctefillvoluumeid AND DeletedUserId=0 ORDER BY EntryDate Desc, CumulativeFillVolume Desc";
             Dictionary<string, object> dictionaryParams = new Dictionary<string, object> {
                 { "?patientid", nPatientId },
                 { "?ctissueexpanderid", nCTissueExpanderID },
