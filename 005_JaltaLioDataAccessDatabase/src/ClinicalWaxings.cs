@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Database
         }
         public DataSet GetByPatientForMenu(int nPatientId)
         {
-            string strSelect = "SELECT cwaxingid, areasoffocus, DATE_FORMAT(entrydate,'%m/%d/%Y') as entrydate  FROM ClinicalWaxings WHERE PatientId=?patientid AND DeletedUserId=0 ORDER BY EntryDate Desc LIMIT 6";
+            string strSelect = "SELECT cwaxingid, areasoffocus, DATE_FORMAT(entrydate,'%m/%d/%Y') as entrydate  FROM ClinicalWaxings WHERE PatientId=?patientid AND DeletedUserId=0 ORDER BY ClinicalWaxings.EntryDate Desc LIMIT 6";
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("?patientid", nPatientId);
