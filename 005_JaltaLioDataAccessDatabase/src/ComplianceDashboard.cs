@@ -2036,10 +2036,10 @@ namespace JaltaLio.DataAccess.Database
                     switch (nSearchField)
                     {
                         case 1:
-                            // The age column subtracts the boolean (RIGHT(CURRENT_DATE,5) >
-                            // RIGHT(DOB,5)), which is 0 or 1, from the calendar-year difference.
-                            // RIGHT(...,5) is the "MM-DD" part of the date.
-                            strTemp = " , (YEAR(CURRENT_DATE) - YEAR(Patients.DOB) ) -  (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) AS Age ";
+                            // The age column subtracts the boolean (RIGHT(CURRENT_DATE,5) <
+                            // RIGHT(DATE(DOB),5)), which is 0 or 1, from the calendar-year
+                            // difference. RIGHT(...,5) is the "MM-DD" part of the date.
+                            strTemp = " , (YEAR(CURRENT_DATE) - YEAR(Patients.DOB) ) -  (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) AS Age ";
                             if (strSqlSelect.IndexOf(strTemp) <= 0)
                             {
                                 strSqlSelect += strTemp;
@@ -2542,13 +2542,13 @@ namespace JaltaLio.DataAccess.Database
                                 // Age here is the calendar-year difference minus the 0/1 month-day
                                 // comparison, the same expression as the Age column added in
                                 // getPatientListSelectFromSQL.
-                                strRules += strAndOr + strOpen + " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) " + strOpField + nValue1.ToString() + ")" + strClose;
+                                strRules += strAndOr + strOpen + " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) " + strOpField + nValue1.ToString() + ")" + strClose;
                             }
                             else
                             {
                                 // Compare type 5 or above is treated as an inclusive range.
                                 // Example: 18 and 65 gives "BETWEEN 18 AND 65".
-                                strRules += strAndOr + strOpen + " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) BETWEEN " + nValue1.ToString() + " AND " + nValue2.ToString() + ")" + strClose;
+                                strRules += strAndOr + strOpen + " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) BETWEEN " + nValue1.ToString() + " AND " + nValue2.ToString() + ")" + strClose;
                             }
                             break;
                         case 2:
