@@ -274,11 +274,7 @@ namespace JaltaLio.DataAccess.Database
                                         LEFT JOIN providers ON (providers.providerid = prescriptiondetails.providerid)
                                         LEFT JOIN servicefacilities ON (servicefacilities.servicefacilityid = prescriptiondetails.servicefacilityid)
                                     WHERE ?Provider ?Facility
-                                        ((PrescriptionDetails.PrescriberOrderNumber != '' AND PrescriptionDetails.SureScriptsVerified = 1 AND PrescriptionDetails.PrescriptionCancelled = 0)
-                                            OR PrescriptionDetails.PrescriptionId IN (SELECT RecordId FROM ClinicalAuditTrail WHERE ClinicalAuditTrail.RecordId = PrescriptionDetails.PrescriptionId AND TableId = ?nTablePrescriptions AND (ActionType = ?nActionPrint OR ActionType = ?nActionFax))
-                                            OR PrescriptionDetails.Status IN('Success', 'Verified') # Success(fax), Verified(electronically)
-                                            OR PrescriptionDetails.Destination = 'Print')
-                                        AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
+                                        DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
                                     ", parameters, nProviderIds, nFacilityIds)),
