@@ -187,6 +187,11 @@ namespace JaltaLio.DataAccess.Database
                     }
                 }
             }
+            if (!bOk && strFinalInstruction != string.Empty)
+            {
+                // The remaining text is passed on as is, so the database reports it if it is invalid.
+                instructionParse(strFinalInstruction, nCommandTimeout);
+            }
 
         }
         /// <summary>
