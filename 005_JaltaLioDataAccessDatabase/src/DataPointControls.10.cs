@@ -438,8 +438,10 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<mrvitalsigns.weight>", "");
             fullTextControl.Replace("<mrvitalsigns.bfpercentage>", "");
             fullTextControl.Replace("<mrvitalsigns.head>", "");
+            fullTextControl.Replace("<mrvitalsigns.headcircumference>", "");
 
             fullTextControl.Replace("<mrvitalsigns.waist>", "");
+            fullTextControl.Replace("<mrvitalsigns.waistcircumference>", "");
             fullTextControl.Replace("<mrvitalsigns.ph>", "");
 
 
@@ -556,8 +558,8 @@ namespace JaltaLio.DataAccess.Database
                 double years = (nowMonth > dobMonth || (nowMonth == dobMonth && OnDate.Day >= DOB.Day)) ? (nowYear - dobYear) : ((nowYear - dobYear) - 1);
 
                 // Months past the last birthday month, with the year wrap. DOB in October and
-                // OnDate in March, with OnDate.Day after DOB.Day, gives (12 - 10) + 3 - 1 = 4.
-                double months = (nowMonth >= dobMonth) ? (nowMonth - dobMonth) : (OnDate.Day > DOB.Day ? ((12 - dobMonth) + nowMonth) - 1 : ((12 - dobMonth) + nowMonth) - 2);
+                // OnDate in March, with OnDate.Day after DOB.Day, gives (3 - 10 + 12) % 12 = 5.
+                double months = (nowMonth - dobMonth + 12 - (OnDate.Day < DOB.Day ? 1 : 0)) % 12;
 
 
                 double dayCount = 0;
@@ -565,13 +567,13 @@ namespace JaltaLio.DataAccess.Database
                 // dayCount left at 0.
                 try
                 {
-                    // The day remainder is only worked out when both month and day differ;
+                    // The day remainder is only worked out when the day differs;
                     // otherwise dayCount stays 0.
-                    if (nowMonth != dobMonth && OnDate.Day != DOB.Day)
+                    if (OnDate.Day != DOB.Day)
                     {
                         if (OnDate.Day > DOB.Day)
                         {
-                            dayCount = DateTime.DaysInMonth(OnDate.Year, OnDate.Month) - DOB.Day;
+                            dayCount = OnDate.Day - DOB.Day;
                         }
                         else if (OnDate.Month == 1)
                         {
