@@ -519,6 +519,7 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<ritem.totalcost>", "");
             fullTextControl.Replace("<ritem.discountamt>", "");
             fullTextControl.Replace("<ritem.totalprice>", "");
+            fullTextControl.Replace("<ritem.cptcode>", "");
             fullTextControl.Replace("<ritem.zerodollar>", "");
             fullTextControl.Replace("<ritem.discountcomments>", "");
             fullTextControl.Replace("<ritem.discountreason>", "");
@@ -532,6 +533,8 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<fitem.totalcost>", "");
             fullTextControl.Replace("<fitem.discountamt>", "");
             fullTextControl.Replace("<fitem.totalprice>", "");
+            fullTextControl.Replace("<fitem.cptcode>", "");
+            fullTextControl.Replace("<fitem.laymansterms>", "");
             fullTextControl.Replace("<fitem.zerodollar>", "");
             fullTextControl.Replace("<fitem.discountcomments>", "");
             fullTextControl.Replace("<fitem.discountreason>", "");
