@@ -557,6 +557,7 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<pitem.totalcost>", "");
             fullTextControl.Replace("<pitem.discountamt>", "");
             fullTextControl.Replace("<pitem.totalprice>", "");
+            fullTextControl.Replace("<pitem.diags>", "");
             fullTextControl.Replace("<pitem.cptcode>", "");
             fullTextControl.Replace("<pitem.laymansterms>", "");
             fullTextControl.Replace("<pitem.zerodollar>", "");
