@@ -280,11 +280,11 @@ namespace JaltaLio.DataAccess.Database
             {
                 int locationId = 0;
                 // Only this branch reads the prescriber location. A row with a null
-                // ServiceFacilityId makes Convert.ToInt32 return 0, which skips the facility
+                // ServiceFacilityId leaves locationId at 0, which skips the facility
                 // lookup.
                 if (serviceFacilityId == -1){
                     DataRow drLocation = Client.PrescriberLocations.GetById(nPrescriberLocationId);
-                    if (drLocation != null){
+                    if (drLocation != null && !Convert.IsDBNull(drLocation["ServiceFacilityId"])){
                         locationId = Convert.ToInt32(drLocation["ServiceFacilityId"]);
                     }
                 }
@@ -418,13 +418,12 @@ namespace JaltaLio.DataAccess.Database
                 DataRow drLead = Client.RampLeads.GetAllById(nRampLeadId);
                 if (drLead != null)
                 {
-                    // Convert.ToDateTime throws on a DBNull value, so a lead with no
-                    // ReceivedDateTime or DOB raises here instead of leaving the token blank.
-                    sbTextTemplate.Replace("<RAMPLead.ReceivedDateTime>", GetDateFormat(Convert.ToDateTime(drLead["ReceivedDateTime"])));
+                    // A lead with no ReceivedDateTime or DOB leaves that token blank.
+                    sbTextTemplate.Replace("<RAMPLead.ReceivedDateTime>", Convert.IsDBNull(drLead["ReceivedDateTime"]) ? "" : GetDateFormat(Convert.ToDateTime(drLead["ReceivedDateTime"])));
                     sbTextTemplate.Replace("<RAMPLead.FirstName>", Convert.ToString(drLead["FirstName"]));
                     sbTextTemplate.Replace("<RAMPLead.MiddleName>", Convert.ToString(drLead["MiddleName"]));
                     sbTextTemplate.Replace("<RAMPLead.LastName>", Convert.ToString(drLead["LastName"]));
-                    sbTextTemplate.Replace("<RAMPLead.DOB>", Convert.ToDateTime(drLead["DOB"]).ToShortDateString());
+                    sbTextTemplate.Replace("<RAMPLead.DOB>", Convert.IsDBNull(drLead["DOB"]) ? "" : Convert.ToDateTime(drLead["DOB"]).ToShortDateString());
                     sbTextTemplate.Replace("<RAMPLead.Cell>", Convert.ToString(drLead["Cell"]));
                     sbTextTemplate.Replace("<RAMPLead.Email>", Convert.ToString(drLead["Email"]));
                     sbTextTemplate.Replace("<RAMPLead.RefSource>", Convert.ToString(drLead["RefSourceLabel"]));
