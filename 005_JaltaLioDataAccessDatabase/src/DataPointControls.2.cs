@@ -661,6 +661,13 @@ namespace JaltaLio.DataAccess.Database
                             if (personalInfoRow != null)
                             {
                                 string sex = Convert.ToString(personalInfoRow["sex"]);
+                                System.Data.DataRow generalInfoRow = dataSet.Tables["PatientGeneralInfo"].Rows.FirstOrDefault();
+                                if (generalInfoRow != null)
+                                {
+                                    sPatientLastname = Convert.ToString(generalInfoRow["lastname"]);
+                                    sPatientFirstname = Convert.ToString(generalInfoRow["firstname"]);
+                                    sDateOfBirth = Convert.ToDateTime(generalInfoRow["dob"]).ToShortDateString();
+                                }
 
                                 // In the self branch, the patient name and date of birth come from
                                 // the locals declared at the start of this method.
