@@ -506,14 +506,14 @@ namespace JaltaLio.DataAccess.Database {
                 FROM PatientInsurance
                 INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                 WHERE PatientId = ?PatientId
-                AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                 AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                 ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1;
                 SELECT PatientInsurance.*
                 FROM PatientInsurance
                 INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                 WHERE PatientId = ?PatientId
-                AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                 AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                 ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1;
                 SELECT PatientInsuranceId AS Item
@@ -522,14 +522,14 @@ namespace JaltaLio.DataAccess.Database {
                 WHERE PatientId = ?PatientId
                 AND PatientInsurance.insuranceid NOT IN
                 (
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), 
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1), 
                     (
                         SELECT InsuranceId
                         FROM PatientInsurance
                         INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                         WHERE PatientId = ?PatientId
-                        AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                        AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                         AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                         ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1
                     )
@@ -542,14 +542,14 @@ namespace JaltaLio.DataAccess.Database {
                 WHERE PatientId = ?PatientId
                 AND PatientInsurance.insuranceid NOT IN
                 (
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), 
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1), 
                     (
                         SELECT InsuranceId
                         FROM PatientInsurance
                         INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                         WHERE PatientId = ?PatientId
-                        AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                        AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                         AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                         ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1
                     )
