@@ -4876,8 +4876,7 @@ CREATE VIEW vReferralSourceData AS
     UNION ALL
     SELECT PatientTreatmentPlanId, ReferralSourceId3, RefSourceObjId3, RefSourceDetail3 FROM PatientTreatmentPlans WHERE ReferralSourceId3 > 0;
 
--- DataSetCaching.Update adds a data set name only by copying a row of the table itself, so the
--- table starts with the row of its own name.
+-- The table starts with the row of its own name, which DataSetCaching.Update stamps on every change.
 INSERT INTO DataSetCaching (DataSetName, LastModified) VALUES ('DataSetCaching', NOW());
 
 -- The practice's culture (phone numbers are checked by its country code), the one settings row

@@ -80,12 +80,12 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// The INSERT ... SELECT adds a row only when no row with that name exists, so a repeated
-        /// call does not create a duplicate. Because it selects FROM datasetcaching with LIMIT 1,
-        /// an empty table yields no source row and nothing is inserted.
+        /// call does not create a duplicate. It selects FROM DUAL, so one source row exists even
+        /// when the table is empty.
         /// </summary>
         public void insert(string strName)
         {
-            string strSql = "INSERT INTO datasetcaching (datasetname) SELECT ?datasetname FROM datasetcaching WHERE (SELECT COUNT(datasetid) FROM datasetcaching WHERE datasetname = ?datasetname) = 0 LIMIT 1";
+            string strSql = "INSERT INTO datasetcaching (datasetname) SELECT ?datasetname FROM DUAL WHERE (SELECT COUNT(datasetid) FROM datasetcaching WHERE datasetname = ?datasetname) = 0 LIMIT 1";
             var dict = new System.Collections.Generic.Dictionary<string, object> { { "?datasetname", strName } };
             this.Client.Execute(strSql, dict, 30);
         }
