@@ -358,7 +358,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void UpdatePrintNotification(Boolean bPrintNotification, int nPrintDocumentTemplateId, String strDefaultPrinter, String strPrinterTray, int nPrintDays, String strPrintPaper, int nPrintEnvelope, String strPrintEnvelopePrinter, String strPrintEnvelopeSource, String strPrintEnvelopePaper,Boolean printincludereturnaddress)
         {
-            var sql = @"UPDATE EventType SET printnotification = ?printnotification, printdocumenttemplateid = ?printdocumenttemplateid, defaultprinter = ?defaultprinter, defaultprintertray = ?defaultprintertray, printdays = ?printdays, printpaper = ?printpaper, printenvelope = ?printenvelope, printenvelopeprinter = ?printenvelopeprinter, printenvelopesource = ?printenvelopesource, printenvelopepaper = ?printenvelopepaper, documenttemplateid = ?ntemplateid, printincludereturnaddress = ?printincludereturnaddress";
+            var sql = @"UPDATE EventType SET printnotification = ?printnotification, printdocumenttemplateid = ?printdocumenttemplateid, defaultprinter = ?defaultprinter, defaultprintertray = ?defaultprintertray, printdays = ?printdays, printpaper = ?printpaper, printenvelope = ?printenvelope, printenvelopeprinter = ?printenvelopeprinter, printenvelopesource = ?printenvelopesource, printenvelopepaper = ?printenvelopepaper, printincludereturnaddress = ?printincludereturnaddress";
 
             var parameters = new Dictionary<string, object> {
                                                           {"?printnotification",bPrintNotification},
