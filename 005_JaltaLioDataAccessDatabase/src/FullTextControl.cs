@@ -304,7 +304,7 @@ namespace JaltaLio.DataAccess.Database
             pos = -1;
             while ((pos = tern1.TerSearchReplace2("|°", "", 2, 0, -1)) != -1)
             {
-                tern1.TerSearchReplace2(strFind, text, 4, pos, pos + 1);
+                tern1.TerSearchReplace2("|°", text, 4, pos, pos + 1);
             }
         }
 
@@ -438,6 +438,8 @@ namespace JaltaLio.DataAccess.Database
                 else if (bTitlepg)
                 {
                     var sb = new StringBuilder(tempStr);
+                    sb.Replace("{\\headerr", "{\\header");
+                    sb.Replace("{\\headerl", "{\\header");
                     sb.Replace("{\\header", "{\\headerl");
                     setRtf(sb.ToString());
                 }
@@ -523,13 +525,13 @@ namespace JaltaLio.DataAccess.Database
                     // Substring(9) skips the nine characters of "{\headerr" or "{\headerf", so the
                     // keyword is dropped whole. For a plain "{\header\..." the ninth character is
                     // the following backslash, which is why the else branch puts "\" back after
-                    // "{\rtf1". The cut ends at the last "}" of the rest of the string, which
-                    // drops the closing brace of the document.
-                    strHeader = "{\\rtf1" + tempStr.Substring(9, tempStr.LastIndexOf("}") - 9) + "}";
+                    // "{\rtf1". The cut ends just before the closing brace of the header group,
+                    // so only the header itself is taken.
+                    strHeader = "{\\rtf1" + tempStr.Substring(9, getGroupEnd(tempStr) - 9) + "}";
                 }
                 else
                 {
-                    strHeader = "{\\rtf1\\" + tempStr.Substring(9, tempStr.LastIndexOf("}") - 9) + "}";
+                    strHeader = "{\\rtf1\\" + tempStr.Substring(9, getGroupEnd(tempStr) - 9) + "}";
                 }
             }
 
@@ -549,6 +551,28 @@ namespace JaltaLio.DataAccess.Database
                 }
             }
 
+        }
+
+        private static int getGroupEnd(string str)
+        {
+            int depth = 0;
+            for (int i = 0; i < str.Length; i++)
+            {
+                if (str[i] == '\\')
+                {
+                    i++;
+                    continue;
+                }
+                if (str[i] == '{')
+                {
+                    depth++;
+                }
+                else if (str[i] == '}' && --depth == 0)
+                {
+                    return i;
+                }
+            }
+            return str.LastIndexOf("}");
         }
 
         public void cleanHeaderFooter()
@@ -858,10 +882,14 @@ namespace JaltaLio.DataAccess.Database
                                 string b64 = System.Convert.ToBase64String(System.IO.File.ReadAllBytes(imagesFolder + "\\" + imgNewName));
                                 HeaderHtml = HeaderHtml.Replace(imgNewName, "data:image/png;base64," + b64);
                             }
+                            else
+                            {
+                                HeaderHtml = HeaderHtml.Replace(imgNewName, "cid:" + imgNewName);
+                            }
 
                             if (folder.Length > 0)
                             {
-                                strHTML = strHTML.Replace("<img src=\"" + folder, "<img src=\"");
+                                HeaderHtml = HeaderHtml.Replace("<img src=\"" + folder, "<img src=\"");
                             }
                         }
                     }
@@ -904,10 +932,14 @@ namespace JaltaLio.DataAccess.Database
                                 string b64 = System.Convert.ToBase64String(System.IO.File.ReadAllBytes(imagesFolder + "\\" + imgNewName));
                                 FooterHtml = FooterHtml.Replace(imgNewName, "data:image/png;base64," + b64);
                             }
+                            else
+                            {
+                                FooterHtml = FooterHtml.Replace(imgNewName, "cid:" + imgNewName);
+                            }
 
                             if (folder.Length > 0)
                             {
-                                strHTML = strHTML.Replace("<img src=\"" + folder, "<img src=\"");
+                                FooterHtml = FooterHtml.Replace("<img src=\"" + folder, "<img src=\"");
                             }
                         }
                     }
