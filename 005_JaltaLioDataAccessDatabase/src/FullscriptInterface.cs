@@ -282,6 +282,8 @@ namespace JaltaLio.DataAccess.Database
                         dynamic data = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(response.Content.ReadAsStringAsync().GetAwaiter().GetResult());
 
                         ThrowErrorIfNeeded(data);
+
+                        response.EnsureSuccessStatusCode();
                     }
                 }
             }
@@ -366,7 +368,7 @@ namespace JaltaLio.DataAccess.Database
             var result = data as IDictionary<string, Object>;
 
             //OAuth try
-            if (result.ContainsKey("error"))
+            if (result != null && result.ContainsKey("error"))
             {
                 string message = data.error;
 
