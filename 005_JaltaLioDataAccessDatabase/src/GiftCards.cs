@@ -299,10 +299,10 @@ namespace JaltaLio.DataAccess.Database
                             if (nRowIndex == nRowCount)
                             {
                                 // On the last card, the shortfall beyond this card's balance is
-                                // written as its new RemainingAmount, and history logs the whole
+                                // written as a negative RemainingAmount, and history logs the whole
                                 // remaining amount. Example: 70 still owed and 20 remaining gives
-                                // a stored RemainingAmount of 50 and a history amount of 70.
-                                dUpdatedRemainingAmount = dAmountToReduce - dRemainingAmount;
+                                // a stored RemainingAmount of -50 and a history amount of 70.
+                                dUpdatedRemainingAmount = dRemainingAmount - dAmountToReduce;
                                 dHistoryAmount = dAmountToReduce;
                             }
                             else
