@@ -217,11 +217,11 @@ namespace JaltaLio.DataAccess.Database
                             break;
                         if (Math.Abs(CreateDate.Minute - DateTime.Now.Minute) == 1)
                             break;
-                        // Covers the hour wrap: created at minute 59 and read at minute 1. A read
-                        // at minute 0 is already caught by the one-minute check above.
+                        // Covers the hour wrap: created at minute 59 and read at minute 0 or 1,
+                        // which the one-minute check above does not catch.
                         if (CreateDate.Minute == 59)
                         {
-                            if (DateTime.Now.Minute == 1)
+                            if (DateTime.Now.Minute == 0 || DateTime.Now.Minute == 1)
                                 break;
                         }
                     }
