@@ -142,7 +142,7 @@ namespace JaltaLio.DataAccess.Database
             this.table = "PatientAppointments";
             this.idField = "ApptId";
             // The start defaults to the server clock so a message that cannot be parsed still
-            // yields a usable date; ApptDate is then flagged because its year is above 1900.
+            // yields a usable date; ApptDate is flagged only when the message supplies a date.
             this.dtApptDate = this._dataAccessClient.JaltaLioClock.GetServerDateTime();
             this.dtApptDateEnd = this.dtApptDate;
         }
@@ -297,17 +297,20 @@ namespace JaltaLio.DataAccess.Database
                 int nDefaultFacilityId = this._dataAccessClient.GlobalSettings.GetDefaultFacilityIdById();
                 this.strFacility = this._dataAccessClient.ServiceFacilities.GetNameById(nDefaultFacilityId);
             }
+            var bApptDateParsed = false;
             try
             {
                 // Tries minute precision first, then seconds. If both fail the server time from
-                // Initialize stays in place.
+                // Initialize stays in place for a new appointment.
                 this.dtApptDate = DateTime.ParseExact(this.getHL7Field("AIG", 8, 0), "yyyyMMddHHmm", null);
+                bApptDateParsed = true;
             }
             catch
             {
                 try
                 {
                     this.dtApptDate = DateTime.ParseExact(this.getHL7Field("AIG", 8, 0), "yyyyMMddHHmmss", null);
+                    bApptDateParsed = true;
                 }
                 catch
                 {
@@ -371,6 +374,15 @@ namespace JaltaLio.DataAccess.Database
             // Finding an existing appointment by patient and external id decides whether Save
             // updates or inserts.
             this.nApptId = this._dataAccessClient.PatientAppointments.GetIdByExternalApptId(this.nPatientId, this.strExternalId);
+            // An existing appointment keeps its stored start when the message carries no date.
+            if (!bApptDateParsed && this.nApptId > 0)
+            {
+                var rStored = this._dataAccessClient.PatientAppointments.GetById(this.nApptId, false, false, true);
+                if (rStored != null)
+                {
+                    this.dtApptDate = Convert.ToDateTime(rStored["ApptDate"]);
+                }
+            }
             var strEventType = this.getHL7Field("MSH", 8, 1);
             // S15 and S22 message types mark the appointment to be cancelled after it is saved.
             if (strEventType == "S15" || strEventType == "S22")
@@ -392,7 +404,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 Facility.SetAsModified();
             }
-            if (this.dtApptDate.Year > 1900)
+            if (bApptDateParsed && this.dtApptDate.Year > 1900)
             {
                 ApptDate.SetAsModified();
             }
