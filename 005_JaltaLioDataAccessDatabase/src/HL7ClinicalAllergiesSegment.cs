@@ -202,8 +202,8 @@ namespace JaltaLio.DataAccess.Database
                 { }
 
                 // In this format an existing record is matched only by patient and entry date. A
-                // date that failed to parse matches on 1900-01-01.
-                this.nCAllergyId = _dataAccessClient.ClinicalAllergies.GetIdByPatientIdAndDate(nPatientId, this.dtEntryDate);
+                // date that failed to parse matches no existing record.
+                this.nCAllergyId = this.dtEntryDate.Year > 1900 ? _dataAccessClient.ClinicalAllergies.GetIdByPatientIdAndDate(nPatientId, this.dtEntryDate) : 0;
 
                 this.id = this.nCAllergyId;
                 Fill();
