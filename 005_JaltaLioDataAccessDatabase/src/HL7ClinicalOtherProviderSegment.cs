@@ -70,6 +70,9 @@ namespace JaltaLio.DataAccess.Database
             //Load an internal messageLines array from hl7 segment data
             setHL7MessageLines(messageText);
 
+            //Bind this segment to the given patient
+            nPatientId = patientId;
+
             //Pump values into public member instances
             Fill();
 
