@@ -209,14 +209,14 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Catches a 1900 entry date from any source before saving. The comparison depends on the
-        /// current culture's short date format, for example "1/1/1900".
+        /// Catches a 1900 entry date from any source before saving. The comparison is made on the
+        /// date value itself, 1900-01-01.
         /// </summary>
         public override void Save()
         {
             DateTime dtEntryDate = Convert.ToDateTime(EntryDate.Value);
             dtEntryDate = dtEntryDate.Date;
-            if (dtEntryDate.ToShortDateString() == "1/1/1900")
+            if (dtEntryDate == new DateTime(1900, 1, 1))
             {
                 EntryDate.Value = _dataAccessClient.JaltaLioClock.GetServerDateTime();
                 EntryDate.SetAsModified();
