@@ -39,8 +39,8 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Matches on the record id first. Any other segment whose MyJaltaLioId equals nMyJaltaLioId
-        /// gets its ClinicalSocialHistoryId overwritten with the record id. Nothing is searched
+        /// Matches on the record id first. If none matches, the first segment whose MyJaltaLioId equals
+        /// nMyJaltaLioId gets its ClinicalSocialHistoryId overwritten with the record id. Nothing is searched
         /// when the record id is 0 or less.
         /// </summary>
         public HL7ClinicalSocialHistorySegment Find(int nClinicalSocialHistoryId, int nMyJaltaLioId)
@@ -49,20 +49,17 @@ namespace JaltaLio.DataAccess.Database
             HL7ClinicalSocialHistorySegment clinicalDocument = null;
             if (0 < nClinicalSocialHistoryId)
             {
-                // The loop keeps going after a hit, so several segments can be rewritten and the
-                // last match is returned.
+                // The loop stops at the first segment with the record id.
                 foreach (HL7ClinicalSocialHistorySegment curClinicalDocument in this)
                 {
                     if ((int)curClinicalDocument.ClinicalSocialHistoryId.Value == nClinicalSocialHistoryId)
-                        clinicalDocument = curClinicalDocument;
-                    else if ((int)curClinicalDocument.MyJaltaLioId.Value == nMyJaltaLioId)
                     {
-                        curClinicalDocument.ClinicalSocialHistoryId.Value = nClinicalSocialHistoryId;
                         clinicalDocument = curClinicalDocument;
+                        break;
                     }
                 }
             }
-            // This second pass repeats the first one with the same conditions.
+            // This second pass rewrites the first segment with the given MyJaltaLioId.
             if (null == clinicalDocument && 0 < nClinicalSocialHistoryId)
             {
                 foreach (HL7ClinicalSocialHistorySegment curClinicalDocument in this)
@@ -73,6 +70,7 @@ namespace JaltaLio.DataAccess.Database
                     {
                         curClinicalDocument.ClinicalSocialHistoryId.Value = nClinicalSocialHistoryId;
                         clinicalDocument = curClinicalDocument;
+                        break;
                     }
                 }
             }
