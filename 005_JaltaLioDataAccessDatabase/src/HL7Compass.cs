@@ -1625,7 +1625,7 @@ namespace JaltaLio.DataAccess.Database
                     if (
                         strInsuredLastname.ToUpper() == messageData.PatientGeneral.LastName.ToUpper() &&
                         strInsuredFirstname.ToUpper() == messageData.PatientGeneral.FirstName.ToUpper() &&
-                        strInsuredRelationship.ToUpper() == messageData.PatientGeneral.RelationShip1.ToUpper())
+                        strInsuredRelationship.ToUpper() == (messageData.PatientGeneral.RelationShip1 ?? "").ToUpper())
                     {
                         nInsuredType = 1;
                     }
@@ -1725,12 +1725,11 @@ namespace JaltaLio.DataAccess.Database
                 // the insured SSN, employer and home phone fall back to empty strings, and their
                 // change flags then stay false.
                 bool bSecondaryInformation = (messageData.Insurance2.InsuranceRecord2.Count > nInsuranceSequence);
-                // This value can be null when the matching secondary entry has no SSN, and the
-                // .Length check in the flag array then throws. The whole message is then
-                // acknowledged with an error.
-                string strInsuredSSN = (bSecondaryInformation) ? messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].SSN : "";
-                string strInsuredEmployer = (bSecondaryInformation) ? messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].Employer : "";
-                string strInsuredHomePhone = (bSecondaryInformation) ? CleanText(messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].HomePhone) : "";
+                // A missing SSN, employer or home phone in the matching secondary entry is taken
+                // as an empty string, so its change flag stays false.
+                string strInsuredSSN = (bSecondaryInformation) ? (messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].SSN ?? "") : "";
+                string strInsuredEmployer = (bSecondaryInformation) ? (messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].Employer ?? "") : "";
+                string strInsuredHomePhone = (bSecondaryInformation) ? (CleanText(messageData.Insurance2.InsuranceRecord2[nInsuranceSequence].HomePhone) ?? "") : "";
 
                 string strInsuredCountry = "";
                 string strInsuredEmployerCountry = "";
