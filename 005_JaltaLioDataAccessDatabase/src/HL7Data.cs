@@ -256,7 +256,7 @@ namespace JaltaLio.DataAccess.Database
                         string strMessageHeader = lstMessageHeaders[0];
                         if (strMessageHeader != string.Empty)
                         {
-                            int iDateTimeOfMessageIndex = FIELDS.MESSAGE_HEADER.DATETIME_OF_MESSAGE + 6;
+                            int iDateTimeOfMessageIndex = FIELDS.MESSAGE_HEADER.DATETIME_OF_MESSAGE;
 
                             string strDateTimeOfMessage = getHL7Field(strMessageHeader, iDateTimeOfMessageIndex);
                             if (strDateTimeOfMessage != string.Empty)
@@ -1339,10 +1339,10 @@ namespace JaltaLio.DataAccess.Database
             }
             else
             {
-                sbAL1.Append("{ClinicalAllergies.AllergyType}.Line" + separator);  //05 - AL1 Allergy Type Row 1
-                sbAL1.Append("{ClinicalAllergies.AllergyDescription}.Line}" + separator); //06 - AL1 Allergy Description Row 1
-                sbAL1.Append("{ClinicalAllergies.AllergySeverity}.Line}" + separator);  //07 - AL1 Severity Row 1
-                sbAL1.Append("{ClinicalAllergies.AllergyReaction}.Line}" + separator);  //08 - AL1 Reaction Row 1
+                sbAL1.Append("{ClinicalAllergies.AllergyType}" + separator);  //05 - AL1 Allergy Type Row 1
+                sbAL1.Append("{ClinicalAllergies.Allergy}" + separator); //06 - AL1 Allergy Description Row 1
+                sbAL1.Append("{ClinicalAllergies.Severity}" + separator);  //07 - AL1 Severity Row 1
+                sbAL1.Append("{ClinicalAllergies.Reaction}" + separator);  //08 - AL1 Reaction Row 1
             }
             sbAL1.Append(this.lineSeparator);
             return sbAL1.ToString();
