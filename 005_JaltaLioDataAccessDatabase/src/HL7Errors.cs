@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>() {
-                { "?NoCred ", nSeletedCredential }
+                { "?NoCred", nSeletedCredential }
             };
 
             return base.Client.GetDataSet(strSQL, parameters);
