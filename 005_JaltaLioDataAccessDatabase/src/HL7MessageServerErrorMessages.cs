@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strSQL = @"SELECT errormessageid, DATE_FORMAT(createdate,'%m-%d-%Y %h:%i %p') AS createdate, messagetext, messageerror, errortext
                             FROM hl7messageservererrormessages 
-                            WHERE hl7messageserverid = ?hl7messageserverid AND DATE(createdate) = ?dtDate ORDER BY createdate DESC;";
+                            WHERE hl7messageserverid = ?hl7messageserverid AND DATE(createdate) = ?dtDate ORDER BY hl7messageservererrormessages.createdate DESC;";
 
             // Only the date part is passed so it compares equal to DATE(createdate).
             Dictionary<string, Object> parameters = new Dictionary<string, Object>() {
