@@ -50,15 +50,14 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Counts every queued message on enabled type 10 servers; the query itself applies no age
-        /// limit.
+        /// Counts queued messages older than one minute on enabled type 10 servers.
         /// </summary>
         public Int32 CountPelraToMessagesOlderThanOneMinute()
         {
             string strSQL = @"SELECT COUNT(OutMsgs.OutgoingMessageId) AS Total 
                                 FROM Hl7MessageServerOutgoingMessages AS OutMsgs
                                     INNER JOIN Hl7MessageServers AS Servers ON Servers.Hl7MessageServerId = OutMsgs.Hl7MessageServerId
-                                WHERE Servers.ServiceType = 10 AND Servers.Disabled = 0;";
+                                WHERE Servers.ServiceType = 10 AND Servers.Disabled = 0 AND OutMsgs.CreateDate < NOW() - INTERVAL 1 MINUTE;";
 
             return Client.GetValue<Int32>(strSQL);
         }
