@@ -121,7 +121,7 @@ namespace JaltaLio.DataAccess.Database
 
             string strResult = Client.GetValue<string>(strCommand, parameters);
 
-            return Encoding.ASCII.GetBytes(strResult);
+            return Encoding.UTF8.GetBytes(strResult);
         }
 
         public void DeleteMessageTextById(Int32 nProcessedMessageId)
