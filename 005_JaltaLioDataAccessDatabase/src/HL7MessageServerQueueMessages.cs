@@ -34,12 +34,12 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetMyJaltaLioDownloadedPatients()
         {
             // Patients and PatientPersonalInfo are left-joined, so a queue entry with no matching
-            // patient still appears with null name and DOB; CONCAT returns null when any part,
-            // such as a missing middle initial, is null.
+            // patient still appears with null name and DOB; CONCAT returns null when any part
+            // is null, so a missing middle initial is replaced with an empty string.
             return this.Client.GetDataSet(@"
                 SELECT
                     HL7MessageServerQueueMessages.QueueMessageId, 
-                    CONCAT(Patients.LastName, ', ', Patients.FirstName, ' ', PatientPersonalInfo.MiddleInitial) AS PatientName,
+                    CONCAT(Patients.LastName, ', ', Patients.FirstName, ' ', IFNULL(PatientPersonalInfo.MiddleInitial, '')) AS PatientName,
                     Patients.DOB, 
                     DATE_FORMAT(HL7MessageServerQueueMessages.LastUpdated, '%m-%d-%Y %h:%i %p') AS LastUpdated,
                     Patients.PatientId AS Tag2
