@@ -126,8 +126,8 @@ namespace JaltaLio.DataAccess.Database
             int nStorageId = Client.HL7MessageServerQueueMessages.GetStorageIdById(nHL7QueuedMessageId);
             byte[] binaryContents = Client.Storage.Download(nStorageId);
 
-            // The stored message is decoded as ASCII, so bytes above 127 arrive as '?'.
-            HL7ADTData hl7PatientMessageData = new HL7ADTData(Encoding.ASCII.GetString(binaryContents), hl7MessageServerConfig, Client);
+            // The stored message is decoded as UTF-8, the same way ImportData decodes it.
+            HL7ADTData hl7PatientMessageData = new HL7ADTData(Encoding.UTF8.GetString(binaryContents), hl7MessageServerConfig, Client);
 
             bool bAllFields = true;
 
@@ -221,9 +221,9 @@ namespace JaltaLio.DataAccess.Database
             int nStorageId = Client.HL7MessageServerQueueMessages.GetStorageIdById(nHL7QueuedMessageId);
             byte[] binaryContents = Client.Storage.Download(nStorageId);
 
-            // Encoding.ASCII maps every byte above 127 to '?'. Accented names or other non-ASCII
-            // text in the message arrive altered.
-            string strADTMessage = Encoding.ASCII.GetString(binaryContents);
+            // The message is decoded as UTF-8, so accented names and other non-ASCII text are
+            // kept as received.
+            string strADTMessage = Encoding.UTF8.GetString(binaryContents);
 
             HL7ADTData hl7PatientMessageData = new HL7ADTData(strADTMessage, hl7MessageServerConfig, Client);
 
