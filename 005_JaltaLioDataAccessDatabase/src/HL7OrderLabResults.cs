@@ -1044,16 +1044,26 @@ namespace JaltaLio.DataAccess.Database
 							{
 								// With word wrap, the width shrinks back to the nearest space, and
 								// the lost width is refilled with trailing spaces so every row
-								// stays the full width. The shrunken width also applies to later
-								// rows. The space at the break is dropped, and one leading space
-								// is added to the continuation.
-								while (strTemp[iMaxLen] != ' ')
+								// stays the full width. Each row starts again from the full
+								// width, and a row with no space is cut at the full width. The
+								// space at the break is dropped, and one leading space is added
+								// to the continuation.
+								int iBreak = iMaxLen;
+								while (iBreak > 0 && strTemp[iBreak] != ' ')
 								{
-									iMaxLen--;
-									strSpaces += " ";
+									iBreak--;
 								}
-								strOut[n] = strTemp.Substring(0, iMaxLen) + strSpaces;
-								strTemp = " " + strTemp.Substring(iMaxLen + 1);
+								if (iBreak > 0)
+								{
+									strSpaces = new string(' ', iMaxLen - iBreak);
+									strOut[n] = strTemp.Substring(0, iBreak) + strSpaces;
+									strTemp = " " + strTemp.Substring(iBreak + 1);
+								}
+								else
+								{
+									strOut[n] = strTemp.Substring(0, iMaxLen);
+									strTemp = strTemp.Substring(iMaxLen);
+								}
 							}
 							else
 							{
