@@ -477,7 +477,10 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public override void Save()
         {
-            PreferredContactMethod.SetAsNotModified();
+            if (PreferredContactMethod != null)
+            {
+                PreferredContactMethod.SetAsNotModified();
+            }
             base.Save();
         }
     }
