@@ -118,9 +118,9 @@ namespace JaltaLio.DataAccess.Database
                 strPhone = Convert.ToString(drPatientEmployer[FIELDS.Phone]);
                 strFax = Convert.ToString(drPatientEmployer[FIELDS.Fax]);
                 strOccupation = Convert.ToString(drPatientEmployer[FIELDS.Occupation]);
-                // Convert.ToInt32 maps DBNull to 0, so a null id falls into the description lookup
+                // A DBNull id is read as 0, so a null id falls into the description lookup
                 // below.
-                nOccupationId = Convert.ToInt32(drPatientEmployer[FIELDS.OccupationId]);
+                nOccupationId = drPatientEmployer.IsNull(FIELDS.OccupationId) ? 0 : Convert.ToInt32(drPatientEmployer[FIELDS.OccupationId]);
                 // When an occupation description exists but its id is zero or negative, the id is
                 // looked up from the description so both fields agree before Fill copies them.
                 if ((strOccupation != "") && (nOccupationId <= 0))
