@@ -822,8 +822,12 @@ namespace JaltaLio.DataAccess.Database
                 this._strNotes = getHL7Field("IN1", 14, 0, ocurrence);
                 this._strGroupName = getHL7Field("IN1", 9, 0, ocurrence);
 
-                // The row is resolved by patient, plan id and company. _nInsuranceId has not been
-                // set on this path, so it is still 0 when passed here.
+                // The row is resolved by patient, plan id and company. The plan id is looked up
+                // only when company, address and city are all present. Otherwise it stays 0.
+                if (this._strCompany != "" && this._strAddress != "" && this._strCity != "")
+                {
+                    this._nInsuranceId = this._dataAccessClient.InsurancePlans.GetIdByCompany(this._strCompany, this._strAddress, this._strCity);
+                }
                 if (this._nPatientInsuranceId <= 0)
                 {
                     this._nPatientInsuranceId = this._dataAccessClient.PatientInsurance.GetIdByPatientIdAndInsuranceId(nPatientId, this._nInsuranceId, this._strCompany);
