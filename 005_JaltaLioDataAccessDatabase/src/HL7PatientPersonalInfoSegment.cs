@@ -492,12 +492,13 @@ namespace JaltaLio.DataAccess.Database
         }
         /// <summary>
         /// Builds an incoming segment from message text for nPatientId. hl7MessageServer must not
-        /// be null, because servicetype is read right away. This constructor never sets id, so
-        /// anything that depends on id, such as the provider links in Save, sees its default.
+        /// be null, because servicetype is read right away. This constructor sets id to
+        /// nPatientId, which anything that depends on id, such as the provider links in Save, uses.
         /// </summary>
         public HL7PatientPersonalInfoSegment(string messageText, HL7MessageServerConfig hl7MessageServer, int nPatientId, DataAccessClient dataAccessClient) : base(dataAccessClient)
         {
             Initialize();
+            id = nPatientId;
             setHL7MessageLines(messageText);
 
             if (hl7MessageServer.servicetype == 9)
@@ -518,9 +519,9 @@ namespace JaltaLio.DataAccess.Database
             if (strEmail.Length > 0) { Email.SetAsModified(); }
             if (strPatientNumber.Length > 0) { PatientNumber.SetAsModified(); }
             if (strSSN.Length > 0) { SSN.SetAsModified(); }
-            // cSex starts at 'U', and PID-8 can only replace it with a non-blank character, so
-            // this comparison to ' ' never skips. Sex is always marked modified.
-            if (cSex != ' ') { Sex.SetAsModified(); }
+            // cSex starts at 'U', so Sex is marked modified only when PID-8 supplies a value;
+            // otherwise the default is not written.
+            if (getHL7Field("PID", 8, 0) != "") { Sex.SetAsModified(); }
             if (strRace.Length > 0) { Race.SetAsModified(); }
             if (strMaritalStatus.Length > 0) { MaritalStatus.SetAsModified(); }
             if (strChartId.Length > 0) { ChartId.SetAsModified(); }
