@@ -738,7 +738,10 @@ namespace JaltaLio.DataAccess.Database
                     nPatientBillId = GetPatientBillId(config, nInvoiceType, nPatientId, HL7.getInt(messageData.Provider.ServiceFacilityExternalId2).ToString());
                     string strInvoiceName = "PelraTo Invoice: " + messageData.Provider.ServiceFacilityExternalId2;
                     string strComments = "Imported from PelraTo, visit " + messageData.Provider.ServiceFacilityExternalId2;
-                    nPatientBillId = SaveInvoice(config, messageData, nPatientId, nInvoiceType, strInvoiceName, strComments, dtBillDate, nIncomeFacilityId, nProviderId, strDiagCode, nDiagCodeVersion, strDiagCodeDescription);
+                    if (nPatientBillId < 1)
+                    {
+                        nPatientBillId = SaveInvoice(config, messageData, nPatientId, nInvoiceType, strInvoiceName, strComments, dtBillDate, nIncomeFacilityId, nProviderId, strDiagCode, nDiagCodeVersion, strDiagCodeDescription);
+                    }
                 }
 
                 // Invoice Detail
