@@ -683,10 +683,9 @@ namespace JaltaLio.DataAccess.Database
 
             if (strSegment == "NK3")
             {
-                if (nOccurence >= 0 && strNK3MessageLine.Count > 0)
+                if (nOccurence >= 0 && nOccurence < strNK3MessageLine.Count)
                 {
-                    // Only checks that the list is non-empty, so an index at or past its count
-                    // throws.
+                    // An index at or past the list count leaves the line empty.
                     strMessageLine = strNK3MessageLine[nOccurence];
                 }
             }
@@ -1120,10 +1119,9 @@ namespace JaltaLio.DataAccess.Database
 
                             if (nResourceType == 0 && strResGenId == null)
                             {
-                                // A database NULL comes back as DBNull, not null, so this branch
-                                // is taken for every row and a missing external id becomes an
-                                // empty string.
-                                if (dr["externalid"] != null)
+                                // A database NULL comes back as DBNull, so a missing external id
+                                // falls back to the resource id.
+                                if (!Convert.IsDBNull(dr["externalid"]))
                                 {
                                     strResGenId = Convert.ToString(dr["externalid"]);
                                 }
@@ -1136,7 +1134,7 @@ namespace JaltaLio.DataAccess.Database
 
                             if (nResourceType == 1 && strResLocId == null)
                             {
-                                if (dr["externalid"] != null)
+                                if (!Convert.IsDBNull(dr["externalid"]))
                                 {
                                     strResLocId = Convert.ToString(dr["externalid"]);
                                 }
@@ -1387,14 +1385,14 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Sends ADT only to the type 9 servers and only when the patient has a name, date of birth
-        /// and email. bAvoidUpdatesForMyPN is true here, which skips type 9 servers inside
+        /// and email. bAvoidUpdatesForMyPN is false here, so type 9 servers are not skipped inside
         /// createADTMessages.
         /// </summary>
         public void createADTMessagesForMyJaltaLio(int nPatientId, List<HL7MessageServerConfig> hl7MessageServersConfigs)
         {
             if (hasValidNameDobAndEmail(nPatientId, false))
             {
-                createADTMessages(nPatientId, false, 9, true, 0, hl7MessageServersConfigs);
+                createADTMessages(nPatientId, false, 9, false, 0, hl7MessageServersConfigs);
             }
         }
 
