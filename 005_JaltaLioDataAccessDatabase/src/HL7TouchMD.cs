@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
 
         public void PatientEdited(HL7.Config config, DataSet dataSet)
         {
-            patientProcessed(config, dataSet, "A03", true);
+            patientProcessed(config, dataSet, "A08", true);
         }
 
         public void PatientDeleted(HL7.Config config, DataSet dataSet)
