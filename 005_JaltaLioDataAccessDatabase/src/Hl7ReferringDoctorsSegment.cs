@@ -93,9 +93,9 @@ namespace JaltaLio.DataAccess.Database
                 strCellPhone = Convert.ToString(item[FIELDS.CellPhone]);
                 strHomePhone = Convert.ToString(item[FIELDS.HomePhone]);
                 strAltWorkPhone = Convert.ToString(item[FIELDS.AltWorkPhone]);
-                // Convert.ToInt32 throws if MainProviderSpecialtyId is DBNull. The string columns
+                // A DBNull MainProviderSpecialtyId keeps the default of zero. The string columns
                 // read as empty strings instead.
-                nMainProviderSpecialtyId = Convert.ToInt32(item[FIELDS.MainProviderSpecialtyId]);
+                nMainProviderSpecialtyId = item.IsNull(FIELDS.MainProviderSpecialtyId) ? 0 : Convert.ToInt32(item[FIELDS.MainProviderSpecialtyId]);
                 strExternal_Id = Convert.ToString(item[FIELDS.External_Id]);
                 // IdType stays empty unless an NPI is present.
                 strIdType = "";
