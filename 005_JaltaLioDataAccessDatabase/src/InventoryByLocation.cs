@@ -285,11 +285,11 @@ namespace JaltaLio.DataAccess.Database {
         /// </summary>
         public void UpdateOnHand(int ServiceFacilityId, int ProductId, double dOnHandNew, int AdjOnHandId, string strComputerName, string strUserName) {
 
-            // The private reader returns 0.0 rather than null for a missing row, so the null
-            // branch below never runs and a missing row is not inserted here.
+            // The private reader returns 0.0 rather than null for a missing row, so existence is
+            // checked separately and a missing row is inserted here.
             double? OnHand = getOnHandByServicefacilityIdAndProductId(ServiceFacilityId, ProductId);
 
-            if (OnHand == null) {
+            if (!existsByServicefacilityIdAndProductId(ServiceFacilityId, ProductId)) {
                 insert(ServiceFacilityId, ProductId, 0.0);
                 OnHand = 0.0;
             }
@@ -309,7 +309,7 @@ namespace JaltaLio.DataAccess.Database {
 
             double? OnHand = getOnHandByServicefacilityIdAndProductId(ServiceFacilityId, ProductId);
 
-            if (OnHand == null) {
+            if (!existsByServicefacilityIdAndProductId(ServiceFacilityId, ProductId)) {
                 insert(ServiceFacilityId, ProductId, 0.0);
                 OnHand = 0.0;
             }
@@ -331,7 +331,7 @@ namespace JaltaLio.DataAccess.Database {
 
             double? OnOrder = getOnOrderByServicefacilityIdAndProductId(ServiceFacilityId, ProductId);
 
-            if (OnOrder == null) {
+            if (!existsByServicefacilityIdAndProductId(ServiceFacilityId, ProductId)) {
                 insert(ServiceFacilityId, ProductId, 0.0);
                 OnOrder = 0.0;
             }
