@@ -56,7 +56,7 @@ namespace JaltaLio
                 }
                 pdfMerger.SaveMergedPDFToFile(destinationFile);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { throw; }
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace JaltaLio
 
 
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { throw; }
         }
 
         /// <summary>
