@@ -37,9 +37,9 @@ namespace JaltaLio.DataAccess.Database
 
         public void Update(bool enabled, string server, double frequency)
         {
-            // get() runs SELECT NOW() and does not read JaltaLioClock, so the insert branch runs
-            // only if GetDataRow returns null. Otherwise the row with Id 1 is updated in place.
-            if (get() == null)
+            // The row with Id 1 is read from JaltaLioClock; if it is missing it is inserted,
+            // otherwise it is updated in place.
+            if (Client.GetDataRow("SELECT Id FROM JaltaLioClock WHERE Id = 1", null, true) == null)
             {
                 insert(enabled, server, frequency);
             }
@@ -196,9 +196,8 @@ namespace JaltaLio.DataAccess.Database
 
             // Open the connection to the SNTP server.
             IPEndPoint serverEP = new IPEndPoint(Dns.GetHostEntry(server).AddressList[0], 123);
-            // The socket is IPv4 only, while the endpoint uses the first resolved address, which
-            // may not be IPv4.
-            Socket serverS = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            // The socket uses the address family of the first resolved address.
+            Socket serverS = new Socket(serverEP.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
             // The receive waits at most 3000 ms; after that Receive throws a SocketException.
             serverS.ReceiveTimeout = 3000;
 
