@@ -75,9 +75,10 @@ namespace JaltaLio.DataAccess.Database
             filterCount = dt.Rows.Count;
 
             // With fewer rows than pageSize the whole table is returned for any page.
-            // CopyToDataTable throws when the page is past the end.
+            // A page past the end gives an empty table with the same columns.
+            var pageRows = dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
             var dtNew = filterCount >= pageSize
-                            ? dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable()
+                            ? (pageRows.Count > 0 ? pageRows.CopyToDataTable() : dt.Clone())
                             : dt.Copy();
 
             return new DataSet { Tables = { dtNew } };
