@@ -93,9 +93,10 @@ namespace JaltaLio.DataAccess.Database
             var dtAll = Client.GetDataTable(strSql, parameters);
             filterCount = dtAll.Rows.Count;
             // When the match count is below pageSize, every row is returned regardless of page.
+            var pageRows = dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
             var dtPage = filterCount < pageSize
                 ? dtAll.Copy()
-                : dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+                : pageRows.Count > 0 ? pageRows.CopyToDataTable() : dtAll.Clone();
 
             return new DataSet { Tables = { dtPage } };
         }
