@@ -78,7 +78,9 @@ namespace JaltaLio.DataAccess.Database
             // match than pageSize, all of them are returned.
             var dtPage = filterCount < pageSize
                 ? dtAll.Copy()
-                : dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+                : dtAll.Clone();
+            if (filterCount >= pageSize)
+                dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable(dtPage, LoadOption.OverwriteChanges);
 
             return new DataSet { Tables = { dtPage } };
         }
