@@ -97,7 +97,7 @@ namespace JaltaLio.DataAccess.Database
             // match than pageSize, all matches are returned.
             var dtPage = filterCount < pageSize
                 ? dtAll.Copy()
-                : dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+                : dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).Aggregate(dtAll.Clone(), (dt, r) => { dt.ImportRow(r); return dt; });
 
             return new DataSet { Tables = { dtPage } };
         }
