@@ -90,7 +90,8 @@ namespace JaltaLio.DataAccess.Database
       // Paging happens in memory after reading all matching rows. When fewer rows than one page
       // match, the page number is ignored and all rows are returned. Example: 45 rows, pageSize
       // 20, page 1 gives rows 20 to 39.
-      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+      var pageRows = dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
+      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : pageRows.Any() ? pageRows.CopyToDataTable() : dataTable.Clone();
 
       return new DataSet
       {
