@@ -111,7 +111,8 @@ namespace JaltaLio.DataAccess.Database
       // All matching rows are loaded, then paged in memory. With fewer rows than pageSize the
       // whole table is returned whatever page is asked for. Example: 30 rows, pageSize 10, page 2
       // gives rows 20 to 29.
-      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+      var pageRows = dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize);
+      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : (pageRows.Any() ? pageRows.CopyToDataTable() : dataTable.Clone());
 
       return new DataSet
       {
