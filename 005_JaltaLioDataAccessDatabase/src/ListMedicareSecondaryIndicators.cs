@@ -76,7 +76,8 @@ namespace JaltaLio.DataAccess.Database
 
       // Paging is done in memory after a full read; fewer rows than pageSize returns them all for
       // any page. Example: 12 rows, pageSize 5, page 1 gives rows 5 to 9.
-      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+      var pageRows = dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
+      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : pageRows.Count > 0 ? pageRows.CopyToDataTable() : dataTable.Clone();
 
       return new DataSet
       {
