@@ -108,7 +108,8 @@ namespace JaltaLio.DataAccess.Database
 
       // Paging is in memory; fewer rows than pageSize returns every row whatever page is asked.
       // Example: 50 rows, pageSize 20, page 2 gives rows 40 to 49.
-      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+      var pageRows = dataTable.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
+      var resultDataTable = filterCount < pageSize ? dataTable.Copy() : pageRows.Count == 0 ? dataTable.Clone() : pageRows.CopyToDataTable();
 
       return new DataSet
       {
