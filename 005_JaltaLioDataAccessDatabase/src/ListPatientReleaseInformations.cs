@@ -97,8 +97,9 @@ namespace JaltaLio.DataAccess.Database {
 
             // Fewer rows than one page returns the whole table, whatever the page number.
             // Otherwise the page is zero-based: page 2 with size 10 skips 20 rows and takes 10. A
-            // page past the end has no rows, and CopyToDataTable throws on an empty sequence.
-            DataTable paginatedTable = filterCount >= pageSize ? t.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() : t.Copy();
+            // page past the end has no rows and returns an empty table with the same columns.
+            var pageRows = t.AsEnumerable().Skip(page * pageSize).Take(pageSize);
+            DataTable paginatedTable = filterCount >= pageSize ? (pageRows.Any() ? pageRows.CopyToDataTable() : t.Clone()) : t.Copy();
             DataSet ds = new DataSet {
                 Tables = { paginatedTable }
             };
