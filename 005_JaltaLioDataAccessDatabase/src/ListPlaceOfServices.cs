@@ -75,8 +75,9 @@ namespace JaltaLio.DataAccess.Database {
 
             // With fewer rows than pageSize, every row comes back regardless of page. Otherwise
             // rows page*pageSize onward are taken, for example page 1 size 25 gives rows 25 to 49.
-            // An out-of-range page makes CopyToDataTable throw.
-            DataTable paginatedTable = filterCount >= pageSize ? t.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() : t.Copy();
+            // An out-of-range page gives an empty table with the same columns.
+            var pageRows = filterCount >= pageSize ? t.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList() : null;
+            DataTable paginatedTable = pageRows == null ? t.Copy() : pageRows.Count > 0 ? pageRows.CopyToDataTable() : t.Clone();
             DataSet ds = new DataSet {
                 Tables = { paginatedTable }
             };
