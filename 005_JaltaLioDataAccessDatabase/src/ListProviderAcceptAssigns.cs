@@ -75,8 +75,9 @@ namespace JaltaLio.DataAccess.Database {
 
             // When fewer rows exist than one page, every row comes back for any page. Otherwise
             // this skips page*pageSize rows, so page 0 size 10 gives rows 0 to 9. An empty slice
-            // makes CopyToDataTable throw.
-            DataTable paginatedTable = filterCount >= pageSize ? t.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() : t.Copy();
+            // gives an empty table with the same columns.
+            var pageRows = t.AsEnumerable().Skip(page * pageSize).Take(pageSize);
+            DataTable paginatedTable = filterCount >= pageSize ? (pageRows.Any() ? pageRows.CopyToDataTable() : t.Clone()) : t.Copy();
             DataSet ds = new DataSet {
                 Tables = { paginatedTable }
             };
