@@ -119,8 +119,9 @@ namespace JaltaLio.DataAccess.Database {
             filterCount = t.Rows.Count;
 
             // When fewer rows exist than pageSize, the whole table comes back. Otherwise page 1
-            // size 20 gives rows 20 to 39. A page past the end throws from CopyToDataTable.
-            DataTable paginatedTable = filterCount >= pageSize ? t.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() : t.Copy();
+            // size 20 gives rows 20 to 39. A page past the end gives an empty table with the same columns.
+            IEnumerable<DataRow> pageRows = t.AsEnumerable().Skip(page * pageSize).Take(pageSize);
+            DataTable paginatedTable = filterCount >= pageSize ? (pageRows.Any() ? pageRows.CopyToDataTable() : t.Clone()) : t.Copy();
             DataSet ds = new DataSet {
                 Tables = { paginatedTable }
             };
