@@ -79,10 +79,10 @@ namespace JaltaLio.DataAccess.Database
             filterCount = dt.Rows.Count;
 
 	        // When fewer rows match than one page holds, all of them are returned unpaged.
-	        // CopyToDataTable throws when the page is empty, for example when page * pageSize is
-	        // at or past filterCount.
+	        // An empty page, for example when page * pageSize is at or past filterCount, gives an
+	        // empty table with the same columns.
 	        DataTable results = filterCount >= pageSize 
-                ? dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() 
+                ? (page * pageSize < filterCount ? dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable() : dt.Clone())
                 : dt.Copy();
 
             return new DataSet
