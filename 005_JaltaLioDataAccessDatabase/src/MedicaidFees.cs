@@ -21,14 +21,16 @@ namespace JaltaLio.DataAccess.Database
                 "SELECT MedicaidFees.Mod, PaymentRate " +
                 "FROM {SharedTablesPrefix}MedicaidFees " +
                 "WHERE Proc = ?Proc AND " +
-                      "MedicaidAgencyId = ?MedicaidAgencyId";
+                      "MedicaidAgencyId = ?MedicaidAgencyId " +
+                "ORDER BY (PaymentRate > 0) DESC, (MedicaidFees.Mod = ?Mod) DESC, (MedicaidFees.Mod = '00') DESC";
             var parameters = new System.Collections.Generic.Dictionary<string, object>()
             {
                 {"?Proc", strProcCode},
-                {"?MedicaidAgencyId", nMedicaidAgencyId}
+                {"?MedicaidAgencyId", nMedicaidAgencyId},
+                {"?Mod", (object)strModifier ?? DBNull.Value}
             };
 
-            // Begin processing if query results are found
+            // Begin processing if query results are found; rows are ordered so the first one is the preferred rate
             DataRow feeSchedule = this.Client.GetDataRow(query, parameters);
             // The row's rate counts as the modifier fee when its Mod equals the requested
             // modifier, as the base fee when Mod is "00", and as a fallback when it is positive.
