@@ -60,8 +60,8 @@ namespace JaltaLio.DataAccess.Database
             DataRow feeSchedule = this.Client.GetDataRow(query, parameters);
             if (feeSchedule != null)
             {
-                // Each modifier fills its own slot. Since one row is read, at most one slot is
-                // nonzero.
+                // Each modifier fills its own slot. The matching component for a TC or 26 row
+                // is read below.
                 string strModifier = Convert.ToString(feeSchedule["Md"]);
                 if (strModifier.Equals(""))
 	            {
@@ -79,6 +79,26 @@ namespace JaltaLio.DataAccess.Database
 	            {
                     dblNonFacilityFee = Convert.ToDouble(feeSchedule["ParFee"]);
 	            }
+            }
+
+            // A technical or professional component row is summed with its counterpart
+            if (dblParFee == 0 && (dblFacilityTechComponent > 0 || dblFacility26Component > 0))
+            {
+                string strOtherModifier = dblFacilityTechComponent > 0 ? "26" : "TC";
+                string componentQuery = @"SELECT ParFee FROM {SharedTablesPrefix}MedicareFees WHERE Proc = ?Proc AND Md = ?Md AND (Note = ?Note OR Note = '') AND MedicareFeeScheduleId = ?MedicareFeeScheduleId ORDER BY Note DESC";
+                parameters.Add("?Md", strOtherModifier);
+                DataRow componentRow = this.Client.GetDataRow(componentQuery, parameters);
+                if (componentRow != null)
+                {
+                    if (strOtherModifier.Equals("26"))
+                    {
+                        dblFacility26Component = Convert.ToDouble(componentRow["ParFee"]);
+                    }
+                    else
+                    {
+                        dblFacilityTechComponent = Convert.ToDouble(componentRow["ParFee"]);
+                    }
+                }
             }
 
             // Determine which fee to return
