@@ -80,6 +80,7 @@ namespace JaltaLio.DataAccess
 			public string MRPostopMeasurements { get; set; }
 			public string MRPreopMeasurements { get; set; }
 			public string AllProcedures { get; set; }
+			public string MRPrescription { get; set; }
 			public string MRProcedure { get; set; }
 			public string MRRightTEFillVolumeRecords { get; set; }
 			public string MRVitalSigns { get; set; }
@@ -344,6 +345,8 @@ namespace JaltaLio.DataAccess
 		{
 			public string AssistantLastName { get; set; }
 			public string AssistantFirstName { get; set; }
+			public string CoordinatorLastName { get; set; }
+			public string CoordinatorFirstName { get; set; }
 			public string AnesthesiologistLastName { get; set; }
 			public string AnesthesiologistFirstName { get; set; }
 		}

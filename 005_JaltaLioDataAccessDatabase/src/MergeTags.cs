@@ -1295,8 +1295,8 @@ SELECT ApptDate, ApptDuration, Provider, Reason, Comments
                 if (mergeTagsData.TreatmentPathwayOthers == null) {
                     mergeTagsData.TreatmentPathwayOthers = new MergeTagsData._TreatmentPathwayOthers();
                 }
-                mergeTagsData.TreatmentPathwayOthers.AssistantLastName = Convert.ToString(drCoordinator["LastName"]);
-                mergeTagsData.TreatmentPathwayOthers.AssistantFirstName = Convert.ToString(drCoordinator["FirstName"]);
+                mergeTagsData.TreatmentPathwayOthers.CoordinatorLastName = Convert.ToString(drCoordinator["LastName"]);
+                mergeTagsData.TreatmentPathwayOthers.CoordinatorFirstName = Convert.ToString(drCoordinator["FirstName"]);
             }
         }   // AddTreatmentPathwayCoordinator
 
@@ -1374,7 +1374,7 @@ SELECT Name, Address, City, State, Zip, Zip4, Phone, Fax
 
         public void AddTreatmentPathwayRecoveryFacility(MergeTagsData mergeTagsData, string[] mergeTags, int nFacilityId) {
 
-            if (!mergeTags.Where(m => m.StartsWith("treatment_pathway_others_anesthesiologist")).Any()) {
+            if (!mergeTags.Where(m => m.StartsWith("treatment_pathway_recovery_facility")).Any()) {
                 return;
             }
 
@@ -2184,6 +2184,7 @@ SELECT Label
             if (mergeTagsData.DataPoint == null) {
                 mergeTagsData.DataPoint = new MergeTagsData._DataPoint();
             }
+            mergeTagsData.DataPoint.MRPrescription = Client.MergeTagsSnippets.GetPrescriptions(mergeTags, dsPrescriptions).ToString();
         }
 
         private void AddDataPointAllProcedures(MergeTagsData mergeTagsData, string[] mergeTags, int nPatientId) {
