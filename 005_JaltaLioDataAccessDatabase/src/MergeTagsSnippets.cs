@@ -737,9 +737,9 @@ namespace JaltaLio.DataAccess.Database
                     }
                 }
 
-                // Runs after the custom and CPT steps, so a non-empty HCPCS code always sets
-                // "description", even if one of them already did.
-                if (Convert.ToString(dataRow["HcpcsCode"]) != "")
+                // HCPCS text is used only when neither the custom nor the CPT step set
+                // "description" and a HCPCS code exists.
+                if (description.Length == 0 && Convert.ToString(dataRow["HcpcsCode"]) != "")
                 {
                     description = Convert.ToString(dataRow["HcpcsShortDesc"]);
                     if (Convert.ToString(dataRow["HcpcsFullDesc"]).Length > 0)
