@@ -69,10 +69,8 @@ namespace JaltaLio.DataAccess.Database
                 accountRequest.SiteId = newCropSiteId;
 
                 NewCropAccount.Result result = client.PartnerAccountCreate(credentials, accountRequest, newCropAccountName);
-                // Unlike the other calls, this one treats a non-OK result as an error only when it
-                // carries a message. A non-OK status with an empty message is accepted without
-                // error.
-                if (result.Status != NewCropAccount.StatusType.OK && result.Message != "")
+                // As with the other calls, any non-OK result is treated as an error.
+                if (result.Status != NewCropAccount.StatusType.OK)
                 {
                     throw new NewCropException(result.Message);
                 }
@@ -191,7 +189,10 @@ namespace JaltaLio.DataAccess.Database
                             DateTime? endDate = null;
                             try
                             {
-                                endDate = Convert.ToDateTime(prescriberDetailV2.StopDateTime);
+                                if (prescriberDetailV2.StopDateTime != null)
+                                {
+                                    endDate = Convert.ToDateTime(prescriberDetailV2.StopDateTime);
+                                }
                             }
                             catch { }
                             prescriberLocationNetwork.StopDateTime = endDate;
