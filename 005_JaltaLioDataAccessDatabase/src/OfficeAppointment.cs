@@ -236,11 +236,11 @@ namespace JaltaLio.DataAccess.Database
             {
                 if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
                 {
-                    // Gives a 1-based day number from the range start. For example, with the start
-                    // on the 1st, an interval of 2 and a limit of 3, the 7th gives (6+1)/2 = 3,
-                    // which is not over 3, so it can still match.
-                    int nCompare = (dtCompare - _dtRangeStartDate.Date).Days + 1;
-                    nCompare /= _nPatternInterval;
+                    // Gives a 1-based occurrence number from the range start. For example, with the start
+                    // on the 1st, an interval of 2 and a limit of 3, the 7th gives 6/2+1 = 4,
+                    // which is over 3, so it cannot match.
+                    int nCompare = (dtCompare - _dtRangeStartDate.Date).Days;
+                    nCompare = nCompare / _nPatternInterval + 1;
                     if (nCompare > _nRangeMaxOccurrences)
                         return false;
                 }
@@ -475,7 +475,7 @@ namespace JaltaLio.DataAccess.Database
 
                     if (nInterval == 0)
                     {
-                        if (dtCalculatedDate.Month != dtCount.Month)
+                        if (dtCalculatedDate.Month != dtCount.Month || dtCalculatedDate.Year != dtCount.Year)
                             dtCalculatedDate = getCalculatedMonthlyDate(dtCount);
 
                         if (this.RangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
