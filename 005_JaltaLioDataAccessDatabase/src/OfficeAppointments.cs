@@ -297,7 +297,7 @@ namespace JaltaLio.DataAccess.Database
                 SET SESSION group_concat_max_len = 1000000;
                 SELECT
                     OfficeAppointments.ApptId, OfficeAppointments.ApptDate, OfficeAppointments.ApptDuration,
-                    GROUP_CONCAT(ApptResources.ApptResourceId ORDER BY ApptResources.ApptResourceId SEPARATOR ',') AS ApptResourceIds,
+                    GROUP_CONCAT(DISTINCT ApptResources.ApptResourceId ORDER BY ApptResources.ApptResourceId SEPARATOR ',') AS ApptResourceIds,
                     IFNULL(ServiceFacilities.ServiceFacilityId, 0) AS ServiceFacilityId,
                     recurring, startdate, duration, enddate,
                     rangemaxoccurrences, rangelimit,
