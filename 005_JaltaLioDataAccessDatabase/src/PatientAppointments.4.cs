@@ -471,8 +471,7 @@ namespace JaltaLio.DataAccess.Database {
         }
 
         /// <summary>
-        /// Returns 0 when the appointment does not exist. A NULL plan id would make Convert.ToInt32
-        /// throw, since DBNull does not convert.
+        /// Returns 0 when the appointment does not exist. A NULL plan id also returns 0.
         /// </summary>
         public int GetTreatmentPlanIdById(int nApptId) {
             int nResult = 0;
@@ -485,7 +484,7 @@ namespace JaltaLio.DataAccess.Database {
             };
 
             DataRow dr = this.Client.GetDataRow(sQuery, dParams);
-            if (dr != null)
+            if (dr != null && dr["PatientTreatmentPlanId"] != DBNull.Value)
                 nResult = Convert.ToInt32(dr["PatientTreatmentPlanId"]);
 
             return nResult;
