@@ -430,7 +430,7 @@ namespace JaltaLio.DataAccess.Database
     /// </summary>
     public void Update(int nApptId, DateTime dtAppt, int nDuration, string strProvider, string strReason, bool bApproved, string strComments, string strFacility, int nEventTypeId, int nPatientTreatmentPlanId, DateTime dtConfirmed, int nReasonId, int nPatientId, int nServiceFacilityId)
     {
-      string strSql = "UPDATE PatientAppointments SET ApptDate=?apptdt, ApptDuration=?duration, Provider=?provider, Reason=?reason, Approved=?approved, Comments=?comments, Facility=?facility, EventTypeId=?eventtypeid, Confirmed=?confirmed, ReasonId=?reasonid, PatientId=?patientid, ServiceFacilityId = ?ServiceFacilityId, lastUpdatedDate = NOW()  WHERE ApptId=?apptid";
+      string strSql = "UPDATE PatientAppointments SET ApptDate=?apptdt, ApptDuration=?duration, Provider=?provider, Reason=?reason, Approved=?approved, Comments=?comments, Facility=?facility, EventTypeId=?eventtypeid, PatientTreatmentPlanId=?patienttreatmentplanid, Confirmed=?confirmed, ReasonId=?reasonid, PatientId=?patientid, ServiceFacilityId = ?ServiceFacilityId, lastUpdatedDate = NOW()  WHERE ApptId=?apptid";
       var param = new System.Collections.Generic.Dictionary<string, object>(){
         { "?apptdt", dtAppt },
         { "?duration", nDuration },
