@@ -152,8 +152,7 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Throws on the first rule that fails and returns normally only when all of them pass. The
-        /// start time arrives in universal time but is compared with local DateTime.Now, so the
-        /// past-time check depends on that offset.
+        /// start time arrives in universal time and is compared with the current universal time.
         /// </summary>
         private void IsValidForTelehealth(bool bIsTelehealthEnabled, DateTime dtTelehealthStartTime, int nProviderId, int nProviderUserId)
         {
@@ -163,7 +162,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             // Meetings cannot be scheduled in the past.
-            if (dtTelehealthStartTime < System.DateTime.Now)
+            if (dtTelehealthStartTime < System.DateTime.UtcNow)
             {
                 throw new Exception("The appointment cannot be made retroactively");
             }
@@ -935,14 +934,14 @@ namespace JaltaLio.DataAccess.Database
                             ApptDate AS StartTime, 
                             DATE_ADD(ApptDate, interval ApptDuration minute) AS EndTime, 
                             Comments AS Notes, 
-                            IFNULL(Providers.ProviderId, '') AS ProviderId, 
+                            IFNULL(Providers.ProviderId, 0) AS ProviderId, 
                             IFNULL(PatientAppointments.Provider, '') AS ProviderName, 
                             IFNULL(Patients.PatientId, 0) AS PatientId, 
                             IFNULL(CONCAT(Patients.FirstName, ' ', Patients.LastName), '') AS PatientName, 
 	                        IFNULL(PatientPresentAddress.Cell, '') AS PatientMobilePhone, 
                             IFNULL(PatientPresentAddress.CellIntl, '0') AS PatientCountryCode, 
                             IFNULL(PatientPersonalInfo.email, '') AS PatientEmail, 
-                            IFNULL(ServiceFacilities.ServiceFacilityId, '') AS LocationId, 
+                            IFNULL(ServiceFacilities.ServiceFacilityId, 0) AS LocationId, 
                             IFNULL(ServiceFacilities.Name, '') AS LocationName
                         FROM PatientAppointments
                         LEFT JOIN EventType ON PatientAppointments.EventTypeId = EventType.EventTypeId
