@@ -135,9 +135,8 @@ namespace JaltaLio.DataAccess.Database
 
             if (listAssignedApptResourcesIds != null)
             {
-                // With the provider inserted and a list of exactly one id, the list is skipped
-                // entirely; an empty list never inserts anything.
-                if (listAssignedApptResourcesIds.Count > 1 || !bProviderInserted)
+                // An empty list never inserts anything.
+                if (listAssignedApptResourcesIds.Count > 0 || !bProviderInserted)
                 {
                     for (var i = 0; i < listAssignedApptResourcesIds.Count; i++)
                     {
