@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Database
         public List<string> GetEmailsForUpdateBalances()
         {
             string strSQL = @"
-                SELECT DISTINCT PatientPersonalInfo.Email
+                SELECT PatientPersonalInfo.Email
                 FROM PatientAppointments
                     INNER JOIN Patients ON PatientAppointments.PatientId = Patients.PatientId
                     INNER JOIN PatientPersonalInfo ON PatientPersonalInfo.PatientId = Patients.PatientId
@@ -60,7 +60,8 @@ namespace JaltaLio.DataAccess.Database
                     AND Patients.DeletedUserID = 0
                     AND Patients.PatientId NOT IN (SELECT PatientId FROM PatientAspire WHERE BalanceDate >= CURDATE())
                     AND PatientPersonalInfo.Email <> ''
-                ORDER BY ApptDate
+                GROUP BY PatientPersonalInfo.Email
+                ORDER BY MIN(PatientAppointments.ApptDate)
                 ";
             List<string> emailsList = Client.GetList<string>(strSQL);
             return emailsList;
