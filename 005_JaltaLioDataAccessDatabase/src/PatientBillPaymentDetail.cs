@@ -127,15 +127,10 @@ namespace JaltaLio.DataAccess.Database
 
         public double GetTotalPatientPaymentsToProcedure(int nPatientChargeDetailId)
         {
-            // This selects several columns with no aggregate; GetValue<double> reads only the
-            // first value, which is PatientChargeDetailId and not a payment sum.
+            // Sums the payment of every matching detail line into one value for GetValue<double>.
             string strSQL = @"
                                 SELECT
-                                    PatientBillPaymentDetail.PatientChargeDetailId,
-                                    PatientBillPaymentDetail.PatientBillPaymentDetailId,
-                                    IFNULL(PaymentTypes.Label, '') AS PaymentType,
-                                    PatientBillPaymentDetail.Payment,
-                                    PatientBillPayments.PatientBillPaymentId
+                                    IFNULL(SUM(IFNULL(PatientBillPaymentDetail.Payment, 0)), 0) AS TotalPayment
                                 FROM
                                     PatientBillPaymentDetail
                                 INNER JOIN PatientBillPayments ON (
@@ -741,9 +736,11 @@ namespace JaltaLio.DataAccess.Database
                     {
                         // Discount is apportioned by the refunded amount net of tax over the
                         // item's TotalAmount. Example: discount 10, refund 55, tax share 5, total
-                        // 100 gives 10 * 50 / 100 = 5. The guard only checks dDiscount, so a zero
-                        // dAmountTotal still divides.
-                        dAmountDiscount = dDiscount * ((dAmount - dTaxAmount_) / dAmountTotal);
+                        // 100 gives 10 * 50 / 100 = 5. A zero dAmountTotal leaves the discount at zero.
+                        if (dAmountTotal != 0)
+                        {
+                            dAmountDiscount = dDiscount * ((dAmount - dTaxAmount_) / dAmountTotal);
+                        }
                     }
 
                     // When the refund is taken as a credit amount, no negative charge line is
