@@ -122,9 +122,8 @@ namespace JaltaLio.DataAccess.Database
                 {
                     foreach (DataRow drRow in dsRead.Tables[0].Rows)
                     {
-                        // The returned id is matched against the split entries exactly as they
-                        // were split, before trimming.
-                        if (strGiftArray.Contains(drRow["PatientMoneyGiftCertificateId"].ToString()))
+                        // The returned id is matched against the split entries after trimming.
+                        if (strGiftArray.Select(s => s.Trim()).Contains(drRow["PatientMoneyGiftCertificateId"].ToString()))
                         {
                             bExists = true;
                             break;
@@ -263,6 +262,7 @@ namespace JaltaLio.DataAccess.Database
                             AND PatientBillPaymentsOriginal.InsurancePayment = ?InsurancePayment )
                         WHERE
                             PatientBillPayments.PatientBillId = ?PatientBillId AND
+                            IFNULL(PatientBillPaymentsOriginal.PaymentTypeId, 0) NOT IN (SELECT WriteOffTypes.PaymentTypeId FROM PaymentTypes AS WriteOffTypes WHERE WriteOffTypes.Label = 'write-off') AND
                             PatientBillPayments.deleteduserid <= 0 AND
                             PatientBillPayments.Refund = 1;";
 
@@ -3433,6 +3433,7 @@ namespace JaltaLio.DataAccess.Database
                         }
 
                         Client.PatientBillPayments.UpdateUnearnedIncome(nPatientBillPaymentId, dPatientBillPaymentUnearnedIncome - dUnearnedIncomInUse);
+                        dPatientBillPaymentUnearnedIncome -= dUnearnedIncomInUse;
                         Client.PatientBillPaymentDetail.UpdateUnearned(nPatientBillPaymentDetailId, dUnearnedIncome2 - dUnearnedIncomInUse);
 
                         dTotalUnearnedIncome += dUnearnedIncomInUse;
