@@ -449,7 +449,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM
                         (SELECT vChargeDetaildesc.description as Description1, p.received as isReceived, providers.providerid,
                         (CASE
-                          WHEN INSTR(IFNULL(pbToReceive.BillsToReceive,''), CAST(p.Patientbillquoteid AS CHAR)) > 0
+                          WHEN FIND_IN_SET(CAST(p.Patientbillquoteid AS CHAR), IFNULL(pbToReceive.BillsToReceive,'')) > 0
                            THEN Quantity ELSE 0 END) AS itemspurchased,
                         p.* from patientchargedetail as p
                         INNER JOIN patientbills on patientbills.patientbillid = p.Patientbillquoteid
@@ -476,12 +476,12 @@ namespace JaltaLio.DataAccess.Database
                         )
 
                         INNER JOIN (
-                          SELECT GROUP_CONCAT(pb.patientbillid ORDER BY pb.patientbillid) AS BillsToReceive
+                          SELECT GROUP_CONCAT(DISTINCT pb.patientbillid ORDER BY pb.patientbillid) AS BillsToReceive
                             FROM patientchargedetail pcd
                             INNER JOIN patientbills pb ON pb.patientbillid = pcd.patientbillquoteid
                             WHERE pb.patientid = ?nPatientId AND pcd.billquoteflag = 0 AND pcd.received = 0 AND pcd.quantity > 0 AND IFNULL(pcd.forfeited, 0) = 0
                               AND pb.locked = 1 AND pb.invoicetype IN (1, 6)
-                            GROUP BY pb.patientbillid ) AS pbToReceive ON 1 = 1
+                            ) AS pbToReceive ON 1 = 1
 
                         WHERE patientbills.patientId = ?nPatientId AND patientbills.locked = 1 AND patientbills.invoicetype IN (1, 6)
                           AND p.chargetypeid IN (??ChargeTypes) AND p.billquoteflag = 0 AND IFNULL(p.forfeited, 0) = 0 AND p.quantity > 0 
