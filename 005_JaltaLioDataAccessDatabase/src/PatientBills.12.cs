@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Database
                                             vChargeDetaildesc.description AS Description1, p.received as isReceived,
                                             (
                                                 CASE 
-                                                    WHEN INSTR(IFNULL(pbToReceive.BillsToReceive,''), CAST(p.Patientbillquoteid AS CHAR)) > 0 THEN p.Quantity 
+                                                    WHEN FIND_IN_SET(CAST(p.Patientbillquoteid AS CHAR), IFNULL(pbToReceive.BillsToReceive,'')) > 0 THEN p.Quantity 
                                                     ELSE 0 
                                                 END
                                             ) AS itemspurchased, 
@@ -196,12 +196,11 @@ namespace JaltaLio.DataAccess.Database
                     }
                 }
 
-                // Both category conditions are added one after the other on the same marker and
-                // share the single ??Categories list.
+                // A row passes when either its service category or its product category is in
+                // the single ??Categories list.
                 if (categories != null && categories.Count > 0)
                 {
-                    query2 = query2.Replace("AND 1=1", "AND 1=1 AND IFNULL(ProcedureCategories.Name, '') IN(??Categories)");
-                    query2 = query2.Replace("AND 1=1", "AND 1=1 AND IFNULL(ProductCategories.Name, '') IN(??Categories)");
+                    query2 = query2.Replace("AND 1=1", "AND 1=1 AND (IFNULL(ProcedureCategories.Name, '') IN(??Categories) OR IFNULL(ProductCategories.Name, '') IN(??Categories))");
                     parameters2.Add("??Categories", categories);
                 }
 
