@@ -619,7 +619,7 @@ namespace JaltaLio.DataAccess.Database
             // The lock runs as the logged-in user. Bill award points follow the global setting
             // rather than a parameter.
             lockPatientBill(nPatientBillId, Client.LoggedUserId, nInvoiceType, dtInvoiceDate, bUpdateAwardPoints,
-                bBillAwardPoints, strComputerName, strUserName, false, bUpdateInventoryOnlyForUnreceivedItems);
+                bBillAwardPoints, strComputerName, strUserName, bAwardPointsForInsuranceInvoices, bUpdateInventoryOnlyForUnreceivedItems);
 
             #region SET ATTENDING AND ORDERING PROVIDER
             UpdateAttendingAndOrderingProviderDefaultById(nPatientBillId);
