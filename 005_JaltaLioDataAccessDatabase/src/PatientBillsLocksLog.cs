@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Database
             // Action 0 is shown as "Locked" and every other value as "Unlocked"; a user id with no
             // matching user row gives an empty name.
             string sql = @"SELECT patientbillslockid, DATE_FORMAT(actiondate,'%m/%d/%Y %h:%i %p') AS actiondate, IF(action = 0, 'Locked', 'Unlocked') AS action, IFNULL(username,'') AS username, pc 
-                            FROM patientbillslockslog LEFT JOIN users ON(users.userid = patientbillslockslog.userid) WHERE patientbillid = ?patientbillid  ORDER BY actiondate DESC;";
+                            FROM patientbillslockslog LEFT JOIN users ON(users.userid = patientbillslockslog.userid) WHERE patientbillid = ?patientbillid  ORDER BY patientbillslockslog.actiondate DESC;";
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("?patientbillid", nPatientBillId);
