@@ -507,12 +507,13 @@ namespace JaltaLio.DataAccess.Database
                 int nInventoryByConsignmentId = Convert.ToInt32(dr["InventoryByConsignmentId"]);
                 int nPatientBillPaymentId = Convert.ToInt32(dr["PatientBillPaymentId"]);
                 bool bRefundTrade = Convert.ToBoolean(dr["RefundTrade"]);
+                int nRowAdjutmentReasonId = nAdjutmentReasonId;
 
                 // Lines tied to a payment are adjusted under the refund reason. The reason
-                // variable is reassigned, not scoped to the row.
+                // variable is scoped to the row.
                 if (nPatientBillPaymentId > 0)
                 {
-                    nAdjutmentReasonId = nRefundAdjutmentReasonId;
+                    nRowAdjutmentReasonId = nRefundAdjutmentReasonId;
                 }
 
                 if (bRefundTrade)
@@ -523,10 +524,10 @@ namespace JaltaLio.DataAccess.Database
                     {
                         nAdjOnHandReasonsIdForTrade = Client.AdjOnHandReasons.InsertIfNeeded("Trade", true, false);
                     }
-                    nAdjutmentReasonId = nAdjOnHandReasonsIdForTrade;
+                    nRowAdjutmentReasonId = nAdjOnHandReasonsIdForTrade;
                 }
 
-                updateItemInventory(reduceInventory, dQty, nIncomeFacilityId, nProductId, nAdjutmentReasonId, nInventoryByConsignmentId, nPatientChargeDetailId, bItemUpdatedInInventoryValue, strComputerName, strComputerUserName);
+                updateItemInventory(reduceInventory, dQty, nIncomeFacilityId, nProductId, nRowAdjutmentReasonId, nInventoryByConsignmentId, nPatientChargeDetailId, bItemUpdatedInInventoryValue, strComputerName, strComputerUserName);
             }
 
             // The data set passed in is cleared and disposed here, so the caller must not use it
