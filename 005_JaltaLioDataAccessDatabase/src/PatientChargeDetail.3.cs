@@ -210,6 +210,9 @@ namespace JaltaLio.DataAccess.Database
 				DataRow drNewInvoice = Client.PatientBills.GetById(nNewPatientBillId);
 				Client.PatientBills.LockInvoiceProcess(Convert.ToInt32(drNewInvoice["PatientId"]), nNewPatientBillId, Convert.ToInt32(drNewInvoice["InvoiceType"]),
 						 Convert.ToDateTime(drNewInvoice["BillDate"]), false, strComputerName, Client.LoggedUserName, bAwardPointsForInsuranceInvoices, false);
+
+				// Received after the lock: locking an immediate sale already takes the stock, so it is not taken twice.
+				UpdateReceivedById(nReceivedNewPatientChargeDetailId, dtReceivedDate, nNewPatientBillId, nProviderId, strComputerName, strComputerUserName);
 			}
 		}
 
