@@ -213,6 +213,7 @@ namespace JaltaLio.DataAccess.Database
                     PatientBillPaymentDetailAdjustments.patientbillpaymentid = patientbillpayments.patientbillpaymentid 
                     AND patientbillpayments.deleteduserid = 0 ) 
                 INNER JOIN PatientBills ON (PatientBillPayments.PatientBillId = PatientBills.PatientBillId)
+                WHERE PatientBills.PatientBillId = ?nBillId
                 GROUP BY 
                     PatientBillPaymentDetailAdjustments.PatientChargeDetailId
 
@@ -222,7 +223,7 @@ namespace JaltaLio.DataAccess.Database
                     PatientChargeDetail.PatientBillQuoteId AS PatientBillId,
                     PatientChargeDetail.PatientChargeDetailId AS PatientChargeDetailId,
                     PatientBills.BillDate AS DetailDate,
-                    IFNULL(-(?dPatientBillCreditUsed * (PatientChargeDetail.TotalPrice - PatientChargeDetail.TotalDiscount - SUM(PatientBillPaymentDetail.Payment)) / ?dPatientBillCredit), 0) AS Amount,
+                    IFNULL(-(?dPatientBillCreditUsed * (PatientChargeDetail.TotalPrice - PatientChargeDetail.TotalDiscount - IFNULL(SUM(PatientBillPaymentDetail.Payment), 0)) / ?dPatientBillCredit), 0) AS Amount,
                     0 AS PatientInsuranceId,
                     1 AS ModifiesBalance,
                     0 AS Insurance,
