@@ -230,7 +230,7 @@ namespace JaltaLio.DataAccess.Database
                 double dDiscountValue = Convert.ToDouble(drDiscount["DiscountValue"]);
                 int nDiscountReasonId = Convert.ToInt32(drDiscount["DiscountReasonId"]);
                 string strDiscountNote = Convert.ToString(drDiscount["DiscountNote"]);
-                bool userEntry = Convert.ToBoolean(drDiscount["DiscountUserEntry"]);
+                bool userEntry = Convert.ToBoolean(drDiscount.Table.Columns.Contains("DiscountUserEntry") ? drDiscount["DiscountUserEntry"] : drDiscount["UserEntry"]);
                 int nPatientMembershipPlanId = Convert.ToInt32(drDiscount["PatientMembershipPlanId"]);
                 int nPromotionalDiscountId = Convert.ToInt32(drDiscount["PromotionalDiscountId"]);
                 // These columns are optional in the input table. A missing column gives 0.
@@ -421,7 +421,7 @@ namespace JaltaLio.DataAccess.Database
                         bool userEntry = Convert.ToBoolean(dtItemsData.Rows[i]["UserEntry"]);
 
                         // Se calcula el descuento total.
-                        double nNewTotalDiscount = Client.PatientDiscounts.GetTotalDiscount(nPatientBillQuoteId, nBillQuoteFlag, nPatientChargeDetailId, 1.0, dTotalPrice);
+                        double nNewTotalDiscount = Math.Round(CalculateTotalDiscountByPatientChargeDetailId(nPatientChargeDetailId, nBillQuoteFlag), 2);
                         double nNewTotalAmount = dTotalPrice - nNewTotalDiscount;
 
                         // The discount is skipped only for a new discount that brings the item
@@ -866,7 +866,7 @@ namespace JaltaLio.DataAccess.Database
                             double dDiscountAmountByItem = Math.Round(dDiscountValue / dCurrentQuantity, 2);
 
                             // Multiplicar el descuento por cada item por la cantidad recibida para poder tener el valor exacto del desceunto para el item nuevo.
-                            dPartialItemDiscountValue = Math.Round(dReceivedQuantity * dDiscountAmountByItem);
+                            dPartialItemDiscountValue = Math.Round(dReceivedQuantity * dDiscountAmountByItem, 2);
                             dPartialItemTotalDiscount += dPartialItemDiscountValue;
 
                             // El descuento para el item original será el resultado de la resta del descuento y el descuento calculado para el item nuevo.
@@ -940,7 +940,7 @@ namespace JaltaLio.DataAccess.Database
                             double dDiscountAmountByItem = Math.Round(dDiscountValue / dCurrentQuantity, 2);
 
                             // Multiplicar el descuento por cada item por la cantidad recibida para poder tener el valor exacto del desceunto para el item nuevo.
-                            double dPartialItemDiscountValue = Math.Round(dReceivedQuantity * dDiscountAmountByItem);
+                            double dPartialItemDiscountValue = Math.Round(dReceivedQuantity * dDiscountAmountByItem, 2);
 
                             // Descuento total para la factura
                             // Agregar el valor del descuento al nuevo item
@@ -966,6 +966,16 @@ namespace JaltaLio.DataAccess.Database
                             // Se agrega el descuento a la lista de descuentos que serán insertados para el item que paso de manera parcial la recepción.
                             // 0 = nPatientBillQuoteId
                             AddPatientDiscountValuesAsDataRowToDataTable((PatientDiscountScheme)nDiscountSchemeId, dOriginalItemNewDiscountValue, nDiscountReasonId, strDiscountNote, nIntegrationId, nSalesPackageId, nSalesPackageDetailId, 0, nOldBillQuoteFlag, userEntry, nPatientMembershipPlanId, nPromotionalDiscountId, ref dtOriginalItemNewDiscounts);
+                        }
+                        else if (nDiscountSchemeId == (int)PatientDiscountScheme.FlatEach)
+                        {
+                            dPartialItemTotalDiscount += Math.Round(dReceivedQuantity * dDiscountValue, 2);
+                            dOriginalItemNewTotalDiscount += Math.Round(dOriginalItemNewQuantity * dDiscountValue, 2);
+
+                            if (bReceivedQuantityExceeded)
+                            {
+                                AddPatientDiscountValuesAsDataRowToDataTable((PatientDiscountScheme)nDiscountSchemeId, dDiscountValue, nDiscountReasonId, strDiscountNote, nIntegrationId, nSalesPackageId, nSalesPackageDetailId, nNewPatientBillId, nOldBillQuoteFlag, userEntry, nPatientMembershipPlanId, nPromotionalDiscountId, ref dtNewInvoiceDiscounts);
+                            }
                         }
                         else
                             throw new Exception("Discount type not supported");
@@ -1030,10 +1040,8 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public void GetForInvoiceItemUndoPartialReceive(int nPatientBillId, int nPartialPatientChargeDetailId, int nOriginalPatientChargeDetailId, double dOriginalItemNewQuantity, double dPriceEach, out double dOriginalItemNewTotalDiscount, out DataTable dtOriginalItemNewDiscounts, out List<int> lstOriginalItemSkippedDiscountsToDelete)
         {
-            // This rounds to whole units, not cents, because Math.Round with no digits argument is
-            // used. For example, 3 × 10.335 = 31.005 gives 31, and every percent calculation below
-            // uses that value.
-            double dOriginalItemNewSubTotal = Math.Round(dOriginalItemNewQuantity * dPriceEach);
+            // This rounds to cents, and every percent calculation below uses that value.
+            double dOriginalItemNewSubTotal = Math.Round(dOriginalItemNewQuantity * dPriceEach, 2);
 
             dOriginalItemNewTotalDiscount = 0;
             dtOriginalItemNewDiscounts = new DataTable();
@@ -1184,8 +1192,12 @@ namespace JaltaLio.DataAccess.Database
                     else if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.Flat)
                     {
                         // An amount discount counts in full, whatever the quantity. The quantity
-                        // and price are used only by the percent scheme.
+                        // is used only by the percent and per-item schemes, the price only by percent.
                         dOriginalItemNewTotalDiscount += nPatientBillQuoteDiscountValue;
+                    }
+                    else if (nPatientBillQuoteDiscountSchemeId == (int)PatientDiscountScheme.FlatEach)
+                    {
+                        dOriginalItemNewTotalDiscount += Math.Round(dOriginalItemNewQuantity * nPatientBillQuoteDiscountValue, 2);
                     }
                     else
                         throw new Exception("Discount type not supported");
