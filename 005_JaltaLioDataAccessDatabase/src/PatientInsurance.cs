@@ -1176,7 +1176,7 @@ namespace JaltaLio.DataAccess.Database
         public void UpdateChanged(int nPatientId, int nType, string strCompany, string strCode, string strPolicy, string strGroup, string strAddress, string strCity, string strState, string strZip, string strZip4, string strPhone, string strFax, DateTime dtEffective, DateTime dtExpires, string strExtension, bool[] changed)
         {
             // Every exception, including a changed array that is too short and a null state, is
-            // caught and dropped. The caller gets no sign that the update did not happen.
+            // passed on to the caller, so a failed update is not taken for a saved one.
             try
             {
                 if (strState.Length < 4) { strState = strState.ToUpper(); }
@@ -1269,7 +1269,7 @@ namespace JaltaLio.DataAccess.Database
                 }
             }
             catch (Exception)
-            { }
+            { throw; }
         }
 
         /// <summary>
