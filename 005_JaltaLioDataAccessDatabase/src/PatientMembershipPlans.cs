@@ -90,9 +90,9 @@ namespace JaltaLio.DataAccess.Database
                 public DataSet GetToAddMonthlyInvoices(DateTime dtEndDate, int nBillQuoteFlags)
                 {
                         // The innermost query lists each chain's rows with the latest EndDate
-                        // first and then the highest Id. The GROUP BY reduces each chain to one
-                        // row, which MySQL takes from that ordered derived table. HAVING then
-                        // tests that row's Cancelled, Number and EndDate, so a cancelled latest
+                        // first and then the highest Id. The NOT EXISTS test keeps only the row
+                        // of each chain with no later EndDate and, on the same EndDate, no higher
+                        // Id. The WHERE then tests that row's Cancelled, Number and EndDate, so a cancelled latest
                         // row removes the whole chain, even if earlier rows are not cancelled.
                         string strSql = string.Format(
                                                       @"SELECT
@@ -171,9 +171,14 @@ namespace JaltaLio.DataAccess.Database
                                     ORDER BY
                                       t1.OriginalPatientMembershipPlanId, t1.EndDate DESC, t1.Id DESC
                                   ) AS t2
-                                  GROUP BY
-                                    t2.OriginalPatientMembershipPlanId
-                                  HAVING
+                                  WHERE
+                                    NOT EXISTS (
+                                      SELECT 1 FROM PatientMembershipPlans AS t3
+                                      WHERE t3.OriginalPatientMembershipPlanId = t2.OriginalPatientMembershipPlanId AND
+                                        t3.PaymentPlan = ?MembershipPlanPaymentPlanMonthly AND
+                                        t3.CreateMonthlyInvoice = 1 AND
+                                        (t3.EndDate > t2.EndDate OR (t3.EndDate = t2.EndDate AND t3.Id > t2.Id))
+                                    ) AND
                                     t2.Cancelled = 0 AND t2.Number < t2.TotalNumber AND DATE(t2.EndDate) <= DATE(?EndDate)
                                   ORDER BY
                                     t2.OriginalPatientMembershipPlanId
