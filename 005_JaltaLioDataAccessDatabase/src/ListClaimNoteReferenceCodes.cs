@@ -106,10 +106,11 @@ namespace JaltaLio.DataAccess.Database
             DataTable dt = Client.GetDataTable(query, parameters);
             filterCount = dt.Rows.Count;
 
-            // Under pageSize the whole table is returned for any page; a page past the end makes
-            // CopyToDataTable throw.
+            // Under pageSize the whole table is returned for any page; a page past the end gives an
+            // empty table with the same columns.
+            var pageRows = dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
             var dtNew = filterCount >= pageSize
-                            ? dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable()
+                            ? (pageRows.Count > 0 ? pageRows.CopyToDataTable() : dt.Clone())
                             : dt.Copy();
 
             return new DataSet { Tables = { dtNew } };
