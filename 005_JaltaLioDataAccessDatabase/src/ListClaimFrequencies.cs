@@ -83,9 +83,10 @@ namespace JaltaLio.DataAccess.Database
             filterCount = dt.Rows.Count;
 
             // Below pageSize the whole table is returned whatever the page; a page past the end
-            // makes CopyToDataTable throw.
+            // gives an empty table with the same columns.
+            var pageRows = dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
             var dtNew = filterCount >= pageSize
-                            ? dt.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable()
+                            ? (pageRows.Count > 0 ? pageRows.CopyToDataTable() : dt.Clone())
                             : dt.Copy();
 
             return new DataSet { Tables = { dtNew } };
