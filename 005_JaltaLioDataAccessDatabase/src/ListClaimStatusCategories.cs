@@ -111,10 +111,11 @@ namespace JaltaLio.DataAccess.Database
             var dtAll = Client.GetDataTable(strSql, parameters);
             filterCount = dtAll.Rows.Count;
             // When fewer rows match than one page holds, all of them are returned whatever page
-            // was asked for.
+            // was asked for. A page past the end gives an empty table with the same columns.
+            var pageRows = dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).ToList();
             var dtPage = filterCount < pageSize
                 ? dtAll.Copy()
-                : dtAll.AsEnumerable().Skip(page * pageSize).Take(pageSize).CopyToDataTable();
+                : pageRows.Count > 0 ? pageRows.CopyToDataTable() : dtAll.Clone();
 
             return new DataSet { Tables = { dtPage } };
         }
