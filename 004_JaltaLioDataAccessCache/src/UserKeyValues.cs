@@ -22,16 +22,21 @@ namespace JaltaLio.DataAccess.Cache
                 .FirstOrDefault();
         }
 
+        static string GetByUserIdAndKeyName(IUserKeyValues obj, int nUserId, string strKeyName)
+        {
+            return DataAccessCacheObject.GetCacheDataRows(obj)
+                .Where(row => Convert.ToInt32(row["UserId"]) == nUserId && Convert.ToString(row["KeyName"]) == strKeyName)
+                .Select(row => Convert.ToString(row["KeyValue"]))
+                .FirstOrDefault();
+        }
+
         /// <summary>
         /// An empty stored value counts as missing, so the default is returned for both null and
         /// "".
         /// </summary>
         public static string GetKeyValue(this IUserKeyValues obj, int nUserId, string strKeyName, string strDefaultValue)
         {
-            string strKeyValue = DataAccessCacheObject.GetCacheDataRows(obj)
-                .Where(row => Convert.ToInt32(row["UserId"]) == nUserId && Convert.ToString(row["KeyName"]) == strKeyName)
-                .Select(row => Convert.ToString(row["KeyValue"]))
-                .FirstOrDefault();
+            string strKeyValue = GetByUserIdAndKeyName(obj, nUserId, strKeyName);
             if (!String.IsNullOrEmpty(strKeyValue)) return strKeyValue;
 
             return strDefaultValue;
@@ -43,7 +48,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static int GetKeyValue(this IUserKeyValues obj, int nUserId, string strKeyName, int nDefaultValue)
         {
-            string strKeyValue = GetByKeyName(obj, strKeyName);
+            string strKeyValue = GetByUserIdAndKeyName(obj, nUserId, strKeyName);
             try
             {
                 return Convert.ToInt32(strKeyValue);
@@ -60,7 +65,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static bool GetKeyValue(this IUserKeyValues obj, int nUserId, string strKeyName, bool bDefaultValue)
         {
-            string strKeyValue = GetByKeyName(obj, strKeyName);
+            string strKeyValue = GetByUserIdAndKeyName(obj, nUserId, strKeyName);
             try
             {
                 if(strKeyValue == "0")
@@ -87,7 +92,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DateTime GetKeyValue(this IUserKeyValues obj, int nUserId, string strKeyName, DateTime dtDefaultValue)
         {
-            string strKeyValue = GetByKeyName(obj, strKeyName);
+            string strKeyValue = GetByUserIdAndKeyName(obj, nUserId, strKeyName);
             try
             {
                 return Convert.ToDateTime(strKeyValue);
