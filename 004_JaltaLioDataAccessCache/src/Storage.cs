@@ -932,10 +932,8 @@ namespace JaltaLio.DataAccess.Cache
                 byte[] bytes = await obj.DownloadThumbnailBytes(nStorageId, nWidth, nHeight, backgroundColor, progress, cancellationTokenSource).ConfigureAwait(false);
                 if (bytes != null && bytes.Length > 0)
                 {
-                    using (MemoryStream memoryStream = new MemoryStream(bytes))
-                    {
-                        return Image.FromStream(memoryStream);
-                    }
+                    MemoryStream memoryStream = new MemoryStream(bytes);
+                    return Image.FromStream(memoryStream);
                 }
             }
 
