@@ -60,5 +60,22 @@ namespace JaltaLio.Tests.Cache
             Assert.Equal("Sulfa", client.AllergyTypes.GetDescriptionById(sulfa));
             Assert.Equal(penicillin + 1, client.AllergyTypes.GetIdByDescription("Latex"));
         }
+
+        [Fact]
+        public void ACommissionForOneFacilityListsThatFacility()
+        {
+            Database.Run("INSERT INTO ServiceFacilities (ServiceFacilityId, Name) VALUES (1, 'Main Office');"
+                + "INSERT INTO UserCommissions (UserCommissionId, UserId, AllInvoiceTypes, AllProcedures, AllProducts, Calc, Percent) VALUES (1, 1, 1, 1, 1, 1, 10);"
+                + "INSERT INTO UserCommissionFacilities (UserCommissionId, FacilityId) VALUES (1, 1);", "t004_demo");
+            Assert.Equal("Main Office", client.UserCommissions.GetByUserId(1, false).Tables[0].Rows[0]["Facilities"]);
+        }
+
+        [Fact]
+        public void AwardPointsChangedFromAFractionToItsRoundedValueAreStored()
+        {
+            Database.Run("UPDATE GlobalSettings SET AwardAnesthesiaPoints = 1.5", "t004_demo");
+            client.GlobalSettings.UpdateAwardPointsIfNeeded(0, 0, 0, 2, 0, 0, 0, false, false, false, false, false, false, false, false, 0);
+            Assert.Equal(2.0, Convert.ToDouble(client.GlobalSettings.GetById()["AwardAnesthesiaPoints"]));
+        }
     }
 }
