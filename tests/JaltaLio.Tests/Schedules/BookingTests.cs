@@ -43,6 +43,11 @@ namespace JaltaLio.Tests.Schedules
             // The booked time is no longer offered; the patient is found again by the cell phone.
             Assert.DoesNotContain(slot, client.Booking.GetAvailableApptTimes("demo", Device, location, type, new[] { provider }).ProviderSlots.Single().Slots);
             Assert.Equal(patient.PatientId, client.Booking.AddPatient("Ann", "Lee", new DateTime(1990, 5, 6), "F", false, "5555550123", "ann@example.test", "email").PatientId);
+
+            // Another device that still shows the time cannot book it a second time.
+            var again = client.Booking.SaveAppointmentByPatientId("demo", "phone-2", type, 7, location, provider, slot);
+            Assert.Equal(new Object[] { true, "The time selected is no longer available for booking" }, new Object[] { again.Error, again.ErrorMessage });
+            Assert.Empty(client.PatientAppointments.GetByPatientId(7).Tables[0].Rows);
         }
 
         [Fact]
