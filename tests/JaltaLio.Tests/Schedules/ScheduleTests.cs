@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using JaltaLio.DataAccess;
+using JaltaLio.DataAccess.Database;
 using Xunit;
 
 namespace JaltaLio.Tests.Schedules
@@ -61,6 +62,16 @@ namespace JaltaLio.Tests.Schedules
                 new List<Int32> { resource }, "pc", "tester");
             Assert.Equal(new[] { "Dr Smith - Office Appointment Conflict" }, Conflicts(Monday.AddDays(7).AddHours(9).AddMinutes(30)));
             Assert.Empty(Conflicts(Monday.AddDays(8).AddHours(9).AddMinutes(30)));
+        }
+
+        [Fact]
+        public void AnAppointmentKeepsItsProviderAndTheRoomAssigned()
+        {
+            PracticeTimeZoneUtc("t025s");
+            var room = client.ApptResources.InsertDetail("Room 1", "", (Int32)ApptResourceType.Room, "", "", "", false, 0, "", 0);
+            var appointment = client.PatientAppointments.Insert(7, "", Monday.AddHours(10), 30, "Dr Smith", "Consult", true, "test", "", "Main Office", type, 0, new DateTime(1900, 1, 1), 0, location, 0,
+                "pc", "tester", provider, DateTime.Now, 0, false, 0, new List<Int32> { room }, new List<Int32>(), 0, 0);
+            Assert.Equal(new[] { resource, room }, client.PatientApptResources.GetIdsByPatientApptId(appointment).OrderBy(id => id));
         }
     }
 }
