@@ -170,6 +170,9 @@ namespace JaltaLio.Tests.PaymentJobs
             var answer = client.CareCredit.GetPullbackResponse(Convert.ToString(data["strPrefillReferenceId"]), 7).Tables["PullbackResponse"].Rows[0];
             Assert.Equal("Jane", answer["clientFName"]);
             Assert.Equal("6019170000001234", answer["merchantNumber"]);
+            // An estimated fee reaches CareCredit as it was given.
+            var withFee = client.CareCredit.GetDataForPullback(7, 0, "APPLY", "Cosmetic", "1500", "", 10.05, 0).Tables["DataForPullback"].Rows[0];
+            Assert.Equal(10.05, (Double)JObject.Parse(File.ReadAllText(Path.Combine(careCredit.Folder, "prefills", withFee["strPrefillReferenceId"] + ".json")))["estimatedFeeAmount"]);
 
             Assert.Equal("Address is missing", Assert.Throws<Exception>(() => client.CareCredit.GetDataForPullback(8, 0, "APPLY", "Cosmetic", "1500", "", null, 0)).Message);
         }
