@@ -58,6 +58,10 @@ namespace JaltaLio.Tests.Partners
             Assert.Equal(new DateTime(2026, 3, 2, 4, 30, 0), queue[1].StartTime);
             var sent = service.Of(company).Appointments.Values.Single();
             Assert.Equal(new Object[] { second.ToString(), "Update", new DateTime(2026, 3, 3, 4, 0, 0) }, new Object[] { (String)sent["appt_id"], (String)sent["status"], (DateTime)sent["start_time"] });
+
+            // An appointment booked without a location is still made; the partner refuses it and it waits in the queue.
+            var third = client.PatientAppointments.Insert(7, "", new DateTime(2026, 3, 4, 10, 30, 0), 30, "Dr Smith", "Consult", true, "test", "", "", 0);
+            Assert.Contains("Unknown location", client.SwellQueue.GetPending().Single(q => q.ApptId == third).LastError);
         }
     }
 }
