@@ -86,6 +86,11 @@ namespace JaltaLio.Tests.Schedules
                 Assert.Empty(client.Calendar.GetAppointments(user).Tables["Appointments"].Rows);
                 Assert.All(events, id => Assert.Equal("cancelled", calendar.Events.Get(calendarId, id).Execute().Status));
             }
+
+            // A user disabled is synced no more.
+            client.Calendar.AddUpdateUser(user, "Dr Smith", "drsmith@example.test", "UTC", true, false);
+            Assert.Equal(new[] { "The user is not enrolled or is not enabled.", "The user is not enrolled or is not enabled." },
+                client.Calendar.SyncAppointments(ds).Tables[0].Rows.Cast<DataRow>().Select(r => r["ErrorMessage"]));
         }
 
         [Fact]
