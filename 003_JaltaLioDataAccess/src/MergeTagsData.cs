@@ -71,6 +71,7 @@ namespace JaltaLio.DataAccess
 		public class _DataPoint
 		{
 			public string AllAllergies { get; set; }
+			public string MRAllergies { get; set; }
 			public string CurrentAllergies { get; set; }
 			public string MRAppointment { get; set; }
 			public string AllDiagnosis { get; set; }

@@ -2074,6 +2074,7 @@ SELECT Label
             if (mergeTagsData.DataPoint == null) {
                 mergeTagsData.DataPoint = new MergeTagsData._DataPoint();
             }
+            mergeTagsData.DataPoint.MRAllergies = Client.MergeTagsSnippets.GetAllergies(mergeTags, dsAllergies).ToString();
         }
 
         private void AddDataPointMostRecentAppointments(MergeTagsData mergeTagsData, string[] mergeTags, int nPatientId) {
