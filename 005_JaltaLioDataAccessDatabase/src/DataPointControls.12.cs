@@ -577,6 +577,8 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<ritem.totalcost>", "");
             fullTextControl.Replace("<ritem.discountamt>", "");
             fullTextControl.Replace("<ritem.totalprice>", "");
+            fullTextControl.Replace("<ritem.diags>", "");
+            fullTextControl.Replace("<ritem.cptcode>", "");
             fullTextControl.Replace("<ritem.zerodollar>", "");
             fullTextControl.Replace("<ritem.allowed>", "");
             fullTextControl.Replace("<ritem.adjustoff>", "");
