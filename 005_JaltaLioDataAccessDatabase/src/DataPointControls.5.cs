@@ -559,10 +559,9 @@ namespace JaltaLio.DataAccess.Database
                                 strDesc = dataRow["full_desc"].ToString();
                         }
                     }
-                    // The HCPCS lookup always runs. When it matches, it overrides the short
-                    // description and, if full_desc is set, the description from the earlier
-                    // lookups.
-                    dataRow = Client.HCPCS.GetByCode(strCPT); //Now check the HCPCS table
+                    // The HCPCS table is checked only when neither the custom entry nor the CPT
+                    // master table gave a short description.
+                    dataRow = strDescShort.Length == 0 ? Client.HCPCS.GetByCode(strCPT) : null; //Now check the HCPCS table
                     if (dataRow != null)
                     {
                         strDescShort = dataRow["short_desc"].ToString();
