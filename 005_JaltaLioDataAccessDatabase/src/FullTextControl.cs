@@ -543,11 +543,11 @@ namespace JaltaLio.DataAccess.Database
                     // The same 9-character rule applies to footers: "{\footerr" and "{\footerf"
                     // are 9 characters long, so a plain "{\footer" loses its trailing backslash,
                     // and the else branch restores it.
-                    strFooter = "{\\rtf1" + tempStr.Substring(9, tempStr.LastIndexOf("}") - 9) + "}";
+                    strFooter = "{\\rtf1" + tempStr.Substring(9, getGroupEnd(tempStr) - 9) + "}";
                 }
                 else
                 {
-                    strFooter = "{\\rtf1\\" + tempStr.Substring(9, tempStr.LastIndexOf("}") - 9) + "}";
+                    strFooter = "{\\rtf1\\" + tempStr.Substring(9, getGroupEnd(tempStr) - 9) + "}";
                 }
             }
 
