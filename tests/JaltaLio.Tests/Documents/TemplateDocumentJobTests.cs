@@ -91,6 +91,18 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void ResponsiblePartyOfTheSelfRelationshipIsThePatient()
+        {
+            client.PatientRespParty.GetByPatientId(patientId);
+            var templateId = client.DocumentTemplates.Insert(1, "party", "party", "PDF Document", "Letters", false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
+            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId),
+                "{\\rtf1\\ansi\\deff0 {\\fonttbl{\\f0 Arial;}}\\f0 Responsible party: <responsibleparty.fullname>, born <responsibleparty.dob>.\\par}");
+            var rtf = client.PatientEncounterNotes.CreateSignatureDocuments(patientId, new List<Int32> { templateId }, 0, 0, 0, 1).Tables[0].Rows.Cast<DataRow>().Single()["RTF"].ToString();
+            Assert.Contains("Responsible party: Doe, Jane", rtf);
+            Assert.Contains("born " + new DateTime(1980, 2, 15).ToShortDateString() + ".", rtf);
+        }
+
+        [Fact]
         public void ConsentDocumentsAreOnlyThoseOfFormsSharedWithThePortal()
         {
             var templateId = Template("consent", "PDF Document", "consent.rtf");
