@@ -69,6 +69,17 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void PathwayRecoveryFacilityIsFilled()
+        {
+            GiveDesignRights();
+            client.Users.SetupEmailSending();
+            var facility = client.ServiceFacilities.Insert("Recovery Suites", "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
+            Database.Run("INSERT INTO PatientTreatmentPlans (PatientId, RecoveryFacilityId) VALUES (" + patientId + ", " + facility + ")", "t027d_demo");
+            var serviceTemplateId = sending.SaveTemplate("demo", "pathway", "Recovery at [:treatment_pathway_recovery_facility_name:]", "<p>Recovery</p>", "Mail");
+            Assert.Equal("Recovery at Recovery Suites", client.PatientEncounterNotes.GetEmailBodyHTML(patientId, -serviceTemplateId, 0)["strBody"]);
+        }
+
+        [Fact]
         public void EmailSendingIsSetUpOnlyForAUserWhoMayDesignTemplates()
         {
             client.Users.SetupEmailSending();
