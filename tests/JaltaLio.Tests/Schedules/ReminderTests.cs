@@ -47,6 +47,19 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void PrintReminderSettingsAreSavedForTheAppointmentTypes()
+        {
+            Database.Run("UPDATE EventType SET DocumentTemplateId = 7", "t025r_demo");
+            client.EventType.UpdatePrintNotification(true, 5, "Front desk", "Tray 2", 3, "Letter", 1, "Envelopes", "Manual", "No. 10", true);
+            var saved = client.GetDataTable("SELECT PrintNotification, PrintDocumentTemplateId, PrintDays, DocumentTemplateId FROM EventType WHERE EventTypeId = ?type",
+                new System.Collections.Generic.Dictionary<String, Object> { { "?type", type } }).Rows.Cast<DataRow>().Single();
+            Assert.True(Convert.ToBoolean(saved["PrintNotification"]));
+            Assert.Equal(5, Convert.ToInt32(saved["PrintDocumentTemplateId"]));
+            Assert.Equal(3, Convert.ToInt32(saved["PrintDays"]));
+            Assert.Equal(7, Convert.ToInt32(saved["DocumentTemplateId"]));
+        }
+
+        [Fact]
         public void ConfirmedAndCancelledAppointmentsAreNotReminded()
         {
             Database.Run("UPDATE PatientAppointments SET CreateDate = NOW() - INTERVAL 10 MINUTE", "t025r_demo");
