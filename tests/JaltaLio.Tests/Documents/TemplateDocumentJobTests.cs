@@ -103,6 +103,14 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void AnInfantsAgeCountsTheMonthsAndDaysSinceBirth()
+        {
+            Assert.Equal("5 months", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2025, 10, 10), new DateTime(2026, 3, 20)));
+            Assert.Equal("1 months and 10 days", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2026, 2, 10), new DateTime(2026, 3, 20)));
+            Assert.Equal("11 days", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2026, 3, 3), new DateTime(2026, 3, 14)));
+        }
+
+        [Fact]
         public void ConsentDocumentsAreOnlyThoseOfFormsSharedWithThePortal()
         {
             var templateId = Template("consent", "PDF Document", "consent.rtf");
