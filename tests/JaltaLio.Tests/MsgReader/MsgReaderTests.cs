@@ -53,5 +53,42 @@ namespace JaltaLio.Tests
                 mail.Close();
             }
         }
+
+        // The delivery time is a UTC FILETIME: it comes back as that time in local time, to the second.
+        [Fact]
+        public void ReadsTheDeliveryTime()
+        {
+            byte[] data = File.ReadAllBytes(Sample());
+            int at = 0;
+            while (!(data[at] == 0x40 && data[at + 1] == 0x00 && data[at + 2] == 0x06 && data[at + 3] == 0x0E)) at += 4;
+            DateTime sent = new DateTime(2024, 11, 20, 9, 15, 40, DateTimeKind.Utc);
+            BitConverter.GetBytes(sent.ToFileTimeUtc()).CopyTo(data, at + 8);
+            string file = Path.Combine(Path.GetTempPath(), "t002-sent.msg");
+            File.WriteAllBytes(file, data);
+            Msg mail = new Msg(file);
+            try
+            {
+                Assert.Equal(sent.ToLocalTime(), mail.GetTimeDateProperty());
+            }
+            finally
+            {
+                mail.Close();
+            }
+        }
+
+        // A \'hh escape is a byte of the body's code page (\ansicpg1252 here).
+        [Fact]
+        public void DecodeRtfHtmlDecodesHexEscapes()
+        {
+            Msg mail = new Msg(Sample());
+            try
+            {
+                Assert.Equal("<p>caf\u00e9 don\u2019t", mail.DecodeRtfHtml("{\\rtf1\\ansi\\ansicpg1252{\\*\\htmltag1 <p>}caf\\'e9 don\\'92t}"));
+            }
+            finally
+            {
+                mail.Close();
+            }
+        }
     }
 }
