@@ -54,21 +54,26 @@ namespace JaltaLio.Tests
             }
         }
 
-        // The delivery time is a UTC FILETIME: it comes back as that time in local time, to the second.
+        // Another message, as the sample with its delivery time and sender changed: the delivery time is a UTC FILETIME
+        // that comes back as that time in local time, to the second; the sender's address is taken whole from the From:
+        // header line.
         [Fact]
-        public void ReadsTheDeliveryTime()
+        public void ReadsTheDeliveryTimeAndSenderOfAnotherMessage()
         {
             byte[] data = File.ReadAllBytes(Sample());
             int at = 0;
             while (!(data[at] == 0x40 && data[at + 1] == 0x00 && data[at + 2] == 0x06 && data[at + 3] == 0x0E)) at += 4;
             DateTime sent = new DateTime(2024, 11, 20, 9, 15, 40, DateTimeKind.Utc);
             BitConverter.GetBytes(sent.ToFileTimeUtc()).CopyTo(data, at + 8);
-            string file = Path.Combine(Path.GetTempPath(), "t002-sent.msg");
+            at = System.Text.Encoding.Unicode.GetString(data).IndexOf("jdoe@example.org", StringComparison.Ordinal) * 2;
+            System.Text.Encoding.Unicode.GetBytes("j.doe@mx.lab.org").CopyTo(data, at);
+            string file = Path.Combine(Path.GetTempPath(), "t002-other.msg");
             File.WriteAllBytes(file, data);
             Msg mail = new Msg(file);
             try
             {
                 Assert.Equal(sent.ToLocalTime(), mail.GetTimeDateProperty());
+                Assert.Equal("j.doe@mx.lab.org", mail.GetSenderProperty());
             }
             finally
             {
