@@ -1818,7 +1818,7 @@ namespace JaltaLio.DataAccess.Database
                         string strPatientInfo = myJaltaLioService.GetPatientUpdates(nPracticeId, nPatientId);
                         // Only updates whose HL7 parses are queued. An existing queue entry for
                         // the patient is refreshed, not duplicated, and the raw message is stored
-                        // as ASCII bytes.
+                        // as UTF-8 bytes.
                         if (HL7Data.getPatientInfo(strPatientInfo, ref strSendingPatientId, ref strSendingPatientIdAuthority, ref dtPatientDOB, ref nJaltaLioId))
                         {
                             DateTime dtPatientLastUpdated = HL7Data.getPatientLastUpdated(strPatientInfo);
@@ -1835,7 +1835,7 @@ namespace JaltaLio.DataAccess.Database
 
                             int nHL7MessageServerQueueMessagesStorageId = Client.HL7MessageServerQueueMessages.GetStorageIdById(nHL7MessageServerQueueMessagesId);
 
-                            byte[] bPatientInfo = Encoding.ASCII.GetBytes(strPatientInfo);
+                            byte[] bPatientInfo = Encoding.UTF8.GetBytes(strPatientInfo);
                             Client.Storage.Upload(nHL7MessageServerQueueMessagesStorageId, bPatientInfo);
                         }
 
