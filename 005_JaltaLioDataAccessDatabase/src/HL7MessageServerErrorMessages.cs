@@ -139,8 +139,8 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Reads the text column and returns it as ASCII bytes, so characters outside ASCII become
-        /// '?'.
+        /// Reads the text column and returns it as UTF-8 bytes, so characters outside ASCII are
+        /// kept.
         /// </summary>
         public byte[] GetMessageTextById(Int32 nErrorMessageId)
         {
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Database
 
             string strResult = Client.GetValue<string>(strCommand, parameters);
 
-            return Encoding.ASCII.GetBytes(strResult);
+            return Encoding.UTF8.GetBytes(strResult);
         }
 
         public byte[] GetMessageErrorById(Int32 nErrorMessageId)
