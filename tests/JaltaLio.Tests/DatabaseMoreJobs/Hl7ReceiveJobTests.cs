@@ -52,6 +52,24 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         }
 
         [Fact]
+        public void CompassSelfGuarantorInsuranceIsFiledAndUpdated()
+        {
+            // The patient is the guarantor, without a relationship, and the insured; IN2 carries no SSN, employer or phone.
+            var message = String.Join(HL7Message.DefaultSegmentDelimiter, Lines("compass-adt.hl7").Concat(new[] { "GT1|1||DOE^JOHN||12 Main St^^Springfield^IL^62701",
+                "IN1|1|ACME01||Acme Health|1 Ins Way^^Chicago^IL^60601|||G100||||||||DOE^JOHN", "IN2|1" })) + HL7Message.DefaultSegmentDelimiter;
+            partner.HL7.CreateMessage(message);
+            client.Received.Run();
+            partner.HL7.CreateMessage(message.Replace("|MSG42|", "|MSG43|"));
+            client.Received.Run();
+
+            var answers = partner.HL7.GetResponses(0).Tables[0].Rows.Cast<DataRow>().Select(r => r["ResponseText"].ToString()).ToArray();
+            Assert.Contains("MSA|AA|MSG42", answers[0]);
+            Assert.Contains("MSA|AA|MSG43", answers[1]);
+            var patientId = client.Patients.GetIdByLastNameAndFirstNameAndDob("DOE", "JOHN", new DateTime(1975, 7, 4));
+            Assert.Equal("Acme Health", client.PatientInsurance.GetByPatientId(patientId).Tables[0].Rows.Cast<DataRow>().Single()["Company"]);
+        }
+
+        [Fact]
         public void MessageOfATypeTheInterfaceDoesNotTakeIsLoggedAsNotFiled()
         {
             partner.HL7.CreateMessage(Adt().Replace("ADT^A08", "ORU^R01"));
@@ -86,6 +104,18 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
 
             var report = client.ClinicalDocuments.GetByPatientIdAndDescription(Convert.ToInt32(lab["PatientId"]), "LabCorp Lab Report: %");
             Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(client.Storage.Download(Convert.ToInt32(report["FileStorageId"])), 0, 4));
+        }
+
+        [Fact]
+        public void LabCorpTextValueWithoutSpacesIsFiled()
+        {
+            // A text result of the MG block, wider than its column and without a space to break at.
+            var lines = Lines("labcorp-oru.hl7").SelectMany(l => l.StartsWith("OBX|1|") ? new[] { l, "OBX|2|ST|HBSAG^Hepatitis B surface antigen^L||Non-Reactive/Negative||||||F|||202601150800|CPL|||||||||||||MG" } : new[] { l }).ToArray();
+            DataRow lab;
+            using (var control = new FullTextControl(client))
+                lab = client.HL7OrderLabResults.ProcessLabCorpHl7Messages(control, lines, false, false);
+
+            Assert.True(Convert.ToInt32(lab["TestResultId"]) > 0);
         }
 
         public override void Dispose()
