@@ -219,6 +219,23 @@ namespace JaltaLio.Tests.Operations
         }
 
         [Fact]
+        public void EditedPatientReachesTouchMDAsAnUpdate()
+        {
+            var config = client.HL7.GetConfig();
+            config.TouchMDEnabled = true;
+            config.TouchMDFacilityId = "DEMO";
+            config.TouchMDThirdPartyFacilityId = "T1";
+            client.HL7.UpdateConfig(config);
+
+            var patientId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
+            client.Triggers.PatientEdited(patientId, false);
+            client.Triggers.Run();
+
+            using (var touchMD = Partner("touchmd"))
+                Assert.Equal("ADT^A08", touchMD.HL7.GetMessages(0).Rows.Cast<DataRow>().Single()["Text"].ToString().Split('\r', '\n')[0].Split('|')[8]);
+        }
+
+        [Fact]
         public void ClientLogLinesReachTheLogStandIn()
         {
             var text = "opened " + Guid.NewGuid().ToString("N");
