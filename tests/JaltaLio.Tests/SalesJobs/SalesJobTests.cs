@@ -147,6 +147,18 @@ namespace JaltaLio.Tests.SalesJobs
         }
 
         [Fact]
+        public void InvoiceWideDiscountPerItemCountsEveryUnitOfALine()
+        {
+            var bill = Invoice(BillingInvoiceTypes.ImmediateSale);
+            var line = client.PatientChargeDetail.InsertInvoiceProcedure(bill, Procedure("Peel", 80), DateTime.Now, DateTime.Now, 2, 0, 80, 1, 0, 1, false, "pc", "user", true);
+            client.PatientDiscounts.InsertPatientBillQuoteDiscountAll(bill, BillQuoteFlags.Bill, (Int32)PatientDiscountType.PerItem, 5, client.ReasonDiscount.Insert("Courtesy", false), "", false, "pc", "user");
+
+            // 5 off each of the 2 units.
+            Assert.Equal(10, client.GetValue<Double>("SELECT TotalDiscount FROM PatientChargeDetail WHERE PatientChargeDetailId = " + line));
+            Assert.Equal(150, Total(bill, "TotalCost"));
+        }
+
+        [Fact]
         public void GiftCardPaidInCashIsActivatedAndPaysAnotherInvoice()
         {
             var sale = Invoice(BillingInvoiceTypes.GiftCard);
@@ -165,6 +177,21 @@ namespace JaltaLio.Tests.SalesJobs
             Assert.Equal(new[] { "Created", "Activated", "Purchase" }, history.Select(r => r["GiftCardActionString"]));
             Assert.Equal(-60, Convert.ToDouble(history.Last()["amount"]));
             Assert.Equal(40, Convert.ToDouble(history.Last()["balance"]));
+        }
+
+        [Fact]
+        public void DeletingTheSalePaymentOfAPartlySpentGiftCardLeavesItOwingWhatWasSpent()
+        {
+            client.CashDrawer.Insert("$50", "pc");
+            var sale = Invoice(BillingInvoiceTypes.GiftCard);
+            client.PatientChargeDetail.InsertGiftCard(sale, DateTime.Today, "GC-1", 100, patient, false, "pc", "user");
+            var salePayment = Pay(sale, "Cash", 100);
+            var card = client.GiftCards.GetByMoneyGiftCertificateIdAndPatientId("GC-1", patient).Tables[0].Rows.Cast<DataRow>().Single();
+            Pay(Invoice(BillingInvoiceTypes.ImmediateSale, Procedure("Peel", 60), 60), "Gift Card", 60, Convert.ToInt32(card["PatientMoneyGiftCertificateId"]));
+
+            // The 100 that funded the card is taken back off its 40: the card is 60 short, not credited 60.
+            Assert.True(Convert.ToBoolean(client.PatientBillPayments.Delete(salePayment, "pc", false, "pc", "user")["Deleted"]));
+            Assert.Equal(-60, client.GiftCards.GetFullBalanceByMoneyGiftCertificateId("GC-1"));
         }
 
         [Fact]
@@ -214,6 +241,18 @@ namespace JaltaLio.Tests.SalesJobs
 
             // With the drawer closed a cash refund is not made.
             Assert.Contains("no cash drawer currently open", Assert.Throws<Exception>(() => Refund("Cash", 5)).Message);
+        }
+
+        [Fact]
+        public void RefundedWriteOffIsNotTakenOffThePatientPayments()
+        {
+            var bill = Invoice(BillingInvoiceTypes.ImmediateSale, Procedure("Facial", 100), 100);
+            Pay(bill, "Cash", 70);
+            var writeOff = client.PatientBillPayments.InsertWriteOff(bill, DateTime.Now, 30, "", false, false, patient, false, null);
+            client.Billing.AddRefund("demo", "admin", writeOff, DateTime.Now, 0, 0, "", new List<BillingRefundItem>(), "pc", "pc", "user");
+
+            Assert.Equal(70, client.PatientBillPayments.GetPatientBillPatientPaymentsTotal(bill));
+            Assert.Equal(30, Total(bill, "BalanceDue"));
         }
     }
 }
