@@ -43,6 +43,17 @@ namespace JaltaLio.Tests.MarketingJobs
         }
 
         [Fact]
+        public void OrderAtALocationWithoutStockOfTheProductIsKeptAndReceived()
+        {
+            var other = client.ServiceFacilities.Insert("Downtown", "", "", "", "", "", "", "", "", false, true, "", "", "", "", "", "", "", "", "");
+            client.InventoryByLocation.UpdateOnOrder(other, product, 24, "pc", "user");
+            client.InventoryByLocation.UpdateRecive(other, new List<int> { product }, "pc", "user");
+
+            var stock = client.InventoryByLocation.GetByLocationAndType(other, 0, 0, 0, false).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new[] { 24d, 0d }, new[] { Convert.ToDouble(stock["OnHand"]), Convert.ToDouble(stock["OnOrder"]) });
+        }
+
+        [Fact]
         public void SaleDownToTheLowStockLevelWarns()
         {
             Assert.Equal("", client.InventoryByLocation.GetWarningsByProductId(product, location, location, 5, 0, 0));
