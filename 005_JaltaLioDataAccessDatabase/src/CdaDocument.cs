@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using JaltaLio.Cda;
 
 namespace JaltaLio.DataAccess.Database
@@ -145,12 +146,12 @@ namespace JaltaLio.DataAccess.Database
                 // mobile. If both are empty, the phone fields are left unset.
                 if (Convert.ToString(dr_PatientPresentAddress["homephone"]) != string.Empty)
                 {
-                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Convert.ToString(dr_PatientPresentAddress["homephone"])).ToString("(###) ###-####");
+                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_PatientPresentAddress["homephone"]), @"\D", "")).ToString("(###) ###-####");
                     _PatientHomeOrCellPhoneUse = "HP";
                 }
                 else if (Convert.ToString(dr_PatientPresentAddress["cell"]) != string.Empty)
                 {
-                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Convert.ToString(dr_PatientPresentAddress["cell"])).ToString("(###) ###-####");
+                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_PatientPresentAddress["cell"]), @"\D", "")).ToString("(###) ###-####");
                     _PatientHomeOrCellPhoneUse = "MC";
                 }
                 _PatientAddress = Convert.ToString(dr_PatientPresentAddress["Address"]);
@@ -229,7 +230,7 @@ namespace JaltaLio.DataAccess.Database
             if (dr_Providers != null)
             {
                 if (bShowProviderPhone)
-                    _ApptProviderPhone = Convert.ToString(dr_Providers["Phone"]) != string.Empty ? "tel:" + Convert.ToDouble(dr_Providers["Phone"]).ToString("(###) ###-####") : "";
+                    _ApptProviderPhone = Convert.ToString(dr_Providers["Phone"]) != string.Empty ? "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_Providers["Phone"]), @"\D", "")).ToString("(###) ###-####") : "";
                 if (bShowProviderAddress)
                 {
                     _ApptProviderAddress = Convert.ToString(dr_Providers["Address"]);
@@ -316,7 +317,7 @@ namespace JaltaLio.DataAccess.Database
                     facCountryId = Convert.ToInt32(dr_ServiceFacilities["CountryId"]);
                 }
                 if (bShowFacilityPhone)
-                    _ApptFacilityPhone = Convert.ToString(dr_ServiceFacilities["phone"]) != string.Empty ? "tel:" + Convert.ToDouble(dr_ServiceFacilities["phone"]).ToString("(###) ###-####") : "";
+                    _ApptFacilityPhone = Convert.ToString(dr_ServiceFacilities["phone"]) != string.Empty ? "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_ServiceFacilities["phone"]), @"\D", "")).ToString("(###) ###-####") : "";
             }
             // Unlike the provider, the facility's country name is overwritten in place with its
             // ISO 3166 alpha-2 code.
