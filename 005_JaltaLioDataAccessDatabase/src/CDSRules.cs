@@ -270,13 +270,13 @@ namespace JaltaLio.DataAccess.Database
                             // nFrom is an int, so only a number can be placed into the SQL text
                             // here.
                             strSQLSearchClause = strSQLSearchClause + strSqlSearch + strParen +
-                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) " + strSign + nFrom + ")" +
+                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) " + strSign + nFrom + ")" +
                                 strParenClose;
                         }
                         else
                         {
                             strSQLSearchClause = strSQLSearchClause + strSqlSearch + strParen +
-                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) BETWEEN " + nFrom + " AND " + nTo + ")" +
+                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) BETWEEN " + nFrom + " AND " + nTo + ")" +
                                 strParenClose;
                         }
                         break;
