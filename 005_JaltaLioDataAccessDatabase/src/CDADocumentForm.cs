@@ -367,9 +367,9 @@ namespace JaltaLio.DataAccess.Database
                 string drProduct = drAllergy["Allergy"].ToString();
                 string drSeverity = drAllergy["Severity"].ToString();
                 // Second-and-fraction timestamp of the entry date, formatted
-                // "yyyyMMddHHmmss-ffff". It is used as the high bound of the reaction
+                // "yyyyMMddHHmmss.ffff". It is used as the high bound of the reaction
                 // observation's effectiveTime, whose low bound is the eight-digit date.
-                string drAllergyID = Convert.ToDateTime(drAllergy["EntryDate"]).ToString("yyyyMMddHHmmss-ffff");
+                string drAllergyID = Convert.ToDateTime(drAllergy["EntryDate"]).ToString("yyyyMMddHHmmss.ffff");
 
 
 
