@@ -83,6 +83,45 @@ namespace JaltaLio.Tests.DatabaseJobs
         }
 
         [Fact]
+        public void TheCcdTakesAPhoneWrittenWithPunctuationAndTellsTheImmunizationGivenAndItsTimes()
+        {
+            var id = AddPatient();
+            client.PatientPresentAddress.InsertIfNotExits(id);
+            client.PatientPresentAddress.UpdateHomePhone(id, "(555) 555-0142");
+            var none = new DateTime(1900, 1, 1);
+            var immunization = client.ClinicalImmunizations.Insert(id, none, 0, client.Vaccines.GetIdByName("Influenza"), now, "0.5", "mL", "L123", "", "", true, now, 0, "CP", 0, 0, 0, 0, 0, false, 0, 0,
+                1, 0, none, none, none, 0, none, none, 0, none, none, 0, none, none);
+            var ds = new DataSet();
+            foreach (var name in new[] { "Demographics", "Provider", "Facility", "Data", "VitalSigns", "ClinicalSummaryTypes" })
+            {
+                var table = ds.Tables.Add(name);
+                table.Columns.Add("id", typeof(int));
+                table.Columns.Add("ParentId", typeof(int));
+                table.Columns.Add("value", typeof(bool));
+            }
+            ds.Tables["Demographics"].Rows.Add(1, 1, true);
+            ds.Tables["ClinicalSummaryTypes"].Rows.Add((int)CommonClinicalSummaryTypes.Immunizations, 0, true);
+            ds.Tables["Data"].Rows.Add(immunization, (int)CommonClinicalSummaryTypes.Immunizations, true);
+
+            var document = XDocument.Parse(client.CdaDocument.GetXml(id, 0, ds, true));
+
+            XNamespace v3 = "urn:hl7-org:v3";
+            Assert.Equal("tel:(555) 555-0142", (string)document.Root.Element(v3 + "recordTarget").Element(v3 + "patientRole").Element(v3 + "telecom").Attribute("value"));
+            var given = document.Descendants(v3 + "substanceAdministration").Single();
+            Assert.Equal("false", (string)given.Attribute("negationInd"));
+            Assert.Equal("mL", (string)given.Element(v3 + "doseQuantity").Attribute("unit"));
+            // The document's times are the time it is made: digits after a sign are a time-zone offset (TS: YYYYMMDDHHMMSS[.S][+/-ZZZZ]).
+            foreach (var time in new[] { document.Root.Element(v3 + "effectiveTime"), document.Root.Element(v3 + "author").Element(v3 + "time"), document.Root.Element(v3 + "legalAuthenticator").Element(v3 + "time") })
+            {
+                var ts = System.Text.RegularExpressions.Regex.Match((string)time.Attribute("value"), @"^(\d{14})(\.\d+)?(([+-])(\d\d)(\d\d))?$");
+                Assert.True(ts.Success, (string)time.Attribute("value"));
+                var local = DateTime.ParseExact(ts.Groups[1].Value, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+                var offset = ts.Groups[3].Success ? TimeSpan.FromMinutes((ts.Groups[4].Value == "-" ? -1 : 1) * (Int32.Parse(ts.Groups[5].Value) * 60 + Int32.Parse(ts.Groups[6].Value))) : TimeZoneInfo.Local.GetUtcOffset(local);
+                Assert.InRange((local - offset - DateTime.UtcNow).Duration(), TimeSpan.Zero, TimeSpan.FromMinutes(5));
+            }
+        }
+
+        [Fact]
         public void ABillWithAChargeAndAPaymentHasItsBalance()
         {
             var id = AddPatient();
