@@ -110,7 +110,7 @@ namespace JaltaLio.DataAccess.Database
                             WHERE PatientId=?patientid 
                             AND PreOp=?preop 
                             AND DeletedUserId=0 
-                            ORDER BY EntryDate Desc LIMIT 6";
+                            ORDER BY ClinicalLipoMeasurements.EntryDate Desc LIMIT 6";
 
             // The flag is passed as a bool and compared to the PreOp column, so false matches
             // every non-pre-op row.
