@@ -46,7 +46,7 @@ namespace JaltaLio.DataAccess.Database
                             FROM ClinicalProcedures 
                             WHERE PatientId=?patientid 
                             AND DeletedUserId=0 
-                            ORDER BY EntryDate Desc";
+                            ORDER BY ClinicalProcedures.EntryDate Desc";
 
 			return Client.GetDataSet(strSQL, new Dictionary<string, object> { { "?patientid", nPatientId } }, 30);
 		}
