@@ -141,7 +141,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         }
         else if (strType == "current")
         {
-            cmdText += "AND ClinicalChiefComplaints.entrydate = Curdate() ";
+            cmdText += "AND DATE(ClinicalChiefComplaints.entrydate) = Curdate() ";
         }
         cmdText += "ORDER BY ClinicalChiefComplaints.EntryDate Desc, ChiefComplaints.Complaint";
 
