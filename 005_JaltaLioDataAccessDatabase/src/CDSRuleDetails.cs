@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Database
 		public DataTable GetByCDSRuleid(int nCDSRuleid)
 		{
 			// The rule id is bound as a parameter, not concatenated into the SQL.
-			string strQy = "SELECT * FROM CDSRuleDetails WHERE cdsruleid = ?nCDSRuleid";
+			string strQy = "SELECT * FROM CDSRuleDetails WHERE cdsruleid = ?nCDSRuleid ORDER BY SearchOrder";
 			Dictionary<string, object> prmList = new Dictionary<string, object>();
 			prmList.Add("?nCDSRuleid", nCDSRuleid);
 			return Client.GetDataTable(strQy, prmList);

@@ -753,6 +753,7 @@ namespace JaltaLio.DataAccess.Database
                 }
 
                 //start and/or logic
+                if (strSQLSearchClause.Length > 0)
                 switch (nAndOr)
                 {
                     case 0:
