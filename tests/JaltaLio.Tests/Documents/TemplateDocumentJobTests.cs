@@ -111,6 +111,28 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void SignatureGoesOnTheLastPageOfAPdf()
+        {
+            var document = client.ClinicalDocuments.Insert(patientId, "PDF Document", "Consents", "consent", DateTime.Now, 0);
+            var storageId = Convert.ToInt32(document["StorageId"]);
+            var pdf = new PdfSharp.Pdf.PdfDocument();
+            pdf.AddPage();
+            pdf.AddPage();
+            using (var stream = new MemoryStream())
+            {
+                pdf.Save(stream, false);
+                client.Storage.Upload(storageId, stream.ToArray());
+            }
+            client.Storage.Upload(client.Users.GetSignatureStorageIdById(client.LoggedUserId), File.ReadAllBytes(Sample("signature.png")));
+
+            client.ClinicalDocuments.ApplySignatureById(Convert.ToInt32(document["CDocumentId"]), false);
+
+            var signed = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(client.Storage.Download(storageId)), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            Func<PdfSharp.Pdf.PdfPage, Int32> images = page => page.Resources.Elements.GetDictionary("/XObject")?.Elements.Count ?? 0;
+            Assert.Equal(new[] { 0, 1 }, signed.Pages.Cast<PdfSharp.Pdf.PdfPage>().Select(images));
+        }
+
+        [Fact]
         public void ConsentDocumentsAreOnlyThoseOfFormsSharedWithThePortal()
         {
             var templateId = Template("consent", "PDF Document", "consent.rtf");
