@@ -111,6 +111,17 @@ namespace JaltaLio.Tests.Operations
         }
 
         [Fact]
+        public void UpgradeRunsALastStatementWithAnApostropheInItsComment()
+        {
+            var id = Int32.Parse(Scripts("1.1.0.0", "ALTER TABLE Patients ADD COLUMN UpgradeNote VARCHAR(50) NULL; UPDATE Versions SET JaltaLio = '1.1.0.0' /* the new version's number */;"));
+
+            client.UpgradeActions.Perform(id, CancellationToken.None, client.LoggedPracticeVersion, client);
+
+            Assert.True(Convert.ToBoolean(client.UpgradeActions.GetById(id)["Completed"]));
+            Assert.Equal("1.1.0.0", client.Versions.GetJaltaLio());
+        }
+
+        [Fact]
         public void FailingUpgradeScriptIsRolledBack()
         {
             var id = Int32.Parse(Scripts("1.2.0.0", "UPDATE Versions SET JaltaLio = '1.2.0.0'; UPDATE NoSuchTable SET x = 1;"));
