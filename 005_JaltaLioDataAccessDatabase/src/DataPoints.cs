@@ -299,7 +299,7 @@ namespace JaltaLio.DataAccess.Database {
                 left join pathologytypes on pathologytypes.pathologytypeid = clinicalchiefcomplaints.pathologytypeid
                 left join pathologysites on pathologysites.pathologysiteid = clinicalchiefcomplaints.pathologysiteid
                 WHERE ClinicalChiefComplaints.PatientId = ?PatientId 
-                AND ClinicalChiefComplaints.DeletedUserId = 0 AND ClinicalChiefComplaints.entrydate = Curdate() ORDER BY ClinicalChiefComplaints.EntryDate Desc, ChiefComplaints.Complaint;
+                AND ClinicalChiefComplaints.DeletedUserId = 0 AND DATE(ClinicalChiefComplaints.entrydate) = Curdate() ORDER BY ClinicalChiefComplaints.EntryDate Desc, ChiefComplaints.Complaint;
                 SELECT ClinicalChiefComplaints.CChiefComplaintId, ChiefComplaints.ChiefComplaintId, ClinicalChiefComplaints.EntryDate,
                     ChiefComplaints.Complaint,ClinicalChiefComplaints.Comments,
                     IFNULL(chiefcomplaintsize.size, '' ) as Size, IFNULL(chiefcomplaintlocation.location,'') as Location,clinicalChiefComplaints.pathologydate,
@@ -316,7 +316,7 @@ namespace JaltaLio.DataAccess.Database {
                     ClinicalProducts.DateUsed, ClinicalProducts.LotNumber, ClinicalProducts.SerialNumber 
                 FROM (Products, ClinicalProducts) 
                 LEFT JOIN Recipients ON Recipients.RecipientId=Products.ManufacturerId 
-                WHERE ClinicalProducts.PatientId = ?PatientId AND ClinicalProducts.DeletedUserId = 0 AND Products.ProductID = ClinicalProducts.ProductID AND DateUsed = CURDATE() ORDER BY DateUsed Desc;
+                WHERE ClinicalProducts.PatientId = ?PatientId AND ClinicalProducts.DeletedUserId = 0 AND Products.ProductID = ClinicalProducts.ProductID AND DATE(DateUsed) = CURDATE() ORDER BY DateUsed Desc;
                 SELECT ClinicalProducts.CProductId, Products.ProductName, Products.Style, Recipients.RecipientOrganization, Products.Disabled, ClinicalProducts.Qty, ClinicalProducts.Cost, 
                     ClinicalProducts.DateUsed, ClinicalProducts.LotNumber, ClinicalProducts.SerialNumber 
                 FROM (Products, ClinicalProducts) 
