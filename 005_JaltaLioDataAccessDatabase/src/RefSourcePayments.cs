@@ -36,9 +36,8 @@ namespace JaltaLio.DataAccess.Database
         strQuery = "SELECT refsourcepaymentid, i.company, rp.refsourceid, i.insuranceplanid, DATE_FORMAT(PaymentDate,'%m/%d/%Y') as PaymentDate, format(paymentAmount, 2) as paymentAmount, rp.refobjectid as Tag1 FROM insuranceplans i, refsourcepayments rp where i.insuranceplanid = rp.refobjectid";
       }
 
-      // Sorting uses the formatted mm/dd/yyyy alias, so rows are ordered by that text rather than
-      // by date.
-      strQuery += " and rp.RefSourceId=?refsourceid ORDER BY PaymentDate DESC";
+      // Sorting uses the payment's date, not the formatted mm/dd/yyyy alias of the same name.
+      strQuery += " and rp.RefSourceId=?refsourceid ORDER BY rp.PaymentDate DESC";
 
       var parameters = new Dictionary<string, object>
       {
