@@ -1,8 +1,8 @@
 # Starts and stops a private MariaDB for the tests and the example (source this file).
 # mariadb_start: a server under a temporary folder on 127.0.0.1:${JALTALIO_DB_PORT:-3307} with the user jaltalio/jaltalio,
 # and exports JALTALIO_DB, the connection string without a database. mariadb_stop ends it by its pid.
-# derived_merge=off: the given SQL relies on a sorted subquery keeping its order before it is grouped (the monthly
-# memberships due), as MySQL's materialized derived tables keep it.
+# derived_merge=off: the given SQL relies on a sorted subquery keeping its order (the quality measures number each
+# patient's visits over one), as MySQL's materialized derived tables keep it.
 mariadb_start() {
     local port=${JALTALIO_DB_PORT:-3307}
     MARIADB_DIR=$(mktemp -d /tmp/jaltalio-db.XXXXXX)
