@@ -71,6 +71,7 @@ namespace JaltaLio.DataAccess
 		public class _DataPoint
 		{
 			public string AllAllergies { get; set; }
+			public string MRAllergies { get; set; }
 			public string CurrentAllergies { get; set; }
 			public string MRAppointment { get; set; }
 			public string AllDiagnosis { get; set; }
@@ -80,6 +81,7 @@ namespace JaltaLio.DataAccess
 			public string MRPostopMeasurements { get; set; }
 			public string MRPreopMeasurements { get; set; }
 			public string AllProcedures { get; set; }
+			public string MRPrescription { get; set; }
 			public string MRProcedure { get; set; }
 			public string MRRightTEFillVolumeRecords { get; set; }
 			public string MRVitalSigns { get; set; }
@@ -344,6 +346,8 @@ namespace JaltaLio.DataAccess
 		{
 			public string AssistantLastName { get; set; }
 			public string AssistantFirstName { get; set; }
+			public string CoordinatorLastName { get; set; }
+			public string CoordinatorFirstName { get; set; }
 			public string AnesthesiologistLastName { get; set; }
 			public string AnesthesiologistFirstName { get; set; }
 		}

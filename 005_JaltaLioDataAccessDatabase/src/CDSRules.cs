@@ -270,13 +270,13 @@ namespace JaltaLio.DataAccess.Database
                             // nFrom is an int, so only a number can be placed into the SQL text
                             // here.
                             strSQLSearchClause = strSQLSearchClause + strSqlSearch + strParen +
-                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) " + strSign + nFrom + ")" +
+                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) " + strSign + nFrom + ")" +
                                 strParenClose;
                         }
                         else
                         {
                             strSQLSearchClause = strSQLSearchClause + strSqlSearch + strParen +
-                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) > RIGHT(Patients.DOB,5)) BETWEEN " + nFrom + " AND " + nTo + ")" +
+                                " ((YEAR(CURRENT_DATE) - YEAR(Patients.DOB)) - (RIGHT(CURRENT_DATE,5) < RIGHT(DATE(Patients.DOB),5)) BETWEEN " + nFrom + " AND " + nTo + ")" +
                                 strParenClose;
                         }
                         break;
@@ -386,7 +386,7 @@ namespace JaltaLio.DataAccess.Database
                         // Height rules are entered as feet plus inches and compared in total
                         // inches.
                         int hFrom = intParse(strRangeField1String.Replace("'", "").Trim());
-                        int hFromIn = intParse(strRangeField2String.Replace("''", "").Trim());
+                        int hFromIn = intParse(strRangeField2String.Replace("''", "").Replace("\"", "").Trim());
                         int hTo = intParse(strRangeField1String2.Replace("'", "").Replace("\"", "").Trim());
                         int hToIn = intParse(strRangeField2String2.Replace("''", "").Replace("\"", "").Trim());
 
@@ -753,6 +753,7 @@ namespace JaltaLio.DataAccess.Database
                 }
 
                 //start and/or logic
+                if (strSQLSearchClause.Length > 0)
                 switch (nAndOr)
                 {
                     case 0:
@@ -847,12 +848,12 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Accepts text made only of digits, '.' and '-', in any order and any count. Empty text
-        /// returns true because the loop never runs. A null value throws.
+        /// returns false. A null value throws.
         /// </summary>
         private bool IsNumeric(string NumericText)
         {
 
-            bool boolIsNumeric = true;
+            bool boolIsNumeric = NumericText.Length > 0;
             foreach (char s in NumericText.ToCharArray())
             {
                 boolIsNumeric = (char.IsNumber(s) || s.ToString().Equals(".") || s.ToString().Equals("-"));

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using JaltaLio.Cda;
 
 namespace JaltaLio.DataAccess.Database
@@ -145,12 +146,12 @@ namespace JaltaLio.DataAccess.Database
                 // mobile. If both are empty, the phone fields are left unset.
                 if (Convert.ToString(dr_PatientPresentAddress["homephone"]) != string.Empty)
                 {
-                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Convert.ToString(dr_PatientPresentAddress["homephone"])).ToString("(###) ###-####");
+                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_PatientPresentAddress["homephone"]), @"\D", "")).ToString("(###) ###-####");
                     _PatientHomeOrCellPhoneUse = "HP";
                 }
                 else if (Convert.ToString(dr_PatientPresentAddress["cell"]) != string.Empty)
                 {
-                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Convert.ToString(dr_PatientPresentAddress["cell"])).ToString("(###) ###-####");
+                    _PatientHomeOrCellPhone = "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_PatientPresentAddress["cell"]), @"\D", "")).ToString("(###) ###-####");
                     _PatientHomeOrCellPhoneUse = "MC";
                 }
                 _PatientAddress = Convert.ToString(dr_PatientPresentAddress["Address"]);
@@ -229,7 +230,7 @@ namespace JaltaLio.DataAccess.Database
             if (dr_Providers != null)
             {
                 if (bShowProviderPhone)
-                    _ApptProviderPhone = Convert.ToString(dr_Providers["Phone"]) != string.Empty ? "tel:" + Convert.ToDouble(dr_Providers["Phone"]).ToString("(###) ###-####") : "";
+                    _ApptProviderPhone = Convert.ToString(dr_Providers["Phone"]) != string.Empty ? "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_Providers["Phone"]), @"\D", "")).ToString("(###) ###-####") : "";
                 if (bShowProviderAddress)
                 {
                     _ApptProviderAddress = Convert.ToString(dr_Providers["Address"]);
@@ -316,7 +317,7 @@ namespace JaltaLio.DataAccess.Database
                     facCountryId = Convert.ToInt32(dr_ServiceFacilities["CountryId"]);
                 }
                 if (bShowFacilityPhone)
-                    _ApptFacilityPhone = Convert.ToString(dr_ServiceFacilities["phone"]) != string.Empty ? "tel:" + Convert.ToDouble(dr_ServiceFacilities["phone"]).ToString("(###) ###-####") : "";
+                    _ApptFacilityPhone = Convert.ToString(dr_ServiceFacilities["phone"]) != string.Empty ? "tel:" + Convert.ToDouble(Regex.Replace(Convert.ToString(dr_ServiceFacilities["phone"]), @"\D", "")).ToString("(###) ###-####") : "";
             }
             // Unlike the provider, the facility's country name is overwritten in place with its
             // ISO 3166 alpha-2 code.
@@ -433,7 +434,7 @@ namespace JaltaLio.DataAccess.Database
             };
             cda.effectiveTime = new TS
             {
-                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff")
+                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff")
             };
             // Confidentiality is always "N" under code system 2.16.840.1.113883.5.25.
             cda.confidentialityCode = new CE
@@ -487,7 +488,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 codeSystem = "2.16.840.1.113883.6.1",
                 codeSystemName = "LOINC",
-                code = "11056-3",
+                code = "11506-3",
                 displayName = "Subsequent Evaluation Note"
             };
             cda.title = new ST
@@ -496,7 +497,7 @@ namespace JaltaLio.DataAccess.Database
             };
             cda.effectiveTime = new TS
             {
-                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff")
+                value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff")
             };
             cda.confidentialityCode = new CE
             {
@@ -610,7 +611,7 @@ namespace JaltaLio.DataAccess.Database
             { 
                 new POCD_MT000040Authenticator
                 {
-                    time = new TS{ value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss-ffff") },
+                    time = new TS{ value = _dtCurrentDateTime.ToString("yyyyMMddHHmmss.ffff") },
                     signatureCode = new CS{ code = "S" },
                     assignedEntity = new POCD_MT000040AssignedEntity
                     {

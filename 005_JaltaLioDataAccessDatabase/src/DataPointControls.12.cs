@@ -557,6 +557,7 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<pitem.totalcost>", "");
             fullTextControl.Replace("<pitem.discountamt>", "");
             fullTextControl.Replace("<pitem.totalprice>", "");
+            fullTextControl.Replace("<pitem.diags>", "");
             fullTextControl.Replace("<pitem.cptcode>", "");
             fullTextControl.Replace("<pitem.laymansterms>", "");
             fullTextControl.Replace("<pitem.zerodollar>", "");
@@ -576,6 +577,8 @@ namespace JaltaLio.DataAccess.Database
             fullTextControl.Replace("<ritem.totalcost>", "");
             fullTextControl.Replace("<ritem.discountamt>", "");
             fullTextControl.Replace("<ritem.totalprice>", "");
+            fullTextControl.Replace("<ritem.diags>", "");
+            fullTextControl.Replace("<ritem.cptcode>", "");
             fullTextControl.Replace("<ritem.zerodollar>", "");
             fullTextControl.Replace("<ritem.allowed>", "");
             fullTextControl.Replace("<ritem.adjustoff>", "");

@@ -299,7 +299,7 @@ namespace JaltaLio.DataAccess.Database {
                 left join pathologytypes on pathologytypes.pathologytypeid = clinicalchiefcomplaints.pathologytypeid
                 left join pathologysites on pathologysites.pathologysiteid = clinicalchiefcomplaints.pathologysiteid
                 WHERE ClinicalChiefComplaints.PatientId = ?PatientId 
-                AND ClinicalChiefComplaints.DeletedUserId = 0 AND ClinicalChiefComplaints.entrydate = Curdate() ORDER BY ClinicalChiefComplaints.EntryDate Desc, ChiefComplaints.Complaint;
+                AND ClinicalChiefComplaints.DeletedUserId = 0 AND DATE(ClinicalChiefComplaints.entrydate) = Curdate() ORDER BY ClinicalChiefComplaints.EntryDate Desc, ChiefComplaints.Complaint;
                 SELECT ClinicalChiefComplaints.CChiefComplaintId, ChiefComplaints.ChiefComplaintId, ClinicalChiefComplaints.EntryDate,
                     ChiefComplaints.Complaint,ClinicalChiefComplaints.Comments,
                     IFNULL(chiefcomplaintsize.size, '' ) as Size, IFNULL(chiefcomplaintlocation.location,'') as Location,clinicalChiefComplaints.pathologydate,
@@ -316,7 +316,7 @@ namespace JaltaLio.DataAccess.Database {
                     ClinicalProducts.DateUsed, ClinicalProducts.LotNumber, ClinicalProducts.SerialNumber 
                 FROM (Products, ClinicalProducts) 
                 LEFT JOIN Recipients ON Recipients.RecipientId=Products.ManufacturerId 
-                WHERE ClinicalProducts.PatientId = ?PatientId AND ClinicalProducts.DeletedUserId = 0 AND Products.ProductID = ClinicalProducts.ProductID AND DateUsed = CURDATE() ORDER BY DateUsed Desc;
+                WHERE ClinicalProducts.PatientId = ?PatientId AND ClinicalProducts.DeletedUserId = 0 AND Products.ProductID = ClinicalProducts.ProductID AND DATE(DateUsed) = CURDATE() ORDER BY DateUsed Desc;
                 SELECT ClinicalProducts.CProductId, Products.ProductName, Products.Style, Recipients.RecipientOrganization, Products.Disabled, ClinicalProducts.Qty, ClinicalProducts.Cost, 
                     ClinicalProducts.DateUsed, ClinicalProducts.LotNumber, ClinicalProducts.SerialNumber 
                 FROM (Products, ClinicalProducts) 
@@ -506,14 +506,14 @@ namespace JaltaLio.DataAccess.Database {
                 FROM PatientInsurance
                 INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                 WHERE PatientId = ?PatientId
-                AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                 AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                 ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1;
                 SELECT PatientInsurance.*
                 FROM PatientInsurance
                 INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                 WHERE PatientId = ?PatientId
-                AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                 AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                 ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1;
                 SELECT PatientInsuranceId AS Item
@@ -522,14 +522,14 @@ namespace JaltaLio.DataAccess.Database {
                 WHERE PatientId = ?PatientId
                 AND PatientInsurance.insuranceid NOT IN
                 (
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), 
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1), 
                     (
                         SELECT InsuranceId
                         FROM PatientInsurance
                         INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                         WHERE PatientId = ?PatientId
-                        AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                        AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                         AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                         ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1
                     )
@@ -542,14 +542,14 @@ namespace JaltaLio.DataAccess.Database {
                 WHERE PatientId = ?PatientId
                 AND PatientInsurance.insuranceid NOT IN
                 (
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), 
-                    (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), 
+                    IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1), 
                     (
                         SELECT InsuranceId
                         FROM PatientInsurance
                         INNER JOIN {SharedTablesPrefix}ListPatientInsuranceTypes ON(PatientInsurance.InsuranceType = ListPatientInsuranceTypes.PatientInsuranceTypeId)
                         WHERE PatientId = ?PatientId
-                        AND PatientInsurance.insuranceid NOT IN((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), (SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2))
+                        AND PatientInsurance.insuranceid NOT IN(IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId), -1), IFNULL((SELECT InsuranceId FROM PatientInsurance WHERE PatientInsuranceId = ?PatientInsuranceId2), -1))
                         AND NOW() BETWEEN IF(PatientInsurance.EffectiveDt > '1900-01-01', PatientInsurance.EffectiveDt, '1900-01-01') AND IF(PatientInsurance.ExpiresDt > '1900-01-01', PatientInsurance.ExpiresDt, '2900-01-01')
                         ORDER BY ListPatientInsuranceTypes.PatientInsuranceTypeId LIMIT 1
                     )

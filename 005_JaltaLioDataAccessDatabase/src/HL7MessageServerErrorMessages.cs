@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strSQL = @"SELECT errormessageid, DATE_FORMAT(createdate,'%m-%d-%Y %h:%i %p') AS createdate, messagetext, messageerror, errortext
                             FROM hl7messageservererrormessages 
-                            WHERE hl7messageserverid = ?hl7messageserverid AND DATE(createdate) = ?dtDate ORDER BY createdate DESC;";
+                            WHERE hl7messageserverid = ?hl7messageserverid AND DATE(createdate) = ?dtDate ORDER BY hl7messageservererrormessages.createdate DESC;";
 
             // Only the date part is passed so it compares equal to DATE(createdate).
             Dictionary<string, Object> parameters = new Dictionary<string, Object>() {
@@ -139,8 +139,8 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Reads the text column and returns it as ASCII bytes, so characters outside ASCII become
-        /// '?'.
+        /// Reads the text column and returns it as UTF-8 bytes, so characters outside ASCII are
+        /// kept.
         /// </summary>
         public byte[] GetMessageTextById(Int32 nErrorMessageId)
         {
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Database
 
             string strResult = Client.GetValue<string>(strCommand, parameters);
 
-            return Encoding.ASCII.GetBytes(strResult);
+            return Encoding.UTF8.GetBytes(strResult);
         }
 
         public byte[] GetMessageErrorById(Int32 nErrorMessageId)

@@ -91,6 +91,48 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void ResponsiblePartyOfTheSelfRelationshipIsThePatient()
+        {
+            client.PatientRespParty.GetByPatientId(patientId);
+            var templateId = client.DocumentTemplates.Insert(1, "party", "party", "PDF Document", "Letters", false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
+            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(templateId),
+                "{\\rtf1\\ansi\\deff0 {\\fonttbl{\\f0 Arial;}}\\f0 Responsible party: <responsibleparty.fullname>, born <responsibleparty.dob>.\\par}");
+            var rtf = client.PatientEncounterNotes.CreateSignatureDocuments(patientId, new List<Int32> { templateId }, 0, 0, 0, 1).Tables[0].Rows.Cast<DataRow>().Single()["RTF"].ToString();
+            Assert.Contains("Responsible party: Doe, Jane", rtf);
+            Assert.Contains("born " + new DateTime(1980, 2, 15).ToShortDateString() + ".", rtf);
+        }
+
+        [Fact]
+        public void AnInfantsAgeCountsTheMonthsAndDaysSinceBirth()
+        {
+            Assert.Equal("5 months", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2025, 10, 10), new DateTime(2026, 3, 20)));
+            Assert.Equal("1 months and 10 days", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2026, 2, 10), new DateTime(2026, 3, 20)));
+            Assert.Equal("11 days", JaltaLio.DataAccess.Database.DataPointControls.Age(new DateTime(2026, 3, 3), new DateTime(2026, 3, 14)));
+        }
+
+        [Fact]
+        public void SignatureGoesOnTheLastPageOfAPdf()
+        {
+            var document = client.ClinicalDocuments.Insert(patientId, "PDF Document", "Consents", "consent", DateTime.Now, 0);
+            var storageId = Convert.ToInt32(document["StorageId"]);
+            var pdf = new PdfSharp.Pdf.PdfDocument();
+            pdf.AddPage();
+            pdf.AddPage();
+            using (var stream = new MemoryStream())
+            {
+                pdf.Save(stream, false);
+                client.Storage.Upload(storageId, stream.ToArray());
+            }
+            client.Storage.Upload(client.Users.GetSignatureStorageIdById(client.LoggedUserId), File.ReadAllBytes(Sample("signature.png")));
+
+            client.ClinicalDocuments.ApplySignatureById(Convert.ToInt32(document["CDocumentId"]), false);
+
+            var signed = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(client.Storage.Download(storageId)), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            Func<PdfSharp.Pdf.PdfPage, Int32> images = page => page.Resources.Elements.GetDictionary("/XObject")?.Elements.Count ?? 0;
+            Assert.Equal(new[] { 0, 1 }, signed.Pages.Cast<PdfSharp.Pdf.PdfPage>().Select(images));
+        }
+
+        [Fact]
         public void ConsentDocumentsAreOnlyThoseOfFormsSharedWithThePortal()
         {
             var templateId = Template("consent", "PDF Document", "consent.rtf");

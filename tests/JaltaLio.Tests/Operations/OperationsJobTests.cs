@@ -111,6 +111,17 @@ namespace JaltaLio.Tests.Operations
         }
 
         [Fact]
+        public void UpgradeRunsALastStatementWithAnApostropheInItsComment()
+        {
+            var id = Int32.Parse(Scripts("1.1.0.0", "ALTER TABLE Patients ADD COLUMN UpgradeNote VARCHAR(50) NULL; UPDATE Versions SET JaltaLio = '1.1.0.0' /* the new version's number */;"));
+
+            client.UpgradeActions.Perform(id, CancellationToken.None, client.LoggedPracticeVersion, client);
+
+            Assert.True(Convert.ToBoolean(client.UpgradeActions.GetById(id)["Completed"]));
+            Assert.Equal("1.1.0.0", client.Versions.GetJaltaLio());
+        }
+
+        [Fact]
         public void FailingUpgradeScriptIsRolledBack()
         {
             var id = Int32.Parse(Scripts("1.2.0.0", "UPDATE Versions SET JaltaLio = '1.2.0.0'; UPDATE NoSuchTable SET x = 1;"));
@@ -216,6 +227,23 @@ namespace JaltaLio.Tests.Operations
                 Assert.Contains("PID|1||" + patientId + "||Doe^Jane", text);
                 Assert.Equal(queueId, client.HL7MessageServerQueueMessages.GetIdByHL7MessageServerIdAndPatientId(serverId, patientId));
             }
+        }
+
+        [Fact]
+        public void EditedPatientReachesTouchMDAsAnUpdate()
+        {
+            var config = client.HL7.GetConfig();
+            config.TouchMDEnabled = true;
+            config.TouchMDFacilityId = "DEMO";
+            config.TouchMDThirdPartyFacilityId = "T1";
+            client.HL7.UpdateConfig(config);
+
+            var patientId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
+            client.Triggers.PatientEdited(patientId, false);
+            client.Triggers.Run();
+
+            using (var touchMD = Partner("touchmd"))
+                Assert.Equal("ADT^A08", touchMD.HL7.GetMessages(0).Rows.Cast<DataRow>().Single()["Text"].ToString().Split('\r', '\n')[0].Split('|')[8]);
         }
 
         [Fact]
