@@ -720,7 +720,7 @@ namespace JaltaLio.DataAccess.Database
                         item.FieldName = "title";
                     }
 
-                    string strSystemIdentification = "createdate|patientid|chartid|patientnumber|patienttype|mainprovider|mainproviderid|pharmacy|pharmname";
+                    string strSystemIdentification = "createdate|patientid|chartid|patientnumber|patienttype|mainprovider|mainproviderid|mainfacility|mainfacilityid|pharmacy|pharmname";
                     if (item.Field == PatientRegistrationField.SystemIdentification)
                     {
                         item.Table = "patients|patientpersonalinfo";
