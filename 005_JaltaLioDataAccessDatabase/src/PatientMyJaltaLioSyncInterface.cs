@@ -70,7 +70,7 @@ namespace JaltaLio.DataAccess.Database
                     {
                         request.Content = httpContent;
 
-                        HttpClient client = new HttpClient();
+                        HttpClient client = httpClient;
                         using (var response = client.SendAsync(request).GetAwaiter().GetResult())
                         {
                             var responseString = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
