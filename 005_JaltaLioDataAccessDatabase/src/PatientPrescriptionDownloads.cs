@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> paramValues = new Dictionary<string, object>()
             {
                 {"?PatientId", nPatientId},
-                {"?EntryDate", dtEntryDate}
+                {"?EntryDate", dtEntryDate.Date}
             };
 
             this.Client.Execute(strQuery, paramValues);
