@@ -286,9 +286,9 @@ namespace JaltaLio.DataAccess.Database
         public int CountNotViewedByAssignedUser(bool bShowAllSecureMessages)
         {
             // Uses the same FromPatient, not-completed and per-user conditions as
-            // GetByUserForMessageListBox, so the count matches that list's row count. It does not
-            // check Viewed.
-            string strSql = "SELECT COUNT(*) AS `count` FROM PatientSecureMessages WHERE FromPatient AND NOT Completed";
+            // GetByUserForMessageListBox, so the count matches that list's not-viewed rows. It
+            // also requires Viewed to be unset.
+            string strSql = "SELECT COUNT(*) AS `count` FROM PatientSecureMessages WHERE FromPatient AND NOT Completed AND NOT Viewed";
 
             if (!bShowAllSecureMessages)
             {
