@@ -874,10 +874,10 @@ namespace JaltaLio.DataAccess.Database
 				// With two words, either order matches, so "Ann Lee" and "Lee Ann" find the same
 				// patient.
 				sql = sql.Replace("WHERE",
-					"WHERE (Patients.LastName LIKE ?Word1 AND Patients.FirstName LIKE ?Word2) OR (Patients.LastName LIKE ?Word2 AND Patients.FirstName LIKE ?Word1)");
+					"WHERE ((Patients.LastName LIKE ?Word1 AND Patients.FirstName LIKE ?Word2) OR (Patients.LastName LIKE ?Word2 AND Patients.FirstName LIKE ?Word1))");
 
 				sqlCount = sqlCount.Replace("WHERE",
-					"WHERE (Patients.LastName LIKE ?Word1 AND Patients.FirstName LIKE ?Word2) OR (Patients.LastName LIKE ?Word2 AND Patients.FirstName LIKE ?Word1)");
+					"WHERE ((Patients.LastName LIKE ?Word1 AND Patients.FirstName LIKE ?Word2) OR (Patients.LastName LIKE ?Word2 AND Patients.FirstName LIKE ?Word1))");
 			}
 
 			else
