@@ -173,7 +173,7 @@ namespace JaltaLio.DataAccess.Database
             // count query gets this same set too, though it has no placeholders.
             var parameters = new Dictionary<string, object> {
                 { "?pageSize", pageSize },
-                { "?pageStart", pageSize * (page - 1) }
+                { "?pageStart", pageSize * Math.Max(page - 1, 0) }
             };
 
             var totalItems = Client.GetDataRow(totalRecordsSql, parameters);
@@ -387,7 +387,7 @@ namespace JaltaLio.DataAccess.Database
 
             var parameters = new Dictionary<string, object> {
                 { "?pageSize", pageSize },
-                { "?pageStart", pageSize * (page - 1) }
+                { "?pageStart", pageSize * Math.Max(page - 1, 0) }
             };
 
             var totalItems = Client.GetDataRow(totalRecordsSql, parameters);
@@ -541,7 +541,7 @@ namespace JaltaLio.DataAccess.Database
 
             var parameters = new Dictionary<string, object> {
                 { "?pageSize", pageSize },
-                { "?pageStart", pageSize * (page - 1) }
+                { "?pageStart", pageSize * Math.Max(page - 1, 0) }
             };
 
             var totalItems = Client.GetDataRow(totalRecordsSql, parameters);
@@ -704,7 +704,7 @@ namespace JaltaLio.DataAccess.Database
 
             var parameters = new Dictionary<string, object> {
                 { "?pageSize", pageSize },
-                { "?pageStart", pageSize * (page - 1) }
+                { "?pageStart", pageSize * Math.Max(page - 1, 0) }
             };
 
             var totalItems = Client.GetDataRow(totalRecordsSql, parameters);
