@@ -38,15 +38,15 @@ namespace JaltaLio.DataAccess.Database
         {
             string strSQL = "INSERT INTO PaymentTypes (Label, OrderNum, Disabled, SendHL7, CodeHL7) VALUES (?label, ?ordernum, ?disabled, ?SendHL7, ?CodeHL7)";
 
-            // Unlike the other methods here, these keys have no leading '?'. They must still bind
+            // Like the other methods here, these keys carry the leading '?' so they bind
             // to the ?-prefixed placeholders above.
             var insertParams = new Dictionary<string, object>()
             {
-                {"label", strLabel},
-                {"ordernum", nOrderNum},
-                {"disabled", bDisabled},
-                {"SendHL7", SendHL7},
-                {"CodeHL7", CodeHL7},
+                {"?label", strLabel},
+                {"?ordernum", nOrderNum},
+                {"?disabled", bDisabled},
+                {"?SendHL7", SendHL7},
+                {"?CodeHL7", CodeHL7},
             };
 
             int nRetVal = Client.Execute(strSQL, insertParams);
