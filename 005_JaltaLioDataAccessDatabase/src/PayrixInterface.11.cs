@@ -63,6 +63,8 @@ namespace JaltaLio.DataAccess.Database
                                 if (nCreditCardsToUpdate > 0)
                                     page += 1;
                             }
+                            else
+                                break;
                         }
                     }
                 }
