@@ -145,9 +145,8 @@ namespace JaltaLio.DataAccess.Database
                 { "?PivotTableId",  nPivotTableId }
             };
             var ret = Client.GetValue<string>(strSql, parameters);
-            // The text is converted to ASCII bytes, so any character outside ASCII becomes a
-            // question mark.
-            return Encoding.ASCII.GetBytes(ret);
+            // The text is converted to UTF-8 bytes, so characters outside ASCII are kept.
+            return Encoding.UTF8.GetBytes(ret);
         }        
 
         /// <summary>
