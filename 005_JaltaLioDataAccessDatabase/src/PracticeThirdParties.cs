@@ -26,8 +26,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 GoToMeetingInterface goToMeetingInterface = new GoToMeetingInterface(Client);
                 strGoToMeetingKey = goToMeetingInterface.CreateGroup(Client.LoggedPracticeMembershipUserName);
-                // A plain INSERT. If a row already exists holding an empty key, this adds a second
-                // row rather than updating that one.
+                // Updates the existing row when one is stored, otherwise adds a new row.
                 Insert(strGoToMeetingKey);
             }
 
@@ -38,7 +37,8 @@ namespace JaltaLio.DataAccess.Database
         private void Insert(string strGoToMeetingKey)
         {
             string strQuery =
-                @"INSERT INTO {PracticesPrefix}practicethirdparties(PracticeId, GoToMeetingKey) VALUES (?PracticeId, ?GoToMeetingKey);";
+                @"UPDATE {PracticesPrefix}practicethirdparties SET GoToMeetingKey = ?GoToMeetingKey WHERE PracticeId = ?PracticeId;
+                  INSERT INTO {PracticesPrefix}practicethirdparties(PracticeId, GoToMeetingKey) SELECT ?PracticeId, ?GoToMeetingKey FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM {PracticesPrefix}practicethirdparties WHERE PracticeId = ?PracticeId);";
 
             var diPars = new Dictionary<string, object>()
             {
