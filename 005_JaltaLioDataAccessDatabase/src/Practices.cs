@@ -2214,7 +2214,7 @@ namespace JaltaLio.DataAccess.Database
             DataRow dr = getByMembershipUserName(Client.LoggedPracticeMembershipUserName);
             // getByMembershipUserName only matches enabled practices, so dr is null for a disabled
             // or unknown practice.
-            int nVersionId = Convert.ToInt32(dr["VersionId"]);
+            int nVersionId = dr != null ? Convert.ToInt32(dr["VersionId"]) : 0;
             if (nVersionId > 0)
             {
                 string query = "SELECT Now() As UpdateDate, UpdateHelpUrl FROM Practices.Versions WHERE Id = ?id";
