@@ -109,7 +109,7 @@ namespace JaltaLio.DataAccess.Database
                             LEFT JOIN {PracticesPrefix}Versions AS Versions ON (PracticesVersions.VersionId = Versions.Id)
                             LEFT JOIN {PracticesPrefix}Programs AS Programs ON (PracticesVersions.ProgramId = Programs.Id)
                           WHERE Practices.PracticeId = ?practiceid AND IFNULL(Programs.Name, 'JaltaLio') = 'JaltaLio'
-                            AND versions.SortableName < (SELECT DISTINCT SortableName FROM {PracticesPrefix}Versions WHERE name = ?version);";
+                            AND Versions.SortableName < (SELECT DISTINCT SortableName FROM {PracticesPrefix}Versions WHERE name = ?version);";
             Dictionary<string, object> p = new Dictionary<string, object>();
             p.Add("?practiceid", practiceId);
             p.Add("?version", strVersion);
