@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Database
             // in practices.practices. A practice with no version row, or with no program, counts
             // under 'None' and the default program name.
             string strSQL = @"
-                SELECT DISTINCT
+                SELECT
                     IFNULL(Versions.Name, 'None') AS Name
                 FROM {PracticesPrefix}Practices AS Practices
                     INNER JOIN practices.practices AS PracticesInfo ON Practices.MembershipUserName = PracticesInfo.MembershipUserName
@@ -23,7 +23,8 @@ namespace JaltaLio.DataAccess.Database
                 WHERE IFNULL(Programs.Name, 'JaltaLio') = 'JaltaLio'
                     AND Practices.Disabled = 0 
                     AND Practices.Cloud = 1 
-                ORDER BY Versions.SortableName";
+                GROUP BY IFNULL(Versions.Name, 'None')
+                ORDER BY MIN(Versions.SortableName)";
 
             // Ordered by SortableName rather than Name, so the list follows the sortable form of
             // each version.
