@@ -165,19 +165,27 @@ namespace JaltaLio.DataAccess.Database
         /// <returns></returns>
         public int InsertIfNotExists(string strProblem)
         {
-            // Despite the method name, the statement has no existence check, so calling it twice
-            // with the same name inserts a second row; only the name is set and every other column
-            // takes its table default.
+            // The row is inserted only when no row with the same name exists; only the name is set
+            // and every other column takes its table default.
             string strQuery = @"INSERT INTO Problems (
                                 Problem ) 
-                            VALUES (
-                                ?Problem ) ";
+                            SELECT ?Problem FROM DUAL
+                            WHERE NOT EXISTS (
+                                SELECT 1 FROM Problems WHERE Problem = ?Problem ) ";
 
             var dictionaryParameters = new Dictionary<string, object>() {
                 { "?Problem", strProblem }
             };
 
             var result = Client.Execute(strQuery, dictionaryParameters);
+            // Nothing was inserted when the name exists; its id is returned instead, as callers
+            // store the result as the problem id.
+            if (result <= 0)
+            {
+                DataRow dr = GetByProblem(strProblem);
+                if (dr != null)
+                    result = System.Convert.ToInt32(dr["ProblemId"]);
+            }
             Client.DataSetCaching.Update("Problems");
             Client.CacheClient?.ClearCache("Problems");
             return result;
