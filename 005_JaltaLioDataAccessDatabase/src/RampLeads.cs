@@ -370,7 +370,7 @@ namespace JaltaLio.DataAccess.Database
                             // to the single configured check-in package; one id is resolved
                             // through its procedure category. The list is never empty here, so its
                             // zero-count test never holds.
-                            if (bUseProcedureOfInterest && (lnProcedureCategoryId.Count == 0 || lnProcedureCategoryId.Count > 1))
+                            if (!bUseProcedureOfInterest || lnProcedureCategoryId.Count == 0 || lnProcedureCategoryId.Count > 1)
                             {
                                 lsTemplatesId.Add(nCheckInTemplatePackageId);
                             }
