@@ -183,9 +183,8 @@ namespace JaltaLio.DataAccess.Database
                 this.httpClient = new HttpClient();
                 this.bearerToken = token;
 
-                // The call's outcome is judged only by whether an exception is thrown. The HTTP
-                // status code is not checked, so an error response that still parses as a string
-                // counts as success.
+                // The call's outcome is judged only by whether an exception is thrown. An HTTP
+                // error status code throws, so it counts as failure.
                 this.SendRequest<string>(HttpMethod.Post, $"api/Practice/{practice}/Backup/{backup}");
 
                 ret = true;
@@ -332,6 +331,7 @@ namespace JaltaLio.DataAccess.Database
                     // This call blocks synchronously on the async send and read.
                     using (HttpResponseMessage response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                     {
+                        response.EnsureSuccessStatusCode();
                         return response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                     }
                 }
