@@ -322,11 +322,11 @@ namespace JaltaLio.DataAccess.Database
                     AND Patients.DeletedUserId = 0 
                     AND PatientBillPayments.DeletedUserId = 0 
                     AND PatientBillPayments.Refund = 0 
-                    AND PaymentTypes.Label != 'refund' 
-                    AND PaymentMethods.Label != 'refund' 
+                    AND IFNULL(PaymentTypes.Label,'') != 'refund' 
+                    AND IFNULL(PaymentMethods.Label,'') != 'refund' 
                     AND PatientBillPayments.WriteOff = 0 
-                    AND PaymentTypes.Label != 'write-off' 
-                    AND PaymentMethods.Label != 'write-off'
+                    AND IFNULL(PaymentTypes.Label,'') != 'write-off' 
+                    AND IFNULL(PaymentMethods.Label,'') != 'write-off'
                     AND DATE(PatientBillPayments.PaymentDate) >= DATE(?dtStart) AND DATE(PatientBillPayments.PaymentDate) <= DATE(?dtEnd)
 
                 ORDER BY BillDate, PatientBillId, PatientName, PatientDOB, BillName, Provider, Facility, 
