@@ -396,9 +396,9 @@ namespace JaltaLio.DataAccess.Database
 
             DateTime Date1 = dtStart;
             // The loop walks calendar months starting on the first of dtStart's month, and it
-            // stops once a month start reaches dtEnd. Each month adds one column to all three
+            // stops once a month start passes dtEnd. Each month adds one column to all three
             // field lists.
-            for (Date1 = (new DateTime(dtStart.Year, dtStart.Month, 1)); Date1 < dtEnd; Date1 = Date1.AddMonths(1))
+            for (Date1 = (new DateTime(dtStart.Year, dtStart.Month, 1)); Date1 <= dtEnd; Date1 = Date1.AddMonths(1))
             {
                 DateTime d = Date1;
                 DateTime d2 = Date1.AddMonths(1).AddDays(-1);
