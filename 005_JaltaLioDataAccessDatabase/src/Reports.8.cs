@@ -392,15 +392,13 @@ namespace JaltaLio.DataAccess.Database
                         {
                             new
                             {
-                                // PreviousBalance stays a double. Payments, adjustments and
-                                // patient balance are cast to int, which cuts the fraction toward
-                                // zero, so 12.75 becomes 12 and -3.5 becomes -3.
+                                // Every figure stays a double, so cents are kept.
                                 PreviousBalance = Client.GetValue<double>( filtersBefore, dctParameters ),
                                 SumChargesBalance = Client.GetValue<double>( strChargesQuery, dctParameters ),
-                                SumPaymentsBalance = (int) Client.GetValue<double>( strPaymentsQuery, dctParameters ),
-                                AdjustmentsBalance = (int) Client.GetValue<double>( strAdjusmentsQuery, dctParameters ),
+                                SumPaymentsBalance = Client.GetValue<double>( strPaymentsQuery, dctParameters ),
+                                AdjustmentsBalance = Client.GetValue<double>( strAdjusmentsQuery, dctParameters ),
                                 SumRefundsBalance = Client.GetValue<double>( strRefundsQuery, dctParameters ),
-                                PatientBalance = (int) Client.GetValue<double>( strBalanceFilter, dctParameters ),
+                                PatientBalance = Client.GetValue<double>( strBalanceFilter, dctParameters ),
                                 Payments0To30Amount = Client.GetValue<double>( strChargesPeriod, dctParameters ),
                                 Payments31To60Amount = Client.GetValue<double>( strChargesPeriod2, dctParameters ),
                                 Payments61To90 = Client.GetValue<double>( strChargesPeriod3, dctParameters ),
