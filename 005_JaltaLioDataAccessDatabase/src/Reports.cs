@@ -2016,14 +2016,17 @@ namespace JaltaLio.DataAccess.Database
                                 strLastNameStartsWith = GetValue<string>(parameters, "LastNameEndsWith");
                                 strLastNameEndsWith = GetValue<string>(parameters, "LastNameStartsWith");
                             }
+                            // A single bound stands for both, so both halves filter on that one letter.
+                            if (string.IsNullOrEmpty(strLastNameStartsWith)) strLastNameStartsWith = strLastNameEndsWith;
+                            if (string.IsNullOrEmpty(strLastNameEndsWith)) strLastNameEndsWith = strLastNameStartsWith;
 
-                            if (!string.IsNullOrEmpty(strLastNameStartsWith))
+                            if (!string.IsNullOrEmpty(strLastNameStartsWith) && !string.IsNullOrEmpty(strLastNameEndsWith))
                             {
                                 strSql = strSql.Replace("0=0", "patients.lastname REGEXP '^[" + MySqlHelper.EscapeString(strLastNameStartsWith ?? "") + "-" + MySqlHelper.EscapeString(strLastNameEndsWith ?? "") + "]' AND 0=0");
                                 //EG: LastNameStartsWith=S & LastNameEndsWith=T: patients.lastname REGEXP '^[S-T]'
                             }
 
-                            if (!string.IsNullOrEmpty(strLastNameEndsWith))
+                            if (!string.IsNullOrEmpty(strLastNameStartsWith) && !string.IsNullOrEmpty(strLastNameEndsWith))
                             {
                                 st = st.Replace("0=0", "patients.lastname REGEXP '^[" + MySqlHelper.EscapeString(strLastNameStartsWith ?? "") + "-" + MySqlHelper.EscapeString(strLastNameEndsWith ?? "") + "]' AND 0=0");
                                 //EG: LastNameStartsWith=S & LastNameEndsWith=T: patients.lastname REGEXP '^[S-T]'
@@ -2088,7 +2091,7 @@ namespace JaltaLio.DataAccess.Database
                                                         ChargeDues.PatientId as PatientId2,
                                                         SUM(ChargeDues.PatientBalanceDue) AS ChargeDue
                                                     FROM zPatientChargeDetailTotalPatientInsuranceBalanceDues AS ChargeDues
-                                                    WHERE userid = 1
+                                                    WHERE userid = ?currentuserid
                                                     GROUP BY ChargeDues.PatientId
                                                ) AS ChargeDues ON ChargeDues.PatientId2 = PatientStatementReport.PatientId
                                                LEFT JOIN
