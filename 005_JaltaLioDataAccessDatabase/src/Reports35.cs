@@ -176,13 +176,12 @@ namespace JaltaLio.DataAccess.Database
 				{ "?ReportId", nReportId }
 			};
 
-			// The value can be null when no row matches; ASCII.GetBytes throws on a null string,
+			// The value can be null when no row matches; UTF8.GetBytes throws on a null string,
 			// so callers should check first with GetAllIdsWithReportSql.
 			string maybeNullreportSql = Client.GetValue<string>(sql, parameters);
 
-			// ASCII encoding turns any non-ASCII character into '?', so the bytes do not always
-			// round-trip to the stored text.
-			return System.Text.Encoding.ASCII.GetBytes(maybeNullreportSql);
+			// UTF-8 encoding keeps every character, so the bytes round-trip to the stored text.
+			return System.Text.Encoding.UTF8.GetBytes(maybeNullreportSql);
 		}
 
 		/// <summary>
