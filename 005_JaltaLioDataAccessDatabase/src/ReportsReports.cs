@@ -264,8 +264,9 @@ namespace JaltaLio.DataAccess.Database
             }
 
             // Widens the range to whole days. For example, a start on day D becomes 23:59:59 on
-            // day D-1, and an end on day D becomes 23:59:59 on day D. Because ?StartDate is taken
-            // from the widened start, it then falls on day D-1.
+            // day D-1, and an end on day D becomes 23:59:59 on day D. ?StartDate keeps day D, the
+            // requested start's day.
+            DateTime dtStartDay = dtStart.Date;
             if (!GetValue<bool>(parameters, "DisableWideTimeFrame"))
             {
                 dtStart = dtStart.Date.AddSeconds(-1);
@@ -322,7 +323,7 @@ namespace JaltaLio.DataAccess.Database
             dictCommandParameters.Add("?date4", dtEnd2);
             dictCommandParameters.Add("?date5", dtStart3);
             dictCommandParameters.Add("?date6", dtEnd3);
-            dictCommandParameters.Add("?StartDate", dtStart.Date);
+            dictCommandParameters.Add("?StartDate", dtStartDay);
             dictCommandParameters.Add("?EndDate", dtEnd.Date);
             dictCommandParameters.Add("?currentuserid", base.Client.LoggedUserId);
             dictCommandParameters.Add("?currentuserid2", base.Client.LoggedUserId);
