@@ -576,9 +576,9 @@ namespace JaltaLio.DataAccess.Database
                 {
                     int nDetailId = Convert.ToInt32(drDetail["salespackagedetailid"]);
                     int nProcedureId = Convert.ToInt32(drDetail["ProcedureProductId"]);
-                    // Quantity is truncated to an integer here, so a fractional quantity such as
-                    // 1.5 is priced as 1.
-                    int nQuantity = Convert.ToInt32(drDetail["Quantity"]);
+                    // Quantity is read as a double, so a fractional quantity such as 1.5 is
+                    // priced as 1.5.
+                    double dQuantity = Convert.ToDouble(drDetail["Quantity"]);
                     double dNumHours = Client.Procedures.GetExpNumHoursByIdAndProviderAndServiceFacility(nProcedureId, nProviderId, nFacilityId, false);
                     double dFees = Client.Procedures.GetFeesByIdAndProviderAndServiceFacility(nProcedureId, nProviderId, nFacilityId);
                     // Only procedures with expected hours for this provider and facility are
@@ -588,7 +588,7 @@ namespace JaltaLio.DataAccess.Database
                         double dTotalDiscount = 0;
                         // Rows are read with their current charge type only; the pricing comes
                         // from the provider and facility schedule, not from the stored PriceEach.
-                        double dTotalPrice = nQuantity * dFees;
+                        double dTotalPrice = dQuantity * dFees;
                         DataSet ds = Client.SalesPackageDiscounts.GetDiscountsBySalesPackageDetailId2(nDetailId);
                         if (ds != null && ds.Tables.Count > 0)
                         {
@@ -597,10 +597,12 @@ namespace JaltaLio.DataAccess.Database
                                 double dDiscount = 0;
                                 // Type 0 is a percentage of the total price and any other type is
                                 // a fixed amount. Example: total 500 with 10% and 20 fixed gives a
-                                // discount of 70 and an amount of 430. Type 2 is not multiplied by
-                                // quantity here, unlike in UpdateNewPrice.
+                                // discount of 70 and an amount of 430. Type 2 is multiplied by
+                                // quantity, as in UpdateNewPrice.
                                 if (Convert.ToInt32(dr["DiscountType"]) == 0)
                                     dDiscount = dTotalPrice * (Convert.ToDouble(dr["DiscountValue"]) / 100);
+                                else if (Convert.ToInt32(dr["DiscountType"]) == 2)
+                                    dDiscount = Convert.ToDouble(dr["DiscountValue"]) * dQuantity;
                                 else
                                     dDiscount = Convert.ToDouble(dr["DiscountValue"]);
                                 dTotalDiscount = dTotalDiscount + dDiscount;
@@ -940,8 +942,10 @@ namespace JaltaLio.DataAccess.Database
                     percentDiscount = dNewDiscount / dNewCost;
                 }
             }
-            // If neither branch added a clause, setClause is empty here and the statement has no
-            // assignments. Only the column names come from code; all values go in as parameters.
+            // If neither branch added a clause, there is nothing to rescale and no statement is
+            // run. Only the column names come from code; all values go in as parameters.
+            if (setClause.Length == 0)
+                return;
             string strSQL = @"UPDATE salespackagedetails SET 
                             " + setClause + @"
                              WHERE salespackageid = ?salespackageid AND chargetypeid = ?chargetypeid";
