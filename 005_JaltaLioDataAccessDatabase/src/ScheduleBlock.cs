@@ -425,7 +425,7 @@ namespace JaltaLio.DataAccess.Database
         /// <summary>
         /// Each marked block is cut into date ranges around its exception dates. Each added date
         /// becomes its own one-day copy, and the original row is deleted once any range copy
-        /// exists.
+        /// exists or every day of its range is an exception.
         /// </summary>
         private void splitByExceptions()
         {
@@ -491,17 +491,21 @@ namespace JaltaLio.DataAccess.Database
                             if (dtException > dtCalculatedEndDate.GetValueOrDefault(new DateTime(9999, 12, 31)))
                                 continue;
                             dtTempEndDate = dtException.AddDays(-1);
-                            // This compares against the block's original start, not the start of
-                            // the current range.
-                            if (dtStartDate > dtTempEndDate)
+                            // This compares against the start of the current range. An empty
+                            // range is skipped, and the next range starts after this exception.
+                            if (dtTempStartDate > dtTempEndDate)
+                            {
+                                if (dtTempStartDate.Date <= dtException.Date)
+                                    dtTempStartDate = dtException.AddDays(1);
                                 continue;
+                            }
                             bNewInserted = true;
                             this.insertByExceptions(nScheduleBlockId, dtTempStartDate, dtTempEndDate, false);
                             dtTempStartDate = dtException.AddDays(1);
                         }
                         // The range left after the last exception is copied only if it starts
-                        // before the end date. With an open end, its end stays null.
-                        if (dtTempStartDate < dtCalculatedEndDate.GetValueOrDefault(new DateTime(9999, 12, 31)))
+                        // on or before the end day. With an open end, its end stays null.
+                        if (dtTempStartDate.Date <= dtCalculatedEndDate.GetValueOrDefault(new DateTime(9999, 12, 31)).Date)
                         {
                             bNewInserted = true;
                             this.insertByExceptions(nScheduleBlockId, dtTempStartDate, dtCalculatedEndDate, false);
@@ -521,10 +525,9 @@ namespace JaltaLio.DataAccess.Database
                             this.insertByExceptions(nScheduleBlockId, dtAdditional, dtAdditional, true);
                         }
 
-                        // The original row is deleted only after at least one range copy was
-                        // written. If only added dates were copied, the original row stays as it
-                        // is.
-                        if (bNewInserted)
+                        // The original row is deleted after at least one range copy was
+                        // written, or when exceptions cover every day of its range.
+                        if (bNewInserted || dtTempStartDate.Date > dtCalculatedEndDate.GetValueOrDefault(new DateTime(9999, 12, 31)).Date)
                         {
                             this.Delete(nScheduleBlockId);
                         }
