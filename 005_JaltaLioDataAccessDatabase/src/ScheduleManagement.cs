@@ -1486,6 +1486,10 @@ namespace JaltaLio.DataAccess.Database
 				{
 					// The interval is measured in calendar months from the start date, as in
 					// GetMonthDiff.
+					if (dtReturn.Day < nPatternDayOfMonth && nPatternDayOfMonth <= DateTime.DaysInMonth(dtReturn.Year, dtReturn.Month))
+					{
+						dtReturn = new DateTime(dtReturn.Year, dtReturn.Month, nPatternDayOfMonth);
+					}
 					while (dtReturn.Day != nPatternDayOfMonth || GetMonthDiff(dtStartDate.Value.Date, dtReturn.Date) % nPatternInterval != 0)
 					{
 						// When the target day does not exist in a month, AddMonths clamps the date
@@ -1506,6 +1510,11 @@ namespace JaltaLio.DataAccess.Database
 				{
 					// Each step jumps to the N-th weekday of the next month, so at most one
 					// candidate per month is tested.
+					DateTime dtMonthOccurrence = GetMonthlyOccurrence(dtReturn.Year, dtReturn.Month, nPatternDaysOfWeek, nPatternOccurrenceInMonth);
+					if (dtReturn.Date <= dtMonthOccurrence)
+					{
+						dtReturn = dtMonthOccurrence;
+					}
 					while (dtReturn != GetMonthlyOccurrence(dtReturn.Year, dtReturn.Month, nPatternDaysOfWeek, nPatternOccurrenceInMonth) ||
 					GetMonthDiff(dtStartDate.Value.Date, dtReturn.Date) % nPatternInterval != 0)
 					{
@@ -1528,6 +1537,11 @@ namespace JaltaLio.DataAccess.Database
 				{
 					// As in the monthly case, a day missing from that month in a given year stays
 					// clamped and is skipped. A 29 Feb pattern therefore only lands in leap years.
+					if ((dtReturn.Month < nPatternMonthOfYear || (dtReturn.Month == nPatternMonthOfYear && dtReturn.Day < nPatternDayOfMonth)) &&
+						nPatternDayOfMonth <= DateTime.DaysInMonth(dtReturn.Year, nPatternMonthOfYear))
+					{
+						dtReturn = new DateTime(dtReturn.Year, nPatternMonthOfYear, nPatternDayOfMonth);
+					}
 					while (dtReturn.Day != nPatternDayOfMonth || dtReturn.Month != nPatternMonthOfYear)
 					{
 						dtReturn = dtReturn.AddYears(1);
