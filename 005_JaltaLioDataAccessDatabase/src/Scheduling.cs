@@ -1399,7 +1399,8 @@ namespace JaltaLio.DataAccess.Database
 						 WHERE 1=1
 							AND PatientAppointments.Approved = 1 
 							AND Patients.DeletedUserId = 0
-						AND PatientAppointments.ApptId = ?ApptId";
+						AND PatientAppointments.ApptId = ?ApptId
+						 GROUP BY PatientAppointments.ApptId";
 
             Dictionary<string, object> Params = new Dictionary<string, object>() {
                 { "?ApptId", ApptId },
