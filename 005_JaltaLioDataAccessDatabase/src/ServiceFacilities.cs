@@ -468,7 +468,7 @@ namespace JaltaLio.DataAccess.Database
 
             Dictionary<string, object> paramDic = new Dictionary<string, object>
 						{
-							{"?name", strName},
+							{"?name", strNewName},
 							{"?address", strAddress},
 							{"?city", strCity},
 							{"?state", strState},
