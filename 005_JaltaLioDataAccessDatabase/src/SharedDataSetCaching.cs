@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
         private void insert(string strName)
         {
             // This insert does not trim, so a padded name is stored as given.
-            string strSQL = "INSERT INTO datasetcaching (datasetname) VALUES (?datasetname)";
+            string strSQL = "INSERT INTO {SharedTablesPrefix}datasetcaching (datasetname) VALUES (?datasetname)";
             Dictionary<string, object> lstParams = new Dictionary<string, object>() { { "?datasetname", strName } };
             Client.Execute(strSQL, lstParams);
         }
