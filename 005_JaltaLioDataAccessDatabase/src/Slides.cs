@@ -116,8 +116,8 @@ namespace JaltaLio.DataAccess.Database
                 deleteBySlideShowId(nSlideShowId);
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
-                    // Convert.ToInt32 throws on a DBNull value, so a slide row with a null
-                    // SlideStorageId stops the loop partway through.
+                    // A slide row with a null SlideStorageId has no stored file and is skipped.
+                    if (Convert.IsDBNull(dr["SlideStorageId"])) continue;
                     var nSlideStorageId = Convert.ToInt32(dr["SlideStorageId"]);
                     if (nSlideStorageId > 0) Client.Storage.Delete(nSlideStorageId);
                 }
