@@ -971,7 +971,8 @@ namespace JaltaLio.DataAccess.Database
                     FROM sms.practices
                     LEFT JOIN {PracticesPrefix}practices AS pdbcluster ON(pdbcluster.membershipusername = practices.membershipusername)
                     LEFT JOIN {PracticesPrefix}dbclusters ON(pdbcluster.dbclusterid = dbclusters.id)
-                    WHERE practices.Id IN (SELECT DISTINCT PracticeId FROM sms.messages WHERE Deleted = 0 AND IsIncoming = 1)
+                    WHERE (practices.Id IN (SELECT DISTINCT PracticeId FROM sms.messages WHERE Deleted = 0 AND IsIncoming = 1)
+                        OR practices.Id IN (SELECT DISTINCT PracticeId FROM sms.messages WHERE UpdateInPracticeOnSent = 1 AND BodySent IS NOT NULL))
                     AND practices.Id IN (SELECT DISTINCT PracticeId FROM practices.practices WHERE Cloud = 1)
                     AND InterfaceType = ?interfaceType
                 ";
