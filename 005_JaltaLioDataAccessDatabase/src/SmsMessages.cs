@@ -40,14 +40,14 @@ namespace JaltaLio.DataAccess.Database
             }
 
 
-            // PageCount is the matching row count integer-divided by the page size, so 45 threads
-            // at 20 per page give 2, not 3; a partly filled last page is not counted.
+            // PageCount is the matching row count divided by the page size and rounded up, so 45
+            // threads at 20 per page give 3; a partly filled last page is counted.
             string strSQL = @"SELECT 
 	                            SMThreads.practicephonenumber,
 	                            SMThreads.patientphonenumber,
 	                            SMThreads.patientid,
                                     (
-                                        SELECT Count(*) DIV ?pageSize
+                                        SELECT (Count(*) + ?pageSize - 1) DIV ?pageSize
                                         FROM smsmessagethreads AS SMThreads
                                         LEFT JOIN patients AS P ON SMThreads.`patientid` = P.`patientid` 
                                         LEFT JOIN smsmessages AS SMMsgs ON SMThreads.lastmessageid = SMMsgs.id 
@@ -544,6 +544,7 @@ namespace JaltaLio.DataAccess.Database
                                                                 WHERE patientphonenumber = ?patientPhoneNumber
                                                                 AND practicephonenumber = ?practicePhoneNumber
                                                                 AND `read`=0
+                                                                AND patientid = ?patientId
                                                                 AND marketing=?marketingthread)
                             WHERE SmsMessageThreads.patientId = ?patientId AND
                                 SmsMessageThreads.patientphonenumber = ?patientPhoneNumber AND
@@ -617,15 +618,16 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSQL, sqlParameters);
 
-            // NonRead is set to 1 while the count is taken from the messages just reset to unread,
-            // which, as in SetRead, includes other patients on the same numbers.
+            // NonRead is set to 1 while the count is taken from this patient's messages just reset
+            // to unread on the same numbers.
             string strSQL1 = @"UPDATE SMSMessageThreads SET `NonRead` = 1, NonReadCount = (SELECT COUNT(id) 
                                                                 FROM smsmessages 
                                                                 WHERE patientphonenumber = ?patientPhoneNumber
                                                                 AND practicephonenumber = ?practicePhoneNumber
                                                                 AND `read`=0 
                                                                 AND
-                                                                SmsMessages.marketing=?marketing)
+                                                                SmsMessages.marketing=?marketing
+                                                                AND SmsMessages.patientid = ?patientId)
                             WHERE SMSMessageThreads.patientId = ?patientId AND
                                 SMSMessageThreads.patientphonenumber = ?patientPhoneNumber AND
                                 SMSMessageThreads.practicephonenumber = ?practicePhoneNumber AND
@@ -697,7 +699,7 @@ namespace JaltaLio.DataAccess.Database
                     // Only incoming messages are re-completed; messages sent by the practice need
                     // no patient match. GetMessage returns null for a missing id, and that would
                     // fail here.
-                    if (!message.messageSent)
+                    if (!message.messageSent && message.marketing == marketingThread)
                     {
                         List<int> imageIds = Client.SmsReceivedImages.GetAllImageIds(messageId);
                         Client.SmsReceived.MarkIncomingTextAsCompleted(messageId, toPatientId, message.messageDateTime, 0, message.messageText, imageIds);
