@@ -81,12 +81,12 @@ namespace JaltaLio.DataAccess.Database {
         public void Update(int nSnippetID, string strSnippetName, string strSnippetText, bool bInsertLineBreak) {
             string query = "UPDATE Snippets SET SnippetName=?snippetname, SnippetText=?snippettext, InsertLineBreak = ?InsertLineBreak WHERE SnippetId=?snippetid";
 
-            // Unlike Insert, Update stores the text as ASCII bytes, so any character outside ASCII
-            // is replaced with "?".
+            // Like Insert, Update stores the text as a string, so characters outside ASCII are
+            // kept.
             ASCIIEncoding encoding = new ASCIIEncoding();
 
             Dictionary<string, object> parameters = new Dictionary<string, object>()
-            { { "?snippetname", strSnippetName}, {"?snippettext",encoding.GetBytes(strSnippetText) }, {"?snippetid", nSnippetID }, { "?InsertLineBreak", bInsertLineBreak }
+            { { "?snippetname", strSnippetName}, {"?snippettext",strSnippetText }, {"?snippetid", nSnippetID }, { "?InsertLineBreak", bInsertLineBreak }
             };
 
             this.Client.Execute(query, parameters);
