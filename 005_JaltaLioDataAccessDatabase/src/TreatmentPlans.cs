@@ -10,6 +10,10 @@ namespace JaltaLio.DataAccess.Database
     /// </summary>
     public class TreatmentPlans : DataAccessObject, ITreatmentPlans
     {
+        // Ids of the stages whose steps are being loaded on this thread.
+        [ThreadStatic]
+        private static HashSet<int> _stagesBeingLoaded;
+
         public DataSet Get() => 
             Client.GetDataSetByName("TreatmentPlans");
 
@@ -222,7 +226,18 @@ namespace JaltaLio.DataAccess.Database
                     oTreatmentStageSource.MarkAsSkipped = Convert.ToBoolean(dr["markasskipped"]);
                     oTreatmentStageSource.Inquiry = Convert.ToBoolean(dr["Inquiry"]);
                     oTreatmentStageSource.OrderNumAssigned = nOrderNum;
-                    oTreatmentStageSource.TreatmentStageStepsSource = GetTreatmentStageStepsSourceConfiguration(nTreatmentStageId);
+                    var setLoading = _stagesBeingLoaded ?? (_stagesBeingLoaded = new HashSet<int>());
+                    if (setLoading.Add(nTreatmentStageId))
+                    {
+                        try
+                        {
+                            oTreatmentStageSource.TreatmentStageStepsSource = GetTreatmentStageStepsSourceConfiguration(nTreatmentStageId);
+                        }
+                        finally
+                        {
+                            setLoading.Remove(nTreatmentStageId);
+                        }
+                    }
                 }		
             }
 
@@ -254,8 +269,8 @@ namespace JaltaLio.DataAccess.Database
                         oTreatmentStageStepsSource.AssignedToId = Convert.ToInt32(dr1["assignedtoid"]);
                         oTreatmentStageStepsSource.TreatmentStageId = Convert.ToInt32(dr1["treatmentstageid"]);
                         // Loads the stage that owns the step as a full stage, including its own
-                        // steps. If a step points back at the stage being built, this recursion
-                        // does not end.
+                        // steps. A stage that is already being built is loaded without its steps,
+                        // so this recursion ends.
                         oTreatmentStageStepsSource.TreatmentStageSource = GetTreatmentStageConfiguration(Convert.ToInt32(dr1["treatmentstageid"]));
                         oTreatmentStageStepsSource.StepName = Convert.ToString(dr1["stepname"]);
                         oTreatmentStageStepsSource.DisplayName = Convert.ToString(dr1["displayname"]);
