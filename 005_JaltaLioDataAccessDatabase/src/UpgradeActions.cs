@@ -1350,7 +1350,8 @@ namespace JaltaLio.DataAccess.Database
 								// Backup Database 
 								string databaseBackupFileName2 = dataAccessClientSource.UpgradeActions.backupDatabase(nId, cancellationToken);
 								string databaseBackupFileZipName2 = this.zipFile(nId, databaseBackupFileName2, cancellationToken);
-								string backupStoragePath2 = dataAccessClientSource.StorageClient.GetBackupsPath() + strRestoreStoragePath + "/";
+								string backupPath2 = System.DateTime.UtcNow.ToString("yyyyMMdd_HHmmss") + "_" + strMembershipUserName;
+								string backupStoragePath2 = dataAccessClientSource.StorageClient.GetBackupsPath() + backupPath2 + "/";
 								dataAccessClientSource.UpgradeActions.uploadDatabaseBackup(nId, databaseBackupFileZipName2, backupStoragePath2, cancellationToken);
 
 								// Backup Storage 
