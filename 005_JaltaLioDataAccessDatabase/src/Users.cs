@@ -338,7 +338,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             string strEmailNowSignature = Client.GetValue<string>(strQuery, dParams);
-            return Encoding.ASCII.GetBytes(strEmailNowSignature);
+            return strEmailNowSignature == null ? null : Encoding.ASCII.GetBytes(strEmailNowSignature);
         }
 
         public byte[] GetEmailNowSignatureByIdFromStorage(int nUserId)
@@ -1712,10 +1712,9 @@ namespace JaltaLio.DataAccess.Database
                             var result = userRights.Select("RoleName='" + role.Replace("'", "''") + "'");
                             if (result != null)
                             {
-                                // CopyToDataTable throws InvalidOperationException when no rows
-                                // match, so a new role whose source rights list is empty is not
-                                // handled here.
-                                roleRights = result.CopyToDataTable().Rows.Cast<DataRow>().Select(row1 => row1["rightname"].ToString()).ToArray();
+                                // The rights are read straight from the matched rows, so a new
+                                // role whose source rights list is empty gets an empty list.
+                                roleRights = result.Select(row1 => row1["rightname"].ToString()).ToArray();
                             }
                             Client.AccessRights.UpdateAllRightValuesByObjectId(1, roleId, 0);
                             Client.AccessRights.updateArray(1, roleId, roleRights, 1);
