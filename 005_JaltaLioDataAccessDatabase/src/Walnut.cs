@@ -69,7 +69,7 @@ namespace JaltaLio.DataAccess.Database
                     IFNULL(PLPNM.JaltaLioPracticeServiceFacilityId, 0) AS FacilityId
                 FROM Walnut.ProvidersJaltaLioPractices AS PPNP
                     INNER JOIN Walnut.ProvidersLocations AS PL ON (PL.ProviderId = PPNP.ProviderId AND PL.Deleted = 0)
-                    LEFT JOIN Walnut.ProvidersLocationsJaltaLioMapping AS PLPNM ON (PLPNM.ProvidersLocationsId = PL.Id)
+                    LEFT JOIN Walnut.ProvidersLocationsJaltaLioMapping AS PLPNM ON (PLPNM.ProvidersLocationsId = PL.Id AND PLPNM.JaltaLioPracticeId = PPNP.JaltaLioPracticeId)
                 WHERE PPNP.JaltaLioPracticeId = ?PracticeId
                     AND PPNP.Deleted = 0;
                 ";
@@ -471,7 +471,7 @@ namespace JaltaLio.DataAccess.Database
 
         private void UpdateProviderLocation(int nId, string strName)
         {
-            string strQuery = "UPDATE Walnut.ProvidersLocations SET Name = ?strName WHERE Id = ?nId";
+            string strQuery = "UPDATE Walnut.ProvidersLocations SET Name = ?strName, Deleted = 0 WHERE Id = ?nId";
 
             Dictionary<string, object> dicParameters = new Dictionary<string, object>()
             {
@@ -674,9 +674,8 @@ namespace JaltaLio.DataAccess.Database
             string strPublicKey = Convert.ToString(drProvider["PublicKey"]);
             string strSecretKey = Convert.ToString(drProvider["SecretKey"]);
             string strToken = Convert.ToString(drProvider["Token"]);
-            // Convert.ToDateTime throws on a NULL expiry. This happens before the empty-token
-            // check, so a provider row must either carry an expiry or the read will fail.
-            DateTime dtTokenExpirationDateTime = Convert.ToDateTime(drProvider["TokenExpirationDateTime"]);
+            // A NULL expiry is read as the current UTC time, so a new token is requested.
+            DateTime dtTokenExpirationDateTime = drProvider["TokenExpirationDateTime"] == DBNull.Value ? DateTime.UtcNow : Convert.ToDateTime(drProvider["TokenExpirationDateTime"]);
 
             // Generate a new token
             if (String.IsNullOrEmpty(strToken) || IsItToTimeToGenerateNewToken(dtTokenExpirationDateTime))
