@@ -2,6 +2,7 @@ using JaltaLio.DataAccess.Database.Common;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Globalization;
 using System.Net.Http;
 
 namespace JaltaLio.DataAccess.Database
@@ -18,7 +19,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 // Dates go out as yyyy-MM-dd and the amount as a string with exactly two decimals,
                 // so 12.5 is sent as "12.50".
-                var bill = new { firstName, lastName, dob = dob.ToString("yyyy-MM-dd"), phoneNumber, email, amountDue = amountDue.ToString("0.00"), treatmentName, providerAddressInfoExtId, internalBillId, treatmentDate = treatmentDate.ToString("yyyy-MM-dd") };
+                var bill = new { firstName, lastName, dob = dob.ToString("yyyy-MM-dd"), phoneNumber, email, amountDue = amountDue.ToString("0.00", CultureInfo.InvariantCulture), treatmentName, providerAddressInfoExtId, internalBillId, treatmentDate = treatmentDate.ToString("yyyy-MM-dd") };
                 string strBill = Newtonsoft.Json.JsonConvert.SerializeObject(bill);
                 // The request is logged before sending so a failed call can still be matched to
                 // its logged response by requestId.
@@ -38,7 +39,7 @@ namespace JaltaLio.DataAccess.Database
                             // also be JSON objects.
                             dynamic dynObj = Newtonsoft.Json.JsonConvert.DeserializeObject<ExpandoObject>(strResponse);
 
-                            var dynamicDictionary = dynObj as IDictionary<string, object>;
+                            var dynamicDictionary = dynObj as IDictionary<string, object> ?? new Dictionary<string, object>();
 
                             if (response.StatusCode != System.Net.HttpStatusCode.OK)
                             {
