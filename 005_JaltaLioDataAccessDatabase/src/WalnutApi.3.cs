@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Database
               }
               DateTime? completedDate = null;
               DateTime? completedDateInPracticeTimeZone = null;
-              if (obj.ContainsKey("completedDate") && !String.IsNullOrEmpty(result.completedDate))
+              if (obj.ContainsKey("completedDate") && !String.IsNullOrEmpty(Convert.ToString((object)result.completedDate)))
               {
                 ParseDateTimeField(Convert.ToString(result.completedDate), out completedDate, out completedDateInPracticeTimeZone);
               }
