@@ -463,10 +463,11 @@ namespace JaltaLio.DataAccess.Database.Common
 
             if (this.ClockOffsetEnabled)
             {
-                // The offset is written as hh:mm:ss with no sign or days. For example, 1 h 30 min
-                // becomes '01:30:00', so every NOW() is shifted by +1:30 through ADDDATE. The
+                // The offset is written as [-]h:mm:ss, with days folded into the hours. For example,
+                // 1 h 30 min becomes '1:30:00', so every NOW() is shifted by +1:30 through ADDDATE. The
                 // literal goes into the SQL text, not into a parameter.
-                var timeSpanString = ClockOffset.ToString("hh\\:mm\\:ss");
+                var absoluteOffset = ClockOffset.Duration();
+                var timeSpanString = (ClockOffset < TimeSpan.Zero ? "-" : "") + (absoluteOffset.Days * 24 + absoluteOffset.Hours) + absoluteOffset.ToString("\\:mm\\:ss");
                 var offeredNow = "ADDDATE(NOW(), INTERVAL '" + timeSpanString + "' HOUR_SECOND)";
 
                 // The order matters. NOW() is expanded first, and the CURDATE/CURTIME forms then
