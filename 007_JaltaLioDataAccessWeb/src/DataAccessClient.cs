@@ -69,7 +69,7 @@ namespace JaltaLio.DataAccess.Web
             // which comes from this machine's own clock settings.
             LoggedPracticeTimeZone = Token.practiceTimeZone;
             LoggedGroupId = Token.groupId;
-            return false;
+            return true;
         }
 
         /// <summary>
