@@ -209,9 +209,9 @@ namespace JaltaLio.DataAccess.Web
 
             this.Client.Execute<int>(@"DocumentTemplates", "POST", dic);
 
-            // This clears the cache key "DocumentTemplates/InsertFromList", not
-            // "DocumentTemplates", so the list that Get returns is not invalidated by this call.
-            this.Client.CacheClient?.ClearCache("DocumentTemplates/InsertFromList");
+            // This clears the cache key "DocumentTemplates", so the list that Get returns is
+            // invalidated by this call.
+            this.Client.CacheClient?.ClearCache("DocumentTemplates");
         }
 
         /// <summary>
