@@ -61,6 +61,7 @@ namespace JaltaLio.DataAccess.Web
             // nested value under "data".
             Dictionary<string, object> hashWebRequestParams = new Dictionary<string, object>
             {
+                { "userId", userId },
                 { "title", title },
                 { "subTitle", subTitle },
                 { "body", body },
