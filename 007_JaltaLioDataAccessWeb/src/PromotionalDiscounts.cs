@@ -112,32 +112,32 @@ namespace JaltaLio.DataAccess.Web
             if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscounts");
 
-            // Only child caches whose bAll flag is false are cleared. If a flag changes from false
-            // to true, the old child rows stay cached until something else clears them.
-            if (!bAllInvoiceTypes && Client.CacheClient != null)
+            // Every child cache is cleared, since a flag changing from false to true drops the
+            // old child rows on the server.
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountInvoiceTypes");
 
-            if (!bAllFacilities && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountFacilities");
 
-            if (!bAllProcedures && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountProcedures");
 
-            if (!bAllProducts && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountProducts");
 
-            if (!bAllVendors && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountVendors");
 
-            if (!bAllManufacturers && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountManufacturers");
 
-            if (!bAllProductCategories && Client.CacheClient != null)
+            if (Client.CacheClient != null)
                 Client.CacheClient.ClearCache("PromotionalDiscountProductCategories");
         }
 
         /// <summary>
-        /// Only "PromotionalDiscounts" is cleared here. The child caches are left as they are.
+        /// "PromotionalDiscounts" and all child caches are cleared here.
         /// </summary>
         public void DeleteItems(int nPromotionalDiscountId)
         {
@@ -147,7 +147,16 @@ namespace JaltaLio.DataAccess.Web
             };
             Client.Execute("PromotionalDiscounts/DeleteItems", "DELETE", p);
             if (Client.CacheClient != null)
+            {
                 Client.CacheClient.ClearCache("PromotionalDiscounts");
+                Client.CacheClient.ClearCache("PromotionalDiscountInvoiceTypes");
+                Client.CacheClient.ClearCache("PromotionalDiscountFacilities");
+                Client.CacheClient.ClearCache("PromotionalDiscountProcedures");
+                Client.CacheClient.ClearCache("PromotionalDiscountProducts");
+                Client.CacheClient.ClearCache("PromotionalDiscountVendors");
+                Client.CacheClient.ClearCache("PromotionalDiscountManufacturers");
+                Client.CacheClient.ClearCache("PromotionalDiscountProductCategories");
+            }
         }
 
         /// <summary>
