@@ -205,6 +205,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             int tokenTries = 0;
             int wexTries = 0;
             int sessionDetailId = 0;
+            long streamStart = stream.CanSeek ? stream.Position : 0;
 
             // Any URL containing "Reports/" gets a 180 s timeout instead of 100 s. It also never
             // takes the automatic IOException or WebException retries.
@@ -326,6 +327,10 @@ namespace JaltaLio.DataAccess.Web.Common {
 
                                 int bufferSize = 4096;
                                 byte[] buffer = new byte[bufferSize];
+                                if (stream.CanSeek) {
+                                    stream.SetLength(streamStart);
+                                    stream.Position = streamStart;
+                                }
                                 using (Stream responseStream = response.GetResponseStream()) {
                                     while (true) {
                                         if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) {
@@ -462,6 +467,7 @@ namespace JaltaLio.DataAccess.Web.Common {
             int connectionTries = 0;
             int tokenTries = 0;
             int wexTries = 0;
+            long streamStart = stream.CanSeek ? stream.Position : 0;
 
             bool isReport = url.IndexOf("Reports/") >= 0;
 
@@ -557,6 +563,10 @@ namespace JaltaLio.DataAccess.Web.Common {
                                 int chunkLength = 0;
                                 int chunkSize = 4096;
                                 byte[] chunk = new byte[chunkSize];
+                                if (stream.CanSeek) {
+                                    stream.SetLength(streamStart);
+                                    stream.Position = streamStart;
+                                }
                                 using (Stream responseStream = response.GetResponseStream()) {
                                     do {
                                         // The same cancellation and progress rules as the async
@@ -801,9 +811,12 @@ namespace JaltaLio.DataAccess.Web.Common {
                     request.ContentType = MimeMapping.GetMimeMapping("file." + parameters["Request.ContentType.Extension"]?.ToString());
                 }
 
-                // The using block disposes the caller's content stream when it is sent
-                // uncompressed.
-                using (Stream stream = compressRequestStream(request, (Stream)parameters["Request.Content"])) {
+                // The using block disposes only a compressed copy, so the caller's content stream
+                // stays open and is rewound for each attempt.
+                Stream content = (Stream)parameters["Request.Content"];
+                content.Seek(0, SeekOrigin.Begin);
+                Stream stream = compressRequestStream(request, content);
+                using (stream == content ? null : stream) {
                     // This is the size actually sent, after any compression. PN-Content-Length
                     // holds the original size.
                     request.ContentLength = stream.Length;
@@ -861,7 +874,10 @@ namespace JaltaLio.DataAccess.Web.Common {
                     request.ContentType = MimeMapping.GetMimeMapping("file." + parameters["Request.ContentType.Extension"]?.ToString());
                 }
 
-                using (Stream stream = compressRequestStream(request, (Stream)parameters["Request.Content"])) {
+                Stream content = (Stream)parameters["Request.Content"];
+                content.Seek(0, SeekOrigin.Begin);
+                Stream stream = compressRequestStream(request, content);
+                using (stream == content ? null : stream) {
                     request.ContentLength = stream.Length;
 
                     int contentLength = (int)request.ContentLength;
