@@ -30,7 +30,7 @@ namespace JaltaLio.HL7.Compass.Outgoing {
         [HL7Format("yyyyMMdd")]
         public DateTime Timestamp { get; set; }
         [HL7Data("MSH", 9, 1)]
-        [HL7Format(null, null, "ADT")]
+        [HL7Format(null, null, "ACK")]
         public string MessageType { get; set; }
         [HL7Data("MSH", 9, 2)]
         [HL7Format(null, null, "A04")]
