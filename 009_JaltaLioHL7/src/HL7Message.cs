@@ -107,7 +107,10 @@ namespace JaltaLio.HL7
                         // delimiter. This makes the Remove/Insert below replace the whole segment,
                         // which text2 rebuilds starting from its name. It assumes segment names
                         // are three characters.
-                        index = index - 4;
+                        if (index != -1)
+                        {
+                            index = index - 4;
+                        }
                     }
 
                     List<string> types = new List<string>();
@@ -182,10 +185,10 @@ namespace JaltaLio.HL7
             HL7DataAttribute attribute = property.GetCustomAttribute<HL7DataAttribute>();
             HL7FormatAttribute formatAttribute = property.GetCustomAttribute<HL7FormatAttribute>();
             string format = formatAttribute != null ? formatAttribute.Format : null;
-            // A date with no format attribute is written as yyyyMMdd. When a format attribute is
-            // present, its Format is used even if it is null.
+            // A date with no format attribute is written as yyyyMMdd, a time as hhmmss, as Parse
+            // reads it. When a format attribute is present, its Format is used even if it is null.
             string dateTimeFormat = formatAttribute != null ? formatAttribute.Format : "yyyyMMdd";
-            string timeFormat = formatAttribute != null ? formatAttribute.Format : null;
+            string timeFormat = formatAttribute != null ? formatAttribute.Format : "hhmmss";
             string trueValue = formatAttribute != null ? formatAttribute.TrueValue : null;
             string falseValue = formatAttribute != null ? formatAttribute.FalseValue : null;
             string blankValue = formatAttribute != null ? formatAttribute.BlankValue : null;
@@ -204,13 +207,12 @@ namespace JaltaLio.HL7
             else if (propertyType == typeof(bool) || propertyType == typeof(bool?))
             {
                 attributeText = url != null ? url.ToString() : null;
-                // The casts to bool throw when the value is null and a true or false text is
-                // configured.
-                if (!string.IsNullOrEmpty(trueValue) && (bool)url)
+                // The true and false texts apply only when a value is present.
+                if (!string.IsNullOrEmpty(trueValue) && url != null && (bool)url)
                 {
                     attributeText = trueValue;
                 }
-                if (!string.IsNullOrEmpty(falseValue) && !(bool)url)
+                if (!string.IsNullOrEmpty(falseValue) && url != null && !(bool)url)
                 {
                     attributeText = falseValue;
                 }
@@ -221,7 +223,7 @@ namespace JaltaLio.HL7
             }
             else if (propertyType == typeof(TimeSpan) || propertyType == typeof(TimeSpan?))
             {
-                attributeText = url != null ? ((TimeSpan)url).ToString(dateTimeFormat) : null;
+                attributeText = url != null ? ((TimeSpan)url).ToString(timeFormat) : null;
             }
             else if (propertyType.IsEnum)
             {
@@ -367,7 +369,7 @@ namespace JaltaLio.HL7
             HL7DataAttribute attribute = property.GetCustomAttribute<HL7DataAttribute>();
             HL7FormatAttribute propertyAttribute = property.GetCustomAttribute<HL7FormatAttribute>();
             string dateFormat = propertyAttribute != null ? propertyAttribute.Format : "yyyyMMdd";
-            string timeFormat = propertyAttribute != null ? propertyAttribute.Format : "HHmmss";
+            string timeFormat = propertyAttribute != null ? propertyAttribute.Format : "hhmmss";
             string trueValue = propertyAttribute != null ? propertyAttribute.TrueValue : null;
             string falseValue = propertyAttribute != null ? propertyAttribute.FalseValue : null;
             object defaultValue = propertyAttribute != null ? propertyAttribute.DefaultValue : null;
@@ -435,9 +437,8 @@ namespace JaltaLio.HL7
             }
             else if (type.IsEnum)
             {
-                // A missing or empty field makes Enum.Parse throw. No default is applied for
-                // enums.
-                value = Enum.Parse(type, parsedText);
+                // A missing or empty field takes DefaultValue, as for other value types.
+                value = string.IsNullOrEmpty(parsedText) ? defaultValue : Enum.Parse(type, parsedText);
             }
             else if (type.IsPrimitive || type.IsValueType)
             {
@@ -884,7 +885,7 @@ namespace JaltaLio.HL7
             HL7FormatAttribute formatAttribute = property.GetCustomAttribute<HL7FormatAttribute>();
             string format = formatAttribute != null ? formatAttribute.Format : null;
             string dateTimeFormat = formatAttribute != null ? formatAttribute.Format : "yyyyMMdd";
-            string timeFormat = formatAttribute != null ? formatAttribute.Format : null;
+            string timeFormat = formatAttribute != null ? formatAttribute.Format : "hhmmss";
             string trueValue = formatAttribute != null ? formatAttribute.TrueValue : null;
             string falseValue = formatAttribute != null ? formatAttribute.FalseValue : null;
             string blankValue = formatAttribute != null ? formatAttribute.BlankValue : null;
@@ -918,7 +919,7 @@ namespace JaltaLio.HL7
             }
             else if (propertyType == typeof(TimeSpan) || propertyType == typeof(TimeSpan?))
             {
-                attributeText = url != null ? ((TimeSpan)url).ToString(dateTimeFormat) : null;
+                attributeText = url != null ? ((TimeSpan)url).ToString(timeFormat) : null;
             }
             else if (propertyType.IsEnum)
             {
