@@ -64,8 +64,14 @@ namespace JaltaLio.HL7.LabsBioRef
                         currentOrderResult = null;
                         break;
                     case "OBR":
-                        // Every OBR is added to the order opened by the first ORC, so it has to
-                        // come after that ORC.
+                        // Every OBR is added to the order opened by the first ORC. When no ORC came
+                        // before it, an empty order is opened to hold it.
+                        if (currentOrderInfo == null)
+                        {
+                            CommonOrder = new ORUCommonOrderInfo();
+                            currentOrderInfo = CommonOrder;
+                            currentOrderInfo.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                        }
                         ORUOrderDetailInfo newDetail = new ORUOrderDetailInfo();
                         parseProperties(hl7Line, newDetail);
                         currentOrderInfo.OrderDetailInfo.Add(newDetail);
