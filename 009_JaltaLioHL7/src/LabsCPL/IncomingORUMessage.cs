@@ -99,8 +99,14 @@ namespace JaltaLio.HL7.LabsCPL
                     case "OBR":
                         ORUOrderDetailInfo oUOrderDetailInfo = new ORUOrderDetailInfo();
                         this.parseProperties(hl7Line, oUOrderDetailInfo);
-                        // Relies on an ORC having come before this line; commonOrder is set only
-                        // in the ORC case.
+                        // The ORC is optional, so an OBR with no ORC before it gets an empty
+                        // common order to hold its details.
+                        if (commonOrder == null)
+                        {
+                            this.CommonOrder = new ORUCommonOrderInfo();
+                            commonOrder = this.CommonOrder;
+                            commonOrder.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                        }
                         commonOrder.OrderDetailInfo.Add(oUOrderDetailInfo);
                         orderDetail = oUOrderDetailInfo;
                         orderDetail.Results = new List<ObservationResult>();
