@@ -37,8 +37,11 @@ namespace JaltaLio.HL7.LabsLabCorp
             ObservationResult observationResultTemp = null;
             foreach (var hl7Line in hl7Lines)
             {
-                // Lines under three characters, empty ones included, throw here and stop the
-                // parse.
+                // Lines under three characters, empty ones included, are skipped.
+                if (hl7Line.Length < 3)
+                {
+                    continue;
+                }
                 strSegment = hl7Line.Substring(0, 3);
                 switch (strSegment)
                 {
