@@ -25,8 +25,8 @@ namespace JaltaLio.HL7.LabsLabTech
 
 
         /// <summary>
-        /// Reads segments in order and builds the tree as it goes, so each OBR must follow an ORC
-        /// and each OBX must follow an OBR, or the current parent is null and the add throws.
+        /// Reads segments in order and builds the tree as it goes; an OBR with no ORC before it goes
+        /// under an empty order, and each OBX must follow an OBR, or the current parent is null and the add throws.
         /// </summary>
         public void Parse(string[] hl7Lines)
         {
@@ -68,6 +68,11 @@ namespace JaltaLio.HL7.LabsLabTech
                     case "OBR":
                         ORUOrderDetailInfo _orderDetailInfo = new ORUOrderDetailInfo();
                         parseProperties(hl7Line, _orderDetailInfo);
+                        if (orderInfo == null)
+                        {
+                            orderInfo = this.CommonOrder = new ORUCommonOrderInfo();
+                            orderInfo.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                        }
                         orderInfo.OrderDetailInfo.Add(_orderDetailInfo);
                         orderDetailInfo = _orderDetailInfo;
                         orderDetailInfo.Results = new List<ObservationResult>();
@@ -92,7 +97,7 @@ namespace JaltaLio.HL7.LabsLabTech
                         NotesCommentsInfo notesCommentsInfo = new NotesCommentsInfo();
                         parseProperties(hl7Line, notesCommentsInfo);
                         // A note belongs to the most recent OBX if there is one, otherwise to the
-                        // order; an NTE before any ORC is dropped here.
+                        // order; an NTE before any ORC goes to the message.
                         if (observationResultTemp != null)
                         {
                             if (observationResultTemp.NotesComments == null)
@@ -108,6 +113,14 @@ namespace JaltaLio.HL7.LabsLabTech
                                 orderInfo.NotesComments = new List<NotesCommentsInfo>();
                             }
                             orderInfo.NotesComments.Add(notesCommentsInfo);
+                        }
+                        else
+                        {
+                            if (this.NotesComments == null)
+                            {
+                                this.NotesComments = new List<NotesCommentsInfo>();
+                            }
+                            this.NotesComments.Add(notesCommentsInfo);
                         }
                         break;
                     default:
