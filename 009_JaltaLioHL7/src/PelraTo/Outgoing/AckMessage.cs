@@ -19,7 +19,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
     }
 
     /// <summary>
-    /// Defaults to an ADT^A04 header with version 2.6, while the outgoing patient header uses 2.3.
+    /// Defaults to an ACK^A04 header with version 2.6, while the outgoing patient header uses 2.3.
     /// </summary>
     public class HeaderAckInfo
     {
@@ -40,7 +40,7 @@ namespace JaltaLio.HL7.PelraTo.Outgoing
         public DateTime Timestamp { get; set; }
 
         [HL7Data("MSH", 9, 1)]
-        [HL7Format(null, null, "ADT", null)]
+        [HL7Format(null, null, "ACK", null)]
         public string MessageType { get; set; }
 
         [HL7Data("MSH", 9, 2)]
