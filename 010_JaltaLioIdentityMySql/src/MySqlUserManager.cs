@@ -122,8 +122,14 @@ namespace JaltaLio.Identity.MySql
             // Null means leave the password unchanged.
             if (strPassword != null)
             {
-                // AddPassword fails while a password exists, so the old one is removed first. If
-                // AddPassword then fails, the user has no password.
+                // AddPassword fails while a password exists, so the old one is removed first. The
+                // new password is validated before that, so a rejected one keeps the old password.
+                var v_result = this.PasswordValidator.ValidateAsync(strPassword).GetAwaiter().GetResult();
+                if (!v_result.Succeeded)
+                {
+                    throw new MySqlIdentityException(string.Join("\n", v_result.Errors));
+                }
+
                 if (this.HasPassword(user.Id))
                 {
                     var rp_result = this.RemovePassword(user.Id);
