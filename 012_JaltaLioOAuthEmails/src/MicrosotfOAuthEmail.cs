@@ -155,7 +155,8 @@ namespace JaltaLio.OAuthEmails
             // which uses the MSAL client to obtain an unexpired access token.
             var authenticationProvider = new DelegateAuthenticationProvider(async (requestMessage) =>
             {
-                requestMessage.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authResultTask.Result.AccessToken);
+                var authResult = await _clientApp!.AcquireTokenSilent(_scopes, authResultTask.Result.Account).ExecuteAsync();
+                requestMessage.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authResult.AccessToken);
             });
             _graphClient = new GraphServiceClient(authenticationProvider);
         }
@@ -227,6 +228,7 @@ namespace JaltaLio.OAuthEmails
 
             _dataAccessClient.EmailServers.ClearByUserId(_userId);
             _email = "";
+            _graphClient = null;
         }
 
         public override string GetEmail()
@@ -265,7 +267,7 @@ namespace JaltaLio.OAuthEmails
         {            
             // attachment size must be < 3MB. If larger than this then needs to be sent as a large attachment
             //https://learn.microsoft.com/en-us/graph/outlook-large-attachments?tabs=csharp
-            if (contentBytes.Length < 3145728)
+            if (attachments.Sum(a => a.ContentBytes.Length) + contentBytes.Length < 3145728)
             {               
                 attachments.Add(new Microsoft.Graph.FileAttachment
                 {
@@ -294,7 +296,7 @@ namespace JaltaLio.OAuthEmails
 
         /// <summary>
         /// Walks the MIME tree depth-first; the first text/html or text/plain leaf becomes the
-        /// body, and every later leaf becomes an attachment.
+        /// body, and every later leaf, except an HTML alternative to a plain text body, becomes an attachment.
         /// </summary>
         private void convertToMessage(MimeMessage mimeMessage, MimeKit.MimeEntity? mimeEntity, Message message,                
             List<FileAttachment> attachments, 
@@ -351,6 +353,14 @@ namespace JaltaLio.OAuthEmails
                         };
                     }
                 }
+                else if (ap is MimeKit.TextPart textPart && textPart.IsHtml && !ap.IsAttachment && message.Body.ContentType == BodyType.Text)
+                {
+                    message.Body = new ItemBody()
+                    {
+                        Content = mimeMessage.HtmlBody ?? textPart.Text,
+                        ContentType = BodyType.Html,
+                    };
+                }
                 else
                 {
                     string? attachmentName = ap.FileName;
@@ -400,6 +410,22 @@ namespace JaltaLio.OAuthEmails
                     },
 
                     ToRecipients = loadedMessage.To.Mailboxes.Select(m => new Recipient()
+                    {
+                        EmailAddress = new EmailAddress()
+                        {
+                            Address = m.Address
+                        }
+                    }),
+
+                    CcRecipients = loadedMessage.Cc.Mailboxes.Select(m => new Recipient()
+                    {
+                        EmailAddress = new EmailAddress()
+                        {
+                            Address = m.Address
+                        }
+                    }),
+
+                    BccRecipients = loadedMessage.Bcc.Mailboxes.Select(m => new Recipient()
                     {
                         EmailAddress = new EmailAddress()
                         {

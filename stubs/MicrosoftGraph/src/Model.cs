@@ -55,6 +55,8 @@ namespace Microsoft.Graph
     {
         public Recipient From { get; set; }
         public IEnumerable<Recipient> ToRecipients { get; set; }
+        public IEnumerable<Recipient> CcRecipients { get; set; }
+        public IEnumerable<Recipient> BccRecipients { get; set; }
         public string Subject { get; set; }
         public ItemBody Body { get; set; }
         public MessageAttachmentsCollectionPage Attachments { get; set; }
