@@ -674,9 +674,9 @@ namespace JaltaLio.Storage
           new GetVersionsResponseDetail
           {
             Path = v2.Key,
-            LastModified = (v2.Skip(1).FirstOrDefault()?.LastModified) ?? DateTime.MinValue,
-            VersionId = v2.Skip(1).FirstOrDefault()?.VersionId,
-            Deleted = v2.Skip(1).FirstOrDefault()?.Deleted ?? true
+            LastModified = (v2.FirstOrDefault(x => x.LastModified.ToUniversalTime() <= request.ModifiedAfter)?.LastModified) ?? DateTime.MinValue,
+            VersionId = v2.FirstOrDefault(x => x.LastModified.ToUniversalTime() <= request.ModifiedAfter)?.VersionId,
+            Deleted = v2.FirstOrDefault(x => x.LastModified.ToUniversalTime() <= request.ModifiedAfter)?.Deleted ?? true
           }
          );
         }
