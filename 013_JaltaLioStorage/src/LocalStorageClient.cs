@@ -141,8 +141,7 @@ namespace JaltaLio.Storage
 
         /// <summary>
         /// Deletes every cached thumbnail of a file by matching "&lt;filename&gt;_*" in the same
-        /// folder. This also matches other files whose names begin with the same name followed by
-        /// an underscore.
+        /// folder. Only names of the form "&lt;filename&gt;_&lt;width&gt;_&lt;height&gt;&lt;extension&gt;" are deleted.
         /// </summary>
         private void deleteLocalThumbnailsPath(string path, StorageFolder StorageFolder)
         {
@@ -152,8 +151,25 @@ namespace JaltaLio.Storage
             var files = Directory.GetFiles(Path.GetDirectoryName(localPath), pattern);
             foreach (var file in files)
             {
-                File.Delete(file);
+                if (isThumbnailName(Path.GetFileName(file), filename, Path.GetExtension(localPath)))
+                {
+                    File.Delete(file);
+                }
             }
+        }
+
+        private static bool isThumbnailName(string candidate, string filename, string extension)
+        {
+            var prefix = filename + "_";
+            if (!candidate.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
+                || !candidate.EndsWith(extension, StringComparison.OrdinalIgnoreCase)
+                || candidate.Length < prefix.Length + extension.Length)
+            {
+                return false;
+            }
+            var parts = candidate.Substring(prefix.Length, candidate.Length - prefix.Length - extension.Length).Split('_');
+            int number;
+            return parts.Length == 2 && int.TryParse(parts[0], out number) && int.TryParse(parts[1], out number);
         }
 
         /// <summary>
@@ -238,8 +254,8 @@ namespace JaltaLio.Storage
                 // were built from the old image.
                 deleteLocalThumbnailsPath(request.Path, request.StorageFolder);
 
-                // The mirror path is always built from the Practice folder, even for HL7 uploads.
-                var localMirrorPath = getLocalMirrorPath(request.Path);
+                // For HL7 uploads the mirror path keeps the hl7 folder.
+                var localMirrorPath = getLocalMirrorPath(request.StorageFolder == StorageFolder.HL7 ? Path.Combine(PrefixHL7Key, request.Path) : request.Path);
                 if (localMirrorPath != null)
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(localMirrorPath));
@@ -294,12 +310,13 @@ namespace JaltaLio.Storage
             var localPath = getLocalPath(request.Path);
             // File.Create truncates any existing file, so a completed upload replaces the previous
             // content fully.
+            var partsPath = getLocalPathMultiPart(request.Path, request.UploadId);
+            // Parts are joined in ordinal name order, which relies on the zero padding. Gaps
+            // in part numbers are not detected.
+            var partPaths = Directory.GetFiles(partsPath).OrderBy(s => s).ToList();
             using (var output = File.Create(localPath))
             {
-                var partsPath = getLocalPathMultiPart(request.Path, request.UploadId);
-                // Parts are joined in ordinal name order, which relies on the zero padding. Gaps
-                // in part numbers are not detected.
-                foreach (var partPath in Directory.GetFiles(partsPath).OrderBy(s => s))
+                foreach (var partPath in partPaths)
                 {
                     var partData = File.ReadAllBytes(partPath);
                     output.Write(partData, 0, partData.Length);
