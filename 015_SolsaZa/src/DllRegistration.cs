@@ -95,7 +95,11 @@ namespace SolsaZa
                     Console.WriteLine("Unregistration Successful.");
             }
             else
+            {
                 Console.WriteLine("Error occurred : {0:X}.", ret);
+                FreeLibrary(hModule);
+                throw new Exception(string.Format("Error occurred : {0:X}.", ret));
+            }
 
             // Free dll module
 
