@@ -166,11 +166,13 @@ namespace CalvoTia.Pdf {
                 return false;
 
             for( i=0; i<InLen; i++ ) {
+                int first = i;
                 // Process data
                 if( !DflWriteDataByte( dfl, InBuf[i], HuffLit, HuffDist, InBuf, InLen, ref i ) )
                     return false;
-                if( !DflUpdateChecksum( dfl, InBuf[i] ) )
-                    return false;
+                for( int n=first; n<=i; n++ )
+                    if( !DflUpdateChecksum( dfl, InBuf[n] ) )
+                        return false;
             }
 
             // Any runs left ?
@@ -315,7 +317,7 @@ namespace CalvoTia.Pdf {
                             // Both indexes stay in range: MaxExtra is limited by the input end
                             // above, and by a tenth of the window so Start1+k stays below
                             // CircBufLen plus the spare slots.
-                            if( CircData[Start1+k] != InBuf[Start2+k] )
+                            if( Start1+k >= dfl.CircBufLen || CircData[Start1+k] != InBuf[Start2+k] )
                                 break;
                         }
 
@@ -470,12 +472,12 @@ namespace CalvoTia.Pdf {
             // Translate to X86 byte order
             val = DflXlateDWord( val );
 
-            // After the swap in DflXlateDWord, this writes the original value least significant
+            // After the swap in DflXlateDWord, this writes the original value most significant
             // byte first.
-            text[0] = (byte) (val >> 24);
-            text[1] = (byte) ((val >> 16) & 0xFF);
-            text[2] = (byte) ((val >> 8) & 0xFF);
-            text[3] = (byte) (val & 0xFF);
+            text[3] = (byte) (val >> 24);
+            text[2] = (byte) ((val >> 16) & 0xFF);
+            text[1] = (byte) ((val >> 8) & 0xFF);
+            text[0] = (byte) (val & 0xFF);
             if( !DflPutBytes( dfl, text, 4 ) )
                 return false;
             return true;
