@@ -148,7 +148,7 @@ namespace CalvoTia.Pdf
             char[] aChar = new char[33];
             hMetaDC = GetMetaDC();
             int i = win.GetTextFace(hMetaDC, 33, aChar);
-            return new string(aChar, 0, (int)i);
+            return new string(aChar, 0, (int)i).TrimEnd('\0');
         }
 
         internal IntPtr GetMetaDC()
