@@ -129,13 +129,16 @@ namespace CalvoTia.Pdf
             // must stay.
             Win32.SelectObject( hMetaDC, hOldBmp );
             Win32.DeleteObject( hDummyBmp );
-            Win32.DeleteObject( hMetaDC );
+            GdiDeleteDC( hMetaDC );
 
             metafile.Dispose();
             Win32.ReleaseDC( IntPtr.Zero, hDC );
 
 			return true;
 		}
+
+		[DllImport("gdi32.dll", EntryPoint = "DeleteDC")]
+		private static extern bool GdiDeleteDC(IntPtr hdc);
 
 		internal bool DpiEnhMetafileProc(EmfPlusRecordType type, int flags, int DataSize, IntPtr pData, PlayRecordCallback callback)
 		{
