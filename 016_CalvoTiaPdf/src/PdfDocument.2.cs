@@ -887,7 +887,7 @@ namespace CalvoTia.Pdf
 		internal bool DoObject(int flags, int DataSize, System.IntPtr pData)
 		{
 			int ObjectType = flags >> 8;
-			int ObjectId = flags & 0xF;
+			int ObjectId = flags & 0xFF;
 
 			// Ids outside 0..63 are rejected before MetaObject is indexed.
 			if (ObjectId < 0 || ObjectId > 63)
