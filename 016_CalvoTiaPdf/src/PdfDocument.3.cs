@@ -104,8 +104,8 @@ namespace CalvoTia.Pdf {
 				int w2 = Marshal.ReadInt32(IntPtrOffset(pData, off)); off += 4;
 				if (True(w1 & 2)) {
 					off += 24; // the xform
-					off = DoImageObject(flags, idx, pData, DataSize, off);
 				}
+				off = DoImageObject(flags, idx, pData, DataSize, off);
 			}
 			return off;
 		}
@@ -144,7 +144,7 @@ namespace CalvoTia.Pdf {
 			int indents = pp.indents; pp.indents = 0;
 			int obj;
 			PdfField[FieldNo].obj = obj = BeginPdfObject();
-			string pstr = string.Format("<</Type/XObject /SubType/Form /BBox [{0} {1} {2} {3}] /Resources {4} 0 R ",
+			string pstr = string.Format("<</Type/XObject /Subtype/Form /BBox [{0} {1} {2} {3}] /Resources {4} 0 R ",
 				0, 0, PdfField[FieldNo].width, PdfField[FieldNo].height, ObjResource);
 			WritePdfText(pp, pstr, false);
 			bool Compress = PropCompressText;
