@@ -391,8 +391,8 @@ namespace CalvoTia.Pdf
                 FontFileIdx = font[idx].FontFileIdx;
                 int i;
 
-                maxuniendidx = FontFile[FontFileIdx].TotalGlyphs;
-                pgid = FontFile[FontFileIdx].glyph;
+                maxuniendidx = FontFileIdx >= 0 ? FontFile[FontFileIdx].TotalGlyphs : 0;
+                pgid = FontFileIdx >= 0 ? FontFile[FontFileIdx].glyph : null;
 
                 WritePdfText(pPdf, "/DW 1100", false);
                 WritePdfText(pPdf, "/W[", false);
@@ -402,7 +402,8 @@ namespace CalvoTia.Pdf
                 // has the form "cid [w]", with the glyph id used as the CID under the Identity
                 // map.
                 pgwidth = new int[maxuniendidx + 1];
-                GetGlyphWidth(FontFileIdx, pgid, maxuniendidx, pgwidth, false); // Horizontal
+                if (FontFileIdx >= 0)
+                    GetGlyphWidth(FontFileIdx, pgid, maxuniendidx, pgwidth, false); // Horizontal
                 for (i = 0; i < maxuniendidx; i++)
                 {
                     s = string.Format("{0} [{1}] ", pgid[i],
