@@ -122,12 +122,20 @@ namespace CalvoTia.Pdf
           font[i].lFont.lfWeight,
           True(font[i].lFont.lfStrikeOut) ? 'Y' : 'N');
         this.WritePdfText(pPdf, sz, false);
-        this.WritePdfText(pPdf, "/TextColor[", false);
-        this.WriteColor2((uint)mcid[i].TextColor, false, true);
-        this.WritePdfText(pPdf, "] ", false);
-        this.WritePdfText(pPdf, "/BackgroundColor[", false);
-        this.WriteColor2((uint)mcid[i].BkColor, false, true);
-        this.WritePdfText(pPdf, "] ", false);
+        // Colours come from the last mcid that uses this font, if any.
+        int cm = -1;
+        for (j = 0; j < TotalMcids; j++)
+          if (mcid[j].FontId == i)
+            cm = j;
+        if (cm >= 0)
+        {
+          this.WritePdfText(pPdf, "/TextColor[", false);
+          this.WriteColor2((uint)mcid[cm].TextColor, false, true);
+          this.WritePdfText(pPdf, "] ", false);
+          this.WritePdfText(pPdf, "/BackgroundColor[", false);
+          this.WriteColor2((uint)mcid[cm].BkColor, false, true);
+          this.WritePdfText(pPdf, "] ", false);
+        }
         sz = string.Format("/Italic/{0}", True(font[i].lFont.lfItalic) ? 'Y' : 'N');
         this.WritePdfText(pPdf, sz, false);
         sz = string.Format("/Underline/{0}", True(font[i].lFont.lfUnderline) ? 'Y' : 'N');
@@ -173,10 +181,10 @@ namespace CalvoTia.Pdf
             "/EndIndent {0}/O/Layout/SpaceAfter {1}/SpaceBefore {2}/StartIndent {3}/TextAlign/{4}/TextIndent {5}/WritingMode /{6}",
             FloatToStr(Elements[i].RightIndent / 20.0f),
             FloatToStr(Elements[i].SpaceAfter / 20.0f),
-            FloatToStr(Elements[i].SpaceBefore),
+            FloatToStr(Elements[i].SpaceBefore / 20.0f),
             FloatToStr(Elements[i].LeftIndent / 20.0f + Elements[i].FirstIndent / 20.0f),
             TextAlign,
-            FloatToStr(Elements[i].LeftIndent / 20.0f),
+            FloatToStr(Elements[i].FirstIndent / 20.0f),
             WritingMode);
           this.WritePdfText(pPdf, sz, true);
           this.WritePdfText(pPdf, ">>", false);
