@@ -297,19 +297,29 @@ namespace CalvoTia.Pdf
 				BitCountOrg=bm.biBitCount;
 				if(BitCountOrg>0&&BitCountOrg<=8)
 				{
-					// The colour table starts right after the header, with 1<<bits entries.
+					// The colour table starts right after the header, with biClrUsed entries, or
+					// 1<<bits entries when biClrUsed is zero.
 					// Entries whose index lies beyond the current table size keep the default
 					// zeroed value.
 					pBitsPtr=new IntPtr((long)pInfoPtr+Marshal.SizeOf(bm));
 
 					palNum1=1<<BitCountOrg;
+					int palRead=palNum1;
+
+					if(bm.biClrUsed>0&&bm.biClrUsed<palNum1)
+					{
+						palRead=(int)bm.biClrUsed;
+					}
 
 					pColor=new PdfConverter.RGBQUAD[palNum1];
 
 					for(n=0;n<palNum1;n++)
 					{
 						pColor[n]=new PdfConverter.RGBQUAD();
-						pColor[n]=(PdfConverter.RGBQUAD)Marshal.PtrToStructure(new IntPtr((long)pBitsPtr+n*Marshal.SizeOf(pColor[n])),typeof(PdfConverter.RGBQUAD));
+						if(n<palRead)
+						{
+							pColor[n]=(PdfConverter.RGBQUAD)Marshal.PtrToStructure(new IntPtr((long)pBitsPtr+n*Marshal.SizeOf(pColor[n])),typeof(PdfConverter.RGBQUAD));
+						}
 					}
 				}
 
@@ -363,12 +373,23 @@ namespace CalvoTia.Pdf
 					{
 						if(IsImplementedRop(dwRop))
 						{
-							// In the packed path, each row copies WidthBytes bytes starting at the
-							// row start. SrcX is not applied here, so the kept bytes always begin
-							// at column 0.
+							// In the packed path, each row copies WidthBytes bytes starting at bit
+							// SrcX*biBitCount of the row, shifted so the kept bytes begin at
+							// column SrcX.
+							int BitOffset=SrcX*bm.biBitCount;
+							int ByteStart=StartTop+BitOffset/8;
+							int BitShift=BitOffset%8;
+
 							for(l=0;l<WidthBytes;l++)
 							{
-								pArray[o+l]=pImage[StartTop+l];
+								int v=pImage[ByteStart+l]<<BitShift;
+
+								if(BitShift!=0&&ByteStart+l+1<pImage.Length)
+								{
+									v|=pImage[ByteStart+l+1]>>(8-BitShift);
+								}
+
+								pArray[o+l]=(byte)v;
 							}
 
 							o+=WidthBytes;
