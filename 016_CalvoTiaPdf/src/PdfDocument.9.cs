@@ -408,7 +408,7 @@ namespace CalvoTia.Pdf
 
                 // The colour-key mask gives each channel as a min and max pair; min equals max, so
                 // only this exact colour is masked.
-                s = string.Format(" /Mask [{0} {1} {2} {3} {4} {5}] ", major2[0], major2[1], major2[2], major2[0], major2[1], major2[2]);
+                s = string.Format(" /Mask [{0} {1} {2} {3} {4} {5}] ", major2[0], major2[0], major2[1], major2[1], major2[2], major2[2]);
                 WritePdfText(o, s, true);
             }
             else if (pict[idx].HasAlphaChannel && !pict[idx].IsAlphaChannel
