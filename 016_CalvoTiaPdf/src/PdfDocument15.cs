@@ -303,7 +303,7 @@ public partial class PdfDocument : DrawingOperations
         WritePdfDict("V", "Sample Text", 0, true, FieldObj);
       }
       WritePdfDict("DA", "0 0 1 rg /F0 14 Tf ", 0, true, FieldObj);
-      WritePdfText(p, buf);
+      WritePdfText(p, "");
 
       p.indents = p.indents -2;
       WritePdfText(p, ">>");
