@@ -139,6 +139,7 @@ namespace CalvoTia.Pdf
             [DllImport("gdi32.dll")] internal static extern IntPtr CreateBitmap(int nWidth, int nHeight, uint nPlanes, uint nBitCount, byte[] lpBits);
             [DllImport("gdi32.dll")] internal static extern IntPtr SelectObject(IntPtr hdc, IntPtr h);
             [DllImport("gdi32.dll")] internal static extern bool DeleteObject(IntPtr ho);
+            [DllImport("gdi32.dll")] internal static extern bool DeleteDC(IntPtr hdc);
             [DllImport("gdi32.dll")] internal static extern int GetDeviceCaps(IntPtr hdc, int index);
             [DllImport("gdi32.dll", CharSet = CharSet.Unicode)] internal static extern IntPtr CreateFontIndirect(ref LOGFONT lf);
             [DllImport("gdi32.dll")] internal static extern IntPtr CreateRectRgn(int x1, int y1, int x2, int y2);

@@ -389,7 +389,7 @@ namespace CalvoTia.Pdf
 	        // The original bitmap is selected back before the bitmap and DC are deleted.
 	        Win32.SelectObject(hMetaDC, oldhbitmap);
             Win32.DeleteObject(hbitmap);
-            Win32.DeleteObject(hMetaDC);
+            Win32.DeleteDC(hMetaDC);
 
 	        if( pPdf.StateCount > 0) {
                 WritePdfText(pPdf, "Q ", true);
