@@ -231,9 +231,9 @@ namespace CalvoTia.Pdf
             // caller asks.
             if (!Context.encrypt) DoEncrypt = false;
             
-            // Encrypted values skip escaping because they go out as hex, where parentheses and
-            // backslashes need no quoting.
-            string pVal = pValIn == null ? null : (DoEncrypt ? pValIn : StrToPdfStr(pValIn));
+            // Encrypted and Unicode values skip escaping because they go out as hex, where
+            // parentheses and backslashes need no quoting.
+            string pVal = pValIn == null ? null : ((DoEncrypt || IsUnicode) ? pValIn : StrToPdfStr(pValIn));
             int len = pVal == null ? 0 : pVal.Length;
             if (pVal != null)
             {
@@ -352,6 +352,7 @@ namespace CalvoTia.Pdf
             else
             {
                 WritePdfText(pPdf, "(", false);
+                str = str.Replace("\\", "\\\\");
                 str = str.Replace("(", "\\(");
                 str = str.Replace(")", "\\)");
                 WritePdfText(pPdf, str, false);
