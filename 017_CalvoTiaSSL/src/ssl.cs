@@ -309,7 +309,7 @@ namespace CalvoTia.SSL
 			tr = tempx / z;
 			ro = tempx % z;
 
-			if(ro >= z >> 1)
+			if(ro * 2 >= z)
 				tr++;
 
 			return((int) tr);
