@@ -131,7 +131,7 @@ namespace CalvoTia.TE {
             if ((e.CurFrame = GetFrame(j)) < 0) {
                 subflag = false;
                 for (i = j - 1; i >= 0; i--) {
-                    if ((e.CurFrame = GetFrame(i)) > 0) {
+                    if ((e.CurFrame = GetFrame(i)) >= 0) {
                         e.frame[e.CurFrame].PageLastLine = e.CurLine;
                         subflag = true;
                         break;
