@@ -103,7 +103,7 @@ PrintOneLine(int LineNo, Graphics gr, int BeginX, int BeginY,
                 }
             }
 
-            if (!ForceBreak && True(e.TerOpFlags2 & 128) && i > 0 && e.ScrRtl &&
+            if (!ForceBreak && True(e.TerOpFlags2 & 128) && i > 0 && i < len && e.ScrRtl &&
                 e.CurScrSeg >= 0 && e.pScrSeg[e.CurScrSeg].rtl && e.pScrSeg[e.CurScrSeg].rtlch) {
                 if (IsRtlChar(ptr[i-1]) && !IsRtlChar(ptr[i]))
                     ForceBreak = true;
@@ -160,7 +160,7 @@ PrintOneLine(int LineNo, Graphics gr, int BeginX, int BeginY,
 
             }
 
-            if (!ForceBreak && CurFmt == PrevFmt && e.TerFont[CurFmt].CharSet == 129 && True(e.TerFont[CurFmt].style & 2)) {
+            if (!ForceBreak && i < len && CurFmt == PrevFmt && e.TerFont[CurFmt].CharSet == 129 && True(e.TerFont[CurFmt].style & 2)) {
                 bool flag1 = ptr[i] > 255;
                 bool flag2 = PrevChar > 255;
                 if (flag1 != flag2)
