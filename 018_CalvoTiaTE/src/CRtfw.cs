@@ -475,7 +475,7 @@ namespace CalvoTia.TE
             if (NewBkColor != PrevBkColor)
             {
                 for (ColorIndex = 0; ColorIndex < rtf.TotalColors; ColorIndex++)
-                    if (rtf.color[ColorIndex].color == NewBkColor) break;
+                    if (IsSameColor(rtf.color[ColorIndex].color, NewBkColor)) break;
                 if (ColorIndex == rtf.TotalColors) ColorIndex = 0;
                 if (!WriteRtfControl(rtf, "cbpat", 1, ColorIndex)) return false;
             }
