@@ -41,6 +41,14 @@ namespace JaltaLio.Tests.DatabaseJobs
         }
 
         [Fact]
+        public void AProblemRecordedTwiceIsStoredOnceUnderOneId()
+        {
+            var problem = client.Problems.InsertIfNotExists("Migraine");
+            Assert.Equal(problem, client.Problems.InsertIfNotExists("Migraine"));
+            Assert.Equal(problem, Convert.ToInt32(client.Problems.GetByProblem("Migraine")["ProblemId"]));
+        }
+
+        [Fact]
         public void TheCcdHoldsThePatientAndEverySectionWithTheChartItemsGiven()
         {
             var id = AddPatient();
