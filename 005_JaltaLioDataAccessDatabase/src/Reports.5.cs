@@ -294,11 +294,11 @@ namespace JaltaLio.DataAccess.Database {
                     AND Patients.DeletedUserId = 0
                     AND PatientBillPayments.DeletedUserId = 0
                     AND PatientBillPayments.Refund = 0
-                    AND PaymentTypes.Label != 'refund'
-                    AND PaymentMethods.Label != 'refund'
+                    AND IFNULL(PaymentTypes.Label, '') != 'refund'
+                    AND IFNULL(PaymentMethods.Label, '') != 'refund'
                     AND PatientBillPayments.WriteOff = 0
-                    AND PaymentTypes.Label != 'write-off'
-                    AND PaymentMethods.Label != 'write-off'
+                    AND IFNULL(PaymentTypes.Label, '') != 'write-off'
+                    AND IFNULL(PaymentMethods.Label, '') != 'write-off'
                     AND DATE(PatientBillPayments.PaymentDate) >= DATE(?dtStart) AND DATE(PatientBillPayments.PaymentDate) <= DATE(?dtEnd)
             ";
 
@@ -408,8 +408,8 @@ namespace JaltaLio.DataAccess.Database {
                         AND Patients.DeletedUserId = 0
                         AND PatientBillPayments.DeletedUserId = 0
                         AND PatientBillPayments.Refund = 0
-                        AND PaymentTypes.Label != 'refund'
-                        AND PaymentMethods.Label != 'refund'
+                        AND IFNULL(PaymentTypes.Label, '') != 'refund'
+                        AND IFNULL(PaymentMethods.Label, '') != 'refund'
                         AND (PatientBillPayments.WriteOff = 1 OR PaymentTypes.Label = 'write-off' OR PaymentMethods.Label = 'write-off')
                         AND DATE(PatientBillPayments.PaymentDate) >= DATE(?dtStart) AND DATE(PatientBillPayments.PaymentDate) <= DATE(?dtEnd)
 
@@ -475,8 +475,8 @@ namespace JaltaLio.DataAccess.Database {
                     AND Patients.DeletedUserId = 0
                     AND PatientBillPayments.DeletedUserId = 0
                     AND PatientBillPayments.WriteOff = 0
-                    AND PaymentTypes.Label != 'write-off'
-                    AND PaymentMethods.Label != 'write-off'
+                    AND IFNULL(PaymentTypes.Label, '') != 'write-off'
+                    AND IFNULL(PaymentMethods.Label, '') != 'write-off'
                     AND DATE(PatientBillPayments.PaymentDate) >= DATE(?dtStart) AND DATE(PatientBillPayments.PaymentDate) <= DATE(?dtEnd)
                     AND ((PatientBillPayments.Refund = 1 AND PatientBillPayments.PatientBillPaymentIdOriginal IN (SELECT PatientBillPaymentId FROM PatientBillPayments WHERE InsurancePayment = 1)) OR (PatientBillPayments.Refund = 1 OR PaymentTypes.Label = 'refund' OR PaymentMethods.Label = 'refund') AND NOT (PatientBillPayments.Refund = 1 AND PatientBillPayments.PatientBillPaymentIdOriginal IN (SELECT PatientBillPaymentId FROM PatientBillPayments WHERE InsurancePayment = 1)))
                 ";

@@ -75,11 +75,11 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.Refund = 0 AND
-                                                PaymentTypes.Label != 'refund' AND
-                                                PaymentMethods.Label != 'refund' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'refund' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'refund' AND
                                                 PatientBillPayments.WriteOff = 0 AND
-                                                PaymentTypes.Label != 'write-off' AND
-                                                PaymentMethods.Label != 'write-off'";
+                                                IFNULL(PaymentTypes.Label, '') != 'write-off' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'write-off'";
 
                 if (strProviders.Length > 0)
                 {
@@ -121,8 +121,8 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.Refund = 0 AND
-                                                PaymentTypes.Label != 'refund' AND
-                                                PaymentMethods.Label != 'refund' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'refund' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'refund' AND
                                                 (
                                                     PatientBillPayments.WriteOff = 1 OR
                                                     PaymentTypes.Label = 'write-off' OR
@@ -157,8 +157,8 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.WriteOff = 0 AND
-                                                PaymentTypes.Label != 'write-off' AND
-                                                PaymentMethods.Label != 'write-off' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'write-off' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'write-off' AND
                                                 (
                                                     PatientBillPayments.Refund = 1 OR
                                                     PaymentTypes.Label = 'refund' OR
