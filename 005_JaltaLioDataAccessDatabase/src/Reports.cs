@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Database
             int nType = Convert.ToInt32(dr["ReportType"]), nSubType = Convert.ToInt32(dr["ReportSubType"]);
             int nStorageId = Convert.ToInt32(dr["ReportSqlStorageId"]);
             string strReportName = Convert.ToString(dr["ReportName"]);
-            string strSql = Encoding.ASCII.GetString(Client.Storage.Download(nStorageId));
+            string strSql = Encoding.UTF8.GetString(Client.Storage.Download(nStorageId));
             string strSortSql = Convert.ToString(dr["ReportSortSql"]);
             String strSqlFinal;
 
@@ -1734,7 +1734,7 @@ namespace JaltaLio.DataAccess.Database
                             if (dr_ageing_Visit != null)
                             {
                                 int nrptsqles = Convert.ToInt32(dr_ageing_Visit["ReportSqlStorageId"]);
-                                strageing_Visist_sql = Encoding.ASCII.GetString(Client.Storage.Download(nrptsqles));
+                                strageing_Visist_sql = Encoding.UTF8.GetString(Client.Storage.Download(nrptsqles));
                             }
 
                             // 2.
@@ -1985,7 +1985,7 @@ namespace JaltaLio.DataAccess.Database
                             if (dr_age != null)
                             {
                                 int ag = Convert.ToInt32(dr_age["ReportSqlStorageId"]);
-                                st = Encoding.ASCII.GetString(Client.Storage.Download(ag));
+                                st = Encoding.UTF8.GetString(Client.Storage.Download(ag));
                             }
 
                             if (this.GetValue<bool>(parameters, "DateRange"))

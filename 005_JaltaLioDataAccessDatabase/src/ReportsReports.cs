@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Database
             int nPivotTableSqlStorageId = Convert.ToInt32(drPivotTable["PivotTableSqlStorageId"]);
             // The stored SQL text is read as ASCII bytes, so each byte becomes one character of
             // the query.
-            string query = System.Text.Encoding.ASCII.GetString(Client.Storage.Download(nPivotTableSqlStorageId));
+            string query = System.Text.Encoding.UTF8.GetString(Client.Storage.Download(nPivotTableSqlStorageId));
             string strPivotTableSortSql = Convert.ToString(drPivotTable["PivotTableSortSql"]);
             string strPivotTableName = Convert.ToString(drPivotTable["PivotTableName"]);
 

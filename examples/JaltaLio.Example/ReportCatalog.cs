@@ -33,7 +33,7 @@ namespace JaltaLio.Example
                     var sql = File.ReadAllText(args[3]);
                     var row = client.Reports35.GetByNameAndType(args[0], type);
                     var report = row != null ? Convert.ToInt32(row["ReportId"]) : client.Reports35.Insert(args[0], type, subType, "", "", "en-US", false);
-                    client.Storage.Upload(client.Reports35.GetReportSqlStorageIdById(report), Encoding.ASCII.GetBytes(sql));
+                    client.Storage.Upload(client.Reports35.GetReportSqlStorageIdById(report), Encoding.UTF8.GetBytes(sql));
                     Console.WriteLine("report " + report + " " + args[0] + " (type " + type + ", sub type " + subType + ")");
                     // Filters are true/false, whole numbers or lists of ids as the report's sub type reads them.
                     var filters = new Dictionary<String, Object>();
