@@ -1557,6 +1557,11 @@ namespace JaltaLio.DataAccess.Database
 				}
 				else if (nPatternType == RecurrencePatternType.Calculated)
 				{
+					DateTime dtYearOccurrence = GetMonthlyOccurrence(dtReturn.Year, nPatternMonthOfYear, nPatternDaysOfWeek, nPatternOccurrenceInMonth);
+					if (dtReturn.Date <= dtYearOccurrence)
+					{
+						dtReturn = dtYearOccurrence;
+					}
 					while (dtReturn != GetMonthlyOccurrence(dtReturn.Year, nPatternMonthOfYear, nPatternDaysOfWeek, nPatternOccurrenceInMonth))
 					{
 						dtReturn = dtReturn.AddYears(1);
