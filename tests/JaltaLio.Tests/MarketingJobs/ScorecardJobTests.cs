@@ -95,5 +95,14 @@ namespace JaltaLio.Tests.MarketingJobs
                 .Select(item => client.Reports.GetConversionQueryCount(item, DateTime.Today.AddDays(-1), DateTime.Today, all, all, all, all, all, ""))
                 .Concat(new[] { client.Reports.GetConversionQueryDaysToConvert(ConversionQueries.Surgeries30dCount, DateTime.Today.AddDays(-1), DateTime.Today, all, all, all, all, all, "") }));
         }
+
+        [Fact]
+        public void TotalScorecardKeepsTheCentsOfPayments()
+        {
+            Invoice(100, 30.75);
+
+            var cards = client.Reports.GetPracticeScoreCards(DateTime.Today.AddDays(-1), DateTime.Today, false, "", "", 0);
+            Assert.Equal(new object[] { "100", "31", "69" }, new[] { "strCharges", "strPayments", "strEndAR" }.Select(c => Row(cards.Tables[3], "Total")[c]));
+        }
     }
 }
