@@ -767,7 +767,7 @@ namespace JaltaLio.DataAccess.Database
                         item.FieldName = "pharmacy|pharmname";
                     }
 
-                    string strSocialIdentification = "maritalstatus|ethnicity|race|raceid|religion|language|requireinterpreter";
+                    string strSocialIdentification = "maritalstatus|ethnicity|race|raceid|description|religion|language|requireinterpreter";
                     if (item.Field == PatientRegistrationField.SocialIdentification)
                     {
                         item.Table = "patientpersonalinfo|patientraces";
