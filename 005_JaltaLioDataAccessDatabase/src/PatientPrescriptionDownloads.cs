@@ -103,7 +103,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> paramValues = new Dictionary<string, object>()
             {
                 { "?PatientId", nPatientId },
-                { "?EntryDate", dtEntryDate }
+                { "?EntryDate", dtEntryDate.Date }
             };
 
             int nCount = this.Client.GetValue<int>(strQuery, paramValues);
