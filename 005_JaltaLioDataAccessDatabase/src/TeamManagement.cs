@@ -140,7 +140,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?filterEmail", filterEmail},
                 {"?filterUsername", filterUsername},
                 {"?pageSize", pageSize},
-                {"?pageStart", pageSize * (page - 1)},
+                {"?pageStart", pageSize * Math.Max(page - 1, 0)},
                 {"??excludeIds", excludeId }
             };
 
@@ -1450,7 +1450,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?word1", "%" + words.FirstOrDefault() + "%"},
                 {"?pageSize", pageSize},
-                {"?pageStart", pageSize * (page - 1)},
+                {"?pageStart", pageSize * Math.Max(page - 1, 0)},
             };
             DataRow dataRow = Client.GetDataRow(queryCount, parameters);
             int total = 0;
@@ -2083,7 +2083,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?word1", "%" + words.FirstOrDefault() + "%"},
                 {"?pageSize", pageSize},
-                {"?pageStart", pageSize * (page - 1)},
+                {"?pageStart", pageSize * Math.Max(page - 1, 0)},
             };
             DataRow dataRow = Client.GetDataRow(queryCount, parameters);
             int total = 0;
