@@ -23,8 +23,7 @@ namespace JaltaLio.DataAccess.Database
             int nPivotTableType = Convert.ToInt32(drPivotTable["PivotTableType"]);
             int nPivotTableSubType = Convert.ToInt32(drPivotTable["PivotTableSubType"]);
             int nPivotTableSqlStorageId = Convert.ToInt32(drPivotTable["PivotTableSqlStorageId"]);
-            // The stored SQL text is read as ASCII bytes, so each byte becomes one character of
-            // the query.
+            // The stored SQL text is read as UTF-8 bytes, as GetPivotTableSqlById writes it.
             string query = System.Text.Encoding.UTF8.GetString(Client.Storage.Download(nPivotTableSqlStorageId));
             string strPivotTableSortSql = Convert.ToString(drPivotTable["PivotTableSortSql"]);
             string strPivotTableName = Convert.ToString(drPivotTable["PivotTableName"]);
