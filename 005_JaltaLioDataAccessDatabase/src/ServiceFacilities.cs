@@ -625,7 +625,7 @@ namespace JaltaLio.DataAccess.Database
             Client.BookingServiceInterface.InsertLocationRequest(
                                                Client.LoggedPracticeMembershipUserName,
                                                nServiceFacilityId,
-                                               strName, address.ToString(),
+                                               strNewName, address.ToString(),
                                                strPhone,
                                                bDisabled,
                                                strLocationCode
