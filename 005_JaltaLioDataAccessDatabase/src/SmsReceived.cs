@@ -147,9 +147,8 @@ namespace JaltaLio.DataAccess.Database
             foreach( var group in input.GroupBy(x=> new { x.PatientId, x.PatientPhoneNumber, x.PracticePhoneNumber, x.Marketing}))
             {
                 var P = group.Key;
-                // The count is taken by phone pair and marketing flag without patient id, while
-                // the update targets the thread that also matches the patient, so messages of the
-                // pair under another patient id still add to this thread's count.
+                // The count is taken by phone pair, marketing flag and patient id, the same keys
+                // as the thread the update targets.
                 string sqlMarksAsRead = @"
                     SET @count = (
                         SELECT COUNT(id) 
@@ -157,6 +156,7 @@ namespace JaltaLio.DataAccess.Database
                         WHERE patientphonenumber = ?patientPhoneNumber
                             AND practicephonenumber = ?practicePhoneNumber
                             AND `read` = 0
+                            AND patientid = ?patientId
                             AND marketing = ?marketingthread);
 
                     UPDATE SmsMessageThreads SET 
