@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
@@ -22,7 +23,7 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         internal RefundResponse RefundBill(int jaltaLioPracticeId, int providerId, string billId, double refundAmount, string reason, string email)
         {
-            string strBody = JsonConvert.SerializeObject(new { refundAmount = refundAmount.ToString("0.00"), reason, email });
+            string strBody = JsonConvert.SerializeObject(new { refundAmount = refundAmount.ToString("0.00", CultureInfo.InvariantCulture), reason, email });
             return Send<RefundResponse>(jaltaLioPracticeId, providerId, "RefundBill", "/bill/" + billId + "/refund", strBody);
         }
 
