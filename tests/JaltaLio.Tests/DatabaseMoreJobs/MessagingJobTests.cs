@@ -93,5 +93,16 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             Assert.Empty(client.Sms.GetIncomingMessages().Rows);
             Assert.Equal(7, Convert.ToInt32(client.SmsReceived.GetForListView(true, true, 4, DateTime.Today, DateTime.Today).Tables[0].Rows.Cast<System.Data.DataRow>().Single()["PatientId"]));
         }
+
+        [Fact]
+        public void AThreadReadCountsOnlyItsPatientsUnreadTexts()
+        {
+            // Jane and John text from the same cell phone; Jane reads her text, John's stays unread in his own thread.
+            Database.Run("INSERT INTO Patients (PatientId, LastName, FirstName) VALUES (8, 'Doe', 'John');" +
+                "INSERT INTO SmsMessages (Id, PatientId, Text, PatientPhoneNumber, PracticePhoneNumber) VALUES (1, 7, 'Hi', '5555550199', '5555550100'), (2, 8, 'Hello', '5555550199', '5555550100');" +
+                "INSERT INTO SmsMessageThreads (PatientId, PatientPhoneNumber, PracticePhoneNumber, NonRead, NonReadCount) VALUES (7, '5555550199', '5555550100', 1, 1);", "t016j9_demo");
+            client.SmsMessages.SetRead(7, "5555550199", "5555550100", 1, false);
+            Assert.Equal(0, client.GetValue<Int32>("SELECT NonReadCount FROM SmsMessageThreads WHERE PatientId = 7"));
+        }
     }
 }
