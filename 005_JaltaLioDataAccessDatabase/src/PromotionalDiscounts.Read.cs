@@ -352,10 +352,15 @@ var parameters = new Dictionary<string, object>() { { "?promotionaldiscountid", 
 
 Client.Execute(strSQL, parameters);
 
-// Only the PromotionalDiscounts cache is refreshed here; in Update the link-table caches are
-// refreshed by the insert blocks that follow, and only for categories that are not set to All.
+// The link-table caches are refreshed too, since their rows were just deleted, also for the
+// categories that Update then sets to All.
 Client.DataSetCaching.Update("PromotionalDiscounts");
 Client.CacheClient?.ClearCache("PromotionalDiscounts");
+foreach (var strName in new[] { "PromotionalDiscountInvoiceTypes", "PromotionalDiscountFacilities", "PromotionalDiscountProcedures", "PromotionalDiscountProducts", "PromotionalDiscountVendors", "PromotionalDiscountManufacturers", "PromotionalDiscountProductCategories" })
+{
+Client.DataSetCaching.Update(strName);
+Client.CacheClient?.ClearCache(strName);
+}
 }
 
 /// <summary>
