@@ -97,6 +97,14 @@ namespace JaltaLio.Tests.Web
             Assert.Equal("m7", web.LoggedPracticeMembershipUserName);
         }
 
+        [Fact]
+        public void LoginReportsASuccessfulSignIn()
+        {
+            var web = new JaltaLio.DataAccess.Web.DataAccessClient { BaseUrl = client.BaseUrl, Version = "1.2" };
+
+            Assert.True(web.Login("clinic1", "user1", "pw"));
+        }
+
         public void Dispose()
         {
             listener.Close();
