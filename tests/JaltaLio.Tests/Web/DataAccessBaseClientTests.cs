@@ -105,6 +105,19 @@ namespace JaltaLio.Tests.Web
             Assert.True(web.Login("clinic1", "user1", "pw"));
         }
 
+        [Fact]
+        public void AContentUploadIsSentAgainWholeAfterA401()
+        {
+            answers.Enqueue(Tuple.Create(401, ""));
+            answers.Enqueue(Tuple.Create(204, ""));
+
+            using (var content = new MemoryStream(Encoding.UTF8.GetBytes("scan")))
+                client.Execute("Storage/UploadToStream", "PUT", new Dictionary<String, Object> { { "nStorageId", 3 }, { "Request.Content", content }, { "Request.ContentType.Extension", "txt" } }, WebExecuteType.Content);
+
+            Assert.Equal("PUT /api-1-2/Storage/UploadToStream?nStorageId=3& Bearer t1 scan", requests[1]);
+            Assert.Equal("PUT /api-1-2/Storage/UploadToStream?nStorageId=3& Bearer t2 scan", requests[3]);
+        }
+
         public void Dispose()
         {
             listener.Close();
