@@ -38,6 +38,17 @@ namespace JaltaLio.Tests
             Assert.Throws<ArgumentException>(() => client.GetDataSetByName("Items; DROP TABLE Items"));
         }
 
+        [Fact]
+        public void ANegativeClockOffsetShiftsNowBack()
+        {
+            client.ClockOffsetEnabled = true;
+            client.ClockOffset = TimeSpan.FromMinutes(-90);
+            Assert.Equal(-90, client.GetValue<Int32>("SELECT CAST(ROUND(TIMESTAMPDIFF(SECOND, SYSDATE(), NOW()) / 60) AS SIGNED)", null));
+
+            client.ClockOffset = TimeSpan.FromHours(26);
+            Assert.Equal(26, client.GetValue<Int32>("SELECT CAST(ROUND(TIMESTAMPDIFF(SECOND, SYSDATE(), NOW()) / 3600) AS SIGNED)", null));
+        }
+
         public void Dispose()
         {
             client.Dispose();
