@@ -904,11 +904,11 @@ namespace JaltaLio.HL7
             else if (propertyType == typeof(bool) || propertyType == typeof(bool?))
             {
                 attributeText = url != null ? url.ToString() : null;
-                if (!string.IsNullOrEmpty(trueValue) && (bool)url)
+                if (!string.IsNullOrEmpty(trueValue) && url != null && (bool)url)
                 {
                     attributeText = trueValue;
                 }
-                if (!string.IsNullOrEmpty(falseValue) && !(bool)url)
+                if (!string.IsNullOrEmpty(falseValue) && url != null && !(bool)url)
                 {
                     attributeText = falseValue;
                 }
