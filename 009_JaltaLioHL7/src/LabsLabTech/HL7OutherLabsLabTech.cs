@@ -36,8 +36,11 @@ namespace JaltaLio.HL7.LabsLabTech
             ObservationResult observationResultTemp = null;
             foreach (var hl7Line in hl7Lines)
             {
-                // Every line must be at least three characters long; a shorter line, including an
-                // empty one, makes Substring throw and ends the whole parse.
+                // Lines under three characters, empty ones included, are skipped.
+                if (hl7Line.Length < 3)
+                {
+                    continue;
+                }
                 strSegment = hl7Line.Substring(0, 3);
                 switch (strSegment)
                 {
