@@ -26,8 +26,8 @@ namespace JaltaLio.HL7.LabsLabCorp
         public List<PlaceOfServiceZPS> PlaceOfService { get; set; }
 
         /// <summary>
-        /// Segments are read in order; an OBR needs a prior ORC and an OBX needs a prior OBR, or a
-        /// null reference is thrown.
+        /// Segments are read in order; an OBR with no ORC before it goes under an empty order, and
+        /// an OBX needs a prior OBR, or a null reference is thrown.
         /// </summary>
         public void Parse(string[] hl7Lines)
         {
@@ -75,6 +75,12 @@ namespace JaltaLio.HL7.LabsLabCorp
                     case "OBR":
                         ORUOrderDetailInfo _orderDetailInfo = new ORUOrderDetailInfo();
                         parseProperties(hl7Line, _orderDetailInfo);
+                        if (orderInfo == null)
+                        {
+                            orderInfo = new ORUCommonOrderInfo();
+                            orderInfo.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                            this.CommonOrder = new List<ORUCommonOrderInfo> { orderInfo };
+                        }
                         orderInfo.OrderDetailInfo.Add(_orderDetailInfo);
                         orderDetailInfo = _orderDetailInfo;
                         orderDetailInfo.Results = new List<ObservationResult>();
