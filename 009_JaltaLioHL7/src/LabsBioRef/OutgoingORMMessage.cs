@@ -105,9 +105,9 @@ namespace JaltaLio.HL7.LabsBioRef
                         NotesCommentsInfo noteInfo = new NotesCommentsInfo();
                         parseProperties(hl7Line, noteInfo);
                         // A note goes to the latest result if there is one, otherwise to the
-                        // order. Before any ORC there is neither, so the note is parsed and then
-                        // dropped. The note list is created on first use, so it is null when there
-                        // are no notes.
+                        // order. Before any ORC there is neither, so the note goes to the message.
+                        // The note list is created on first use, so it is null when there are no
+                        // notes.
                         if(currentOrderResult != null)
                         {
                             if(currentOrderResult.NotesComments == null)
@@ -123,6 +123,14 @@ namespace JaltaLio.HL7.LabsBioRef
                                 currentOrderInfo.NotesComments = new List<NotesCommentsInfo>();
                             }
                             currentOrderInfo.NotesComments.Add(noteInfo);
+                        }
+                        else
+                        {
+                            if(NotesComments == null)
+                            {
+                                NotesComments = new List<NotesCommentsInfo>();
+                            }
+                            NotesComments.Add(noteInfo);
                         }
                         break;
                     default:

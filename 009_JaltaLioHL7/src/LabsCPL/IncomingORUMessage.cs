@@ -132,7 +132,7 @@ namespace JaltaLio.HL7.LabsCPL
                         NotesCommentsInfo notesComments = new NotesCommentsInfo();
                         this.parseProperties(hl7Line, notesComments);
                         // A note goes to the latest result if there is one, otherwise to the
-                        // common order; a note before any ORC or OBX is parsed and then discarded.
+                        // common order; a note before any ORC or OBR goes to the message.
                         if (observationResult != null)
                         {
                             // Note lists are created on first use, so they are null on any result
@@ -146,6 +146,12 @@ namespace JaltaLio.HL7.LabsCPL
                             if (commonOrder.NotesComments == null)
                                 commonOrder.NotesComments = new List<NotesCommentsInfo>();
                             commonOrder.NotesComments.Add(notesComments);
+                        }
+                        else
+                        {
+                            if (this.NotesComments == null)
+                                this.NotesComments = new List<NotesCommentsInfo>();
+                            this.NotesComments.Add(notesComments);
                         }
                         break;
                 }
