@@ -36,6 +36,42 @@ namespace JaltaLio.Tests.Hl7
         }
 
         [Fact]
+        public void LabResultWithoutOrcKeepsItsTests()
+        {
+            var lines = Oru("PID|1|A100|12345|987|DOE^JANE||19800215|F").Where(l => !l.StartsWith("ORC|")).ToArray();
+
+            var cpl = new JaltaLio.HL7.LabsCPL.IncomingORUMessage();
+            cpl.Parse(lines);
+            Assert.Equal(new[] { "6.1", "13.2" }, cpl.CommonOrder.OrderDetailInfo.Single().Results.Select(r => r.ObservationValue));
+
+            var bioRef = new JaltaLio.HL7.LabsBioRef.IncomingORUMessage();
+            bioRef.Parse(lines);
+            Assert.Equal(new[] { "6.1", "13.2" }, bioRef.CommonOrder.OrderDetailInfo.Single().Results.Select(r => r.ObservationValue));
+
+            var labTech = new JaltaLio.HL7.LabsLabTech.IncomingORUMessage();
+            labTech.Parse(lines);
+            Assert.Equal(new[] { "6.1", "13.2" }, labTech.CommonOrder.OrderDetailInfo.Single().Results.Select(r => r.ObservationValue));
+
+            var labCorp = new JaltaLio.HL7.LabsLabCorp.IncomingORUMessage();
+            labCorp.Parse(lines);
+            Assert.Equal(new[] { "6.1", "13.2" }, labCorp.CommonOrder.Single().OrderDetailInfo.Single().Results.Select(r => r.ObservationValue));
+        }
+
+        [Fact]
+        public void LabResultWithAnEmptyLastLineIsRead()
+        {
+            var lines = Oru("PID|1|A100|12345|987|DOE^JANE||19800215|F").Concat(new[] { "" }).ToArray();
+
+            var labCorp = new JaltaLio.HL7.LabsLabCorp.IncomingORUMessage();
+            labCorp.Parse(lines);
+            Assert.Equal("Fasting sample", labCorp.CommonOrder.Single().OrderDetailInfo.Single().Results[1].NotesComments.Single().NoteText);
+
+            var labTech = new JaltaLio.HL7.LabsLabTech.IncomingORUMessage();
+            labTech.Parse(lines);
+            Assert.Equal("Fasting sample", labTech.CommonOrder.OrderDetailInfo.Single().Results[1].NotesComments.Single().NoteText);
+        }
+
+        [Fact]
         public void LabBirthDateIsReadWithItsFormatAndEmptyGivesTheDefault()
         {
             var cpl = new JaltaLio.HL7.LabsCPL.IncomingORUMessage();
