@@ -213,6 +213,7 @@ namespace JaltaLio.OAuthEmails
             // Clears the stored row, so a later Create for this user returns null.
             _dataAccessClient.EmailServers.ClearByUserId(_userId);
             _email = "";
+            _gmailService = null;
         }
 
         public override string GetEmail()
