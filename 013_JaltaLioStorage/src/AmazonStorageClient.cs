@@ -140,7 +140,8 @@ namespace JaltaLio.Storage
     }
 
     /// <summary>
-    /// Lists keys under the full path plus "_" to find every cached size for this file. A single
+    /// Lists keys under the full path plus "_" to find every cached size for this file; only keys of
+    /// the form "&lt;key&gt;_&lt;width&gt;_&lt;height&gt;&lt;extension&gt;" are deleted. A single
     /// ListObjects call returns at most one page, so only that page is deleted.
     /// </summary>
     private void deleteThumbnailsPath(AmazonS3Client client, string path)
@@ -155,6 +156,9 @@ namespace JaltaLio.Storage
       ListObjectsResponse responseListObjects = client.ListObjects(requestListObjects);
       foreach (S3Object obj in responseListObjects.S3Objects)
       {
+        if (!System.Text.RegularExpressions.Regex.IsMatch(obj.Key.Substring(requestListObjects.Prefix.Length),
+          @"^\d+_\d+" + System.Text.RegularExpressions.Regex.Escape(Path.GetExtension(getFullPath(path))) + "$"))
+          continue;
         DeleteObjectRequest requestDelete = new DeleteObjectRequest
         {
           BucketName = this.BucketName,
