@@ -175,7 +175,10 @@ namespace SolsaZa
             // Blocks until regsvr32 exits, so the next component starts only after this one
             // finishes.
             regsvr32Process.WaitForExit();
+            int exitCode = regsvr32Process.ExitCode;
             regsvr32Process.Close();
+            if (exitCode != 0)
+                throw new Exception(string.Format("Error occurred : regsvr32 exit code {0}.", exitCode));
         }
     }
 }
