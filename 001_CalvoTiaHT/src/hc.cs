@@ -933,7 +933,7 @@ namespace CalvoTia.HT
 			// The rounding check compares the remainder against half of z, so it only rounds
 			// correctly when x * y is not negative. With a negative product the remainder is zero
 			// or negative, and no rounding step is applied.
-			if (remainder >= z >> 1) result++;
+			if (remainder * 2 >= z) result++;
 			return result;
 		}
 

@@ -625,11 +625,10 @@ namespace CalvoTia.Pdf
             int product = x * y;
             int result = product / z;
             int remainder = product % z;
-            // The half-step test uses z >> 1, so for odd z the threshold rounds down; with z = 1
-            // the remainder 0 passes and every result is bumped by one. For a negative product the
-            // remainder is negative and the quotient is truncated toward zero, so negatives are
-            // never incremented here.
-            if (remainder >= (z >> 1)) result++;
+            // The half-step test doubles the remainder, so it holds for odd z too. For a negative
+            // product the remainder is negative and the quotient is truncated toward zero, so
+            // negatives are never incremented here.
+            if (remainder * 2 >= z) result++;
             return result;
         }
 
