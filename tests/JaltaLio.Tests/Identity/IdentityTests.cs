@@ -83,6 +83,14 @@ namespace JaltaLio.Tests.Identity
         }
 
         [Fact]
+        public void RejectedNewPasswordKeepsTheOldOne()
+        {
+            manager.AddOrEditIdentityUser("North", "lee", "lee", "First#Pass1");
+            Assert.Throws<MySqlIdentityException>(() => manager.AddOrEditIdentityUser("North", "lee", "lee", "short"));
+            Assert.True(manager.CheckPassword(manager.FindByName("North/lee"), "First#Pass1"));
+        }
+
+        [Fact]
         public void PasswordRulesNameTheFirstMissingClass()
         {
             Assert.Equal("Passwords must have at least one uppercase ('A'-'Z').", MySqlPasswordGenerator.IsPasswordValid("lower#case1").Error);
