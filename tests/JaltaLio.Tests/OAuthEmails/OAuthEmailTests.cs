@@ -91,6 +91,21 @@ namespace JaltaLio.Tests.OAuthEmails
         }
 
         [Fact]
+        public void MicrosoftMailKeepsItsCcAndBccRecipients()
+        {
+            Enroll(EmailServerType.Microsoft, 9, SignIn.MicrosoftTokenCache("kim@example.test"));
+            var mail = Mail();
+            mail.Cc.Add(MailboxAddress.Parse("nurse@example.test"));
+            mail.Bcc.Add(MailboxAddress.Parse("office@example.test"));
+
+            var id = OAuthEmail.Create(client, 9).SendEmail(Raw(mail));
+
+            var sent = JObject.Parse(File.ReadAllText(Path.Combine(folder, "graph", "kim@example.test", "sent", id + ".json")));
+            Assert.Equal("nurse@example.test", (string)sent["CcRecipients"][0]["EmailAddress"]["Address"]);
+            Assert.Equal("office@example.test", (string)sent["BccRecipients"][0]["EmailAddress"]["Address"]);
+        }
+
+        [Fact]
         public void SmtpOrNoAccountGivesNoMailboxAndAnUnknownTypeThrows()
         {
             Assert.Null(OAuthEmail.Create(client, 1));
