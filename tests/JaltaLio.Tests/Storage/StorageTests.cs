@@ -124,5 +124,14 @@ namespace JaltaLio.Tests.Storage
             StoreCopyFetchThumbnailRemove(client, Png(80, 40));
             Assert.Throws<ArgumentException>(() => client.Download(new DownloadRequest { Path = "../outside.png" }));
         }
+
+        [Fact]
+        public void UploadOnLocalDiskKeepsAnotherFileStartingWithTheName()
+        {
+            var client = new LocalStorageClient { InitialPath = folder };
+            client.Upload(new UploadRequest { Path = "notes/visit.txt_backup.txt", Bytes = new byte[] { 1 } });
+            client.Upload(new UploadRequest { Path = "notes/visit.txt", Bytes = new byte[] { 2 } });
+            Assert.True(client.Exists(new ExistsRequest { Path = "notes/visit.txt_backup.txt" }).Exists);
+        }
     }
 }
