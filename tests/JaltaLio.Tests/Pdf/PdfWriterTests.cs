@@ -163,6 +163,22 @@ namespace JaltaLio.Tests.Pdf
             Assert.EndsWith("endobj\r\n", pdf);
         }
 
+        [Fact]
+        public void StringsKeepTheirBackslashesAndParentheses()
+        {
+            var doc = new PdfDocument { InWebServer = true };
+            doc.pPdf = new PdfConverter.ClsPdfOut();
+            doc.PdfNewDoc();
+            int a = doc.BeginPdfObject();
+            doc.WritePdfString("C:\\Scans\\", false, a);
+            doc.WritePdfDictU("Author", "\u0141\u00f3d\u017a (north)", 0, true, a);
+            doc.EndPdfObject();
+            string pdf = doc.PdcGetData();
+
+            Assert.Contains("(C:\\\\Scans\\\\)", pdf);
+            Assert.Contains("/Author<" + string.Concat("\uFEFF\u0141\u00f3d\u017a (north)".Select(c => ((int)c).ToString("x4"))) + ">", pdf);
+        }
+
         static byte[] Md5(params byte[][] parts)
         {
             using (var md5 = MD5.Create()) return md5.ComputeHash(parts.SelectMany(p => p).ToArray());
