@@ -179,6 +179,20 @@ namespace JaltaLio.Tests.Pdf
             Assert.Contains("/Author<" + string.Concat("\uFEFF\u0141\u00f3d\u017a (north)".Select(c => ((int)c).ToString("x4"))) + ">", pdf);
         }
 
+        [Fact]
+        public void TransparentColourIsMaskedAsAMinMaxPairPerChannel()
+        {
+            var doc = new PdfDocument { InWebServer = true };
+            doc.pPdf = new PdfConverter.ClsPdfOut();
+            doc.PdfNewDoc();
+            doc.pict = new[] { new PdfConverter.ClsPdfPict { BitCount = 24, width = 1, height = 1, pStream = new byte[3], len = 3,
+                                                             IsXparent = true, XparentColor = 0x804010 } };
+            doc.TotalPicts = 1;
+            doc.WritePictObject(0);
+
+            Assert.Contains("/Mask [16 16 64 64 128 128]", doc.PdcGetData());
+        }
+
         static byte[] Md5(params byte[][] parts)
         {
             using (var md5 = MD5.Create()) return md5.ComputeHash(parts.SelectMany(p => p).ToArray());
