@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using CalvoTia.Pdf;
@@ -191,6 +192,24 @@ namespace JaltaLio.Tests.Pdf
             doc.WritePictObject(0);
 
             Assert.Contains("/Mask [16 16 64 64 128 128]", doc.PdcGetData());
+        }
+
+        [Fact]
+        public void EmfPlusObjectAboveFifteenKeepsItsOwnSlot()
+        {
+            var doc = new PdfDocument { InWebServer = true };
+            doc.MetaObject = new PdfConverter.StrMetaObject[64];
+            // A pen object: version, type, no optional data, unit, width 2, then its solid brush.
+            int[] pen = { 0, 0, 0, 0, BitConverter.ToInt32(BitConverter.GetBytes(2f), 0), 0, 0, unchecked((int)0xFF336699) };
+            IntPtr p = Marshal.AllocHGlobal(pen.Length * 4);
+            Marshal.Copy(pen, 0, p, pen.Length);
+            try { Assert.True(doc.DoObject(0x0200 | 20, pen.Length * 4, p)); }
+            finally { Marshal.FreeHGlobal(p); }
+
+            Assert.True(doc.MetaObject[20].InUse);
+            Assert.Equal(2f, doc.MetaObject[20].PenWidth);
+            Assert.Equal(0xFF336699u, doc.MetaObject[20].BrushColor);
+            Assert.False(doc.MetaObject[4].InUse);
         }
 
         static byte[] Md5(params byte[][] parts)
