@@ -279,7 +279,7 @@ namespace CalvoTia.Pdf
                 CMObjNbr = WriteCMapObject(FontFileIdx, FStr);
             }
 
-            if (PdfA == true || PdfA1b == true)
+            if ((PdfA == true || PdfA1b == true) && font[idx].FontFileIdx >= 0)
             {
                 // write CIDSet
                 CIDSetObjNbr = WriteCIDSetObject(font[idx].FontFileIdx);
