@@ -105,6 +105,14 @@ namespace JaltaLio.Tests.DatabaseJobs
         }
 
         [Fact]
+        public void SocialHistoryQuestionsPageZeroIsTheFirstPage()
+        {
+            client.PatientsConfiguration.CreateSocialHistoryQuestion(new JaltaLio.DataAccess.PatientsConfiguration.CreateSocialHistoryQuestionInputDto { Question = "Smoking Status" });
+            var page = client.PatientsConfiguration.GetSocialHistoryQuestions(new JaltaLio.DataAccess.PatientsConfiguration.GetSocialHistoryQuestionsInputDto { Page = 0, PageSize = 10 });
+            Assert.Equal("Smoking Status", page.Records.Single().Question);
+        }
+
+        [Fact]
         public void BookListAndCancelAnAppointment()
         {
             var id = AddPatient();
