@@ -75,6 +75,17 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         }
 
         [Fact]
+        public void DownloadStampsThePrescriptionsPendingDownload()
+        {
+            var request = client.RXOrderXmlRequests.InsertPrescriptionScript(1, 1, 100);
+            Assert.False(Convert.ToBoolean(request["ErrorReceived"]), request["ErrorText"].ToString());
+            Assert.Equal(100, Convert.ToInt32(client.PatientPrescriptionDownloads.GetByDate().Tables[0].Rows.Cast<DataRow>().Single()["PatientId"]));
+
+            client.PatientPrescriptionDownloads.Update(100, client.JaltaLioClock.GetServerDateTime());
+            Assert.Empty(client.PatientPrescriptionDownloads.GetByDate().Tables[0].Rows);
+        }
+
+        [Fact]
         public void PrescriberWithoutIdentityProofingGetsNoScript()
         {
             Database.Run("UPDATE prescribers SET Status = 0;", "prescribeservice");
