@@ -455,8 +455,8 @@ namespace JaltaLio.DataAccess.Database
                 nNurseId = Convert.ToInt32(rowTreatmentPlan["nurseid"]);
             }
 
-            // The product location is passed as -1 here. The income location is the facility from
-            // the bill lookup.
+            // The procedure location is passed as -1 here; the lookup's third value, nProcFacilityId,
+            // is the product location. The income location is the facility from the bill lookup.
             var nPatientQuoteId = Client.PatientQuotes.Insert(nPatientTreatmentPlanId, strQuoteName, dtQuoteDate, true, -1,
                 nProcFacilityId, nRecoveryFacilityId, nRecoveryFacilityNights, nNurseId, nProviderId,
                 nFacilityId, (int)eQuoteType, nPatientId);
