@@ -720,7 +720,7 @@ namespace JaltaLio.DataAccess.Database
                         item.FieldName = "title";
                     }
 
-                    string strSystemIdentification = "createdate|patientid|chartid|patientnumber|patienttype|mainprovider|mainproviderid|pharmacy|pharmname";
+                    string strSystemIdentification = "createdate|patientid|chartid|patientnumber|patienttype|mainprovider|mainproviderid|mainfacility|mainfacilityid|pharmacy|pharmname";
                     if (item.Field == PatientRegistrationField.SystemIdentification)
                     {
                         item.Table = "patients|patientpersonalinfo";
@@ -767,7 +767,7 @@ namespace JaltaLio.DataAccess.Database
                         item.FieldName = "pharmacy|pharmname";
                     }
 
-                    string strSocialIdentification = "maritalstatus|ethnicity|race|raceid|religion|language|requireinterpreter";
+                    string strSocialIdentification = "maritalstatus|ethnicity|race|raceid|description|religion|language|requireinterpreter";
                     if (item.Field == PatientRegistrationField.SocialIdentification)
                     {
                         item.Table = "patientpersonalinfo|patientraces";

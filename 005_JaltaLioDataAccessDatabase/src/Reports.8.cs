@@ -75,11 +75,11 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.Refund = 0 AND
-                                                PaymentTypes.Label != 'refund' AND
-                                                PaymentMethods.Label != 'refund' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'refund' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'refund' AND
                                                 PatientBillPayments.WriteOff = 0 AND
-                                                PaymentTypes.Label != 'write-off' AND
-                                                PaymentMethods.Label != 'write-off'";
+                                                IFNULL(PaymentTypes.Label, '') != 'write-off' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'write-off'";
 
                 if (strProviders.Length > 0)
                 {
@@ -121,8 +121,8 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.Refund = 0 AND
-                                                PaymentTypes.Label != 'refund' AND
-                                                PaymentMethods.Label != 'refund' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'refund' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'refund' AND
                                                 (
                                                     PatientBillPayments.WriteOff = 1 OR
                                                     PaymentTypes.Label = 'write-off' OR
@@ -157,8 +157,8 @@ namespace JaltaLio.DataAccess.Database
                                                 Patients.DeletedUserId = 0 AND
                                                 PatientBillPayments.DeletedUserId = 0 AND
                                                 PatientBillPayments.WriteOff = 0 AND
-                                                PaymentTypes.Label != 'write-off' AND
-                                                PaymentMethods.Label != 'write-off' AND
+                                                IFNULL(PaymentTypes.Label, '') != 'write-off' AND
+                                                IFNULL(PaymentMethods.Label, '') != 'write-off' AND
                                                 (
                                                     PatientBillPayments.Refund = 1 OR
                                                     PaymentTypes.Label = 'refund' OR
@@ -392,15 +392,13 @@ namespace JaltaLio.DataAccess.Database
                         {
                             new
                             {
-                                // PreviousBalance stays a double. Payments, adjustments and
-                                // patient balance are cast to int, which cuts the fraction toward
-                                // zero, so 12.75 becomes 12 and -3.5 becomes -3.
+                                // Every figure stays a double, so cents are kept.
                                 PreviousBalance = Client.GetValue<double>( filtersBefore, dctParameters ),
                                 SumChargesBalance = Client.GetValue<double>( strChargesQuery, dctParameters ),
-                                SumPaymentsBalance = (int) Client.GetValue<double>( strPaymentsQuery, dctParameters ),
-                                AdjustmentsBalance = (int) Client.GetValue<double>( strAdjusmentsQuery, dctParameters ),
+                                SumPaymentsBalance = Client.GetValue<double>( strPaymentsQuery, dctParameters ),
+                                AdjustmentsBalance = Client.GetValue<double>( strAdjusmentsQuery, dctParameters ),
                                 SumRefundsBalance = Client.GetValue<double>( strRefundsQuery, dctParameters ),
-                                PatientBalance = (int) Client.GetValue<double>( strBalanceFilter, dctParameters ),
+                                PatientBalance = Client.GetValue<double>( strBalanceFilter, dctParameters ),
                                 Payments0To30Amount = Client.GetValue<double>( strChargesPeriod, dctParameters ),
                                 Payments31To60Amount = Client.GetValue<double>( strChargesPeriod2, dctParameters ),
                                 Payments61To90 = Client.GetValue<double>( strChargesPeriod3, dctParameters ),

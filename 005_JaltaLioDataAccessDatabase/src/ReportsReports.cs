@@ -23,9 +23,8 @@ namespace JaltaLio.DataAccess.Database
             int nPivotTableType = Convert.ToInt32(drPivotTable["PivotTableType"]);
             int nPivotTableSubType = Convert.ToInt32(drPivotTable["PivotTableSubType"]);
             int nPivotTableSqlStorageId = Convert.ToInt32(drPivotTable["PivotTableSqlStorageId"]);
-            // The stored SQL text is read as ASCII bytes, so each byte becomes one character of
-            // the query.
-            string query = System.Text.Encoding.ASCII.GetString(Client.Storage.Download(nPivotTableSqlStorageId));
+            // The stored SQL text is read as UTF-8 bytes, as GetPivotTableSqlById writes it.
+            string query = System.Text.Encoding.UTF8.GetString(Client.Storage.Download(nPivotTableSqlStorageId));
             string strPivotTableSortSql = Convert.ToString(drPivotTable["PivotTableSortSql"]);
             string strPivotTableName = Convert.ToString(drPivotTable["PivotTableName"]);
 
@@ -264,8 +263,9 @@ namespace JaltaLio.DataAccess.Database
             }
 
             // Widens the range to whole days. For example, a start on day D becomes 23:59:59 on
-            // day D-1, and an end on day D becomes 23:59:59 on day D. Because ?StartDate is taken
-            // from the widened start, it then falls on day D-1.
+            // day D-1, and an end on day D becomes 23:59:59 on day D. ?StartDate keeps day D, the
+            // requested start's day.
+            DateTime dtStartDay = dtStart.Date;
             if (!GetValue<bool>(parameters, "DisableWideTimeFrame"))
             {
                 dtStart = dtStart.Date.AddSeconds(-1);
@@ -322,7 +322,7 @@ namespace JaltaLio.DataAccess.Database
             dictCommandParameters.Add("?date4", dtEnd2);
             dictCommandParameters.Add("?date5", dtStart3);
             dictCommandParameters.Add("?date6", dtEnd3);
-            dictCommandParameters.Add("?StartDate", dtStart.Date);
+            dictCommandParameters.Add("?StartDate", dtStartDay);
             dictCommandParameters.Add("?EndDate", dtEnd.Date);
             dictCommandParameters.Add("?currentuserid", base.Client.LoggedUserId);
             dictCommandParameters.Add("?currentuserid2", base.Client.LoggedUserId);

@@ -468,7 +468,7 @@ namespace JaltaLio.DataAccess.Database
 
             Dictionary<string, object> paramDic = new Dictionary<string, object>
 						{
-							{"?name", strName},
+							{"?name", strNewName},
 							{"?address", strAddress},
 							{"?city", strCity},
 							{"?state", strState},
@@ -625,7 +625,7 @@ namespace JaltaLio.DataAccess.Database
             Client.BookingServiceInterface.InsertLocationRequest(
                                                Client.LoggedPracticeMembershipUserName,
                                                nServiceFacilityId,
-                                               strName, address.ToString(),
+                                               strNewName, address.ToString(),
                                                strPhone,
                                                bDisabled,
                                                strLocationCode

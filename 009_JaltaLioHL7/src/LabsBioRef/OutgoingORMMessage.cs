@@ -64,8 +64,14 @@ namespace JaltaLio.HL7.LabsBioRef
                         currentOrderResult = null;
                         break;
                     case "OBR":
-                        // Every OBR is added to the order opened by the first ORC, so it has to
-                        // come after that ORC.
+                        // Every OBR is added to the order opened by the first ORC. When no ORC came
+                        // before it, an empty order is opened to hold it.
+                        if (currentOrderInfo == null)
+                        {
+                            CommonOrder = new ORUCommonOrderInfo();
+                            currentOrderInfo = CommonOrder;
+                            currentOrderInfo.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                        }
                         ORUOrderDetailInfo newDetail = new ORUOrderDetailInfo();
                         parseProperties(hl7Line, newDetail);
                         currentOrderInfo.OrderDetailInfo.Add(newDetail);
@@ -99,9 +105,9 @@ namespace JaltaLio.HL7.LabsBioRef
                         NotesCommentsInfo noteInfo = new NotesCommentsInfo();
                         parseProperties(hl7Line, noteInfo);
                         // A note goes to the latest result if there is one, otherwise to the
-                        // order. Before any ORC there is neither, so the note is parsed and then
-                        // dropped. The note list is created on first use, so it is null when there
-                        // are no notes.
+                        // order. Before any ORC there is neither, so the note goes to the message.
+                        // The note list is created on first use, so it is null when there are no
+                        // notes.
                         if(currentOrderResult != null)
                         {
                             if(currentOrderResult.NotesComments == null)
@@ -117,6 +123,14 @@ namespace JaltaLio.HL7.LabsBioRef
                                 currentOrderInfo.NotesComments = new List<NotesCommentsInfo>();
                             }
                             currentOrderInfo.NotesComments.Add(noteInfo);
+                        }
+                        else
+                        {
+                            if(NotesComments == null)
+                            {
+                                NotesComments = new List<NotesCommentsInfo>();
+                            }
+                            NotesComments.Add(noteInfo);
                         }
                         break;
                     default:

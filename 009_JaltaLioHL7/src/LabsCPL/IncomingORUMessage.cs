@@ -99,8 +99,14 @@ namespace JaltaLio.HL7.LabsCPL
                     case "OBR":
                         ORUOrderDetailInfo oUOrderDetailInfo = new ORUOrderDetailInfo();
                         this.parseProperties(hl7Line, oUOrderDetailInfo);
-                        // Relies on an ORC having come before this line; commonOrder is set only
-                        // in the ORC case.
+                        // The ORC is optional, so an OBR with no ORC before it gets an empty
+                        // common order to hold its details.
+                        if (commonOrder == null)
+                        {
+                            this.CommonOrder = new ORUCommonOrderInfo();
+                            commonOrder = this.CommonOrder;
+                            commonOrder.OrderDetailInfo = new List<ORUOrderDetailInfo>();
+                        }
                         commonOrder.OrderDetailInfo.Add(oUOrderDetailInfo);
                         orderDetail = oUOrderDetailInfo;
                         orderDetail.Results = new List<ObservationResult>();
@@ -126,7 +132,7 @@ namespace JaltaLio.HL7.LabsCPL
                         NotesCommentsInfo notesComments = new NotesCommentsInfo();
                         this.parseProperties(hl7Line, notesComments);
                         // A note goes to the latest result if there is one, otherwise to the
-                        // common order; a note before any ORC or OBX is parsed and then discarded.
+                        // common order; a note before any ORC or OBR goes to the message.
                         if (observationResult != null)
                         {
                             // Note lists are created on first use, so they are null on any result
@@ -140,6 +146,12 @@ namespace JaltaLio.HL7.LabsCPL
                             if (commonOrder.NotesComments == null)
                                 commonOrder.NotesComments = new List<NotesCommentsInfo>();
                             commonOrder.NotesComments.Add(notesComments);
+                        }
+                        else
+                        {
+                            if (this.NotesComments == null)
+                                this.NotesComments = new List<NotesCommentsInfo>();
+                            this.NotesComments.Add(notesComments);
                         }
                         break;
                 }
