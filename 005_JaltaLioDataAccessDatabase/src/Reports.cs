@@ -2020,13 +2020,13 @@ namespace JaltaLio.DataAccess.Database
                             if (string.IsNullOrEmpty(strLastNameStartsWith)) strLastNameStartsWith = strLastNameEndsWith;
                             if (string.IsNullOrEmpty(strLastNameEndsWith)) strLastNameEndsWith = strLastNameStartsWith;
 
-                            if (!string.IsNullOrEmpty(strLastNameStartsWith) && !string.IsNullOrEmpty(strLastNameEndsWith))
+                            if (!string.IsNullOrEmpty(strLastNameStartsWith))
                             {
                                 strSql = strSql.Replace("0=0", "patients.lastname REGEXP '^[" + MySqlHelper.EscapeString(strLastNameStartsWith ?? "") + "-" + MySqlHelper.EscapeString(strLastNameEndsWith ?? "") + "]' AND 0=0");
                                 //EG: LastNameStartsWith=S & LastNameEndsWith=T: patients.lastname REGEXP '^[S-T]'
                             }
 
-                            if (!string.IsNullOrEmpty(strLastNameStartsWith) && !string.IsNullOrEmpty(strLastNameEndsWith))
+                            if (!string.IsNullOrEmpty(strLastNameEndsWith))
                             {
                                 st = st.Replace("0=0", "patients.lastname REGEXP '^[" + MySqlHelper.EscapeString(strLastNameStartsWith ?? "") + "-" + MySqlHelper.EscapeString(strLastNameEndsWith ?? "") + "]' AND 0=0");
                                 //EG: LastNameStartsWith=S & LastNameEndsWith=T: patients.lastname REGEXP '^[S-T]'
