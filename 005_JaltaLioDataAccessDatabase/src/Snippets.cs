@@ -83,8 +83,6 @@ namespace JaltaLio.DataAccess.Database {
 
             // Like Insert, Update stores the text as a string, so characters outside ASCII are
             // kept.
-            ASCIIEncoding encoding = new ASCIIEncoding();
-
             Dictionary<string, object> parameters = new Dictionary<string, object>()
             { { "?snippetname", strSnippetName}, {"?snippettext",strSnippetText }, {"?snippetid", nSnippetID }, { "?InsertLineBreak", bInsertLineBreak }
             };
