@@ -1,4 +1,4 @@
-# Loads the schema shipped beside 005 (005_JaltaLioDataAccessDatabase/sql) into the MariaDB that scripts/mariadb.sh
+# Loads the schema shipped beside 005 (JaltaLio.DataAccess.Database/sql) into the MariaDB that scripts/mariadb.sh
 # started (source this file after it).
 # schema_load [PRACTICES SHARED PRACTICE]: creates the three databases anew (default jaltalio_practices,
 # jaltalio_sharedtables, jaltalio_demo) and loads practices.sql, sharedtables.sql and practice.sql into them (and the
@@ -10,7 +10,7 @@
 # that is where a connection string base "...;Database=<prefix>{practice};" finds it.
 schema_load() {
     local dir client db file i
-    dir="$(cd "$(dirname "${BASH_SOURCE[0]}")/../005_JaltaLioDataAccessDatabase/sql" && pwd)"
+    dir="$(cd "$(dirname "${BASH_SOURCE[0]}")/../JaltaLio.DataAccess.Database/sql" && pwd)"
     client=(mariadb --no-defaults -h127.0.0.1 -P"${JALTALIO_DB_PORT:-3307}" -ujaltalio -pjaltalio)
     local names=("${1:-jaltalio_practices}" "${2:-jaltalio_sharedtables}" "${3:-jaltalio_demo}")
     local files=(practices.sql sharedtables.sql practice.sql)

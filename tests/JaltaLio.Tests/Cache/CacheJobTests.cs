@@ -19,7 +19,7 @@ namespace JaltaLio.Tests.Cache
         readonly DataAccessClient databaseClient;
         readonly IDataAccessClient client;
 
-        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", file));
+        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "JaltaLio.DataAccess.Database", "sql", file));
 
         public CacheJobTests()
         {

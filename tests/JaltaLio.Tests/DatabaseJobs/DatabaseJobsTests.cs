@@ -22,7 +22,7 @@ namespace JaltaLio.Tests.DatabaseJobs
         readonly Database database = new Database();
         readonly DataAccessClient client;
 
-        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", file));
+        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "JaltaLio.DataAccess.Database", "sql", file));
 
         public DatabaseJobsTests()
         {

@@ -59,7 +59,7 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
             client.ChangeTo("demo");
         }
 
-        static String Sql(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", name + ".sql"));
+        static String Sql(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "JaltaLio.DataAccess.Database", "sql", name + ".sql"));
 
         /// <summary>
         /// Sets appSettings values as IdentityTests.SetAppSetting does. Once System.Web has taken over the configuration,

@@ -27,7 +27,7 @@ namespace JaltaLio.Tests.MarketingJobs
             nurse = client.Users.Insert("nurse", "N#1", "");
         }
 
-        static String Report(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", "reports", name));
+        static String Report(String name, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "JaltaLio.DataAccess.Database", "sql", "reports", name));
 
         /// <summary>A catalog report with its SQL kept in storage, run over yesterday and today.</summary>
         DataTable RunReport(String name, int type, int subType, String sql, Dictionary<String, Object> filters)

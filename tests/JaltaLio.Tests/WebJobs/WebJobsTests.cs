@@ -23,7 +23,7 @@ namespace JaltaLio.Tests.WebJobs
         readonly JaltaLio.DataAccess.Database.DataAccessClient backEnd;
         readonly WebApiHost api;
 
-        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "005_JaltaLioDataAccessDatabase", "sql", file));
+        static String Schema(String file, [CallerFilePath] String here = "") => File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "JaltaLio.DataAccess.Database", "sql", file));
 
         public WebJobsTests()
         {
