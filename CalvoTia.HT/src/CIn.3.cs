@@ -838,9 +838,9 @@ namespace CalvoTia.HT
 												// The frame is opaque only when the div has a
 												// background colour, so positioned text stays
 												// see-through by default.
-												tern.TerSetFrameParam( frame_id, (int)hc.eFPARM.FP_OPAQUE, (int)1 );
+												tern.TerSetFrameParam( frame_id, (int)hc.eFPARM.FP_OPAQUE, 1);
 											}
-											else tern.TerSetFrameParam( frame_id, (int)hc.eFPARM.FP_OPAQUE, (int)0 );
+											else tern.TerSetFrameParam( frame_id, (int)hc.eFPARM.FP_OPAQUE, 0);
 											if( html.InTable == true )
 												group[g_level].InsertBefCell = html.table[html.TableLevel].CellId;
 											if( group[g_level].ParaFID > 0 )

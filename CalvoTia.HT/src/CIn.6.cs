@@ -94,7 +94,7 @@ namespace CalvoTia.HT
                     pStyle.TwipsSize =(int) (BaseFontSize / c);
                     pStyle.PropUsed |= hc.ClsHtsStyle.TWIPS_SIZE;
                 } else if (OurCmp (e.TempString, "medium")) {
-                    pStyle.TwipsSize = (int)  BaseFontSize;
+                    pStyle.TwipsSize = BaseFontSize;
                     pStyle.PropUsed |= hc.ClsHtsStyle.TWIPS_SIZE;
                 } else if (OurCmp (e.TempString, "large")) {
                     pStyle.TwipsSize = (int) (BaseFontSize * c);
@@ -110,7 +110,7 @@ namespace CalvoTia.HT
                     if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"pt")) {
                         e.TempString = e.TempString.Substring(0,len-2);
                         // Points become twips at 20 per point, so 12pt gives 240.
-                        pStyle.TwipsSize= (int) (ToInt(e.TempString)*20);
+                        pStyle.TwipsSize= ToInt(e.TempString) * 20;
                         pStyle.PropUsed |= hc.ClsHtsStyle.TWIPS_SIZE;
                     } else if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"em")) {
                         e.TempString = e.TempString.Substring(0,len-2);
@@ -122,7 +122,7 @@ namespace CalvoTia.HT
                     } else if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"px")) {
                         e.TempString = e.TempString.Substring(0,len-2);
                         i = ToInt(e.TempString);
-                        pStyle.TwipsSize = (int) ScrToTwipsY(i);
+                        pStyle.TwipsSize = ScrToTwipsY(i);
                         pStyle.PropUsed |= hc.ClsHtsStyle.TWIPS_SIZE;
                     } else if (len-1>=0 && OurCmp (e.TempString.Substring(len-1),"%")) {
                         e.TempString = e.TempString.Substring(0,len-1);
@@ -136,7 +136,7 @@ namespace CalvoTia.HT
                         // A bare number is taken as pixels, and only when positive. Zero or text
                         // that is not a number leaves the size unset.
                         if (i> 0) {
-                            pStyle.TwipsSize= (int) ScrToTwipsY(i);
+                            pStyle.TwipsSize= ScrToTwipsY(i);
                             pStyle.PropUsed |= hc.ClsHtsStyle.TWIPS_SIZE;
                         }
                     }
@@ -149,12 +149,12 @@ namespace CalvoTia.HT
                 double per;
                 if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"pt")) {
                     e.TempString = e.TempString.Substring(0,len-2);
-                    pStyle.expand= (int) (ToInt(e.TempString)*20);
+                    pStyle.expand= ToInt(e.TempString) * 20;
                     pStyle.PropUsed |= hc.ClsHtsStyle.EXPAND;
                 } else if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"px")) {
                     e.TempString = e.TempString.Substring(0,len-2);
                     i = ToInt(e.TempString);
-                    pStyle.expand= (int) ScrToTwipsY(i);
+                    pStyle.expand= ScrToTwipsY(i);
                     pStyle.PropUsed |= hc.ClsHtsStyle.EXPAND;
                 } else if (len-2>=0 && OurCmp (e.TempString.Substring(len-2),"em")) {
                     e.TempString = e.TempString.Substring(0,len-2);
@@ -762,7 +762,7 @@ namespace CalvoTia.HT
                     if (nonwhite)break;
                 } else {
                     nonwhite = true;
-                    tmp[toklen] = (char)buf[endidx];
+                    tmp[toklen] = buf[endidx];
                     toklen++;
                 }
             }

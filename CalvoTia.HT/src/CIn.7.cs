@@ -678,7 +678,7 @@ namespace CalvoTia.HT {
                     // applied to them. If the stream ends early, the undecoded lead byte is
                     // returned.
                     if (!GetHtmlCharRaw(html)) return CurChar;
-                    i += (uint)html.CurChar;
+                    i += html.CurChar;
                 }
                 // Subtracting the offset strips the UTF-8 lead and continuation marker bits in one
                 // step. For example, bytes C3 A9 give (0xC3 << 6) + 0xA9 = 0x3169, and 0x3169 -
@@ -722,7 +722,7 @@ namespace CalvoTia.HT {
                 for (k = 0; k < nbytes; k++, n++) {
                     if (n + 1 >= iLen) break;
                     i = i << 6;
-                    i += (uint)InStr[n + 1];
+                    i += InStr[n + 1];
                 }
                 if (k < nbytes) break;
 

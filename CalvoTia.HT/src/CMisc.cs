@@ -37,7 +37,7 @@ namespace CalvoTia.HT
             // resolution is skipped.
             if (e.TopHtn == null || !CheckTarget) return e;
 
-            if ((object)e == (object)e.TopHtn)
+            if (e == e.TopHtn)
             {
                 if (e.IgnoreActiveWnd) return e;
                 TargetFrame = e.TargetFrame;
@@ -70,7 +70,7 @@ namespace CalvoTia.HT
             }
 
             // window may have a different ActiveHtn
-            if ((object)e == (object)e.TopHtn && ActiveHtn != null && (object)ActiveHtn != (object)e.TopHtn)
+            if (e == e.TopHtn && ActiveHtn != null && ActiveHtn != e.TopHtn)
             {
                 return ActiveHtn;
             }
@@ -80,7 +80,7 @@ namespace CalvoTia.HT
 
         internal Htn GetTopWindowPointer()
         {
-            if ((object)e == (object)e.TopHtn || e.TopHtn == null) return e;
+            if (e == e.TopHtn || e.TopHtn == null) return e;
             else return e.TopHtn;
         }
 
@@ -1115,7 +1115,7 @@ namespace CalvoTia.HT
 
             for (int i = len - 1; i >= 0; i--)
             {
-                int c = (int)str[i];
+                int c = str[i];
 
                 if (c >= '0' && c <= '9')
                     val += mult * (c - '0');
@@ -1200,7 +1200,7 @@ namespace CalvoTia.HT
         {
             Htn top = e.FrmParentHtn;
 
-            if ((object)top == (object)htn)
+            if (top == htn)
                 return e.frame;
 
             if (e.frame.TotalFrames == 0) return null;
@@ -1225,7 +1225,7 @@ namespace CalvoTia.HT
                         return fr;
 
                 }
-                else if ((object)frame.htn == (object)htn)
+                else if (frame.htn == htn)
                     return frame;
             }
 
@@ -1307,7 +1307,7 @@ namespace CalvoTia.HT
                 if (String.Compare(frame.name, target, true) == 0)
                     return frame.htn;
 
-                if ((object)frame.htn != null && frame.htn.frame.TotalFrames > 0)
+                if (frame.htn != null && frame.htn.frame.TotalFrames > 0)
                 {
                     TmpHtn = LocateFrameWin(frame.htn, frame.htn.frame, target);
                     if (TmpHtn != null) return TmpHtn;
@@ -1328,7 +1328,7 @@ namespace CalvoTia.HT
         /// </summary>
         internal bool IsFrameTop(Htn htn)
         {
-            return (object)htn == (object)e.TopHtn && e.frame.TotalFrames > 0;
+            return htn == e.TopHtn && e.frame.TotalFrames > 0;
         }
 
         public bool HtsInViewMode()

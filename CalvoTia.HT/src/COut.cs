@@ -143,7 +143,7 @@ namespace CalvoTia.HT
         // Asks for a file name to open or save; returns 1 when one was chosen.
         internal int GetFileName(bool open, ref string file, string DefExt, string filter)
         {
-            FileDialog dlg = open ? (FileDialog)new OpenFileDialog() : new SaveFileDialog();
+            FileDialog dlg = open ? new OpenFileDialog() : new SaveFileDialog();
             dlg.FileName = file; dlg.DefaultExt = DefExt; dlg.Filter = filter;
             if (dlg.ShowDialog() != DialogResult.OK) return 0;
             file = dlg.FileName;

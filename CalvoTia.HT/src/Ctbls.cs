@@ -231,7 +231,7 @@ hc.ClsHtmlTable tbl = GetTablePtr (html);
     grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
                                 CellFlags.PFA_ALIGN);
     if (True (tbl.cell.CellAlign))
-        grp[GrpLvl].ParaFlags |= (int) tbl.cell.CellAlign;
+        grp[GrpLvl].ParaFlags |= tbl.cell.CellAlign;
     else if (OurCmp (html.CurWord, "th"))
         grp[GrpLvl].ParaFlags |= CellFlags.PFA_CJUST;
 
@@ -240,7 +240,7 @@ hc.ClsHtmlTable tbl = GetTablePtr (html);
     if (True(tbl.cell.CellAlign)) {
         grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
                                     CellFlags.PFA_ALIGN);
-        grp[GrpLvl].ParaFlags |= (int) tbl.cell.CellAlign;
+        grp[GrpLvl].ParaFlags |= tbl.cell.CellAlign;
         }
     else if (ExtractHtmlAttrib (html.CtrlArgs, "ALIGN", out e.TempString)) {
         grp[GrpLvl].ParaFlags = hc.ResetUintFlag (ref grp[GrpLvl].ParaFlags,
@@ -319,7 +319,7 @@ bool CvRel = false;
                     cell.CellWidth += (ScrToTwipsX(2*(cell.cellspacing + cell.cellpadding)))*tbl.ColSpan;
         }
     else if (ExtractHtmlAttrib (html.CtrlArgs, "width", out e.TempString)) {
-        cell.CellWidth = (int) SizeToTwips (e.TempString, true, true, ref CvRel);
+        cell.CellWidth = SizeToTwips(e.TempString, true, true, ref CvRel);
         // A width of zero stays zero, meaning no width was given, and receives no spacing
         // allowance.
         if (cell.CellWidth > 0) // ignore 0 width
@@ -521,7 +521,7 @@ else if (tbl.rules == 3) { //column
         }
 
     if (ExtractSpanStyleAttrib (str, "width", out s1)) {
-        cell.CellWidth = (int) SizeToTwips (s1, true, true, ref CvRel);
+        cell.CellWidth = SizeToTwips(s1, true, true, ref CvRel);
         // For inline width, only cell spacing is added, not padding.
         if (cell.CellWidth > 0)
                     cell.CellWidth += (ScrToTwipsX (2*cell.cellspacing))*tbl.ColSpan;
@@ -646,9 +646,9 @@ else if (tbl.rules == 3) { //column
     // added, once and without ColSpan.
     if (cell.CellWidth == 0
         && ExtractSpanStyleAttrib (str, "width", out s1)) {
-        cell.CellWidth = (int) SizeToTwips (s1, true, true, ref CvRel);
+        cell.CellWidth = SizeToTwips(s1, true, true, ref CvRel);
         if (cell.CellWidth > 0) // ignore 0 width
-                    cell.CellWidth += (int)(ScrToTwipsX(2*(cell.cellspacing + cell.cellpadding)));
+                    cell.CellWidth += ScrToTwipsX(2 * (cell.cellspacing + cell.cellpadding));
         }
 
     if (ExtractSpanStyleAttrib (str, "text-align", out e.TempString)) {

@@ -334,7 +334,7 @@ namespace CalvoTia.HT
 			// The field is found by matching its control with the sender. An unknown sender is
 			// ignored.
 			for ( ; i<e.TotalFields;i++)
-				if ((Control) e.InField [i].ctl==(Control) sender)
+				if (e.InField[i].ctl == (Control) sender)
 				   break;
 			if (i==e.TotalFields)
 			   return;
@@ -374,7 +374,7 @@ namespace CalvoTia.HT
 			   return;
 
 			for ( ; i<e.TotalFields;i++)
-				if ((Control) e.InField [i].ctl==(Control) sender)
+				if (e.InField[i].ctl == (Control) sender)
 				   break;
 			if (i==e.TotalFields)
 			   return;
@@ -385,7 +385,7 @@ namespace CalvoTia.HT
 			i=0;
 			while (i<e.TotalFields)
 			   {
-				if ((Control) e.InField [i].ctl==(Control) sender)
+				if (e.InField[i].ctl == (Control) sender)
 					{
 					i++;
 					continue;
@@ -531,7 +531,7 @@ namespace CalvoTia.HT
 
 				if (fld.type==FTYPE_TEXTAREA)
 					{
-					System.Drawing.Font f = new System.Drawing.Font ("Courier New",(float) FontSize);
+					System.Drawing.Font f = new System.Drawing.Font ("Courier New", FontSize);
 					txtbox.Font=f;
 					f.Dispose ();
 					string [] lines=txtbox.Lines;
@@ -702,7 +702,7 @@ MasterGraphics=Graphics.FromHdc (MasterDC);
 
 				// Wrapped rows are estimated as text width divided by available width, plus 1. A
 				// 250-pixel line in a 100-pixel box counts as 3 rows.
-				int rows=(int) (((float) siz.Width)/((float) maxWidth2) + 1.0);
+				int rows=(int) (((float) siz.Width)/ maxWidth2 + 1.0);
 				if (siz.Height<font.Height)
 				   siz.Height=font.Height;
 

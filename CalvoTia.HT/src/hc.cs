@@ -1431,7 +1431,7 @@ namespace CalvoTia.HT
 			{
 				System.Diagnostics.StackFrame Frame = StackTrc.GetFrame(i);
 				System.Reflection.MethodBase Method = Frame.GetMethod();
-				misc.OurPrintf("  Method:", (string)Method.Name);
+				misc.OurPrintf("  Method:", Method.Name);
 			}
 		}
 
@@ -1885,7 +1885,7 @@ namespace CalvoTia.HT
 				TblRowSpanWidth = new int[MAX_COLS];
 				TblColSpan = new int[MAX_COLS];
 				int x;
-				for (x = 0; x < MAX_COLS; x++) TblColSpan[x] = TblRowSpanWidth[x] = TblRowSpan[x] = (int)0;
+				for (x = 0; x < MAX_COLS; x++) TblColSpan[x] = TblRowSpanWidth[x] = TblRowSpan[x] = 0;
 				col = null;
 			}
 		}

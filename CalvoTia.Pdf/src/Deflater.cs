@@ -297,12 +297,12 @@ namespace CalvoTia.Pdf {
                         MaxExtra = InLen - (idx+1);
 
                     // Limit number of extra to 10% of buffer length
-                    if( MaxExtra > (int)dfl.CircBufLen / 10 )
-                        MaxExtra = (int) dfl.CircBufLen / 10;
+                    if( MaxExtra > dfl.CircBufLen / 10 )
+                        MaxExtra = dfl.CircBufLen / 10;
 
                     // Check if RunLen is bumping against Hard limit=MAX_RUN_LEN
-                    if( (int) RunStart + MaxExtra+1 > MAX_RUN_LEN )
-                        MaxExtra = MAX_RUN_LEN - (int) RunStart - 1;
+                    if(RunStart + MaxExtra+1 > MAX_RUN_LEN )
+                        MaxExtra = MAX_RUN_LEN - RunStart - 1;
                     if( MaxExtra < 0 )
                         MaxExtra = 0;
                 }
@@ -888,7 +888,7 @@ namespace CalvoTia.Pdf {
                 int j;
                 uint c = (uint) i;
                 for( j=0; j<8; j++ )
-                    c = (c & 1) > 0 ? (uint)0xEDB88320 ^ (c >> 1) : c >> 1;
+                    c = (c & 1) > 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
                 dfl.CrcTable[i] = c;
             }
 

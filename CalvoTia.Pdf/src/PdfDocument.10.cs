@@ -122,7 +122,7 @@ namespace CalvoTia.Pdf
         {
             hMetaDC = GetMetaDC();
             uint a;
-            a = (uint)win.GetTextColor(hMetaDC);
+            a = win.GetTextColor(hMetaDC);
             return a;
         }
 
@@ -130,7 +130,7 @@ namespace CalvoTia.Pdf
         {
             hMetaDC = GetMetaDC();
             uint a;
-            a = (uint)win.GetBkColor(hMetaDC);
+            a = win.GetBkColor(hMetaDC);
             return a;
         }
 
@@ -148,7 +148,7 @@ namespace CalvoTia.Pdf
             char[] aChar = new char[33];
             hMetaDC = GetMetaDC();
             int i = win.GetTextFace(hMetaDC, 33, aChar);
-            return new string(aChar, 0, (int)i).TrimEnd('\0');
+            return new string(aChar, 0, i).TrimEnd('\0');
         }
 
         internal IntPtr GetMetaDC()
@@ -367,7 +367,7 @@ namespace CalvoTia.Pdf
                 ts = TimeZoneInfo.Local.GetUtcOffset(t);
                 // The hour part of the offset keeps its sign and the minute part is made absolute,
                 // matching how the formats below print them.
-                o_hour = (int)ts.Hours;
+                o_hour = ts.Hours;
                 o_minute = Math.Abs(ts.Minutes);
  
              }

@@ -265,7 +265,7 @@ namespace CalvoTia.Pdf
 				pCodePage = charsetInfo.ciACP;
 				CPINFO			cpInfo = new CPINFO();
 
-				GetCPInfo( (int)charsetInfo.ciACP, out cpInfo );
+				GetCPInfo(charsetInfo.ciACP, out cpInfo );
 				// A maximum character size above 1 marks a multibyte (DBCS) code page.
 				return cpInfo.MaxCharSize > 1;
 			}
@@ -363,7 +363,7 @@ namespace CalvoTia.Pdf
 
 			if (dec > 0)
 			{
-                nbr -= (float)exp;
+                nbr -= exp;
 
 				// n is 10^dec, the scale for the fractional digits.
 				n = 1;

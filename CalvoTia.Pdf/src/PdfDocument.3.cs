@@ -121,14 +121,14 @@ namespace CalvoTia.Pdf {
 			WinExtX = ViewportExtentX = ScrResX; WinExtY = ViewportExtentY = ScrResY;
 			float x = -PdfField[FieldNo].x;
 			float y = PdfField[FieldNo].height + PdfField[FieldNo].OrigY;
-			float vx = 72.0f / ((float)ScrResX);
-			float vy = 72.0f / ((float)ScrResY);
+			float vx = 72.0f / ScrResX;
+			float vy = 72.0f / ScrResY;
 			string pstr = string.Format("{0} 0 0 {1} {2} {3} cm ", FloatToStr(vx), FloatToStr(vy), FloatToStr(x), FloatToStr(y));
 			WritePdfText(pp, pstr, true);
 
 			pstr = string.Format("{0} 0 0 {1} {2} {3} cm ",
-				FloatToStr((float) ScrResX / (float) MetaLogResX),
-				FloatToStr((float) ScrResY / (float) MetaLogResY),
+				FloatToStr(ScrResX / (float) MetaLogResX),
+				FloatToStr(ScrResY / (float) MetaLogResY),
 				0, 0);
 			WritePdfText(pp, pstr, true);
 			WritePdfText(pp, "q ", false);
@@ -184,9 +184,9 @@ namespace CalvoTia.Pdf {
 
 		internal IntPtr IntPtrOffset(IntPtr ptr, int offset) {
 			if (IntPtr.Size == 8)
-				return (IntPtr)((long)(IntPtr)ptr + offset);
+				return (IntPtr)((long)ptr + offset);
 			else
-				return (IntPtr)((int)(IntPtr)ptr + offset);
+				return (IntPtr)((int)ptr + offset);
 		}
 
 		internal bool PreProcess(bool UsableInPath) {

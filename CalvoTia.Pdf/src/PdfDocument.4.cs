@@ -83,12 +83,12 @@ namespace CalvoTia.Pdf
                 return (true);
             // Rejects the record when the advance array would run past the record data; with the
             // 0x2000 option each character has an x and a y entry, so twice the bytes are needed.
-            if (!ExtTextRangeFits(DataSize, (long)ExtTextOut.offDx - LowValue, uCountOfChars,
+            if (!ExtTextRangeFits(DataSize, ExtTextOut.offDx - LowValue, uCountOfChars,
                     True(Option & 0x2000) ? 2 * sizeof(int) : sizeof(int)))
                 return (true);
             // Rejects the record when the string would run past the record data; wide records hold
             // two bytes per character, narrow records one.
-            if (!ExtTextRangeFits(DataSize, (long)ExtTextOut.offString - LowValue, uCountOfChars,
+            if (!ExtTextRangeFits(DataSize, ExtTextOut.offString - LowValue, uCountOfChars,
                     type == EmfPlusRecordType.EmfExtTextOutW ? sizeof(short) : sizeof(byte)))
                 return (true);
 
@@ -236,9 +236,9 @@ namespace CalvoTia.Pdf
                             FontESAdj = 4F;
                         // The target width is scaled by the same factor so it can be compared with
                         // the widths measured in the enlarged font.
-                        OptWidth = (int)((float)OptWidth * FontESAdj);
+                        OptWidth = (int)(OptWidth * FontESAdj);
                         LogFont = GetLogFont();
-                        LogFont.lfHeight = (int)((float)LogFont.lfHeight * FontESAdj);
+                        LogFont.lfHeight = (int)(LogFont.lfHeight * FontESAdj);
                         LogFont.lfWidth = 0;
                         HorzFont = Win32.CreateFontIndirect(ref LogFont);
                         if (HorzFont != (IntPtr)0)
@@ -524,7 +524,7 @@ namespace CalvoTia.Pdf
 
                             gcpRes.lpGlyphs = Marshal.AllocCoTaskMem((maxglyphs + 1) * Marshal.SizeOf(PdfWStr[0]));
                             for (j = 0; j < maxglyphs; j++)
-                                Marshal.WriteInt16(gcpRes.lpGlyphs, j * Marshal.SizeOf(PdfWStr[0]), (short)0);
+                                Marshal.WriteInt16(gcpRes.lpGlyphs, j * Marshal.SizeOf(PdfWStr[0]), 0);
 
                             gcpRes.nGlyphs = maxglyphs;
                             // k keeps the original character count, because uCountOfChars is
@@ -534,10 +534,10 @@ namespace CalvoTia.Pdf
                             {
                                 gcpRes.lpClass = Marshal.AllocCoTaskMem((uCountOfChars + 1) * Marshal.SizeOf(sizes[0]));
                                 for (j = 0; j < uCountOfChars; j++)
-                                    Marshal.WriteByte(gcpRes.lpClass, j, (byte)0);
+                                    Marshal.WriteByte(gcpRes.lpClass, j, 0);
                                 // The first character is given a fixed input class for GCP_CLASSIN
                                 // so that the reading order of the run is seeded as right to left.
-                                Marshal.WriteByte(gcpRes.lpClass, 0, (byte)80);
+                                Marshal.WriteByte(gcpRes.lpClass, 0, 80);
                                 GcpFlags |= 0x80000; // GCP_CLASSIN
                             }
                             int PlaceResult;
@@ -843,8 +843,8 @@ namespace CalvoTia.Pdf
                 WritePdfText(o, "q ", false);
                 if (Angle != 0)
                 {
-                    float sa = (float)Math.Sin((double)Angle * PI / 180.0);
-                    float ca = (float)Math.Cos((double)Angle * PI / 180.0);
+                    float sa = (float)Math.Sin(Angle * PI / 180.0);
+                    float ca = (float)Math.Cos(Angle * PI / 180.0);
                     if (IsRotatedText)
                     {
                         cstr = String.Format("-1 0 0 1 {0} {1} cm ", CurrentX, -CurrentY);
@@ -878,8 +878,8 @@ namespace CalvoTia.Pdf
                 WritePdfText(o, "q ", false);
                 if (Angle != 0)
                 {
-                    float sa = (float)Math.Sin((double)Angle * PI / 180.0);
-                    float ca = (float)Math.Cos((double)Angle * PI / 180.0);
+                    float sa = (float)Math.Sin(Angle * PI / 180.0);
+                    float ca = (float)Math.Cos(Angle * PI / 180.0);
                     if (IsRotatedText)
                     {
                         cstr = String.Format("-1 0 0 1 {0} {1} cm ", CurrentX, -CurrentY);
@@ -905,14 +905,14 @@ namespace CalvoTia.Pdf
                 if (ExtScaleX != 0 && Angle == 0)
                 {
                     cstr = String.Format("{0} 0 0 1 0 0 Tm ",
-                        FloatToStr((float)(100 + ExtScaleX) / 100F));
+                        FloatToStr((100 + ExtScaleX) / 100F));
                     WritePdfText(o, cstr, false);
                 }
                 // Output the opaquing rectangle.
                 bool TagImage = BeginNonStruct();
                 WriteColor(TextColor, false);
                 cstr = String.Format("{0} {1} {2} {3} re f ", CurrentX, -CurrentY, PropExExtent,
-                    -(int)(tm.tmAscent + tm.tmDescent));
+                    -(tm.tmAscent + tm.tmDescent));
                 WritePdfText(o, cstr, false);
                 WritePdfText(o, "Q", true);
                 PopState();
@@ -922,7 +922,7 @@ namespace CalvoTia.Pdf
 
             // Emit pdf parameters required to paint the text.
             cstr = String.Format("BT /F{0} {1} Tf ", FontId,
-                             StretchNextFont ? FloatToStr(Math.Abs(LogFont.lfHeight) / FontESAdj) : ((int)Math.Abs(LogFont.lfHeight)).ToString());
+                             StretchNextFont ? FloatToStr(Math.Abs(LogFont.lfHeight) / FontESAdj) : Math.Abs(LogFont.lfHeight).ToString());
             WritePdfText(o, cstr, false);
 
             if (PropCharScale != 100)
@@ -945,8 +945,8 @@ namespace CalvoTia.Pdf
             // Check if this is a rotated string.
             if (Angle != 0)
             {
-                float sa = (float)Math.Sin((double)Angle * PI / 180.0);
-                float ca = (float)Math.Cos((double)Angle * PI / 180.0);
+                float sa = (float)Math.Sin(Angle * PI / 180.0);
+                float ca = (float)Math.Cos(Angle * PI / 180.0);
                 if (IsRotatedText)
                 {
                     cstr = String.Format("-1 0 0 1 {0} {1} cm ", OriginX, -OrigY);
@@ -975,14 +975,14 @@ namespace CalvoTia.Pdf
             if (ExtScaleX != 0)
             {
                 // We need to compress or stretch the text.
-                float xscale = ((float)(100 + ExtScaleX) / 100F);
+                float xscale = ((100 + ExtScaleX) / 100F);
                 cstr = String.Format("{0} 0 0 1 {1} 0 Tm ",
                     FloatToStr(xscale), OriginX);
                 WritePdfText(o, cstr, false);
                 OriginX = 0;
                 for (j = 0; j < uCountOfChars; j++)
                     ExtArray[j] = (int)(ExtArray[j] / xscale + 0.5);
-                LeftOffset = (int)((float)LeftOffset / xscale + 0.5);
+                LeftOffset = (int)(LeftOffset / xscale + 0.5);
             }
             // Italic is emulated with a 15 degree shear (tan of pi/12 is about 0.268) when the
             // font file is not italic.
@@ -991,7 +991,7 @@ namespace CalvoTia.Pdf
                 float italic = (float)Math.Tan(PI / 12.0);
                 cstr = String.Format("1 0 {0} 1 {1} 0 Tm ", FloatToStr(italic), OriginX);
                 WritePdfText(o, cstr, false);
-                OriginX = (int)((float)OriginY * italic);
+                OriginX = (int)(OriginY * italic);
             }
             if (ForceShort)
             {

@@ -97,7 +97,7 @@ namespace CalvoTia.Pdf {
 							uint lb;
 							width2  = width;
 							height2 = height;
-							lb = (uint)DrawingOperations.Win32.GetBkColor(this.hMetaDC);
+							lb = DrawingOperations.Win32.GetBkColor(this.hMetaDC);
 							WriteColor(lb, false);
 							if (InWebHpn) {
 								//Screen occasionally has odd white-line at right edge

@@ -421,7 +421,7 @@ namespace CalvoTia.Pdf
 								StartLeft=l%tmp3;
 								StartLeft=tmp3-1-StartLeft;
 								skip=StartLeft*bm.biBitCount;
-								a=(byte)(((int)a)>>skip);
+								a=(byte)(a >> skip);
 								StartLeft=a&c;
 
 								if(IsImplementedRop(dwRop))
@@ -543,9 +543,9 @@ namespace CalvoTia.Pdf
 
 							if(a!=0&&a!=255)
 							{
-								int PixelR=((int)r<<8)/(int)a;
-								int PixelG=((int)g<<8)/(int)a;
-								int PixelB=((int)b<<8)/(int)a;
+								int PixelR=(r << 8)/ a;
+								int PixelG=(g << 8)/ a;
+								int PixelB=(b << 8)/ a;
 
 								//R≦255で抑制
 								r=PixelR<=255?(byte)PixelR:(byte)255;
@@ -662,7 +662,7 @@ namespace CalvoTia.Pdf
 						}
 						else
 						{
-							pict=(PdfConverter.ClsPdfPict[])ReAlloc(pict,k+1);
+							pict= ReAlloc(pict, k + 1);
 						}
 
 						if(pict==null)
@@ -870,7 +870,7 @@ namespace CalvoTia.Pdf
 						}
 						else
 						{
-							pict=(PdfConverter.ClsPdfPict[])ReAlloc(pict,j+1);
+							pict= ReAlloc(pict, j + 1);
 						}
 
 						if(pict==null)

@@ -210,15 +210,15 @@ namespace CalvoTia.Pdf
         {
             // The existing pixel is read back from the metafile DC so the raster operation can
             // combine it with the source colour. GDI COLORREF stores red in the low byte.
-            uint color = (uint)Win32.GetPixel(hMetaDC, x, y);
+            uint color = Win32.GetPixel(hMetaDC, x, y);
             byte red2, green2, blue2;
 
             red2 = (byte)(color & 0xFFu);
             green2 = (byte)((color >> 8) & 0xFFu);
             blue2 = (byte)((color >> 16) & 0xFFu);
 
-            byte mask = (byte)8;
-            byte m2 = (byte)4; /* 1/2 of the last */
+            byte mask = 8;
+            byte m2 = 4; /* 1/2 of the last */
 
             if (dwRop == SRCPAINT)
             {
@@ -284,7 +284,7 @@ namespace CalvoTia.Pdf
                 {
                     byte pv = pMem[off - a - 1];
                     if (pv >= 255 - m2) pMem[off - a - 1] = 255;
-                    else pMem[off - a - 1] = (byte)(((int)pv + m2) / mask * mask);
+                    else pMem[off - a - 1] = (byte)((pv + m2) / mask * mask);
                 }
             }
 
@@ -1097,8 +1097,8 @@ namespace CalvoTia.Pdf
 
                 // The scale is viewport extent over window extent. For example 1000/500 gives 2. A
                 // zero window extent yields infinity here.
-                sx = (float)ViewportExtentX / (float)WinExtX;
-                sy = (float)ViewportExtentY / (float)WinExtY;
+                sx = ViewportExtentX / (float)WinExtX;
+                sy = ViewportExtentY / (float)WinExtY;
 
                 // The previous matrix is undone first, by its inverse scale and translation, so
                 // the new viewport/window matrix replaces it rather than stacking on it.

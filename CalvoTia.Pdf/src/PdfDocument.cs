@@ -271,7 +271,7 @@ namespace CalvoTia.Pdf
             UserString = new byte[32];
             FileId = new byte[16];
             EncKey = new byte[16];
-            hMetaDC = (nint)0;
+            hMetaDC = 0;
             OutFile = "";
             eval = true;
             expired = false;

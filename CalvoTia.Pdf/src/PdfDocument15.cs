@@ -717,8 +717,8 @@ public partial class PdfDocument : DrawingOperations
   // negative y scale later places device y = 0 at the top.
   PageTy = PageHeight/20.0f;   // y is flipped so flip is the whole y
   // Converts screen pixels to points at 72 per inch.
-  PageSx = 72.0f / (float)ScrResX;
-  PageSy = 72.0f / (float)ScrResY;
+  PageSx = 72.0f / ScrResX;
+  PageSy = 72.0f / ScrResY;
   buf = string.Format("{0} 0 0 {1} {2} {3} cm ",
             FloatToStr(PageSx), FloatToStr(PageSy),
             FloatToStr(PageTx), FloatToStr(PageTy));

@@ -360,12 +360,12 @@ namespace CalvoTia.Pdf
 	        MetaLogResY = ResY;
             // Page size in twips converted to metafile device pixels; 12240 twips at 96 dpi is 816
             // pixels.
-            w = (int)((float)PageWidth * header.DpiX / 1440);
-            h = (int)((float)PageHeight * header.DpiY / 1440);
+            w = (int)(PageWidth * header.DpiX / 1440);
+            h = (int)(PageHeight * header.DpiY / 1440);
 
             if (InWebHpn == true) {
-		        h = (int)((float)WebDestHeight * header.DpiY / ScrResY);
-		        w = (int)((float)WebDestWidth * header.DpiX / ScrResX);
+		        h = (int)(WebDestHeight * header.DpiY / ScrResY);
+		        w = (int)(WebDestWidth * header.DpiX / ScrResX);
             }
             
             hMetaDC = Win32.CreateCompatibleDC(hRefDC);

@@ -243,7 +243,7 @@ namespace CalvoTia.Pdf
 			int i;
 			uint[] count = new uint[2];
 			for (i = 0; i < 2; i++) count[i] = md.count[i];
-			MdPass(md,(byte)128);
+			MdPass(md, 128);
 			while (md.pos != 56) MdPass(md,0);
 			for (i = 0; i < 2; i++)
 			{

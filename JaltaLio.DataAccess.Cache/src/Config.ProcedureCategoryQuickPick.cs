@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static int GetMaxId(this IConfigProcedureCategoryQuickPick obj)
         {
-            DataTable dtCache = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable dtCache = obj.GetCacheDataTable();
             if (dtCache != null && dtCache.Rows.Count > 0)
             {
                 return System.Convert.ToInt32(dtCache.Compute("Max([Id])", ""));
@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // All four keys must match exactly, including parentId, and the code comparison is
             // ordinal and case-sensitive; the first enabled match wins when duplicates exist.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row =>
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row =>
                 System.Convert.ToInt32(row["configProcedureCategoryId"]) == procedureCategoryId &&
                 System.Convert.ToInt32(row["systemCodeTypeId"]) == systemCodeTypeId &&
                 System.Convert.ToString(row["code"]) == code &&
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Cache
             System.Collections.Generic.List<string> systemCodeTypeIds = null
             )
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row =>
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row =>
                     System.Convert.ToInt32(row["configProcedureCategoryId"]) == procedureCategoryId &&
                     !System.Convert.ToBoolean(row["disabled"]) &&
                     (systemCodeTypeIds == null || systemCodeTypeIds.Count == 0 || 

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForListView(this ICoordinators obj, bool bShowDisabled)
         {
             // bShowDisabled true returns every row; false keeps only enabled coordinators.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => bShowDisabled || !System.Convert.ToBoolean(row["Disabled"]))
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => bShowDisabled || !System.Convert.ToBoolean(row["Disabled"]))
                 .OrderBy(row => row["lastname"])
                 .ThenBy(row => row["firstname"])
                 .Select(row => new {
@@ -28,7 +28,7 @@ namespace JaltaLio.DataAccess.Cache
         }
         public static DataSet GetForComboBox(this ICoordinators obj, bool bShowDisabled)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => bShowDisabled || !System.Convert.ToBoolean(row["Disabled"]))
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => bShowDisabled || !System.Convert.ToBoolean(row["Disabled"]))
                 .OrderBy(row => row["lastname"])
                 .ThenBy(row => row["firstname"])
                 .Select(row => new {
@@ -58,12 +58,12 @@ namespace JaltaLio.DataAccess.Cache
         {
             // Scans rows in table order and includes disabled coordinators; the first row with the
             // user id is returned.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => System.Convert.ToInt32(row["UserId"]) == nUserId).FirstOrDefault();
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => System.Convert.ToInt32(row["UserId"]) == nUserId).FirstOrDefault();
         }
 
         public static DataRow GetById(this ICoordinators obj, int id)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Rows.Find needs a primary key on the cached table; the key is taken to be the
@@ -89,7 +89,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DataSet GetByIds(this ICoordinators obj, System.Collections.Generic.List<int> nIds)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(),
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(),
                 row => !System.Convert.ToBoolean(row["Disabled"]) && nIds.Contains(System.Convert.ToInt32(row["CoordinatorId"])))
                 .OrderBy(row => row["lastname"])
                 .ThenBy(row => row["firstname"])

@@ -13,7 +13,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DataSet GetForListView(this ICountries obj)
         {
-            return EnumerableRowCollectionExtensions.OrderBy(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => row["Country"])
+            return EnumerableRowCollectionExtensions.OrderBy(obj.GetCacheDataRows(), row => row["Country"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["CountryId"]),
                     Name = System.Convert.ToString(row["Country"]),
@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Cache
         }
         public static DataSet GetForComboBox(this ICountries obj)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
                 .OrderBy(row => row["Country"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["CountryId"]),
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Cache
 
         public static DataRow GetById(this ICountries obj, int id)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Find relies on a primary key on the cached country table.
@@ -61,7 +61,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DataRow GetByName(this ICountries obj, string strName)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => System.Convert.ToString(row["country"]) == strName).FirstOrDefault();
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => System.Convert.ToString(row["country"]) == strName).FirstOrDefault();
         }
         /// <summary>
         /// Returns 0 when the name is not found.

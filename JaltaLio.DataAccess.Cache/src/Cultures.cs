@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Cache
     {
         public static DataSet GetForListView(this ICultures obj)
         {
-            return EnumerableRowCollectionExtensions.OrderBy(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => row["Name"])
+            return EnumerableRowCollectionExtensions.OrderBy(obj.GetCacheDataRows(), row => row["Name"])
                  .Select(row => new {
                     Id = System.Convert.ToInt32(row["CultureId"]),
                     Name = System.Convert.ToString(row["Name"]),
@@ -22,7 +22,7 @@ namespace JaltaLio.DataAccess.Cache
         }
         public static DataSet GetForComboBox(this ICultures obj)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
                 .OrderBy(row => row["Name"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["CultureId"]),
@@ -33,7 +33,7 @@ namespace JaltaLio.DataAccess.Cache
 
         public static DataRow GetById(this ICultures obj, int id)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Find relies on a primary key on the cached culture table.
@@ -56,7 +56,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static string GetDateFormat(this ICultures obj)
         {
-            int cultureId = ((IDataAccessObject)obj).Client.GlobalSettings.GetCultureIdById();
+            int cultureId = obj.Client.GlobalSettings.GetCultureIdById();
             DataRow row = obj.GetById(cultureId);
             if (row != null)
             {
@@ -66,7 +66,7 @@ namespace JaltaLio.DataAccess.Cache
         }
         public static string GetPhoneFormat(this ICultures obj)
         {
-            int cultureId = ((IDataAccessObject)obj).Client.GlobalSettings.GetCultureIdById();
+            int cultureId = obj.Client.GlobalSettings.GetCultureIdById();
             DataRow row = obj.GetById(cultureId);
             if (row != null)
             {
@@ -81,7 +81,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             string strCountryPhoneCode = "1";
             string strCode = "";
-            int cultureId = ((IDataAccessObject)obj).Client.GlobalSettings.GetCultureIdById();
+            int cultureId = obj.Client.GlobalSettings.GetCultureIdById();
             DataRow row = obj.GetById(cultureId);
             if (row != null)
             {

@@ -11,7 +11,7 @@ namespace JaltaLio.DataAccess.Cache
     {
         public static DataSet GetForListView(this ICustomCpts obj)
         {
-            return EnumerableRowCollectionExtensions.OrderBy(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => row["long_desc"])
+            return EnumerableRowCollectionExtensions.OrderBy(obj.GetCacheDataRows(), row => row["long_desc"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["customcptid"]),
                     Code = System.Convert.ToString(row["cpt_code"]),
@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Cache
 
         public static DataRow GetById(this ICustomCpts obj, int id)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Find relies on a primary key on the cached table.
@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataRow GetByCPTCode(this ICustomCpts obj, string strCustomCPTCode)
         {
             // The code comparison is exact and case-sensitive, and disabled rows also match.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => System.Convert.ToString(row["Cpt_Code"]) == strCustomCPTCode).FirstOrDefault();
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => System.Convert.ToString(row["Cpt_Code"]) == strCustomCPTCode).FirstOrDefault();
         }
         /// <summary>
         /// True also for disabled codes, since the lookup does not filter them.
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Cache
         {
             // Keeps enabled rows that have at least one of code, short or full description
             // non-empty; rows with all three blank are dropped.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row =>
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row =>
                     !System.Convert.ToBoolean(row["disabled"]) &&
                     (System.Convert.ToString(row["cpt_code"]) != "" ||
                     System.Convert.ToString(row["long_desc"]) != "" ||

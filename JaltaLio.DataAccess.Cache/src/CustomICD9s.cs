@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess.Cache
     {
         public static DataSet GetForListView(this ICustomICD9s obj)
         {
-            return EnumerableRowCollectionExtensions.OrderBy(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => row["long_desc"])
+            return EnumerableRowCollectionExtensions.OrderBy(obj.GetCacheDataRows(), row => row["long_desc"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["customicd9id"]),
                     Code = System.Convert.ToString(row["icd9_code"]),
@@ -36,12 +36,12 @@ namespace JaltaLio.DataAccess.Cache
         public static DataRow GetByCode(this ICustomICD9s obj, string strICD9CMCode)
         {
             // Exact, case-sensitive code match that includes disabled rows; the first match wins.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => System.Convert.ToString(row["icd9_code"]) == strICD9CMCode).FirstOrDefault();
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => System.Convert.ToString(row["icd9_code"]) == strICD9CMCode).FirstOrDefault();
         }
 
         public static DataRow GetById(this ICustomICD9s obj, int id)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Find relies on a primary key on the cached table.
@@ -65,7 +65,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForTreeView(this ICustomICD9s obj)
         {
             // Enabled rows with at least one non-blank code or description field only.
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row =>
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row =>
                     !System.Convert.ToBoolean(row["disabled"]) &&
                     (System.Convert.ToString(row["icd9_code"]) != "" ||
                     System.Convert.ToString(row["long_desc"]) != "" ||

@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         }
         public static DataSet GetCacheDataSet(this IDataAccessCacheObject obj)
         {
-            return ((IDataAccessObject)obj).Client.CacheClient.GetCacheDataSet(obj);
+            return obj.Client.CacheClient.GetCacheDataSet(obj);
         }
         public static DataTable GetCacheDataTable(this IDataAccessCacheObject obj)
         {

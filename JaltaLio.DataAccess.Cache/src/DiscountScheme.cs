@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess.Cache
     {
         public static DataSet GetForComboBox(this IDiscountScheme obj)
         {   
-            return EnumerableRowCollectionExtensions.OrderBy(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => row["DiscountSchemeId"])
+            return EnumerableRowCollectionExtensions.OrderBy(obj.GetCacheDataRows(), row => row["DiscountSchemeId"])
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["discountschemeid"]),
                     Name = System.Convert.ToString(row["label"]) }

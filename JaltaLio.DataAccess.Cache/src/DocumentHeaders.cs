@@ -10,7 +10,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DataSet GetForListView(this IDocumentHeaders obj)
         {
-            return EnumerableRowCollectionExtensions.Select(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => new {
+            return EnumerableRowCollectionExtensions.Select(obj.GetCacheDataRows(), row => new {
                     Id = System.Convert.ToInt32(row["DocumentHeaderId"]),
                     Name = System.Convert.ToString(row["Name"]),
                     Disabled = System.Convert.ToBoolean(row["Disabled"])
@@ -23,7 +23,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static DataSet GetForComboBox(this IDocumentHeaders obj, bool bAddDefaultDocHeader)
         {
-            var lstSources = EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
+            var lstSources = EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => !System.Convert.ToBoolean(row["Disabled"]))
                 .Select(row => new {
                     Id = System.Convert.ToInt32(row["DocumentHeaderId"]),
                     Name = System.Convert.ToString(row["Name"])
@@ -39,7 +39,7 @@ namespace JaltaLio.DataAccess.Cache
 
         public static DataRow GetById(this IDocumentHeaders obj, int nId)
         {
-            DataTable table = ((IDataAccessCacheObject)obj).GetCacheDataTable();
+            DataTable table = obj.GetCacheDataTable();
             if (table != null && table.Rows.Count > 0)
             {
                 // Find relies on a primary key on the cached table.
@@ -53,7 +53,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static int GetStorageIdByIdCache(this IDocumentHeaders obj, int nId)
         {
-            return EnumerableRowCollectionExtensions.Where(((IDataAccessCacheObject)obj).GetCacheDataRows(), row => System.Convert.ToInt32(row["DocumentHeaderId"]) == nId)
+            return EnumerableRowCollectionExtensions.Where(obj.GetCacheDataRows(), row => System.Convert.ToInt32(row["DocumentHeaderId"]) == nId)
                 .Select(row => System.Convert.ToInt32(row["StorageId"]))
                 .FirstOrDefault();
         }

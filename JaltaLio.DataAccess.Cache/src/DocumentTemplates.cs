@@ -171,7 +171,7 @@ namespace JaltaLio.DataAccess.Cache
             // SingleOrDefault throws if more than one server row has this id. Convert.ToDateTime
             // throws on a DBNull ConsentFormsLastSynched, so the matching server row must hold a
             // date.
-            var hl7MessageServer = (from rowHL7MessageServers in (DataAccessCacheObject.GetCacheDataRows(((IDataAccessObject)obj).Client.HL7MessageServers)).Where((rowHL7MessageServers) => Convert.ToInt32(rowHL7MessageServers["HL7MessageServerID"]) == nHL7MessageServerId)
+            var hl7MessageServer = (from rowHL7MessageServers in (DataAccessCacheObject.GetCacheDataRows(obj.Client.HL7MessageServers)).Where((rowHL7MessageServers) => Convert.ToInt32(rowHL7MessageServers["HL7MessageServerID"]) == nHL7MessageServerId)
                                     select new
                                     {
                                         ConsentFormsLastSynched = Convert.ToDateTime(rowHL7MessageServers["ConsentFormsLastSynched"])
@@ -466,7 +466,7 @@ namespace JaltaLio.DataAccess.Cache
             // for rows to pair up. A template listed twice in the package appears twice in the
             // result.
             var ds = (from row in ((DataAccessCacheObject.GetCacheDataRows(obj)).Join(
-                       DataAccessCacheObject.GetCacheDataRows(((IDataAccessObject)obj).Client.PackageDocumentTemplates),
+                       DataAccessCacheObject.GetCacheDataRows(obj.Client.PackageDocumentTemplates),
                        (row => row["DocumentTemplateId"]),
                        (rowPackage => rowPackage["DocumentTemplateId"]),
                            (row, rowPackage) => new { row = row, rowPackage = rowPackage })
@@ -512,7 +512,7 @@ namespace JaltaLio.DataAccess.Cache
             // than once appears once per link. Any of the storage-id columns holding DBNull would
             // make Convert.ToInt32 throw.
             var ds = (from row in ((DataAccessCacheObject.GetCacheDataRows(obj)).Join(
-                       DataAccessCacheObject.GetCacheDataRows(((IDataAccessObject)obj).Client.PackageDocumentTemplates),
+                       DataAccessCacheObject.GetCacheDataRows(obj.Client.PackageDocumentTemplates),
                        (row => row["DocumentTemplateId"]),
                        (rowPackage => rowPackage["DocumentTemplateId"]),
                            (row, rowPackage) => new { row = row, rowPackage = rowPackage })

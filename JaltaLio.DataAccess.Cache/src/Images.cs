@@ -100,7 +100,7 @@ namespace JaltaLio.DataAccess.Cache
                     bool bResize = Convert.ToBoolean(dataRowImage["Resize"]);
                     int nResizeMaxWidth = Convert.ToInt32(dataRowImage["ResizeMaxWidth"]);
 
-                    using (Image orginalImage = Storage.DownloadImage(((IDataAccessObject)obj).Client.Storage, nStorageId))
+                    using (Image orginalImage = Storage.DownloadImage(obj.Client.Storage, nStorageId))
                     {
                         if (orginalImage != null)
                         {
@@ -113,9 +113,9 @@ namespace JaltaLio.DataAccess.Cache
                                 // result is 498 wide.
                                 double dPercent = ((nResizeMaxWidth - orginalImage.Width) * 100) / orginalImage.Width;
 
-                                double dWidth = (double)orginalImage.Width + ((double)orginalImage.Width * (dPercent / (double)100));
+                                double dWidth = orginalImage.Width + (orginalImage.Width * (dPercent / 100));
                                 // Height grows by the same percentage so the aspect ratio is kept.
-                                double dHeight = (double)orginalImage.Height + ((double)orginalImage.Height * (dPercent / (double)100));
+                                double dHeight = orginalImage.Height + (orginalImage.Height * (dPercent / 100));
                                 
                                 using (Bitmap bmResize = new Bitmap(orginalImage, (int)dWidth, (int)dHeight))
                                 {
@@ -127,7 +127,7 @@ namespace JaltaLio.DataAccess.Cache
                                         // The enlarged PNG replaces the stored bytes, and the row
                                         // is then marked so the resize is not repeated on later
                                         // loads.
-                                        Storage.UploadBytes(((IDataAccessObject)obj).Client.Storage, nStorageId, bArray);
+                                        Storage.UploadBytes(obj.Client.Storage, nStorageId, bArray);
 
                                         obj.UpdateNotResize(nImageId);
 
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static Image GetDefaultInjectableImageByPatientSex(this IImages obj, string strPatientSex)
         {
-            DataRow drGlobalSettings = JaltaLio.DataAccess.Cache.GlobalSettings.GetById(((IDataAccessObject)obj).Client.GlobalSettings);
+            DataRow drGlobalSettings = JaltaLio.DataAccess.Cache.GlobalSettings.GetById(obj.Client.GlobalSettings);
 
             int nDefaultMaleInjectableImageId = Convert.ToInt32(drGlobalSettings["DefaultMaleInjectableImageId"]);
             int nDefaultFemaleInjectableImageId = Convert.ToInt32(drGlobalSettings["DefaultFemaleInjectableImageId"]);
@@ -174,7 +174,7 @@ namespace JaltaLio.DataAccess.Cache
         /// </summary>
         public static Image GetDefaultLaserTreatmentImageByPatientSex(this IImages obj, string strPatientSex)
         {
-            DataRow drGlobalSettings = JaltaLio.DataAccess.Cache.GlobalSettings.GetById(((IDataAccessObject)obj).Client.GlobalSettings);
+            DataRow drGlobalSettings = JaltaLio.DataAccess.Cache.GlobalSettings.GetById(obj.Client.GlobalSettings);
 
             int nDefaultMaleLaserTreatmentImageId = Convert.ToInt32(drGlobalSettings["DefaultMaleLaserTreatmentImageId"]);
             int nDefaultFemaleLaserTreatmentImageId = Convert.ToInt32(drGlobalSettings["DefaultFemaleLaserTreatmentImageId"]);

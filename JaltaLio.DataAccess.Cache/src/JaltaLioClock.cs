@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Cache
 
             if ((table != null) && (table.Rows.Count > 0))
             {
-                return table.Rows.Find((object)1);
+                return table.Rows.Find(1);
             }
 
             return null;

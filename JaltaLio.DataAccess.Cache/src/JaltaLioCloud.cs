@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Cache
 
             if ((table != null) && (table.Rows.Count > 0))
             {
-                return table.Rows.Find((object)id);
+                return table.Rows.Find(id);
             }
 
             return null;

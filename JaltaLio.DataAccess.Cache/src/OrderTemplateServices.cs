@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForListView(this IOrderTemplateServices obj, int nOrderTemplateId, bool bShowDisabled)
         {
             var getData = (from rowOrderTemplateServices in obj.GetCacheDataRows()
-                           from rowrowUsers in ((IDataAccessObject)obj).Client.Users.GetCacheDataRows().Where(rowrowUsers => Convert.ToInt32(rowOrderTemplateServices["RemindedUserId"]) == Convert.ToInt32(rowrowUsers["UserId"])).DefaultIfEmpty() // https://stackoverflow.com/a/5265624
+                           from rowrowUsers in obj.Client.Users.GetCacheDataRows().Where(rowrowUsers => Convert.ToInt32(rowOrderTemplateServices["RemindedUserId"]) == Convert.ToInt32(rowrowUsers["UserId"])).DefaultIfEmpty() // https://stackoverflow.com/a/5265624
                            where (bShowDisabled || !Convert.ToBoolean(rowOrderTemplateServices["Disabled"])) && Convert.ToInt32(rowOrderTemplateServices["OrderTemplateID"]) == nOrderTemplateId
                            orderby rowOrderTemplateServices["ServiceName"], rowOrderTemplateServices["ServiceDetails"]
                            select new

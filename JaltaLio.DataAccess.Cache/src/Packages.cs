@@ -88,7 +88,7 @@ namespace JaltaLio.DataAccess.Cache
             {
                 if (Convert.ToString(row["PackageName"]) != strName || Convert.ToString(row["Description"]) != strDescription)
                 {
-                    ((IDataAccessObject)obj).Client.Packages.Update(nPackageId, strName, strDescription);
+                    obj.Client.Packages.Update(nPackageId, strName, strDescription);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace JaltaLio.DataAccess.Cache {
 
 			// Procedures get negated ids so callers can tell them apart from tag ids in the merged
 			// list.
-			var procedures = (from row in ((IDataAccessObject)obj).Client.PhotoProcedures.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["Name"])
+			var procedures = (from row in obj.Client.PhotoProcedures.GetCacheDataRows().Where(row => !Convert.ToBoolean(row["Disabled"])).OrderBy(row => row["Name"])
 				select new {
 					Id = (Convert.ToInt32(row["PhotoProcedureId"])) * -1,
 					Name = Convert.ToString(row["Name"]),
@@ -80,7 +80,7 @@ namespace JaltaLio.DataAccess.Cache {
 			// Without a document id the list stays empty: "available" then returns every enabled
 			// type 0 tag, and "assigned" returns none.
 			if (nClinicalDocumentId > 0) {
-				listTags = ((IDataAccessObject)obj).Client.ClinicalDocumentTags.GetTagByClinicalDocumentId(nClinicalDocumentId);
+				listTags = obj.Client.ClinicalDocumentTags.GetTagByClinicalDocumentId(nClinicalDocumentId);
 			}
 			
 			// Tags are matched to the document by name, not by id.

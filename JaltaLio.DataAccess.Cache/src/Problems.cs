@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Cache
             // Left join on the reminded user, so a problem whose user is missing still appears,
             // with empty user name fields rather than being dropped.
             return (from rowProblems in obj.GetCacheDataRows()
-                   join rowUsers in ((IDataAccessObject)obj).Client.Users.GetCacheDataRows() on Convert.ToInt32(rowProblems["RemindedUserId"]) equals Convert.ToInt32(rowUsers["UserId"]) into usersJoin
+                   join rowUsers in obj.Client.Users.GetCacheDataRows() on Convert.ToInt32(rowProblems["RemindedUserId"]) equals Convert.ToInt32(rowUsers["UserId"]) into usersJoin
                    from rowUsers in usersJoin.DefaultIfEmpty()
                    where (bShowDisabled || !Convert.ToBoolean(rowProblems["Disabled"]))
                    orderby (rowProblems["Problem"])

@@ -230,7 +230,7 @@ namespace JaltaLio.DataAccess.Cache
             if (row != null)
                 return Convert.ToDouble(row["Expnumhours"]);
 
-            return (double)0;
+            return 0;
         }
 
         public static string GetNameById(this IProcedures obj, int id)

@@ -284,7 +284,7 @@ namespace JaltaLio.DataAccess.Cache
             {
                 // int.Parse throws on any non-numeric piece, including the empty piece a trailing
                 // comma leaves, as in "3,".
-                categoryList = ((String[])strProductsCategoryID.Split(','))
+                categoryList = strProductsCategoryID.Split(',')
                     .Select(category => int.Parse(category)).ToList();
             }
 

@@ -284,9 +284,9 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Invoice does not belong to patient");
             }
-            else if (nInvoiceType != (int)InvoiceTypes.Bill &&
-                    nInvoiceType != (int)InvoiceTypes.SalesPackage &&
-                    nInvoiceType != (int)InvoiceTypes.Service)
+            else if (nInvoiceType != InvoiceTypes.Bill &&
+                    nInvoiceType != InvoiceTypes.SalesPackage &&
+                    nInvoiceType != InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -627,9 +627,9 @@ namespace JaltaLio.DataAccess.Database
             {
                 throw new Exception("Invoice does not belong to patient");
             }
-            else if (nInvoiceType != (int)InvoiceTypes.Bill &&
-                    nInvoiceType != (int)InvoiceTypes.SalesPackage &&
-                    nInvoiceType != (int)InvoiceTypes.Service)
+            else if (nInvoiceType != InvoiceTypes.Bill &&
+                    nInvoiceType != InvoiceTypes.SalesPackage &&
+                    nInvoiceType != InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -791,9 +791,9 @@ namespace JaltaLio.DataAccess.Database
             bool insurancePayment = Convert.ToBoolean(drPayment["InsurancePayment"]);
             bool isDeleted = Convert.ToInt32(drPayment["DeletedUserId"]) > 0;
 
-            if (invoiceType != (int)InvoiceTypes.Bill &&
-                    invoiceType != (int)InvoiceTypes.SalesPackage &&
-                    invoiceType != (int)InvoiceTypes.Service)
+            if (invoiceType != InvoiceTypes.Bill &&
+                    invoiceType != InvoiceTypes.SalesPackage &&
+                    invoiceType != InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -1095,9 +1095,9 @@ namespace JaltaLio.DataAccess.Database
             remainingPaymentAmount = Math.Round(amount - refundAmount, 2);
             int nPCCommentId = Convert.ToInt32(drPayment["CCPayment"]);
 
-            if (invoiceType != (int)InvoiceTypes.Bill &&
-                    invoiceType != (int)InvoiceTypes.SalesPackage &&
-                    invoiceType != (int)InvoiceTypes.Service)
+            if (invoiceType != InvoiceTypes.Bill &&
+                    invoiceType != InvoiceTypes.SalesPackage &&
+                    invoiceType != InvoiceTypes.Service)
             {
                 throw new Exception("Invoice type not supported");
             }

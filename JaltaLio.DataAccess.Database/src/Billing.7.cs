@@ -307,12 +307,12 @@ namespace JaltaLio.DataAccess.Database
                     var recordId = Convert.ToInt32(dr["Id"]);
                     // The query turns a missing provider join into '' via IFNULL, so an empty
                     // string here means the record has no provider, and it maps to null.
-                    int? providerId = (dr["ProviderId"] == null || string.IsNullOrEmpty(dr["ProviderId"].ToString())) ? (int?)null : Convert.ToInt32(dr["ProviderId"]);
+                    int? providerId = (dr["ProviderId"] == null || string.IsNullOrEmpty(dr["ProviderId"].ToString())) ? null : Convert.ToInt32(dr["ProviderId"]);
                     var providerName = Convert.ToString(dr["ProviderName"]);
                     var serviceFacilityCode = Convert.ToString(dr["ServiceFacilityCode"]);
                     // Same rule as the provider: an empty string from IFNULL means no matching
                     // facility, and it becomes null.
-                    int? serviceFacilityId = (dr["ServiceFacilityId"] == null || string.IsNullOrEmpty(dr["ServiceFacilityId"].ToString())) ? (int?)null : Convert.ToInt32(dr["ServiceFacilityId"]);
+                    int? serviceFacilityId = (dr["ServiceFacilityId"] == null || string.IsNullOrEmpty(dr["ServiceFacilityId"].ToString())) ? null : Convert.ToInt32(dr["ServiceFacilityId"]);
                     var serviceFacilityName = Convert.ToString(dr["ServiceFacilityName"]);
                     var itemType = Convert.ToString(dr["ItemType"]);
 

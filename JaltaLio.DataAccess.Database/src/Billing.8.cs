@@ -457,8 +457,8 @@ namespace JaltaLio.DataAccess.Database
                     var balanceDue = Math.Round(Convert.ToDouble(row["balancedue"]), 2);
                     // A quote's QuoteActive column becomes a bool. DBNull (the invoice case)
                     // becomes null instead of throwing.
-                    bool? active = row["Active"] == DBNull.Value ? (bool?)null : Convert.ToBoolean(row["Active"]);
-                    DateTime? expires = row["Expires"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(row["Expires"]);
+                    bool? active = row["Active"] == DBNull.Value ? null : Convert.ToBoolean(row["Active"]);
+                    DateTime? expires = row["Expires"] == DBNull.Value ? null : Convert.ToDateTime(row["Expires"]);
 
                     // create transaction record
                     BillingPatientFinancialHistoryTransactionTypeRecord transactionTypeRecord = new BillingPatientFinancialHistoryTransactionTypeRecord()

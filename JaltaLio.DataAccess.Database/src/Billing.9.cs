@@ -257,7 +257,7 @@ namespace JaltaLio.DataAccess.Database
             if (QuoteExpires.Year != 1900 && QuoteExpires.Date < this.Client.JaltaLioClock.GetServerDateTime().Date) 
                 throw new Exception("Quote is expired");
 
-            if (itemBillType != (int)ChargeTypes.Membership && itemBillType != (int)ChargeTypes.Package && itemBillType != (int)ChargeTypes.Procedure)
+            if (itemBillType != ChargeTypes.Membership && itemBillType != ChargeTypes.Package && itemBillType != ChargeTypes.Procedure)
                 throw new Exception("Quote type not supported");
 
             // Insert Invoice

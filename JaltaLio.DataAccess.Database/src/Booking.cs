@@ -383,7 +383,7 @@ namespace JaltaLio.DataAccess.Database
 
                 var dtAllApptResources = Client.ApptResources.GetAllForScheduleConflicts();
 
-                var arResourceIds = setRequiredAndOptionalAppointmentResources((int)LocationId,
+                var arResourceIds = setRequiredAndOptionalAppointmentResources(LocationId,
                                                            AppointmentTypeId,
                                                            SlotDate,
                                                            SlotDate,
@@ -413,7 +413,7 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId,
+                              LocationId,
                               0);
 
 
@@ -545,7 +545,7 @@ namespace JaltaLio.DataAccess.Database
 
                 var dtAllApptResources = Client.ApptResources.GetAllForScheduleConflicts();
 
-                var arResourceIds = setRequiredAndOptionalAppointmentResources((int)LocationId,
+                var arResourceIds = setRequiredAndOptionalAppointmentResources(LocationId,
                                                            AppointmentTypeId,
                                                            SlotDate,
                                                            SlotDate,
@@ -575,7 +575,7 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId,
+                              LocationId,
                               0);
 
 
@@ -685,7 +685,7 @@ namespace JaltaLio.DataAccess.Database
 
                 var dtAllApptResources = Client.ApptResources.GetAllForScheduleConflicts();
 
-                var arResourceIds = setRequiredAndOptionalAppointmentResources((int)LocationId,
+                var arResourceIds = setRequiredAndOptionalAppointmentResources(LocationId,
                                                            AppointmentTypeId,
                                                            SlotDate,
                                                            SlotDate,
@@ -715,7 +715,7 @@ namespace JaltaLio.DataAccess.Database
                               strNote ?? "",
                               strSite,
                               AppointmentTypeId,
-                              (int)LocationId,
+                              LocationId,
                               0);
 
 

@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
                             Items = new QTY[]
                             {
                                 new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss.ffff")},
-                                new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
+                                new IVXB_TS(){ value = _dtApptDate.AddMinutes(_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
                             },
                             ItemsElementName = new ItemsChoiceType2[]
                             {
@@ -197,7 +197,7 @@ namespace JaltaLio.DataAccess.Database
                                     Items = new QTY[]
                                     {
                                         new IVXB_TS(){value = _dtApptDate.ToString("yyyyMMddHHmmss.ffff")},
-                                        new IVXB_TS(){ value = _dtApptDate.AddMinutes((double)_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
+                                        new IVXB_TS(){ value = _dtApptDate.AddMinutes(_ApptDuration).ToString("yyyyMMddHHmmss.ffff")}
                                     },
                                     ItemsElementName = new ItemsChoiceType2[]
                                     {

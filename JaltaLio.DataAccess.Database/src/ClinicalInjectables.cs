@@ -271,7 +271,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Passes no parameters and a larger limit or timeout value of 10000, for this
             // table-wide scan.
-            return Client.GetDataSet(sSql, (Dictionary<string, object>)null, 10000);
+            return Client.GetDataSet(sSql, null, 10000);
         }
 
         public Byte[] GetInjectionSitesImageById(int nCInjectableID)

@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
                                     WHERE DeletedUserId = 0
                                       ?strSubquery
                                       AND PatientId IN (SELECT PatientId FROM ClinicalMedications WHERE ClinicalMedications.PatientId = Patients.PatientId AND DATE(EntryDate) BETWEEN DATE(?date1) AND DATE(?date2) AND DeletedUserId = 0 AND PrescriptionDetailId > 0)
-                                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -156,7 +156,7 @@ namespace JaltaLio.DataAccess.Database
                                     WHERE DeletedUserId = 0
                                       ?strSubquery
                                       AND PatientId IN (SELECT PatientId FROM ClinicalMedications WHERE ClinicalMedications.PatientId = Patients.PatientId AND DATE(EntryDate) BETWEEN DATE(?date1) AND DATE(?date2) AND DeletedUserId = 0 AND PrescriptionDetailId > 0)
-                                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Drug Interaction Check", ItemId = (Items?)Items.Drug_Interaction_Check, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Drug_Interaction_Check), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Up-To-Date Problem List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Diagnoses, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
@@ -204,7 +204,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -250,7 +250,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Generate and Transmit eRx", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Rx_Orders_Prescription_Writer_Prescription_History, AchievementThreshold = !bGenerateCompliance ? -1d : 0.40, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -290,7 +290,7 @@ namespace JaltaLio.DataAccess.Database
                       DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                       AND PrescriptionId IN (SELECT PrescriptionId FROM PrescriptionDetails WHERE PrescriptionDetails.PrescriptionId = Prescriptions.PrescriptionId AND ScheduleLevel = '')
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Prescriptions
@@ -329,7 +329,7 @@ namespace JaltaLio.DataAccess.Database
                       DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                       AND PrescriptionId IN (SELECT PrescriptionId FROM PrescriptionDetails WHERE PrescriptionDetails.PrescriptionId = Prescriptions.PrescriptionId AND ScheduleLevel = '')
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Active Medication List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Medications, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -356,7 +356,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM 
@@ -382,7 +382,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Active Medication Allergy List", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Allergies, AchievementThreshold = !bGenerateCompliance ? -1d : 0.80, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -427,7 +427,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM
@@ -471,7 +471,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Record Demographics", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -485,7 +485,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -498,7 +498,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Vitals, BMI, Growth Charts", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Vital_Signs, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -516,7 +516,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 > 2
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -533,7 +533,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 > 2
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Record Smoking Status", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Social_History, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -549,7 +549,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 > 13
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -564,7 +564,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 > 13
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Clinical Quality Measures", ItemId = (Items?)Items.Clinical_Quality_Measures, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Clinical_Quality_Measures), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Clinical Decision Support", ItemId = (Items?)Items.Clinical_Decision_Support, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Clinical_Decision_Support), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Electronic Copy of Patient Health Information", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
@@ -584,7 +584,7 @@ namespace JaltaLio.DataAccess.Database
                       AND DATE(StartDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
                       AND category = 'Send Health Information to Patient'
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM Tasks
@@ -601,7 +601,7 @@ namespace JaltaLio.DataAccess.Database
                       AND DATE(StartDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
                       AND category = 'Send Health Information to Patient'
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Clinical Summaries", ItemId = default(Items?), Enable = default(bool?), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
@@ -619,7 +619,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0 AND Cancelled = 0 AND CheckedIn = 1
                       AND DATE(ApptDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM PatientAppointments
@@ -636,7 +636,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0 AND Cancelled = 0 AND CheckedIn = 1
                       AND DATE(ApptDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = false },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Electronic Exchange of Clinical Information", ItemId = (Items?)Items.Electronic_Exchange_of_Clinical_Information, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Electronic_Exchange_of_Clinical_Information), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nMeasure).ToString(), Name = "Protect Electronic Health Information", ItemId = (Items?)Items.Protect_Electronic_Health_Information, Enable = default(bool?), Attest = GetAttest(dataSetComplianceDashboard, Items.Protect_Electronic_Health_Information), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = false },
                 new { Item = (++nStage2).ToString(), Name = "Drug-Formulary Checks", ItemId = (Items?)Items.Drug_Formulary_Checks, Enable = GetEnable(dataSetComplianceDashboard, Items.Drug_Formulary_Checks), Attest = GetAttest(dataSetComplianceDashboard, Items.Drug_Formulary_Checks), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
@@ -692,7 +692,7 @@ namespace JaltaLio.DataAccess.Database
                               AND DeletedUserId = 0
                         )
                       ) AS Suma
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                       SUM(CountTemp) AS CountTemp
                     FROM
@@ -744,7 +744,7 @@ namespace JaltaLio.DataAccess.Database
                               AND DeletedUserId = 0
                         )
                       ) AS Suma
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Patient Lists", ItemId = (Items?)Items.Patient_Lists, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Lists), Attest = GetAttest(dataSetComplianceDashboard, Items.Patient_Lists), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
                 new { Item = (++nStage2) + "a", Name = "Clinical Reminders (65 years or older)", ItemId = (Items?)Items.Clinical_Reminder_65_years_or_older, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_65_years_or_older), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
@@ -759,7 +759,7 @@ namespace JaltaLio.DataAccess.Database
                                                 FROM Patients 
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
-                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet()), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet()), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 
@@ -772,7 +772,7 @@ namespace JaltaLio.DataAccess.Database
                                                 FROM Patients 
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
-                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet())), Stage2 = true },
+                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge65Plus.ToDataSet()), Stage2 = true },
                 new { Item = nStage2 + "b", Name = "Clinical Reminders (5 years or younger)", ItemId = (Items?)Items.Clinical_Reminder_5_years_or_younger, Enable = GetEnable(dataSetComplianceDashboard, Items.Clinical_Reminder_5_years_or_younger), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.20, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
@@ -786,7 +786,7 @@ namespace JaltaLio.DataAccess.Database
                                                 FROM Patients 
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
-                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge5Under.ToDataSet()), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge5Under.ToDataSet()), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                                                 SELECT
                                                     COUNT(Patients.PatientId) AS CountPatientId
                                                 FROM Patients 
@@ -799,7 +799,7 @@ namespace JaltaLio.DataAccess.Database
                                                 FROM Patients 
                                                     LEFT JOIN PatientPersonalInfo ON(Patients.PatientID = PatientPersonalInfo.PatientID)    
                                                     LEFT JOIN PatientPresentAddress ON(Patients.PatientID = PatientPresentAddress.PatientID)  
-                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge5Under.ToDataSet())), Stage2 = true },
+                                                WHERE Patients.DeletedUserID = 0 ?strSubqueryTemp", parameters, nProviderIds, nFacilityIds, dataSetSpecialAge5Under.ToDataSet()), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Timely Access", ItemId = (Items?)Items.Timely_Access, Enable = GetEnable(dataSetComplianceDashboard, Items.Timely_Access), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Information, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -823,7 +823,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -846,7 +846,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Patient-Specific Education", ItemId = (Items?)Items.Patient_Specific_Education, Enable = GetEnable(dataSetComplianceDashboard, Items.Patient_Specific_Education), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Patient_Communications_Educational_Handouts, AchievementThreshold = !bGenerateCompliance ? -1d : 0.10, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
@@ -864,7 +864,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -881,7 +881,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Medication Reconciliation", ItemId = (Items?)Items.Medication_Reconciliation, Enable = GetEnable(dataSetComplianceDashboard, Items.Medication_Reconciliation), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Medications, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
@@ -907,7 +907,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND PatientId IN (SELECT PatientId FROM PatientPersonalInfo WHERE PatientPersonalInfo.PatientId = Patients.PatientId AND TransitionOfCare = 1)
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -932,7 +932,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND PatientId IN (SELECT PatientId FROM PatientPersonalInfo WHERE PatientPersonalInfo.PatientId = Patients.PatientId AND TransitionOfCare = 1)
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Transition of Care Summary", ItemId = (Items?)Items.Transition_of_Care_Summary, Enable = GetEnable(dataSetComplianceDashboard, Items.Transition_of_Care_Summary), Attest = (object)null, Compulsory = true, Combination = Sections.Patients_Clinical_Information_Clinical_Summaries, AchievementThreshold = !bGenerateCompliance ? -1d : 0.50, NumeratorCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
@@ -950,7 +950,7 @@ namespace JaltaLio.DataAccess.Database
                       AND DATE(StartDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
                       AND category = 'Send Transition of Care Summary'
-                    ", parameters, nProviderIds, nFacilityIds), Patients = (object)(!bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds), Patients = !bGenerateCompliance ? new[] { new { PatientId = -1, PatientName = ""} } : GetPatients(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId
                     FROM Tasks
@@ -967,7 +967,7 @@ namespace JaltaLio.DataAccess.Database
                       AND DATE(StartDate) BETWEEN DATE(?date1) AND DATE(?date2)
                       ?strSubquery
                       AND category = 'Send Transition of Care Summary'
-                    ", parameters, nProviderIds, nFacilityIds)), Stage2 = true },
+                    ", parameters, nProviderIds, nFacilityIds), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Immunization Registries Data Submission", ItemId = (Items?)Items.Immunization_Registries_Data_Submission, Enable = GetEnable(dataSetComplianceDashboard, Items.Immunization_Registries_Data_Submission), Attest = GetAttest(dataSetComplianceDashboard, Items.Immunization_Registries_Data_Submission), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true },
                 new { Item = (++nStage2).ToString(), Name = "Syndromic Surveillance Data Submission", ItemId = (Items?)Items.Syndromic_Surveillance_Data_Submission, Enable = GetEnable(dataSetComplianceDashboard, Items.Syndromic_Surveillance_Data_Submission), Attest = GetAttest(dataSetComplianceDashboard, Items.Syndromic_Surveillance_Data_Submission), Compulsory = false, Combination = default(Sections), AchievementThreshold = -1d, NumeratorCount = -1, DenominatorCount = -1, Patients = (object)(new[] { new { PatientId = -1, PatientName = ""} }), Stage2 = true }
             };

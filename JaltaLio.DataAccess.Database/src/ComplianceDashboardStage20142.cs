@@ -99,7 +99,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = (!bGenerateCompliance ? Exclusion_Column_Type.Input : Exclusion_Column_Type.NumberFromQueryAndInput),
                     Exclusion = (object)(!bGenerateCompliance ? "-" : ""),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.6),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -114,8 +114,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -130,8 +130,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -146,8 +146,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new {
@@ -162,7 +162,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = (!bGenerateCompliance ? Exclusion_Column_Type.Input : Exclusion_Column_Type.NumberFromQueryAndInput),
                     Exclusion = (object)(!bGenerateCompliance ? "-" : ""),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.3),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -172,8 +172,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Lab Orders'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -183,8 +183,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Lab Orders'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -194,8 +194,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Lab Orders'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new {
@@ -210,7 +210,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = (!bGenerateCompliance ? Exclusion_Column_Type.Input : Exclusion_Column_Type.NumberFromQueryAndInput),
                     Exclusion = (object)(!bGenerateCompliance ? "-" : ""),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.3),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -220,8 +220,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -231,8 +231,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -242,8 +242,8 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new {
@@ -258,7 +258,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = (!bGenerateCompliance ? Exclusion_Column_Type.Input : Exclusion_Column_Type.NumberFromQueryAndInput),
                     Exclusion = (object)(!bGenerateCompliance ? "-" : ""),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.5),
-                    Denominator = (int)(!bGenerateCompliance || !bHasPrescribersAdvancedRole ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance || !bHasPrescribersAdvancedRole ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -272,8 +272,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.ScheduleLevel = ''
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -289,8 +289,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.ScheduleLevel = ''
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -305,8 +305,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_4_RecordDemographics.pdf
@@ -321,7 +321,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = Exclusion_Column_Type.Input,
                     Exclusion = (object)"",
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.8),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -338,16 +338,16 @@ namespace JaltaLio.DataAccess.Database
                                 AND LENGTH(races.description) > 0 AND LOWER(races.description) != 'unknown'
                                 AND LENGTH(`language`) > 0 AND LOWER(`language`) != 'unknown'
                                 AND LENGTH(Ethnicity) > 0 AND LOWER(Ethnicity) != 'unknown'                      )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -370,7 +370,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_5_RecordVitalSigns.pdf
@@ -383,9 +383,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17c_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.8),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -394,16 +394,16 @@ namespace JaltaLio.DataAccess.Database
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND height > 0) 
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND weight > 0) 
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND (DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 < 3 OR (bpsystolic > 0 AND bpdiastolic > 0)))
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -418,7 +418,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_5_RecordVitalSigns.pdf
@@ -431,9 +431,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17c_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs_Blood_Pressure_Out_of_Scope),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs_Blood_Pressure_Out_of_Scope),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.8),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -441,16 +441,16 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND height > 0) 
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND weight > 0) 
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -464,7 +464,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_5_RecordVitalSigns.pdf
@@ -477,9 +477,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17c_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs_Height_and_Weight_out_of_Scope),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Vital_Signs_Height_and_Weight_out_of_Scope),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.8),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -487,17 +487,17 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 3
                       AND PatientId IN (SELECT PatientId FROM ClinicalVitalSigns WHERE DeletedUserId = 0 AND bpsystolic > 0 AND bpdiastolic > 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 3
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -512,7 +512,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 3
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_6_RecordSmokingStatus.pdf
@@ -525,9 +525,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17c_Section_18_Section_20,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Smoking_Status),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Record_Smoking_Status),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.8),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -535,17 +535,17 @@ namespace JaltaLio.DataAccess.Database
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 13
                       AND PatientId IN (SELECT PatientId FROM ClinicalSocialHistory WHERE DeletedUserId = 0 AND SmokingStatusId > 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 13
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -560,7 +560,7 @@ namespace JaltaLio.DataAccess.Database
                     WHERE DeletedUserId = 0
                       ?strSubquery
                       AND DATE_FORMAT(FROM_DAYS(TO_DAYS(NOW())-TO_DAYS(Patients.DOB)), '%Y')+0 >= 13
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_7_ClinicalDecisionSupportRule.pdf
@@ -569,16 +569,16 @@ namespace JaltaLio.DataAccess.Database
                     Text = "",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_1,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_1),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_1),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Input,
                     Exclusion = (object)"",
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_7_ClinicalDecisionSupportRule.pdf
@@ -587,15 +587,15 @@ namespace JaltaLio.DataAccess.Database
                     Text = "Can be excluded if fewer than 100 prescriptions are written during the reporting period. Enter the number of prescriptions if fewer than 100",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_2,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_2),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Clinical_Decision_Support_Rule_Measure_2),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = (!bGenerateCompliance ? Exclusion_Column_Type.Input : Exclusion_Column_Type.NumberFromQueryAndInput),
                     Exclusion = (object)(!bGenerateCompliance ? "-" : ""),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT COUNT(*)
                                     FROM Patients
                                         INNER JOIN prescriptions ON (Patients.patientid = prescriptions.patientid)
@@ -610,8 +610,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND DATE(PrescribedDate) BETWEEN DATE(?date1) AND DATE(?date2) 
                                         AND Patients.DeletedUserId = 0
                                         AND prescriptiondetails.DeletedUserId = 0
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_8_PatientElectronicAccess.pdf
@@ -626,7 +626,7 @@ namespace JaltaLio.DataAccess.Database
                     ColumnType = Exclusion_Column_Type.Input,
                     Exclusion = (object)"",
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.5),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId 
                     FROM Patients
@@ -659,16 +659,16 @@ namespace JaltaLio.DataAccess.Database
                                         END)
                                     )
                             )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(DISTINCT PatientId) AS CountPatientId 
                     FROM Patients
@@ -707,7 +707,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_8_PatientElectronicAccess.pdf
@@ -720,9 +720,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17_Section_18,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Patient_Electronic_Access_Measure_2),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Patient_Electronic_Access_Measure_2),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.05),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -731,16 +731,16 @@ namespace JaltaLio.DataAccess.Database
                         AND MyJaltaLioId > 0
                         AND PatientID IN (SELECT PatientId FROM ClinicalAuditTrail WHERE TableId = 19 AND ActionType = 12)
                         AND PatientID IN (SELECT PatientId FROM ClinicalAuditTrail WHERE TableId = 19 AND ActionType IN (100, 101, 104, 103))
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -755,7 +755,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_9_ClinicalSummaries.pdf
@@ -768,9 +768,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17_Section_18,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Clinical_Summaries),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Clinical_Summaries),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.5),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT COUNT(*) AS CountTemp 
                     FROM PatientAppointments 
                     LEFT JOIN Providers ON PatientAppointments.Provider = Providers.Provider
@@ -822,8 +822,8 @@ namespace JaltaLio.DataAccess.Database
                                         END)
                             ) 
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT COUNT(*) AS CountTemp
                     FROM PatientAppointments 
                     LEFT JOIN Providers ON PatientAppointments.Provider = Providers.Provider
@@ -833,9 +833,9 @@ namespace JaltaLio.DataAccess.Database
                         AND Cancelled = 0 
                         AND CheckedIn = 1
                         AND PatientID IN (SELECT PatientId FROM Patients WHERE DeletedUserId = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT COUNT(*) AS CountTemp 
                     FROM PatientAppointments 
                     LEFT JOIN Providers ON PatientAppointments.Provider = Providers.Provider
@@ -897,7 +897,7 @@ namespace JaltaLio.DataAccess.Database
                         AND Cancelled = 0 
                         AND CheckedIn = 1
                         AND PatientID IN (SELECT PatientId FROM Patients WHERE DeletedUserId = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_10_ProtectElectronicHealthInformation.pdf
@@ -906,16 +906,16 @@ namespace JaltaLio.DataAccess.Database
                     Text = "",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Protect_Electronic_Health_Information,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Protect_Electronic_Health_Information),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Protect_Electronic_Health_Information),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Input,
                     Exclusion = (object)"",
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { 
@@ -928,9 +928,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17b_Section_18,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Clinical_Lab_Test_Results),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Clinical_Lab_Test_Results),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.55),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT COUNT(Orders.OrderId) AS CountOrderId
                     FROM Patients
                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -942,8 +942,8 @@ namespace JaltaLio.DataAccess.Database
                         AND Patients.DeletedUserId = 0
                         AND OrderTemplates.TemplateType != 1
                         AND OrderServices.ReceivedUserId > 0
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT COUNT(Orders.OrderId) AS CountOrderId
                     FROM Patients
                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -954,9 +954,9 @@ namespace JaltaLio.DataAccess.Database
                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                         AND Patients.DeletedUserId = 0
                         AND OrderTemplates.TemplateType != 1
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT COUNT(Orders.OrderId) AS CountOrderId
                     FROM Patients
                         INNER JOIN Orders ON (Patients.PatientId = Orders.PatientId)
@@ -979,7 +979,7 @@ namespace JaltaLio.DataAccess.Database
                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                         AND Patients.DeletedUserId = 0
                         AND OrderTemplates.TemplateType != 1
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new {
@@ -988,16 +988,16 @@ namespace JaltaLio.DataAccess.Database
                     Text = "",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Patient_Lists,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Patient_Lists),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Patient_Lists),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Input,
                     Exclusion = (object)"",
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_12_Pat-SpecEducationResourcesStp2.pdf
@@ -1010,9 +1010,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16b_Section_18_C2,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Preventive_Care),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Preventive_Care),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.1),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT Patients.PatientId) AS CountPatientId 
                     FROM Patients
@@ -1036,8 +1036,8 @@ namespace JaltaLio.DataAccess.Database
                                 AND DATE(CompletedDate) BETWEEN ?date1 AND ?date2
                         ) Reminder on (Reminder.PatientId = Patients.PatientId)
                     WHERE DeletedUserId = 0
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(DISTINCT Patients.PatientId) AS CountPatientId 
                     FROM Patients
@@ -1054,9 +1054,9 @@ namespace JaltaLio.DataAccess.Database
                             GROUP BY PatientId HAVING COUNT(*) >= 2
                         ) Filter ON (Filter.PatientId = Patients.PatientId)
                     WHERE DeletedUserId = 0
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(DISTINCT Patients.PatientId) AS CountPatientId 
                     FROM Patients
@@ -1097,7 +1097,7 @@ namespace JaltaLio.DataAccess.Database
                             GROUP BY PatientId HAVING COUNT(*) >= 2
                         ) Filter ON (Filter.PatientId = Patients.PatientId)
                     WHERE DeletedUserId = 0
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { 
@@ -1110,9 +1110,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17b_Section_18_Section_19_34,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Patient_Specific_Educational_Resources),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Patient_Specific_Educational_Resources),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.1),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1125,16 +1125,16 @@ namespace JaltaLio.DataAccess.Database
                             PatientId IN (SELECT DISTINCT PatientId FROM PatientHandouts WHERE DeletedUserId = 0 AND ClinicalDocumentId IN (SELECT RecordId FROM ClinicalAuditTrail WHERE TableId = 19 AND ActionType IN (4, 5, 6))) OR 
                             PatientId IN (SELECT DISTINCT PatientId FROM Prescriptions INNER JOIN PrescriptionDetails ON(PrescriptionDetails.PrescriptionId = Prescriptions.PrescriptionId) WHERE DeletedUserId = 0 AND PrescriptionDetails.`PrintLeaflet` = 'T')
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1153,7 +1153,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new {
@@ -1166,9 +1166,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16c_Section_17b_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Medication_Reconciliation),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Medication_Reconciliation),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.5),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -1184,16 +1184,16 @@ namespace JaltaLio.DataAccess.Database
                                                     AND LOWER(ClinicalMedications.MedName) = 'up to date'
                                                     AND ClinicalMedications.DeletedUserId = 0 
                                       )
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                       AND PatientId IN (SELECT PatientId FROM PatientPersonalInfo WHERE PatientPersonalInfo.PatientId = Patients.PatientId AND TransitionOfCare = 1 AND DATE(TransitionOfCareDate) BETWEEN DATE(?date1) AND DATE(?date2))
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                                     SELECT
                                         COUNT(*) AS CountTemp
                                     FROM Patients
@@ -1215,7 +1215,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                       AND PatientId IN (SELECT PatientId FROM PatientPersonalInfo WHERE PatientPersonalInfo.PatientId = Patients.PatientId AND TransitionOfCare = 1 AND DATE(TransitionOfCareDate) BETWEEN DATE(?date1) AND DATE(?date2))
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_16_Summary-of-CareRecordStp2.pdf
@@ -1228,9 +1228,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16c_Section_17b_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_1),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_1),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.5),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1245,8 +1245,8 @@ namespace JaltaLio.DataAccess.Database
                                 AND TransitionOfCare
                                 AND DocumentDate BETWEEN DATE(?date1) AND DATE_ADD(DATE(?date2), INTERVAL 1 DAY)
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1254,9 +1254,9 @@ namespace JaltaLio.DataAccess.Database
                         LEFT JOIN Providers ON (providers.providerid = PatientPersonalInfo.mainproviderid)
                     WHERE ?Provider DeletedUserId = 0
                         AND Patients.PatientId IN (SELECT PatientId FROM clinicalreferralsotherproviders WHERE DATE(date) BETWEEN DATE(?date1) AND DATE(?date2) AND Deleted = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1279,7 +1279,7 @@ namespace JaltaLio.DataAccess.Database
                         LEFT JOIN Providers ON (providers.providerid = PatientPersonalInfo.mainproviderid)
                     WHERE ?Provider DeletedUserId = 0
                         AND Patients.PatientId IN (SELECT PatientId FROM clinicalreferralsotherproviders WHERE DATE(date) BETWEEN DATE(?date1) AND DATE(?date2) AND Deleted = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_16_Summary-of-CareRecordStp2.pdf
@@ -1292,9 +1292,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16c_Section_17b_Section_18_Section_19,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_1),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_1),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.1),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1309,8 +1309,8 @@ namespace JaltaLio.DataAccess.Database
                                 AND TransitionOfCare
                                 AND DocumentDate BETWEEN DATE(?date1) AND DATE_ADD(DATE(?date2), INTERVAL 1 DAY)
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1318,9 +1318,9 @@ namespace JaltaLio.DataAccess.Database
                         LEFT JOIN Providers ON (providers.providerid = PatientPersonalInfo.mainproviderid)
                     WHERE ?Provider DeletedUserId = 0
                         AND Patients.PatientId IN (SELECT PatientId FROM clinicalreferralsotherproviders WHERE DATE(date) BETWEEN DATE(?date1) AND DATE(?date2) AND Deleted = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(Patients.PatientId) AS CountPatientId
                     FROM Patients
@@ -1343,7 +1343,7 @@ namespace JaltaLio.DataAccess.Database
                         LEFT JOIN Providers ON (providers.providerid = PatientPersonalInfo.mainproviderid)
                     WHERE ?Provider DeletedUserId = 0
                         AND Patients.PatientId IN (SELECT PatientId FROM clinicalreferralsotherproviders WHERE DATE(date) BETWEEN DATE(?date1) AND DATE(?date2) AND Deleted = 0)
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_16_Summary-of-CareRecordStp2.pdf
@@ -1352,16 +1352,16 @@ namespace JaltaLio.DataAccess.Database
                     Text = "Can be excluded if the provider transfers a patient ot another setting or refers a patient to another provider fewer than 100 times during the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Summary_of_Care_Measure_3,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_3),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_3),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_3),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Summary_of_Care_Measure_3),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new { // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_17_ImmunizationRegistriesDataSubmission.pdf
@@ -1370,16 +1370,16 @@ namespace JaltaLio.DataAccess.Database
                     Text = "Can be excluded if the criteria are met. Please see the webiste for exclusion criteria: <a href=\"http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_16_ImmunizationRegistriesDataSubmission.pdf\">http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_16_ImmunizationRegistriesDataSubmission.pdf</a>",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Immunization_Registries_Data_Submission,
                     Enable = (bool?)null,
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Immunization_Registries_Data_Submission),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Immunization_Registries_Data_Submission),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Immunization_Registries_Data_Submission),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Immunization_Registries_Data_Submission),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = false
                 },
                 new {  // http://www.cms.gov/Regulations-and-Guidance/Legislation/EHRIncentivePrograms/downloads/Stage2_EPCore_18_SecureElectronicMessaging.pdf
@@ -1392,9 +1392,9 @@ namespace JaltaLio.DataAccess.Database
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17c_Section_18_Section_34a,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Use_Secure_Electronic_Messaging),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Use_Secure_Electronic_Messaging),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.05),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1403,16 +1403,16 @@ namespace JaltaLio.DataAccess.Database
                         AND (
                             PatientId IN (SELECT PatientId FROM PatientSecureMessages WHERE DATE(Date) BETWEEN DATE(?date1) AND DATE(?date2) AND FromPatient)
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1427,7 +1427,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = false
                 },
                 new {
@@ -1438,17 +1438,17 @@ namespace JaltaLio.DataAccess.Database
                        "No public health agency in jurisdiction provides information timely on capability to receive syndromic surveillance data \n" +
                        "No public health agency in jurisdiction can enroll additional providers at the start of the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Syndromic_Surveillance_Data_Submission),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = true
                 },
                 new {
@@ -1456,14 +1456,14 @@ namespace JaltaLio.DataAccess.Database
                     Title = "Electronic Notes",
                     Text = "Provider has no office visits during the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Electronic_Notes,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Electronic_Notes),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Electronic_Notes),
                     Attest = (object)null,
                     ShowLink = true,
                     Sections = Sections.Section_18_Section_20d,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Electronic_Notes),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Electronic_Notes),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.3),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1476,16 +1476,16 @@ namespace JaltaLio.DataAccess.Database
                                 AND DocumentTemplateId IN (SELECT DocumentTemplateId FROM DocumentTemplates WHERE TemplateType = 2)
                                 AND FilePath LIKE '%.rtf'
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1504,7 +1504,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = true
                 },
                 new {
@@ -1512,14 +1512,14 @@ namespace JaltaLio.DataAccess.Database
                     Title = "Imaging Results",
                     Text = "May be excluded if fewer than 100 tests with an image result are ordered during the reporting period or the provider has no access to electronic imaging results at the start of the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Imaging_Results,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Imaging_Results),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Imaging_Results),
                     Attest = (object)null,
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_17b_Section_18,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Imaging_Results),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Imaging_Results),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.1),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(Patients.PatientId) AS CountPatientId
                                     FROM Patients
@@ -1531,8 +1531,8 @@ namespace JaltaLio.DataAccess.Database
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
                                         AND OrderId IN (SELECT OrderId FROM OrderServices WHERE ReceivedUserId > 0)
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                                     SELECT
                                         COUNT(Patients.PatientId) AS CountPatientId
                                     FROM Patients
@@ -1543,9 +1543,9 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
-                                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                                     SELECT
                                         COUNT(Patients.PatientId) AS CountPatientId
                                     FROM Patients
@@ -1568,7 +1568,7 @@ namespace JaltaLio.DataAccess.Database
                                         DATE(OrderDate) BETWEEN DATE(?date1) AND DATE(?date2)
                                         AND Patients.DeletedUserId = 0
                                         AND OrderTemplates.TemplateName = 'Radiology Requisition'
-                                    ", parameters, nProviderIds, nFacilityIds)),
+                                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = true
                 },
                 new {
@@ -1576,14 +1576,14 @@ namespace JaltaLio.DataAccess.Database
                     Title = "Family Health History",
                     Text = "Provider has no office visits during the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Family_Health_History,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Family_Health_History),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Family_Health_History),
                     Attest = (object)null,
                     ShowLink = true,
                     Sections = Sections.Section_16a_Section_18_AppixA,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Family_Health_History),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Family_Health_History),
                     Threshold = (double)(!bGenerateCompliance ? -1 : 0.2),
-                    Denominator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    Denominator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1596,16 +1596,16 @@ namespace JaltaLio.DataAccess.Database
                                 AND FamilyHistoryDescriptionId IN (SELECT FamilyHistoryDescriptionId FROM FamilyHistoryDescription WHERE Label = 'Unknown' OR Snomed != '')
                                 AND deleteduserid = 0
                         )
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    Numerator = (int)(!bGenerateCompliance ? -1 : GetQueryValue(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    Numerator = !bGenerateCompliance ? -1 : GetQueryValue(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)(!bGenerateCompliance ? (object)new[] { new { Key = (int)(-1), Value = "" } } : GetPatients(@"
+                    ", parameters, nProviderIds, nFacilityIds),
+                    ExclusionCount = -1,
+                    PatientIds = !bGenerateCompliance ? (new[] { new { Key = -1, Value = "" } }) : GetPatients(@"
                     SELECT
                         COUNT(*) AS CountTemp
                     FROM Patients
@@ -1624,7 +1624,7 @@ namespace JaltaLio.DataAccess.Database
                     FROM Patients
                     WHERE DeletedUserId = 0
                         ?strSubquery
-                    ", parameters, nProviderIds, nFacilityIds)),
+                    ", parameters, nProviderIds, nFacilityIds),
                     ShowEnableColumn = true
                 },
                 new {
@@ -1635,17 +1635,17 @@ namespace JaltaLio.DataAccess.Database
                        "No public health agency in jurisdiction provides information timely on capability to receive electronic cancer case information \n" +
                        "No public health agency in jurisdiction can enroll additional providers at the start of the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Report_Cancer_Cases,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Report_Cancer_Cases),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = true
                 },
                 new {
@@ -1656,17 +1656,17 @@ namespace JaltaLio.DataAccess.Database
                        "No specialized Registry sponsered by a public health agency or national specialty society in jurisdiction provides information timely on capability to receive electronic specific case information \n" +
                        "No specialized registry sponsered by a public health agency or national specialty society in jurisdiction can enroll additional providers at the start of the reporting period",
                     Item = (Items_2014_Stage_2?)Items_2014_Stage_2.Report_Specific_Cases,
-                    Enable = (bool?)GetEnable(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
-                    Attest = (object)GetAttest(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
+                    Enable = GetEnable(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
+                    Attest = GetAttest(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
                     ShowLink = false,
                     Sections = Sections.None,
                     ColumnType = Exclusion_Column_Type.Checkbox_NumberFromQueryAndTextbox,
-                    Exclusion = (object)GetExclusion(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
+                    Exclusion = GetExclusion(dataSetItems, Items_2014_Stage_2.Report_Specific_Cases),
                     Threshold = (double)-1,
-                    Denominator = (int)-1,
-                    Numerator = (int)-1,
-                    ExclusionCount = (int)-1,
-                    PatientIds = (object)new[] { new { Key = (int)(-1), Value = "" } },
+                    Denominator = -1,
+                    Numerator = -1,
+                    ExclusionCount = -1,
+                    PatientIds = (object)new[] { new { Key = -1, Value = "" } },
                     ShowEnableColumn = true
                 },
             }.ToDataSet();
@@ -1899,7 +1899,7 @@ namespace JaltaLio.DataAccess.Database
             DataTable dataTable = Client.GetDataTable(query, parameters);
             var patientIds = new[] {
                     new {
-                        Key = (int)-1,
+                        Key = -1,
                         Value = ""
                     }
                 };

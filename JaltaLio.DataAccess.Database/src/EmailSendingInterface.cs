@@ -392,7 +392,7 @@ namespace JaltaLio.DataAccess.Database
 						}
 						// The cast fails unless "mergeTags" is a JSON array. Entries that are not
 						// strings are dropped silently.
-						return Enumerable.ToArray(Enumerable.OfType<string>((System.Collections.IEnumerable)((List<object>)((dynamic)expandoObject).mergeTags)));
+						return Enumerable.ToArray(Enumerable.OfType<string>((List<object>)((dynamic)expandoObject).mergeTags));
 					}
 					finally
 					{

@@ -91,7 +91,7 @@ namespace JaltaLio.DataAccess.Database
 
             this.Controls.Add(this.tern1);
 
-            this.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.Name = "FullTextControl";
             this.Size = new System.Drawing.Size(688, 384);
             this.ResumeLayout(false);
@@ -983,7 +983,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (bProceed == true)
             {
-                int eUsedBy = (int)dataAccessClient.GlobalSettings.GetUseDocumentHeadersFromById();
+                int eUsedBy = dataAccessClient.GlobalSettings.GetUseDocumentHeadersFromById();
 
                 switch (eUsedBy)
                 {

@@ -1693,7 +1693,7 @@ namespace JaltaLio.DataAccess.Database
                             // if the message differs.
                             if (hl7ClinicalSocialHistorySegmentData.Description.Modified)
                             {
-                                hl7ClinicalSocialHistorySegmentMessage = hl7PatientMessageData.SocialHistory.Find((Int32)hl7Segment.Id, (Int32)hl7ClinicalSocialHistorySegmentData.MyJaltaLioId.Value);
+                                hl7ClinicalSocialHistorySegmentMessage = hl7PatientMessageData.SocialHistory.Find(hl7Segment.Id, (Int32)hl7ClinicalSocialHistorySegmentData.MyJaltaLioId.Value);
 
                                 if (hl7ClinicalSocialHistorySegmentMessage != null)
                                 {

@@ -723,14 +723,14 @@ namespace JaltaLio.DataAccess.Database
                         DataRow drPharmacy = _dataAccessClient.Prescribe.GetPharmacyByNCPDP(ncpdpid);
                         if (drPharmacy != null)
                         {
-                            _dataAccessClient.PharmaciesFromPrescribeService.Insert(Convert.ToString(drPharmacy["Guid"]), (drPharmacy.IsNull("ID") ? null : (int?)Convert.ToInt32(drPharmacy["ID"])),
+                            _dataAccessClient.PharmaciesFromPrescribeService.Insert(Convert.ToString(drPharmacy["Guid"]), (drPharmacy.IsNull("ID") ? null : Convert.ToInt32(drPharmacy["ID"])),
                             Convert.ToString(drPharmacy["Status"]), Convert.ToString(drPharmacy["NCPDP"]), Convert.ToString(drPharmacy["Store"]), Convert.ToString(drPharmacy["StoreName"]),
                             Convert.ToString(drPharmacy["Address1"]), Convert.ToString(drPharmacy["Address2"]), Convert.ToString(drPharmacy["Telephone1"]), Convert.ToString(drPharmacy["Telephone2"]),
                             Convert.ToString(drPharmacy["Fax"]), Convert.ToString(drPharmacy["PhoneAlt1"]), Convert.ToString(drPharmacy["PhoneAlt2"]), Convert.ToString(drPharmacy["PhoneAlt3"]),
-                            Convert.ToString(drPharmacy["PhoneAlt4"]), Convert.ToString(drPharmacy["PhoneAlt5"]), Convert.ToString(drPharmacy["City"]), (drPharmacy.IsNull("StateID") ? null : (int?)Convert.ToInt32(drPharmacy["StateID"])),
-                            Convert.ToString(drPharmacy["Zip"]), (drPharmacy.IsNull("TouchDate") ? null : (DateTime?)Convert.ToDateTime(drPharmacy["TouchDate"])), Convert.ToString(drPharmacy["StateAbbr"]),
-                            (drPharmacy.IsNull("TypeID") ? null : (int?)Convert.ToInt32(drPharmacy["TypeID"])),
-                            (drPharmacy.IsNull("DetailTypeID") ? null : (int?)Convert.ToInt32(drPharmacy["DetailTypeID"])));
+                            Convert.ToString(drPharmacy["PhoneAlt4"]), Convert.ToString(drPharmacy["PhoneAlt5"]), Convert.ToString(drPharmacy["City"]), (drPharmacy.IsNull("StateID") ? null : Convert.ToInt32(drPharmacy["StateID"])),
+                            Convert.ToString(drPharmacy["Zip"]), (drPharmacy.IsNull("TouchDate") ? null : Convert.ToDateTime(drPharmacy["TouchDate"])), Convert.ToString(drPharmacy["StateAbbr"]),
+                            (drPharmacy.IsNull("TypeID") ? null : Convert.ToInt32(drPharmacy["TypeID"])),
+                            (drPharmacy.IsNull("DetailTypeID") ? null : Convert.ToInt32(drPharmacy["DetailTypeID"])));
                             strMyPnPharmGuid = Convert.ToString(drPharmacy["Guid"]);
                         }
                     }

@@ -1881,19 +1881,19 @@ namespace JaltaLio.DataAccess.Database
                     switch (nDaysRelation)
                     {
                         case 0:
-                            dtActionDate = dt.AddDays((double)nDays);
+                            dtActionDate = dt.AddDays(nDays);
                             break;
                         case 1:
-                            dtActionDate = dtProcedureDate.AddDays((double)(-nDays));
+                            dtActionDate = dtProcedureDate.AddDays(-nDays);
                             break;
                         case 2:
-                            dtActionDate = dtProcedureDate.AddDays((double)nDays);
+                            dtActionDate = dtProcedureDate.AddDays(nDays);
                             break;
                         case 3:
-                            dtActionDate = dtNextApptDate.AddDays((double)(-nDays));
+                            dtActionDate = dtNextApptDate.AddDays(-nDays);
                             break;
                         case 4:
-                            dtActionDate = dtNextApptDate.AddDays((double)nDays);
+                            dtActionDate = dtNextApptDate.AddDays(nDays);
                             break;
                     }
 

@@ -106,8 +106,8 @@ namespace JaltaLio.DataAccess.Database
                 {
                     if (nHeight > nMaxHeight || nWidth > nMaxWidth)
                     {
-                        double dHeightPercent = (double)nMaxHeight / (double)nHeight;
-                        double dWidthPercent = (double)nMaxWidth / (double)nWidth;
+                        double dHeightPercent = nMaxHeight / (double)nHeight;
+                        double dWidthPercent = nMaxWidth / (double)nWidth;
 
                         // The smaller ratio limits both sides. For example, 2000x1000 into 500x500
                         // gives ratios of 0.25 for width and 0.5 for height, so the height becomes
@@ -181,8 +181,8 @@ namespace JaltaLio.DataAccess.Database
                 {
                     if (nHeight > nMaxHeight || nWidth > nMaxWidth)
                     {
-                        double dHeightPercent = (double)nMaxHeight / (double)nHeight;
-                        double dWidthPercent = (double)nMaxWidth / (double)nWidth;
+                        double dHeightPercent = nMaxHeight / (double)nHeight;
+                        double dWidthPercent = nMaxWidth / (double)nWidth;
 
                         if (dWidthPercent < dHeightPercent)
                             nMaxHeight = (int)(nHeight * dWidthPercent);

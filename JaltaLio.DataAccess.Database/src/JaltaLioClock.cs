@@ -223,13 +223,13 @@ namespace JaltaLio.DataAccess.Database
             ulong intPart = (ulong)ntpData[serverReplyTime + 0] << 24 |
                             (ulong)ntpData[serverReplyTime + 1] << 16 |
                             (ulong)ntpData[serverReplyTime + 2] << 8 |
-                            (ulong)ntpData[serverReplyTime + 3];
+                            ntpData[serverReplyTime + 3];
 
             // Get the seconds fraction.
             ulong fractPart = (ulong)ntpData[serverReplyTime + 4] << 24 |
                               (ulong)ntpData[serverReplyTime + 5] << 16 |
                               (ulong)ntpData[serverReplyTime + 6] << 8 |
-                              (ulong)ntpData[serverReplyTime + 7];
+                              ntpData[serverReplyTime + 7];
 
             // Convert From big-endian to little-endian and to milliseconds.
             ulong milliseconds = intPart * 1000 + fractPart * 1000 / 0x100000000L;

@@ -180,7 +180,7 @@ namespace JaltaLio.DataAccess.Database
             // The cache refresh runs only after Execute returns, so a failed insert leaves the
             // caches unchanged.
             this.Client.SharedDataSetCaching.Update("ListTaxonomies");
-            this.Client.CacheClient?.ClearCache($"ListTaxonomies", (DateTime?) null);
+            this.Client.CacheClient?.ClearCache($"ListTaxonomies", null);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace JaltaLio.DataAccess.Database
             // Update
             this.Client.Execute(query, parameters);
             this.Client.SharedDataSetCaching.Update("ListTaxonomies");
-            this.Client.CacheClient?.ClearCache($"ListTaxonomies", (DateTime?) null);
+            this.Client.CacheClient?.ClearCache($"ListTaxonomies", null);
         }
     }
 }

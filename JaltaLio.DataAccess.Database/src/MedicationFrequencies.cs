@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Database
             var result = this.Client.Execute(query, parameters);
 
             this.Client.DataSetCaching.Update("MedicationFrequencies");
-            this.Client.CacheClient?.ClearCache($"MedicationFrequencies", (DateTime?) null);
+            this.Client.CacheClient?.ClearCache($"MedicationFrequencies", null);
 
             return result;
         }

@@ -69,7 +69,7 @@ namespace JaltaLio.DataAccess.Database
             var result = this.Client.Execute(query, parameters);
 
             this.Client.DataSetCaching.Update("MedicationRoutes");
-            this.Client.CacheClient?.ClearCache($"MedicationRoutes", (DateTime?) null);
+            this.Client.CacheClient?.ClearCache($"MedicationRoutes", null);
 
             return result;
         }

@@ -41,7 +41,7 @@ namespace JaltaLio.DataAccess.Database
                 }
 
                 this.Client.DataSetCaching.Update("MembershipPlanPromotionalDiscount");
-                this.Client.CacheClient?.ClearCache($"MembershipPlanPromotionalDiscount", (DateTime?) null);
+                this.Client.CacheClient?.ClearCache($"MembershipPlanPromotionalDiscount", null);
             }
 
             return 0;
@@ -60,7 +60,7 @@ namespace JaltaLio.DataAccess.Database
 
             this.Client.Execute(query, parameters);
             this.Client.DataSetCaching.Update("MembershipPlanPromotionalDiscount");
-            this.Client.CacheClient?.ClearCache($"MembershipPlanPromotionalDiscount", (DateTime?) null);
+            this.Client.CacheClient?.ClearCache($"MembershipPlanPromotionalDiscount", null);
         }
 
         /// <summary>

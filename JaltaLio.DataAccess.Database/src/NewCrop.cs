@@ -830,7 +830,7 @@ namespace JaltaLio.DataAccess.Database
                                 ResponseCodeDetail = Convert.ToString(dataTableRow["ResponseCodeDetail"]),
                                 ResponseFreeText = Convert.ToString(dataTableRow["ResponseFreeText"]),
                                 ResponseDateTime = (Convert.ToString(dataTableRow["ResponseTimestamp"]) == "") ?
-                                    null : (DateTime?)Convert.ToDateTime(dataTableRow["ResponseTimestamp"]),
+                                    null : Convert.ToDateTime(dataTableRow["ResponseTimestamp"]),
                                 SentStatus = Convert.ToString(dataTableRow["SentStatus"]),
                                 SentStatusMessage = Convert.ToString(dataTableRow["SentStatusMessage"]),
                                 PrescriptionGuid = Convert.ToString(dataTableRow["PrescriptionGuid"]),

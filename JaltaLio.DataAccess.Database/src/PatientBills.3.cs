@@ -208,7 +208,7 @@ namespace JaltaLio.DataAccess.Database {
             if ( bAddBackToInventory ) {
                 // Stock-on-hand is returned only for sales. The two adjustment reasons are created
                 // on first use, so the inventory update always has valid reason ids.
-                if ( nInvoiceType == (Int32)InvoiceTypes.Sale ) {
+                if ( nInvoiceType == InvoiceTypes.Sale) {
                     Int32 nUnlockAdjTypeId = this.Client.AdjOnHandReasons.InsertIfNeeded( "Unlock Invoice", true, false );
                     Int32 nRefundAdjTypeId = this.Client.AdjOnHandReasons.InsertIfNeeded( "Refund", true, false );
 
@@ -217,7 +217,7 @@ namespace JaltaLio.DataAccess.Database {
 
                 // Clinical inventory is reversed for the invoice types whose lock adds it (sales,
                 // prepaid packages, surgery and membership). It is keyed by patient, bill and bill date.
-                if ( nInvoiceType == (Int32)InvoiceTypes.Sale || nInvoiceType == (Int32)InvoiceTypes.SalesPackage || nInvoiceType == (Int32)InvoiceTypes.Service || nInvoiceType == (Int32)InvoiceTypes.Membership ) {
+                if ( nInvoiceType == InvoiceTypes.Sale || nInvoiceType == InvoiceTypes.SalesPackage || nInvoiceType == InvoiceTypes.Service || nInvoiceType == InvoiceTypes.Membership) {
                     //Update the Clinical inventory
                     this.Client.ClinicalProducts.DecreaseFromInvoice( nPatientId, nPatientBillId, dtBillDate, this.Client.LoggedUserId );
                 }
@@ -486,7 +486,7 @@ namespace JaltaLio.DataAccess.Database {
                 Boolean bHasGiftCardPayments = false;
                 // The gift card usage check runs only for gift card invoices. All other invoices
                 // report false.
-                if ( nInvoiceType == (Int32)InvoiceTypes.GiftCard ) {
+                if ( nInvoiceType == InvoiceTypes.GiftCard) {
                     bHasGiftCardPayments = this.Client.PatientBillPayments.HasPatientBillGiftCardBeenUsed( nPatientBillId, this.Client.PaymentMethods.GetIdByLabel( "Gift Card", "Gift Card", false, false, true ) );
                 }
 

@@ -330,10 +330,10 @@ namespace JaltaLio.DataAccess.Database
 
             // A gift card invoice removes its gift card charge. Other invoices remove gift card
             // payments that were applied to them.
-            if (nInvoiceType == (int) InvoiceTypes.GiftCard) 
+            if (nInvoiceType == InvoiceTypes.GiftCard) 
             {
                 int nPatientGiftCardChargeDetailId = Client.GiftCards.GetPatientChargeDetailIdByPatientBillId(nPatientBillId);
-                Client.GiftCards.Delete(0, nPatientGiftCardChargeDetailId, Client.LoggedUserId , nPatientId, (int) InvoiceTypes.GiftCard);
+                Client.GiftCards.Delete(0, nPatientGiftCardChargeDetailId, Client.LoggedUserId , nPatientId, InvoiceTypes.GiftCard);
             }
             else
                 Client.PatientBillPayments.DeleteGiftCardsBillPayments(0, nPatientBillId, bAwardPointsForInsuranceInvoices,strComputerName, strComputerUserName);
@@ -650,7 +650,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 // Parameters are added only for a non-negative type. A negative type makes the
                 // copy keep the source invoicetype column instead of a parameter.
-                dictSQLParameters.Add("?invoicetypeParameter", (int)nNewInvoiceType);
+                dictSQLParameters.Add("?invoicetypeParameter", nNewInvoiceType);
             }
 
             // The new invoice id is taken from Execute's return value, and every insert below

@@ -160,14 +160,14 @@ namespace JaltaLio.DataAccess.Database
 
             // Only the calendar day is compared, so a time-only change does not touch charge
             // dates. Membership invoices never get their service dates moved.
-            if (dtInvoiceDate.Date != Convert.ToDateTime(drInvoice["BillDate"]).Date && nInvoiceType != (int)InvoiceTypes.Membership)
+            if (dtInvoiceDate.Date != Convert.ToDateTime(drInvoice["BillDate"]).Date && nInvoiceType != InvoiceTypes.Membership)
             {
                 Client.PatientChargeDetail.UpdateServicesDateByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill, dtInvoiceDate);
 
                 // Received dates follow the invoice date only for these four invoice types. Other
                 // types keep their received dates.
-                if (nInvoiceType == (int)InvoiceTypes.Bill || nInvoiceType == (int)InvoiceTypes.CreditMemo
-                    || nInvoiceType == (int)InvoiceTypes.GiftCertificate || nInvoiceType == (int)InvoiceTypes.Prepayment)
+                if (nInvoiceType == InvoiceTypes.Bill || nInvoiceType == InvoiceTypes.CreditMemo
+                    || nInvoiceType == InvoiceTypes.GiftCertificate || nInvoiceType == InvoiceTypes.Prepayment)
                 {
                     Client.PatientChargeDetail.UpdateReceivedDateByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill, dtInvoiceDate);
                 }
@@ -197,11 +197,11 @@ namespace JaltaLio.DataAccess.Database
                 // Membership taxes are reset, or gift card charges are moved to the new income
                 // location, before the Calculate call below, so the recalculation works on the
                 // updated detail.
-                if (nInvoiceType == (int)InvoiceTypes.Membership)
+                if (nInvoiceType == InvoiceTypes.Membership)
                 {
                     Client.PatientMembershipPlans.ResetPatientChargeDetailTaxesByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill);
                 }
-                else if (nInvoiceType == (int)InvoiceTypes.GiftCertificate)
+                else if (nInvoiceType == InvoiceTypes.GiftCertificate)
                 {
                     Client.PatientChargeDetail.UpdateGiftCardIncomeFacilityId(nPatientBillId, BillQuoteFlags.Bill, nIncomeFacilityId);
                 }
@@ -268,7 +268,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The seller is copied to charge lines only for membership invoices, and only when it
             // changed.
-            if (nInvoiceType == (int)InvoiceTypes.Membership && nSellerId != Convert.ToInt32(drInvoice["sellerid"]))
+            if (nInvoiceType == InvoiceTypes.Membership && nSellerId != Convert.ToInt32(drInvoice["sellerid"]))
             {
                 Client.PatientChargeDetail.UpdateSellerUserIdByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill, ChargeTypes.Membership, nSellerId);
             }

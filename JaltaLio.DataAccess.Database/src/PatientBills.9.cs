@@ -222,11 +222,11 @@ namespace JaltaLio.DataAccess.Database
                 pcdToUpdate = Client.PatientChargeDetail.CopyFromSalesPackageDetails(nPatientBillId, BillQuoteFlags.Bill, nSalesPackageId, nSalesPackageCreatedUserId, true, false, dtInvoiceDate, nFromPatientMembershipPlanId.Value, 1, false, null);
             }
 
-            if ((nInvoiceType == (int)InvoiceTypes.GiftCard) & bAddGiftCard)
+            if ((nInvoiceType == InvoiceTypes.GiftCard) & bAddGiftCard)
             {
                 Client.PatientChargeDetail.InsertGiftCard(nPatientBillId, dtInvoiceDate, strGiftCardId, dGiftCardAmount, nGiftCardFor);
             }
-            else if (nInvoiceType == (int)InvoiceTypes.Insurance || nInvoiceType == (int)InvoiceTypes.InsuranceInstitutional)
+            else if (nInvoiceType == InvoiceTypes.Insurance || nInvoiceType == InvoiceTypes.InsuranceInstitutional)
             {
                 if (bImportProcedures)
                 {
@@ -267,7 +267,7 @@ namespace JaltaLio.DataAccess.Database
                     Client.PatientChargeDetail.UpdateMultiplierMedicareFeeById(nPatientChargeDetailId, dMultiplier, fee, dFee);
                 }
             }
-            else if (nInvoiceType == (int)InvoiceTypes.Membership)
+            else if (nInvoiceType == InvoiceTypes.Membership)
             {
                 // Membership invoices require every membership argument, since each is read with
                 // .Value.
@@ -340,7 +340,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Claim invoices only refresh procedure costs; they get no fee, price or tax
             // recalculation.
-            if (nInvoiceType == (int)InvoiceTypes.Insurance || nInvoiceType == (int)InvoiceTypes.InsuranceInstitutional)
+            if (nInvoiceType == InvoiceTypes.Insurance || nInvoiceType == InvoiceTypes.InsuranceInstitutional)
             {
                 Client.PatientChargeDetail.UpdateProcedureCostsByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill);
             }
@@ -375,7 +375,7 @@ namespace JaltaLio.DataAccess.Database
                 }
 
                 // Gift card invoices always carry zero tax.
-                if (nInvoiceType == (int)InvoiceTypes.GiftCard)
+                if (nInvoiceType == InvoiceTypes.GiftCard)
                 {
                     Client.PatientChargeDetail.UpdateTaxesToZeroByPatientBillQuoteId(nPatientBillId, BillQuoteFlags.Bill);
                 }
@@ -656,14 +656,14 @@ namespace JaltaLio.DataAccess.Database
             }
 
             // Gift card invoices never accrue points; their row is kept at zero.
-            if (nInvoceType == (int)InvoiceTypes.GiftCard)
+            if (nInvoceType == InvoiceTypes.GiftCard)
             {
                 Client.PatientAwardPoints.Update(nPatientId, strDescription, nBillId, dtBillDate, 0.0, 0.0, 0.0, 0);
                 return;
             }
 
             //Just an invoice with pending balance (total balance > total paid) and that is not locked
-            if (balanceDue > 0 || !bLocked || !bAwardPointsForInsuranceInvoices && (nInvoceType == (int)InvoiceTypes.Insurance || nInvoceType == (int)InvoiceTypes.InsuranceInstitutional))
+            if (balanceDue > 0 || !bLocked || !bAwardPointsForInsuranceInvoices && (nInvoceType == InvoiceTypes.Insurance || nInvoceType == InvoiceTypes.InsuranceInstitutional))
             {
                 Client.PatientAwardPoints.Update(nPatientId, strDescription, nBillId, dtBillDate, 0.0, 0.0, 0.0, 0);
                 return;
@@ -841,7 +841,7 @@ namespace JaltaLio.DataAccess.Database
                 bool bHasWriteOffs = Client.PatientBillPayments.HasPatientBillWriteOffs(nPatientBillId, nWriteOffPaymentTypeId, nWriteOffPaymentMethodId);
 
                 //Just an invoice with pending balance (total balance > total paid) and there are not write-offs
-                if ((dBalanceDue > 0 || !bLocked || !bAwardPointsForInsuranceInvoices && (nInvoceType == (int)InvoiceTypes.Insurance || nInvoceType == (int)InvoiceTypes.InsuranceInstitutional)) || bHasWriteOffs)
+                if ((dBalanceDue > 0 || !bLocked || !bAwardPointsForInsuranceInvoices && (nInvoceType == InvoiceTypes.Insurance || nInvoceType == InvoiceTypes.InsuranceInstitutional)) || bHasWriteOffs)
                 {
                     updatePatientBillAwardPoints(nPatientAwardPointID, strDescription, dtBillDate, 0, 0, 0);
                     return;
@@ -891,7 +891,7 @@ namespace JaltaLio.DataAccess.Database
 
                     // A first referral award is inserted only when every condition holds. Later
                     // changes go through the update branch above.
-                    if (!bHasWriteOffs && dBalanceDue <= 0 && bLocked == true && isReferralAwardPointsEnabled(1) && ((nInvoceType != (int)InvoiceTypes.Insurance && nInvoceType != (int)InvoiceTypes.InsuranceInstitutional) || bAwardPointsForInsuranceInvoices))
+                    if (!bHasWriteOffs && dBalanceDue <= 0 && bLocked == true && isReferralAwardPointsEnabled(1) && ((nInvoceType != InvoiceTypes.Insurance && nInvoceType != InvoiceTypes.InsuranceInstitutional) || bAwardPointsForInsuranceInvoices))
                     {
                         double dReferralAwwordPoints = 0;
                         double dReferralAwordPointsValue = 0;

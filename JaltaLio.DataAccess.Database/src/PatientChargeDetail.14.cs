@@ -120,7 +120,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             // Returns the value from Client.Execute, cast to int.
-            return (int) Client.Execute(strSql, dictionary);
+            return Client.Execute(strSql, dictionary);
         }
         private void updateORCostDiscountById( int nPatientChargeDetailId, double dCost, double dDiscount ) {
             string strSql = "UPDATE patientchargedetail SET ORCost = ?orcost, ORDiscount = ?ordiscount WHERE patientchargedetailid = ?patientchargedetailid;";

@@ -664,8 +664,8 @@ namespace JaltaLio.DataAccess.Database
                                 Convert.ToBoolean(drCoverWellItem["DefaultTaxProduct2"]), // tax2
                                 nIncomeUserId, // incomeUserId
                                 nIncomeFacilityId, // incomeFacilityId
-                                (DateTime)(dtStart ?? DateTime.Now), // startDate
-                                (DateTime)(dtEnd ?? DateTime.Now), // endDate
+                                dtStart ?? DateTime.Now, // startDate
+                                dtEnd ?? DateTime.Now, // endDate
                                 nSellerUserId, // sellerUserId
                                 Convert.ToString(drCoverWellItem["productname"]), //strComment
                                 false, // done - user entry

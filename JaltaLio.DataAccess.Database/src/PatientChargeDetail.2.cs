@@ -200,7 +200,7 @@ namespace JaltaLio.DataAccess.Database
                     AND NOT IFNULL(InternalUse, FALSE)";
             string sqlCommand = sqlCommandWithoutOrder;
 
-            if (nInvoiceType == (int)InvoiceTypes.Expense)
+            if (nInvoiceType == InvoiceTypes.Expense)
                 sqlCommand += @" ORDER BY totalprice DESC, chargetypeid, patientchargedetailid";
             var sqlParameters = new Dictionary<string, object>(2)
             {
@@ -237,7 +237,7 @@ namespace JaltaLio.DataAccess.Database
             string sqlCommand = sqlCommandWithoutOrder;
             // The ORDER BY is appended after the WHERE clause, so the base text must not end with
             // a semicolon.
-            if (nInvoiceType == (int)InvoiceTypes.Expense)
+            if (nInvoiceType == InvoiceTypes.Expense)
                 sqlCommand += @" ORDER BY totalprice DESC, chargetypeid, patientchargedetailid";
             var sqlParameters = new Dictionary<string, object>(2)
             {

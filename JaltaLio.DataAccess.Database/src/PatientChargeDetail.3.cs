@@ -304,7 +304,7 @@ namespace JaltaLio.DataAccess.Database
 				// Only Patient, Insurance and Superbill invoices can change stock when an item is
 				// received.
 				bool bNeedUpdateInventory = false;
-				if ((nInvoiceType == (int)InvoiceTypes.Patient || nInvoiceType == (int)InvoiceTypes.Insurance || nInvoiceType == (int)InvoiceTypes.Superbill))
+				if ((nInvoiceType == InvoiceTypes.Patient || nInvoiceType == InvoiceTypes.Insurance || nInvoiceType == InvoiceTypes.Superbill))
 				{
 					// The check runs before updateReceivedById marks the row. It may depend on the
 					// row not yet being received.
@@ -354,7 +354,7 @@ namespace JaltaLio.DataAccess.Database
 				bool bNeedUpdateInventory = false;
 				// For NoInvoice, stock is checked only when the caller asks for it. Patient,
 				// Insurance and Superbill invoices are always checked.
-				if ((nInvoiceType == (int)InvoiceTypes.NoInvoice && bCheckIfItIsNeededToUpdateInventory) || nInvoiceType == (int)InvoiceTypes.Patient || nInvoiceType == (int)InvoiceTypes.Insurance || nInvoiceType == (int)InvoiceTypes.Superbill)
+				if ((nInvoiceType == InvoiceTypes.NoInvoice && bCheckIfItIsNeededToUpdateInventory) || nInvoiceType == InvoiceTypes.Patient || nInvoiceType == InvoiceTypes.Insurance || nInvoiceType == InvoiceTypes.Superbill)
 				{
 					bNeedUpdateInventory = NeedUpdateInventoryClearingReceivedItem(nPatientChargeDetailId);
 				}

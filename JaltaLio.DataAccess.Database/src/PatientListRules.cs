@@ -40,7 +40,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> oParams = new Dictionary<string, object>()
             {
                 { "?RuleName", strRuleName }, 
-                { "?Type", (int)ePatientListRuleType }
+                { "?Type", ePatientListRuleType }
             };
 
             // The cache refresh runs only if the insert succeeds; a failed insert leaves the cache

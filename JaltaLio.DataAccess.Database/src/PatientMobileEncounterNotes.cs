@@ -571,8 +571,8 @@ namespace JaltaLio.DataAccess.Database
                 // Worked example: a 1200 x 900 image in a 595 x 842 frame gives W = 0.4958 and H =
                 // 0.9356. W is smaller, so the width becomes 595 and the height becomes (int)(900
                 // x 0.4958) = 446, truncated.
-                double nRatioW = (double)nFrameWidth / (double)nImageWidth;
-                double nRatioH = (double)nFrameHeight / (double)nImageHeight;
+                double nRatioW = nFrameWidth / (double)nImageWidth;
+                double nRatioH = nFrameHeight / (double)nImageHeight;
 
                 if (nRatioW < nRatioH)
                 {

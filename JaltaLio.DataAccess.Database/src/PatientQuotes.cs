@@ -517,7 +517,7 @@ namespace JaltaLio.DataAccess.Database
             }
 
             var nType = Convert.ToInt32(rowInvoice["InvoiceType"]);
-            if (nType != (int)BillQuoteFlags.Invoice && nType != (int)BillQuoteFlags.Invoice_NonMedical)
+            if (nType != BillQuoteFlags.Invoice && nType != BillQuoteFlags.Invoice_NonMedical)
             {
                 throw new Exception("Invoice type not supported");
             }
@@ -551,7 +551,7 @@ namespace JaltaLio.DataAccess.Database
             bool bInsurance = false;
             // Invoice maps to ImmediatePayment and Invoice_NonMedical maps to BillInsurance, the
             // reverse of GetInvoiceTypeFromQuoteType.
-            QuoteTypes nQuoteType = (nType == (int)BillQuoteFlags.Invoice) ?
+            QuoteTypes nQuoteType = (nType == BillQuoteFlags.Invoice) ?
                 QuoteTypes.ImmediateSale : QuoteTypes.BillInsurance;
 
             // Totals are not inserted. They are rebuilt below from the copied charge lines.
@@ -604,8 +604,8 @@ namespace JaltaLio.DataAccess.Database
             // refreshed before the quote header totals, since the header reads the detail rows.
             Client.PatientChargeDetail.CopyFromInvoiceToQuote(nPatientBillId, nPatientQuoteId, dtBillDate,
                 true, true, true, true);
-            Client.PatientChargeTotals.UpdateByPatientBillQuoteId(nPatientQuoteId, (int)BillQuoteFlags.Quote);
-            Client.PatientQuotes.UpdateTotalsById(nPatientQuoteId, (int)BillQuoteFlags.Quote);
+            Client.PatientChargeTotals.UpdateByPatientBillQuoteId(nPatientQuoteId, BillQuoteFlags.Quote);
+            Client.PatientQuotes.UpdateTotalsById(nPatientQuoteId, BillQuoteFlags.Quote);
 
             return nPatientQuoteId;
         }
@@ -674,8 +674,8 @@ namespace JaltaLio.DataAccess.Database
             //change price only in some cases
             if (bResetPrice)
             {
-                Client.PatientChargeDetail.UpdatePrice(nPatientQuoteId, (int)BillQuoteFlags.Quote,
-                    (int)ChargeTypes.Procedure, nProviderId, nIncomeFacilityId);
+                Client.PatientChargeDetail.UpdatePrice(nPatientQuoteId, BillQuoteFlags.Quote,
+                    ChargeTypes.Procedure, nProviderId, nIncomeFacilityId);
             }
 
             //calculates cost fee
@@ -683,37 +683,37 @@ namespace JaltaLio.DataAccess.Database
             {
                 // The fee steps use the quote's stored provider, procedure location and date, so
                 // header changes must be saved before calling this.
-                Client.PatientChargeDetail.UpdateORCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
+                Client.PatientChargeDetail.UpdateORCost(nPatientQuoteId, BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.ORFee, nProviderId, nProcFacilityId, false, dtQuoteDate,
-                    ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
+                    ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
             //calculates anesthesia cost
             if (anesthesiaFees)
             {
-                Client.PatientChargeDetail.UpdateAnesthesiaCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
+                Client.PatientChargeDetail.UpdateAnesthesiaCost(nPatientQuoteId, BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Anesthesia, nProviderId, nProcFacilityId, false,
-                    dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
+                    dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Product, nPatientId, BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
             //calculates assistant cost
             if (assistantFees)
             {
-                Client.PatientChargeDetail.UpdateAssistantCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
+                Client.PatientChargeDetail.UpdateAssistantCost(nPatientQuoteId, BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Assistant, nProviderId, nProcFacilityId, nAssistantId, dtQuoteDate,
-                    ChargeTypes.ORFee, ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
+                    ChargeTypes.ORFee, ChargeTypes.Anesthesia, ChargeTypes.Product, nPatientId, BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
             //calculates recovery cost
             if (recoveryFees)
             {
-                Client.PatientChargeDetail.UpdateRecoveryCost(nPatientQuoteId, (int)BillQuoteFlags.Quote,
+                Client.PatientChargeDetail.UpdateRecoveryCost(nPatientQuoteId, BillQuoteFlags.Quote,
                     ChargeTypes.Procedure, ChargeTypes.Recovery, nProviderId,
                     nProcFacilityId, nRecoveryNights, dtQuoteDate, ChargeTypes.ORFee, ChargeTypes.Anesthesia,
-                    ChargeTypes.Product, nPatientId, (int)BillQuoteFlags.Quote,
+                    ChargeTypes.Product, nPatientId, BillQuoteFlags.Quote,
                     strComputerName, strComputerUserName);
             }
 
@@ -722,8 +722,8 @@ namespace JaltaLio.DataAccess.Database
             // result.
             Client.PatientChargeDetail.UpdateQuoteTaxesByPatientBillQuoteId(nPatientQuoteId, BillQuoteFlags.Quote,
                 resetProcedureTaxes, resetProductTaxes, resetRecoveryTaxes);
-            Client.PatientChargeTotals.UpdateByPatientBillQuoteId(nPatientQuoteId, (int)BillQuoteFlags.Quote);
-            Client.PatientQuotes.UpdateTotalsById(nPatientQuoteId, (int)BillQuoteFlags.Quote);
+            Client.PatientChargeTotals.UpdateByPatientBillQuoteId(nPatientQuoteId, BillQuoteFlags.Quote);
+            Client.PatientQuotes.UpdateTotalsById(nPatientQuoteId, BillQuoteFlags.Quote);
         }
 
         public DataRow GetById(int nPatientQuoteId)
@@ -1139,7 +1139,7 @@ namespace JaltaLio.DataAccess.Database
             var vParams = new Dictionary<string, object> 
             { 
                 {"?patientQuoteId", nPatientQuoteId},
-                {"?billQuoteFlag", (int)BillQuoteFlags.Quote}
+                {"?billQuoteFlag", BillQuoteFlags.Quote}
             };
 
             return Client.GetDataSet(strSql, vParams);
@@ -1284,13 +1284,13 @@ namespace JaltaLio.DataAccess.Database
             switch (quoteType)
             {
                 case QuoteTypes.ImmediateSale:
-                    return (int)BillQuoteFlags.Invoice;
+                    return BillQuoteFlags.Invoice;
                 case QuoteTypes.BillInsurance:
-                    return (int)BillQuoteFlags.Invoice_NonMedical;
+                    return BillQuoteFlags.Invoice_NonMedical;
                 case QuoteTypes.Surgery:
-                    return (int)BillQuoteFlags.PlasticSurgeryPlan;
+                    return BillQuoteFlags.PlasticSurgeryPlan;
                 case QuoteTypes.Membership:
-                    return (int)BillQuoteFlags.NonMedicalInvoice_Membership;
+                    return BillQuoteFlags.NonMedicalInvoice_Membership;
                 default:
                     return -1;
             }

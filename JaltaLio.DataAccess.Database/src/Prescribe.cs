@@ -1027,8 +1027,8 @@ namespace JaltaLio.DataAccess.Database
                 PracticeCity = columnExists(dataRow, "PracticeCity") && !dataRow.IsNull("PracticeCity") ? (string)dataRow["PracticeCity"] : null,
                 PracticeState = columnExists(dataRow, "PracticeState") && !dataRow.IsNull("PracticeState") ? (string)dataRow["PracticeState"] : null,
                 PracticeZip = columnExists(dataRow, "PracticeZip") && !dataRow.IsNull("PracticeZip") ? (string)dataRow["PracticeZip"] : null,
-                DOB = !columnExists(dataRow, "DOB") || dataRow.IsNull("DOB") ? (DateTime?)null : Convert.ToDateTime(dataRow["DOB"]),
-                ExpirationDate = !columnExists(dataRow, "ExpirationDate") || dataRow.IsNull("ExpirationDate") ? (DateTime?)null : Convert.ToDateTime(dataRow["ExpirationDate"]),
+                DOB = !columnExists(dataRow, "DOB") || dataRow.IsNull("DOB") ? null : Convert.ToDateTime(dataRow["DOB"]),
+                ExpirationDate = !columnExists(dataRow, "ExpirationDate") || dataRow.IsNull("ExpirationDate") ? null : Convert.ToDateTime(dataRow["ExpirationDate"]),
                 Status = (IdentityProofingStatus)(!columnExists(dataRow, "Status") ? 0 : Convert.ToInt32(dataRow["Status"])),
                 Disabled = (columnExists(dataRow, "Disabled") && Convert.ToBoolean(dataRow["Disabled"]))
             };
@@ -2047,7 +2047,7 @@ namespace JaltaLio.DataAccess.Database
                 City = dataRow.IsNull("Pharmacy_City") ? null : (string)dataRow["Pharmacy_City"],
                 StateID = dataRow.IsNull("Pharmacy_StateID") ? null : (int?)dataRow["Pharmacy_StateID"],
                 Zip = dataRow.IsNull("Pharmacy_Zip") ? null : (string)dataRow["Pharmacy_Zip"],
-                TouchDate = dataRow.IsNull("Pharmacy_TouchDate") ? (DateTime?)null : (DateTime?)dataRow["Pharmacy_TouchDate"],
+                TouchDate = dataRow.IsNull("Pharmacy_TouchDate") ? null : (DateTime?)dataRow["Pharmacy_TouchDate"],
                 StateAbbr = dataRow.IsNull("Pharmacy_StateAbbr") ? null : (string)dataRow["Pharmacy_StateAbbr"],
                 TypeID = dataRow.IsNull("Pharmacy_TypeID") ? null : (int?)dataRow["Pharmacy_TypeID"],
                 DetailTypeID = dataRow.IsNull("Pharmacy_DetailTypeID") ? null : (int?)dataRow["Pharmacy_DetailTypeID"]
@@ -2123,7 +2123,7 @@ namespace JaltaLio.DataAccess.Database
                 ConceptType = dataRow.IsNull("ConceptType") ? null : (string)dataRow["ConceptType"],
                 Description = dataRow.IsNull("Description") ? null : (string)dataRow["Description"],
                 Status = dataRow.IsNull("Status") ? null : (string)dataRow["Status"],
-                TouchDate = dataRow.IsNull("TouchDate") ? (DateTime?)null : (DateTime?)dataRow["TouchDate"]
+                TouchDate = dataRow.IsNull("TouchDate") ? null : (DateTime?)dataRow["TouchDate"]
             };
         }
 

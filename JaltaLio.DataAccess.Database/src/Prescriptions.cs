@@ -640,7 +640,7 @@ namespace JaltaLio.DataAccess.Database
                                 {
                                     this.Client.PharmaciesFromPrescribeService.Insert(
                                         Convert.ToString(drPharmacy["Guid"]),
-                                        drPharmacy.IsNull("ID") ? null : (int?)Convert.ToInt32(drPharmacy["ID"]),
+                                        drPharmacy.IsNull("ID") ? null : Convert.ToInt32(drPharmacy["ID"]),
                                         Convert.ToString(drPharmacy["Status"]),
                                         Convert.ToString(drPharmacy["NCPDP"]),
                                         Convert.ToString(drPharmacy["Store"]),
@@ -656,12 +656,12 @@ namespace JaltaLio.DataAccess.Database
                                         Convert.ToString(drPharmacy["PhoneAlt4"]),
                                         Convert.ToString(drPharmacy["PhoneAlt5"]),
                                         Convert.ToString(drPharmacy["City"]),
-                                        drPharmacy.IsNull("StateID") ? null : (int?)Convert.ToInt32(drPharmacy["StateID"]),
+                                        drPharmacy.IsNull("StateID") ? null : Convert.ToInt32(drPharmacy["StateID"]),
                                         Convert.ToString(drPharmacy["Zip"]),
-                                        drPharmacy.IsNull("TouchDate") ? null : (DateTime?)Convert.ToDateTime(drPharmacy["TouchDate"]),
+                                        drPharmacy.IsNull("TouchDate") ? null : Convert.ToDateTime(drPharmacy["TouchDate"]),
                                         Convert.ToString(drPharmacy["StateAbbr"]),
-                                        drPharmacy.IsNull("TypeID") ? null : (int?)Convert.ToInt32(drPharmacy["TypeID"]),
-                                        drPharmacy.IsNull("DetailTypeID") ? null : (int?)Convert.ToInt32(drPharmacy["DetailTypeID"])
+                                        drPharmacy.IsNull("TypeID") ? null : Convert.ToInt32(drPharmacy["TypeID"]),
+                                        drPharmacy.IsNull("DetailTypeID") ? null : Convert.ToInt32(drPharmacy["DetailTypeID"])
                                     );
                                 }
                             }
@@ -913,7 +913,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 string strResponseCode = Convert.ToString(dataRow["ResponseCode"]);
                 string strResponseFreeText = Convert.ToString(dataRow["ResponseFreeText"]);
-                DateTime? dtResponseDate = dataRow.IsNull("ResponseDateTime") ? null : (DateTime?)Convert.ToDateTime(dataRow["ResponseDateTime"]);
+                DateTime? dtResponseDate = dataRow.IsNull("ResponseDateTime") ? null : Convert.ToDateTime(dataRow["ResponseDateTime"]);
                 string strSentStatus = Convert.ToString(dataRow["SentStatus"]);
                 string strSentStatusMessage = Convert.ToString(dataRow["SentStatusMessage"]);
                 string strPrescriptionGuid = Convert.ToString(dataRow["PrescriptionGuid"]);
@@ -1005,7 +1005,7 @@ namespace JaltaLio.DataAccess.Database
                         {
                             this.Client.PharmaciesFromPrescribeService.Insert(
                                 Convert.ToString(drPharmacy["Guid"]),
-                                drPharmacy.IsNull("ID") ? null : (int?)Convert.ToInt32(drPharmacy["ID"]), 
+                                drPharmacy.IsNull("ID") ? null : Convert.ToInt32(drPharmacy["ID"]), 
                                 Convert.ToString(drPharmacy["Status"]), 
                                 Convert.ToString(drPharmacy["NCPDP"]), 
                                 Convert.ToString(drPharmacy["Store"]),
@@ -1021,12 +1021,12 @@ namespace JaltaLio.DataAccess.Database
                                 Convert.ToString(drPharmacy["PhoneAlt4"]), 
                                 Convert.ToString(drPharmacy["PhoneAlt5"]), 
                                 Convert.ToString(drPharmacy["City"]), 
-                                drPharmacy.IsNull("StateID") ? null : (int?)Convert.ToInt32(drPharmacy["StateID"]),
+                                drPharmacy.IsNull("StateID") ? null : Convert.ToInt32(drPharmacy["StateID"]),
                                 Convert.ToString(drPharmacy["Zip"]), 
-                                drPharmacy.IsNull("TouchDate") ? null : (DateTime?)Convert.ToDateTime(drPharmacy["TouchDate"]),
+                                drPharmacy.IsNull("TouchDate") ? null : Convert.ToDateTime(drPharmacy["TouchDate"]),
                                 Convert.ToString(drPharmacy["StateAbbr"]), 
-                                drPharmacy.IsNull("TypeID") ? null : (int?)Convert.ToInt32(drPharmacy["TypeID"]), 
-                                drPharmacy.IsNull("DetailTypeID") ? null : (int?)Convert.ToInt32(drPharmacy["DetailTypeID"])
+                                drPharmacy.IsNull("TypeID") ? null : Convert.ToInt32(drPharmacy["TypeID"]), 
+                                drPharmacy.IsNull("DetailTypeID") ? null : Convert.ToInt32(drPharmacy["DetailTypeID"])
                             );
 
                             bHasNewData = true;

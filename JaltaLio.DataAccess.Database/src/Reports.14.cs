@@ -350,9 +350,9 @@ namespace JaltaLio.DataAccess.Database
                     // completed shows 75.0%. With none scheduled, all three show 0.0%.
                     if (nScheduledDateRange > 0)
                     {
-                        nCompletedPerc = (((double)nCompletedNum * 100) / (double)nScheduledDateRange);
-                        nCancelledPerc = (((double)nCancelledNum * 100) / (double)nScheduledDateRange);
-                        nNoShowPerc = (((double)nNoShowNum * 100) / (double)nScheduledDateRange);
+                        nCompletedPerc = (((double)nCompletedNum * 100) / nScheduledDateRange);
+                        nCancelledPerc = (((double)nCancelledNum * 100) / nScheduledDateRange);
+                        nNoShowPerc = (((double)nNoShowNum * 100) / nScheduledDateRange);
                     }
 
                     // "#,##0;-#,##0" adds thousands separators and drops decimals, with a minus

@@ -266,7 +266,7 @@ namespace JaltaLio.DataAccess.Database
                 WHERE ApptResourceScheduleBlock.`rangemaxoccurrences` > 0
                   AND ScheduleBlock.EndDate = DATE('8888-12-31')
                 GROUP BY ScheduleBlock.Id;";
-            return base.Client.GetDataSet(strQuery, (Dictionary<string, object>)null, 30, null, null);
+            return base.Client.GetDataSet(strQuery, null, 30, null, null);
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace JaltaLio.DataAccess.Database
                 WHERE ScheduleBlock.EndDate = DATE('8889-12-31')
                   AND ApptResourceScheduleBlock.Duration > 0
                 GROUP BY ScheduleBlock.Id;";
-            return base.Client.GetDataSet(strQuery, (Dictionary<string, object>)null, 30, true, null);
+            return base.Client.GetDataSet(strQuery, null, 30, true, null);
         }
 
         /// <summary>

@@ -57,8 +57,8 @@ namespace JaltaLio.DataAccess.Database
 		DataRow dataRowSchedule)
 		{
 
-			DateTime? dtStartDate = dataRowSchedule.IsNull("StartDate") == false ? (DateTime?)Convert.ToDateTime(dataRowSchedule["StartDate"]) : (DateTime?)null;
-			DateTime? dtEndDate = dataRowSchedule.IsNull("EndDate") == false ? (DateTime?)Convert.ToDateTime(dataRowSchedule["EndDate"]) : (DateTime?)null;
+			DateTime? dtStartDate = dataRowSchedule.IsNull("StartDate") == false ? Convert.ToDateTime(dataRowSchedule["StartDate"]) : null;
+			DateTime? dtEndDate = dataRowSchedule.IsNull("EndDate") == false ? Convert.ToDateTime(dataRowSchedule["EndDate"]) : null;
 
 			RecurrencePatternFrequency nPatternFrequency = (RecurrencePatternFrequency)Convert.ToInt32(dataRowSchedule["PatternFrequency"]);
 			RecurrencePatternType nPatternType = (RecurrencePatternType)Convert.ToInt32(dataRowSchedule["PatternType"]);
@@ -368,7 +368,7 @@ namespace JaltaLio.DataAccess.Database
 
 		public RecurrencePatternDaysOfWeek ToRecurrencePatternDaysOfWeek(int nPatternDaysOfWeek)
 		{
-			RecurrencePatternDaysOfWeek recurrencePatternDaysOfWeek = (RecurrencePatternDaysOfWeek)0;
+			RecurrencePatternDaysOfWeek recurrencePatternDaysOfWeek = 0;
 			if ((nPatternDaysOfWeek & 1) == 1)
 			{
 				recurrencePatternDaysOfWeek |= RecurrencePatternDaysOfWeek.All;
@@ -614,8 +614,8 @@ namespace JaltaLio.DataAccess.Database
 		DataRow dataRowScheduleBlock)
 		{
 
-			DateTime? dtStartDate = dataRowScheduleBlock.IsNull("StartDate") == false ? (DateTime?)Convert.ToDateTime(dataRowScheduleBlock["StartDate"]) : (DateTime?)null;
-			DateTime? dtEndDate = dataRowScheduleBlock.IsNull("EndDate") == false ? (DateTime?)Convert.ToDateTime(dataRowScheduleBlock["EndDate"]) : (DateTime?)null;
+			DateTime? dtStartDate = dataRowScheduleBlock.IsNull("StartDate") == false ? Convert.ToDateTime(dataRowScheduleBlock["StartDate"]) : null;
+			DateTime? dtEndDate = dataRowScheduleBlock.IsNull("EndDate") == false ? Convert.ToDateTime(dataRowScheduleBlock["EndDate"]) : null;
 			RecurrencePatternFrequency nPatternFrequency = (RecurrencePatternFrequency)Convert.ToInt32(dataRowScheduleBlock["PatternFrequency"]);
 			RecurrencePatternType nPatternType = (RecurrencePatternType)Convert.ToInt32(dataRowScheduleBlock["PatternType"]);
 			RecurrencePatternDaysOfWeek nPatternDaysOfWeek = (RecurrencePatternDaysOfWeek)Convert.ToInt32(dataRowScheduleBlock["PatternDaysOfWeek"]);
@@ -1331,8 +1331,8 @@ namespace JaltaLio.DataAccess.Database
 				// get parameters first
 				int nScheduleBlockId = Convert.ToInt32(row["Id"]);
 				string strScheduleBlockName = Convert.ToString(row["Name"]);
-				DateTime? dtStartDate = row.IsNull("StartDate") == false ? (DateTime?)Convert.ToDateTime(row["StartDate"]) : (DateTime?)null;
-				DateTime? dtEndDate = row.IsNull("EndDate") == false ? (DateTime?)Convert.ToDateTime(row["EndDate"]) : (DateTime?)null;
+				DateTime? dtStartDate = row.IsNull("StartDate") == false ? Convert.ToDateTime(row["StartDate"]) : null;
+				DateTime? dtEndDate = row.IsNull("EndDate") == false ? Convert.ToDateTime(row["EndDate"]) : null;
 				DateTime dtStartTime = Convert.ToDateTime(row["StartTime"]);
 				DateTime dtEndTime = Convert.ToDateTime(row["EndTime"]);
 				RecurrencePatternFrequency nPatternFrequency = (RecurrencePatternFrequency)Convert.ToInt32(row["PatternFrequency"]);

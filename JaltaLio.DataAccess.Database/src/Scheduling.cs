@@ -234,7 +234,7 @@ namespace JaltaLio.DataAccess.Database
                     EventTypeCategoryName = Convert.ToString(dRow["EventTypeCategoryName"]),
                     Reason = Convert.ToString(dRow["Reason"]),
                     StartDate = dRow["StartDate"] != DBNull.Value ? (Convert.ToDateTime(dRow["StartDate"]))
-                                                            : (System.DateTime?)null,
+                                                            : null,
                     Duration = Convert.ToInt32(dRow["Duration"]),
                     Cancelled = Convert.ToBoolean(dRow["Cancelled"]),
                     CheckedIn = Convert.ToBoolean(dRow["CheckedIn"]),

@@ -1654,14 +1654,14 @@ namespace JaltaLio.DataAccess.Database
             // The product is divided as integers before the cast, so the fraction is dropped
             // first. Example: 179 * 100 / 200 = 89, not 89.5. The result is then compared with the
             // configurable alert percent, which may carry decimals.
-            bool bIsAlertPercentSent = (decimal)((nMessagePagesSent * 100) / nMessagePageLimit) >= nMessagePageLimitAlertPercent;
+            bool bIsAlertPercentSent = (nMessagePagesSent * 100) / nMessagePageLimit >= nMessagePageLimitAlertPercent;
 
             // These figures repeat the ones above against the practice's own maximum. That maximum
             // is the practice override when one exists, otherwise the global maximum.
             int nMessagePageAvailableByPractice = nMessagePageLimitMaximumByPractice - nMessagePagesSent;
             bool bIsMaxPercentSentPractice = (int)((Decimal)(nMessagePagesSent * 100) / nMessagePageLimitMaximumByPractice) >= 90;
             bool bIsLimitSentPractice = nMessagePagesSent >= nMessagePageLimitMaximumByPractice;
-            bool bIsAlertPercentSentPractice = (decimal)((nMessagePagesSent * 100) / nMessagePageLimitMaximumByPractice) >= nMessagePageLimitAlertPercent;
+            bool bIsAlertPercentSentPractice = (nMessagePagesSent * 100) / nMessagePageLimitMaximumByPractice >= nMessagePageLimitAlertPercent;
 
             DataRow rowPracticeStatus = new
             {

@@ -1240,7 +1240,7 @@ namespace JaltaLio.DataAccess.Web
             // rather than through its own interface.
             if (CacheClient != null)
             {
-                ((IDisposable)CacheClient).Dispose();
+                CacheClient.Dispose();
                 // Cleared after disposal, so a second Dispose call skips the cache instead of
                 // disposing it again.
                 CacheClient = null;

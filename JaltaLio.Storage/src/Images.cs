@@ -35,9 +35,9 @@ namespace JaltaLio.Storage
           int nImageHeight = gdiSrc.GetHeight(nImageID);
           int nImageWidth = gdiSrc.GetWidth(nImageID);
           // Get actual image aspect ratio
-          double dRatio = (double)nImageWidth / (double)nImageHeight;
+          double dRatio = nImageWidth / (double)nImageHeight;
           // Decide in which direction the image should scale
-          double dTemp = (double)nWidth / (double)nHeight;
+          double dTemp = nWidth / (double)nHeight;
           int nNewWidth = 0;
           int nNewHeight = 0;
           // The image is fitted inside the requested box while keeping its aspect ratio. For

@@ -301,7 +301,7 @@ namespace MsgReader
                         // missing.
                         for (int y = 0; y < 8 && y + i + 4 < data.Length; y++)
                         {
-                            l_Time += (int)data[y + i + 4] * Math.Pow(2, 8 * y);
+                            l_Time += data[y + i + 4] * Math.Pow(2, 8 * y);
                         }
                         break;
                     }
@@ -383,7 +383,7 @@ namespace MsgReader
                         // marker is absent, so such attachments sort first.
                         for (int y = 0; y < 4 && y + i + 4 < data.Length; y++)
                         {
-                            l_Val += (int)data[y + i + 4] * Math.Pow(2, 8 * y);
+                            l_Val += data[y + i + 4] * Math.Pow(2, 8 * y);
                         }
                         break;
                     }

@@ -480,7 +480,7 @@ namespace CalvoTia
                 else
                 {
                     if (True(groups[group].StyPropUsed & 131072))
-                        ptable.TableWidth = (int)groups[group].width;
+                        ptable.TableWidth = groups[group].width;
                     else
                         ptable.TableWidth = 0;
                 }
@@ -494,7 +494,7 @@ namespace CalvoTia
                     // Without a height attribute, RowHeight is taken from the group's width field
                     // when bit 262144 is set.
                     if (True(groups[group].StyPropUsed & 262144))
-                        ptable.RowHeight = (int)groups[group].width;
+                        ptable.RowHeight = groups[group].width;
                     else
                         ptable.RowHeight = 0;
                 }
