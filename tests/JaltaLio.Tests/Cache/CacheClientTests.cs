@@ -10,7 +10,7 @@ using Xunit;
 
 namespace JaltaLio.Tests.Cache
 {
-    // 004 over the HTTP back end against a listener on this machine: the CacheClient set on the
+    // JaltaLio.DataAccess.Cache over the HTTP back end against a listener on this machine: the CacheClient set on the
     // client keeps AllergyTypes in memory and on disk, and reads it again when the server's
     // DataSetCaching stamp for it moves on.
     public class CacheClientTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 namespace JaltaLio.Tests.Cache
 {
     /// <summary>
-    /// Job 13 on MariaDB: a Database client signed in to the practice demo of the schema beside 005 gets a
+    /// Cached lookups on MariaDB: a Database client signed in to the practice demo of the schema beside JaltaLio.DataAccess.Database gets a
     /// CacheClient, as a program sets one up, and is used through IDataAccessClient as a program uses it (the
     /// Database classes' own lookups of the same names read the database).
     /// </summary>

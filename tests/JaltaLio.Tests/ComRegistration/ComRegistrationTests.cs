@@ -14,7 +14,7 @@ namespace JaltaLio.Tests.ComRegistration
             public void Report(DllRegistrationProgress p) { lock (this) Add(p); }
         }
 
-        // Job 22 as the example runs it: the components in a folder whose name holds a space, one loaded in
+        // COM registration as the example runs it: the components in a folder whose name holds a space, one loaded in
         // this process and one through regsvr32.exe found on PATH (the stand-ins of stubs/Win32 beside the tests).
         [Fact]
         public void RegistersBothComponentsInOrder()

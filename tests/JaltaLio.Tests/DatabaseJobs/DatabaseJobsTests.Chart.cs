@@ -1,8 +1,8 @@
-// Jobs 4 (chart and CCD), 5 (billing) and 7 (report) of the Database back end. Their paths send commands that
+// The chart and CCD, billing and report tests of the Database back end. Their paths send commands that
 // hold several statements (ClinicalAllergies.GetNoSelectionsInfoForHL7 after every chart insert,
-// PatientChargeDetail.updateTaxAmountsByPatientBillQuoteId after every invoice line), which fail while
-// DataAccessBaseClient.GetCommand prepares every command: MySql.Data 8.0.31 prepares on the server, and a server
-// prepared statement holds one statement. Once 006 stops preparing such commands, rename this file to .cs.
+// PatientChargeDetail.updateTaxAmountsByPatientBillQuoteId after every invoice line), which run because
+// DataAccessBaseClient.GetCommand does not prepare commands on the server: a server prepared statement holds
+// one statement.
 using System;
 using System.Data;
 using System.IO;

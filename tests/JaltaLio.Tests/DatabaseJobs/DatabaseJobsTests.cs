@@ -12,7 +12,8 @@ using Xunit;
 namespace JaltaLio.Tests.DatabaseJobs
 {
     /// <summary>
-    /// Jobs 1-7 of the Database back end on MariaDB: the schema shipped beside 005 is loaded into t015_practices,
+    /// Sign-in, patients, appointments, chart, billing, setup and reports of the Database back end on MariaDB: the schema
+    /// shipped beside it is loaded into t015_practices,
     /// t015_sharedtables and t015_demo (the practice demo with its user admin), and a client signs in as a program does.
     /// The membership database has a fixed name, so this class runs in the collection of the others that load it.
     /// </summary>

@@ -11,7 +11,7 @@ using JaltaLio.Storage;
 namespace JaltaLio.Tests.DatabaseMoreJobs
 {
     /// <summary>
-    /// The databases of one test class, loaded from 005's sql files: practices, shared tables and the practice demo
+    /// The databases of one test class, loaded from JaltaLio.DataAccess.Database's sql files: practices, shared tables and the practice demo
     /// under the class's prefix, and the service databases it names (these have fixed names, so the classes that use
     /// them share the collection below and run one after another). The client is signed in to demo as admin, with
     /// its files in a folder of its own.

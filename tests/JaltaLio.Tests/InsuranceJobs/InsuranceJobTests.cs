@@ -11,7 +11,7 @@ using Xunit;
 namespace JaltaLio.Tests.InsuranceJobs
 {
     /// <summary>
-    /// Job 24 as the example runs it: a plan, the patient's policy, an insurance invoice with its procedure and diagnosis,
+    /// Insurance and claims as the example runs them: a plan, the patient's policy, an insurance invoice with its procedure and diagnosis,
     /// its claim through the clearinghouse stand-in (kept under a folder of this class), the insurer's check, and a
     /// pre-certification.
     /// </summary>

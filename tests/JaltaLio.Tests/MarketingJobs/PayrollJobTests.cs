@@ -14,7 +14,7 @@ namespace JaltaLio.Tests.MarketingJobs
 {
     /// <summary>
     /// The time clock, commission and gratuity jobs (db-timeclock, db-commission, db-gratuity) and the report catalog
-    /// (db-report-catalog) running the commission and payroll reports that ship in 005's sql/reports.
+    /// (db-report-catalog) running the commission and payroll reports that ship in JaltaLio.DataAccess.Database's sql/reports.
     /// </summary>
     [Collection("service databases")]
     public class PayrollJobTests : PracticeJobTest

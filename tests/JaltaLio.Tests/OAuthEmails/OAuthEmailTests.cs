@@ -14,7 +14,7 @@ using Xunit;
 namespace JaltaLio.Tests.OAuthEmails
 {
     /// <summary>
-    /// Job 20 on MariaDB: the user's mailbox is the EmailServers row of the practice database, as a sign-in leaves it
+    /// OAuth mail on MariaDB: the user's mailbox is the EmailServers row of the practice database, as a sign-in leaves it
     /// (the first enrolment, which also registers the mailbox with the email sending service, is made directly).
     /// </summary>
     public class OAuthEmailTests : PracticeJobTest

@@ -21,7 +21,7 @@ using Xunit;
 namespace JaltaLio.Tests.Operations
 {
     /// <summary>
-    /// Job 29: backups, restores and upgrades of a practice on the local S3 server, staff accounts, HL7 and integrations
+    /// Operations: backups, restores and upgrades of a practice on the local S3 server, staff accounts, HL7 and integrations
     /// events for the partners, client log lines and release packages.
     /// </summary>
     [Collection("service databases")]

@@ -15,7 +15,7 @@ using Xunit;
 namespace JaltaLio.Tests.PaymentJobs
 {
     /// <summary>
-    /// Job 30: card payments and patient financing through 005 against the stand-ins of stubs/PartnerServices, as the
+    /// Card payments and patient financing through the Database back end against the stand-ins of stubs/PartnerServices, as the
     /// example's db-payrix, db-carecredit, db-walnut, db-cherry, db-receipt, db-aspire and db-coverwell jobs join them.
     /// </summary>
     [Collection("service databases")]

@@ -8,11 +8,11 @@ using System.Web;
 namespace JaltaLio.Tests.PaymentJobs
 {
     /// <summary>
-    /// The web host that 005 runs in, for this test program: the application folder and virtual path that a host records
+    /// The web host that the Database back end runs in, for this test program: the application folder and virtual path that a host records
     /// for the app domain, which System.Web's cache reads its settings by. System.Web takes the configuration over when
     /// it starts (the web parts' tests and a request context start it), and in the test's app domain it then reads no
     /// appSettings: it is started here first, and the test program's configuration is kept, so that the settings that
-    /// 005 reads once per process are there whenever it reads them. The test assembly's start (Services) calls it first.
+    /// the Database back end reads once per process are there whenever it reads them. The test assembly's start (Services) calls it first.
     /// </summary>
     static class WebHost
     {

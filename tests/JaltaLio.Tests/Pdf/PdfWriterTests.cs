@@ -29,7 +29,7 @@ namespace JaltaLio.Tests.Pdf
             return doc;
         }
 
-        // Job 16 as the example runs it, its Windows API calls on the stand-in (stubs/Win32): the start reads the
+        // The PDF writer as the example runs it, its Windows API calls on the stand-in (stubs/Win32): the start reads the
         // screen and writes the document's info, the page starts, and both stop where Mono's Graphics.EnumerateMetafile
         // plays a metafile.
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace JaltaLio.Tests.SalesJobs
 {
     /// <summary>
-    /// Job 23, sales and billing beyond one bill, as the example's db-quote, db-membership, db-package, db-discount,
+    /// Sales and billing beyond one bill, as the example's db-quote, db-membership, db-package, db-discount,
     /// db-giftcard, db-awardpoints, db-refund and db-cashdrawer run it on the practice database; a line added to an
     /// invoice asks the membership database whether the practice sells memberships.
     /// </summary>

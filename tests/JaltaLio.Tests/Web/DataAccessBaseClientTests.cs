@@ -11,7 +11,7 @@ using Xunit;
 
 namespace JaltaLio.Tests.Web
 {
-    // 008 (and 007's sign-in) against a listener on this machine: the token request, URL and body
+    // JaltaLio.DataAccess.Web.Common (and JaltaLio.DataAccess.Web's sign-in) against a listener on this machine: the token request, URL and body
     // building, one new token on a 401, and error statuses mapped to the data-access exceptions.
     public class DataAccessBaseClientTests : IDisposable
     {

@@ -11,8 +11,8 @@ using Xunit;
 namespace JaltaLio.Tests.WebJobs
 {
     /// <summary>
-    /// Job 12: the HTTP back end (007/008) signs in and runs the patient and appointment jobs through the web API
-    /// stand-in, which hands each call to the Database back end on the schema shipped beside 005 (loaded into
+    /// The HTTP back end (JaltaLio.DataAccess.Web over JaltaLio.DataAccess.Web.Common) signs in and runs the patient and appointment jobs through the web API
+    /// stand-in, which hands each call to the Database back end on the schema shipped beside it (loaded into
     /// t017_practices, t017_sharedtables and t017_demo; the user admin of the practice demo). The membership database
     /// has a fixed name, so this class runs in the collection of the others that load it.
     /// </summary>
