@@ -8,10 +8,10 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 13, 004: a client gets a CacheClient, as a program sets one up, and is used through IDataAccessClient as a
-        // program uses it: the Database client of jobs 1-7, or with PORT and PASSWORD the HTTP client of job 12 signed in
-        // through the web API stand-in. The cache keeps its tables under the local application data folder
-        // (JaltaLio/PRACTICE_cache/Tables).
+        // JaltaLio.DataAccess.Cache: a client gets a CacheClient, as a program sets one up, and is used through
+        // IDataAccessClient as a program uses it: the Database client of the db-* jobs, or with PORT and PASSWORD the HTTP
+        // client of web-jobs signed in through the web API stand-in. The cache keeps its tables under the local
+        // application data folder (JaltaLio/PRACTICE_cache/Tables).
         static void RegisterCache()
         {
             Job("cache-lookups", "CODE DESCRIPTION [PORT PASSWORD]   (004 job 13: AllergyTypes read once into the local table cache and found there by id, code and description; the type added on the server is found once the cache reads the table again)", args =>

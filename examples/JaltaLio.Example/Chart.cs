@@ -16,7 +16,7 @@ namespace JaltaLio.Example
             return row != null ? Convert.ToInt32(row[idColumn]) : add();
         }
 
-        // Job 26: the rest of the chart, 005 on MariaDB.
+        // The rest of the chart, JaltaLio.DataAccess.Database on MariaDB.
         static void RegisterChart()
         {
             Job("db-chart-sections", "PATIENTID [diagnosis CODE DESCRIPTION [HEALTHSTATUS] | immunization VACCINE LOT AMOUNT UNIT | family CONDITION RELATIONSHIP | social DESCRIPTION STATUS | past-surgery SURGERY YYYY-MM-DD HOSPITAL REASON | complaint COMPLAINT COMMENTS]   (005 job 26: record one item, then list the patient's diagnoses, immunizations, family and social history, past surgeries and chief complaints)", args =>
@@ -234,7 +234,7 @@ namespace JaltaLio.Example
                 var age = args[1] + " yrs";
                 DateTime start = ParseDate(args[4]), end = ParseDate(args[5]);
                 Measures measure;
-                // The measures that 005's CQM computes; it has no query for the others.
+                // The measures that JaltaLio.DataAccess.Database's CQM computes; it has no query for the others.
                 var computed = new[] { Measures.CMS_0165_Controlling_High_Blood_Pressure, Measures.InfluenzaVaccination, Measures.PainAssessmentAndFollowUp, Measures.PneumococcalVaccination,
                     Measures.FunctionalStatusAssessment_51_64, Measures.FunctionalStatusAssessment_65, Measures.FunctionalStatusAssessment_Over64, Measures.PreventiveCareAndScreening,
                     Measures.ScreeningForDepressionAndFollowUpPlan_Over12, Measures.PatientSafetyAllMedicationsReviewed };

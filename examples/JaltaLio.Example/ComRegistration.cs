@@ -9,7 +9,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 22, 015: registers the components found in a folder, one loaded here and one through regsvr32.exe.
+        // SolsaZa: registers the components found in a folder, one loaded here and one through regsvr32.exe.
         // Off Windows, regsvr32.exe and the components are the stand-ins built beside this program (stubs/Win32):
         // the folder com/ here holds both, and the components record themselves under the setting ComRegistryFolder.
         static void RegisterComRegistration()

@@ -42,7 +42,8 @@ namespace JaltaLio.Example
             Console.WriteLine(title + ": " + (row == null ? "(none)" : String.Join(", ", columns.Select(c => c + "=" + row[c]))));
         }
 
-        // Job 8, 005: a patient document in the practice's file store (Storage over IStorageClient) and its record.
+        // JaltaLio.DataAccess.Database: a patient document in the practice's file store (Storage over IStorageClient)
+        // and its record.
         static void RegisterDocuments()
         {
             Job("db-document", "local|s3 PATIENTID FILE [DOCUMENTTYPE]   (005: file FILE as a document of the patient, store it through the practice storage and fetch it back)", args =>
@@ -94,11 +95,11 @@ namespace JaltaLio.Example
             }
         }
 
-        // Job 9, 005: a mail read from an Outlook .msg file (Email.ConvertMsgToPdf through 002) is answered from the
-        // practice's Google mailbox (012's path, to its stand-in); a text goes to the patient's cell phone and the reply
-        // comes back through the carrier the practice's SMS settings name (Twilio or Telnyx stand-ins). Each message
-        // leaves its row in the practice database. Files are kept on the local S3 server, which also takes the SNS notice of
-        // a received text.
+        // JaltaLio.DataAccess.Database: a mail read from an Outlook .msg file (Email.ConvertMsgToPdf through MsgReader) is
+        // answered from the practice's Google mailbox (JaltaLio.OAuthEmails' path, to its stand-in); a text goes to the
+        // patient's cell phone and the reply comes back through the carrier the practice's SMS settings name (Twilio or
+        // Telnyx stand-ins). Each message leaves its row in the practice database. Files are kept on the local S3 server,
+        // which also takes the SNS notice of a received text.
         static void RegisterMessaging()
         {
             Job("db-messaging", "PATIENTID FILE.msg PRACTICEMAIL twilio|telnyx PRACTICEPHONE CELLPHONE [REPLY]   (005: file and answer a .msg mail through the practice's mailbox, text the patient and take the reply)", args =>
@@ -248,9 +249,9 @@ namespace JaltaLio.Example
             return partner;
         }
 
-        // Job 10, 005: the Compass partner sends a patient (ADT) through the HL7 service; Received.Run files it into the
-        // practice database. A lab result (ORU) is filed as the lab result of its patient; LabCorp results also fill the
-        // practice's report-of-record template (an RTF file given here) into a document.
+        // JaltaLio.DataAccess.Database: the Compass partner sends a patient (ADT) through the HL7 service; Received.Run
+        // files it into the practice database. A lab result (ORU) is filed as the lab result of its patient; LabCorp
+        // results also fill the practice's report-of-record template (an RTF file given here) into a document.
         static void RegisterHl7Receive()
         {
             Job("db-hl7-receive", "ADTFILE cpl|labcorp ORUFILE [TEMPLATE.rtf]   (005: receive a Compass patient through the HL7 message table and file a lab result)", args =>
@@ -338,9 +339,10 @@ namespace JaltaLio.Example
             return port;
         }
 
-        // Job 11, 005: e-prescribing against the stand-in service. A new-prescription script is built for a patient of
-        // the practice database and posted to the service's compose page, where DRUG is prescribed; the pharmacy asks
-        // for a renewal; the patient's medication and allergy history and the renewal requests are read back.
+        // JaltaLio.DataAccess.Database: e-prescribing against the stand-in service. A new-prescription script is built
+        // for a patient of the practice database and posted to the service's compose page, where DRUG is prescribed;
+        // the pharmacy asks for a renewal; the patient's medication and allergy history and the renewal requests are
+        // read back.
         static void RegisterPrescribe()
         {
             Job("db-prescribe", "PROVIDERID LOCATIONID PATIENTID DRUG   (005: prescribe DRUG for the patient through the e-prescribing stand-in and read the history back)", args =>

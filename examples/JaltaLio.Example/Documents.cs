@@ -24,8 +24,9 @@ namespace JaltaLio.Example
             return templateId;
         }
 
-        // Job 27, 005: a letter template with merge fields is added to the patient's documents filled in (kept as the
-        // mail it would be sent as), an encounter note is made from it and read back as HTML, and it is given as a handout.
+        // JaltaLio.DataAccess.Database: a letter template with merge fields is added to the patient's documents filled in
+        // (kept as the mail it would be sent as), an encounter note is made from it and read back as HTML, and it is given
+        // as a handout.
         static void RegisterTemplateDocuments()
         {
             Job("db-letter", "PATIENTID TEMPLATE.rtf PATIENTEMAIL   (005: file a letter template filled for the patient, make an encounter note from it and give it as a handout; files on the local S3 server, whose practice folder the note's pictures go under)", args =>
@@ -83,9 +84,9 @@ namespace JaltaLio.Example
             "cellvoicemail", "cellmessage", "homevoicemail", "homemessage", "preferredcontactmethod", "workbtcid", "homebtcid", "cellbtcid", "emailmarketing", "textpage",
             "textpagereminder", "textpagemarketing", "photosmedical", "photosoffice", "photosinternet", "photosdate", "photolimitation", "textmedicalandscheduling" };
 
-        // Job 27, 005: a consent form (a template shared with the patient portal) is made into the patient's signature
-        // document, filed as a PDF, listed among the patient's consent documents and signed with the user's signature; the
-        // patient's communication consents are given and read back.
+        // JaltaLio.DataAccess.Database: a consent form (a template shared with the patient portal) is made into the
+        // patient's signature document, filed as a PDF, listed among the patient's consent documents and signed with the
+        // user's signature; the patient's communication consents are given and read back.
         static void RegisterConsents()
         {
             Job("db-consent", "PATIENTID TEMPLATE.rtf SIGNATURE.png CONSENT[,CONSENT...]   (005: sign a consent form made for the patient; CONSENT: email, emailreminder, emailotherinfo, emailmarketing, textpage, ... given)", args =>
@@ -147,10 +148,11 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: an outgoing fax of the patient is queued with its task and listed as pending. The eFax service posts
-        // an event to the practice's webhook for each fax: the one that the outgoing fax was delivered (made here, as the
-        // service sends it) and the one of a fax received at the practice's number (the JSON given). The events are routed
-        // to the practice and taken: the fax is marked sent and its task done, the received fax waits to be downloaded.
+        // JaltaLio.DataAccess.Database: an outgoing fax of the patient is queued with its task and listed as pending. The
+        // eFax service posts an event to the practice's webhook for each fax: the one that the outgoing fax was delivered
+        // (made here, as the service sends it) and the one of a fax received at the practice's number (the JSON given). The
+        // events are routed to the practice and taken: the fax is marked sent and its task done, the received fax waits to
+        // be downloaded.
         static void RegisterFax()
         {
             Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (005: queue a fax and have it marked sent by the eFax event; take the eFax event of a fax received at the practice's number)", args =>
@@ -203,8 +205,8 @@ namespace JaltaLio.Example
             "tissueexpanders", "implants", "massages", "aesthetics", "diagnoses", "procedures", "surgeries", "pastsurgicalhistory", "hospitalizations", "productsused",
             "familyhistory", "lasertreatments", "SocialHistory" };
 
-        // Job 27, 005: a task about the patient assigned to a user, as that user's task list shows it, and a chart section
-        // of the patient marked as checked today (so that its "no data" alert is not shown).
+        // JaltaLio.DataAccess.Database: a task about the patient assigned to a user, as that user's task list shows it,
+        // and a chart section of the patient marked as checked today (so that its "no data" alert is not shown).
         static void RegisterTasks()
         {
             Job("db-task", "PATIENTID USERNAME CATEGORY NOTE SECTION   (005: assign a task about the patient to USERNAME, list it; mark the chart SECTION, e.g. allergies, as checked today)", args =>
@@ -245,7 +247,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: the patient's photo stored and read back, and a slide show with the photo as its slide.
+        // JaltaLio.DataAccess.Database: the patient's photo stored and read back, and a slide show with the photo as its slide.
         static void RegisterPhotos()
         {
             Job("db-photo", "PATIENTID IMAGE SLIDESHOWTITLE   (005: store the patient's photo and read it back; a slide show with it as a slide)", args =>
@@ -274,7 +276,8 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: a care summary received by Direct secure message is stored for the user's Direct account and listed.
+        // JaltaLio.DataAccess.Database: a care summary received by Direct secure message is stored for the user's Direct
+        // account and listed.
         static void RegisterCareSummaries()
         {
             Job("db-care-summary", "FILE FROM TO SUBJECT   (005: store a care summary received from FROM for the Direct address TO and list the user's incoming summaries)", args =>
@@ -301,9 +304,10 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: the patient portal registers a patient with the practice (matched to a patient of the practice, or
-        // added) and books an appointment for it; the patient writes a message in the portal, which reaches the practice as
-        // a secure message of the patient; the practice answers it, and the answer goes back to the portal.
+        // JaltaLio.DataAccess.Database: the patient portal registers a patient with the practice (matched to a patient of
+        // the practice, or added) and books an appointment for it; the patient writes a message in the portal, which
+        // reaches the practice as a secure message of the patient; the practice answers it, and the answer goes back to the
+        // portal.
         static void RegisterPortalMessages()
         {
             Job("db-portal", "LAST FIRST YYYY-MM-DD EMAIL CELLPHONE \"YYYY-MM-DD HH:MM\" REASON SUBJECT MESSAGE REPLY [TYPEID LOCATIONID RESOURCEID]   (005: a portal patient and appointment of the type, location and resource given, else none, a message from the patient and the practice's answer)", args =>
@@ -361,11 +365,11 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 27, 005: template mail. The practice's mail server (the SMTP stand-in) is set in its settings, which also
-        // registers it with the e-mail sending service (its stand-in at JaltaLioEmailSendingApiUrl); the user who may design
-        // templates is set up there; an HTML template made in the service's template builder is listed among the
-        // practice's templates and read, and filled for the patient; then a letter template of the practice and the
-        // service's template are sent by mail through the practice's mail server, which keeps each mail.
+        // JaltaLio.DataAccess.Database: template mail. The practice's mail server (the SMTP stand-in) is set in its
+        // settings, which also registers it with the e-mail sending service (its stand-in at JaltaLioEmailSendingApiUrl);
+        // the user who may design templates is set up there; an HTML template made in the service's template builder is
+        // listed among the practice's templates and read, and filled for the patient; then a letter template of the practice
+        // and the service's template are sent by mail through the practice's mail server, which keeps each mail.
         static void RegisterTemplateMail()
         {
             Job("db-template-mail", "PATIENTID TO TEMPLATE.rtf TEMPLATE.html   (005: set up e-mail sending, read and fill the service's HTML template, mail both templates over SMTP)", args =>
@@ -379,7 +383,8 @@ namespace JaltaLio.Example
                 {
                     var from = "office@" + client.LoggedPracticeMembershipUserName + ".test";
                     client.GlobalSettings.UpdateApptReminderSettings(from, client.LoggedPracticeName, "office", smtp.Port.ToString(), "127.0.0.1", 0, JaltaLio.Cryptography.Crypto.EncryptString("office-password"), 0, false);
-                    // The practice sends through this server: a Google or Microsoft mailbox of the practice (job 9) would be used instead.
+                    // The practice sends through this server: a Google or Microsoft mailbox of the practice (as db-messaging sets one up)
+                    // would be used instead.
                     client.EmailServers.ClearByUserId(0);
                     Console.WriteLine("mail server 127.0.0.1:" + smtp.Port + ", mails kept in " + smtp.Folder);
 

@@ -20,7 +20,7 @@ namespace JaltaLio.Example
 
         static void Hl7Result(String id, String name, String value, String units) => Console.WriteLine("    " + id + " " + name + " = " + value + " " + units);
 
-        // Job 14, 009's HL7 messages: parse incoming ones, build outgoing ones.
+        // JaltaLio.HL7's messages: parse incoming ones, build outgoing ones.
         static void RegisterHl7()
         {
             Job("hl7-lab", "cpl|bioref|labcorp|labtech FILE   (009: parse a lab result ORU, list its tests and OBX results)", args =>
@@ -62,7 +62,7 @@ namespace JaltaLio.Example
                                 Console.WriteLine("  test " + test.TestCode + " " + test.TestCodeName);
                                 foreach (var r in test.Results) Hl7Result(r.ObservationID, r.ObservationName, r.ObservationValue, r.Units);
                             }
-                        // The result tags of the report template 005 fills from the same message.
+                        // The result tags of the report template JaltaLio.DataAccess.Database fills from the same message.
                         foreach (var tag in labCorp.GetSegmentReplacements())
                             if (tag.Key.StartsWith("<OBX(") && tag.Key.EndsWith("-5.1>")) Console.WriteLine("  " + tag.Key + " " + tag.Value);
                         return 0;

@@ -8,7 +8,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 17, 001 on 018: a window with the editor control, an HTML file read into it and what it holds saved as HTML.
+        // CalvoTia.HT on CalvoTia.TE: a window with the editor control, an HTML file read into it and what it holds saved as HTML.
         static void RegisterHtml()
         {
             Job("html-edit", "IN.html OUT.html   (001 on 018: load IN into the editor window, save it to OUT)", args =>

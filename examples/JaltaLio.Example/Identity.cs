@@ -40,7 +40,7 @@ namespace JaltaLio.Example
             SetAppSetting(IdentitySetting, server + "Database=jaltalio_identity;SslMode=None;");
         }
 
-        // Job 18, 010: identity users on MySQL. The identity database is the appSettings value above; when it is
+        // JaltaLio.Identity.MySql: identity users on MySQL. The identity database is the appSettings value above; when it is
         // missing, database jaltalio_identity on the server of JALTALIO_DB is made and written there.
         static void RegisterIdentity()
         {

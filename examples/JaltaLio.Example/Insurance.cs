@@ -10,10 +10,10 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 24, 005: insurance billing. A plan and the patient's policy, an insurance invoice with its procedure and
-        // diagnosis, the claim checked, its form read and the claim sent to the clearinghouse stand-in (ENSInterface,
-        // which keeps what it receives under the setting ENSFolder), a batch of claims, a claim's status, the insurer's
-        // check posted to an invoice with the balances, and a surgical pre-certification.
+        // JaltaLio.DataAccess.Database: insurance billing. A plan and the patient's policy, an insurance invoice with
+        // its procedure and diagnosis, the claim checked, its form read and the claim sent to the clearinghouse
+        // stand-in (ENSInterface, which keeps what it receives under the setting ENSFolder), a batch of claims, a
+        // claim's status, the insurer's check posted to an invoice with the balances, and a surgical pre-certification.
         static void RegisterInsurance()
         {
             Job("db-insurance", "claim PATIENTID PROVIDER LOCATION COMPANY PAYERID POLICY CPT PRICE ICD10 | batch INVOICEID... | status INVOICEID | pay INVOICEID AMOUNT CHECKNUMBER | precert PATIENTID NAME ICD10 REASON [INVOICEID]   (005: insurance claims through the clearinghouse stand-in)", args =>

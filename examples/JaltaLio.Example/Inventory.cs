@@ -9,9 +9,9 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 28, 005: inventory. A vendor and a location that keeps stock, a product bought from the vendor with its
-        // stock on hand there, a quantity put on order and received, a sale on a locked invoice that draws the stock down,
-        // and the stock per location read back.
+        // JaltaLio.DataAccess.Database: inventory. A vendor and a location that keeps stock, a product bought from the
+        // vendor with its stock on hand there, a quantity put on order and received, a sale on a locked invoice that draws
+        // the stock down, and the stock per location read back.
         static void RegisterInventory()
         {
             Job("db-inventory", "vendor NAME | location NAME | product NAME VENDORID LOCATIONID ONHAND COST PRICE | order LOCATIONID PRODUCTID QUANTITY | receive LOCATIONID PRODUCTID | sell PATIENTID LOCATIONID PRODUCTID QUANTITY | stock LOCATIONID   (005: vendors, products, orders, receipts, sales and stock per location)", args =>

@@ -7,7 +7,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 19, 011: per-practice logging. NLog.config names the CloudWatch target; NLogger gives each practice and
+        // JaltaLio.Log: per-practice logging. NLog.config names the CloudWatch target; NLogger gives each practice and
         // user a target of their own, whose stream is written by the CloudWatch Logs stand-in under the folder of the
         // setting CloudWatchLogsFolder (else <temp>/jaltalio-stubs/cloudwatchlogs).
         static void RegisterLog()

@@ -22,10 +22,10 @@ namespace JaltaLio.Example
             return client.Sms.GetPracticeById(client.LoggedPracticeId);
         }
 
-        // Job 28, 005: marketing. Web leads come in for a referral source and a procedure of interest that the lead
-        // form offers, are listed and accepted as patients; a patient-list rule and a batch message to patients; a
-        // marketing text from the number the practice orders at the carrier (the Telnyx stand-in); a referral source
-        // with the net revenue it brought; the birthday e-mails due on a day.
+        // JaltaLio.DataAccess.Database: marketing. Web leads come in for a referral source and a procedure of interest
+        // that the lead form offers, are listed and accepted as patients; a patient-list rule and a batch message to
+        // patients; a marketing text from the number the practice orders at the carrier (the Telnyx stand-in); a
+        // referral source with the net revenue it brought; the birthday e-mails due on a day.
         static void RegisterMarketing()
         {
             Job("db-lead", "add FIRST LAST YYYY-MM-DD CELL EMAIL SOURCE INTEREST | list YYYY-MM-DD YYYY-MM-DD | accept LEADID   (005: a web lead taken in, listed, accepted as a patient)", args =>

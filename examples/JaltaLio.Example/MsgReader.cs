@@ -5,7 +5,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 15, 002: read an Outlook .msg file.
+        // MsgReader: read an Outlook .msg file.
         static void RegisterMsgReader()
         {
             Job("msg-read", "FILE.msg   (002: print subject, sender, recipients, bodies and attachment names)", args =>

@@ -10,7 +10,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 20, 012: send a mail through the OAuth mailbox of the signed-in user (the Database back end, OpenDatabase).
+        // JaltaLio.OAuthEmails: send a mail through the OAuth mailbox of the signed-in user (the Database back end, OpenDatabase).
         // The sign-in stand-in leaves a signed-in account in the user's EmailServers row of the practice database; the
         // Gmail and Graph stand-ins keep the mail under the settings GmailFolder and GraphMailFolder (else
         // <temp>/jaltalio-stubs/gmail and graph).

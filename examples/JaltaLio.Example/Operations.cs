@@ -55,7 +55,7 @@ namespace JaltaLio.Example
             Console.WriteLine("user " + user.UserId + " " + user.UserName + ": " + user.FirstName + " " + user.LastName + ", " + user.Title + ", " + user.Email + ", cell " + user.CellPhone + ", " + (user.Active ? "active" : "inactive"));
         }
 
-        // Job 29, 005: operations on the practices: backups, restores and upgrades queued and performed.
+        // JaltaLio.DataAccess.Database: operations on the practices: backups, restores and upgrades queued and performed.
         static void RegisterOperations()
         {
             Job("db-backup", "local|s3 NAME [PRACTICE TABLE]   (005: back the practice up to the storage's backups under NAME; with PRACTICE, restore that backup into PRACTICE's database and compare TABLE's rows)", args =>

@@ -95,7 +95,7 @@ namespace JaltaLio.Example
             return serverId;
         }
 
-        // Job 31, 005: the suite's cloud services and its partners, each on its stand-in.
+        // JaltaLio.DataAccess.Database: the suite's cloud services and its partners, each on its stand-in.
         static void RegisterPartners()
         {
             Job("db-booking-service", "PROVIDER LOCATION TYPE MINUTES   (005: a provider, a location and an appointment type added (or found); the practice's catalog as the booking service holds it, and the practice's online booking code)", args =>

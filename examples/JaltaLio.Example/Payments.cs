@@ -55,11 +55,12 @@ namespace JaltaLio.Example
             }
         }
 
-        // Job 30, 005: card payments and patient financing against the stand-ins of stubs/PartnerServices. Payrix: the
-        // practice's merchant, a card put on file, an invoice paid with it, a card-in-hand payment on the terminal, a
-        // refund and a void. CareCredit: the practice's merchant account and a patient's application prefilled and
-        // pulled back. Walnut: connect, map the facility, bills sent, paid, checked, cancelled and refunded, disconnect.
-        // Cherry: a webhook event applied to the bill's payment. A receipt by text, Aspire enrolment, CoverWell data.
+        // JaltaLio.DataAccess.Database: card payments and patient financing against the stand-ins of
+        // stubs/PartnerServices. Payrix: the practice's merchant, a card put on file, an invoice paid with it, a
+        // card-in-hand payment on the terminal, a refund and a void. CareCredit: the practice's merchant account and a
+        // patient's application prefilled and pulled back. Walnut: connect, map the facility, bills sent, paid, checked,
+        // cancelled and refunded, disconnect. Cherry: a webhook event applied to the bill's payment. A receipt by text,
+        // Aspire enrolment, CoverWell data.
         static void RegisterPayments()
         {
             Job("db-payrix", "merchant NAME | card PATIENTID NUMBER MMYY CVV | pay PATIENTID PROCEDURE PRICE | terminal PATIENTID PROCEDURE PRICE [CARDNUMBER] | refund PAYMENTID AMOUNT | void PAYMENTID AMOUNT   (005: card payments through the Payrix stand-in)", args =>

@@ -21,9 +21,9 @@ namespace JaltaLio.Example
             return true;
         }
 
-        // Job 28, 005: time clock, payroll and commissions. Staff clock in and out at a location and are paid by the
-        // hour at their pay rate there; a user earns a commission on what they sell or provide, flat or on a sliding
-        // scale; the gratuity paid on an invoice is shared among the providers who earned it.
+        // JaltaLio.DataAccess.Database: time clock, payroll and commissions. Staff clock in and out at a location and
+        // are paid by the hour at their pay rate there; a user earns a commission on what they sell or provide, flat or
+        // on a sliding scale; the gratuity paid on an invoice is shared among the providers who earned it.
         static void RegisterPayroll()
         {
             Job("db-timeclock", "rate USERNAME LOCATIONID RATE | in USERNAME LOCATIONID | out SESSIONID | list YYYY-MM-DD YYYY-MM-DD   (005: pay rates, clock-in and clock-out with the worked time and pay)", args =>

@@ -9,13 +9,13 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 16, 016's PDF writer: a document with a user password, two metafile pages and an embedded file.
+        // CalvoTia.Pdf's PDF writer: a document with a user password, two metafile pages and an embedded file.
         static void RegisterPdf()
         {
             Job("pdf-write", "OUT.pdf USERPASSWORD   (016: two metafile pages and an embedded file, encrypted)", args =>
             {
                 if (args.Length < 2) return 1;
-                // 017's licence check asks a licence address; here it points at this machine, where it is refused.
+                // CalvoTia.SSL's licence check asks a licence address; here it points at this machine, where it is refused.
                 if (Environment.GetEnvironmentVariable("CALVOTIA_LICENSE_URL") == null)
                     Environment.SetEnvironmentVariable("CALVOTIA_LICENSE_URL", "http://127.0.0.1:9/lic_exp/");
 

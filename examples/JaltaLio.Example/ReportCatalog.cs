@@ -19,9 +19,9 @@ namespace JaltaLio.Example
             }
         }
 
-        // Job 28, 005: the report catalog. A report of the catalog (Reports35) has its SQL kept in the practice's file
-        // storage; Reports.GetData runs it over the practice's data with the filters of its type and sub type. The SQL of
-        // the catalog's reports ships in JaltaLio.DataAccess.Database/sql/reports/.
+        // JaltaLio.DataAccess.Database: the report catalog. A report of the catalog (Reports35) has its SQL kept in the
+        // practice's file storage; Reports.GetData runs it over the practice's data with the filters of its type and sub
+        // type. The SQL of the catalog's reports ships in JaltaLio.DataAccess.Database/sql/reports/.
         static void RegisterReportCatalog()
         {
             Job("db-report-catalog", "NAME TYPE SUBTYPE SQLFILE YYYY-MM-DD YYYY-MM-DD [FILTER=VALUE...]   (005: a catalog report whose SQL is kept in storage, run over the period; TYPE and SUBTYPE as README numbers them)", args =>

@@ -32,7 +32,7 @@ namespace JaltaLio.Example
             Console.WriteLine(row["BillName"] + " (bill " + bill + "): total " + row["TotalCost"] + ", paid " + row["TotalPaid"] + ", balance due " + client.PatientBills.GetBalanceDueById(bill));
         }
 
-        // Job 23, 005: sales and billing beyond one bill: quotes, memberships and prepaid packages.
+        // JaltaLio.DataAccess.Database: sales and billing beyond one bill: quotes, memberships and prepaid packages.
         static void RegisterSales()
         {
             Job("db-quote", "PATIENTID PROCEDURE PRICE PRODUCT PRICE [QUANTITY]   (005 job 23: a quote with a procedure and a product, calculated, read back with its details, then invoiced)", args =>
@@ -149,7 +149,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 23, discounts and promotions.
+        // Discounts and promotions.
         static void RegisterDiscounts()
         {
             Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off the procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
@@ -198,7 +198,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 23, gift cards.
+        // Gift cards.
         static void RegisterGiftCards()
         {
             Job("db-giftcard", "sell PATIENTID CARD AMOUNT | add PATIENTID CARD AMOUNT | use PATIENTID CARD PROCEDURE PRICE   (005 job 23: a gift card sold on a gift card invoice and activated by its cash payment, funds added to it, or an invoice paid with it; balance and history)", args =>
@@ -248,7 +248,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 23, award points.
+        // Award points.
         static void RegisterAwardPoints()
         {
             Job("db-awardpoints", "earn PATIENTID POINTS AMOUNT [DESCRIPTION] | use PATIENTID PROCEDURE PRICE AMOUNT   (005 job 23: award points worth AMOUNT given to the patient; or an invoice paid with AMOUNT of the patient's points; totals)", args =>
@@ -286,7 +286,7 @@ namespace JaltaLio.Example
             });
         }
 
-        // Job 23, refunds, write-offs, credits and the cash drawer of this machine.
+        // Refunds, write-offs, credits and the cash drawer of this machine.
         static void RegisterRefunds()
         {
             Job("db-refund", "PATIENTID PROCEDURE PRICE PAID REFUND Cash|Credit WRITEOFF   (005 job 23: an invoice paid in cash and locked, REFUND of it given back in cash or as credit, WRITEOFF written off; the patient's credit balance)", args =>

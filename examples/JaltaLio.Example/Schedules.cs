@@ -110,8 +110,8 @@ namespace JaltaLio.Example
             }
         }
 
-        // Job 25, 005: provider schedules, the front desk, reminders and triggers, online booking, telehealth visits and the
-        // calendar sync of a provider's appointments.
+        // JaltaLio.DataAccess.Database: provider schedules, the front desk, reminders and triggers, online booking,
+        // telehealth visits and the calendar sync of a provider's appointments.
         static void RegisterSchedules()
         {
             Job("db-schedule", "PROVIDER LOCATION YYYY-MM-DD PATIENTID [HH:MM...]   (005: the provider's working hours at the location (weekdays 9-17, lunch blocked 12-13), a staff meeting at 15:00 on the day, the patient on the waitlist, the conflicts at the times given and the day read back)", args =>

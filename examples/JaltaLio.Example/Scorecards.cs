@@ -17,8 +17,9 @@ namespace JaltaLio.Example
             (ConversionQueries.Surgeries1yCount, false), (ConversionQueries.Surgeries30dCount, true),
         };
 
-        // Job 28, 005: the practice scorecards (schedule, marketing, receivables of insurance invoices, receivables of the
-        // other invoices) and the conversion scorecard of leads to consults and surgeries, over the practice's data.
+        // JaltaLio.DataAccess.Database: the practice scorecards (schedule, marketing, receivables of insurance invoices,
+        // receivables of the other invoices) and the conversion scorecard of leads to consults and surgeries, over the
+        // practice's data.
         static void RegisterScorecards()
         {
             Job("db-scorecards", "YYYY-MM-DD YYYY-MM-DD [YYYY-MM-DD YYYY-MM-DD]   (005: the practice scorecards over the period; the conversion scorecard over it and the second period, by default the same)", args =>

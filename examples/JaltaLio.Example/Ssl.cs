@@ -6,7 +6,7 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 16, 017's debug print helpers: StcDiskPrintf appends a stamped line to its log file.
+        // CalvoTia.SSL's debug print helpers: StcDiskPrintf appends a stamped line to its log file.
         static void RegisterSsl()
         {
             Job("debug-print", "TEXT...   (017: append TEXT to the debug log file)", args =>

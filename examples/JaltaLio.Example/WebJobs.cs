@@ -6,8 +6,9 @@ namespace JaltaLio.Example
 {
     static partial class Program
     {
-        // Job 12: jobs 2 and 3 through the HTTP back end (007/008). The web API stand-in serves on 127.0.0.1 at the
-        // port given and hands each call to the Database back end (OpenDatabase); the web client's BaseUrl points at it.
+        // db-patient and db-appointment through the HTTP back end (JaltaLio.DataAccess.Web over
+        // JaltaLio.DataAccess.Web.Common). The web API stand-in serves on 127.0.0.1 at the port given and hands each
+        // call to the Database back end (OpenDatabase); the web client's BaseUrl points at it.
         static void RegisterWebJobs()
         {
             Job("web-jobs", "PORT PASSWORD LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (job 12: sign in over HTTP as JALTALIO_USER of JALTALIO_PRACTICE, add, find and update a patient, book, list and cancel an appointment)", args =>
