@@ -1,5 +1,5 @@
 // Stands for the cloud's Direct secure messaging service (its address is the practice's JaltaLioCloud row's
-// DirectMessageServiceUrl): a SOAP service (a ServiceHost, BasicHttpBinding) for the contract that 005's client names,
+// DirectMessageServiceUrl): a SOAP service (a ServiceHost, BasicHttpBinding) for the contract that JaltaLio.DataAccess.Database's client names,
 // keeping the mail that the Direct network delivers (ids are never given twice) (Deliver here, or Send) in the mailbox of each address it is sent
 // to: the messages to an address (GetToAll) or from one (GetFromAll), each with its sender, addressee, date, subject,
 // text and number of attachments read from the mail (MimeKit); a message's mail (Get) and its removal (Remove). An id

@@ -1,8 +1,9 @@
-// The common part of the HTTP stand-ins in this folder, each standing for an outside service that 005 calls over
-// HTTP (payments, financing, booking, partners, the suite's own cloud APIs), which can't be had here: an
-// HttpListener on 127.0.0.1 at the address that the code's setting names, and a state folder, the setting
-// "<Name>Folder" (app setting or environment variable), else <temp>/jaltalio-stubs/<name>, so that a later run
-// sees what an earlier one was sent. Each service's class answers the calls that 005 makes, from what it was sent.
+// The common part of the HTTP stand-ins in this folder, each standing for an outside service that
+// JaltaLio.DataAccess.Database calls over HTTP (payments, financing, booking, partners, the suite's own cloud APIs),
+// which can't be had here: an HttpListener on 127.0.0.1 at the address that the code's setting names, and a state
+// folder, the setting "<Name>Folder" (app setting or environment variable), else <temp>/jaltalio-stubs/<name>, so that
+// a later run sees what an earlier one was sent. Each service's class answers the calls that
+// JaltaLio.DataAccess.Database makes, from what it was sent.
 using System;
 using System.Configuration;
 using System.IO;

@@ -1,14 +1,14 @@
 // Stands for the patient portal's sync service (its address is the practice's JaltaLioCloud row's
-// MyJaltaLioMyJaltaLioSyncServiceUrl): a SOAP service (a ServiceHost, BasicHttpBinding) for the contract that 005's
-// client names. A practice's portal account (Practice here: the membership user name, a user and password) has a
-// member id, which GetPracticeMemberId gives for that user and password. SynchronizePatient takes a patient's ADT
-// message from the practice and keeps it as the portal's record of the patient, known by the practice's patient id
-// (PID-2) and given a portal id (PID-3) on its first sync. A patient's changes made in the portal (UpdateOnline here: e-mail
-// or cell phone) change that record and its last-updated time: GetUpdates lists the records changed after a time,
-// GetPatientUpdates gives a record's message. A record's online information (its e-mail, whether the patient has
-// registered, the password resets asked for) is read, and ResetPatientPassword mails a reset to a patient who has an
-// e-mail (kept as the record's resets). An unknown practice or patient is answered with an ArgumentFault. The records
-// are <folder>/practices.json (setting MyJaltaLioSyncServiceFolder, else <temp>/jaltalio-stubs/myjaltaliosyncservice).
+// MyJaltaLioMyJaltaLioSyncServiceUrl): a SOAP service (a ServiceHost, BasicHttpBinding) for the contract that
+// JaltaLio.DataAccess.Database's client names. A practice's portal account (Practice here: the membership user name, a user
+// and password) has a member id, which GetPracticeMemberId gives for that user and password. SynchronizePatient takes a
+// patient's ADT message from the practice and keeps it as the portal's record of the patient, known by the practice's
+// patient id (PID-2) and given a portal id (PID-3) on its first sync. A patient's changes made in the portal (UpdateOnline
+// here: e-mail or cell phone) change that record and its last-updated time: GetUpdates lists the records changed after a
+// time, GetPatientUpdates gives a record's message. A record's online information (its e-mail, whether the patient has
+// registered, the password resets asked for) is read, and ResetPatientPassword mails a reset to a patient who has an e-mail
+// (kept as the record's resets). An unknown practice or patient is answered with an ArgumentFault. The records are
+// <folder>/practices.json (setting MyJaltaLioSyncServiceFolder, else <temp>/jaltalio-stubs/myjaltaliosyncservice).
 using System;
 using System.Collections.Generic;
 using System.Configuration;

@@ -1,9 +1,9 @@
-// Not a service: how a client of these stand-ins under Mono takes an answer of 300 (multiple choices), which the
-// coding service sends for a term it has several readings of. 005 reads it from the WebException of a request that
-// follows redirects, as .NET raises it for a 3xx that it cannot follow (no Location); Mono instead raises "Ambiguous
-// redirect." without the answer. Registered for a service's address (WebRequest.RegisterPrefix), the requests made
-// there are Mono's own, with their fields taken over by one that does not follow redirects and raises a 3xx answer as
-// a protocol error holding it.
+// Not a service: how a client of these stand-ins under Mono takes an answer of 300 (multiple choices), which the coding
+// service sends for a term it has several readings of. JaltaLio.DataAccess.Database reads it from the WebException of a
+// request that follows redirects, as .NET raises it for a 3xx that it cannot follow (no Location); Mono instead raises
+// "Ambiguous redirect." without the answer. Registered for a service's address (WebRequest.RegisterPrefix), the
+// requests made there are Mono's own, with their fields taken over by one that does not follow redirects and raises a
+// 3xx answer as a protocol error holding it.
 using System;
 using System.Net;
 using System.Reflection;
