@@ -168,11 +168,11 @@ namespace JaltaLio.HL7
             }
             else
             {
-                var url = property.GetValue(obj);
-                hl7Message = serializePropertyValue(hl7Message, url, property, segmentOccurence, repetition);
+                var value = property.GetValue(obj);
+                hl7Message = serializePropertyValue(hl7Message, value, property, segmentOccurence, repetition);
                 // After writing the property's own value, its nested attributed properties are
                 // serialized too. For a null value, serializeProperties does nothing.
-                hl7Message = serializeProperties(hl7Message, url, segmentOccurence, repetition);
+                hl7Message = serializeProperties(hl7Message, value, segmentOccurence, repetition);
             }
             return hl7Message;
         }
@@ -196,52 +196,52 @@ namespace JaltaLio.HL7
             // A constant is written whatever the member holds.
             object constValue = formatAttribute != null ? formatAttribute.ConstValue : null;
             string fillTextRight = formatAttribute != null ? formatAttribute.FillTextRight : null;
-            var url = constValue ?? propertyValue ?? defaultValue;
+            var value = constValue ?? propertyValue ?? defaultValue;
 
             string attributeText = null;
 
             if (propertyType == typeof(string))
             {
-                attributeText = url != null ? url.ToString() : null;
+                attributeText = value != null ? value.ToString() : null;
             }
             else if (propertyType == typeof(bool) || propertyType == typeof(bool?))
             {
-                attributeText = url != null ? url.ToString() : null;
+                attributeText = value != null ? value.ToString() : null;
                 // The true and false texts apply only when a value is present.
-                if (!string.IsNullOrEmpty(trueValue) && url != null && (bool)url)
+                if (!string.IsNullOrEmpty(trueValue) && value != null && (bool)value)
                 {
                     attributeText = trueValue;
                 }
-                if (!string.IsNullOrEmpty(falseValue) && url != null && !(bool)url)
+                if (!string.IsNullOrEmpty(falseValue) && value != null && !(bool)value)
                 {
                     attributeText = falseValue;
                 }
             }
             else if (propertyType == typeof(DateTime) || propertyType == typeof(DateTime?))
             {
-                attributeText = url != null ? ((DateTime)url).ToString(dateTimeFormat) : null;
+                attributeText = value != null ? ((DateTime)value).ToString(dateTimeFormat) : null;
             }
             else if (propertyType == typeof(TimeSpan) || propertyType == typeof(TimeSpan?))
             {
-                attributeText = url != null ? ((TimeSpan)url).ToString(timeFormat) : null;
+                attributeText = value != null ? ((TimeSpan)value).ToString(timeFormat) : null;
             }
             else if (propertyType.IsEnum)
             {
-                attributeText = url != null ? url.ToString() : null;
+                attributeText = value != null ? value.ToString() : null;
             }
             else if (propertyType.IsPrimitive || propertyType.IsValueType)
             {
-                if (url != null)
+                if (value != null)
                 {
-                    attributeText = url.ToString();
+                    attributeText = value.ToString();
                     if (format != null)
                     {
-                        attributeText = ((dynamic)url).ToString(format);
+                        attributeText = ((dynamic)value).ToString(format);
                     }
                 }
             }
             // A member that gives no text, or a date never set, is written as FillTextRight.
-            if (fillTextRight != null && (string.IsNullOrEmpty(attributeText) || (url is DateTime && (DateTime)url == default(DateTime))))
+            if (fillTextRight != null && (string.IsNullOrEmpty(attributeText) || (value is DateTime && (DateTime)value == default(DateTime))))
             {
                 attributeText = fillTextRight;
             }
@@ -350,17 +350,17 @@ namespace JaltaLio.HL7
 
                 // Turns the typed array into a List of the item type through dynamic dispatch, so
                 // the property must accept List<T>.
-                var url = System.Linq.Enumerable.ToList((dynamic)array);
+                var value = System.Linq.Enumerable.ToList((dynamic)array);
 
-                property.SetValue(obj, url);
+                property.SetValue(obj, value);
             }
             else
             {
                 // Non-list property values are parsed first, then any nested attributed properties
                 // are filled into the new value before it is assigned.
-                var url = parsePropertyValue(text, property, segmentOccurence, repetition);
-                parseProperties(text, url, segmentOccurence, repetition);
-                property.SetValue(obj, url);
+                var value = parsePropertyValue(text, property, segmentOccurence, repetition);
+                parseProperties(text, value, segmentOccurence, repetition);
+                property.SetValue(obj, value);
             }
         }
         protected object parsePropertyValue(string text, PropertyInfo property, int segmentOccurence, int repetition)
@@ -890,7 +890,7 @@ namespace JaltaLio.HL7
             string falseValue = formatAttribute != null ? formatAttribute.FalseValue : null;
             string blankValue = formatAttribute != null ? formatAttribute.BlankValue : null;
             object defaultValue = formatAttribute != null ? formatAttribute.DefaultValue : null;
-            var url = propertyValue ?? defaultValue;
+            var value = propertyValue ?? defaultValue;
 
             string attributeText = null;
 
@@ -899,40 +899,40 @@ namespace JaltaLio.HL7
             if (propertyType == typeof(string))
             {
                 // Unlike serialization, strings are trimmed for template output.
-                attributeText = url != null ? url.ToString().Trim() : null;
+                attributeText = value != null ? value.ToString().Trim() : null;
             }
             else if (propertyType == typeof(bool) || propertyType == typeof(bool?))
             {
-                attributeText = url != null ? url.ToString() : null;
-                if (!string.IsNullOrEmpty(trueValue) && url != null && (bool)url)
+                attributeText = value != null ? value.ToString() : null;
+                if (!string.IsNullOrEmpty(trueValue) && value != null && (bool)value)
                 {
                     attributeText = trueValue;
                 }
-                if (!string.IsNullOrEmpty(falseValue) && url != null && !(bool)url)
+                if (!string.IsNullOrEmpty(falseValue) && value != null && !(bool)value)
                 {
                     attributeText = falseValue;
                 }
             }
             else if (propertyType == typeof(DateTime) || propertyType == typeof(DateTime?))
             {
-                attributeText = url != null ? ((DateTime)url).ToString(dateTimeFormat) : null;
+                attributeText = value != null ? ((DateTime)value).ToString(dateTimeFormat) : null;
             }
             else if (propertyType == typeof(TimeSpan) || propertyType == typeof(TimeSpan?))
             {
-                attributeText = url != null ? ((TimeSpan)url).ToString(timeFormat) : null;
+                attributeText = value != null ? ((TimeSpan)value).ToString(timeFormat) : null;
             }
             else if (propertyType.IsEnum)
             {
-                attributeText = url != null ? url.ToString() : null;
+                attributeText = value != null ? value.ToString() : null;
             }
             else if (propertyType.IsPrimitive || propertyType.IsValueType)
             {
-                if (url != null)
+                if (value != null)
                 {
-                    attributeText = url.ToString();
+                    attributeText = value.ToString();
                     if (format != null)
                     {
-                        attributeText = ((dynamic)url).ToString(format);
+                        attributeText = ((dynamic)value).ToString(format);
                     }
                 }
             }
