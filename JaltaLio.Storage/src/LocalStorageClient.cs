@@ -293,10 +293,10 @@ namespace JaltaLio.Storage
 
         public UploadPartAbortResponse UploadPartAbort(UploadPartAbortRequest request)
         {
-            var uploadId = this.getLocalPathMultiPart(request.Path, request.UploadId);
-            if (Directory.Exists(uploadId))
+            var partsPath = this.getLocalPathMultiPart(request.Path, request.UploadId);
+            if (Directory.Exists(partsPath))
             {
-                Directory.Delete(uploadId, true);
+                Directory.Delete(partsPath, true);
             }
 
             // Thumbnail deletion here looks only in the Practice folder.
