@@ -37,13 +37,13 @@ namespace JaltaLio.Storage
           // Get actual image aspect ratio
           double dRatio = nImageWidth / (double)nImageHeight;
           // Decide in which direction the image should scale
-          double dTemp = nWidth / (double)nHeight;
+          double dBoxRatio = nWidth / (double)nHeight;
           int nNewWidth = 0;
           int nNewHeight = 0;
           // The image is fitted inside the requested box while keeping its aspect ratio. For
           // example, an 800x400 image in a 200x200 box has a ratio of 2 against 1, so it becomes
           // 200x100.
-          if (dRatio > dTemp)
+          if (dRatio > dBoxRatio)
           {
             nNewWidth = nWidth;
             try
