@@ -468,11 +468,11 @@ namespace JaltaLio.OAuthEmails
 
                     // Upload slice size, 1048576 bytes or 1 MB; a 5 MB attachment goes up in 5
                     // slices.
-                    int attachmentSizeLimit = 1048576; 
+                    int maxSliceSize = 1048576; 
                     using (MemoryStream largeFileStream = new MemoryStream(contentBytes))
                     {
                         LargeFileUploadTask<FileAttachment> uploadTask = new LargeFileUploadTask<FileAttachment>(uploadSession,
-                            largeFileStream, attachmentSizeLimit);
+                            largeFileStream, maxSliceSize);
                         IProgress<long> progress = new Progress<long>(prog =>
                         {
                         });
