@@ -61,8 +61,8 @@ namespace JaltaLio.Log
                 if (setup)
                     return;
 
-                var client1 = CreateClient();
-                var dataRow = client1.LogStreams.GetByGroup(LogGroup);
+                var dataAccessClient = CreateClient();
+                var dataRow = dataAccessClient.LogStreams.GetByGroup(LogGroup);
 
                 var region = RegionEndpoint.GetBySystemName(Region);
                 client = new AmazonCloudWatchLogsClient(region);
@@ -103,7 +103,7 @@ namespace JaltaLio.Log
 
                 // The stream is recorded only after CloudWatch created it, so the database never
                 // points at a stream that failed to be created.
-                client1.LogStreams.Insert(LogGroup, streamName);
+                dataAccessClient.LogStreams.Insert(LogGroup, streamName);
 
                 setup = true;
             }
@@ -133,10 +133,10 @@ namespace JaltaLio.Log
                     var response = client.PutLogEvents(request);
                     sequenceToken = response.NextSequenceToken;
 
-                    var client1 = CreateClient();
+                    var dataAccessClient = CreateClient();
                     // The new token is saved after every batch so another process or a restart can
                     // carry on the same stream.
-                    client1.LogStreams.Update(LogGroup, streamName, sequenceToken);
+                    dataAccessClient.LogStreams.Update(LogGroup, streamName, sequenceToken);
 
                     // GetSequenceLogger removes dynamically created targets whose LastWrite is
                     // older than 30 minutes.
@@ -164,8 +164,8 @@ namespace JaltaLio.Log
                     // Deleting the stored row for the group means the next setup finds no row and
                     // creates a fresh stream instead of reusing one whose token keeps being
                     // rejected.
-                    var client1 = CreateClient();
-                    client1.LogStreams.DeleteByGroup(LogGroup);
+                    var dataAccessClient = CreateClient();
+                    dataAccessClient.LogStreams.DeleteByGroup(LogGroup);
 
                     setup = false;
                     throw;
