@@ -42,8 +42,7 @@ namespace JaltaLio.Log
 
             lock (lockSendMessage)
             {
-                InputLogEvent logEvent1 = new InputLogEvent { Timestamp = DateTime.Now, Message = logMessage };
-                logEvents.Add(logEvent1);
+                logEvents.Add(new InputLogEvent { Timestamp = DateTime.Now, Message = logMessage });
 
                 // Setup and send both run inside the lock, so the first message of a stream and
                 // every later one share one token chain with no interleaving.
@@ -211,8 +210,7 @@ namespace JaltaLio.Log
 
             lock (lockSendMessage)
             {
-                LogEvent logEvent1 = new LogEvent { Timestamp = DateTime.Now, Message = logMessage, LogLevelOrdinal = logEvent.Level.Ordinal };
-                logEvents.Add(logEvent1);
+                logEvents.Add(new LogEvent { Timestamp = DateTime.Now, Message = logMessage, LogLevelOrdinal = logEvent.Level.Ordinal });
 
                 if (timer == null)
                 {
@@ -337,8 +335,7 @@ namespace JaltaLio.Log
             //Lock para enviar los mensajes en orden
             lock (lockSendMessage)
             {
-                InputLogEvent logEvent1 = new InputLogEvent { Timestamp = DateTime.Now, Message = logMessage };
-                logEvents.Add(logEvent1);
+                logEvents.Add(new InputLogEvent { Timestamp = DateTime.Now, Message = logMessage });
 
                 //Envio primera secuencia despues de 5 secs
                 if (timer == null)
