@@ -284,8 +284,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                     }
 
                     // -1 when the header is absent, as with GET requests and pre-signed URLs.
-                    var ContentLength = Convert.ToInt32(request.Headers["Content-Length"] ?? "-1");
-                    var PNContentLength = Convert.ToInt32(request.Headers["PN-Content-Length"] ?? "-1");
+                    var uploadContentLength = Convert.ToInt32(request.Headers["Content-Length"] ?? "-1");
+                    var uploadPNContentLength = Convert.ToInt32(request.Headers["PN-Content-Length"] ?? "-1");
                      
                     if (TracingClient != null) {
                         var parametersToLog = parameters;
@@ -373,24 +373,24 @@ namespace JaltaLio.DataAccess.Web.Common {
                             } else {
                                 using (Stream responseStream = response.GetResponseStream()) 
                                 using (StreamReader sr = new StreamReader(responseStream)){
-                                    DataAccessWebException exb = new DataAccessWebException(response.StatusCode, response.StatusDescription, sr);
+                                    DataAccessWebException webError = new DataAccessWebException(response.StatusCode, response.StatusDescription, sr);
 
                                     // For these two messages the handler gets a chance, for
                                     // example to sign in again, and then the same request is sent
                                     // again without limit. Without a handler they are raised as a
                                     // DataAccessException like any other error status.
-                                    if(exb.Message.Contains("Concurrent Login Exception")
-                                        || exb.Message.Contains("Not Logged Exception")
+                                    if(webError.Message.Contains("Concurrent Login Exception")
+                                        || webError.Message.Contains("Not Logged Exception")
                                     )
                                     {
                                         //attept to show the concurrent action mssge, if something goes wrong, then continue with the default DataAccess exeption.
                                         if (WebExceptionHandler != null) {
-                                            WebExceptionHandler(exb);
+                                            WebExceptionHandler(webError);
                                             continue;
                                         }
                                     }
 
-                                    throw new DataAccessException(exb.Message, exb);
+                                    throw new DataAccessException(webError.Message, webError);
                                 }
                             }
                         }
@@ -401,8 +401,8 @@ namespace JaltaLio.DataAccess.Web.Common {
                             // Update the tracing record
                             TracingClient.SessionsDetails.UpdateAsCompleted(
                                 sessionDetailId,
-                                ContentLength,
-                                PNContentLength,
+                                uploadContentLength,
+                                uploadPNContentLength,
                                 downloadedContentLength,
                                 downloadedByteCount,          
                                 response.StatusCode.ToString());
@@ -740,13 +740,13 @@ namespace JaltaLio.DataAccess.Web.Common {
             if (parameters != null) {
 
                 foreach (var p in parameters) {
-                    var v2 = p.Value;
-                    if (v2 is DateTime) {
+                    var value = p.Value;
+                    if (value is DateTime) {
                         // Avoid detect timezone locale on the bodyContent
-                        v2 = DateTime.SpecifyKind(Convert.ToDateTime(v2), DateTimeKind.Unspecified);
+                        value = DateTime.SpecifyKind(Convert.ToDateTime(value), DateTimeKind.Unspecified);
                     }
                     // A "?" in a key is removed, so two keys differing only by "?" make Add throw.
-                    bodyParameters.Add(p.Key.Replace("?", ""), v2);
+                    bodyParameters.Add(p.Key.Replace("?", ""), value);
                 }
             }
 
