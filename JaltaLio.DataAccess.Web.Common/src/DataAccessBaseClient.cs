@@ -781,10 +781,9 @@ namespace JaltaLio.DataAccess.Web.Common {
                 }
             }
 
-            var body = payload;
             // ASCII is enough here because UrlEncode has already escaped every non-ASCII
             // character.
-            var bytes = compressRequestBytes(request, Encoding.ASCII.GetBytes(body));
+            var bytes = compressRequestBytes(request, Encoding.ASCII.GetBytes(payload));
 
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = bytes.Length;
