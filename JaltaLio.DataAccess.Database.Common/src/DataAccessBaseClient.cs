@@ -468,24 +468,24 @@ namespace JaltaLio.DataAccess.Database.Common
                 // literal goes into the SQL text, not into a parameter.
                 var absoluteOffset = ClockOffset.Duration();
                 var timeSpanString = (ClockOffset < TimeSpan.Zero ? "-" : "") + (absoluteOffset.Days * 24 + absoluteOffset.Hours) + absoluteOffset.ToString("\\:mm\\:ss");
-                var offeredNow = "ADDDATE(NOW(), INTERVAL '" + timeSpanString + "' HOUR_SECOND)";
+                var offsetNow = "ADDDATE(NOW(), INTERVAL '" + timeSpanString + "' HOUR_SECOND)";
 
                 // The order matters. NOW() is expanded first, and the CURDATE/CURTIME forms then
                 // wrap the already expanded expression. "CURRENT_DATE()" is replaced before the
                 // bare "CURRENT_DATE" so the parentheses aren't left dangling, and the same holds
                 // for CURRENT_TIME.
-                if (query.Contains("NOW()")) query = query.Replace("NOW()", offeredNow);
-                if (query.Contains("CURRENT_TIMESTAMP")) query = query.Replace("CURRENT_TIMESTAMP", offeredNow);
+                if (query.Contains("NOW()")) query = query.Replace("NOW()", offsetNow);
+                if (query.Contains("CURRENT_TIMESTAMP")) query = query.Replace("CURRENT_TIMESTAMP", offsetNow);
 
-                var offeredNowForDate = "DATE(" + offeredNow + ")";
-                if (query.Contains("CURDATE()")) query = query.Replace("CURDATE()", offeredNowForDate);
-                if (query.Contains("CURRENT_DATE()")) query = query.Replace("CURRENT_DATE()", offeredNowForDate);
-                if (query.Contains("CURRENT_DATE")) query = query.Replace("CURRENT_DATE", offeredNowForDate);
+                var offsetNowForDate = "DATE(" + offsetNow + ")";
+                if (query.Contains("CURDATE()")) query = query.Replace("CURDATE()", offsetNowForDate);
+                if (query.Contains("CURRENT_DATE()")) query = query.Replace("CURRENT_DATE()", offsetNowForDate);
+                if (query.Contains("CURRENT_DATE")) query = query.Replace("CURRENT_DATE", offsetNowForDate);
 
-                var offeredNowForTime = "TIME(" + offeredNow + ")";
-                if (query.Contains("CURTIME()")) query = query.Replace("CURTIME()", offeredNowForTime);
-                if (query.Contains("CURRENT_TIME()")) query = query.Replace("CURRENT_TIME()", offeredNowForTime);
-                if (query.Contains("CURRENT_TIME")) query = query.Replace("CURRENT_TIME", offeredNowForTime);
+                var offsetNowForTime = "TIME(" + offsetNow + ")";
+                if (query.Contains("CURTIME()")) query = query.Replace("CURTIME()", offsetNowForTime);
+                if (query.Contains("CURRENT_TIME()")) query = query.Replace("CURRENT_TIME()", offsetNowForTime);
+                if (query.Contains("CURRENT_TIME")) query = query.Replace("CURRENT_TIME", offsetNowForTime);
 
             }
 
