@@ -14,49 +14,49 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientForListView(int nPatientId, bool bGetDataForMainWindowIcons = false)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"bGetDataForMainWindowIcons", bGetDataForMainWindowIcons}
             };
             // bGetDataForMainWindowIcons is passed on as given, so callers that leave it at its
             // default get the plain list-view result.
-            var result = Client.GetDataSet("ClinicalAllergies/GetByPatientForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalAllergies/GetByPatientForListView", "GET", parameters);
             return result;
         }
 
         public DataSet GetNotUpToDateByPatientId(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalAllergies/GetNotUpToDateByPatientId", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalAllergies/GetNotUpToDateByPatientId", "GET", parameters);
             return result;
         }
 
         public DataRow GetById(int nCAllergyID)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nCAllergyID", nCAllergyID}
             };
             // The bare "ClinicalAllergies" route is shared with Insert, Update and Delete. Only
             // the HTTP verb tells them apart, so the verb string must stay paired with this route.
-            var result = Client.GetDataRow("ClinicalAllergies", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalAllergies", "GET", parameters);
             return result;
         }
 
         public DataSet GetByPatientId(int nPatientId, bool bOnlyActive = true)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"bOnlyActive", bOnlyActive}
             };
             // bOnlyActive defaults to true, so a caller that omits it gets only the rows the
             // service treats as active.
-            var result = Client.GetDataSet("ClinicalAllergies/GetByPatientId", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalAllergies/GetByPatientId", "GET", parameters);
             return result;
         }
 
@@ -68,7 +68,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate},
@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Web
             };
             // The new record's id comes back as a scalar and is converted to Int32 by
             // Client.Execute<Int32>.
-            var result = Client.Execute<Int32>("ClinicalAllergies", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -94,7 +94,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId, bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate},
@@ -114,7 +114,7 @@ namespace JaltaLio.DataAccess.Web
                     {"strClinicalReminderSummary", strClinicalReminderSummary},
                     {"strStatus", strStatus}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/Insert2", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/Insert2", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -124,31 +124,31 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 InsertNNMA(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/InsertNNMA", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/InsertNNMA", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
         public Int32 InsertNKDA(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/InsertNKDA", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/InsertNKDA", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
         public Int32 InsertUpToDate(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/InsertUpToDate", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/InsertUpToDate", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -159,7 +159,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int nPatientId, int nCAllergyID, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId, bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
@@ -181,7 +181,7 @@ namespace JaltaLio.DataAccess.Web
                     {"strStatus", strStatus}
             };
             // No result is read back here, even though the execute type is ExecuteScalar.
-            Client.Execute("ClinicalAllergies", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -190,29 +190,29 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateNKDA(int nPatientId, int nCAllergyID, DateTime dtEntryDate)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
                     {"dtEntryDate", dtEntryDate}
             };
-            Client.Execute("ClinicalAllergies/UpdateNKDA", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies/UpdateNKDA", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdateNNMA(int nPatientId, int nCAllergyID, DateTime dtEntryDate)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
                     {"dtEntryDate", dtEntryDate}
             };
-            Client.Execute("ClinicalAllergies/UpdateNNMA", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies/UpdateNNMA", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdateActive(int nPatientId, int nCAllergyID, bool bActive)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
@@ -220,18 +220,18 @@ namespace JaltaLio.DataAccess.Web
             };
             // This changes only the active flag. The other stored fields of the allergy are not
             // sent.
-            Client.Execute("ClinicalAllergies/UpdateActive", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies/UpdateActive", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdateUpToDate(int nPatientId, int nCAllergyID, DateTime dtEntryDate)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
                     {"dtEntryDate", dtEntryDate}
             };
-            Client.Execute("ClinicalAllergies/UpdateUpToDate", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies/UpdateUpToDate", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -240,13 +240,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nPatientId, int nCAllergyID, bool bRestore = false)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCAllergyID", nCAllergyID},
                     {"bRestore", bRestore}
             };
-            Client.Execute("ClinicalAllergies", "DELETE", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAllergies", "DELETE", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId, string strDrugDBTypeId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate},
@@ -271,7 +271,7 @@ namespace JaltaLio.DataAccess.Web
                     {"strLexiId", strLexiId},
                     {"strDrugDBTypeId", strDrugDBTypeId}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/Insert3", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/Insert3", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -280,7 +280,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int nPatientId, DateTime dtEntryDate, string strAllergy, string strDrugClass, string strReaction, bool bActive, string strSeverity, string strComments, bool bMedication, int nCompositeAllergyID, string strLexiId, bool bClinicalReminderChanged, int nPatientClinicalReminderId, DateTime dateClinicalReminderDueDate, int nClinicalReminderUserId, string strClinicalReminderSummary, string strStatus, string strDrugDBTypeId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate},
@@ -301,7 +301,7 @@ namespace JaltaLio.DataAccess.Web
                     {"strStatus", strStatus},
                     {"strDrugDBTypeId", strDrugDBTypeId}
             };
-            var result = Client.Execute<Int32>("ClinicalAllergies/Insert4", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalAllergies/Insert4", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
     }

@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Insert(int nPatientId, int nTableId, int nRecordId, int nActionType, string strComments = "")
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nTableId", nTableId},
@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web
                     {"nActionType", nActionType},
                     {"strComments", strComments}
             };
-            Client.Execute("ClinicalAuditTrail", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAuditTrail", "POST", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Insert(int nPatientId, int nTableId, List<int> lstRecordId, int nActionType, string strComments = "")
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nTableId", nTableId},
@@ -41,18 +41,18 @@ namespace JaltaLio.DataAccess.Web
                     {"nActionType", nActionType},
                     {"strComments", strComments}
             };
-            Client.Execute("ClinicalAuditTrail/Insert2", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalAuditTrail/Insert2", "POST", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public DataSet GetForListView(int nPatientId, int nTableId, int nRecordId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nTableId", nTableId},
                     {"nRecordId", nRecordId}
             };
-            var result = Client.GetDataSet("ClinicalAuditTrail/GetForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalAuditTrail/GetForListView", "GET", parameters);
             return result;
         }
     }

@@ -14,21 +14,21 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientForListView(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalCarePlans/GetByPatientForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalCarePlans/GetByPatientForListView", "GET", parameters);
             return result;
         }
 
         public DataRow GetById(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            var result = Client.GetDataRow("ClinicalCarePlans", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalCarePlans", "GET", parameters);
             return result;
         }
 
@@ -38,7 +38,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int PatientId, DateTime Date, string Goal, string Instruccions, string SNOMEDCode)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"PatientId", PatientId},
                     {"Date", Date},
@@ -46,7 +46,7 @@ namespace JaltaLio.DataAccess.Web
                     {"Instruccions", Instruccions},
                     {"SNOMEDCode", SNOMEDCode}
             };
-            var result = Client.Execute<Int32>("ClinicalCarePlans", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalCarePlans", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -56,7 +56,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int Id, DateTime Date, string Goal, string Instruccions, string SNOMED)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id},
                     {"Date", Date},
@@ -64,7 +64,7 @@ namespace JaltaLio.DataAccess.Web
                     {"Instruccions", Instruccions},
                     {"SNOMED", SNOMED}
             };
-            Client.Execute("ClinicalCarePlans", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCarePlans", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -72,11 +72,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            Client.Execute("ClinicalCarePlans", "DELETE", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCarePlans", "DELETE", parameters, WebExecuteType.ExecuteScalar);
         }
     }
 }

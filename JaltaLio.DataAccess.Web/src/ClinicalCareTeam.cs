@@ -12,21 +12,21 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientForListView(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalCareTeam/GetByPatientForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalCareTeam/GetByPatientForListView", "GET", parameters);
             return result;
         }
 
         public DataRow GetById(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            var result = Client.GetDataRow("ClinicalCareTeam", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalCareTeam", "GET", parameters);
             return result;
         }
 
@@ -35,12 +35,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int PatientId, int ProviderId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"PatientId", PatientId},
                     {"ProviderId", ProviderId}
             };
-            var result = Client.Execute<Int32>("ClinicalCareTeam", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalCareTeam", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -50,21 +50,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int Id, int ProviderId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id},
                     {"ProviderId", ProviderId}
             };
-            Client.Execute("ClinicalCareTeam", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCareTeam", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void Delete(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            Client.Execute("ClinicalCareTeam", "DELETE", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCareTeam", "DELETE", parameters, WebExecuteType.ExecuteScalar);
         }
     }
 }

@@ -13,11 +13,11 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientForListView(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientForListView", "GET", parameters);
             return result;
         }
 
@@ -27,33 +27,33 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetInfoByPatientId(int nPatientId, string strType = "")
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"strType", strType}
             };
-            var result = Client.GetDataSet("ClinicalChiefComplaints/GetInfoByPatientId", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalChiefComplaints/GetInfoByPatientId", "GET", parameters);
             return result;
         }
 
         public DataSet GetByPatientForComboBox(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientForComboBox", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientForComboBox", "GET", parameters);
             return result;
         }
 
         public DataSet GetPathologyInfoByPatientId(int nPatientId, string strType = "")
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"strType", strType}
             };
-            var result = Client.GetDataSet("ClinicalChiefComplaints/GetPathologyInfoByPatientId", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalChiefComplaints/GetPathologyInfoByPatientId", "GET", parameters);
             return result;
         }
 
@@ -63,34 +63,34 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataRow GetInfoById(int nCChiefComplaintID)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nCChiefComplaintID", nCChiefComplaintID}
             };
-            var result = Client.GetDataRow("ClinicalChiefComplaints/GetInfoById", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalChiefComplaints/GetInfoById", "GET", parameters);
             return result;
         }
 
         public DataRow GetById(int nCChiefComplaintID)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nCChiefComplaintID", nCChiefComplaintID}
             };
-            var result = Client.GetDataRow("ClinicalChiefComplaints", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalChiefComplaints", "GET", parameters);
             return result;
         }
 
         public Int32 GetCountSpecimenByPatientId(int nPatientId, DateTime dtEntryDate)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate}
             };
             // This count query goes through Execute<Int32> with GET instead of GetDataSet, because
             // the service returns one scalar.
-            var result = Client.Execute<Int32>("ClinicalChiefComplaints/GetCountSpecimenByPatientId", "GET", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalChiefComplaints/GetCountSpecimenByPatientId", "GET", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -101,32 +101,32 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 GetChiefComplaintIdById(int nCChiefComplaintID)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nCChiefComplaintID", nCChiefComplaintID}
             };
-            var result = Client.Execute<Int32>("ClinicalChiefComplaints/GetChiefComplaintIdById", "GET", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalChiefComplaints/GetChiefComplaintIdById", "GET", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
         public DataSet GetByPatientId(int nPatientId, DateTime dtEntryDate)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntryDate", dtEntryDate}
             };
-            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientId", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalChiefComplaints/GetByPatientId", "GET", parameters);
             return result;
         }
 
         public DataRow GetPathologyByPathologyId(int nClinicalPathologyId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nClinicalPathologyId", nClinicalPathologyId}
             };
-            var result = Client.GetDataRow("ClinicalChiefComplaints/GetPathologyByPathologyId", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalChiefComplaints/GetPathologyByPathologyId", "GET", parameters);
             return result;
         }
 
@@ -136,7 +136,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int nPatientId, DateTime dtEntry, int nChiefComplaintId, string strComments, int nChiefComplaintSizeId, int nChiefComplaintLocationId, DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"dtEntry", dtEntry},
@@ -149,13 +149,13 @@ namespace JaltaLio.DataAccess.Web
                     {"strPathologyComments", strPathologyComments},
                     {"nPathologySiteId", nPathologySiteId}
             };
-            var result = Client.Execute<Int32>("ClinicalChiefComplaints", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalChiefComplaints", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
         public void Update(int nPatientId, int nCChiefComplaintID, DateTime dtEntry, int nChiefComplaintId, string strComments, int nChiefComplaintSizeId, int nChiefComplaintLocationId, DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCChiefComplaintID", nCChiefComplaintID},
@@ -171,12 +171,12 @@ namespace JaltaLio.DataAccess.Web
             };
             // Update resends every complaint and pathology field. To change only the pathology
             // details, use UpdatePathologyInfo instead.
-            Client.Execute("ClinicalChiefComplaints", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalChiefComplaints", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdateHPI(int nPatientId, int nCChiefComplaintID, int nHPITemplateId, bool bHasHPI, string strHPIText, string strHpiTextRtf)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCChiefComplaintID", nCChiefComplaintID},
@@ -187,12 +187,12 @@ namespace JaltaLio.DataAccess.Web
             };
             // HPI text is sent both as plain text and as RTF, and both are stored independently.
             // Callers must keep them in step.
-            Client.Execute("ClinicalChiefComplaints/UpdateHPI", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalChiefComplaints/UpdateHPI", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdateROS(int nPatientId, int nCChiefComplaintID, bool bHasROS, string strROSText, string strROSTextRtf)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCChiefComplaintID", nCChiefComplaintID},
@@ -201,7 +201,7 @@ namespace JaltaLio.DataAccess.Web
                     {"strROSTextRtf", strROSTextRtf}
             };
             // ROS text follows the same plain and RTF pairing as HPI.
-            Client.Execute("ClinicalChiefComplaints/UpdateROS", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalChiefComplaints/UpdateROS", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void UpdatePathologyInfo(int nPatientId, int nCChiefComplaintID, int nchiefcomplaintsizeid, int chiefcomplaintlocationid, DateTime dtPathology, int nPathologyTypeId, string strPathologyComments, int nPathologySiteId)
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Web
             // The keys "nchiefcomplaintsizeid" and "chiefcomplaintlocationid" are lower-case and
             // differ from the keys Insert and Update use. They must stay exactly as the
             // UpdatePathologyInfo route expects.
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCChiefComplaintID", nCChiefComplaintID},
@@ -220,17 +220,17 @@ namespace JaltaLio.DataAccess.Web
                     {"strPathologyComments", strPathologyComments},
                     {"nPathologySiteId", nPathologySiteId}
             };
-            Client.Execute("ClinicalChiefComplaints/UpdatePathologyInfo", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalChiefComplaints/UpdatePathologyInfo", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         public void Delete(int nPatientId, int nCChiefComplaintID)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId},
                     {"nCChiefComplaintID", nCChiefComplaintID}
             };
-            Client.Execute("ClinicalChiefComplaints", "DELETE", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalChiefComplaints", "DELETE", parameters, WebExecuteType.ExecuteScalar);
         }
     }
 }

@@ -13,21 +13,21 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientForListView(int nPatientId)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"nPatientId", nPatientId}
             };
-            var result = Client.GetDataSet("ClinicalCognitiveFunctioningStatus/GetByPatientForListView", "GET", sqlArguments);
+            var result = Client.GetDataSet("ClinicalCognitiveFunctioningStatus/GetByPatientForListView", "GET", parameters);
             return result;
         }
 
         public DataRow GetById(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            var result = Client.GetDataRow("ClinicalCognitiveFunctioningStatus", "GET", sqlArguments);
+            var result = Client.GetDataRow("ClinicalCognitiveFunctioningStatus", "GET", parameters);
             return result;
         }
 
@@ -37,7 +37,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(int PatientId, DateTime Date, bool NoImpairment, string Seeing, string Hearing, string Walking, string Remembering, string SelfCare, string Communicating)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"PatientId", PatientId},
                     {"Date", Date},
@@ -49,7 +49,7 @@ namespace JaltaLio.DataAccess.Web
                     {"SelfCare", SelfCare},
                     {"Communicating", Communicating}
             };
-            var result = Client.Execute<Int32>("ClinicalCognitiveFunctioningStatus", "POST", sqlArguments, WebExecuteType.ExecuteScalar);
+            var result = Client.Execute<Int32>("ClinicalCognitiveFunctioningStatus", "POST", parameters, WebExecuteType.ExecuteScalar);
             return result;
         }
 
@@ -59,7 +59,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int Id, DateTime Date, bool NoImpairment, string Seeing, string Hearing, string Walking, string Remembering, string SelfCare, string Communicating)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id},
                     {"Date", Date},
@@ -71,7 +71,7 @@ namespace JaltaLio.DataAccess.Web
                     {"SelfCare", SelfCare},
                     {"Communicating", Communicating}
             };
-            Client.Execute("ClinicalCognitiveFunctioningStatus", "PUT", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCognitiveFunctioningStatus", "PUT", parameters, WebExecuteType.ExecuteScalar);
         }
 
         /// <summary>
@@ -79,11 +79,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int Id)
         {
-            var sqlArguments = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                     {"Id", Id}
             };
-            Client.Execute("ClinicalCognitiveFunctioningStatus", "DELETE", sqlArguments, WebExecuteType.ExecuteScalar);
+            Client.Execute("ClinicalCognitiveFunctioningStatus", "DELETE", parameters, WebExecuteType.ExecuteScalar);
         }
     }
 }
