@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Web
 
         public int Insert(string strLabel, string strName, int nChangePlanStatus, int nPlanCancelType, bool bDisabled, bool bMarkAsSkipped, bool bInquiry)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strLabel", strLabel},
 				{"strName", strName},
 				{"nChangePlanStatus", nChangePlanStatus},
@@ -36,7 +36,7 @@ namespace JaltaLio.DataAccess.Web
 
             // Clearing the cache only after the call means a failing POST throws first and the
             // cached list stays as it was.
-            int nId = Client.Execute<int>("TreatmentStage", "POST", nQueryStrings);
+            int nId = Client.Execute<int>("TreatmentStage", "POST", parameters);
 
             // CacheClient may be null; then there is nothing to clear.
             Client.CacheClient?.ClearCache("TreatmentStage");
@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Web
         public void Update(int nTreatmentStageId, string strLabel, string strName, int nChangePlanStatus, int nPlanCancelType,
 			bool bDisabled, bool bMarkAsSkipped, bool bInquiry)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strLabel", strLabel},
 				{"strName", strName},
 				{"nChangePlanStatus", nChangePlanStatus},
@@ -61,7 +61,7 @@ namespace JaltaLio.DataAccess.Web
 				{"bInquiry", bInquiry}
 			};
 
-            Client.Execute("TreatmentStage", "PUT", nQueryStrings);
+            Client.Execute("TreatmentStage", "PUT", parameters);
 
             Client.CacheClient?.ClearCache("TreatmentStage");
         }

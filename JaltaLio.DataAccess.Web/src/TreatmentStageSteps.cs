@@ -24,14 +24,14 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public int Insert(int nTreatmentStageId, int nTreatmentStepID, int nType, int nOrderNum)
 		{
-			var nQueryStrings = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{"nTreatmentStageId", nTreatmentStageId},
 				{"nType", nType},
 				{"nTreatmentStepID", nTreatmentStepID},
 				{"nOrderNum", nOrderNum}
 			};
 
-			int nId = Client.Execute<int>("TreatmentStageSteps", "POST", nQueryStrings);
+			int nId = Client.Execute<int>("TreatmentStageSteps", "POST", parameters);
 
 			Client.CacheClient?.ClearCache("TreatmentStageSteps");
 
@@ -44,23 +44,23 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void Update(int nTreatmentStageStepId, int nOrderNum)
 		{
-			var nQueryStrings = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{"nOrderNum", nOrderNum},
 				{"nTreatmentStageStepId", nTreatmentStageStepId}
 			};
 
-			Client.Execute("TreatmentStageSteps", "PUT", nQueryStrings);
+			Client.Execute("TreatmentStageSteps", "PUT", parameters);
 
 			Client.CacheClient?.ClearCache("TreatmentStageSteps");
 		}
 
 		public void Delete(int nTreatmentStageStepId)
 		{
-			var nQueryStrings = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{"nTreatmentStageStepId", nTreatmentStageStepId}
 			};
 
-			Client.Execute("TreatmentStageSteps", "DELETE", nQueryStrings);
+			Client.Execute("TreatmentStageSteps", "DELETE", parameters);
 
 			Client.CacheClient?.ClearCache("TreatmentStageSteps");
 		}

@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Web
 			int nDaysAfter, int nDaysRelation, bool bDisabled, int nAssignedToId, int nTreatmentStageId, 
 			int nStepCategory, bool bAutomaticallyPerform, string strMessage, bool bSkipManualStep, int nSkipManualStepAfterValue)
 		{
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strStepName", strStepName},
 				{"strDisplayName", strDisplayName},
 				{"nStepType", nStepType},
@@ -47,7 +47,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The new step id comes from the service; the cache is cleared only after this call
             // succeeds.
-            int nId = Client.Execute<int>("TreatmentSteps", "POST", nQueryStrings);
+            int nId = Client.Execute<int>("TreatmentSteps", "POST", parameters);
 
             Client.CacheClient?.ClearCache("TreatmentSteps");
 
@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess.Web
 			int nDaysAfter, int nDaysRelation, bool bDisabled, int nAssignedToId, int nTreatmentStageId, int nStepCategory, 
 			bool bAutomaticallyPerform, string strMessage, bool bSkipManualStep, int nSkipManualStepAfterValue)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strStepName", strStepName},
 				{"strDisplayName", strDisplayName},
 				{"nStepType", nStepType},
@@ -81,7 +81,7 @@ namespace JaltaLio.DataAccess.Web
 				{"nSkipManualStepAfterValue", nSkipManualStepAfterValue}
 			};
 
-            Client.Execute("TreatmentSteps", "PUT", nQueryStrings);
+            Client.Execute("TreatmentSteps", "PUT", parameters);
 
             Client.CacheClient?.ClearCache("TreatmentSteps");
         }

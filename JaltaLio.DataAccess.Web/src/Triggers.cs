@@ -20,29 +20,29 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void PatientCreated(int nPatientId)
 		{
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId}
 			};
 
-            Client.Execute("Triggers/PatientCreated", "POST", nQueryStrings);
+            Client.Execute("Triggers/PatientCreated", "POST", parameters);
         }
 
         public void PatientEdited(int nPatientId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId}
 			};
 
-            Client.Execute("Triggers/PatientEdited", "POST", nQueryStrings);
+            Client.Execute("Triggers/PatientEdited", "POST", parameters);
         }
 
         public void PatientDeleted(int nPatientId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId}
 			};
 
-            Client.Execute("Triggers/PatientDeleted", "POST", nQueryStrings);
+            Client.Execute("Triggers/PatientDeleted", "POST", parameters);
         }
 
         /// <summary>
@@ -51,72 +51,72 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void AppointmentCreated(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentCreated", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentCreated", "POST", parameters);
         }
 
         public void AppointmentEdited(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentEdited", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentEdited", "POST", parameters);
         }
 
         public void AppointmentDeleted(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentDeleted", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentDeleted", "POST", parameters);
         }
 
         public void AppointmentConfirmed(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentConfirmed", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentConfirmed", "POST", parameters);
         }
 
         public void AppointmentCheckedIn(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentCheckedIn", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentCheckedIn", "POST", parameters);
         }
 
         public void AppointmentCheckedOut(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentCheckedOut", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentCheckedOut", "POST", parameters);
         }
 
         public void AppointmentCancelled(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentCancelled", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentCancelled", "POST", parameters);
         }
 
         /// <summary>
@@ -129,21 +129,21 @@ namespace JaltaLio.DataAccess.Web
 
         public void ChargeCreated(int nPatientId, int nPatientChargeId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nPatientChargeId", nPatientChargeId}
 			};
 
-            Client.Execute("Triggers/ChargeCreated", "POST", nQueryStrings);
+            Client.Execute("Triggers/ChargeCreated", "POST", parameters);
         }
 
         public void PatientUndeleted(int nPatientId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId}
 			};
 
-            Client.Execute("Triggers/PatientUndeleted", "POST", nQueryStrings);
+            Client.Execute("Triggers/PatientUndeleted", "POST", parameters);
         }
 
         /// <summary>
@@ -152,72 +152,72 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void AppointmentClearConfirm(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentClearConfirm", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentClearConfirm", "POST", parameters);
         }
 
         public void AppointmentClearCancel(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentClearCancel", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentClearCancel", "POST", parameters);
         }
 
         public void AppointmentNoShow(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentNoShow", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentNoShow", "POST", parameters);
         }
 
         public void AppointmentClearNoShow(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentClearNoShow", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentClearNoShow", "POST", parameters);
         }
 
         public void AppointmentUndeleted(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentUndeleted", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentUndeleted", "POST", parameters);
         }
 
         public void AppointmentClearCheckedIn(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentClearCheckedIn", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentClearCheckedIn", "POST", parameters);
         }
 
         public void AppointmentClearCheckedOut(int nPatientId, int nApptId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nPatientId", nPatientId},
 				{"nApptId", nApptId}
 			};
 
-            Client.Execute("Triggers/AppointmentClearCheckedOut", "POST", nQueryStrings);
+            Client.Execute("Triggers/AppointmentClearCheckedOut", "POST", parameters);
         }
 
         /// <summary>

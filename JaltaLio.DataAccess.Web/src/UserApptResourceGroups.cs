@@ -25,12 +25,12 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public int Insert(string strGroupName, List<int> lApptResourceIds)
 		{
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strGroupName", strGroupName},
 				{"lApptResourceIds", lApptResourceIds}
 			};
 
-            int nId = Client.Execute<int>("UserApptResourceGroups", "POST", nQueryStrings);
+            int nId = Client.Execute<int>("UserApptResourceGroups", "POST", parameters);
 
             // Clears the member list as well, because it depends on the group that was just saved.
             Client.CacheClient?.ClearCache("UserApptResourceGroupResources");
@@ -45,13 +45,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int nApptResourceGroupId, string strGroupName, List<int> lApptResourceIds)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"strGroupName", strGroupName},
 				{"nApptResourceGroupId", nApptResourceGroupId},
 				{"lApptResourceIds", lApptResourceIds}
 			};
 
-            Client.Execute("UserApptResourceGroups", "PUT", nQueryStrings);
+            Client.Execute("UserApptResourceGroups", "PUT", parameters);
 
             Client.CacheClient?.ClearCache("UserApptResourceGroupResources");
             Client.CacheClient?.ClearCache("UserApptResourceGroups");
@@ -62,11 +62,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nApptResourceGroupId)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"nApptResourceGroupId", nApptResourceGroupId}
 			};
 
-            Client.Execute("UserApptResourceGroups", "DELETE", nQueryStrings);
+            Client.Execute("UserApptResourceGroups", "DELETE", parameters);
 
             Client.CacheClient?.ClearCache("UserApptResourceGroupResources");
             Client.CacheClient?.ClearCache("UserApptResourceGroups");

@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(bool bShowPatientName, bool bShowApptType, bool bShowFacility, bool bShowProvider, bool bShowReason, bool bShowComments, bool bShowConfirmed, bool bShowConfirmedReason, bool bShowConfirmedDate, bool bShowOfficeApptType, bool bShowOfficeFacility, bool bShowOfficeReason, bool bShowOfficeComments, bool bShowNickname)
         {
-            var nQueryStrings = new Dictionary<string, object> {
+            var parameters = new Dictionary<string, object> {
 				{"bShowPatientName", bShowPatientName},
 				{"bShowApptType", bShowApptType},
 				{"bShowFacility", bShowFacility},
@@ -52,7 +52,7 @@ namespace JaltaLio.DataAccess.Web
 				{"bShowNickname", bShowNickname}
 			};
 
-            Client.Execute("UserApptViewConfiguration", "PUT", nQueryStrings);
+            Client.Execute("UserApptViewConfiguration", "PUT", parameters);
 
             Client.CacheClient?.ClearCache("UserApptViewConfiguration");
         }
