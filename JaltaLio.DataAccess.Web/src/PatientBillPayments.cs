@@ -14,72 +14,72 @@ namespace JaltaLio.DataAccess.Web
 	{
 		public int GetGiftCardIdById (int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
-			return Client.Execute<int> ("PatientBillPayments/GetGiftCardIdById", "GET", paramsG);
+			return Client.Execute<int> ("PatientBillPayments/GetGiftCardIdById", "GET", parameters);
 		}
 
 		public bool HasPatientBillGiftCardBeenUsed (int nPatientBillId, int nPaymentMethodId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPaymentMethodId", nPaymentMethodId }
 			};
-			return Client.Execute<bool> ("PatientBillPayments/HasPatientBillGiftCardBeenUsed", "GET", paramsG);
+			return Client.Execute<bool> ("PatientBillPayments/HasPatientBillGiftCardBeenUsed", "GET", parameters);
 		}
 
 		public bool HasGiftCardBeenUsed (int nPatientMoneyGiftCertificateId, int nPaymentMethodId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientMoneyGiftCertificateId", nPatientMoneyGiftCertificateId },
 				{ "nPaymentMethodId", nPaymentMethodId }
 			};
-			return Client.Execute<bool> ("PatientBillPayments/HasGiftCardBeenUsed", "GET", paramsG);
+			return Client.Execute<bool> ("PatientBillPayments/HasGiftCardBeenUsed", "GET", parameters);
 		}
 
 		public int GetPatientBillLastInsurancePaymentId (int nPatientBillId, int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
-			return Client.Execute<int> ("PatientBillPayments/GetPatientBillLastInsurancePaymentId", "GET", paramsG);
+			return Client.Execute<int> ("PatientBillPayments/GetPatientBillLastInsurancePaymentId", "GET", parameters);
 		}
 
 		public DataRow GetById (int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
-			return Client.GetDataRow ("PatientBillPayments/GetById", "GET", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/GetById", "GET", parameters);
 		}
 
 		public bool HasPatientBillPayments (int nPatientBillId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId }
 			};
-			return Client.Execute<bool> ("PatientBillPayments/HasPatientBillPayments", "GET", paramsG);
+			return Client.Execute<bool> ("PatientBillPayments/HasPatientBillPayments", "GET", parameters);
 		}
 
 		public void UpdatePatientInsuranceId (int nPatientBillPaymentId, int nPatientInsuranceId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientInsuranceId", nPatientInsuranceId }
 			};
-			Client.Execute ("PatientBillPayments/UpdatePatientInsuranceId", "PUT", paramsG);
+			Client.Execute ("PatientBillPayments/UpdatePatientInsuranceId", "PUT", parameters);
 		}
 
 		public DataSet GetToInsert (int nPatientBillId, int nPatientId, int nPaymentBatchCheckId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientId", nPatientId },
 				{ "nPaymentBatchCheckId", nPaymentBatchCheckId }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToInsert", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToInsert", "GET", parameters);
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace JaltaLio.DataAccess.Web
 			// The map order differs from the argument order (nPayrixTransactionId is added near
 			// the end). The order has no effect, because the service receives named values; only
 			// the key spelling matters.
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPaymentProcessingId", nPaymentProcessingId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "dtPaymentDate", dtPaymentDate },
@@ -130,33 +130,33 @@ namespace JaltaLio.DataAccess.Web
 			};
 			// Returns the single row the service sends back for the new payment, which the caller
 			// reads directly instead of re-querying by id.
-			return Client.GetDataRow ("PatientBillPayments/Insert2", "POST", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/Insert2", "POST", parameters);
 		}
 
 		public DataSet GetToInsertInsurancePayment (int nPatientBillId, int nCurrentBatchCheckIdOpened)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nCurrentBatchCheckIdOpened", nCurrentBatchCheckIdOpened }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToInsertInsurancePayment", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToInsertInsurancePayment", "GET", parameters);
 		}
 
 		public DataSet GetToUpdateInsurancePayment (int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToUpdateInsurancePayment", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToUpdateInsurancePayment", "GET", parameters);
 		}
 
 		public void UpdatePayeezyVoidTransactionId (int nPatientBillPaymentId, int nPayeezyVoidTransactionId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPayeezyVoidTransactionId", nPayeezyVoidTransactionId }
 			};
-			Client.Execute ("PatientBillPayments/UpdatePayeezyVoidTransactionId", "PUT", paramsG);
+			Client.Execute ("PatientBillPayments/UpdatePayeezyVoidTransactionId", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -169,11 +169,11 @@ namespace JaltaLio.DataAccess.Web
 
 		public DataSet GetToUpdate (int nPatientBillPaymentId, int nPatientId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientId", nPatientId }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToUpdate", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToUpdate", "GET", parameters);
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataRow Update (int nPatientBillPaymentId, DateTime dtPaymentDate, int nPaymentTypeId, int nPaymentMethodId, string strPaymentMethod, double dAmount, string strComments, int nGiftCardId, int nBatchCheckId, int nPatientInsuranceId, int nCCPayment, string strCCPaymentId, string strCCPaymentOrderId, string strCCPaymentEmployeeId, int nPayeezyTransactionId, int nPayrixTransactionId, DataTable dtCreditsToApply, string strMachineName, bool bIncreaseGiftCardAmount, DataTable dtPatientBillPaymentDetails, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName, bool bPatientMembershipPlanSetAutoPay, double dChangeGiven, double dUnearnedIncome, double dGratuity, DataTable dtGratuityDetails, string strCareCreditTransactionId, int nCherryJaltaLioId, string strPaymentStatus)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "dtPaymentDate", dtPaymentDate },
 				{ "nPaymentTypeId", nPaymentTypeId },
@@ -218,7 +218,7 @@ namespace JaltaLio.DataAccess.Web
 			};
 			// The route suffix is part of the contract. Pointing this at another Update route
 			// sends this parameter set to an endpoint that may expect different keys.
-			return Client.GetDataRow ("PatientBillPayments/Update5", "PUT", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/Update5", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataRow UpdateInsurancePayment (int nPatientBillPaymentId, bool bAddingPayment, DateTime dtPaymentDate, DateTime dtCheckDate, string strCheckNumber, double dAmount, int nPatientInsuranceId, int nPaymentMethodId, DataTable dtPatientBillPaymentDetails, bool? bUpdatePatientBillAsBillToPatient, bool bWasOKClicked, int nCurrentBatchCheckIdOpened, bool bAwardPointsForInsuranceInvoices)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "bAddingPayment", bAddingPayment },
 				{ "dtPaymentDate", dtPaymentDate },
@@ -242,7 +242,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "nCurrentBatchCheckIdOpened", nCurrentBatchCheckIdOpened },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 			};
-			return Client.GetDataRow ("PatientBillPayments/UpdateInsurancePayment", "PUT", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/UpdateInsurancePayment", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -252,14 +252,14 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataRow Delete (int nPatientBillPaymentId, string strMachineName, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "strMachineName", strMachineName },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "strComputerName", strComputerName },
 				{ "strComputerUserName", strComputerUserName },
 			};
-			return Client.GetDataRow ("PatientBillPayments/Delete3", "DELETE", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/Delete3", "DELETE", parameters);
 		}
 
 		/// <summary>
@@ -268,21 +268,21 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void Delete (int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
 			// An empty sub-path means the HTTP verb alone chooses the action on this resource.
-			Client.Execute ("PatientBillPayments", "DELETE", paramsG);
+			Client.Execute ("PatientBillPayments", "DELETE", parameters);
 		}
 
 		public DataSet GetToInsertUpdateInsuranceWriteOff (int nPatientBillPaymentId, int nPatientBillId, int nPatientId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientId", nPatientId }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToInsertUpdateInsuranceWriteOff", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToInsertUpdateInsuranceWriteOff", "GET", parameters);
 		}
 
 		/// <summary>
@@ -291,7 +291,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public int InsertWriteOff (int nPatientBillId, DateTime dtPaymentDate, double dAmount, string strComments, bool bWithDetail, bool bUpdateInvoiceItemsDiscount, int nPatientId, bool bAwardPointsForInsuranceInvoices, DataTable dtWriteOffDetails)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "dtPaymentDate", dtPaymentDate },
 				{ "dAmount", dAmount },
@@ -302,7 +302,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "dtWriteOffDetails", dtWriteOffDetails },
 			};
-			return Client.Execute<int> ("PatientBillPayments/InsertWriteOff", "POST", paramsG);
+			return Client.Execute<int> ("PatientBillPayments/InsertWriteOff", "POST", parameters);
 		}
 
 		/// <summary>
@@ -312,7 +312,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void UpdateWriteOff (int nPatientBillPaymentId, int nPatientBillId, DateTime dtPaymentDate, double dOldAmount, double dNewAmount, string strComments, int nPatientId, bool bAwardPointsForInsuranceInvoices)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "dtPaymentDate", dtPaymentDate },
@@ -322,7 +322,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "nPatientId", nPatientId },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 			};
-			Client.Execute ("PatientBillPayments/UpdateWriteOff", "PUT", paramsG);
+			Client.Execute ("PatientBillPayments/UpdateWriteOff", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -331,7 +331,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void UpdateInsuranceWriteOff (int nPatientBillPaymentId, int nPatientBillId, int nPatientId, DateTime dtPaymentDate, double dOldAmount, double dNewAmount, bool bAwardPointsForInsuranceInvoices, DataTable dtWriteOffDetails)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientId", nPatientId },
@@ -341,7 +341,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "dtWriteOffDetails", dtWriteOffDetails },
 			};
-			Client.Execute ("PatientBillPayments/UpdateInsuranceWriteOff", "PUT", paramsG);
+			Client.Execute ("PatientBillPayments/UpdateInsuranceWriteOff", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -350,7 +350,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public void DeleteWriteOff (int nPatientBillPaymentId, int nPatientBillId, DateTime dtPaymentDate, double dAmount, string strComments, int nPatientId, bool bAwardPointsForInsuranceInvoices)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "dtPaymentDate", dtPaymentDate },
@@ -359,16 +359,16 @@ namespace JaltaLio.DataAccess.Web
 				{ "nPatientId", nPatientId },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 			};
-			Client.Execute ("PatientBillPayments/DeleteWriteOff", "DELETE", paramsG);
+			Client.Execute ("PatientBillPayments/DeleteWriteOff", "DELETE", parameters);
 		}
 
 		public DataSet GetToInsertRefund (int nPatientBillPaymentId, int nPatientBillId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToInsertRefund", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToInsertRefund", "GET", parameters);
 		}
 
 		/// <summary>
@@ -377,7 +377,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataRow InsertRefund (int nPatientBillId, int nPatientBillPaymentId, int nRefundMethodId, string strRefundMethod, DateTime dtDate, double dAmount, string strComments, bool bRefundCreditAmount, int nCCRefund, string strCCRefundId, string strCCRefundOrderId, string strCCRefundEmployeeId, int nPayeezyRefundTransactionId, int nPayrixRefundTransactionId, int nGiftCardId, DataTable dtRefundItems, bool bRefundFromTrade, string strMachineName, string strComputerName, string strComputerUserName, bool bAwardPointsForInsuranceInvoices, string strCareCreditTransactionId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nRefundMethodId", nRefundMethodId },
@@ -401,7 +401,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "strCareCreditTransactionId", strCareCreditTransactionId },
 			};
-			return Client.GetDataRow ("PatientBillPayments/InsertRefund2", "POST", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/InsertRefund2", "POST", parameters);
 		}
 
 		/// <summary>
@@ -409,7 +409,7 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public int InsertWriteOffRefund (int nPatientBillPaymentId, int nPatientBillId, int nPatientId, DateTime dtDate, double dAmount, bool bAwardPointsForInsuranceInvoices)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId },
 				{ "nPatientBillId", nPatientBillId },
 				{ "nPatientId", nPatientId },
@@ -417,7 +417,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "dAmount", dAmount },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 			};
-			return Client.Execute<int> ("PatientBillPayments/InsertWriteOffRefund", "POST", paramsG);
+			return Client.Execute<int> ("PatientBillPayments/InsertWriteOffRefund", "POST", parameters);
 		}
 
 		/// <summary>
@@ -426,15 +426,15 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataSet GetToUpdateRefund (int nPatientBillPaymentIdRefund)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentIdRefund", nPatientBillPaymentIdRefund }
 			};
-			return Client.GetDataSet ("PatientBillPayments/GetToUpdateRefund", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPayments/GetToUpdateRefund", "GET", parameters);
 		}
 
 		public DataRow UpdateRefund (int nPatientBillPaymentIdRefund, int nRefundMethodId, string strRefundMethod, DateTime dtDate, double dAmount, string strComments, bool bRefundCreditAmount, int nGiftCardId, int nBatchCheckId, DataTable dtRefundItems, string strMachineName, string strComputerName, string strComputerUserName, bool bAwardPointsForInsuranceInvoices, string strCareCreditTransactionId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentIdRefund", nPatientBillPaymentIdRefund },
 				{ "nRefundMethodId", nRefundMethodId },
 				{ "strRefundMethod", strRefundMethod },
@@ -451,7 +451,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "strCareCreditTransactionId", strCareCreditTransactionId },
 			};
-			return Client.GetDataRow ("PatientBillPayments/UpdateRefund", "PUT", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/UpdateRefund", "PUT", parameters);
 		}
 
 		/// <summary>
@@ -459,14 +459,14 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public DataRow DeleteRefund (int nPatientBillPaymentIdRefund, bool bAwardPointsForInsuranceInvoices, string strMachineName, string strComputerName, string strComputerUserName)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentIdRefund", nPatientBillPaymentIdRefund },
 				{ "bAwardPointsForInsuranceInvoices", bAwardPointsForInsuranceInvoices },
 				{ "strMachineName", strMachineName },
 				{ "strComputerName", strComputerName },
 				{ "strComputerUserName", strComputerUserName },
 			};
-			return Client.GetDataRow ("PatientBillPayments/DeleteRefund2", "DELETE", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/DeleteRefund2", "DELETE", parameters);
 		}
 
 		/// <summary>
@@ -475,10 +475,10 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public double GetPatientLifetimeByPatientId (int nPatientId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientId", nPatientId }
 			};
-			return Client.Execute<double> ("PatientBillPayments/GetPatientLifetimeByPatientId", "GET", paramsG);
+			return Client.Execute<double> ("PatientBillPayments/GetPatientLifetimeByPatientId", "GET", parameters);
 		}
 
 		/// <summary>
@@ -487,26 +487,26 @@ namespace JaltaLio.DataAccess.Web
 		/// </summary>
 		public int GetPatientBillIdById (int nPatientbillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientbillPaymentId", nPatientbillPaymentId }
 			};
-			return Client.Execute<int> ("PatientBillPayments/GetPatientBillIdById", "GET", paramsG);
+			return Client.Execute<int> ("PatientBillPayments/GetPatientBillIdById", "GET", parameters);
 		}
 
 		public DataRow GetDataToAddInvoiceRefundAfterTrade (int nPatientBillId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId }
 			};
-			return Client.GetDataRow ("PatientBillPayments/GetDataToAddInvoiceRefundAfterTrade", "GET", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/GetDataToAddInvoiceRefundAfterTrade", "GET", parameters);
 		}
 
 		public DataRow GetDataToUpdateInvoiceRefundAfterTrade (int nPatientBillPaymentIdRefund)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentIdRefund", nPatientBillPaymentIdRefund }
 			};
-			return Client.GetDataRow ("PatientBillPayments/GetDataToUpdateInvoiceRefundAfterTrade", "GET", paramsG);
+			return Client.GetDataRow ("PatientBillPayments/GetDataToUpdateInvoiceRefundAfterTrade", "GET", parameters);
 		}
 	}
 }

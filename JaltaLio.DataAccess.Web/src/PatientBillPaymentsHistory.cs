@@ -11,10 +11,10 @@ namespace JaltaLio.DataAccess.Web
 	{
 		public DataSet GetByPatientBillPaymentId (int nPatientBillPaymentId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillPaymentId", nPatientBillPaymentId }
 			};
-			return Client.GetDataSet ("PatientBillPaymentsHistory/GetByPatientBillPaymentId", "GET", paramsG);
+			return Client.GetDataSet ("PatientBillPaymentsHistory/GetByPatientBillPaymentId", "GET", parameters);
 		}
 	}
 }

@@ -10,21 +10,21 @@ namespace JaltaLio.DataAccess.Web
 	{
 		public int Insert (int nPatientBillId, int nClinicalProblemId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nClinicalProblemId", nClinicalProblemId }
 			};
 			// Returns the id the service gives the new link. A duplicate pair is not checked here.
-			return Client.Execute<int> ("PatientBillProblems", "POST", paramsG);
+			return Client.Execute<int> ("PatientBillProblems", "POST", parameters);
 		}
 
 		public void Delete (int nPatientBillId, int nClinicalProblemId)
 		{
-			var paramsG = new Dictionary<string, object> {
+			var parameters = new Dictionary<string, object> {
 				{ "nPatientBillId", nPatientBillId },
 				{ "nClinicalProblemId", nClinicalProblemId }
 			};
-			Client.Execute ("PatientBillProblems", "DELETE", paramsG);
+			Client.Execute ("PatientBillProblems", "DELETE", parameters);
 		}
 	}
 }
