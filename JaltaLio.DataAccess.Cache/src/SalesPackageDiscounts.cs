@@ -49,8 +49,8 @@ namespace JaltaLio.DataAccess.Cache
                     {
                         // DiscountSchemeId is converted again for each test, so a non-numeric
                         // value throws here. A null DiscountValue converts to 0.
-                        TotalDiscount = Convert.ToInt32(rowSalesPackageDiscounts["DiscountSchemeId"]) == 2 ? (dTotalPrice * Convert.ToDouble(rowSalesPackageDiscounts["DiscountValue"])) / 100 :
-                        (Convert.ToInt32(rowSalesPackageDiscounts["DiscountSchemeId"]) == 6 ? (dQuantity * Convert.ToDouble(rowSalesPackageDiscounts["DiscountValue"])) :
+                        TotalDiscount = Convert.ToInt32(rowSalesPackageDiscounts["DiscountSchemeId"]) == (int)PatientDiscountScheme.Percent ? (dTotalPrice * Convert.ToDouble(rowSalesPackageDiscounts["DiscountValue"])) / 100 :
+                        (Convert.ToInt32(rowSalesPackageDiscounts["DiscountSchemeId"]) == (int)PatientDiscountScheme.FlatEach ? (dQuantity * Convert.ToDouble(rowSalesPackageDiscounts["DiscountValue"])) :
                         (Convert.ToDouble(rowSalesPackageDiscounts["DiscountValue"]) * 1))
                     }).AsEnumerable().Sum(o => o.TotalDiscount);
         }
