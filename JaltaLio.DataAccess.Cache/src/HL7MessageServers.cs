@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using JaltaLio.DataAccess.Database;
 
 namespace JaltaLio.DataAccess.Cache
 {
@@ -94,7 +95,7 @@ namespace JaltaLio.DataAccess.Cache
         public static bool hasPracticeSpecificInformationBeenSynchedWithMyJaltaLio(this IHL7MessageServers obj)
         {
             return DataAccessCacheObject.GetCacheDataRows(obj)
-                .Where(row => (Convert.ToInt32(row["servicetype"]) == 9) && !Convert.ToBoolean(row["Disabled"])
+                .Where(row => (Convert.ToInt32(row["servicetype"]) == (int)ServiceType.MyPrinoRix) && !Convert.ToBoolean(row["Disabled"])
                 && (Convert.ToDateTime(row["RegistrationFieldInfoLastSynched"]).Year > 2000
                 && Convert.ToDateTime(row["FamilyHistoryDescriptionsLastSynched"]).Year > 2000
                 && Convert.ToDateTime(row["SocialHistoryDescriptionsLastSynched"]).Year > 2000
