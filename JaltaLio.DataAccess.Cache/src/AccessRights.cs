@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using JaltaLio.DataAccess.Database;
 
 namespace JaltaLio.DataAccess.Cache {
     /// <summary>
@@ -26,7 +27,7 @@ namespace JaltaLio.DataAccess.Cache {
 
             // A right counts if granted to the user directly or to any of the user's roles; the
             // same rightname can then appear more than once.
-            return DataAccessCacheObject.GetCacheDataRows(obj).Where(row => (Convert.ToInt32(row["objecttype"]) == 0 && Convert.ToInt32(row["objectid"]) == nUserId || Convert.ToInt32(row["objecttype"]) == 1 && listRoleId.Contains(Convert.ToInt32(row["objectid"]))) && Convert.ToInt32(row["rightvalue"]) > 0).Select(
+            return DataAccessCacheObject.GetCacheDataRows(obj).Where(row => (Convert.ToInt32(row["objecttype"]) == (int)AccessRightsObjectType.User && Convert.ToInt32(row["objectid"]) == nUserId || Convert.ToInt32(row["objecttype"]) == 1 && listRoleId.Contains(Convert.ToInt32(row["objectid"]))) && Convert.ToInt32(row["rightvalue"]) > 0).Select(
                 row => new {
                     rightname = Convert.ToString(row["rightname"]),
                     rightvalue = Convert.ToInt32(row["rightvalue"])
