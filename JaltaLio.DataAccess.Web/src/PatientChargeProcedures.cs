@@ -12,11 +12,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByPatientChargeIdForListView(int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId}
             };
-            return Client.GetDataSet("PatientChargeProcedures/GetByPatientChargeIdForListView", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientChargeProcedures/GetByPatientChargeIdForListView", "GET", parameters);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // The keys must match the parameter names the service expects, since the values travel
             // by name.
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"strProcCode", strProcCode},
@@ -44,7 +44,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strShortDescription", strShortDescription},
                 {"nPlaceOfServiceId", nPlaceOfServiceId}
             };
-            return Client.Execute<int>("PatientChargeProcedures", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientChargeProcedures", "POST", parameters);
         }
 
         /// <summary>
@@ -53,12 +53,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public int InsertFromPreCertification(int nPatientChargeId, int nPatientPrecertificationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"nPatientPrecertificationId", nPatientPrecertificationId}
             };
-            return Client.Execute<int>("PatientChargeProcedures/InsertFromPreCertification", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientChargeProcedures/InsertFromPreCertification", "POST", parameters);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // The charge id is sent along with the procedure id, so both must belong to the same
             // charge.
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"strProcCode", strProcCode},
@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strShortDescription", strShortDescription},
                 {"nPatientChargeProcedureId", nPatientChargeProcedureId}
             };
-            Client.Execute("PatientChargeProcedures", "PUT", arrWebKeyValue);
+            Client.Execute("PatientChargeProcedures", "PUT", parameters);
         }
 
         /// <summary>
@@ -96,21 +96,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateDiagnosis(int nPatientChargeProcedureId, int nDiagCode)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeProcedureId", nPatientChargeProcedureId},
                 {"nDiagCode", nDiagCode}
             };
-            Client.Execute("PatientChargeProcedures/UpdateDiagnosis", "PUT", arrWebKeyValue);
+            Client.Execute("PatientChargeProcedures/UpdateDiagnosis", "PUT", parameters);
         }
 
         public DataRow GetById(int nPatientChargeProcedureId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeProcedureId", nPatientChargeProcedureId}
             };
-            return Client.GetDataRow("PatientChargeProcedures/GetById", "GET", arrWebKeyValue);
+            return Client.GetDataRow("PatientChargeProcedures/GetById", "GET", parameters);
         }
 
         /// <summary>
@@ -119,11 +119,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public int GetDiagnosisById(int nPatientChargeProcedureId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeProcedureId", nPatientChargeProcedureId}
             };
-            return Client.Execute<int>("PatientChargeProcedures/GetDiagnosisById", "GET", arrWebKeyValue);
+            return Client.Execute<int>("PatientChargeProcedures/GetDiagnosisById", "GET", parameters);
         }
 
         /// <summary>
@@ -131,11 +131,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nPatientChargeProcedureId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeProcedureId", nPatientChargeProcedureId}
             };
-            Client.Execute("PatientChargeProcedures", "DELETE", arrWebKeyValue);
+            Client.Execute("PatientChargeProcedures", "DELETE", parameters);
         }
 
         #endregion

@@ -17,21 +17,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetUnsentCharges(bool bLimitProviders, bool bLimitFacilities)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"bLimitProviders", bLimitProviders},
                 {"bLimitFacilities", bLimitFacilities}
             };
-            return Client.GetDataSet("PatientCharges/GetUnsentCharges", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCharges/GetUnsentCharges", "GET", parameters);
         }
 
         public DataSet GetByPatientId(int nPatientId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId}
             };
-            return Client.GetDataSet("PatientCharges/GetByPatientId", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCharges/GetByPatientId", "GET", parameters);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // Each diagnosis slot n carries three values: its code, its ICD version and its
             // description, and all three must be set together for the same n.
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"strChargeName", strChargeName},
@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strDiagCode7Description", strDiagCode7Description},
                 {"strDiagCode8Description", strDiagCode8Description}
             };
-            return Client.Execute<int>("PatientCharges", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientCharges", "POST", parameters);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace JaltaLio.DataAccess.Web
                            int nProcFacilityId, int nProviderId,
                            int nChargeType, int nPatientType, int nPlaceOfServiceId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nPatientChargeId", nPatientChargeId},
@@ -110,7 +110,7 @@ namespace JaltaLio.DataAccess.Web
                 {"nPatientType", nPatientType},
                 {"nPlaceOfServiceId", nPlaceOfServiceId}
             };
-            Client.Execute("PatientCharges", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges", "PUT", parameters);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateDiagnosis(int nPatientChargeId, int nDiagIndex, String strDiagCode, String strDescription, int nIcdVersion)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"nDiagIndex", nDiagIndex},
@@ -127,7 +127,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strDescription", strDescription},
                 {"nIcdVersion", nIcdVersion}
             };
-            Client.Execute("PatientCharges/UpdateDiagnosis", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges/UpdateDiagnosis", "PUT", parameters);
         }
 
         /// <summary>
@@ -135,12 +135,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateSent(int nPatientChargeId, int nPatientId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"nPatientId", nPatientId}
             };
-            Client.Execute("PatientCharges/UpdateSent", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges/UpdateSent", "PUT", parameters);
         }
 
         /// <summary>
@@ -148,11 +148,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateMarkAsSent(List<int> lstPatientChargeIds)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"lstPatientChargeIds", lstPatientChargeIds}
             };
-            Client.Execute("PatientCharges/UpdateMarkAsSent", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges/UpdateMarkAsSent", "PUT", parameters);
         }
 
         /// <summary>
@@ -160,11 +160,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdatePrintedDate(int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId}
             };
-            Client.Execute("PatientCharges/UpdatePrintedDate", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges/UpdatePrintedDate", "PUT", parameters);
         }
 
         /// <summary>
@@ -172,12 +172,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateSentInsurance(int nPatientChargeId, string strInsurance)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"strInsurance", strInsurance}
             };
-            Client.Execute("PatientCharges/UpdateSentInsurance", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCharges/UpdateSentInsurance", "PUT", parameters);
         }
 
         /// <summary>
@@ -185,21 +185,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nPatientId, int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nPatientChargeId", nPatientChargeId}
             };
-            Client.Execute("PatientCharges", "DELETE", arrWebKeyValue);
+            Client.Execute("PatientCharges", "DELETE", parameters);
         }
 
         public DataRow GetById(int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId}
             };
-            return Client.GetDataRow("PatientCharges/GetById", "GET", arrWebKeyValue);
+            return Client.GetDataRow("PatientCharges/GetById", "GET", parameters);
         }
 
         /// <summary>
@@ -207,22 +207,22 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetForSelectionById(int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId}
             };
 
-            return Client.GetDataSet("PatientCharges/GetForSelectionById", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCharges/GetForSelectionById", "GET", parameters);
         }
 
         public int GetPatientIdById(int nPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId}
             };
 
-            return Client.Execute<int>("PatientCharges/GetPatientIdById", "GET", arrWebKeyValue);
+            return Client.Execute<int>("PatientCharges/GetPatientIdById", "GET", parameters);
         }
 
         /// <summary>
@@ -231,13 +231,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public int Copy(int nPatientChargeId, DateTime dtCreateDate)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientChargeId", nPatientChargeId},
                 {"dtCreateDate", dtCreateDate}
             };
 
-            return Client.Execute<int>("PatientCharges/Copy", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientCharges/Copy", "POST", parameters);
         }
 
         /// <summary>
@@ -245,12 +245,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void SendChargeToPM(List<int> lstPatientChargeId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"lstPatientChargeId", lstPatientChargeId}
             };
 
-            Client.Execute("PatientCharges/SendChargeToPM", "POST", arrWebKeyValue);
+            Client.Execute("PatientCharges/SendChargeToPM", "POST", parameters);
         }
 
         #endregion

@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess.Web
         public int Insert(int nPatientId, int nTypeId, int nRecordId, DateTime dtDueDate,
             int nClinicalReminderUserId, string strSummary, int nClinicalReminderId, int nApptId = 0)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nTypeId", nTypeId},
@@ -27,7 +27,7 @@ namespace JaltaLio.DataAccess.Web
                 {"nClinicalReminderId", nClinicalReminderId},
                 {"nApptId", nApptId}
             };
-            return Client.Execute<int>("PatientClinicalReminders", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientClinicalReminders", "POST", parameters);
         }
 
         /// <summary>
@@ -36,14 +36,14 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int nPatientClinicalReminderId, DateTime dtDueDate, int nClinicalReminderUserId, string strSummary)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientClinicalReminderId", nPatientClinicalReminderId},
                 {"dtDueDate", dtDueDate},
                 {"nClinicalReminderUserId", nClinicalReminderUserId},
                 {"strSummary", strSummary}
             };
-            Client.Execute("PatientClinicalReminders", "PUT", arrWebKeyValue);
+            Client.Execute("PatientClinicalReminders", "PUT", parameters);
         }
 
         /// <summary>
@@ -51,11 +51,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateAsCompleted(List<int> nPatientClinicalReminderIds)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientClinicalReminderIds", nPatientClinicalReminderIds}
             };
-            Client.Execute("PatientClinicalReminders/UpdateAsCompleted", "PUT", arrWebKeyValue);
+            Client.Execute("PatientClinicalReminders/UpdateAsCompleted", "PUT", parameters);
         }
 
         /// <summary>
@@ -64,11 +64,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateAsDimissed(List<int> nPatientClinicalReminderIds)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientClinicalReminderIds", nPatientClinicalReminderIds}
             };
-            Client.Execute("PatientClinicalReminders/UpdateAsDimissed", "PUT", arrWebKeyValue);
+            Client.Execute("PatientClinicalReminders/UpdateAsDimissed", "PUT", parameters);
         }
 
         /// <summary>
@@ -76,11 +76,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateClearAssignment(List<int> nPatientClinicalReminderIds)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientClinicalReminderIds", nPatientClinicalReminderIds}
             };
-            Client.Execute("PatientClinicalReminders/UpdateClearAssignment", "PUT", arrWebKeyValue);
+            Client.Execute("PatientClinicalReminders/UpdateClearAssignment", "PUT", parameters);
         }
 
         /// <summary>
@@ -88,11 +88,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataRow GetById(int nPatientClinicalReminderId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientClinicalReminderId", nPatientClinicalReminderId}
             };
-            return Client.GetDataRow("PatientClinicalReminders", "GET", arrWebKeyValue);
+            return Client.GetDataRow("PatientClinicalReminders", "GET", parameters);
         }
 
         /// <summary>
@@ -100,12 +100,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataRow GetByTypeRecord(int nTypeId, int nRecordId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nTypeId", nTypeId},
                 {"nRecordId", nRecordId}
             };
-            return Client.GetDataRow("PatientClinicalReminders/GetByTypeRecord", "GET", arrWebKeyValue);
+            return Client.GetDataRow("PatientClinicalReminders/GetByTypeRecord", "GET", parameters);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetForListView(bool bIncludeCompleted, bool bIncludeDimissed, int nDateRange, DateTime dtStart, DateTime dtEnd, int nAssignedTSUserId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"bIncludeCompleted", bIncludeCompleted},
                 {"bIncludeDimissed", bIncludeDimissed},
@@ -123,7 +123,7 @@ namespace JaltaLio.DataAccess.Web
                 {"dtEnd", dtEnd},
                 {"nAssignedTSUserId", nAssignedTSUserId}
             };
-            return Client.GetDataSet("PatientClinicalReminders/GetForListView", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientClinicalReminders/GetForListView", "GET", parameters);
         }
     }
 }

@@ -13,11 +13,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public int GetLastClinicalDocumentIdByPatientCommunication(int nCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nCommunicationId", nCommunicationId}
             };
-            return Client.Execute<int>("PatientCommunicationClinicalDocuments/GetLastClinicalDocumentIdByPatientCommunication", "GET", arrWebKeyValue);
+            return Client.Execute<int>("PatientCommunicationClinicalDocuments/GetLastClinicalDocumentIdByPatientCommunication", "GET", parameters);
         }
 
         /// <summary>
@@ -25,11 +25,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByPatientCommunication(int nPatientCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientCommunicationId", nPatientCommunicationId}
             };
-            return Client.GetDataSet("PatientCommunicationClinicalDocuments", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCommunicationClinicalDocuments", "GET", parameters);
         }
     }
 }

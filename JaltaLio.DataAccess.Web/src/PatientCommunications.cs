@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public int Insert(int nPatientId, DateTime dtCommunication, string strCommunications, int nCommunicationMethodId, string strCommunicationMethod, int nCommunicationTypeId, string strSubject, int nAssignedTo, int nClinicalDocumentId = 0)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"dtCommunication", dtCommunication},
@@ -29,7 +29,7 @@ namespace JaltaLio.DataAccess.Web
                 {"nAssignedTo", nAssignedTo},
                 {"nClinicalDocumentId", nClinicalDocumentId},
             };
-            return Client.Execute<int>("PatientCommunications", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientCommunications", "POST", parameters);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace JaltaLio.DataAccess.Web
         {
             // nRelatedToObjectId is nullable, so a communication can name an object type without
             // an object id.
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"dtCommunication", dtCommunication},
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Web
                 {"nSmsMessageId", nSmsMessageId}
             };
 
-            return Client.Execute<int>("PatientCommunications/Insert2", "POST", arrWebKeyValue);
+            return Client.Execute<int>("PatientCommunications/Insert2", "POST", parameters);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(int nPatientId, int nCommunicationId, DateTime dtCommunication, string strCommunications, int nCommunicationMethodId, string strCommunicationMethod, int nCommunicationTypeId, string strSubject, int nAssignedTo)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nCommunicationId", nCommunicationId},
@@ -79,7 +79,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strSubject", strSubject},
                 {"nAssignedTo", nAssignedTo}
             };
-            Client.Execute("PatientCommunications", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCommunications", "PUT", parameters);
         }
 
         /// <summary>
@@ -87,12 +87,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nPatientId, int nCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nCommunicationId", nCommunicationId}
             };
-            Client.Execute("PatientCommunications", "DELETE", arrWebKeyValue);
+            Client.Execute("PatientCommunications", "DELETE", parameters);
         }
 
         /// <summary>
@@ -100,11 +100,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataRow GetById(int nCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nCommunicationId", nCommunicationId}
             };
-            return Client.GetDataRow("PatientCommunications", "GET", arrWebKeyValue);
+            return Client.GetDataRow("PatientCommunications", "GET", parameters);
         }
 
         /// <summary>
@@ -112,21 +112,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByAssignedToUserForMessageListBox(int nAssignedTo)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nAssignedTo", nAssignedTo}
             };
-            return Client.GetDataSet("PatientCommunications/GetByAssignedToUserForMessageListBox", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCommunications/GetByAssignedToUserForMessageListBox", "GET", parameters);
         }
 
         public DataSet GetByPatientForMessageListBox(int nPatientId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId}
             };
 
-            return Client.GetDataSet("PatientCommunications/GetByPatientForMessageListBox", "GET", arrWebKeyValue);
+            return Client.GetDataSet("PatientCommunications/GetByPatientForMessageListBox", "GET", parameters);
         }
         /// <summary>
         /// Reassigns one communication; the user id is sent under the key "nAssignedUserId", not
@@ -134,13 +134,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateAssignedTo(int nPatientId, int nCommunicationId, int nAssignedUserId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nCommunicationId", nCommunicationId},
                 {"nAssignedUserId", nAssignedUserId}
             };
-            Client.Execute("PatientCommunications/UpdateAssignedTo", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCommunications/UpdateAssignedTo", "PUT", parameters);
         }
 
         /// <summary>
@@ -148,21 +148,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateAsViewed(int nCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nCommunicationId", nCommunicationId}
             };
-            Client.Execute("PatientCommunications/UpdateAsViewed", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCommunications/UpdateAsViewed", "PUT", parameters);
         }
 
         public void UpdateAsCompleted(int nPatientId, int nCommunicationId)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nCommunicationId", nCommunicationId}
             };
-            Client.Execute("PatientCommunications/UpdateAsCompleted", "PUT", arrWebKeyValue);
+            Client.Execute("PatientCommunications/UpdateAsCompleted", "PUT", parameters);
         }
 
         /// <summary>
@@ -171,13 +171,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public bool HasWarning(int nPatientId, int nCommunicationTypeIdAlert, int nCommunicationTypeIdSevereAlert)
         {
-            var arrWebKeyValue = new Dictionary<string, object>
+            var parameters = new Dictionary<string, object>
             {
                 {"nPatientId", nPatientId},
                 {"nCommunicationTypeIdAlert", nCommunicationTypeIdAlert},
                 {"nCommunicationTypeIdSevereAlert", nCommunicationTypeIdSevereAlert}
             };
-            return Client.Execute<bool>("PatientCommunications/HasWarning", "GET", arrWebKeyValue);
+            return Client.Execute<bool>("PatientCommunications/HasWarning", "GET", parameters);
         }
 
         #endregion
