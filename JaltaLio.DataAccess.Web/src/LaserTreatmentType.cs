@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Web
 
         public Int32 Insert(String strLabel, Int32 nImageId, Boolean bDisabled)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"strLabel", strLabel},
 				{"nImageId", nImageId},
 				{"bDisabled", bDisabled}
@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The cache is cleared only after the call returns, so a failed POST leaves the cached
             // list in place.
-            var nResult = Client.Execute<Int32>("LaserTreatmentType", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("LaserTreatmentType", "POST", parameters);
 
             Client.CacheClient?.ClearCache("LaserTreatmentType");
 
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Web
 
         public void Update(Int32 nLaserTreatmentTypeId, String strLabel, Int32 nImageId, Boolean bDisabled)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nLaserTreatmentTypeId", nLaserTreatmentTypeId},
 				{"strLabel", strLabel},
 				{"nImageId", nImageId},
@@ -43,7 +43,7 @@ namespace JaltaLio.DataAccess.Web
 
             // The PUT carries the full row, so every field must be passed, not just the changed
             // ones.
-            Client.Execute("LaserTreatmentType", "PUT", lstParameters);
+            Client.Execute("LaserTreatmentType", "PUT", parameters);
 
             Client.CacheClient?.ClearCache("LaserTreatmentType");
         }

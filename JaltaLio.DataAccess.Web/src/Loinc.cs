@@ -16,11 +16,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByNumForListView(String strLoincNumberStartsWith)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"strLoincNumberStartsWith", strLoincNumberStartsWith}
             };
 
-            return Client.GetDataSet("Loinc/GetByNumForListView", "GET", lstParameters);
+            return Client.GetDataSet("Loinc/GetByNumForListView", "GET", parameters);
         }
 
         /// <summary>
@@ -28,20 +28,20 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByNameForListView(String strCommonNameStartsWith)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"strCommonNameStartsWith", strCommonNameStartsWith}
             };
 
-            return Client.GetDataSet("Loinc/GetByNameForListView", "GET", lstParameters);
+            return Client.GetDataSet("Loinc/GetByNameForListView", "GET", parameters);
         }
 
         public DataSet GetByCategoryForListView(Int32 nCategoryID)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nCategoryID", nCategoryID}
             };
 
-            return Client.GetDataSet("Loinc/GetByCategoryForListView", "GET", lstParameters);
+            return Client.GetDataSet("Loinc/GetByCategoryForListView", "GET", parameters);
         }
 
         /// <summary>
@@ -49,11 +49,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public String GetNumById(int nLoincId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
 				{"nLoincId", nLoincId}
             };
 
-            return Client.Execute<String>("Loinc/GetNumById", "GET", lstParameters);
+            return Client.Execute<String>("Loinc/GetNumById", "GET", parameters);
         }
     }
 }

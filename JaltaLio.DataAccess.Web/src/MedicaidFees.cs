@@ -16,14 +16,14 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public double GetFeeByMedicaidAgencyId(string strProcCode, string strModifier, string strPlaceOfService, Int32 nMedicaidAgencyId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
 				{"strProcCode", strProcCode},
 				{"strModifier", strModifier},
 				{"strPlaceOfService", strPlaceOfService},
 				{"nMedicaidAgencyId", nMedicaidAgencyId}
             };
 
-            var dResult = Client.Execute<Double>("MedicaidFees/GetFeeByMedicaidAgencyId", "GET", lstParameters);
+            var dResult = Client.Execute<Double>("MedicaidFees/GetFeeByMedicaidAgencyId", "GET", parameters);
 
             return dResult;
         }

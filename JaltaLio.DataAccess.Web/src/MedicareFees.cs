@@ -16,13 +16,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public double GetFeeBynMedicareLocalityId(string strProcCode, string strPlaceOfService, Int32 nMedicareLocalityId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
 				{"strProcCode", strProcCode},
 				{"strPlaceOfService", strPlaceOfService},
 				{"nMedicareLocalityId", nMedicareLocalityId}
             };
 
-            var dResult = Client.Execute<Double>("MedicareFees/GetFeeBynMedicareLocalityId", "GET", lstParameters);
+            var dResult = Client.Execute<Double>("MedicareFees/GetFeeBynMedicareLocalityId", "GET", parameters);
 
             return dResult;
         }

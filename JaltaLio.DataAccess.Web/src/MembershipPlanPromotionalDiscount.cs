@@ -20,12 +20,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(Int32 nMembershipPlanId, System.Collections.ArrayList lstPromoDiscounts)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nMembershipPlanId", nMembershipPlanId},
 				{"lstPromoDiscounts", lstPromoDiscounts}
             };
 
-            var nResult = Client.Execute<Int32>("MembershipPlanPromotionalDiscount", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("MembershipPlanPromotionalDiscount", "POST", parameters);
 
             Client.CacheClient?.ClearCache("MembershipPlanPromotionalDiscount");
 
@@ -37,11 +37,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nMembershipPlanId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nMembershipPlanId", nMembershipPlanId}
             };
 
-            Client.Execute("MembershipPlanPromotionalDiscount", "DELETE", lstParameters);
+            Client.Execute("MembershipPlanPromotionalDiscount", "DELETE", parameters);
 
             Client.CacheClient?.ClearCache("MembershipPlanPromotionalDiscount");
         }

@@ -19,12 +19,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(Int32 nMembershipPlanId, System.Collections.ArrayList lSalesPackagesIds)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nMembershipPlanId", nMembershipPlanId},
 				{"lSalesPackagesIds", lSalesPackagesIds}
             };
 
-            var nResult = Client.Execute<Int32>("MembershipPlanSalesPackage", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("MembershipPlanSalesPackage", "POST", parameters);
 
             Client.CacheClient?.ClearCache("MembershipPlanSalesPackage");
 
@@ -36,11 +36,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Delete(int nMembershipPlanId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nMembershipPlanId", nMembershipPlanId}
             };
 
-            Client.Execute("MembershipPlanSalesPackage", "DELETE", lstParameters);
+            Client.Execute("MembershipPlanSalesPackage", "DELETE", parameters);
 
             Client.CacheClient?.ClearCache("MembershipPlanSalesPackage");
         }

@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(string strName, string strCode, double dblAnnualCost, bool bAddSalesPackagesMonthly, double dblMonthlyCost, bool bCreateMonthlyInvoice, double dMonthlyAwardPoints, string strNotes, bool bTax1, bool bTax2, bool bDisabled, DataTable dtNotifications)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
 				{"strName", strName},
 				{"strCode", strCode},
 				{"dblAnnualCost", dblAnnualCost},
@@ -35,7 +35,7 @@ namespace JaltaLio.DataAccess.Web
 				{"dtNotifications", dtNotifications}
             };
 
-            var nResult = Client.Execute<Int32>("MembershipPlans", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("MembershipPlans", "POST", parameters);
 
             // Both caches must be cleared because one POST writes both plans and notifications;
             // clearing only one leaves stale notification rows.
@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(Int32 nMembershipPlanId, string strName, string strCode, double dblAnnualCost, bool bAddSalesPackagesMonthly, double dblMonthlyCost, bool bCreateMonthlyInvoice, double dMonthlyAwardPoints, string strNotes, bool bTax1, bool bTax2, bool bDisabled, DataTable dtNotifications)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nMembershipPlanId", nMembershipPlanId},
 				{"strName", strName},
 				{"strCode", strCode},
@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Web
 				{"dtNotifications", dtNotifications}
             };
 
-            Client.Execute("MembershipPlans", "PUT", lstParameters);
+            Client.Execute("MembershipPlans", "PUT", parameters);
 
             // Cleared in the same order as in Insert, and only after the PUT returns.
             Client.CacheClient?.ClearCache("MembershipPlans");

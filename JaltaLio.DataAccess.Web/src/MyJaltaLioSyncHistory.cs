@@ -10,11 +10,11 @@ namespace JaltaLio.DataAccess.Web
     {
         public Int32 Insert(Int32 nPatientId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nPatientId", nPatientId}
             };
 
-            var nResult = Client.Execute<Int32>("MyJaltaLioSyncHistory", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("MyJaltaLioSyncHistory", "POST", parameters);
 
             return nResult;
         }

@@ -13,13 +13,13 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 Insert(Int32 nPnNewLookNowLeadId, Int32 nClinicalDocumentId, Int32 nPageNumber)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nPnNewLookNowLeadId", nPnNewLookNowLeadId},
 				{"nClinicalDocumentId", nClinicalDocumentId},
 				{"nPageNumber", nPageNumber}
             };
 
-            var nResult = Client.Execute<Int32>("NewLookNowLeadFiles", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("NewLookNowLeadFiles", "POST", parameters);
 
             return nResult;
         }
@@ -29,12 +29,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void Update(Int32 nId, Int32 nNewLookNowLeadFileId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nId", nId},
 				{"nNewLookNowLeadFileId", nNewLookNowLeadFileId}
             };
 
-            Client.Execute("NewLookNowLeadFiles", "PUT", lstParameters);
+            Client.Execute("NewLookNowLeadFiles", "PUT", parameters);
         }
     }
 }

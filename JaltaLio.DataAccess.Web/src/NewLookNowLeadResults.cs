@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Web
             Int32 nNewLookNowLeadResultId, DateTime dtNewLookNowRenderedDate,
             Int32 nClinicalDocumentId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nPnNewLookNowLeadId", nPnNewLookNowLeadId},
 				{"nPnNewLookNowLeadFileId", nPnNewLookNowLeadFileId},
 				{"nNewLookNowLeadResultId", nNewLookNowLeadResultId},
@@ -25,7 +25,7 @@ namespace JaltaLio.DataAccess.Web
 				{"nClinicalDocumentId", nClinicalDocumentId},
             };
 
-            var nResult = Client.Execute<Int32>("NewLookNowLeadResults", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("NewLookNowLeadResults", "POST", parameters);
 
             return nResult;
         }
@@ -36,11 +36,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public bool ExistsByNewLookNowLeadResultId(Int32 nNewLookNowLeadResultId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nNewLookNowLeadResultId", nNewLookNowLeadResultId}
             };
 
-            var nResult = Client.Execute<bool>("NewLookNowLeadResults/ExistsByNewLookNowLeadResultId", "GET", lstParameters);
+            var nResult = Client.Execute<bool>("NewLookNowLeadResults/ExistsByNewLookNowLeadResultId", "GET", parameters);
 
             return nResult;
         }
@@ -50,11 +50,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public DataSet GetByRangeForListview(Int32 nRange)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nRange", nRange}
             };
 
-            var nResult = Client.GetDataSet("NewLookNowLeadResults/GetByRangeForListview", "GET", lstParameters);
+            var nResult = Client.GetDataSet("NewLookNowLeadResults/GetByRangeForListview", "GET", parameters);
 
             return nResult;
         }

@@ -11,11 +11,11 @@ namespace JaltaLio.DataAccess.Web
     {
         public Int32 Insert(Int32 nPatientId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nPatientId", nPatientId}
             };
 
-            var nResult = Client.Execute<Int32>("NewLookNowLeads", "POST", lstParameters);
+            var nResult = Client.Execute<Int32>("NewLookNowLeads", "POST", parameters);
 
             return nResult;
         }
@@ -26,7 +26,7 @@ namespace JaltaLio.DataAccess.Web
         public void updateNewLookNowLeadNewLookNowFields(Int32 nId, Int32 nPNowCloudLeadsId, String strNewLookNowLeadId,
             String strNewlookNowNodeId, String strNewLookNowCompleteLeadOrderUrl)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nId", nId},
 				{"nPNowCloudLeadsId", nPNowCloudLeadsId},
                 {"strNewLookNowLeadId", strNewLookNowLeadId},
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Web
                 {"strNewLookNowCompleteLeadOrderUrl", strNewLookNowCompleteLeadOrderUrl},
             };
 
-            Client.Execute("NewLookNowLeads", "PUT", lstParameters);
+            Client.Execute("NewLookNowLeads", "PUT", parameters);
         }
 
         /// <summary>
@@ -42,21 +42,21 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateAsResultsDownloaded(Int32 nId, DateTime dtNewLookNowRenderedDate)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nId", nId},
                 {"dtNewLookNowRenderedDate", dtNewLookNowRenderedDate},
             };
 
-            Client.Execute("NewLookNowLeads/UpdateAsResultsDownloaded", "PUT", lstParameters);
+            Client.Execute("NewLookNowLeads/UpdateAsResultsDownloaded", "PUT", parameters);
         }
 
         public void UpdateAsResultNotReceived(Int32 nId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nId", nId},
             };
 
-            Client.Execute("NewLookNowLeads/UpdateAsResultNotReceived", "PUT", lstParameters);
+            Client.Execute("NewLookNowLeads/UpdateAsResultNotReceived", "PUT", parameters);
         }
 
         /// <summary>
@@ -64,9 +64,9 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public System.Data.DataSet GetNotFiledForListview()
         {
-            Dictionary<String, object> lstParameters = null;
+            Dictionary<String, object> parameters = null;
 
-            var nResult = Client.GetDataSet("NewLookNowLeads/GetNotFiledForListview", "GET", lstParameters);
+            var nResult = Client.GetDataSet("NewLookNowLeads/GetNotFiledForListview", "GET", parameters);
 
             return nResult;
         }
@@ -76,11 +76,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public Int32 GetPatientIdById(Int32 nId)
         {
-            var lstParameters = new Dictionary<String, object> {
+            var parameters = new Dictionary<String, object> {
                 {"nId", nId}
             };
 
-            var nResult = Client.Execute<Int32>("NewLookNowLeads/GetPatientIdById", "GET", lstParameters);
+            var nResult = Client.Execute<Int32>("NewLookNowLeads/GetPatientIdById", "GET", parameters);
 
             return nResult;
         }

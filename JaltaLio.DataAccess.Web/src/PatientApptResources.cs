@@ -13,11 +13,11 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByApptId(int nApptId)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nApptId", nApptId);
+            parameters.Add("nApptId", nApptId);
 
-            return Client.GetDataSet("PatientApptResources/GetByApptId", "GET", lstParameters);
+            return Client.GetDataSet("PatientApptResources/GetByApptId", "GET", parameters);
         }
     }
 }

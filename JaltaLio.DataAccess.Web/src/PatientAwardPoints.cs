@@ -12,23 +12,23 @@ namespace JaltaLio.DataAccess.Web
     {
         public System.Data.DataSet GetByPatientId(int nPatientID, bool bOrderASC)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
             // Keys are the names the service binds by, so their spelling and case must stay as
             // written.
-            lstParameters.Add("nPatientID", nPatientID);
-            lstParameters.Add("bOrderASC", bOrderASC);
+            parameters.Add("nPatientID", nPatientID);
+            parameters.Add("bOrderASC", bOrderASC);
 
-            return Client.GetDataSet("PatientAwardPoints/GetByPatientId", "GET", lstParameters);
+            return Client.GetDataSet("PatientAwardPoints/GetByPatientId", "GET", parameters);
 
         }
         public DataRow GetById(int nPatientAwardPointId)
         {
-            var lstParameters = new Dictionary<string, Object>();
-            lstParameters.Add("nPatientAwardPointId", nPatientAwardPointId);
+            var parameters = new Dictionary<string, Object>();
+            parameters.Add("nPatientAwardPointId", nPatientAwardPointId);
 
             // Shares the bare route with Insert and Delete; only the verb and parameter names tell
             // the calls apart.
-            return Client.GetDataRow("PatientAwardPoints", "GET", lstParameters);
+            return Client.GetDataRow("PatientAwardPoints", "GET", parameters);
         }
 
         /// <summary>
@@ -37,11 +37,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public double GetAmountRemainingByPatientId(int PatientID)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("PatientID", PatientID);
+            parameters.Add("PatientID", PatientID);
 
-            return Client.Execute<double>("PatientAwardPoints/GetAmountRemainingByPatientId", "GET", lstParameters);
+            return Client.Execute<double>("PatientAwardPoints/GetAmountRemainingByPatientId", "GET", parameters);
         }
 
         /// <summary>
@@ -51,30 +51,30 @@ namespace JaltaLio.DataAccess.Web
         public int Insert(int PatientID, string Description, int PatientBillID, int PatientTreatmentPlanID, DateTime Date, double AwardPoints, double AwardPointsAmount, int nRefSourcePosition, 
             double AwardPointsValue, bool UserEntry)
         {
-            var lstParameters = new Dictionary<string, Object>();
-            lstParameters.Add("PatientID", PatientID);
-           lstParameters.Add("Description", Description);
-            lstParameters.Add("PatientBillID", PatientBillID);
-            lstParameters.Add("PatientTreatmentPlanID", PatientTreatmentPlanID);
-            lstParameters.Add("Date", Date);
-            lstParameters.Add("AwardPoints", AwardPoints);
-            lstParameters.Add("AwardPointsAmount", AwardPointsAmount);
-            lstParameters.Add("nRefSourcePosition", nRefSourcePosition);
-            lstParameters.Add("AwardPointsValue", AwardPointsValue);
-            lstParameters.Add("UserEntry", UserEntry);
+            var parameters = new Dictionary<string, Object>();
+            parameters.Add("PatientID", PatientID);
+           parameters.Add("Description", Description);
+            parameters.Add("PatientBillID", PatientBillID);
+            parameters.Add("PatientTreatmentPlanID", PatientTreatmentPlanID);
+            parameters.Add("Date", Date);
+            parameters.Add("AwardPoints", AwardPoints);
+            parameters.Add("AwardPointsAmount", AwardPointsAmount);
+            parameters.Add("nRefSourcePosition", nRefSourcePosition);
+            parameters.Add("AwardPointsValue", AwardPointsValue);
+            parameters.Add("UserEntry", UserEntry);
 
-            return Client.Execute<int>("PatientAwardPoints", "POST", lstParameters);
+            return Client.Execute<int>("PatientAwardPoints", "POST", parameters);
         }
 
         public void Delete(int nPatientAwardPointId)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientAwardPointId", nPatientAwardPointId);
+            parameters.Add("nPatientAwardPointId", nPatientAwardPointId);
 
 
             // No result is read back, so a caller cannot tell here whether a row was removed.
-            Client.Execute("PatientAwardPoints", "DELETE", lstParameters);
+            Client.Execute("PatientAwardPoints", "DELETE", parameters);
         }
     }
 }

@@ -14,10 +14,10 @@ namespace JaltaLio.DataAccess.Web
 
         public DataSet GetByPatientBillPaymentId(int nPatientBillPaymentId)
         {
-            var lstParameters = new Dictionary<string, Object>();
-            lstParameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
+            var parameters = new Dictionary<string, Object>();
+            parameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
 
-            return Client.GetDataSet("PatientBillPaymentDetail/GetByPatientBillPaymentId", "GET", lstParameters);
+            return Client.GetDataSet("PatientBillPaymentDetail/GetByPatientBillPaymentId", "GET", parameters);
         }
 
         /// <summary>
@@ -25,11 +25,11 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public double GetPaymentByPatientBillPaymentId(int nPatientBillPaymentId, int nPatientChargeDetailId)
         {
-            var lstParameters = new Dictionary<string, object>();
-            lstParameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            var parameters = new Dictionary<string, object>();
+            parameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
 
-            return Client.Execute<double>("PatientBillPaymentDetail/GetPaymentByPatientBillPaymentId", "GET", lstParameters);
+            return Client.Execute<double>("PatientBillPaymentDetail/GetPaymentByPatientBillPaymentId", "GET", parameters);
 
         }
 
@@ -39,10 +39,10 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public double GetTotalPatientPaymentsToProcedure(int nPatientChargeDetailId)
         {
-            var lstParameters = new Dictionary<string, object>();
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            var parameters = new Dictionary<string, object>();
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
 
-            return Client.Execute<double>("PatientBillPaymentDetail/GetTotalPatientPaymentsToProcedure", "GET", lstParameters);
+            return Client.Execute<double>("PatientBillPaymentDetail/GetTotalPatientPaymentsToProcedure", "GET", parameters);
         }
 
         /// <summary>
@@ -51,15 +51,15 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateByPatientBillPaymentIdVersion1(int nPatientBillPaymentId, int nPatientBillId, DataTable dtPatientBillPaymentDetails, int nPatientInsuranceId)
         {
-            var lstParameters = new Dictionary<string, Object>();
-            lstParameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
-            lstParameters.Add("nPatientBillId", nPatientBillId);
+            var parameters = new Dictionary<string, Object>();
+            parameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
+            parameters.Add("nPatientBillId", nPatientBillId);
             // The whole DataTable goes as one parameter value; the client must be able to
             // serialize it.
-            lstParameters.Add("dtPatientBillPaymentDetails", dtPatientBillPaymentDetails);
-            lstParameters.Add("nPatientInsuranceId", nPatientInsuranceId);
+            parameters.Add("dtPatientBillPaymentDetails", dtPatientBillPaymentDetails);
+            parameters.Add("nPatientInsuranceId", nPatientInsuranceId);
 
-            Client.Execute("PatientBillPaymentDetail/UpdateByPatientBillPaymentIdVersion1", "POST", lstParameters);
+            Client.Execute("PatientBillPaymentDetail/UpdateByPatientBillPaymentIdVersion1", "POST", parameters);
         }
 
         /// <summary>
@@ -67,12 +67,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public void UpdateByPatientBillPaymentId(int nPatientBillPaymentId, int nPatientBillId, DataTable dtPatientBillPaymentDetails)
         {
-            var lstParameters = new Dictionary<string, Object>();
-            lstParameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
-            lstParameters.Add("nPatientBillId", nPatientBillId);
-            lstParameters.Add("dtPatientBillPaymentDetails", dtPatientBillPaymentDetails);
+            var parameters = new Dictionary<string, Object>();
+            parameters.Add("nPatientBillPaymentId", nPatientBillPaymentId);
+            parameters.Add("nPatientBillId", nPatientBillId);
+            parameters.Add("dtPatientBillPaymentDetails", dtPatientBillPaymentDetails);
 
-            Client.Execute("PatientBillPaymentDetail/UpdateByPatientBillPaymentId", "POST", lstParameters);
+            Client.Execute("PatientBillPaymentDetail/UpdateByPatientBillPaymentId", "POST", parameters);
         }
 
     }

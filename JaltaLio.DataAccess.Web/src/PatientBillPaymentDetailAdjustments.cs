@@ -12,14 +12,14 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet GetByPatientBillPaymentId(int nPatientBillPaymentID, int nPatientChargeDetailId)
        {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
             // The key uses "ID" here but "Id" for the charge detail; the service binds each name
             // as spelled.
-            lstParameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            parameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
 
-            return Client.GetDataSet("PatientBillPaymentDetailAdjustments/GetByPatientBillPaymentId", "GET", lstParameters);
+            return Client.GetDataSet("PatientBillPaymentDetailAdjustments/GetByPatientBillPaymentId", "GET", parameters);
 
         }
 
@@ -30,15 +30,15 @@ namespace JaltaLio.DataAccess.Web
        public int Insert(int nPatientBillPaymentID, int nPatientChargeDetailId, double dUnits, double dAmount, int nClaimAdjustmentReasonId)
         {
 
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
-            lstParameters.Add("dUnits", dUnits);
-            lstParameters.Add("dAmount", dAmount);
-            lstParameters.Add("nClaimAdjustmentReasonId", nClaimAdjustmentReasonId);
+            parameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            parameters.Add("dUnits", dUnits);
+            parameters.Add("dAmount", dAmount);
+            parameters.Add("nClaimAdjustmentReasonId", nClaimAdjustmentReasonId);
 
-            return Client.Execute<int>("PatientBillPaymentDetailAdjustments", "POST", lstParameters);
+            return Client.Execute<int>("PatientBillPaymentDetailAdjustments", "POST", parameters);
         }
 
         /// <summary>
@@ -47,50 +47,50 @@ namespace JaltaLio.DataAccess.Web
         public void Update(int nPatientBillPaymentDetailAdjustmentId, double dUnits, double dAmount, int nClaimAdjustmentReasonId)
         {
 
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
 
-            lstParameters.Add("dUnits", dUnits);
-            lstParameters.Add("dAmount", dAmount);
-            lstParameters.Add("nClaimAdjustmentReasonId", nClaimAdjustmentReasonId);
-            lstParameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
+            parameters.Add("dUnits", dUnits);
+            parameters.Add("dAmount", dAmount);
+            parameters.Add("nClaimAdjustmentReasonId", nClaimAdjustmentReasonId);
+            parameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
 
             // Uses the same bare route as Insert, Delete and GetById, with PUT as the only
             // difference.
-            Client.Execute("PatientBillPaymentDetailAdjustments", "PUT", lstParameters);
+            Client.Execute("PatientBillPaymentDetailAdjustments", "PUT", parameters);
         }
 
         public void Delete(int nPatientBillPaymentDetailAdjustmentId)
         {
 
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
+            parameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
 
-            Client.Execute("PatientBillPaymentDetailAdjustments", "DELETE", lstParameters);
+            Client.Execute("PatientBillPaymentDetailAdjustments", "DELETE", parameters);
         }
 
         public DataRow GetById(int nPatientBillPaymentDetailAdjustmentId)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
+            parameters.Add("nPatientBillPaymentDetailAdjustmentId", nPatientBillPaymentDetailAdjustmentId);
 
             // Shares the bare GET route; the single adjustment id sets it apart from the filtered
             // reads.
-            return Client.GetDataRow("PatientBillPaymentDetailAdjustments", "GET", lstParameters);
+            return Client.GetDataRow("PatientBillPaymentDetailAdjustments", "GET", parameters);
         }
 
         public double GetTotal(int nPatientBillPaymentID, int nPatientChargeDetailId)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            parameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
 
             // Sums on the service side for one payment and charge detail pair instead of fetching
             // the rows.
-            return Client.Execute<double>("PatientBillPaymentDetailAdjustments/GetTotal", "GET", lstParameters);
+            return Client.Execute<double>("PatientBillPaymentDetailAdjustments/GetTotal", "GET", parameters);
 
         }
 
@@ -99,12 +99,12 @@ namespace JaltaLio.DataAccess.Web
         /// </summary>
         public bool HasByPatientBillPaymentId(int nPatientBillPaymentID, int nPatientChargeDetailId)
         {
-            var lstParameters = new Dictionary<string, Object>();
+            var parameters = new Dictionary<string, Object>();
 
-            lstParameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
-            lstParameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
+            parameters.Add("nPatientBillPaymentID", nPatientBillPaymentID);
+            parameters.Add("nPatientChargeDetailId", nPatientChargeDetailId);
 
-            return Client.Execute<bool>("PatientBillPaymentDetailAdjustments/HasByPatientBillPaymentId", "GET", lstParameters);
+            return Client.Execute<bool>("PatientBillPaymentDetailAdjustments/HasByPatientBillPaymentId", "GET", parameters);
         }
 
     }
