@@ -40,9 +40,9 @@ namespace JaltaLio.DataAccess.Web
                 {"nNewLookNowLeadResultId", nNewLookNowLeadResultId}
             };
 
-            var nResult = Client.Execute<bool>("NewLookNowLeadResults/ExistsByNewLookNowLeadResultId", "GET", parameters);
+            var result = Client.Execute<bool>("NewLookNowLeadResults/ExistsByNewLookNowLeadResultId", "GET", parameters);
 
-            return nResult;
+            return result;
         }
 
         /// <summary>
@@ -54,9 +54,9 @@ namespace JaltaLio.DataAccess.Web
                 {"nRange", nRange}
             };
 
-            var nResult = Client.GetDataSet("NewLookNowLeadResults/GetByRangeForListview", "GET", parameters);
+            var result = Client.GetDataSet("NewLookNowLeadResults/GetByRangeForListview", "GET", parameters);
 
-            return nResult;
+            return result;
         }
     }
 }

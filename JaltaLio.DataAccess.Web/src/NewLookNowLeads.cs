@@ -66,9 +66,9 @@ namespace JaltaLio.DataAccess.Web
         {
             Dictionary<String, object> parameters = null;
 
-            var nResult = Client.GetDataSet("NewLookNowLeads/GetNotFiledForListview", "GET", parameters);
+            var result = Client.GetDataSet("NewLookNowLeads/GetNotFiledForListview", "GET", parameters);
 
-            return nResult;
+            return result;
         }
 
         /// <summary>
