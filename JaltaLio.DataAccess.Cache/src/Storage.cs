@@ -344,9 +344,9 @@ namespace JaltaLio.DataAccess.Cache
                         // The encryption switch is static and shared, so it is set from the client
                         // setting right before each encrypt or decrypt.
                         JaltaLioAES._encryptionEnabled = obj.Client.CacheClient.StorageEncryptionEnabled;
-                        byte[] bytesEtalon = JaltaLioAES.Encrypt(bytes);
+                        byte[] bytesEncrypted = JaltaLioAES.Encrypt(bytes);
 
-                        File.WriteAllBytes(strFullPath, bytesEtalon);
+                        File.WriteAllBytes(strFullPath, bytesEncrypted);
                     }
 
                     // Dropping the entry makes the next read fetch the row again, including any
@@ -667,9 +667,9 @@ namespace JaltaLio.DataAccess.Cache
                         byte[] bytes = stream.ToArray();
                         if (bytes != null)
                         {
-                            byte[] bytesEtalon = JaltaLioAES.Encrypt(bytes);
+                            byte[] bytesEncrypted = JaltaLioAES.Encrypt(bytes);
 
-                            File.WriteAllBytes(strFullPath, bytesEtalon);
+                            File.WriteAllBytes(strFullPath, bytesEncrypted);
                         }
                         else
                         {
@@ -843,9 +843,9 @@ namespace JaltaLio.DataAccess.Cache
                         bytes = stream.ToArray();
                         if (bytes != null)
                         {
-                            byte[] bytesEtalon = JaltaLioAES.Encrypt(bytes);
+                            byte[] bytesEncrypted = JaltaLioAES.Encrypt(bytes);
 
-                            File.WriteAllBytes(strFullPath, bytesEtalon);
+                            File.WriteAllBytes(strFullPath, bytesEncrypted);
                         }
                         else
                             File.Create(strFullPath).Dispose();
@@ -986,10 +986,10 @@ namespace JaltaLio.DataAccess.Cache
                         gdPictureImaging.ReleaseGdPictureImage(nNewImageId);
                         gdPictureImaging.ReleaseGdPictureImage(nImageId);
 
-                        byte[] bytesEtalon = JaltaLioAES.Encrypt(bytesNew);
+                        byte[] bytesEncrypted = JaltaLioAES.Encrypt(bytesNew);
 
                         Directory.CreateDirectory(Path.GetDirectoryName(strFullPath));
-                        File.WriteAllBytes(strFullPath, bytesEtalon);
+                        File.WriteAllBytes(strFullPath, bytesEncrypted);
 
                         return bytesNew;
                     }
