@@ -16,9 +16,7 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet Get()
         {
-            DataSet Output = null;
-            Output = this.Client.GetDataSetByName("BillingPrice");
-            return Output;
+            return this.Client.GetDataSetByName("BillingPrice");
         }
 
         /// <summary>

@@ -15,9 +15,7 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet Get()
         {
-            DataSet Output = null;
-            Output = this.Client.GetDataSetByName("BillingPriceMode");
-            return Output;
+            return this.Client.GetDataSetByName("BillingPriceMode");
         }
 
         /// <summary>

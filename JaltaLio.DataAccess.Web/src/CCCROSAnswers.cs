@@ -15,9 +15,7 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet Get()
         {
-            DataSet Output = null;
-            Output = this.Client.GetDataSetByName("CCCROSAnswers");
-            return Output;
+            return this.Client.GetDataSetByName("CCCROSAnswers");
         }
 
         /// <summary>

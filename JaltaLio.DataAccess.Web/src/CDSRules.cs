@@ -15,9 +15,7 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet Get()
         {
-            DataSet Output = null;
-            Output = this.Client.GetDataSetByName("CDSRules");
-            return Output;
+            return this.Client.GetDataSetByName("CDSRules");
         }
 
         public int Insert(String strRuleName, String strPopupText, bool bDisabled)

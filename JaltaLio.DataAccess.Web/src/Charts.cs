@@ -13,9 +13,7 @@ namespace JaltaLio.DataAccess.Web
     {
         public DataSet Get()
         {
-            DataSet Output = null;
-            Output = this.Client.GetDataSetByName("Charts");
-            return Output;
+            return this.Client.GetDataSetByName("Charts");
         }
     }
 }
