@@ -54,9 +54,9 @@ namespace JaltaLio.DataAccess.Cache
             return null;
         }
 
-        private static string getRetentionRuleDateType(int nStatus)
+        private static string getRetentionRuleDateType(int nDateType)
         {
-            switch (nStatus)
+            switch (nDateType)
             {
                 case (int)JaltaLio.Definitions.DocumentRetentionRuleDateTypes.DocumentCreateDate:
                     return "Document Create Date";
@@ -68,9 +68,9 @@ namespace JaltaLio.DataAccess.Cache
             return "";
         }
 
-        private static string getRetentionRuleTimeType(int nStatus)
+        private static string getRetentionRuleTimeType(int nTimeType)
         {
-            switch (nStatus)
+            switch (nTimeType)
             {
                 case (int)JaltaLio.Definitions.DocumentRetentionRuleTimeTypes.Day:
                     return "day(s)";
