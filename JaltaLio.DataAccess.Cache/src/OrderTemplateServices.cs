@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Cache
         public static DataSet GetForListView(this IOrderTemplateServices obj, int nOrderTemplateId, bool bShowDisabled)
         {
             var getData = (from rowOrderTemplateServices in obj.GetCacheDataRows()
-                           from rowrowUsers in obj.Client.Users.GetCacheDataRows().Where(rowrowUsers => Convert.ToInt32(rowOrderTemplateServices["RemindedUserId"]) == Convert.ToInt32(rowrowUsers["UserId"])).DefaultIfEmpty() // https://stackoverflow.com/a/5265624
+                           from rowUsers in obj.Client.Users.GetCacheDataRows().Where(rowUsers => Convert.ToInt32(rowOrderTemplateServices["RemindedUserId"]) == Convert.ToInt32(rowUsers["UserId"])).DefaultIfEmpty() // https://stackoverflow.com/a/5265624
                            where (bShowDisabled || !Convert.ToBoolean(rowOrderTemplateServices["Disabled"])) && Convert.ToInt32(rowOrderTemplateServices["OrderTemplateID"]) == nOrderTemplateId
                            orderby rowOrderTemplateServices["ServiceName"], rowOrderTemplateServices["ServiceDetails"]
                            select new
@@ -32,9 +32,9 @@ namespace JaltaLio.DataAccess.Cache
                                disabled = Convert.ToBoolean(rowOrderTemplateServices["disabled"]) ? "yes" : "no",
                                reminder = "",
                                ClinicalReminder = Convert.ToBoolean(rowOrderTemplateServices["ClinicalReminder"]),
-                               firstname = rowrowUsers == null ? "" : Convert.ToString(rowrowUsers["firstname"]),
-                               lastname = rowrowUsers == null ? "" : Convert.ToString(rowrowUsers["lastname"]),
-                               username = rowrowUsers == null ? "" : Convert.ToString(rowrowUsers["username"]),
+                               firstname = rowUsers == null ? "" : Convert.ToString(rowUsers["firstname"]),
+                               lastname = rowUsers == null ? "" : Convert.ToString(rowUsers["lastname"]),
+                               username = rowUsers == null ? "" : Convert.ToString(rowUsers["username"]),
                                RemindedTime = Convert.ToString(rowOrderTemplateServices["RemindedTime"]),
                                RemindedInterval = Convert.ToInt32(rowOrderTemplateServices["RemindedInterval"]),
                                resulttimeunits = Convert.ToInt32(rowOrderTemplateServices["resulttimeunits"]),
