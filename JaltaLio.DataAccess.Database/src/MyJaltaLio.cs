@@ -1444,7 +1444,7 @@ namespace JaltaLio.DataAccess.Database
             List<int> lstApptResources = new List<int>();
             foreach (int nApptResourceToCheckForConflicts in allowedResources)
             {
-                if (!lstApptResourcesNotInFacility.Contains(nApptResourceToCheckForConflicts)) //EMRSUPP-52589 - EventTypeResources not in Facility were auto-turned on. Check if the apptResourceId is in EventTypeResourcesNotInFacility and skip if so. 
+                if (!lstApptResourcesNotInFacility.Contains(nApptResourceToCheckForConflicts)) //EventTypeResources not in Facility were auto-turned on. Check if the apptResourceId is in EventTypeResourcesNotInFacility and skip if so. 
                 {
                     var apptResourceIds = new List<int>();
 
@@ -1490,7 +1490,7 @@ namespace JaltaLio.DataAccess.Database
         {
             foreach (int nApptResourceToCheckForConflicts in allowedResources)
             {
-                if (!lstApptResourcesNotInFacility.Contains(nApptResourceToCheckForConflicts)) //EMRSUPP-52589 - EventTypeResources not in Facility were auto-turned on. Check if the apptResourceId is in EventTypeResourcesNotInFacility and skip if so. 
+                if (!lstApptResourcesNotInFacility.Contains(nApptResourceToCheckForConflicts)) //EventTypeResources not in Facility were auto-turned on. Check if the apptResourceId is in EventTypeResourcesNotInFacility and skip if so. 
                 {
                     var apptResourceIds = new List<int>();
 

@@ -1310,7 +1310,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (colPatientChargeDetailIds.Count > 0)
             {
-                //#50645 apply discounts also for patient bills and quotes
+                //apply discounts also for patient bills and quotes
                 Client.PromotionalDiscounts.AddQuoteInvoicePromotionalDiscounts(BillQuoteFlags.Quote,
                     nPatientQuoteId, colPatientChargeDetailIds);
             }
