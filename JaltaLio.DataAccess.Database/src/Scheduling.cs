@@ -715,10 +715,10 @@ namespace JaltaLio.DataAccess.Database
             List<int> nApptResourcePeopleIds,
             List<int> nApptResourceRoomIds,
             List<int> nApptResourceEquipmentIds,
-            ref bool bAreThereflicts
+            ref bool bAreThereConflicts
             )
         {
-            bAreThereflicts = false;
+            bAreThereConflicts = false;
             List<Conflict> fullconflicts = new List<Conflict>();
             List<Conflict> peopleConflicts = new List<Conflict>();
             List<Conflict> roomConflicts = new List<Conflict>();
@@ -773,7 +773,7 @@ namespace JaltaLio.DataAccess.Database
 
             if (boolPeopleConflicts || boolRoomConflicts || boolEquipmentConflicts)
             {
-                bAreThereflicts = true;
+                bAreThereConflicts = true;
             }
 
             return fullconflicts;
