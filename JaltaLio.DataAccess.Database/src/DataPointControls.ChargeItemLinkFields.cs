@@ -186,8 +186,7 @@ namespace JaltaLio.DataAccess.Database
         private double getTotalProcedure(string strUnitPrice, string strUnits)
         {
             // Throws or misbehaves according to doubleParse; the product is not rounded here.
-            double result = doubleParse(strUnitPrice) * doubleParse(strUnits);
-            return result;
+            return doubleParse(strUnitPrice) * doubleParse(strUnits);
         }
 
         public void ProcessMRSurgery(DataRow dataRow, FullTextControl fullTextControl)

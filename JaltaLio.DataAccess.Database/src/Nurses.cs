@@ -9,8 +9,7 @@ namespace JaltaLio.DataAccess.Database
         {
             // Unlike the lookups below, this returns the cached Nurses table by name rather than
             // querying for it, so it reflects only what the last cache refresh loaded.
-            var dataSet = Client.GetDataSetByName(Constant.Tables.Nurses);
-            return dataSet;
+            return Client.GetDataSetByName(Constant.Tables.Nurses);
         }
 
         public DataRow GetById(int id)

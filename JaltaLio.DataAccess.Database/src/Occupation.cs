@@ -7,8 +7,7 @@ namespace JaltaLio.DataAccess.Database
     {
         public DataSet Get()
         {
-            var dataSet = Client.GetDataSetByName(Constant.Tables.Occupation);
-            return dataSet;
+            return Client.GetDataSetByName(Constant.Tables.Occupation);
         }
 
         /// <summary>

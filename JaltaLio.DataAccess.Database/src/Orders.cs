@@ -235,8 +235,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?patientid", nPatientId}
             };
 
-            DataSet ds = Client.GetDataSet(strSql, dicParams);
-            return ds;
+            return Client.GetDataSet(strSql, dicParams);
         }
 
         /// <summary>

@@ -673,8 +673,7 @@ namespace JaltaLio.DataAccess.Database
             CheckIn(nApptId, strApptFlow);
 
             Client.PatientAppointmentChanges.Insert(nApptId, false, strComputerName, strUserName, false);
-            var nId = AfterCheckIn(nPatientId, nApptId, strComputerName, strUserName, nSelectedPatientId, nPatientCommunicationControl_nTreatmentPlanID, dictionary);
-            return nId;
+            return AfterCheckIn(nPatientId, nApptId, strComputerName, strUserName, nSelectedPatientId, nPatientCommunicationControl_nTreatmentPlanID, dictionary);
         }
 
         /// <summary>

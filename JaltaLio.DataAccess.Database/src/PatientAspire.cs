@@ -63,8 +63,7 @@ namespace JaltaLio.DataAccess.Database
                 GROUP BY PatientPersonalInfo.Email
                 ORDER BY MIN(PatientAppointments.ApptDate)
                 ";
-            List<string> emailsList = Client.GetList<string>(strSQL);
-            return emailsList;
+            return Client.GetList<string>(strSQL);
         }
 
         public void Register(int nPatientId, AspireInterface aspireInterface)

@@ -124,8 +124,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?RefillRequestGuid", strRefillRequestGuid },
             };
 
-            DataRow cDataRow = Client.GetDataRow(cQuery, cParameters);
-            return cDataRow;
+            return Client.GetDataRow(cQuery, cParameters);
         }
         /// <summary>
         /// Lists the logged-in user's pending messages. The inner-style filter on Providers.UserId
@@ -169,8 +168,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?userid", Client.LoggedUserId },
             };
 
-            DataSet cDataSet = Client.GetDataSet(cQuery, cParameters);
-            return cDataSet;
+            return Client.GetDataSet(cQuery, cParameters);
         }
         /// <summary>
         /// Returns refill request guids that still need work. Either no response has been recorded
@@ -192,8 +190,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?dtDate", dtDate }
             };
 
-            DataSet cDataSet = Client.GetDataSet(cQuery, cParameters);
-            return cDataSet;
+            return Client.GetDataSet(cQuery, cParameters);
         }
         /// <summary>
         /// Counts the same rows GetByUserId lists, using the same provider-user filter, so the two

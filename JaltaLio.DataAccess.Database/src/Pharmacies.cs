@@ -100,8 +100,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?nPharmacyId", nPharmacyId }
             };
 
-            DataSet cDataSet = Client.GetDataSet(strQuery, cParameters);
-            return cDataSet;
+            return Client.GetDataSet(strQuery, cParameters);
         }
         /// <summary>
         /// The database write comes first and both caches are refreshed after it. If the insert

@@ -68,8 +68,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?pharmacyGuid", strPharmacyGuid }
             };
 
-            DataSet cDataSet = Client.GetDataSet(strQuery, cParameters);
-            return cDataSet;
+            return Client.GetDataSet(strQuery, cParameters);
         }
         public DataRow GetByPharmacyGuid(string strPharmacyGuid)
         {
@@ -84,8 +83,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?pharmacyGuid", strPharmacyGuid }
             };
 
-            DataRow cDataRow = Client.GetDataRow(cQuery, cParameters);
-            return cDataRow;
+            return Client.GetDataRow(cQuery, cParameters);
         }
         /// <summary>
         /// Never returns null: a missing match gives an empty string. Callers cannot tell "not

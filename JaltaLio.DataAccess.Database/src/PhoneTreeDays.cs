@@ -20,8 +20,7 @@ namespace JaltaLio.DataAccess.Database
                             FROM PhoneTreeDays
                             WHERE deleteduserid = 0";
 
-            DataSet cDataSet = Client.GetDataSet(cQuery);
-            return cDataSet;
+            return Client.GetDataSet(cQuery);
         }
     }
 }

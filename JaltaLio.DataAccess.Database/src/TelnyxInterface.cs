@@ -120,8 +120,7 @@ namespace JaltaLio.DataAccess.Database
         public NumberOrder GetOrderPhoneNumber(string id)
         {
             var numberOrderService = new NumberOrderService();
-            var numberOrder = numberOrderService.Get(id);
-            return numberOrder;
+            return numberOrderService.Get(id);
         }
 
         public string Send(string from, string to, string body)

@@ -198,8 +198,7 @@ namespace JaltaLio.DataAccess.Database
                     {"?TreatmentPlanId", id}
                 };
 
-            DataTable dt = this.Client.GetDataTable(strSQL, paramsDB);
-            return dt;
+            return this.Client.GetDataTable(strSQL, paramsDB);
         }
     }
 }
