@@ -385,7 +385,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?endDate", dtEndDate.AddDays(1)}
             };
 
-            return Client.GetDataSet(strSql, dParams, 30, true);
+            return Client.GetDataSet(strSql, dParams, DataAccessObject.DEFAULT_TIMEOUT, true);
         }
 
         /// <summary>

@@ -30,8 +30,8 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientChargeDetailId", nPatientChargeDetailId }
             };
 
-            // The final argument is passed as 30 to Client.GetDataSet.
-            return Client.GetDataSet(strQuery, parameters, 30);
+            // The final argument passes the default command timeout, 30 seconds, to Client.GetDataSet.
+            return Client.GetDataSet(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?patientchargedetailId", nPatientChargeDetailId }
             };
 
-            return Client.GetDataSet(strQuery, parameters, 30);
+            return Client.GetDataSet(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
     }
 }

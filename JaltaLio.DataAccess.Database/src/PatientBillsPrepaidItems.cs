@@ -65,7 +65,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The table is named so that callers can read it as
             // Tables["PatientBillsPrepaidItems"].
-            return Client.GetDataSet(strQuery, dictParams, 30, null, null, "PatientBillsPrepaidItems");
+            return Client.GetDataSet(strQuery, dictParams, DataAccessObject.DEFAULT_TIMEOUT, null, null, "PatientBillsPrepaidItems");
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataSet(strQuery, dictionaryParameters, 30, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
+            return Client.GetDataSet(strQuery, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientBillId", nPatientBillId }
             };
 
-            return Client.GetDataSet(strQuery, dictionaryParameters, 30, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
+            return Client.GetDataSet(strQuery, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
         }
 
         public DataSet GetRedeemedByPatientBillsPrepaidItemId(int nPatientBillsPrepaidItemId)
@@ -97,7 +97,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientBillsPrepaidItemId", nPatientBillsPrepaidItemId }
             };
 
-            return Client.GetDataSet(strQuery, dictionaryParameters, 30, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
+            return Client.GetDataSet(strQuery, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, null, null, new string[] { "PatientBillsPrepaidItemsDetails" });
         }
 
         /// <summary>

@@ -236,7 +236,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?BillQuoteFlag", nBillQuoteFlag }
             };
 
-            return Client.GetDataSet(strSql, parameters, 30);
+            return Client.GetDataSet(strSql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public int InsertRefund(int nPatientBillQuoteId, int nBillQuoteFlag, int nPatientChargeDetailId, int nChargeTypeId, int nProcedureProductId, double dQuantity, double dTotalPrice, double dTotalDiscount, double dTotalFee, int nExpnumhours,

@@ -26,7 +26,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?billquoteflag", nBillQuoteFlag }
                                                     };
 
-            return Client.GetDataSet(strQuery, parameters, 30);
+            return Client.GetDataSet(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Copying onto an id that already has totals adds duplicate rows for the same charge
             // types.
-            return Client.Execute(strQuery, parameters, 30);
+            return Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?billquoteflag", nBillQuoteFlag }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?billquoteflag", nBillQuoteFlag }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?currentuserid2", Client.LoggedUserId }
                                                     };
 
-            return Client.GetDataSet(strQuery, parameters, 30);
+            return Client.GetDataSet(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?patientid", nPatientId }
                                                     };
 
-            return Client.GetDataSet(strQuery, parameters, 30);
+            return Client.GetDataSet(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The value from Client.Execute is returned as the new charge's id, and Copy uses it
             // as the parent id for the copied procedures.
-            return Client.Execute(strQuery, parameters, 30, false);
+            return Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?patientchargeid", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?PatientChargeId", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?MarkAsSent", true }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?patientChargeid", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?patientChargeid", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace JaltaLio.DataAccess.Database
                                             { "?patientchargeid", nPatientChargeId }
                                         };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?patientchargeid", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
         
         /// <summary>
@@ -634,7 +634,7 @@ namespace JaltaLio.DataAccess.Database
                                                         { "?nPatientChargeId", nPatientChargeId }
                                                     };
 
-            Client.Execute(strQuery, parameters, 30);
+            Client.Execute(strQuery, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
     }
 }

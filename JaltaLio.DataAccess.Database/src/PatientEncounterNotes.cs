@@ -52,7 +52,7 @@ namespace JaltaLio.DataAccess.Database
             };
             // The trailing 30 is passed to GetDataSet along with the query; the list query joins
             // five tables across all notes.
-            return Client.GetDataSet(strSql, parameters, 30);
+            return Client.GetDataSet(strSql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?PatientId", nPatientId}
             };
-            return Client.GetDataSet(strSql, parameters, 30);
+            return Client.GetDataSet(strSql, parameters, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>

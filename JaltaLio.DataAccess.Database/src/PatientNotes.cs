@@ -110,7 +110,7 @@ namespace JaltaLio.DataAccess.Database
 			};
 			
 			// The third argument, 30, is passed through to GetDataSet unchanged.
-			return Client.GetDataSet(strSQL, objSQLParams, 30);
+			return Client.GetDataSet(strSQL, objSQLParams, DataAccessObject.DEFAULT_TIMEOUT);
 		}
 
 
@@ -125,7 +125,7 @@ namespace JaltaLio.DataAccess.Database
 				{"?PatientTreatmentPlanId",nPatientTreatmentPlanId}
 			};
 
-			return Client.GetDataSet(strSQL, objSQLParams, 30);
+			return Client.GetDataSet(strSQL, objSQLParams, DataAccessObject.DEFAULT_TIMEOUT);
 		}
 
 		//  

@@ -98,7 +98,7 @@ namespace JaltaLio.DataAccess.Database
             };    
             // Parameters are bound by name, so the ?PatientPreCertificationId key must match the
             // placeholder in the SQL.
-            return Client.GetDataSet(strSQL, sqlParameters, commandTimeout: 30);
+            return Client.GetDataSet(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nPrecertificationId", nPrecertificationId}
             };
 
-            return Client.GetDataSet(strSQL, sqlParameters, commandTimeout: 30);
+            return Client.GetDataSet(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace JaltaLio.DataAccess.Database
 
             // AddProcedure treats this return value as the new procedure id and passes it to
             // tracing.
-            return Client.Execute(strSQL, sqlParameters, commandTimeout: 30);
+            return Client.Execute(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?ShortDescription", strShortDescription  }
             };
 
-            Client.Execute(strSQL, sqlParameters, commandTimeout: 30);
+            Client.Execute(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -508,7 +508,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?nDiagCode", nDiagCode  }
             };
 
-            Client.Execute(strSQL, sqlParameters, commandTimeout: 30);
+            Client.Execute(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?nPatientPreCertificationProcedureId", nPatientPreCertificationProcedureId  }
             };
 
-            Client.Execute(strSQL, sqlParameters, commandTimeout: 30);
+            Client.Execute(strSQL, sqlParameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>

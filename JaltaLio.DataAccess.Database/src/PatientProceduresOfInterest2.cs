@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?ProcedureCategoryId", nProcedureCategoryId }
                 };
 
-            return Client.Execute(strSQL, dictionaryParameters, 30, false);
+            return Client.Execute(strSQL, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         public void Delete(int nPatientId, int nProcedureCategoryId)
@@ -34,7 +34,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?ProcedureCategoryId", nProcedureCategoryId }
                 };
 
-            Client.Execute(strSQL, dictionaryParameters, 30, false);
+            Client.Execute(strSQL, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?patientid", nPatientId }
                 };
 
-            Client.Execute(strSQL, dictionaryParameters, 30, false);
+            Client.Execute(strSQL, dictionaryParameters, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         public DataRow GetByPatientAndProcedureCategory(int nPatientId, int nProcedureCategoryId)

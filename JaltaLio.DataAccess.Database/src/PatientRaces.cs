@@ -22,7 +22,7 @@ namespace JaltaLio.DataAccess.Database
                             WHERE PatientRaces.PatientId = ?PatientId";
 
             Dictionary<string, object> keyParams = new Dictionary<string, object> {{"?PatientId", nPatientId}};
-            return Client.GetDataSet(strQuery, keyParams, 30);
+            return Client.GetDataSet(strQuery, keyParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace JaltaLio.DataAccess.Database
 
             string strQuery = "SELECT * FROM PatientRaces WHERE PatientId = ?PatientId";
             Dictionary<string, object> paramDic = new Dictionary <string, object>{{"?PatientId", nPatientId}};
-            DataSet dsPatientRaces = Client.GetDataSet(strQuery, paramDic, 30);
+            DataSet dsPatientRaces = Client.GetDataSet(strQuery, paramDic, DataAccessObject.DEFAULT_TIMEOUT);
             if (dsPatientRaces != null && dsPatientRaces.Tables.Count > 0)
             {
                 foreach(DataRow dtrRace in dsPatientRaces.Tables[0].Rows)

@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Database
                                 AND Patients.DeletedUserId = 0
                             ORDER BY Patients.LastName, Patients.FirstName;";
             Dictionary<string, object> keyParams = new Dictionary<string, object> { { "?patientid", nPatientId } };
-            return Client.GetDataSet(strQuery, keyParams, 30);
+            return Client.GetDataSet(strQuery, keyParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> paramDic = new Dictionary<string, object>
                                                       {
                                                       };
-            return Client.GetDataSet(strQuery, paramDic, 30);
+            return Client.GetDataSet(strQuery, paramDic, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Every row carries the same NextActionDate value, which is the plan-level date in
             // short-date form, not a per-step date.
-            return Client.GetDataSet(query, parameters, commandTimeout: 30);
+            return Client.GetDataSet(query, parameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
          
         }
         /// <summary>
@@ -140,7 +140,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> parameters = new Dictionary<string, object>()
             {};
 
-            return Client.GetDataSet(query, parameters, commandTimeout: 30);
+            return Client.GetDataSet(query, parameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public DataSet GetPendingSteps()
@@ -216,7 +216,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?patienttreatmentplanid", nPatientTreatmentPlanId }
             };
 
-            return Client.GetDataSet(query, parameters, commandTimeout: 30);
+            return Client.GetDataSet(query, parameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public DataRow GetNextByPatientTreatmentPlanId(int nPatientTreatmentPlanID)
@@ -308,7 +308,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nStepOn = -1;
 
-            DataSet ds = Client.GetDataSet(query, parameters, commandTimeout: 30);
+            DataSet ds = Client.GetDataSet(query, parameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             if (ds != null && ds.Tables.Count > 0)
             {
                 foreach (DataRow row in ds.Tables[0].Rows)
@@ -331,7 +331,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?patienttreatmentplanid", nPatientTreatmentPlanId }
             };
-            DataSet ds = Client.GetDataSet(query, parameters, commandTimeout: 30);
+            DataSet ds = Client.GetDataSet(query, parameters, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             if (ds != null && ds.Tables.Count > 0)
             {
                 foreach (DataRow row in ds.Tables[0].Rows)

@@ -37,7 +37,7 @@ namespace JaltaLio.DataAccess.Database
 				["?name"] = "%" + name + "%",
 				["?state"] = "%" + state + "%",
 			};
-			return Client.GetDataSet(sql, args, 30, null, true);
+			return Client.GetDataSet(sql, args, DataAccessObject.DEFAULT_TIMEOUT, null, true);
 		}
 
 		public DataTable GetLabCorpPayerCodesByIds(List<string> lstIds)

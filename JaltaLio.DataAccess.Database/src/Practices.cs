@@ -403,7 +403,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?CloudPracticeId", cloudPracticeId}
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         public DataSet GetDataSetByMembershipUserName(string membershipUserName)
         {
@@ -415,7 +415,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?MembershipUserName", membershipUserName}
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         /// <summary>
         /// Looks up a practice by membership user name, cloud practice id or both. When both are
@@ -843,7 +843,7 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetTimeZones()
         {
             string query = "SELECT name FROM mysql.time_zone_name WHERE name NOT LIKE 'right/%' AND name NOT LIKE 'posix/%';";
-            return Client.GetDataSet(query, null, 30, null, true);
+            return Client.GetDataSet(query, null, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         /// <summary>
         /// Returns the database server's clock, which can differ from the web server's
@@ -1922,7 +1922,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?JaltaLio", "JaltaLio" },
                 { "?SortableName", "00007.00000.00215.00001"}
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         /// <summary>
         /// Selects enabled cloud practices with authentication on that need the given step run.
@@ -1952,7 +1952,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?step", step },
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         /// <summary>
         /// Stamps the logged-in practice as done for GetToUpdateMPNPlus. The database clock is
@@ -1965,7 +1965,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?PracticeId", Client.LoggedPracticeId },
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         public DataSet GetToSyncOnlineBooking()
         {
@@ -1991,7 +1991,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?JaltaLio", "JaltaLio" },
                 { "?SortableName", "00007.00000.00212.00001"}
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         public void UpdateOnlineBookingLastSynchedAsCurrentDate()
         {
@@ -2000,7 +2000,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?PracticeId", Client.LoggedPracticeId },
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         /// <summary>
         /// Passing a date in 2000 or earlier puts the practice back into GetToSyncOnlineBooking.
@@ -2013,7 +2013,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?OnlineBookingLastSynched", dateTime},
                 { "?PracticeId", Client.LoggedPracticeId },
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         /// <summary>
         /// Same selection as GetToSyncOnlineBooking, for the authentication sync, with a minimum
@@ -2043,7 +2043,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?JaltaLio", "JaltaLio" },
                 { "?SortableName", "00007.00000.00215.00001"}
             };
-            return Client.GetDataSet(query, parameters, 30, null, true);
+            return Client.GetDataSet(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, null, true);
         }
         public void UpdateAuthenticationLastSynchedAsCurrentDate()
         {
@@ -2052,7 +2052,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?PracticeId", Client.LoggedPracticeId },
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         /// <summary>
         /// Passing a date in 2000 or earlier puts the practice back into GetToSyncAuthentication.
@@ -2065,7 +2065,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?AuthenticationLastSynched", dateTime},
                 { "?PracticeId", Client.LoggedPracticeId },
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         /// <summary>
         /// Returns the licence key of the logged-in practice, or an empty string when it has no
@@ -2444,7 +2444,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?practiceId", nPracticeId },
                     { "?logo", logo }
                 };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         private void updateLogo(int nId, byte[] logo)
         {
@@ -2454,7 +2454,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?logo", logo },
                     { "?id", nId },
                 };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         /// <summary>
         /// True when the membership user holds the named role, by exact name match; an unknown user
@@ -2514,7 +2514,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?RoleName", strRoleName}
             };
-            return Client.Execute(query, parameters, 30, false, null, true);
+            return Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         private int insertMembershipUsersInRoles(int nMembershipUserId, int nRoleId)
         {
@@ -2524,7 +2524,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?UserId", nMembershipUserId},
                 { "?RoleId", nRoleId}
             };
-            return Client.Execute(query, parameters, 30, false, null, true);
+            return Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         private void deleteMembershipUsersInRoles(int nMembershipUserId, int nRoleId)
         {
@@ -2534,7 +2534,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?UserId", nMembershipUserId},
                 { "?RoleId", nRoleId}
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
         private int getMembershipUserIdByMembershipUserName(string strMembershipUserName)
         {
@@ -2627,7 +2627,7 @@ namespace JaltaLio.DataAccess.Database
                     { "?Enabled", bMyJaltaLioAutoSyncEnable },
                     { "?LastUpdatedUserName", userName }
             };
-            Client.Execute(query, parameters, 30, false, null, true);
+            Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public bool ExistMyJaltaLioAutoSyncByPracticeId(int nPracticeId)

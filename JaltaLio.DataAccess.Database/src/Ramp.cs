@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?id", nId },
                 { "?developerUserName", strDeveloperUserName }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdatePracticeRequestLimits(int nId, int nRequestLimit, int nRampRequestLimitHours, int nRequestLimitSeconds)
@@ -93,7 +93,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?requestLimitSeconds", nRequestLimitSeconds },
                 { "?noRequestLimitDate", nRequestLimit == 1 ? DateTime.Now.AddHours(nRampRequestLimitHours) : new DateTime(2000, 1, 1) }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdatePracticeRequestLimitById(int nId, int nRequestLimit, DateTime dtNoRequestLimitDate)
@@ -109,7 +109,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Id", nId }
 
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdatePracticeLockUserById(int nId, bool bLockUser)
@@ -121,7 +121,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?Id", nId }
 
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         #endregion
@@ -152,7 +152,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?name", name },
                 { "?disabled", disabled }
             };
-            return Client.Execute(qry, param, 30, false, null, true);
+            return Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private void updateRefSource(int id, int practiceId, int refSourceId, int refSourceObjId, string name, bool disabled)
@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?disabled", disabled },
                 { "?id", id }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private int getRefSourceId(int practiceId, int refSourceId, int refSourceObjId)
@@ -196,7 +196,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PracticeId", practiceId },
                 { "??ids", ids }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private int insertProcedureOfInterest(int practiceId, int procedureOfInterestId, string name, bool disabled)
@@ -209,7 +209,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?name", name },
                 { "?disabled", disabled }
             };
-            return Client.Execute(qry, param, 30, false, null, true);
+            return Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private void updateProcedureOfInterest(int id, int practiceId, int procedureOfInterestId, string name, bool disabled)
@@ -223,7 +223,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?disabled", disabled },
                 { "?id", id }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private int getProcedureOfInterestId(int practiceId, int procedureOfInterestId)
@@ -251,7 +251,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PracticeId", practiceId },
                 { "??ids", ids }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?membershipUserName", strMembershipUserName },
                 { "?disabled", bDisabled }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         private void updatePractice(int nId, string strPracticeName, string strMembershipUserName, bool bDisabled)
@@ -358,7 +358,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?membershipUserName", strMembershipUserName },
                 { "?disabled", bDisabled }
             };
-            Client.Execute(qry, param, 30, false, null, true);
+            Client.Execute(qry, param, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
 

@@ -135,7 +135,7 @@ namespace JaltaLio.DataAccess.Database
             // The "??" prefix marks a list parameter expanded into the IN clause.
             Dictionary<string, object> dicParams = new Dictionary<string, object>() { { "?StartDate", dtStartDate }, { "?EndDate", dtEndDate }, { "??Status", lStatus } };
 
-            return Client.GetDataSet(strSql, dicParams, 30);
+            return Client.GetDataSet(strSql, dicParams, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?ordernum", nOrderNum }
             };
 
-            var result = this.Client.Execute(query, parameters, 30, false, null, null);
+            var result = this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             // Every change refreshes the cached data set and clears the shared cache, so that Get
             // sees the new rows. The shared cache is cleared only when a cache client exists.
@@ -48,7 +48,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?oldordernum", nOrderNum - 1 },
                 { "?id", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             query = "UPDATE RoleWorkflowDocumentViews SET OrderNum=?ordernum WHERE WorkflowDocumentViewId=?workflowdocumentviewid AND RoleId=?id";
             parameters = new Dictionary<string, object>
@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?workflowdocumentviewid", nWorkflowDocumentViewID },
                 { "?id", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             this.Client.DataSetCaching.Update("RoleWorkflowDocumentViews");
             this.Client.CacheClient?.ClearCache("RoleWorkflowDocumentViews");
@@ -74,7 +74,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?oldordernum", nOrderNum + 1 },
                 { "?id", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             query = "UPDATE RoleWorkflowDocumentViews SET OrderNum=?ordernum WHERE WorkflowDocumentViewId=?workflowdocumentviewid AND RoleId=?id";
             parameters = new Dictionary<string, object>
@@ -83,7 +83,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?workflowdocumentviewid", nWorkflowDocumentViewID },
                 { "?id", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             this.Client.DataSetCaching.Update("RoleWorkflowDocumentViews");
             this.Client.CacheClient?.ClearCache("RoleWorkflowDocumentViews");
@@ -97,7 +97,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?workflowdocumentviewid", nWorkflowDocumentViewID },
                 { "?roleid", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             // Closes the gap left by the deleted row so the role's positions stay consecutive.
             // nOrderNum must be the deleted row's position. With positions 1 to 4 and 2 deleted, 3
@@ -108,7 +108,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?ordernum", nOrderNum },
                 { "?roleid", nRoleID }
             };
-            this.Client.Execute(query, parameters, 30, false, null, null);
+            this.Client.Execute(query, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             this.Client.DataSetCaching.Update("RoleWorkflowDocumentViews");
             this.Client.CacheClient?.ClearCache("RoleWorkflowDocumentViews");

@@ -78,7 +78,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?endDate", dtEndDate}
             };
             // The timeout given here is 30, as in every call in this class.
-            return base.Client.GetDataSet(strQuery, dicParameters, 30, null, null);
+            return base.Client.GetDataSet(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, null, null);
         }
 
         public int Insert(DateTime? dtStartDate,
@@ -124,7 +124,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             // Execute's return value is passed back as the new block's id.
-            int nScheduleBlocId = base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            int nScheduleBlocId = base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             // Every write refreshes the DataSet cache and clears the cache client under the same
             // key, so the next Get reads the changed rows.
@@ -179,7 +179,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?AllFacilities", bAllFacilities}
             };
 
-            base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             Client.DataSetCaching.Update("ScheduleBlock");
             Client.CacheClient?.ClearCache("ScheduleBlock", null);
@@ -200,7 +200,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?scheduleblockid", nScheduleBlockId}
             };           
             
-            base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             Client.DataSetCaching.Update("ScheduleBlock");
             Client.CacheClient?.ClearCache("ScheduleBlock", null);
@@ -219,7 +219,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?scheduleblockid", nScheduleBlockId}
             };
 
-            base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             Client.DataSetCaching.Update("ScheduleBlock");
             Client.CacheClient?.ClearCache("ScheduleBlock", null);
@@ -266,7 +266,7 @@ namespace JaltaLio.DataAccess.Database
                 WHERE ApptResourceScheduleBlock.`rangemaxoccurrences` > 0
                   AND ScheduleBlock.EndDate = DATE('8888-12-31')
                 GROUP BY ScheduleBlock.Id;";
-            return base.Client.GetDataSet(strQuery, null, 30, null, null);
+            return base.Client.GetDataSet(strQuery, null, DataAccessObject.DEFAULT_TIMEOUT, null, null);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?EndDate", dtEndDate},
                 {"?scheduleblockid", nScheduleBlockId}
             };
-            base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             Client.DataSetCaching.Update("ScheduleBlock");
             Client.CacheClient?.ClearCache("ScheduleBlock", null);
@@ -324,7 +324,7 @@ namespace JaltaLio.DataAccess.Database
                 WHERE ScheduleBlock.EndDate = DATE('8889-12-31')
                   AND ApptResourceScheduleBlock.Duration > 0
                 GROUP BY ScheduleBlock.Id;";
-            return base.Client.GetDataSet(strQuery, null, 30, true, null);
+            return base.Client.GetDataSet(strQuery, null, DataAccessObject.DEFAULT_TIMEOUT, true, null);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace JaltaLio.DataAccess.Database
             };
             // The id returned here is the key for the link copies below. The link rows must be
             // inserted after the block row exists.
-            int nNewScheduleBlockId = base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            int nNewScheduleBlockId = base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             strQuery = @"
                 INSERT INTO ScheduleBlockFacilities (scheduleblockid, facilityid) SELECT ?newscheduleblockid, facilityid FROM ScheduleBlockFacilities WHERE scheduleblockid = ?scheduleblockid;
@@ -374,7 +374,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?scheduleblockid", nScheduleBlockId}
             };
 
-            base.Client.Execute(strQuery, dicParameters, 30, false, null, null);
+            base.Client.Execute(strQuery, dicParameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, null);
 
             Client.DataSetCaching.Update("ScheduleBlock");
             Client.CacheClient?.ClearCache("ScheduleBlock", null);

@@ -3641,7 +3641,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?PatientId", PatientId },
             };
 
-            DataSet ds = Client.GetDataSet(strSql, ParametersHashTable, 30);
+            DataSet ds = Client.GetDataSet(strSql, ParametersHashTable, DataAccessObject.DEFAULT_TIMEOUT);
 
             SchedulingPatientAppointmentsHistoryWidgetsResponse getAppointmentsHistoryWidgetsResponse = new SchedulingPatientAppointmentsHistoryWidgetsResponse
             {

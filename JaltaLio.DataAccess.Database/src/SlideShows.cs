@@ -19,7 +19,7 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetForComboBox()
         {
             const string strSQL = "SELECT * FROM SlideShows ORDER BY Title";
-            return (Client.GetDataSet(strSQL, null, 30));
+            return (Client.GetDataSet(strSQL, null, DataAccessObject.DEFAULT_TIMEOUT));
         }
 
         public DataRow GetById(int nSlideShowId)
@@ -46,7 +46,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?title", strTitle}
             };
-            return (Client.Execute(strSQL, dictParams, 30, false));
+            return (Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false));
         }
 
         public void Update(int nSlideShowId, string strTitle)            
@@ -57,7 +57,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?title", strTitle},
                 {"?slideshowid", nSlideShowId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?bClearClientArea", bClearClientArea},
                 {"?nDefaultSize", nDefaultSize}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nHeightCanvas", nHeightCanvas},
                 {"?nWidthCanvas", nWidthCanvas}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nHeight", nHeight},
                 {"?nWidth", nWidth}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetAllIds()
         {
             const string strSQL = "SELECT SlideShowId FROM SlideShows";
-            return Client.GetDataSet(strSQL, null, 30);
+            return Client.GetDataSet(strSQL, null, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?SlideShowId", nSlideShowId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         #endregion
@@ -225,7 +225,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?slideshowid", nSlideShowId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
         #endregion
     }

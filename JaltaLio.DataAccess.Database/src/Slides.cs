@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?slideshowid", nSlideShowId}
             };
-            return (Client.GetDataSet(strSQL, dictParams, 30));
+            return (Client.GetDataSet(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT));
         }
 
         public DataRow GetById(int nSlideId)
@@ -58,7 +58,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?showtime", nShowTime},
                 {"?ordernum", nOrderNum}
             };
-            return Client.Execute(strSQL, dictParams, 30, false);
+            return Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         public void Update(int nSlideId, string strTitle, int nStyle, int nTransition, int nShowTime)
@@ -72,7 +72,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?showtime", nShowTime},
                 {"?slideid", nSlideId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         public void Delete(int nSlideId)
@@ -88,7 +88,7 @@ namespace JaltaLio.DataAccess.Database
         public DataSet GetAllIds()
         {
             const string strSQL = "SELECT SlideId FROM Slides";
-            return Client.GetDataSet(strSQL, null, 30);
+            return Client.GetDataSet(strSQL, null, DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public byte[] GetSlideById(int nSlideId)
@@ -188,7 +188,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?slideid", nSlideId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
 
         private void deleteBySlideShowId(int nSlideShowId)
@@ -198,7 +198,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?slideshowid", nSlideShowId}
             };
-            Client.Execute(strSQL, dictParams, 30, false);
+            Client.Execute(strSQL, dictParams, DataAccessObject.DEFAULT_TIMEOUT, false);
         }
         #endregion
     }

@@ -14,17 +14,17 @@ namespace JaltaLio.DataAccess.Database
         {
             // The parameter key differs in case from ?Content in the SQL; it binds only if the
             // provider matches names case-insensitively.
-            return Client.Execute("INSERT INTO {SharedTablesPrefix}TelnyxEvents (Content, CreatedDate, Processed, ProcessedDate) VALUES (?Content, NOW(), 0, NOW())", new System.Collections.Generic.Dictionary<string, object>() { { "?content", content } }, 30, false, null, true);
+            return Client.Execute("INSERT INTO {SharedTablesPrefix}TelnyxEvents (Content, CreatedDate, Processed, ProcessedDate) VALUES (?Content, NOW(), 0, NOW())", new System.Collections.Generic.Dictionary<string, object>() { { "?content", content } }, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdateAsProcessed(int id)
         {
-            Client.Execute("UPDATE {SharedTablesPrefix}TelnyxEvents SET Processed = 1, ProcessedDate = NOW() WHERE Id = ?id", new System.Collections.Generic.Dictionary<string, object>() { { "?id", id } }, 30, false, null, true);
+            Client.Execute("UPDATE {SharedTablesPrefix}TelnyxEvents SET Processed = 1, ProcessedDate = NOW() WHERE Id = ?id", new System.Collections.Generic.Dictionary<string, object>() { { "?id", id } }, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdateAsError(int id, string errorMessage)
         {
-            Client.Execute("UPDATE {SharedTablesPrefix}TelnyxEvents SET Processed = 1, ProcessedDate = NOW(), Error = 1, ErrorMessage = ?errorMessage  WHERE Id = ?id", new System.Collections.Generic.Dictionary<string, object>() { { "?id", id }, { "?errorMessage", errorMessage } }, 30, false, null, true);
+            Client.Execute("UPDATE {SharedTablesPrefix}TelnyxEvents SET Processed = 1, ProcessedDate = NOW(), Error = 1, ErrorMessage = ?errorMessage  WHERE Id = ?id", new System.Collections.Generic.Dictionary<string, object>() { { "?id", id }, { "?errorMessage", errorMessage } }, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void Delete()

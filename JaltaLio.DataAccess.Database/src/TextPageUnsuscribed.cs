@@ -28,7 +28,7 @@ namespace JaltaLio.DataAccess.Database
         {
             // REPLACE deletes and reinserts the pair, so every call resets UnsubscribedDate to now
             // even when the flag did not change.
-            Client.Execute("REPLACE INTO {SharedTablesPrefix}TextPageUnsuscribed (Sender, Receiver, Unsuscribed, UnsubscribedDate, Invalid) VALUES (?sender, ?receiver, ?unsuscribed, NOW(), ?invalid)", new Dictionary<string, object> { { "?sender", sender }, { "?receiver", receiver }, { "?unsuscribed", unsuscribed }, { "?invalid",invalid} }, 30, false, null, true);
+            Client.Execute("REPLACE INTO {SharedTablesPrefix}TextPageUnsuscribed (Sender, Receiver, Unsuscribed, UnsubscribedDate, Invalid) VALUES (?sender, ?receiver, ?unsuscribed, NOW(), ?invalid)", new Dictionary<string, object> { { "?sender", sender }, { "?receiver", receiver }, { "?unsuscribed", unsuscribed }, { "?invalid",invalid} }, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
     }
 }

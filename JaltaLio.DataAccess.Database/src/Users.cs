@@ -31,7 +31,7 @@ namespace JaltaLio.DataAccess.Database
                         FROM Users
                         WHERE Disabled = 0
                         ORDER BY Name";
-            return Client.GetDataSet(strQuery, commandTimeout: 30);
+            return Client.GetDataSet(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public bool IsDisabledAssignedToId(int nAssignedToId)
@@ -113,7 +113,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strQuery = "SELECT UserId FROM Users WHERE !ISNULL(Signature)";
 
-            return Client.GetDataSet(strQuery, commandTimeout: 30);
+            return Client.GetDataSet(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace JaltaLio.DataAccess.Database
         {
             string strQuery = "SELECT UserId FROM Users WHERE !ISNULL(EmailNowSignature)";
 
-            return Client.GetDataSet(strQuery, commandTimeout: 30);
+            return Client.GetDataSet(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public DataRow GetById(int id)
@@ -212,7 +212,7 @@ namespace JaltaLio.DataAccess.Database
                 "where username != 'admin' and email !='' and disabled = 0 " +
                 "order by username";
 
-            return Client.GetDataSet(strQuery, commandTimeout: 30);
+            return Client.GetDataSet(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         ///<summary>
@@ -231,7 +231,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?PracticeName", strPracticeName},
                 {"?Username", strUserName}
             };
-            DataSet dsResult = Client.GetDataSet(strQuery.ToString(), dParams, commandTimeout: 30);
+            DataSet dsResult = Client.GetDataSet(strQuery.ToString(), dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             dsResult.Tables[0].TableName = "Practices";
             dsResult.Tables[1].TableName = "Users";
 
@@ -366,7 +366,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?UserId", nUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public void DeleteEmailNowSignatureById(int nUserId)
@@ -376,7 +376,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?UserId", nUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public int GetIdByUsername(string username)
@@ -431,7 +431,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The value returned by Execute is taken as the new user's id and passed on to the
             // appointment view setup.
-            int nUserId = Client.Execute(strQuery, dParams, commandTimeout: 30);
+            int nUserId = Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             // Every write to Users refreshes the dataset cache and clears the shared cache, so
             // other readers do not keep stale user rows. Methods that skip these two calls leave
             // the cached Users data unchanged.
@@ -514,7 +514,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?SMTPPassword", strSMTPPassword},
                 {"?UseEmailAsOutgoingEmail", bUseEmailAsOutgoingEmail}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -560,7 +560,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?allowIphone", bAllowIphone},
                 {"?allowIpad", bAllowIpad}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -584,7 +584,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?limitprovideraccessrights", bLimitProviderAccessRights},
                 {"?limitproviderreportdata", bLimitProviderReportData}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -608,7 +608,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?limitfacilityaccessrights", bLimitFacilityAccessRights},
                 {"?limitfacilityreportdata", bLimitFacilityReportData}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -644,7 +644,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?TelehealthLastName", strTelehealthLastName},
                 {"?TelehealthEmailAddress", strTelehealthEmailAddress}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -734,7 +734,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", nUserId},
                 { "?passwordHash", Client.PasswordHashes ? PasswordHash.CreateHash(strPassword) : ""}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -749,7 +749,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", nUserId},
                 { "?passwordHash", Client.PasswordHashes ? PasswordHash.CreateHash(strPassword) : ""}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -777,7 +777,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", Client.LoggedUserId},
                 {"?defaultSchedulerPrinter", strDefaultSchedulerPrinter}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -790,7 +790,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", Client.LoggedUserId},
                 {"?defaultSchedulerReport", nReportId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -803,7 +803,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", Client.LoggedUserId},
                 {"?defaultfavoriteid", nDefaultFavoriteId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -819,7 +819,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?userid", nUserID},
                 {"?isEnrolled", isEnrolled }
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -832,7 +832,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", nUserId},
                 {"?bEnableTimeClock", bEnableTimeClock }
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -856,7 +856,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?EmailNowSignatureStorageId", 0}
             };
 
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -874,7 +874,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?SignatureStorageId", 0}
             };
 
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1222,7 +1222,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?userId", nUserId }
             };
 
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public void UpdateReleaseNotesNoShow(bool bReleaseNotesNoShow)
@@ -1233,7 +1233,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?releasenotesnoshow" , bReleaseNotesNoShow},
                 {"?userid" , Client.LoggedUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public void UpdateTermsAndConditionsAgree(bool bTermsAndConditionsAgree)
@@ -1244,7 +1244,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?termsandconditionsagree" , bTermsAndConditionsAgree},
                 {"?userid" , Client.LoggedUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
 
             // Agreeing to the terms also sets the last upgrade check to 1900-01-01 and clears
             // release-notes-no-show. This resets the logged user's upgrade prompts.
@@ -1258,7 +1258,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?userid" , Client.LoggedUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1282,7 +1282,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?releasenotesnoshow" , bReleaseNotesNoShow},
                 {"?userid" , Client.LoggedUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -1302,7 +1302,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     // Adding new columns could cause an error, but only for the first upgrade of the user
                     string strQuery = "UPDATE users SET termsandconditionsagree = 0;";
-                    Client.Execute(strQuery, commandTimeout: 30);
+                    Client.Execute(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
                 }
                 catch { }
             }
@@ -1334,7 +1334,7 @@ namespace JaltaLio.DataAccess.Database
                 dParams.Add("?UserId", nUserId);
             }
 
-            return Client.GetDataSet(strQuery, dParams, commandTimeout: 30);
+            return Client.GetDataSet(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         public void CloseOpenedRecords(string strComputerName)
@@ -1357,7 +1357,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 {"?userid" , nUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
 
             return HasAssignments(nUserId);
         }
@@ -1411,7 +1411,7 @@ namespace JaltaLio.DataAccess.Database
             int nCount = 0;
 
             // All four counts are added up, so any single open item makes the result true.
-            foreach (DataTable dtData in Client.GetDataSet(strQuery, dParams, commandTimeout: 30).Tables)
+            foreach (DataTable dtData in Client.GetDataSet(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT).Tables)
             {
                 foreach (DataRow drData in dtData.Rows)
                 {
@@ -1469,7 +1469,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?nNewUserId", nNewUserId}
             };
 
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
         }
 
         /// <summary>
@@ -1493,7 +1493,7 @@ namespace JaltaLio.DataAccess.Database
             // The key is stored before the Users row is updated. If the update then fails, the key
             // is kept.
             Client.UsersGoToMeeting.UpdateKey(nUserId, strKey);
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1520,7 +1520,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?TelehealthEmailAddress", strEmail},
                 {"?userid", nUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1569,7 +1569,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?EmailServerId", nEmailServerId},
                 {"?userid" , nUserId}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1757,7 +1757,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?autotimeout", nAutoTimeout},
                 {"?communicationAdmin", bCommunicationAdmin}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1770,7 +1770,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?id", nUserId},
                 {"?HasCognito", bHasCognito}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1782,7 +1782,7 @@ namespace JaltaLio.DataAccess.Database
         public void ResetHasCognitoFlag()
         {
             string strQuery = "UPDATE Users SET hascognito = 0";
-            Client.Execute(strQuery, commandTimeout: 30);
+            Client.Execute(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1790,7 +1790,7 @@ namespace JaltaLio.DataAccess.Database
         public void ResetHasEmailSendingFlag()
         {
             string strQuery = "UPDATE Users SET hasemailsending = 0";
-            Client.Execute(strQuery, commandTimeout: 30);
+            Client.Execute(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1798,7 +1798,7 @@ namespace JaltaLio.DataAccess.Database
         public void ResetHasUserRegistration()
         {
             string strQuery = "UPDATE Users SET HasUserRegistration = 0";
-            Client.Execute(strQuery, commandTimeout: 30);
+            Client.Execute(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1812,7 +1812,7 @@ namespace JaltaLio.DataAccess.Database
         public void cleanDismissedAnnouncement()
         {
             string strQuery = "UPDATE Users SET LoginAnnouncementScreenDismissed=0";
-            Client.Execute(strQuery, commandTimeout: 30);
+            Client.Execute(strQuery, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1908,7 +1908,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?UserId", nUserId},
                 {"?HasEmailSending", bHasEmailSending}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1921,7 +1921,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?UserId", userId},
                 {"?HasUserRegistration", value}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }
@@ -1934,7 +1934,7 @@ namespace JaltaLio.DataAccess.Database
                 {"?UserId", userId},
                 {"?PhoneNumber", phoneNumber}
             };
-            Client.Execute(strQuery, dParams, commandTimeout: 30);
+            Client.Execute(strQuery, dParams, commandTimeout: DataAccessObject.DEFAULT_TIMEOUT);
             Client.DataSetCaching.Update("Users");
             Client.CacheClient?.ClearCache("Users");
         }

@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?content", content }
             };
 
-            return Client.Execute(sqlStatement, parameters, 30, false, null, true);
+            return Client.Execute(sqlStatement, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdatePracticeId(int id, int practiceId)
@@ -75,7 +75,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?id", id }
             };
 
-            Client.Execute(sqlStatement, parameters, 30, false, null, true);
+            Client.Execute(sqlStatement, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdateAsProcessed(int id)
@@ -87,7 +87,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?id", id }
             };
 
-            Client.Execute(sqlStatement, parameters, 30, false, null, true);
+            Client.Execute(sqlStatement, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void UpdateAsError(int id, string errorMessage)
@@ -100,7 +100,7 @@ namespace JaltaLio.DataAccess.Database
                 { "?errorMessage", errorMessage }
             };
 
-            Client.Execute(sqlStatement, parameters, 30, false, null, true);
+            Client.Execute(sqlStatement, parameters, DataAccessObject.DEFAULT_TIMEOUT, false, null, true);
         }
 
         public void Delete()
