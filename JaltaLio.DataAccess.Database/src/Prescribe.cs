@@ -1598,7 +1598,7 @@ namespace JaltaLio.DataAccess.Database
             Client.Execute(strScript, parameters);
         }
 
-        private Medication[] getMedications(string strName, bool strNameStartsWith, string strRoute, string strDosage, string strStatus, string strOrderBy, int nPage)
+        private Medication[] getMedications(string strName, bool bNameStartsWith, string strRoute, string strDosage, string strStatus, string strOrderBy, int nPage)
         {
             // Two result sets are merged. The first half returns full medication rows. The second
             // half returns one distinct row per DrugName/GenericName, with NULL ids and DrugName
@@ -1668,7 +1668,7 @@ namespace JaltaLio.DataAccess.Database
             // "%%".
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
-                { "?name", strNameStartsWith ? (strName + "%"): ("%" + strName + "%") },
+                { "?name", bNameStartsWith ? (strName + "%"): ("%" + strName + "%") },
                 { "?route", "%" + strRoute + "%" },
                 { "?dosage", "%" + strDosage + "%" },
                 { "?status", strStatus },
@@ -1834,7 +1834,7 @@ namespace JaltaLio.DataAccess.Database
             };
         }
 
-        private Medication[] getMedicationsFDB(string strName, bool strNameStartsWith, string strRoute, string strDosage, string strStatus, string strOrderBy, int nPage)
+        private Medication[] getMedicationsFDB(string strName, bool bNameStartsWith, string strRoute, string strDosage, string strStatus, string strOrderBy, int nPage)
         {
             // Same two-part UNION shape as getMedications, but over the FDB table with its columns
             // aliased to the shared Medication column names. This lets MapToMedications and
@@ -1900,7 +1900,7 @@ namespace JaltaLio.DataAccess.Database
 
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
-                { "?name", strNameStartsWith ? (strName + "%"): ("%" + strName + "%") },
+                { "?name", bNameStartsWith ? (strName + "%"): ("%" + strName + "%") },
                 { "?route", "%" + strRoute + "%" },
                 { "?dosage", "%" + strDosage + "%" },
                 { "?status", strStatus },

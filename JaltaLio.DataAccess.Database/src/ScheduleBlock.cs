@@ -603,8 +603,8 @@ namespace JaltaLio.DataAccess.Database
             // walk each time.
             if (nRangeLimit == RecurrenceRangeLimit.LimitByNumberOfOccurrences)
             {
-                DateTime nCalculatedEndDate = this.getOcurrenceEndDate(dtStartDate, nRangeMaxOccurrences, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval);
-                if (dtDay.Date > nCalculatedEndDate.Date)
+                DateTime dtCalculatedEndDate = this.getOcurrenceEndDate(dtStartDate, nRangeMaxOccurrences, nPatternFrequency, nPatternType, nPatternDaysOfWeek, nPatternDayOfMonth, nPatternMonthOfYear, nPatternOccurrenceInMonth, nPatternInterval);
+                if (dtDay.Date > dtCalculatedEndDate.Date)
                     return false;
             }
 
