@@ -31,9 +31,7 @@ namespace JaltaLio.DataAccess.Database
                                                         {"?packageid",nPackageId}
                                                     };
 
-            DataSet oData = Client.GetDataSet(sQuery, aParams);
-
-            return oData;
+            return Client.GetDataSet(sQuery, aParams);
         }
 
         public void DeleteByPackageId(int nPackageID)

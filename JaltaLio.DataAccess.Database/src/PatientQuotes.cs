@@ -808,9 +808,7 @@ namespace JaltaLio.DataAccess.Database
                         PatientQuotes.QuoteActive Desc, PatientQuotes.QuoteDate Desc, PatientQuotes.QuoteName, ServiceFacilities.Name;";
             var vParams = new Dictionary<string, object> { { "?patientid", nPatientId } };
 
-            var ds = Client.GetDataSet(strSql, vParams);
-
-            return ds;
+            return Client.GetDataSet(strSql, vParams);
         }
 
         public void UpdateDiscountReasonById(int nPatientQuoteId, int nDiscountReasonId, string strDiscountNote)

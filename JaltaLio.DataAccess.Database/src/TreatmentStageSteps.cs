@@ -99,9 +99,7 @@ namespace JaltaLio.DataAccess.Database
                 {
                     {"?Id", nTreatmentStageId}
                 };
-            var ret = Client.GetDataTable(strSQL, paramsDB);
-
-            return ret;
+            return Client.GetDataTable(strSQL, paramsDB);
         }
 
 		/// <summary>

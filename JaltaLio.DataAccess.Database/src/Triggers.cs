@@ -199,9 +199,7 @@ namespace JaltaLio.DataAccess.Database
             var ssql = "SELECT Id, CreatedDate, Type, PatientId, PatientAppointmentId, PatientChargeId,"
                         + " PatientBillId FROM Triggers WHERE !Processed";
 
-            DataSet ds = Client.GetDataSet(ssql);
-
-            return ds;
+            return Client.GetDataSet(ssql);
         }
         
         public void PatientCreated(int nPatientId)

@@ -18,9 +18,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> dictParameters = new Dictionary<string, object>();
             dictParameters["?userid"] = Client.LoggedUserId;
 
-            DataSet ds = Client.GetDataSet(strQuery, dictParameters);
-
-            return ds;
+            return Client.GetDataSet(strQuery, dictParameters);
         }
 
         /// <summary>

@@ -10,9 +10,7 @@ namespace JaltaLio.DataAccess.Database
     {
         public DataSet Get()
         {
-            DataSet ds = Client.GetDataSetByName(this.GetType().Name);
-
-            return ds;
+            return Client.GetDataSetByName(this.GetType().Name);
         }
 
         /// <summary>

@@ -11,9 +11,7 @@ namespace JaltaLio.DataAccess.Database
     {
         public DataSet Get()
         {
-            DataSet ds = Client.GetDataSetByName(this.GetType().Name);
-
-            return ds;
+            return Client.GetDataSetByName(this.GetType().Name);
         }
 
         public int Insert(int nUserWorkflowID, int nWorkflowDocumentViewID, int nOrderNum)

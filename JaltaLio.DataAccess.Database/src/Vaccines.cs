@@ -10,9 +10,7 @@ namespace JaltaLio.DataAccess.Database
     {
         public DataSet Get()
         {
-            DataSet ds = Client.GetDataSetByName("{SharedTablesPrefix}Vaccines");
-
-            return ds;
+            return Client.GetDataSetByName("{SharedTablesPrefix}Vaccines");
         }
 
         /// <summary>
@@ -40,9 +38,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> dictParameters = new Dictionary<string, object>();
             dictParameters["?id"] = id;
 
-            DataRow dr = Client.GetDataRow(strQuery, dictParameters);
-
-            return dr;
+            return Client.GetDataRow(strQuery, dictParameters);
         }
     }
 }

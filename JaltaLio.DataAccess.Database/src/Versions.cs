@@ -12,9 +12,7 @@ namespace JaltaLio.DataAccess.Database
             // Only one row is read; each getter below re-queries it rather than caching it.
             string strQuery = "SELECT * FROM versions LIMIT 1;";
 
-            DataRow drVersions = Client.GetDataRow(strQuery);
-
-            return drVersions;
+            return Client.GetDataRow(strQuery);
         }
 
         public string GetJaltaLio()

@@ -190,9 +190,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?nWaitListId", nWaitListId }
             };
-            DataRow row = Client.GetDataRow(strSql, apptParams);
-
-            return row;
+            return Client.GetDataRow(strSql, apptParams);
         }
 
         /// <summary>
@@ -226,9 +224,7 @@ namespace JaltaLio.DataAccess.Database
             {
                 { "?WaitListId", nWaitListId }
             };
-            DataRow row = Client.GetDataRow(strSql, rowParams);
-
-            return row;
+            return Client.GetDataRow(strSql, rowParams);
         }
 
         /// <summary>
