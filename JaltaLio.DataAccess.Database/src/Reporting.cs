@@ -80,11 +80,11 @@ namespace JaltaLio.DataAccess.Database
 
         public List<ReportingPaymentMethodResponse> GetPaymentMethods(string practiceMembershipUserName, string user)
         {
-            DataSet dtData = Client.PaymentMethods.Get();
+            DataSet dsData = Client.PaymentMethods.Get();
             List<ReportingPaymentMethodResponse> lstData = new List<ReportingPaymentMethodResponse>();
 
             // Only the first table of the returned DataSet is read.
-            foreach (DataRow dw in dtData.Tables[0].Rows)
+            foreach (DataRow dw in dsData.Tables[0].Rows)
             {
                 ReportingPaymentMethodResponse report = new ReportingPaymentMethodResponse
                 {
@@ -101,10 +101,10 @@ namespace JaltaLio.DataAccess.Database
 
         public List<ReportingPaymentTypeResponse> GetPaymentTypes(string practiceMembershipUserName, string user)
         {
-            DataSet dtData = Client.PaymentTypes.Get();
+            DataSet dsData = Client.PaymentTypes.Get();
             List<ReportingPaymentTypeResponse> lstData = new List<ReportingPaymentTypeResponse>();
 
-            foreach (DataRow dw in dtData.Tables[0].Rows)
+            foreach (DataRow dw in dsData.Tables[0].Rows)
             {
                 ReportingPaymentTypeResponse report = new ReportingPaymentTypeResponse
                 {
@@ -125,10 +125,10 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public List<ReportingInsurancePlanResponse> GetInsurancePlans(string practiceMembershipUserName, string user)
         {
-            DataSet dtData = Client.InsurancePlans.Get();
+            DataSet dsData = Client.InsurancePlans.Get();
             List<ReportingInsurancePlanResponse> lstData = new List<ReportingInsurancePlanResponse>();
 
-            foreach (DataRow dw in dtData.Tables[0].Rows)
+            foreach (DataRow dw in dsData.Tables[0].Rows)
             {
                 ReportingInsurancePlanResponse report = new ReportingInsurancePlanResponse
                 {
@@ -147,10 +147,10 @@ namespace JaltaLio.DataAccess.Database
         /// </summary>
         public List<ReportingAppointmentTypesResponse> GetAppointmentTypes()
         {
-            DataSet dtData = Client.EventType.Get();
+            DataSet dsData = Client.EventType.Get();
             List<ReportingAppointmentTypesResponse> lstData = new List<ReportingAppointmentTypesResponse>();
 
-            foreach (DataRow dw in dtData.Tables[0].Rows)
+            foreach (DataRow dw in dsData.Tables[0].Rows)
             {
                 ReportingAppointmentTypesResponse report = new ReportingAppointmentTypesResponse
                 {

@@ -2251,11 +2251,11 @@ namespace JaltaLio.DataAccess.Database
 			Client.UpgradeActions.UpdateStatus(nId, 0, "Get database version starting");
 
 			int intPracticeId = Client.LoggedPracticeId;
-			DataSet dtPracticesVersions = Client.PracticesVersions.GetVersionIdByPracticeId(intPracticeId);
+			DataSet dsPracticesVersions = Client.PracticesVersions.GetVersionIdByPracticeId(intPracticeId);
 
 			Client.UpgradeActions.UpdateStatus(nId, 100, "Get database version completed");
 
-			return dtPracticesVersions;
+			return dsPracticesVersions;
 		}
 
 		/// <summary>
