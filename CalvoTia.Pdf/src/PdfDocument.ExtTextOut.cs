@@ -402,9 +402,9 @@ namespace CalvoTia.Pdf
                 }
                 if (ForceShort)
                 {
-                    IntPtr GDC1 = (IntPtr)0;
+                    IntPtr PrevFont = (IntPtr)0;
                     IntPtr NewFont = (IntPtr)0;
-                    IntPtr GDC2;
+                    IntPtr GlyphDC;
                     // Flag value 18 is GCP_REORDER (2) combined with GCP_GLYPHSHAPE (0x10).
                     int GcpFlags = 18; // GCP_REORDER | GCP_GLYPHSHAPE
                     bool RtlReading = True(Option & 0x80);
@@ -484,14 +484,14 @@ namespace CalvoTia.Pdf
                             NewFont = CreateFontIndirect(ref LogFont);
                             if (NewFont == (IntPtr)0)
                                 return (true);
-                            GDC2 = Win32.GetDC((IntPtr)0);
-                            GDC1 = Win32.SelectObject(GDC2, NewFont);
+                            GlyphDC = Win32.GetDC((IntPtr)0);
+                            PrevFont = Win32.SelectObject(GlyphDC, NewFont);
                         }
                         else
                         {
                             if (False(hMetaDC))
                                 hMetaDC = GetMetaDC();
-                            GDC2 = hMetaDC;
+                            GlyphDC = hMetaDC;
                         }
                         int maxglyphs;
                         // Shaping can produce more glyphs than characters, through splits and
@@ -504,7 +504,7 @@ namespace CalvoTia.Pdf
                             for (j = 0; j < uCountOfChars; j++)
                             {
                                 PdfWStr[j] = WStr[j];
-                                AddToGlyphTable(GDC2, RotFileId, PdfWStr[j], 0xffff, 0xffff, 0xffff);
+                                AddToGlyphTable(GlyphDC, RotFileId, PdfWStr[j], 0xffff, 0xffff, 0xffff);
                             }
                         }
                         else // The text is not indexed by glyph, so transform it before we add it to the font.
@@ -549,7 +549,7 @@ namespace CalvoTia.Pdf
                                 msize = new int[maxglyphs + 1];
                                 nsize = new int[maxglyphs + 1];
                                 PlaceResult = UniscribeCharacterPlacement(
-                                                            GDC2,                         /* device context*/
+                                                            GlyphDC,                      /* device context*/
                                                             WStr,                         /* glyph indices */
                                                             uCountOfChars,                /* length of ws  */
                                                             null,                         /* cluster map */
@@ -563,7 +563,7 @@ namespace CalvoTia.Pdf
                                 if ((PlaceResult & 0xFFFF) == 0)
                                 {
                                     PlaceResult = Win32.GetCharacterPlacement(
-                                                            GDC2,                         /* device context*/
+                                                            GlyphDC,                      /* device context*/
                                                             WStr,                         /* glyph indices */
                                                             uCountOfChars,                /* length of str */
                                                             0,                            /* no max extent */
@@ -576,7 +576,7 @@ namespace CalvoTia.Pdf
                             else
                             {
                                 PlaceResult = Win32.GetCharacterPlacement(
-                                                            GDC2,          /* device context*/
+                                                            GlyphDC,       /* device context*/
                                                             WStr,          /* glyph indices */
                                                             uCountOfChars, /* length of str */
                                                             0,             /* no max extent */
@@ -588,7 +588,7 @@ namespace CalvoTia.Pdf
                                 if ((PlaceResult & 0xFFFF) == 0) // Try to use a best efforts placement, bad glyphs and all.
                                 {
                                     PlaceResult = UniscribeCharacterPlacement(
-                                                            GDC2,                         /* device context*/
+                                                            GlyphDC,                      /* device context*/
                                                             WStr,                         /* glyph indices */
                                                             uCountOfChars,                /* length of str */
                                                             null,                         /* cluster map */
@@ -642,7 +642,7 @@ namespace CalvoTia.Pdf
                                 // falls back to the glyph at low index 46.
                                 if (PdfWStr[j] == 0 || !PlacementWorked)
                                 {
-                                    PdfWStr[j] = GetGlyphIndex(GDC2, WStr[j]);
+                                    PdfWStr[j] = GetGlyphIndex(GlyphDC, WStr[j]);
                                     if (PdfWStr[j] == 0xFFFF)
                                     {
                                         if (WStr[j] < 256)
@@ -673,7 +673,7 @@ namespace CalvoTia.Pdf
                             // Glyphs are added only after the source-character mapping is
                             // complete, so each table entry carries its full text.
                             for (j = 0; j < uCountOfChars; j++)
-                                AddToGlyphTable(GDC2, RotFileId, PdfWStr[j], high[j], low[j], extra[j]);
+                                AddToGlyphTable(GlyphDC, RotFileId, PdfWStr[j], high[j], low[j], extra[j]);
                             extra = low = high = null;
                             int[] TempArray = new int[uCountOfChars + 1];
                             for (j = 0; j < uCountOfChars; j++)
@@ -723,9 +723,9 @@ namespace CalvoTia.Pdf
 
                         if (!InCurrentFont)
                         {
-                            Win32.SelectObject(GDC2, GDC1);
+                            Win32.SelectObject(GlyphDC, PrevFont);
                             Win32.DeleteObject(NewFont);
-                            Win32.ReleaseDC((IntPtr)0, GDC2);
+                            Win32.ReleaseDC((IntPtr)0, GlyphDC);
                         }
                     }
                 }

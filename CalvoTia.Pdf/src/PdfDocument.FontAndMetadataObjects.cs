@@ -17,7 +17,7 @@ namespace CalvoTia.Pdf
             int ch, Nwrite;
             int FirstCharIdx = 30;
             int WObjNbr = 0;
-            int Nornal = 0;
+            int WidthsObj = 0;
             int CIDFontObjNbr = 0;
             int FontFileObjNbr = 0;
             int CMObjNbr = 0;
@@ -66,7 +66,7 @@ namespace CalvoTia.Pdf
             if (!IsUnicode)
             {
                 // CharWidth
-                Nornal = BeginPdfObject();
+                WidthsObj = BeginPdfObject();
                 WritePdfText(pPdf, "[ ", false);
 
                 // Nwrite counts the widths written on the current line. When it reaches
@@ -470,7 +470,7 @@ namespace CalvoTia.Pdf
                 s = string.Format("/FirstChar {0}" + "/LastChar {1}", FirstCharIdx, 255);
                 WritePdfText(pPdf, s, true);
 
-                s = string.Format("/Widths {0} 0 R", Nornal);
+                s = string.Format("/Widths {0} 0 R", WidthsObj);
                 WritePdfText(pPdf, s, true);
 
                 s = string.Format("/FontDescriptor {0} 0 R", WObjNbr);
@@ -492,7 +492,7 @@ namespace CalvoTia.Pdf
         private int WriteCMapObject(int FontFileIdx, string FontName)  // Unicode変換用
         {
             PdfConverter.ClsPdfOut pPdf = this.pPdf;
-            int CMzObj = 0;
+            int CMapObj = 0;
 
             int i, hi, n;
             // enc starts true no matter whether encryption is on, so the CMap is always offered to
@@ -583,8 +583,8 @@ namespace CalvoTia.Pdf
             // The object number is taken only after the stream body is complete. The body is
             // buffered first so its compressed and encrypted length is known before the dictionary
             // is written.
-            CMzObj = BeginPdfObject();
-            FontFile[FontFileIdx].CMapObjNbr = CMzObj;
+            CMapObj = BeginPdfObject();
+            FontFile[FontFileIdx].CMapObjNbr = CMapObj;
 
             // Length
             s = "";
@@ -618,13 +618,13 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pPdf.pResource = ReAlloc(pPdf.pResource, pPdf.ResourceLen + 32 + 1);
 
-                Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, CMzObj, 0);
+                Encoder.EncryptString(pPdf.pResource, ref pPdf.ResourceLen, CMapObj, 0);
             }
 
             FlushPdfResource(pPdf);
             WritePdfText(pPdf, "\r\nendstream", true);
             EndPdfObject();
-            return CMzObj;
+            return CMapObj;
         }
 
         private int WriteCIDSetObject(int FontFileIdx)
@@ -757,7 +757,7 @@ namespace CalvoTia.Pdf
         private int WriteEmbedFileData(int idx)
         {
             PdfConverter.ClsPdfOut pPdf = this.pPdf;
-            int f_obj = 0;
+            int dataObj = 0;
 
             int fileObj;
 
@@ -773,9 +773,9 @@ namespace CalvoTia.Pdf
             pPdf.StreamType = 0;
             pPdf.indents = 0;
 
-            f_obj = BeginPdfObject();
+            dataObj = BeginPdfObject();
 
-            EmbedFile[idx].DataObj = f_obj;
+            EmbedFile[idx].DataObj = dataObj;
 
             str = "";
             if (enc == true)
@@ -834,7 +834,7 @@ namespace CalvoTia.Pdf
             {
                 if (UseAes == true) pdata = ReAlloc(pdata, length + 32 + 1);
 
-                Encoder.EncryptString(pdata, ref length, f_obj, 0);
+                Encoder.EncryptString(pdata, ref length, dataObj, 0);
             }
 
             // The bytes are widened to chars one to one, because PdfOut takes a char buffer.
@@ -858,9 +858,9 @@ namespace CalvoTia.Pdf
 
             WritePdfText(pPdf, "/EF << ", true);
             // /F and /UF in /EF both point to the same embedded stream object.
-            str = string.Format("/F {0} 0 R", f_obj);
+            str = string.Format("/F {0} 0 R", dataObj);
             WritePdfText(pPdf, str, true);
-            str = string.Format("/UF {0} 0 R", f_obj);
+            str = string.Format("/UF {0} 0 R", dataObj);
             WritePdfText(pPdf, str, true);
             WritePdfText(pPdf, ">>", true);
 
@@ -877,7 +877,7 @@ namespace CalvoTia.Pdf
 
             // Returns the data stream object. The file-spec object number is only kept in
             // EmbedFile[idx].FileSpecObj.
-            return f_obj;
+            return dataObj;
         }
 
         private int WriteMetaObject(string author, string producer, string title,

@@ -148,10 +148,10 @@ namespace CalvoTia.Pdf
                 }
             }
 
-            int encodesizef;
+            int encodedSize;
             // Deflate runs before the table grows. On a grow failure the encoded data is dropped
             // and -1 is returned.
-            byte[] encoded = SsDeflate(pMem, count, out encodesizef, true);
+            byte[] encoded = SsDeflate(pMem, count, out encodedSize, true);
 
             /* increase pict */
             if (TotalPicts >= MaxPicts)
@@ -173,7 +173,7 @@ namespace CalvoTia.Pdf
 
             pict[TotalPicts] = new PdfConverter.ClsPdfPict();
             pict[TotalPicts].pStream = encoded;
-            pict[TotalPicts].len = encodesizef;
+            pict[TotalPicts].len = encodedSize;
             // The raw bytes are kept in pMem only so later calls can match duplicates; the stream
             // holds the deflated copy.
             pict[TotalPicts].pMem = pMem;
@@ -384,15 +384,15 @@ namespace CalvoTia.Pdf
             if (pict[idx].IsXparent)
             {
                 int color;
-                int[] major2;
+                int[] maskColor;
                 byte mask = 8;
                 byte m2 = 4; /* 1/2 of the last */
 
                 color = pict[idx].XparentColor;
-                major2 = new int[3];
-                major2[0] = color & 0xFF;
-                major2[1] = (color >> 8) & 0xFF;
-                major2[2] = (color >> 16) & 0xFF;
+                maskColor = new int[3];
+                maskColor[0] = color & 0xFF;
+                maskColor[1] = (color >> 8) & 0xFF;
+                maskColor[2] = (color >> 16) & 0xFF;
 
                 // The transparent colour is rounded the same way as the pixel data, so the /Mask
                 // range still matches the pixels after rounding.
@@ -400,15 +400,15 @@ namespace CalvoTia.Pdf
                 {
                     for (int a = 0; a < 3; a++)
                     {
-                        int v = major2[a];
-                        if (v >= 255 - m2) major2[a] = 255;
-                        else major2[a] = ((v + m2) / mask * mask);
+                        int v = maskColor[a];
+                        if (v >= 255 - m2) maskColor[a] = 255;
+                        else maskColor[a] = ((v + m2) / mask * mask);
                     }
                 }
 
                 // The colour-key mask gives each channel as a min and max pair; min equals max, so
                 // only this exact colour is masked.
-                s = string.Format(" /Mask [{0} {1} {2} {3} {4} {5}] ", major2[0], major2[0], major2[1], major2[1], major2[2], major2[2]);
+                s = string.Format(" /Mask [{0} {1} {2} {3} {4} {5}] ", maskColor[0], maskColor[0], maskColor[1], maskColor[1], maskColor[2], maskColor[2]);
                 WritePdfText(o, s, true);
             }
             else if (pict[idx].HasAlphaChannel && !pict[idx].IsAlphaChannel
