@@ -142,7 +142,7 @@ namespace CalvoTia.Pdf
 
 		internal bool DpiEnhMetafileProc(EmfPlusRecordType type, int flags, int DataSize, IntPtr pData, PlayRecordCallback callback)
 		{
-            PdfConverter.ClsPdfOut   ag = pPdf;
+            PdfConverter.ClsPdfOut   pdf = pPdf;
 
             byte[]      recdata = null;
 
@@ -175,7 +175,7 @@ namespace CalvoTia.Pdf
         internal void DispMetaRecType(EmfPlusRecordType id, bool WriteToPdf)
         {
             string              idtxt = null;
-            PdfConverter.ClsPdfOut           ag = pPdf;
+            PdfConverter.ClsPdfOut           pdf = pPdf;
 
             idtxt = id.ToString();
 
@@ -188,9 +188,9 @@ namespace CalvoTia.Pdf
             }
             else if (WriteToPdf)
             {
-                WritePdfText( ag, " ", true );
-                WritePdfText( ag, "%", false );
-                WritePdfText( ag, idtxt + " (" + RecNo.ToString() + ")", true );
+                WritePdfText( pdf, " ", true );
+                WritePdfText( pdf, "%", false );
+                WritePdfText( pdf, idtxt + " (" + RecNo.ToString() + ")", true );
             }
             else
 			    DbPrintf( idtxt );
@@ -198,26 +198,26 @@ namespace CalvoTia.Pdf
 
         public bool WriteComment( params object[] msg )
         {
-			string	    rhstvalue = "";
-            PdfConverter.ClsPdfOut   ag = pPdf;
+			string	    text = "";
+            PdfConverter.ClsPdfOut   pdf = pPdf;
 
 			foreach (Object mx in msg)
 			{
 				// Arguments are joined with single spaces. A null argument is written as "null
 				// object" instead of throwing.
-				if (rhstvalue.Length > 0)
-					rhstvalue += " ";
+				if (text.Length > 0)
+					text += " ";
 				if (mx != null)
-					rhstvalue += mx.ToString();
+					text += mx.ToString();
 				else
-					rhstvalue += "null object";
+					text += "null object";
 			}
 
             // In PDF, "%" starts a comment that runs to the end of the line, so the "%" must come
             // directly before the text.
-            WritePdfText( ag, " ", true );
-            WritePdfText( ag, "%", false );
-            WritePdfText( ag, rhstvalue, true );
+            WritePdfText( pdf, " ", true );
+            WritePdfText( pdf, "%", false );
+            WritePdfText( pdf, text, true );
 
             return true;
         }
@@ -566,19 +566,19 @@ namespace CalvoTia.Pdf
 		// *
 		public bool OurPrintf( params object[] msg )
 		{
-			string	    rhstvalue = "";
+			string	    text = "";
 
 			foreach (Object mx in msg)
 			{
-				if (rhstvalue.Length > 0)
-					rhstvalue += " ";
+				if (text.Length > 0)
+					text += " ";
 				if (mx != null)
-					rhstvalue += mx.ToString();
+					text += mx.ToString();
 				else
-					rhstvalue += "null object";
+					text += "null object";
 			}
 
-			return OurPrintf( rhstvalue, false );
+			return OurPrintf( text, false );
 		}
 
 		// *
@@ -588,19 +588,19 @@ namespace CalvoTia.Pdf
 		// *
 		public bool LogPrintf( params object[] msg )
 		{
-			string	    rhstvalue = "";
+			string	    text = "";
 
 			foreach (Object mx in msg)
 			{
-				if (rhstvalue.Length > 0)
-					rhstvalue += " ";
+				if (text.Length > 0)
+					text += " ";
 				if (mx != null)
-					rhstvalue += mx.ToString();
+					text += mx.ToString();
 				else
-					rhstvalue += "null object";
+					text += "null object";
 			}
 
-			return OurPrintf( rhstvalue, true );
+			return OurPrintf( text, true );
 		}
 
 		// *
@@ -608,19 +608,19 @@ namespace CalvoTia.Pdf
 		// *
 		public static bool StcPrintf( params object[] msg )
 		{
-			string		rhstvalue = "";
+			string		text = "";
 
 			foreach (Object mx in msg)
 			{
-				if (rhstvalue.Length > 0)
-					rhstvalue += " ";
+				if (text.Length > 0)
+					text += " ";
 				if (mx != null)
-					rhstvalue += mx.ToString();
+					text += mx.ToString();
 				else
-					rhstvalue += "null object";
+					text += "null object";
 			}
 
-			return OurPrintf( rhstvalue, false );
+			return OurPrintf( text, false );
 		}
 
 		// *
