@@ -87,21 +87,21 @@ namespace CalvoTia.Pdf
 
             char[] sLFont = new char[100];
             char ch2;
-            int channel;
+            int NameLen;
 
             // Copies the face name and drops spaces and the PDF delimiters ( ) [ ] < >, because
             // FStr is written after "/FontName/" and "/BaseFont/" as a PDF name, where those
-            // characters would end the name. channel is the count of characters kept.
-            for (ch = 0, channel = 0; ch < LFont.lfFaceName.Length; ch++, channel++)
+            // characters would end the name. NameLen is the count of characters kept.
+            for (ch = 0, NameLen = 0; ch < LFont.lfFaceName.Length; ch++, NameLen++)
             {
                 ch2 = LFont.lfFaceName[ch];
                 if (ch2 == ' ' || ch2 == '(' || ch2 == ')' || ch2 == '[' || ch2 == ']' || ch2 == '<' || ch2 == '>')
                 {
-                    channel--;
+                    NameLen--;
                 }
                 else
                 {
-                    sLFont[channel] = ch2;
+                    sLFont[NameLen] = ch2;
                 }
             }
 
@@ -116,13 +116,13 @@ namespace CalvoTia.Pdf
                 // each byte as one char, so FStr carries the native byte sequence rather than
                 // UTF-16. The output is capped at 100 bytes, the size of MbsBuf.
                 int nWrite = (int)DrawingOperations.Win32.WideCharToMultiByte(
-                    MultiCP, 0, sLFont, channel, MbsBuf,
+                    MultiCP, 0, sLFont, NameLen, MbsBuf,
                     100, IntPtr.Zero, IntPtr.Zero);
                 for (ch = 0; ch < nWrite; ch++)
                     sLFont[ch] = (char)MbsBuf[ch];
-                channel = nWrite;
+                NameLen = nWrite;
             }
-            FStr = new string(sLFont, 0, channel);
+            FStr = new string(sLFont, 0, NameLen);
 
             if (IsUnicode == true && font[idx].FontFileIdx >= 0)
             {
