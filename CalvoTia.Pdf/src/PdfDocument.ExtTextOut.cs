@@ -781,9 +781,8 @@ namespace CalvoTia.Pdf
 
             if (IsRotatedText && Angle != 0)
             {
-                // WM_IME_ENDCOMPOSITION is used only as a number here; angles between it and 360
-                // are folded into the negative range.
-                if (Angle >= WM_IME_ENDCOMPOSITION && Angle < 360)
+                // Angles from 270 up to 360 are folded into the negative range.
+                if (Angle >= 270 && Angle < 360)
                     Angle = Angle - 360;
                 // Angles from 0 to -90 are turned into 180 to 270, because the y flip reverses the
                 // sense of rotation.

@@ -260,15 +260,15 @@ namespace CalvoTia.Pdf
 					}
 					else if(PropPictQuality<5&&BitCountOrg>1)
 					{
-						bool SkipGraphics=PropPictQuality==1||(SrcWidth>FW_BOLD*PropPictQuality&&SrcHeight>FW_BOLD*PropPictQuality);
+						bool SkipGraphics=PropPictQuality==1||(SrcWidth>700*PropPictQuality&&SrcHeight>700*PropPictQuality);
 
 						if(SkipGraphics)
 						{
 							// Row thinning keeps every HeightStep-th row. Example: SrcHeight=1000
-							// at quality 2 gives a step of 1000/(FW_BOLD*2)+1. Quality 1 adds one
+							// at quality 2 gives a step of 1000/(700*2)+1. Quality 1 adds one
 							// more step. HeightStep2 is the number of rows actually kept, and it
 							// is stored as the picture height.
-							HeightStep=SrcHeight/(FW_BOLD*PropPictQuality)+1;
+							HeightStep=SrcHeight/(700*PropPictQuality)+1;
 
 							if(PropPictQuality==1)
 							{
