@@ -1165,10 +1165,10 @@ namespace CalvoTia.Pdf
                 {
                     UseAes = true;
                     EncKeyLen = 16;
-                    // With AES, when permission bit 0x04 is set, the algorithm type flag is added
-                    // to the stored permission bits.
-                    if (True(PropPermFlags & 0x0004))
-                        PermFlagsOrg |= ALG_TYPE_STREAM;
+                    // With AES, when printing is permitted, high-resolution printing is added to
+                    // the stored permission bits.
+                    if (True(PropPermFlags & PERM_PRINT))
+                        PermFlagsOrg |= PERM_PRINT_HI_RES;
                 }
                 else
                     if (PropRC4_128)
