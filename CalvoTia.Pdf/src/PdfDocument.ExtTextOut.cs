@@ -338,8 +338,7 @@ namespace CalvoTia.Pdf
                 if (!ForceShort)
                 {
                     LogFont = GetLogFont();
-                    // Charset 2 is SYMBOL_CHARSET.
-                    if (LogFont.lfCharSet == 2)
+                    if (LogFont.lfCharSet == SYMBOL_CHARSET)
                         ForceShort = true;
                     // Bold versions of these faces are handled by the glyph path, where bold can
                     // be emulated with overstrike passes.

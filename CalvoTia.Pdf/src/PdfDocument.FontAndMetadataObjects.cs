@@ -308,7 +308,7 @@ namespace CalvoTia.Pdf
 
             // write Flags
             ch = 0;
-            if (LFont.lfCharSet == 2)
+            if (LFont.lfCharSet == SYMBOL_CHARSET)
                 ch = ch | 4; // symbolic
             else
                 ch = ch | 32; // non-symbolic
