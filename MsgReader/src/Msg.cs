@@ -115,8 +115,7 @@ namespace MsgReader
         /// <returns></returns>
         public string GetSenderProperty()
         {
-            string strResult = getSender();
-            return strResult;
+            return getSender();
         }
 
         private string getSender()
@@ -134,14 +133,12 @@ namespace MsgReader
 
         private string getSenderType()
         {
-            string strResult = GetPropertyCont(MsgProp.PR_SenderType, Storage);
-            return strResult;
+            return GetPropertyCont(MsgProp.PR_SenderType, Storage);
         }
 
         private string getSenderEmail()
         {
-            string strResult = GetPropertyCont(MsgProp.PR_SenderEmailAddress, Storage);
-            return strResult;
+            return GetPropertyCont(MsgProp.PR_SenderEmailAddress, Storage);
         }
 
         private string getSenderEmailFromHeader()
