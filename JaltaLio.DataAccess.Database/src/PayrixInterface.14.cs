@@ -1,6 +1,0 @@
-namespace JaltaLio.DataAccess.Database
-{
-    internal partial class PayrixInterface : DataAccessObject
-    {
-    }
-}
