@@ -1,5 +1,5 @@
 -- The Booker import service's database: the practices connected to a Booker merchant account, with the
--- merchant's id and the access token of its API. 005 names it booker. Load it into an empty database of that name.
+-- merchant's id and the access token of its API. JaltaLio.DataAccess.Database names it booker. Load it into an empty database of that name.
 
 CREATE TABLE Practices (
     PracticeId INT NOT NULL,

@@ -1,5 +1,5 @@
 -- The calendar sync service database: the practices it serves, each user's Google calendar and
--- the calendar event of each appointment synced (Calendar). 005 names it Calendar. Load it into
+-- the calendar event of each appointment synced (Calendar). JaltaLio.DataAccess.Database names it Calendar. Load it into
 -- an empty database of that name.
 
 CREATE TABLE Practices (

@@ -1,6 +1,6 @@
 -- The CareCredit service database: the practices that have the financing integration (Id is the practice's id in
 -- the practices application, the database practices; Enable switches it) and their CareCredit merchant accounts
--- (the access token of each kept until TokenValidUntil). 005 names it carecredit. Load it into an empty database of
+-- (the access token of each kept until TokenValidUntil). JaltaLio.DataAccess.Database names it carecredit. Load it into an empty database of
 -- that name.
 
 CREATE TABLE Practices (

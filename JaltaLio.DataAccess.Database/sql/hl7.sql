@@ -2,7 +2,7 @@
 -- ThirdParty set and the application id it sends with in ThirdPartyAppId; AppId is the id the
 -- practice side sends to it), the links of a practice to each partner with their facility ids,
 -- and the messages (their text is a file in the HL7 folder of the storage, named by date and id)
--- with the responses. 005 names it HL7. Load it into an empty database of that name.
+-- with the responses. JaltaLio.DataAccess.Database names it HL7. Load it into an empty database of that name.
 
 CREATE TABLE Practices (
     Id INT NOT NULL AUTO_INCREMENT,

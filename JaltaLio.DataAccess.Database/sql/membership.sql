@@ -1,7 +1,7 @@
 -- The membership database: the practices as members of the service and the roles that switch
 -- services on for them (Practices.hasRole: SmsService for texting, HL7Service for the HL7
 -- interfaces; CreditCardSecurePayNow and CreditCardSecurePayNowPayrix for cards on file, CreditCardNowPayrix for
--- card-in-hand payments on the Payrix terminal). 005 names it membership. Load it into an empty database of that name.
+-- card-in-hand payments on the Payrix terminal). JaltaLio.DataAccess.Database names it membership. Load it into an empty database of that name.
 
 CREATE TABLE my_aspnet_users (
     Id INT NOT NULL AUTO_INCREMENT,

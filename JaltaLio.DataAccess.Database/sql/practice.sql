@@ -1,9 +1,9 @@
 -- A practice database: what the sign-in, patient, scheduling, chart, billing, setup and report
--- jobs of 005 read and write in it. The database is named after the practice: with the
+-- code of JaltaLio.DataAccess.Database reads and writes in it. The database is named after the practice: with the
 -- connection string base Database=jaltalio_{practice} the practice demo lives in
 -- jaltalio_demo. Load it into an empty database. Ids that the code takes back from an insert
 -- are AUTO_INCREMENT, and a table whose rows hang 1:1 on a patient or user is keyed by that id.
--- The tables and columns are the ones the SQL of those jobs names, typed by the values the code
+-- The tables and columns are the ones the SQL of that code names, typed by the values the code
 -- writes and reads. Where SQL texts disagree, a note beside the table says so.
 
 CREATE TABLE AccessRights (

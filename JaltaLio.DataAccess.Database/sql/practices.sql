@@ -1,5 +1,5 @@
 -- The practices database: one row per practice with the cluster its database lives on, and the
--- program versions. 005 reaches these tables as {PracticesPrefix}Name, PracticesPrefix being
+-- program versions. JaltaLio.DataAccess.Database reaches these tables as {PracticesPrefix}Name, PracticesPrefix being
 -- the name of this database and a dot (jaltalio_practices.). Load it into an empty database.
 -- One SQL text names this database as jaltalio_practices instead of the prefix
 -- (PracticesVersions.GetJaltaLioVersionByPracticeId), so it reaches it only under that name.

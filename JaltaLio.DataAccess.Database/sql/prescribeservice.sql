@@ -2,7 +2,7 @@
 -- its prescribers, staff and locations as registered there (JaltaLioId is the id of the provider,
 -- user or service facility in the practice database), the prescription networks a prescriber is
 -- registered on at a location, the log of the scripts sent, and the drug list the medication
--- history is matched against. 005 names it prescribeservice. Load it into an empty database of
+-- history is matched against. JaltaLio.DataAccess.Database names it prescribeservice. Load it into an empty database of
 -- that name.
 
 CREATE TABLE practices (

@@ -1,5 +1,5 @@
 -- The RAMP service database: the practices that use the marketing service, and the referral sources and
--- procedures of interest each one syncs to it (a practice upgrade syncs them). 005 names it ramp.
+-- procedures of interest each one syncs to it (a practice upgrade syncs them). JaltaLio.DataAccess.Database names it ramp.
 -- Load it into an empty database of that name.
 
 CREATE TABLE Practices (

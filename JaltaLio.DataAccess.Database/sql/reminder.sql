@@ -1,5 +1,5 @@
 -- The appointment reminder service database: the practices it serves and the tokens of the
--- reminders sent, which a patient's confirmation link carries (ReminderActions). 005 names it
+-- reminders sent, which a patient's confirmation link carries (ReminderActions). JaltaLio.DataAccess.Database names it
 -- Reminder. Load it into an empty database of that name.
 
 CREATE TABLE Practices (

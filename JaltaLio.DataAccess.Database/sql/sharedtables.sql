@@ -1,7 +1,7 @@
 -- The shared tables database: reference lists every practice reads, reached as
 -- {SharedTablesPrefix}Name, SharedTablesPrefix being the name of this database and a dot
 -- (jaltalio_sharedtables.). Load it into an empty database. Holds the tables that the SQL of
--- jobs 1-7 names with that prefix. UserReports names this database as jaltalio_sharedtables
+-- JaltaLio.DataAccess.Database names with that prefix. UserReports names this database as jaltalio_sharedtables
 -- instead of the prefix, so it reaches it only under that name.
 
 CREATE TABLE AllergyReactions (

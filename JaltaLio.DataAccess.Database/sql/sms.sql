@@ -1,6 +1,6 @@
 -- The SMS service database: each practice's numbers and carrier (InterfaceType 0 Twilio, 1
 -- Telnyx), the texts sent and received through the carriers, their pictures and the page limits.
--- 005 names it sms. Load it into an empty database of that name.
+-- JaltaLio.DataAccess.Database names it sms. Load it into an empty database of that name.
 
 CREATE TABLE practices (
     Id INT NOT NULL,

@@ -1,7 +1,7 @@
 -- The Walnut service database: the settings row (Id 1: the most a bill may ask), the platform's session token (Id 1),
 -- the Walnut providers (a practice's Walnut account, its keys and session token), their locations, the practices
 -- connected to a provider, the practice's location (service facility) for each Walnut location, the bills sent and
--- the log of every call. 005 names it Walnut (the server keeps names in lower case). Load it into an empty database
+-- the log of every call. JaltaLio.DataAccess.Database names it Walnut (the server keeps names in lower case). Load it into an empty database
 -- of that name. A provider's token expiry is read before its token; a NULL one asks for a new token.
 
 CREATE TABLE Settings (

@@ -18,7 +18,7 @@ namespace JaltaLio.DataAccess.Database
         public static class WalnutBill
         {
             /// <summary>
-            /// Bill statuses as Walnut sends them and Walnut.Bills.BillStatus stores them, spelled as 003's WalnutBillStatuses
+            /// Bill statuses as Walnut sends them and Walnut.Bills.BillStatus stores them, spelled as JaltaLio.DataAccess's WalnutBillStatuses
             /// (a new bill starts as INCOMPLETE).
             /// </summary>
             public static class Status
