@@ -135,68 +135,68 @@ namespace JaltaLio.DataAccess.Database
 
             // Patient Info
             bool tagAsString = true;
-            DataTable dataTableTemp = ShowHL7PatientInfo(bAllFields, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, tagAsString);
-            dataSet.AddDataTables(dataTableTemp, "PatientInfo");
+            DataTable patientInfoTable = ShowHL7PatientInfo(bAllFields, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, tagAsString);
+            dataSet.AddDataTables(patientInfoTable, "PatientInfo");
 
-            DataTable dataTable = GetDataTableImportStructure(tagAsString);
+            DataTable consentInfoTable = GetDataTableImportStructure(tagAsString);
             // Consent
-            ShowHL7ConsentInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable);
-            dataSet.AddDataTables(dataTable, "ConsentInfo");
+            ShowHL7ConsentInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref consentInfoTable);
+            dataSet.AddDataTables(consentInfoTable, "ConsentInfo");
 
-            DataTable dataTable2 = GetDataTableImportStructure(tagAsString);
+            DataTable insuranceInfoTable = GetDataTableImportStructure(tagAsString);
             // Insurance
-            ShowHL7InsuranceInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable2);
-            dataSet.AddDataTables(dataTable2, "InsuranceInfo");
+            ShowHL7InsuranceInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref insuranceInfoTable);
+            dataSet.AddDataTables(insuranceInfoTable, "InsuranceInfo");
 
-            DataTable dataTable3 = GetDataTableImportStructure(tagAsString);
+            DataTable medicationsInfoTable = GetDataTableImportStructure(tagAsString);
             // Medications
-            ShowHL7MedicationsInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable3);
-            dataSet.AddDataTables(dataTable3, "MedicationsInfo");
+            ShowHL7MedicationsInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref medicationsInfoTable);
+            dataSet.AddDataTables(medicationsInfoTable, "MedicationsInfo");
 
-            DataTable dataTable4 = GetDataTableImportStructure(tagAsString);
+            DataTable allergiesInfoTable = GetDataTableImportStructure(tagAsString);
             // Allergies
-            ShowHL7AllergiesInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable4);
-            dataSet.AddDataTables(dataTable4, "AllergiesInfo");
+            ShowHL7AllergiesInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref allergiesInfoTable);
+            dataSet.AddDataTables(allergiesInfoTable, "AllergiesInfo");
 
-            DataTable dataTable5 = GetDataTableImportStructure(tagAsString);
+            DataTable familyMedicalInfoTable = GetDataTableImportStructure(tagAsString);
             // Family Medical History
-            ShowHL7FamMedInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable5);
-            dataSet.AddDataTables(dataTable5, "FamilyMedicalInfo");
+            ShowHL7FamMedInfo(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref familyMedicalInfoTable);
+            dataSet.AddDataTables(familyMedicalInfoTable, "FamilyMedicalInfo");
 
-            DataTable dataTable6 = GetDataTableImportStructure(tagAsString);
+            DataTable vitalSignsInfoTable = GetDataTableImportStructure(tagAsString);
             // Vital Signs
-            ShowHL7VitalSigns(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable6);
-            dataSet.AddDataTables(dataTable6, "VitalSignsInfo");
+            ShowHL7VitalSigns(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref vitalSignsInfoTable);
+            dataSet.AddDataTables(vitalSignsInfoTable, "VitalSignsInfo");
 
-            DataTable dataTable7 = GetDataTableImportStructure(tagAsString);
+            DataTable immunizationsInfoTable = GetDataTableImportStructure(tagAsString);
             // Immunizations
-            ShowHL7Immunizations(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable7);
-            dataSet.AddDataTables(dataTable7, "ImmunizationsInfo");
+            ShowHL7Immunizations(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref immunizationsInfoTable);
+            dataSet.AddDataTables(immunizationsInfoTable, "ImmunizationsInfo");
 
-            DataTable dataTable8 = GetDataTableImportStructure(tagAsString);
+            DataTable medicalConditionsInfoTable = GetDataTableImportStructure(tagAsString);
             // Medical Conditions
-            ShowHL7MedicalConditions(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable8);
-            dataSet.AddDataTables(dataTable8, "MedicalConditionsInfo");
+            ShowHL7MedicalConditions(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref medicalConditionsInfoTable);
+            dataSet.AddDataTables(medicalConditionsInfoTable, "MedicalConditionsInfo");
 
-            DataTable dataTable9 = GetDataTableImportStructure(tagAsString);
+            DataTable socialHistoryInfoTable = GetDataTableImportStructure(tagAsString);
             // Social History
-            ShowHL7SocialHistory(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable9);
-            dataSet.AddDataTables(dataTable9, "SocialHistoryInfo");
+            ShowHL7SocialHistory(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref socialHistoryInfoTable);
+            dataSet.AddDataTables(socialHistoryInfoTable, "SocialHistoryInfo");
 
-            DataTable dataTable10 = GetDataTableImportStructure(tagAsString);
+            DataTable hospitalizationsInfoTable = GetDataTableImportStructure(tagAsString);
             // Hospitalizations
-            ShowHL7Hospitalizations(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable10);
-            dataSet.AddDataTables(dataTable10, "HospitalizationsInfo");
+            ShowHL7Hospitalizations(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref hospitalizationsInfoTable);
+            dataSet.AddDataTables(hospitalizationsInfoTable, "HospitalizationsInfo");
 
-            DataTable dataTable11 = GetDataTableImportStructure(tagAsString);
+            DataTable surgicalHistoryInfoTable = GetDataTableImportStructure(tagAsString);
             // Surgical History
-            ShowHL7SurgicalHistory(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable11);
-            dataSet.AddDataTables(dataTable11, "SurgicalHistoryInfo");
+            ShowHL7SurgicalHistory(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref surgicalHistoryInfoTable);
+            dataSet.AddDataTables(surgicalHistoryInfoTable, "SurgicalHistoryInfo");
 
-            DataTable dataTable12 = GetDataTableImportStructure(tagAsString);
+            DataTable consentFormsInfoTable = GetDataTableImportStructure(tagAsString);
             // Consent Forms
-            ShowHL7ConsentForms(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable12);
-            dataSet.AddDataTables(dataTable12, "ConsentFormsInfo");
+            ShowHL7ConsentForms(bAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref consentFormsInfoTable);
+            dataSet.AddDataTables(consentFormsInfoTable, "ConsentFormsInfo");
 
             return dataSet;
         }
@@ -235,32 +235,32 @@ namespace JaltaLio.DataAccess.Database
             // These Show* calls must repeat GetDataToImport's calls in the same order with the
             // same inputs. Row Ids are auto-numbered from 1 per table, and the selected rows sent
             // back are matched to these rebuilt rows by ItemName and Id.
-            DataTable dataTable = ShowHL7PatientInfo(bShowAllFields, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, tagAsString);
-            DataTable dataTable2 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable3 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable4 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable5 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable6 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable7 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable8 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable9 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable10 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable11 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable12 = GetDataTableImportStructure(tagAsString);
-            DataTable dataTable13 = GetDataTableImportStructure(tagAsString);
+            DataTable patientInfoTable = ShowHL7PatientInfo(bShowAllFields, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, tagAsString);
+            DataTable consentInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable insuranceInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable medicationsInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable allergiesInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable familyMedicalInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable vitalSignsInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable immunizationsInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable medicalConditionsInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable socialHistoryInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable hospitalizationsInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable surgicalHistoryInfoTable = GetDataTableImportStructure(tagAsString);
+            DataTable consentFormsInfoTable = GetDataTableImportStructure(tagAsString);
 
-            ShowHL7ConsentInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable2);
-            ShowHL7InsuranceInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable3);
-            ShowHL7MedicationsInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable4);
-            ShowHL7AllergiesInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable5);
-            ShowHL7FamMedInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable6);
-            ShowHL7VitalSigns(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable7);
-            ShowHL7Immunizations(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable8);
-            ShowHL7MedicalConditions(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable9);
-            ShowHL7SocialHistory(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable10);
-            ShowHL7Hospitalizations(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable11);
-            ShowHL7SurgicalHistory(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable12);
-            ShowHL7ConsentForms(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref dataTable13);
+            ShowHL7ConsentInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref consentInfoTable);
+            ShowHL7InsuranceInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref insuranceInfoTable);
+            ShowHL7MedicationsInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref medicationsInfoTable);
+            ShowHL7AllergiesInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref allergiesInfoTable);
+            ShowHL7FamMedInfo(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref familyMedicalInfoTable);
+            ShowHL7VitalSigns(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref vitalSignsInfoTable);
+            ShowHL7Immunizations(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref immunizationsInfoTable);
+            ShowHL7MedicalConditions(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref medicalConditionsInfoTable);
+            ShowHL7SocialHistory(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref socialHistoryInfoTable);
+            ShowHL7Hospitalizations(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref hospitalizationsInfoTable);
+            ShowHL7SurgicalHistory(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref surgicalHistoryInfoTable);
+            ShowHL7ConsentForms(bShowAllFields, hl7PatientData, hl7PatientMessageData, dataTableTabs, dataTableRegistrationFields, ref consentFormsInfoTable);
 
             // Always as not modified to begin with.  Only as modified if importing data into the patient's record.
             hl7PatientData.SetAsNotModified();
@@ -270,67 +270,67 @@ namespace JaltaLio.DataAccess.Database
 
             // Each section reports failure separately and the import continues. One failed section
             // does not stop the others or the Save below.
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["PatientInfo"], dataTable, bAllFields, hl7PatientData.PatientRaces, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["PatientInfo"], patientInfoTable, bAllFields, hl7PatientData.PatientRaces, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update patient info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["ConsentInfo"], dataTable2, bAllFields, hl7PatientData.PatientFamily, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["ConsentInfo"], consentInfoTable, bAllFields, hl7PatientData.PatientFamily, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update patient consent info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["InsuranceInfo"], dataTable3, bAllFields, hl7PatientData.PatientInsurances, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["InsuranceInfo"], insuranceInfoTable, bAllFields, hl7PatientData.PatientInsurances, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update insurance info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["MedicationsInfo"], dataTable4, bAllFields, hl7PatientData.ClinicalMedications, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["MedicationsInfo"], medicationsInfoTable, bAllFields, hl7PatientData.ClinicalMedications, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update medications info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["AllergiesInfo"], dataTable5, bAllFields, hl7PatientData.ClinicalAllergies, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["AllergiesInfo"], allergiesInfoTable, bAllFields, hl7PatientData.ClinicalAllergies, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update allergy info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["FamilyMedicalInfo"], dataTable6, bAllFields, hl7PatientData.ClinicalFamilyHistory, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["FamilyMedicalInfo"], familyMedicalInfoTable, bAllFields, hl7PatientData.ClinicalFamilyHistory, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update family medical info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["VitalSignsInfo"], dataTable7, bAllFields, null, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["VitalSignsInfo"], vitalSignsInfoTable, bAllFields, null, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update vital info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["ImmunizationsInfo"], dataTable8, bAllFields, hl7PatientData.ClinicalImmunizations, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["ImmunizationsInfo"], immunizationsInfoTable, bAllFields, hl7PatientData.ClinicalImmunizations, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update immunization info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["MedicalConditionsInfo"], dataTable9, bAllFields, hl7PatientData.ClinicalProblems, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["MedicalConditionsInfo"], medicalConditionsInfoTable, bAllFields, hl7PatientData.ClinicalProblems, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update medical conditions info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["SocialHistoryInfo"], dataTable10, bAllFields, hl7PatientData.SocialHistory, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["SocialHistoryInfo"], socialHistoryInfoTable, bAllFields, hl7PatientData.SocialHistory, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update social history info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["HospitalizationsInfo"], dataTable11, bAllFields, hl7PatientData.ClinicalHospitalizations, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["HospitalizationsInfo"], hospitalizationsInfoTable, bAllFields, hl7PatientData.ClinicalHospitalizations, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update hospitalization info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["SurgicalHistoryInfo"], dataTable12, bAllFields, hl7PatientData.ClinicalPastSurgeries, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["SurgicalHistoryInfo"], surgicalHistoryInfoTable, bAllFields, hl7PatientData.ClinicalPastSurgeries, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update surgical history info: " + strMessage);
             }
 
-            if (!UpdateHl7Data(dataSetDataSelected.Tables["ConsentFormsInfo"], dataTable13, bAllFields, hl7PatientData.ConsentForms, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
+            if (!UpdateHl7Data(dataSetDataSelected.Tables["ConsentFormsInfo"], consentFormsInfoTable, bAllFields, hl7PatientData.ConsentForms, hl7MessageServerConfig, hl7PatientData, hl7PatientMessageData, out strMessage))
             {
                 sbErrorMessages.AppendLine("Failed to update patient consent forms: " + strMessage);
             }
