@@ -15,7 +15,7 @@ namespace JaltaLio.DataAccess.Database
 		/// </summary>
 		internal int CreateRefundOrReverse(string paymentId, int total, int patientBillId, int patientBillPaymentId, string actionName, int actionType)
 		{
-			int num = Client.PayrixTransactions.Insert(actionName, "", "", "", "", "", "", "", "", "", paymentId, total);
+			int payrixTransactionId = Client.PayrixTransactions.Insert(actionName, "", "", "", "", "", "", "", "", "", paymentId, total);
 			string content = JsonConvert.SerializeObject(new
 			{
 				fortxn = paymentId,
@@ -26,28 +26,28 @@ namespace JaltaLio.DataAccess.Database
 			{
 				httpRequestMessage.Headers.Add("Accept", "application/json");
 				httpRequestMessage.Headers.Add("APIKEY", apiKey);
-				using (StringContent content2 = new StringContent(content))
+				using (StringContent body = new StringContent(content))
 				{
-					httpRequestMessage.Content = content2;
+					httpRequestMessage.Content = body;
 					using (HttpResponseMessage httpResponseMessage = httpClient.SendAsync(httpRequestMessage).GetAwaiter().GetResult())
 					{
-						string result = httpResponseMessage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-						dynamic val = JsonConvert.DeserializeObject<ExpandoObject>(result);
-						if (httpResponseMessage.StatusCode != HttpStatusCode.OK || val.response.errors.Count > 0)
+						string responseText = httpResponseMessage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+						dynamic json = JsonConvert.DeserializeObject<ExpandoObject>(responseText);
+						if (httpResponseMessage.StatusCode != HttpStatusCode.OK || json.response.errors.Count > 0)
 						{
-							string text = result;
-							if (val.response.errors.Count > 0)
+							string errorMessage = responseText;
+							if (json.response.errors.Count > 0)
 							{
-								text = val.response.errors[0].msg;
+								errorMessage = json.response.errors[0].msg;
 							}
-							Client.PayrixTransactions.Update(num, "", "", text);
-							Client.PayrixTransactions.UpdatePatientBill(num, patientBillId, patientBillPaymentId);
-							throw new PayrixException(text);
+							Client.PayrixTransactions.Update(payrixTransactionId, "", "", errorMessage);
+							Client.PayrixTransactions.UpdatePatientBill(payrixTransactionId, patientBillId, patientBillPaymentId);
+							throw new PayrixException(errorMessage);
 						}
-						string text2 = Convert.ToString(val.response.data[0].id);
-						Client.PayrixTransactions.Update(num, text2, "", "");
-						Client.PayrixTransactions.UpdatePatientBill(num, patientBillId, patientBillPaymentId);
-						return num;
+						string txnId = Convert.ToString(json.response.data[0].id);
+						Client.PayrixTransactions.Update(payrixTransactionId, txnId, "", "");
+						Client.PayrixTransactions.UpdatePatientBill(payrixTransactionId, patientBillId, patientBillPaymentId);
+						return payrixTransactionId;
 					}
 				}
 			}

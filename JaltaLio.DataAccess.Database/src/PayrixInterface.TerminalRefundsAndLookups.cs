@@ -20,7 +20,7 @@ namespace JaltaLio.DataAccess.Database
 		{
 			// The log row is written before the call so every attempt is recorded, even one that
 			// later fails; its id is what this method returns.
-			int num = Client.PayrixTransactions.Insert(actionName, "", "", "", "", "", "", "", "", "", paymentId, total);
+			int payrixTransactionId = Client.PayrixTransactions.Insert(actionName, "", "", "", "", "", "", "", "", "", paymentId, total);
 			try
 			{
 				string content = JsonConvert.SerializeObject(new
@@ -35,33 +35,33 @@ namespace JaltaLio.DataAccess.Database
 				{
 					httpRequestMessage.Headers.Add("Accept", "application/json");
 					httpRequestMessage.Headers.Add("APIKEY", apiKey);
-					using (StringContent content2 = new StringContent(content))
+					using (StringContent body = new StringContent(content))
 					{
-						httpRequestMessage.Content = content2;
+						httpRequestMessage.Content = body;
 						using (HttpResponseMessage httpResponseMessage = httpClient.SendAsync(httpRequestMessage).GetAwaiter().GetResult())
 						{
-							string result = httpResponseMessage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-							dynamic val = JsonConvert.DeserializeObject<ExpandoObject>(result);
+							string responseText = httpResponseMessage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+							dynamic json = JsonConvert.DeserializeObject<ExpandoObject>(responseText);
 							// A non-200 status or a non-empty errors list both count as failure;
 							// the first error message is preferred over the raw body.
-							if (httpResponseMessage.StatusCode != HttpStatusCode.OK || val.response.errors.Count > 0)
+							if (httpResponseMessage.StatusCode != HttpStatusCode.OK || json.response.errors.Count > 0)
 							{
-								string text = result;
-								if (val.response.errors.Count > 0)
+								string errorMessage = responseText;
+								if (json.response.errors.Count > 0)
 								{
-									text = val.response.errors[0].msg;
+									errorMessage = json.response.errors[0].msg;
 								}
 								// The failed row is updated and linked to the bill before
 								// throwing, so the failure stays on record.
-								Client.PayrixTransactions.Update(num, "", "", text);
-								Client.PayrixTransactions.UpdatePatientBill(num, patientBillId, patientBillPaymentId);
-								throw new PayrixException(text);
+								Client.PayrixTransactions.Update(payrixTransactionId, "", "", errorMessage);
+								Client.PayrixTransactions.UpdatePatientBill(payrixTransactionId, patientBillId, patientBillPaymentId);
+								throw new PayrixException(errorMessage);
 							}
 							// Only the first data entry's id is stored as the processor reference.
-							string text2 = Convert.ToString(val.response.data[0].id);
-							Client.PayrixTransactions.Update(num, text2, "", "");
-							Client.PayrixTransactions.UpdatePatientBill(num, patientBillId, patientBillPaymentId);
-							return num;
+							string txnId = Convert.ToString(json.response.data[0].id);
+							Client.PayrixTransactions.Update(payrixTransactionId, txnId, "", "");
+							Client.PayrixTransactions.UpdatePatientBill(payrixTransactionId, patientBillId, patientBillPaymentId);
+							return payrixTransactionId;
 						}
 					}
 				}
@@ -79,27 +79,27 @@ namespace JaltaLio.DataAccess.Database
 			{
 				methodName = "Discover";
 			}
-			int num = methods.Where((KeyValuePair<int, string> m) => m.Value == methodName).Select((KeyValuePair<int, string> m) => m.Key).FirstOrDefault();
+			int methodId = methods.Where((KeyValuePair<int, string> m) => m.Value == methodName).Select((KeyValuePair<int, string> m) => m.Key).FirstOrDefault();
 			// FirstOrDefault yields 0 when no name matches, so 0 is treated as an unknown card
 			// type.
-			if (num == 0)
+			if (methodId == 0)
 			{
 				throw new PayrixException("Card type: " + methodName + " is not valid");
 			}
-			return num;
+			return methodId;
 		}
 
 		internal string GetNumberMasked(string number)
 		{
 			int length = number.Length;
-			int num = 4;
+			int shownDigits = 4;
 			// Keeps the last four characters; for example "4111111111111111" becomes twelve X's
 			// then "1111". A number shorter than four characters makes the count negative and
 			// throws.
-			int num2 = length - num;
-			string text = new string('X', num2);
-			string arg = number.Substring(num2, num);
-			return text + arg;
+			int maskedLength = length - shownDigits;
+			string mask = new string('X', maskedLength);
+			string lastDigits = number.Substring(maskedLength, shownDigits);
+			return mask + lastDigits;
 		}
 
 		internal string GetStatusDescription(int status)
