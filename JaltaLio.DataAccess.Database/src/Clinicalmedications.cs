@@ -232,27 +232,27 @@ namespace JaltaLio.DataAccess.Database {
         {"?recordid", nCMedicationId}
       };
       DataRow dataRow = Client.GetDataRow(strQuery, cmdParams);
-      string text = "";
+      string strGuid = "";
       if (dataRow != null) {
-        text = Convert.ToString(dataRow["Guid"]);
+        strGuid = Convert.ToString(dataRow["Guid"]);
       }
       // The Guid constructor throws on an empty or malformed string. The exception is used as the
       // validity test.
       try {
-        new Guid(text);
+        new Guid(strGuid);
       } catch (Exception) {
-        text = "";
+        strGuid = "";
       }
-      if (text.Length == 0) {
-        text = Guid.NewGuid().ToString();
+      if (strGuid.Length == 0) {
+        strGuid = Guid.NewGuid().ToString();
         strQuery = "UPDATE ClinicalMedications SET Guid=?guid WHERE CMedicationId=?recordid";
         cmdParams = new Dictionary<string, object> {
-          {"?guid", text},
+          {"?guid", strGuid},
           {"?recordid", nCMedicationId}
         };
         Client.Execute(strQuery, cmdParams);
       }
-      return text;
+      return strGuid;
     }
 
     public int Insert(int nPatientId, DateTime dtPrescribed, bool bActive, string strMedication, string strDispense, string strInstructions, string strAdditionalInstructions, string strRefills, string strPrescriber, int nProviderId, int nDrugId, string strPrescriptionGuid, string strOriginalPrescriptionGuid, int nPrescriptionDetailId, string strNDC) {
@@ -542,8 +542,8 @@ namespace JaltaLio.DataAccess.Database {
     /// It does not queue outbound messages, unlike the other Insert.
     /// </summary>
     public int Insert(int nPatientId, DateTime dtPrescribed, bool bActive, string strMedication, string strDispense, string strInstructions, string strAdditionalInstructions, string strRefills, string strPrescriber, int nProviderId, int nDrugId, string strPrescriptionGuid, string strOriginalPrescriptionGuid, int nPrescriptionDetailId, string strNDC, string strDrugDBTypeId) {
-      string text = "INSERT INTO ClinicalMedications (PatientId, Prescribed, Active, MedName, Dispense, Instructions, AdditionalInstructions, Refills, Prescriber, ProviderId, UserID, EntryDate, DrugId, PrescriptionGuid, OriginalPrescriptionGuid, PrescriptionDetailId, NDC, DrugDBTypeID) VALUES (?patientid, ?prescribed, ?active, ?medname, ?dispense, ?Instructions, ?AdditionalInstructions, ?refills, ?prescriber, ?providerid, ?userid, ?entrydate, ?drugid, ?prescriptionGuid, ?originalPrescriptionGuid, ?prescriptionDetailId, ?NDC, ?DrugDBTypeID)";
-      var dictionary = new Dictionary<string, object> {
+      string strQuery = "INSERT INTO ClinicalMedications (PatientId, Prescribed, Active, MedName, Dispense, Instructions, AdditionalInstructions, Refills, Prescriber, ProviderId, UserID, EntryDate, DrugId, PrescriptionGuid, OriginalPrescriptionGuid, PrescriptionDetailId, NDC, DrugDBTypeID) VALUES (?patientid, ?prescribed, ?active, ?medname, ?dispense, ?Instructions, ?AdditionalInstructions, ?refills, ?prescriber, ?providerid, ?userid, ?entrydate, ?drugid, ?prescriptionGuid, ?originalPrescriptionGuid, ?prescriptionDetailId, ?NDC, ?DrugDBTypeID)";
+      var cmdParams = new Dictionary<string, object> {
         {
           "?patientid",
           nPatientId
@@ -619,8 +619,8 @@ namespace JaltaLio.DataAccess.Database {
       };
       // The value Execute returns is used as the new row id for the audit entry and the return
       // value.
-      int num = Client.Execute(text, dictionary);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, num, 0);
+      int nCMedicationId = Client.Execute(strQuery, cmdParams);
+      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 0);
       UpdateUpToDateActive(nPatientId);
       // The marker names are compared case-sensitively here, while the SQL lowercases them.
       // Inserting "none indicated" in lower case would therefore deactivate the markers it belongs
@@ -628,7 +628,7 @@ namespace JaltaLio.DataAccess.Database {
       if (strMedication != "None Indicated" && strMedication != "Up to date") {
         UpdateNoneIndicatedActive(nPatientId, false);
       }
-      return num;
+      return nCMedicationId;
     }
 
     public int InsertInfo(int nPatientId, DateTime dtEntryDate, bool bActive, string strMedication, string strInstructions, string strAdditionalInstructions, string strPrescriber, int nProviderId, int nDrugId, bool bAdministeredInOffice, string strNDC, string strRxNormCode, string strDrugDBTypeId) {
@@ -700,24 +700,24 @@ namespace JaltaLio.DataAccess.Database {
           strDrugDBTypeId
         }
       };
-      int num = Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, num, 0);
+      int nCMedicationId = Client.Execute(strQuery, cmdParams);
+      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 0);
       UpdateUpToDateActive(nPatientId);
       if (strMedication != "None Indicated" && strMedication != "Up to date") {
         UpdateNoneIndicatedActive(nPatientId, false);
       }
       if (bClinicalReminderChanged) {
-        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 33, num, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 33, nCMedicationId, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
       }
       Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
-      return num;
+      return nCMedicationId;
     }
 
     public void UpdatePrescriptions(int nPatientId, int nCMedicationId, string strInstructions, string strAdditionalInstructions, bool bActive, string strPrescriptionGuid, string strOriginalPrescriptionGuid, string strNDC, string strDrugDBTypeId) {
       // An empty ?Instructions keeps the stored instructions. Every other listed column is
       // overwritten unconditionally, including with empty strings.
-      string text = "UPDATE ClinicalMedications SET Instructions = IF(LENGTH(?Instructions) > 0, ?Instructions, Instructions), AdditionalInstructions = ?AdditionalInstructions, Active = ?Active, PrescriptionGuid = ?PrescriptionGuid, OriginalPrescriptionGuid = ?OriginalPrescriptionGuid, NDC=?NDC, DrugDBTypeID=?DrugDBTypeID WHERE CMedicationId = ?CMedicationId";
-      var dictionary = new Dictionary<string, object> {
+      string strQuery = "UPDATE ClinicalMedications SET Instructions = IF(LENGTH(?Instructions) > 0, ?Instructions, Instructions), AdditionalInstructions = ?AdditionalInstructions, Active = ?Active, PrescriptionGuid = ?PrescriptionGuid, OriginalPrescriptionGuid = ?OriginalPrescriptionGuid, NDC=?NDC, DrugDBTypeID=?DrugDBTypeID WHERE CMedicationId = ?CMedicationId";
+      var cmdParams = new Dictionary<string, object> {
         {
           "?Instructions",
           strInstructions
@@ -751,7 +751,7 @@ namespace JaltaLio.DataAccess.Database {
           nCMedicationId
         }
       };
-      Client.Execute(text, dictionary);
+      Client.Execute(strQuery, cmdParams);
       Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 2);
     }
   }
