@@ -30,10 +30,10 @@ namespace JaltaLio.DataAccess.Database
 			httpClient = null;
 			try
 			{
-				object obj = ConfigurationManager.AppSettings["JaltaLioEmailSendingApiUrl"];
-				if (obj != null)
+				object apiUrlSetting = ConfigurationManager.AppSettings["JaltaLioEmailSendingApiUrl"];
+				if (apiUrlSetting != null)
 				{
-					apiUrl = obj.ToString();
+					apiUrl = apiUrlSetting.ToString();
 					httpClient = new HttpClient();
 				}
 			}
@@ -72,8 +72,8 @@ namespace JaltaLio.DataAccess.Database
 								string format = "The account could not be created. ERROR: {0} {1}";
 								System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 								ExpandoObject expandoObject2 = expandoObject;
-								object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, statusCode, obj));
+								object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, statusCode, message));
 							}
 							// Returns the id of the new account. A success response without a
 							// numeric "id" fails at run time with a binder exception.
@@ -131,8 +131,8 @@ namespace JaltaLio.DataAccess.Database
 								string format = "The account user could not be updated. ERROR: {0} {1}";
 								System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 								ExpandoObject expandoObject2 = expandoObject;
-								object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, statusCode, obj));
+								object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, statusCode, message));
 							}
 						}
 						finally
@@ -187,8 +187,8 @@ namespace JaltaLio.DataAccess.Database
 								string format = "The account user right could not be updated. ERROR: {0} {1}";
 								System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 								ExpandoObject expandoObject2 = expandoObject;
-								object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, statusCode, obj));
+								object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, statusCode, message));
 							}
 						}
 						finally
@@ -227,8 +227,8 @@ namespace JaltaLio.DataAccess.Database
 							string text = practice;
 							System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 							ExpandoObject expandoObject2 = expandoObject;
-							object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-							throw new Exception(string.Format(format, text, statusCode, obj));
+							object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+							throw new Exception(string.Format(format, text, statusCode, message));
 						}
 						// Accounts are scanned in the order the service returns them, and the
 						// first one not marked deleted wins. If there are none, or all are
@@ -291,8 +291,8 @@ namespace JaltaLio.DataAccess.Database
 								string format = "The account email settings could not be updated. ERROR: {0} {1}";
 								System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 								ExpandoObject expandoObject2 = expandoObject;
-								object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, statusCode, obj));
+								object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, statusCode, message));
 							}
 						}
 						finally
@@ -329,8 +329,8 @@ namespace JaltaLio.DataAccess.Database
 							int num = accountId;
 							System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 							ExpandoObject expandoObject2 = expandoObject;
-							object obj = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-							throw new Exception(string.Format(format, num, statusCode, obj));
+							object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+							throw new Exception(string.Format(format, num, statusCode, message));
 						}
 						List<Template> list = new List<Template>();
 						// Deleted templates are still returned, with Disabled set, so callers must
@@ -379,7 +379,7 @@ namespace JaltaLio.DataAccess.Database
 						if (httpResponseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 						{
 							string format = "Could not get template {0} for account {1}. ERROR: {2} {3}";
-							object[] obj = new object[4]
+							object[] formatArgs = new object[4]
 							{
 								templateId,
 								accountId,
@@ -387,8 +387,8 @@ namespace JaltaLio.DataAccess.Database
 								null
 							};
 							ExpandoObject expandoObject2 = expandoObject;
-							obj[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-							throw new Exception(string.Format(format, obj));
+							formatArgs[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+							throw new Exception(string.Format(format, formatArgs));
 						}
 						// The cast fails unless "mergeTags" is a JSON array. Entries that are not
 						// strings are dropped silently.
@@ -492,7 +492,7 @@ namespace JaltaLio.DataAccess.Database
 							if (httpResponseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 							{
 								string format = "Could not get template {0} for account {1}. ERROR: {2} {3}";
-								object[] obj = new object[4]
+								object[] formatArgs = new object[4]
 								{
 									templateId,
 									accountId,
@@ -500,8 +500,8 @@ namespace JaltaLio.DataAccess.Database
 									null
 								};
 								ExpandoObject expandoObject2 = expandoObject;
-								obj[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, obj));
+								formatArgs[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, formatArgs));
 							}
 							// A field missing from the response is returned as null.
 							sendSubject = (string)((dynamic)expandoObject).sendSubject;
@@ -552,7 +552,7 @@ namespace JaltaLio.DataAccess.Database
 							if (httpResponseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 							{
 								string format = "Could not get template {0} for account {1}. ERROR: {2} {3}";
-								object[] obj = new object[4]
+								object[] formatArgs = new object[4]
 								{
 									templateId,
 									accountId,
@@ -560,8 +560,8 @@ namespace JaltaLio.DataAccess.Database
 									null
 								};
 								ExpandoObject expandoObject2 = expandoObject;
-								obj[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-								throw new Exception(string.Format(format, obj));
+								formatArgs[3] = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
+								throw new Exception(string.Format(format, formatArgs));
 							}
 							sendSubject = (string)((dynamic)expandoObject).sendSubject;
 							templateContent = (string)((dynamic)expandoObject).templateContent;
