@@ -76,11 +76,11 @@ namespace JaltaLio.DataAccess.Database
 
                         using (var response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                         {
-                            var content2 = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                            var responseText = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                             // The body is parsed before the status check so error replies can be
                             // mined for title, detail and errors; a non-JSON body makes this line
                             // throw instead.
-                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(content2);
+                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(responseText);
 
                             if (response.StatusCode != System.Net.HttpStatusCode.OK)
                                 ThrowError("The practice could not be updated", response.StatusCode, result);
@@ -126,8 +126,8 @@ namespace JaltaLio.DataAccess.Database
 
                         using (var response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                         {
-                            var content2 = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(content2);
+                            var responseText = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(responseText);
 
                             // Both 200 and 201 count as success for sync posts; practice updates
                             // accept only 200.
@@ -170,8 +170,8 @@ namespace JaltaLio.DataAccess.Database
 
                         using (var response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                         {
-                            var content2 = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(content2);
+                            var responseText = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                            dynamic result = JsonConvert.DeserializeObject<ExpandoObject>(responseText);
 
                             if (response.StatusCode != System.Net.HttpStatusCode.OK && response.StatusCode != System.Net.HttpStatusCode.Created)
                                 ThrowError("The appointment could not be posted", response.StatusCode, result);
