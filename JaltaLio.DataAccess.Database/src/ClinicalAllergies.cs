@@ -513,7 +513,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?LexiId", strLexiId);
 
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionEdit);
 
             // Runs after the row is saved so the changed entry date and active flag are seen.
             // Ordering matters: the "Up to date" flag is settled before the marker counts are
@@ -524,7 +524,7 @@ namespace JaltaLio.DataAccess.Database
             // Handle any changes to any Clinical Reminder associated with this allergy
             if (bClinicalReminderChanged)
             {
-                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 2, nCAllergyID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
             }
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -561,7 +561,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?LexiId", strLexiId);
             pars.Add("?DrugDBTypeID", strDrugDBTypeId);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?Severity", strSeverity);
             pars.Add("?comments", strComments);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?callergyid", nCAllergyID);
             pars.Add("?active", bActive);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionEdit);
             // Toggling active changes nothing about which row is newest, but the "Up to date" rows
             // are rewritten anyway so their flags stay consistent.
             Client.ClinicalAllergies.UpdateUpToDateActive(nPatientId);
@@ -633,7 +633,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?entrydate", dtEntryDate);
             pars.Add("?callergyid", nCAllergyID);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionEdit);
             UpdateUpToDateActive(nPatientId);
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
         }
@@ -684,7 +684,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?allergyniname", strAllergyNIName);
             Client.Execute(strSql, pars);
             // The audit entry passes the patient id where other calls pass an allergy row id.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nPatientId, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nPatientId, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -721,7 +721,7 @@ namespace JaltaLio.DataAccess.Database
             pars.Add("?userid", Client.LoggedUserId);
             pars.Add("?callergyid", nCAllergyID);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, nType);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, nType);
             // Both soft delete and restore can change which row is newest and how many allergies
             // remain, so the "Up to date" and NKDA/NNMA flags are recomputed here. The audit type
             // becomes 3 for delete and 9 for restore.
@@ -744,7 +744,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> pars = new Dictionary<string, object>();
             pars.Add("?patientId", nPatientId);
             Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, -1, nType);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, -1, nType);
         }
 
         /// <summary>
@@ -779,7 +779,7 @@ namespace JaltaLio.DataAccess.Database
                 string strSql = "UPDATE ClinicalAllergies SET DeletedUserId = 1, DeleteDate = NOW() WHERE patientid = ?patientId AND CAllergyId NOT IN (" + string.Join(", ", lstIdParams) + ");";
 
                 Client.Execute(strSql, pars);
-                Client.ClinicalAuditTrail.Insert(nPatientId, 2, -1, nType);
+                Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, -1, nType);
             }
             else
             {
@@ -908,7 +908,7 @@ namespace JaltaLio.DataAccess.Database
             // Execute's return is used as the new row id; the audit, reminder and marker updates
             // below all key on it.
             int nCAllergyID = Client.Execute(strSql, pars);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 2, nCAllergyID, 0);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, (int)Actions.ActionAdd);
             // Called after the insert so the new row is counted as the most recent. If it ran
             // first, the previous "Up to date" row would stay active.
             UpdateUpToDateActive(nPatientId);
@@ -916,7 +916,7 @@ namespace JaltaLio.DataAccess.Database
             // Handle any Clinical Reminder associated with this allergy
             if (bClinicalReminderChanged)
             {
-                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 2, nCAllergyID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+                Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)Tables.TableClinicalAllergies, nCAllergyID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
             }
 
             // Inserting a real allergy deactivates the matching "none" marker: a medication

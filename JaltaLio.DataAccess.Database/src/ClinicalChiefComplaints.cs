@@ -454,7 +454,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         // The value returned by Execute is taken as the new CChiefComplaintId. Both the audit
         // entry and the pathology update are keyed on it.
         int nNewId = Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nNewId, 0);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nNewId, (int)Actions.ActionAdd);
         // Pathology details are written in a second UPDATE because the INSERT above sets only the
         // core columns. This call needs the id returned by Execute, so it must stay after the
         // insert. It also adds its own audit entry, so each insert leaves two audit rows.
@@ -479,7 +479,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         const int nQueryTimeOut = 30;
         const bool bHasOutParams = false;
         Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nCChiefComplaintID, 2);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nCChiefComplaintID, (int)Actions.ActionEdit);
         // Running the pathology update after the core update gives two audit entries per edit, as
         // Insert does.
         UpdatePathologyInfo(nPatientId, nCChiefComplaintID, nChiefComplaintSizeId, nChiefComplaintLocationId, dtPathology, nPathologyTypeId, strPathologyComments, nPathologySiteId);
@@ -506,7 +506,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         const int nQueryTimeOut = 30;
         const bool bHasOutParams = false;
         Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nCChiefComplaintID, 2);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nCChiefComplaintID, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -528,7 +528,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         const int nQueryTimeOut = 30;
         const bool bHasOutParams = false;
         Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nCChiefComplaintID, 2);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nCChiefComplaintID, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -557,7 +557,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         const int nQueryTimeOut = 30;
         const bool bHasOutParams = false;
         Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nChiefComplaintId, 2);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nChiefComplaintId, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -577,7 +577,7 @@ public class ClinicalChiefComplaints : DataAccessObject, IClinicalChiefComplaint
         const int nQueryTimeOut = 30;
         const bool bHasOutParams = false;
         Client.Execute(cmdText, cmdParams, nQueryTimeOut, bHasOutParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 8, nCChiefComplaintID, 3);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalChiefComplaints, nCChiefComplaintID, (int)Actions.ActionDelete);
     }
 }
 }

@@ -37,7 +37,7 @@ namespace JaltaLio.DataAccess.Database
 			int nClinicalDocumentAmendmentId = Client.Execute(strSQL, p);
 
             // Audit Log
-            Client.ClinicalAuditTrail.Insert(nPatientId, 45, nClinicalDocumentAmendmentId, (int)Actions.ActionAdd, strAuditLogComments);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocumentAmendments, nClinicalDocumentAmendmentId, (int)Actions.ActionAdd, strAuditLogComments);
 
 			return nClinicalDocumentAmendmentId;
 		}
@@ -69,7 +69,7 @@ namespace JaltaLio.DataAccess.Database
             Client.Execute(strSQL, p);
 
             // Audit Log
-            Client.ClinicalAuditTrail.Insert(nPatientId, 45, nClinicalDocumentAmendmentId, (int)Actions.ActionEdit, strAuditLogComments);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalDocumentAmendments, nClinicalDocumentAmendmentId, (int)Actions.ActionEdit, strAuditLogComments);
         }
 
 		public DataRow GetByDocumentId(int nCDocumentId)

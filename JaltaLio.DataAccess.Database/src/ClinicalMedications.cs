@@ -297,11 +297,11 @@ namespace JaltaLio.DataAccess.Database {
       var cmdParams = new Dictionary<string, object>() {{"?entrydate", dtEntryDate}, {"?active", bActive}, {"?medication", strMedication}, {"?Instructions", strInstructions}, {"?AdditionalInstructions", strAdditionalInstructions}, {"?prescriber", strPrescriber}, {"?providerid", nProviderId}, {"?cmedicationid", nCMedicationID}, {"?drugid", nDrugId}, {"?AdministeredInOffice", bAdministeredInOffice}, {"?NDC", strNDC}};
       Client.Execute(strQuery, cmdParams);
 
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationID, 2, "");
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationID, (int)Actions.ActionEdit, "");
       UpdateUpToDateActive(nPatientId);
       UpdateNoneIndicatedNKDANNMAIfNeeded(nPatientId);
       if (bClinicalReminderChanged) {
-        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 33, nCMedicationID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationID, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
       }
       Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
     }
@@ -351,7 +351,7 @@ namespace JaltaLio.DataAccess.Database {
         }
       };
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationID, 2);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationID, (int)Actions.ActionEdit);
     }
 
     public void UpdateActive(int nPatientId, int nCMedicationId, bool bActive) {
@@ -361,7 +361,7 @@ namespace JaltaLio.DataAccess.Database {
         {"?CMedicationId", nCMedicationId}
       };
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 2);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -383,7 +383,7 @@ namespace JaltaLio.DataAccess.Database {
       string strQuery = "UPDATE ClinicalMedications SET RxNormCode = ?RxNormCode WHERE CMedicationId = ?CMedicationId";
       var cmdParams = new Dictionary<string, object> {{"?RxNormCode", strRxNormCode}, {"?CMedicationId", nCMedicationId}};
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 2);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -410,7 +410,7 @@ namespace JaltaLio.DataAccess.Database {
         {"?cmedicationid", nCMedicationID}
       };
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationID, 2);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationID, (int)Actions.ActionEdit);
     }
 
     /// <summary>
@@ -469,7 +469,7 @@ namespace JaltaLio.DataAccess.Database {
         {"?cmedicationid", nCMedicationID}
       };
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationID, auditEventId);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationID, auditEventId);
       // Marker upkeep runs after the change, because both helpers read the current non-deleted
       // rows.
       UpdateUpToDateActive(nPatientId);
@@ -484,7 +484,7 @@ namespace JaltaLio.DataAccess.Database {
       string strQuery = "UPDATE ClinicalMedications SET DeletedUserId = 1, DeletedDate = NOW() WHERE patientid = ?patientid;";
       var cmdParams = new Dictionary<string, object>() {{"?patientid", nPatientId}};
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, -1, auditEventId);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, -1, auditEventId);
     }
 
     /// <summary>
@@ -516,7 +516,7 @@ namespace JaltaLio.DataAccess.Database {
           return;
         string strQuery = "UPDATE ClinicalMedications SET DeletedUserId = 1, DeletedDate = NOW() WHERE PatientId = ?patientId AND CMedicationId NOT IN (" + string.Join(", ", idParams) + ");";
         Client.Execute(strQuery, cmdParams);
-        Client.ClinicalAuditTrail.Insert(nPatientId, 33, -1, auditEventId);
+        Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, -1, auditEventId);
       } else {
         DeleteByPatientId(nPatientId);
       }
@@ -620,7 +620,7 @@ namespace JaltaLio.DataAccess.Database {
       // The value Execute returns is used as the new row id for the audit entry and the return
       // value.
       int nCMedicationId = Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 0);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, (int)Actions.ActionAdd);
       UpdateUpToDateActive(nPatientId);
       // The marker names are compared case-sensitively here, while the SQL lowercases them.
       // Inserting "none indicated" in lower case would therefore deactivate the markers it belongs
@@ -701,13 +701,13 @@ namespace JaltaLio.DataAccess.Database {
         }
       };
       int nCMedicationId = Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 0);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, (int)Actions.ActionAdd);
       UpdateUpToDateActive(nPatientId);
       if (strMedication != "None Indicated" && strMedication != "Up to date") {
         UpdateNoneIndicatedActive(nPatientId, false);
       }
       if (bClinicalReminderChanged) {
-        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, 33, nCMedicationId, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
+        Client.PatientClinicalReminders.SaveClinicalReminder(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, nPatientClinicalReminderId, dateClinicalReminderDueDate, nClinicalReminderUserId, strClinicalReminderSummary, strStatus);
       }
       Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
       return nCMedicationId;
@@ -752,7 +752,7 @@ namespace JaltaLio.DataAccess.Database {
         }
       };
       Client.Execute(strQuery, cmdParams);
-      Client.ClinicalAuditTrail.Insert(nPatientId, 33, nCMedicationId, 2);
+      Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalMedications, nCMedicationId, (int)Actions.ActionEdit);
     }
   }
 }

@@ -399,7 +399,7 @@ namespace JaltaLio.DataAccess.Database
             // and the caller rely on it being the inserted row's id.
             int nCProblemID = Client.Execute(strSql, dicParams);
             // The audit entry is written after the insert, using the id the insert returned.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 15, nCProblemID);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProblems, nCProblemID);
 
             return nCProblemID;
         }
@@ -465,7 +465,7 @@ WHERE CProblemId=?cproblemid;";
 
             // Action code 2 is passed to the audit trail for updates. Delete passes 3 and Disable
             // passes 10. Insert passes no action code.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 15, nCProblemID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProblems, nCProblemID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -596,7 +596,7 @@ WHERE CProblemId=?cproblemid;";
             };
 
             Client.Execute(strSql, dicParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 15, nCProblemID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProblems, nCProblemID, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ WHERE CProblemId=?cproblemid;";
             };
 
             Client.Execute(strSql, dicParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 15, nCProblemID, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProblems, nCProblemID, (int)Actions.ActionDelete);
         }
 
         public void Disable(int nPatientId, int nCProblemID)
@@ -655,7 +655,7 @@ WHERE CProblemId=?cproblemid;";
             };
 
             Client.Execute(strSql, dicParams);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 15, nCProblemID, 10);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProblems, nCProblemID, (int)Actions.ActionDisable);
         }
 
         #endregion

@@ -234,7 +234,7 @@ namespace JaltaLio.DataAccess.Database
 			// The audit entry is written after the insert and uses the value returned by Execute
 			// as the record id; 7 is the category passed for procedures and 0 the action passed on
 			// insert.
-			Client.ClinicalAuditTrail.Insert(nPatientId, 7, nProcedureId, 0, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProcedures, nProcedureId, (int)Actions.ActionAdd, "");
 
 			return nProcedureId;
 		}
@@ -384,7 +384,7 @@ namespace JaltaLio.DataAccess.Database
 			});
 
 			// The same audit category as Insert and Delete, with action 2 for edits.
-			Client.ClinicalAuditTrail.Insert(nPatientId, 7, nCProcedureID, 2, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProcedures, nCProcedureID, (int)Actions.ActionEdit, "");
 
 			#region ClinicalDiagnoses
 			bool bRelatedInsertedDiagnoses = false;
@@ -454,7 +454,7 @@ namespace JaltaLio.DataAccess.Database
 			Client.Execute(strSql, new Dictionary<string, object> { { "?userid", Client.LoggedUserId }, { "?cprocedureid", nCProcedureID } });
 			// Action 3 marks the soft delete; the row stays in the table and is hidden by the
 			// DeletedUserId=0 filter that the list queries apply.
-			Client.ClinicalAuditTrail.Insert(nPatientId, 7, nCProcedureID, 3, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProcedures, nCProcedureID, (int)Actions.ActionDelete, "");
 		}
 
 		public DataTable GetByIds(List<int> nCProcedureIDs)

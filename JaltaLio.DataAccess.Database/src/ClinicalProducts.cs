@@ -202,7 +202,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?nIncomeUserId"] = nIncomeUserId;
             parameters["?nSellerUserId"] = nSellerUserId;
             int nLastId = Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nLastId, 0, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nLastId, (int)Actions.ActionAdd, "");
             return nLastId;
 
         }
@@ -226,7 +226,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?UserId"] = Client.LoggedUserId;
             parameters["?packageid"] = nPackageId;
             int nLastId = Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nLastId, 0, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nLastId, (int)Actions.ActionAdd, "");
             return nLastId;
         }
 
@@ -246,7 +246,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?serialnumber"] = strSerialNumber;
             parameters["?cproductid"] = nCProductID;
             Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nCProductID, 2, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nCProductID, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?IncomeUserId"] = nIncomeUserId;
             parameters["?SellerUserId"] = nSellerUserId;
             Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nCProductID, 2, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nCProductID, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?Qty"] = dQuantity;
             parameters["?CProductId"] = nClinicalProductId;
             Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nClinicalProductId, 2, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nClinicalProductId, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?DeletedDate"] = new DateTime(2000, 1, 1);
             parameters["?CProductId"] = nClinicalProductId;
             Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nClinicalProductId, 2, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nClinicalProductId, (int)Actions.ActionEdit, "");
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace JaltaLio.DataAccess.Database
             parameters["?userid"] = Client.LoggedUserId;
             parameters["?cproductid"] = nCProductID;
             Client.Execute(strCommand, parameters);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 31, nCProductID, 3, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalProducts, nCProductID, (int)Actions.ActionDelete, "");
         }
 
         /// <summary>

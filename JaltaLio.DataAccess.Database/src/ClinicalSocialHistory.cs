@@ -235,7 +235,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nLastId = Client.Execute(strQuery, dic);
             // The audit entry is written after the insert so it can carry the new id.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 40, nLastId);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSocialHistory, nLastId);
             return nLastId;
         }
 
@@ -260,7 +260,7 @@ namespace JaltaLio.DataAccess.Database
             Client.Execute(strQuery, dic);
             // Same category value as Insert and Delete, with the extra argument 2 set apart from
             // Delete's 3.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 40, nSocialHistoryId, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSocialHistory, nSocialHistoryId, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dic);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 40, nClinicalSocialHistoryId, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSocialHistory, nClinicalSocialHistoryId, (int)Actions.ActionDelete);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace JaltaLio.DataAccess.Database
             Client.Execute(strQuery, dic);
             // A record id of -1 marks an audit entry that covers the whole patient rather than one
             // entry.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 40, -1, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSocialHistory, -1, (int)Actions.ActionDelete);
         }
     }
 }

@@ -167,7 +167,7 @@ namespace JaltaLio.DataAccess.Database
 
             int nLastId = Client.Execute(strQuery, dic);
             // The audit entry needs the id from the insert, so it must follow the Execute call.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 30, nLastId);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSurgeries, nLastId);
 
             // The patient's HL7 messages are built after the row is written so they include the
             // new surgery.
@@ -200,7 +200,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dic);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 30, nCSurgeryID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSurgeries, nCSurgeryID, (int)Actions.ActionEdit);
 
             // Messages are rebuilt after every update; Delete does not rebuild them.
             Client.HL7Messages.CreateADTMessagesForMyJaltaLio(nPatientId);
@@ -240,7 +240,7 @@ namespace JaltaLio.DataAccess.Database
             };
 
             Client.Execute(strQuery, dic);
-            Client.ClinicalAuditTrail.Insert(nPatientId, 30, nCSurgeryID, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalSurgeries, nCSurgeryID, (int)Actions.ActionDelete);
         }
     }
 }

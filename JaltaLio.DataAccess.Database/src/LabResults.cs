@@ -195,7 +195,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Audit record type 42 is used by Insert, Update (2) and Delete (3) in this class.
             // Keep the same type when adding other audited writes here.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 42, iLabResultId);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabsResults, iLabResultId);
 
             return iLabResultId;
         }
@@ -212,7 +212,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(SQL, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, 42, nLabResultId, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabsResults, nLabResultId, (int)Actions.ActionEdit);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(SQL, parameters);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, 42, nLabResultId, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableLabsResults, nLabResultId, (int)Actions.ActionDelete);
         }
         #endregion
     }
