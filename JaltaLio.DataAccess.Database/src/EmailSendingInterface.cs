@@ -224,11 +224,10 @@ namespace JaltaLio.DataAccess.Database
 						if (httpResponseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 						{
 							string format = "Could not get the account for practice {0}. ERROR: {1} {2}";
-							string text = practice;
 							System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 							ExpandoObject expandoObject2 = expandoObject;
 							object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-							throw new Exception(string.Format(format, text, statusCode, message));
+							throw new Exception(string.Format(format, practice, statusCode, message));
 						}
 						// Accounts are scanned in the order the service returns them, and the
 						// first one not marked deleted wins. If there are none, or all are
@@ -326,11 +325,10 @@ namespace JaltaLio.DataAccess.Database
 						if (httpResponseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 						{
 							string format = "Could not get template list for account {0}. ERROR: {1} {2}";
-							int num = accountId;
 							System.Net.HttpStatusCode statusCode = httpResponseMessage.StatusCode;
 							ExpandoObject expandoObject2 = expandoObject;
 							object message = ((expandoObject2 != null) ? ((dynamic)expandoObject2).message : null);
-							throw new Exception(string.Format(format, num, statusCode, message));
+							throw new Exception(string.Format(format, accountId, statusCode, message));
 						}
 						List<Template> list = new List<Template>();
 						// Deleted templates are still returned, with Disabled set, so callers must
