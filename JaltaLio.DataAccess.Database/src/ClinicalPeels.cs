@@ -89,7 +89,7 @@ namespace JaltaLio.DataAccess.Database
 
             // The final argument tells audit entries apart: 0 after insert, 2 after update, 3
             // after delete.
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, apkID, 0);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, apkID, (int)Actions.ActionAdd);
             return apkID;
         }
 
@@ -107,7 +107,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSql, dctParam);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, 2);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, (int)Actions.ActionEdit);
         }
 
         public void Delete(int nPatientId, int nCPeelID)
@@ -125,7 +125,7 @@ namespace JaltaLio.DataAccess.Database
 
             Client.Execute(strSql, dctParam);
 
-            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, 3);
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TableClinicalPeels, nCPeelID, (int)Actions.ActionDelete);
         }
     }
 }
