@@ -253,7 +253,7 @@ CREATE TABLE TextPageUnsuscribed (
     PRIMARY KEY (Sender, Receiver)
 );
 
--- The ways a patient communication goes: the mail and text jobs log theirs under these.
+-- The ways a patient communication goes: mail and texts sent are logged under these.
 INSERT INTO ListCommunicationMethods (CommMethodId, Description) VALUES (1, 'E-mail'), (2, 'Text');
 
 -- The health statuses a diagnosis can have.
