@@ -14,7 +14,7 @@ namespace JaltaLio.Example
         // application data folder (JaltaLio/PRACTICE_cache/Tables).
         static void RegisterCache()
         {
-            Job("cache-lookups", "CODE DESCRIPTION [PORT PASSWORD]   (004 job 13: AllergyTypes read once into the local table cache and found there by id, code and description; the type added on the server is found once the cache reads the table again)", args =>
+            Job("cache-lookups", "CODE DESCRIPTION [PORT PASSWORD]   (AllergyTypes read once into the local table cache and found there by id, code and description; the type added on the server is found once the cache reads the table again)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var database = OpenDatabase(args.Length < 4))

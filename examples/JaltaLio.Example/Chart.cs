@@ -19,7 +19,7 @@ namespace JaltaLio.Example
         // The rest of the chart, JaltaLio.DataAccess.Database on MariaDB.
         static void RegisterChart()
         {
-            Job("db-chart-sections", "PATIENTID [diagnosis CODE DESCRIPTION [HEALTHSTATUS] | immunization VACCINE LOT AMOUNT UNIT | family CONDITION RELATIONSHIP | social DESCRIPTION STATUS | past-surgery SURGERY YYYY-MM-DD HOSPITAL REASON | complaint COMPLAINT COMMENTS]   (005 job 26: record one item, then list the patient's diagnoses, immunizations, family and social history, past surgeries and chief complaints)", args =>
+            Job("db-chart-sections", "PATIENTID [diagnosis CODE DESCRIPTION [HEALTHSTATUS] | immunization VACCINE LOT AMOUNT UNIT | family CONDITION RELATIONSHIP | social DESCRIPTION STATUS | past-surgery SURGERY YYYY-MM-DD HOSPITAL REASON | complaint COMPLAINT COMMENTS]   (record one item, then list the patient's diagnoses, immunizations, family and social history, past surgeries and chief complaints)", args =>
             {
                 if (args.Length < 1) return 1;
                 var id = Int32.Parse(args[0]);
@@ -82,7 +82,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-aesthetic", "PATIENTID [injectable NAME LOT EXPIRES SITE UNITS | laser TYPE TECH AREA FLUENCE | implant SIDE MANUFACTURER PRODUCT LOT SERIAL | surgery \"YYYY-MM-DD HH:MM\" PROVIDER FACILITY REASON]   (005 job 26: record one aesthetic treatment, then list the patient's injectables with their lots and sites, laser treatments with their areas, implants and surgeries)", args =>
+            Job("db-aesthetic", "PATIENTID [injectable NAME LOT EXPIRES SITE UNITS | laser TYPE TECH AREA FLUENCE | implant SIDE MANUFACTURER PRODUCT LOT SERIAL | surgery \"YYYY-MM-DD HH:MM\" PROVIDER FACILITY REASON]   (record one aesthetic treatment, then list the patient's injectables with their lots and sites, laser treatments with their areas, implants and surgeries)", args =>
             {
                 if (args.Length < 1) return 1;
                 var id = Int32.Parse(args[0]);
@@ -131,7 +131,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-lab", "PATIENTID [order TEMPLATE PROVIDER SERVICE [SERVICE...] | result LABORATORY PANEL TEST VALUE UNIT RANGE [TEST VALUE UNIT RANGE]...]   (005 job 26: a lab order with its services or a manually entered result with its tests, then the patient's orders and results)", args =>
+            Job("db-lab", "PATIENTID [order TEMPLATE PROVIDER SERVICE [SERVICE...] | result LABORATORY PANEL TEST VALUE UNIT RANGE [TEST VALUE UNIT RANGE]...]   (a lab order with its services or a manually entered result with its tests, then the patient's orders and results)", args =>
             {
                 if (args.Length < 1) return 1;
                 var id = Int32.Parse(args[0]);
@@ -181,7 +181,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-pathway", "PATIENTID PLAN STAGE STEP [STEP...]   (005 job 26: the treatment plan template PLAN with the stage STAGE of the steps given, added when missing (auto:NAME is a step the system performs itself, an e-mail); the plan given to the patient, its first step completed, then the plan and the pending steps read back)", args =>
+            Job("db-pathway", "PATIENTID PLAN STAGE STEP [STEP...]   (the treatment plan template PLAN with the stage STAGE of the steps given, added when missing (auto:NAME is a step the system performs itself, an e-mail); the plan given to the patient, its first step completed, then the plan and the pending steps read back)", args =>
             {
                 if (args.Length < 4) return 1;
                 var id = Int32.Parse(args[0]);
@@ -227,7 +227,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-clinical-rules", "PATIENTID MINAGE REMINDER RULE YYYY-MM-DD YYYY-MM-DD [MEASURE]   (005 job 26: the clinical reminder REMINDER and the decision-support rule RULE for patients aged MINAGE or more, added when missing; the reminder given to the patient when the patient matches and the rule run for the patient; the patient's reminders; the CQM MEASURE (default CMS_0165_Controlling_High_Blood_Pressure) and the compliance dashboard's core objectives over the period, the decision-support item attested)", args =>
+            Job("db-clinical-rules", "PATIENTID MINAGE REMINDER RULE YYYY-MM-DD YYYY-MM-DD [MEASURE]   (the clinical reminder REMINDER and the decision-support rule RULE for patients aged MINAGE or more, added when missing; the reminder given to the patient when the patient matches and the rule run for the patient; the patient's reminders; the CQM MEASURE (default CMS_0165_Controlling_High_Blood_Pressure) and the compliance dashboard's core objectives over the period, the decision-support item attested)", args =>
             {
                 if (args.Length < 6) return 1;
                 var id = Int32.Parse(args[0]);

@@ -14,7 +14,7 @@ namespace JaltaLio.Example
         // the folder com/ here holds both, and the components record themselves under the setting ComRegistryFolder.
         static void RegisterComRegistration()
         {
-            Job("com-register", "FOLDER   (015: register XShow40.ocx and Redemption64.dll found in FOLDER)", args =>
+            Job("com-register", "FOLDER   (register XShow40.ocx and Redemption64.dll found in FOLDER)", args =>
             {
                 if (args.Length < 1) return 1;
                 var registry = ConfigurationManager.AppSettings["ComRegistryFolder"] ?? Environment.GetEnvironmentVariable("ComRegistryFolder")

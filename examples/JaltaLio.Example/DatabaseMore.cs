@@ -46,7 +46,7 @@ namespace JaltaLio.Example
         // and its record.
         static void RegisterDocuments()
         {
-            Job("db-document", "local|s3 PATIENTID FILE [DOCUMENTTYPE]   (005: file FILE as a document of the patient, store it through the practice storage and fetch it back)", args =>
+            Job("db-document", "local|s3 PATIENTID FILE [DOCUMENTTYPE]   (file FILE as a document of the patient, store it through the practice storage and fetch it back)", args =>
             {
                 if (args.Length < 3) return 1;
                 if (!File.Exists(args[2]))
@@ -102,7 +102,7 @@ namespace JaltaLio.Example
         // which also takes the SNS notice of a received text.
         static void RegisterMessaging()
         {
-            Job("db-messaging", "PATIENTID FILE.msg PRACTICEMAIL twilio|telnyx PRACTICEPHONE CELLPHONE [REPLY]   (005: file and answer a .msg mail through the practice's mailbox, text the patient and take the reply)", args =>
+            Job("db-messaging", "PATIENTID FILE.msg PRACTICEMAIL twilio|telnyx PRACTICEPHONE CELLPHONE [REPLY]   (file and answer a .msg mail through the practice's mailbox, text the patient and take the reply)", args =>
             {
                 if (args.Length < 6) return 1;
                 DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
@@ -254,7 +254,7 @@ namespace JaltaLio.Example
         // results also fill the practice's report-of-record template (an RTF file given here) into a document.
         static void RegisterHl7Receive()
         {
-            Job("db-hl7-receive", "ADTFILE cpl|labcorp ORUFILE [TEMPLATE.rtf]   (005: receive a Compass patient through the HL7 message table and file a lab result)", args =>
+            Job("db-hl7-receive", "ADTFILE cpl|labcorp ORUFILE [TEMPLATE.rtf]   (receive a Compass patient through the HL7 message table and file a lab result)", args =>
             {
                 if (args.Length < 3) return 1;
                 var storage = new LocalStorageClient { InitialPath = Path.GetFullPath("storage") };
@@ -345,7 +345,7 @@ namespace JaltaLio.Example
         // read back.
         static void RegisterPrescribe()
         {
-            Job("db-prescribe", "PROVIDERID LOCATIONID PATIENTID DRUG   (005: prescribe DRUG for the patient through the e-prescribing stand-in and read the history back)", args =>
+            Job("db-prescribe", "PROVIDERID LOCATIONID PATIENTID DRUG   (prescribe DRUG for the patient through the e-prescribing stand-in and read the history back)", args =>
             {
                 if (args.Length < 4) return 1;
                 DefaultAppSettings("NewCropPartnerName=JaltaLio", "NewCropName=demo", "NewCropPassword=demo", "NewCropProductName=JaltaLio", "NewCropProductVersion=1.0");

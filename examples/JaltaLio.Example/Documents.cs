@@ -29,7 +29,7 @@ namespace JaltaLio.Example
         // as a handout.
         static void RegisterTemplateDocuments()
         {
-            Job("db-letter", "PATIENTID TEMPLATE.rtf PATIENTEMAIL   (005: file a letter template filled for the patient, make an encounter note from it and give it as a handout; files on the local S3 server, whose practice folder the note's pictures go under)", args =>
+            Job("db-letter", "PATIENTID TEMPLATE.rtf PATIENTEMAIL   (file a letter template filled for the patient, make an encounter note from it and give it as a handout; files on the local S3 server, whose practice folder the note's pictures go under)", args =>
             {
                 if (args.Length < 3) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -89,7 +89,7 @@ namespace JaltaLio.Example
         // user's signature; the patient's communication consents are given and read back.
         static void RegisterConsents()
         {
-            Job("db-consent", "PATIENTID TEMPLATE.rtf SIGNATURE.png CONSENT[,CONSENT...]   (005: sign a consent form made for the patient; CONSENT: email, emailreminder, emailotherinfo, emailmarketing, textpage, ... given)", args =>
+            Job("db-consent", "PATIENTID TEMPLATE.rtf SIGNATURE.png CONSENT[,CONSENT...]   (sign a consent form made for the patient; CONSENT: email, emailreminder, emailotherinfo, emailmarketing, textpage, ... given)", args =>
             {
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -155,7 +155,7 @@ namespace JaltaLio.Example
         // be downloaded.
         static void RegisterFax()
         {
-            Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (005: queue a fax and have it marked sent by the eFax event; take the eFax event of a fax received at the practice's number)", args =>
+            Job("db-fax", "PATIENTID TOFAX PRACTICEFAX EVENT.json   (queue a fax and have it marked sent by the eFax event; take the eFax event of a fax received at the practice's number)", args =>
             {
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -209,7 +209,7 @@ namespace JaltaLio.Example
         // and a chart section of the patient marked as checked today (so that its "no data" alert is not shown).
         static void RegisterTasks()
         {
-            Job("db-task", "PATIENTID USERNAME CATEGORY NOTE SECTION   (005: assign a task about the patient to USERNAME, list it; mark the chart SECTION, e.g. allergies, as checked today)", args =>
+            Job("db-task", "PATIENTID USERNAME CATEGORY NOTE SECTION   (assign a task about the patient to USERNAME, list it; mark the chart SECTION, e.g. allergies, as checked today)", args =>
             {
                 if (args.Length < 5) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -250,7 +250,7 @@ namespace JaltaLio.Example
         // JaltaLio.DataAccess.Database: the patient's photo stored and read back, and a slide show with the photo as its slide.
         static void RegisterPhotos()
         {
-            Job("db-photo", "PATIENTID IMAGE SLIDESHOWTITLE   (005: store the patient's photo and read it back; a slide show with it as a slide)", args =>
+            Job("db-photo", "PATIENTID IMAGE SLIDESHOWTITLE   (store the patient's photo and read it back; a slide show with it as a slide)", args =>
             {
                 if (args.Length < 3) return 1;
                 int patientId = Int32.Parse(args[0]);
@@ -280,7 +280,7 @@ namespace JaltaLio.Example
         // account and listed.
         static void RegisterCareSummaries()
         {
-            Job("db-care-summary", "FILE FROM TO SUBJECT   (005: store a care summary received from FROM for the Direct address TO and list the user's incoming summaries)", args =>
+            Job("db-care-summary", "FILE FROM TO SUBJECT   (store a care summary received from FROM for the Direct address TO and list the user's incoming summaries)", args =>
             {
                 if (args.Length < 4) return 1;
                 var bytes = File.ReadAllBytes(args[0]);
@@ -310,7 +310,7 @@ namespace JaltaLio.Example
         // portal.
         static void RegisterPortalMessages()
         {
-            Job("db-portal", "LAST FIRST YYYY-MM-DD EMAIL CELLPHONE \"YYYY-MM-DD HH:MM\" REASON SUBJECT MESSAGE REPLY [TYPEID LOCATIONID RESOURCEID]   (005: a portal patient and appointment of the type, location and resource given, else none, a message from the patient and the practice's answer)", args =>
+            Job("db-portal", "LAST FIRST YYYY-MM-DD EMAIL CELLPHONE \"YYYY-MM-DD HH:MM\" REASON SUBJECT MESSAGE REPLY [TYPEID LOCATIONID RESOURCEID]   (a portal patient and appointment of the type, location and resource given, else none, a message from the patient and the practice's answer)", args =>
             {
                 if (args.Length < 10) return 1;
                 using (var client = OpenDatabase())
@@ -372,7 +372,7 @@ namespace JaltaLio.Example
         // and the service's template are sent by mail through the practice's mail server, which keeps each mail.
         static void RegisterTemplateMail()
         {
-            Job("db-template-mail", "PATIENTID TO TEMPLATE.rtf TEMPLATE.html   (005: set up e-mail sending, read and fill the service's HTML template, mail both templates over SMTP)", args =>
+            Job("db-template-mail", "PATIENTID TO TEMPLATE.rtf TEMPLATE.html   (set up e-mail sending, read and fill the service's HTML template, mail both templates over SMTP)", args =>
             {
                 if (args.Length < 4) return 1;
                 int patientId = Int32.Parse(args[0]);

@@ -23,7 +23,7 @@ namespace JaltaLio.Example
         // JaltaLio.HL7's messages: parse incoming ones, build outgoing ones.
         static void RegisterHl7()
         {
-            Job("hl7-lab", "cpl|bioref|labcorp|labtech FILE   (009: parse a lab result ORU, list its tests and OBX results)", args =>
+            Job("hl7-lab", "cpl|bioref|labcorp|labtech FILE   (parse a lab result ORU, list its tests and OBX results)", args =>
             {
                 if (args.Length < 2) return 1;
                 var lines = Hl7Lines(args[1]);
@@ -81,7 +81,7 @@ namespace JaltaLio.Example
                 return 1;
             });
 
-            Job("hl7-compass", "FILE   (009: parse a Compass ADT patient message)", args =>
+            Job("hl7-compass", "FILE   (parse a Compass ADT patient message)", args =>
             {
                 if (args.Length < 1) return 1;
                 var message = new JaltaLio.HL7.Compass.Incoming.PatientMessage();
@@ -93,7 +93,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("hl7-default", "FILE   (009: read the header of any HL7 message, as incoming messages are routed)", args =>
+            Job("hl7-default", "FILE   (read the header of any HL7 message, as incoming messages are routed)", args =>
             {
                 if (args.Length < 1) return 1;
                 var message = new JaltaLio.HL7.Default.Incoming.DefaultMessage();
@@ -103,7 +103,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("hl7-patient", "compass|pelrato ID LAST FIRST YYYYMMDD SEX   (009: build an outgoing ADT^A04 patient message)", args =>
+            Job("hl7-patient", "compass|pelrato ID LAST FIRST YYYYMMDD SEX   (build an outgoing ADT^A04 patient message)", args =>
             {
                 if (args.Length < 6) return 1;
                 var dob = DateTime.ParseExact(args[4], "yyyyMMdd", null);
@@ -128,7 +128,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("hl7-ack", "CONTROLID [ERROR]   (009: build the ACK answering a received message; AE when ERROR is given)", args =>
+            Job("hl7-ack", "CONTROLID [ERROR]   (build the ACK answering a received message; AE when ERROR is given)", args =>
             {
                 if (args.Length < 1) return 1;
                 var message = new JaltaLio.HL7.PelraTo.Outgoing.AckMessage

@@ -11,7 +11,7 @@ namespace JaltaLio.Example
         // CalvoTia.HT on CalvoTia.TE: a window with the editor control, an HTML file read into it and what it holds saved as HTML.
         static void RegisterHtml()
         {
-            Job("html-edit", "IN.html OUT.html   (001 on 018: load IN into the editor window, save it to OUT)", args =>
+            Job("html-edit", "IN.html OUT.html   (load IN into the editor window, save it to OUT)", args =>
             {
                 if (args.Length < 2) return 1;
                 var tern = new Tern();

@@ -44,7 +44,7 @@ namespace JaltaLio.Example
         // missing, database jaltalio_identity on the server of JALTALIO_DB is made and written there.
         static void RegisterIdentity()
         {
-            Job("identity-user", "PRACTICE USER PASSWORD NEWPASSWORD   (010: create an identity user on MariaDB, change and check its password, generate one)", args =>
+            Job("identity-user", "PRACTICE USER PASSWORD NEWPASSWORD   (create an identity user on MariaDB, change and check its password, generate one)", args =>
             {
                 if (args.Length < 4) return 1;
                 IdentityDatabase();

@@ -16,7 +16,7 @@ namespace JaltaLio.Example
         // claim's status, the insurer's check posted to an invoice with the balances, and a surgical pre-certification.
         static void RegisterInsurance()
         {
-            Job("db-insurance", "claim PATIENTID PROVIDER LOCATION COMPANY PAYERID POLICY CPT PRICE ICD10 | batch INVOICEID... | status INVOICEID | pay INVOICEID AMOUNT CHECKNUMBER | precert PATIENTID NAME ICD10 REASON [INVOICEID]   (005: insurance claims through the clearinghouse stand-in)", args =>
+            Job("db-insurance", "claim PATIENTID PROVIDER LOCATION COMPANY PAYERID POLICY CPT PRICE ICD10 | batch INVOICEID... | status INVOICEID | pay INVOICEID AMOUNT CHECKNUMBER | precert PATIENTID NAME ICD10 REASON [INVOICEID]   (insurance claims through the clearinghouse stand-in)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())

@@ -14,7 +14,7 @@ namespace JaltaLio.Example
         // the stock down, and the stock per location read back.
         static void RegisterInventory()
         {
-            Job("db-inventory", "vendor NAME | location NAME | product NAME VENDORID LOCATIONID ONHAND COST PRICE | order LOCATIONID PRODUCTID QUANTITY | receive LOCATIONID PRODUCTID | sell PATIENTID LOCATIONID PRODUCTID QUANTITY | stock LOCATIONID   (005: vendors, products, orders, receipts, sales and stock per location)", args =>
+            Job("db-inventory", "vendor NAME | location NAME | product NAME VENDORID LOCATIONID ONHAND COST PRICE | order LOCATIONID PRODUCTID QUANTITY | receive LOCATIONID PRODUCTID | sell PATIENTID LOCATIONID PRODUCTID QUANTITY | stock LOCATIONID   (vendors, products, orders, receipts, sales and stock per location)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())

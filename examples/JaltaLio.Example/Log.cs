@@ -12,7 +12,7 @@ namespace JaltaLio.Example
         // setting CloudWatchLogsFolder (else <temp>/jaltalio-stubs/cloudwatchlogs).
         static void RegisterLog()
         {
-            Job("log", "PRACTICE USER TEXT...   (011: write log lines for a practice and user through NLogger to the CloudWatch Logs stand-in)", args =>
+            Job("log", "PRACTICE USER TEXT...   (write log lines for a practice and user through NLogger to the CloudWatch Logs stand-in)", args =>
             {
                 if (args.Length < 3) return 1;
                 var logger = NLogger.GetLogger(args[0], args[1]);

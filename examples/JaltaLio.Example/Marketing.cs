@@ -28,7 +28,7 @@ namespace JaltaLio.Example
         // referral source with the net revenue it brought; the birthday e-mails due on a day.
         static void RegisterMarketing()
         {
-            Job("db-lead", "add FIRST LAST YYYY-MM-DD CELL EMAIL SOURCE INTEREST | list YYYY-MM-DD YYYY-MM-DD | accept LEADID   (005: a web lead taken in, listed, accepted as a patient)", args =>
+            Job("db-lead", "add FIRST LAST YYYY-MM-DD CELL EMAIL SOURCE INTEREST | list YYYY-MM-DD YYYY-MM-DD | accept LEADID   (a web lead taken in, listed, accepted as a patient)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())
@@ -93,7 +93,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-batch-message", "RULE MINAGE email|sms SUBJECT \"YYYY-MM-DD HH:MM\" PATIENTID...   (005: a patient-list rule, a batch message to patients and its details)", args =>
+            Job("db-batch-message", "RULE MINAGE email|sms SUBJECT \"YYYY-MM-DD HH:MM\" PATIENTID...   (a patient-list rule, a batch message to patients and its details)", args =>
             {
                 if (args.Length < 6) return 1;
                 using (var client = OpenDatabase())
@@ -118,7 +118,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-marketing-text", "PATIENTID CELLPHONE TEXT   (005: text a patient from the practice's marketing number, ordered at the carrier (Telnyx stand-in) the first time)", args =>
+            Job("db-marketing-text", "PATIENTID CELLPHONE TEXT   (text a patient from the practice's marketing number, ordered at the carrier (Telnyx stand-in) the first time)", args =>
             {
                 if (args.Length < 3) return 1;
                 var patientId = Int32.Parse(args[0]);
@@ -149,7 +149,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-referral-revenue", "SOURCE DETAIL PATIENTID YYYY-MM-DD YYYY-MM-DD   (005: SOURCE (DETAIL) referred the patient; net revenue by referral source over the locked bills of the period)", args =>
+            Job("db-referral-revenue", "SOURCE DETAIL PATIENTID YYYY-MM-DD YYYY-MM-DD   (SOURCE (DETAIL) referred the patient; net revenue by referral source over the locked bills of the period)", args =>
             {
                 if (args.Length < 5) return 1;
                 using (var client = OpenDatabase())
@@ -168,7 +168,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-birthday-emails", "YYYY-MM-DD [DAYSBEFORE]   (005: the birthday e-mails due on the day, DAYSBEFORE days ahead of the birthday)", args =>
+            Job("db-birthday-emails", "YYYY-MM-DD [DAYSBEFORE]   (the birthday e-mails due on the day, DAYSBEFORE days ahead of the birthday)", args =>
             {
                 if (args.Length < 1) return 1;
                 var days = args.Length > 1 ? Int32.Parse(args[1]) : 0;

@@ -8,7 +8,7 @@ namespace JaltaLio.Example
         // MsgReader: read an Outlook .msg file.
         static void RegisterMsgReader()
         {
-            Job("msg-read", "FILE.msg   (002: print subject, sender, recipients, bodies and attachment names)", args =>
+            Job("msg-read", "FILE.msg   (print subject, sender, recipients, bodies and attachment names)", args =>
             {
                 if (args.Length != 1) return 1;
                 Msg mail = new Msg(args[0]);

@@ -16,7 +16,7 @@ namespace JaltaLio.Example
         // <temp>/jaltalio-stubs/gmail and graph).
         static void RegisterOAuthEmails()
         {
-            Job("oauth-email", "google|microsoft FROM TO SUBJECT TEXT [ATTACHMENT]   (012: build a mail and send it through Gmail or Microsoft Graph stand-ins)", args =>
+            Job("oauth-email", "google|microsoft FROM TO SUBJECT TEXT [ATTACHMENT]   (build a mail and send it through Gmail or Microsoft Graph stand-ins)", args =>
             {
                 if (args.Length < 5 || (args[0] != "google" && args[0] != "microsoft")) return Usage("oauth-email");
                 DefaultAppSettings("JaltaLio.EmailServer.Gmail.ApplicationName=JaltaLio", "JaltaLio.EmailServer.Gmail.ClientId=jaltalio.apps.googleusercontent.com",

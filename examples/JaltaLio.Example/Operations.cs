@@ -58,7 +58,7 @@ namespace JaltaLio.Example
         // JaltaLio.DataAccess.Database: operations on the practices: backups, restores and upgrades queued and performed.
         static void RegisterOperations()
         {
-            Job("db-backup", "local|s3 NAME [PRACTICE TABLE]   (005: back the practice up to the storage's backups under NAME; with PRACTICE, restore that backup into PRACTICE's database and compare TABLE's rows)", args =>
+            Job("db-backup", "local|s3 NAME [PRACTICE TABLE]   (back the practice up to the storage's backups under NAME; with PRACTICE, restore that backup into PRACTICE's database and compare TABLE's rows)", args =>
             {
                 if (args.Length < 2) return 1;
                 var storage = PracticeStorage(args[0], out Process server);
@@ -105,7 +105,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-upgrade", "local|s3 VERSION SCRIPT.sql...   (005: publish VERSION, put the database scripts where the upgrade looks for them, and upgrade the practice; the old version's stack is removed)", args =>
+            Job("db-upgrade", "local|s3 VERSION SCRIPT.sql...   (publish VERSION, put the database scripts where the upgrade looks for them, and upgrade the practice; the old version's stack is removed)", args =>
             {
                 if (args.Length < 3) return 1;
                 var storage = PracticeStorage(args[0], out Process server);
@@ -160,7 +160,7 @@ namespace JaltaLio.Example
                     StopServer(server);
                 }
             });
-            Job("db-staff", "add USERNAME EMAIL FIRST LAST | edit ID FIRST LAST EMAIL CELLPHONE TITLE | inactivate ID | activate ID | get ID | password ID PASSWORD PRACTICE   (005: the practice's staff accounts through team management, kept by the sign-in services; a password changed across the practice's group, PRACTICE joined to it)", args =>
+            Job("db-staff", "add USERNAME EMAIL FIRST LAST | edit ID FIRST LAST EMAIL CELLPHONE TITLE | inactivate ID | activate ID | get ID | password ID PASSWORD PRACTICE   (the practice's staff accounts through team management, kept by the sign-in services; a password changed across the practice's group, PRACTICE joined to it)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())
@@ -221,7 +221,7 @@ namespace JaltaLio.Example
                 }
                 return 0;
             });
-            Job("db-hl7-send", "LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (005: a new patient and appointment with the practice's partners on: the HL7 messages queued for TouchMD, PelraTo, DravaRen and Compass, the events sent to the integrations API, and an ADT message of a message server queued and read back)", args =>
+            Job("db-hl7-send", "LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (a new patient and appointment with the practice's partners on: the HL7 messages queued for TouchMD, PelraTo, DravaRen and Compass, the events sent to the integrations API, and an ADT message of a message server queued and read back)", args =>
             {
                 if (args.Length < 4) return 1;
                 using (var integrations = new PartnerServices.IntegrationsService(ConfigurationManager.AppSettings["JaltaLioIntegrationsApiUrl"]))
@@ -285,7 +285,7 @@ namespace JaltaLio.Example
                     }
                 }
             });
-            Job("db-log-send", "TEXT...   (005: log lines a client sends for the practice, written through NLog by 011's target to the CloudWatch Logs stand-in)", args =>
+            Job("db-log-send", "TEXT...   (log lines a client sends for the practice, written through NLog by 011's target to the CloudWatch Logs stand-in)", args =>
             {
                 if (args.Length < 1) return 1;
                 using (var client = OpenDatabase())
@@ -308,7 +308,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-release", "PROGRAM VERSION FILE   (005: a release package of PROGRAM at VERSION put to the deployment storage on S3 in parts, published, and fetched back through its presigned URL)", args =>
+            Job("db-release", "PROGRAM VERSION FILE   (a release package of PROGRAM at VERSION put to the deployment storage on S3 in parts, published, and fetched back through its presigned URL)", args =>
             {
                 if (args.Length < 3) return 1;
                 var server = StartS3();

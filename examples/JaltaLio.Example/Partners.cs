@@ -98,7 +98,7 @@ namespace JaltaLio.Example
         // JaltaLio.DataAccess.Database: the suite's cloud services and its partners, each on its stand-in.
         static void RegisterPartners()
         {
-            Job("db-booking-service", "PROVIDER LOCATION TYPE MINUTES   (005: a provider, a location and an appointment type added (or found); the practice's catalog as the booking service holds it, and the practice's online booking code)", args =>
+            Job("db-booking-service", "PROVIDER LOCATION TYPE MINUTES   (a provider, a location and an appointment type added (or found); the practice's catalog as the booking service holds it, and the practice's online booking code)", args =>
             {
                 if (args.Length < 4) return 1;
                 using (var client = OpenDatabase())
@@ -115,7 +115,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-optum", "CODES.tsv PATIENTID CPTCODE ICD10CODE TERM   (005: the coding service (stand-in, publishing the codes of CODES.tsv) named in the practice's settings; the codes looked up, the ICD-10 code with the codes of its range, a term search and its choices when a word is unknown, the CPT code's modifiers and pre/post-op days; the procedure recorded for the patient with the diagnosis)", args =>
+            Job("db-optum", "CODES.tsv PATIENTID CPTCODE ICD10CODE TERM   (the coding service (stand-in, publishing the codes of CODES.tsv) named in the practice's settings; the codes looked up, the ICD-10 code with the codes of its range, a term search and its choices when a word is unknown, the CPT code's modifiers and pre/post-op days; the procedure recorded for the patient with the diagnosis)", args =>
             {
                 if (args.Length < 5) return 1;
                 DefaultAppSettings("OptumUser=demo", "OptumPassword=demo");
@@ -170,7 +170,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-report-filters", "save REPORT NAME CRITERIA | remove REPORT NAME | backup NAME | restore NAME | from PRACTICE   (005: the practice's saved report filters, kept by the reports API (stand-in, ReportsServiceFolder): a filter saved or removed on a report's page, the filters backed up under NAME, restored from the backup NAME or from another practice's)", args =>
+            Job("db-report-filters", "save REPORT NAME CRITERIA | remove REPORT NAME | backup NAME | restore NAME | from PRACTICE   (the practice's saved report filters, kept by the reports API (stand-in, ReportsServiceFolder): a filter saved or removed on a report's page, the filters backed up under NAME, restored from the backup NAME or from another practice's)", args =>
             {
                 if (args.Length < 2) return 1;
                 DefaultAppSettings("JaltaLioReportsApiUrl=http://127.0.0.1:" + FreePort() + "/");
@@ -192,7 +192,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-patient-merge", "FROMPATIENTID TOPATIENTID   (005: the patient FROM merged into TO, the practice having the pharmacy photo partner (role RxPhoto): the partner's webhook (stand-in, its address the SSM parameter that RXIntegration.WebhookSignal.Url names) is told the source and the target)", args =>
+            Job("db-patient-merge", "FROMPATIENTID TOPATIENTID   (the patient FROM merged into TO, the practice having the pharmacy photo partner (role RxPhoto): the partner's webhook (stand-in, its address the SSM parameter that RXIntegration.WebhookSignal.Url names) is told the source and the target)", args =>
             {
                 if (args.Length < 2) return 1;
                 Int32 from = Int32.Parse(args[0]), to = Int32.Parse(args[1]);
@@ -226,7 +226,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-device", "add TOKEN TYPE DEVICEID | remove   (005: the signed-in user's device for push notifications added to, or the user's devices removed from, the notifications API (stand-in at NotificationsApiUrl); the devices it holds for the practice)", args =>
+            Job("db-device", "add TOKEN TYPE DEVICEID | remove   (the signed-in user's device for push notifications added to, or the user's devices removed from, the notifications API (stand-in at NotificationsApiUrl); the devices it holds for the practice)", args =>
             {
                 if (args.Length < 1 || args[0] == "add" && args.Length < 4) return 1;
                 using (var service = new PartnerServices.NotificationsService(ConfigurationManager.AppSettings["NotificationsApiUrl"]))
@@ -250,7 +250,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-fullscript", "connect CLINIC FIRST LAST | plan PATIENTID PRODUCT BRAND AMOUNT FORMAT FREQUENCY DAYS [INSTRUCTIONS]   (005: the supplement dispensary (stand-in, FullscriptServiceFolder): connect: its authorization address, the practitioner FIRST LAST of CLINIC signed in there, the code it hands back exchanged for the user's tokens, the clinic's practitioners; plan: a treatment plan link for the patient, the practitioner's recommendation on its page, and the event it sends processed into the patient's vitamins and supplements)", args =>
+            Job("db-fullscript", "connect CLINIC FIRST LAST | plan PATIENTID PRODUCT BRAND AMOUNT FORMAT FREQUENCY DAYS [INSTRUCTIONS]   (the supplement dispensary (stand-in, FullscriptServiceFolder): connect: its authorization address, the practitioner FIRST LAST of CLINIC signed in there, the code it hands back exchanged for the user's tokens, the clinic's practitioners; plan: a treatment plan link for the patient, the practitioner's recommendation on its page, and the event it sends processed into the patient's vitamins and supplements)", args =>
             {
                 if (args.Length < 4 || args[0] == "plan" && args.Length < 8) return 1;
                 DefaultAppSettings("Fullscript.us.ApiUrl=http://127.0.0.1:" + FreePort(), "Fullscript.us.ClientId=jaltalio", "Fullscript.us.ClientSecret=" + Guid.NewGuid().ToString("N"),
@@ -315,7 +315,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-swell", "connect COMPANY | sync | change APPTID \"YYYY-MM-DD HH:MM\" LOCATION   (005: the patient messaging partner (stand-in at SwellApiUrl, SwellServiceFolder): connect with the API token of COMPANY's account; sync the practice's providers and locations; an appointment moved to the time and location given, sent, or queued when it cannot be; the partner's records and the queue; needs a named practice time zone)", args =>
+            Job("db-swell", "connect COMPANY | sync | change APPTID \"YYYY-MM-DD HH:MM\" LOCATION   (the patient messaging partner (stand-in at SwellApiUrl, SwellServiceFolder): connect with the API token of COMPANY's account; sync the practice's providers and locations; an appointment moved to the time and location given, sent, or queued when it cannot be; the partner's records and the queue; needs a named practice time zone)", args =>
             {
                 if (args.Length < 1 || args[0] == "connect" && args.Length < 2 || args[0] == "change" && args.Length < 4) return 1;
                 using (var service = new PartnerServices.SwellService(ConfigurationManager.AppSettings["SwellApiUrl"]))
@@ -360,7 +360,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-booker", "book MERCHANT LOCATION EMPLOYEE FIRST LAST YYYY-MM-DD CELL EMAIL \"YYYY-MM-DD HH:MM\" MINUTES TREATMENT | cancel MERCHANT BOOKERAPPTID | import MERCHANT   (005: Booker (stand-in at Booker.BaseUrl, BookerServiceFolder): book and cancel are what the spa does in Booker itself; import: the practice connected to the merchant's account (the booker database), its locations as practice locations, its employees as appointment resources, the customers created and the appointments modified since the last import as patients and appointments)", args =>
+            Job("db-booker", "book MERCHANT LOCATION EMPLOYEE FIRST LAST YYYY-MM-DD CELL EMAIL \"YYYY-MM-DD HH:MM\" MINUTES TREATMENT | cancel MERCHANT BOOKERAPPTID | import MERCHANT   (Booker (stand-in at Booker.BaseUrl, BookerServiceFolder): book and cancel are what the spa does in Booker itself; import: the practice connected to the merchant's account (the booker database), its locations as practice locations, its employees as appointment resources, the customers created and the appointments modified since the last import as patients and appointments)", args =>
             {
                 if (args.Length < 2 || args[0] == "book" && args.Length < 12 || args[0] == "cancel" && args.Length < 3) return 1;
                 DefaultAppSettings("Booker.BaseUrl=http://127.0.0.1:" + FreePort(), "Booker.SubscriptionKey=" + Guid.NewGuid().ToString("N"));
@@ -418,7 +418,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-direct", "FROM TO SUMMARY.xml SUBJECT   (005: a care summary that FROM sends to the Direct address TO through the Direct network (the cloud's Direct message service, stand-in, DirectMessageServiceFolder); the list of TO's messages downloaded, the message stored as an incoming care summary of the signed-in user and removed from the service)", args =>
+            Job("db-direct", "FROM TO SUMMARY.xml SUBJECT   (a care summary that FROM sends to the Direct address TO through the Direct network (the cloud's Direct message service, stand-in, DirectMessageServiceFolder); the list of TO's messages downloaded, the message stored as an incoming care summary of the signed-in user and removed from the service)", args =>
             {
                 if (args.Length < 4) return 1;
                 // The sending provider's mail: a text and the care summary attached.
@@ -465,7 +465,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny [REASON]   (005: the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page with the prescriber's REASON, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
+            Job("db-prescribe-renewal", "PROVIDERID LOCATIONID PATIENTID DRUG approve|deny [REASON]   (the rest of e-prescribing on its stand-in (see db-prescribe): DRUG prescribed, the pharmacy's renewal request downloaded as the prescriber's pending message, answered on the renewal page with the prescriber's REASON, its answer downloaded with the day's script report and the patient's prescriptions; the latest data download)", args =>
             {
                 if (args.Length < 5 || args[4] != "approve" && args[4] != "deny") return 1;
                 // The stand-in keeps this machine's time, in its zone.
@@ -516,7 +516,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-portal-sync", "sync PATIENTID | online PATIENTID EMAIL CELL | info PATIENTID   (005: the patient portal (its sync service and auto-sync API on stand-ins, MyJaltaLioSyncServiceFolder, MyJaltaLioAutoSyncServiceFolder): sync: the patient's auto-sync asked for and run by the portal's worker, the patient synced to the portal; online: the patient changes e-mail and cell phone in the portal, the portal's changed patients downloaded; info: the patient's online information and a password reset)", args =>
+            Job("db-portal-sync", "sync PATIENTID | online PATIENTID EMAIL CELL | info PATIENTID   (the patient portal (its sync service and auto-sync API on stand-ins, MyJaltaLioSyncServiceFolder, MyJaltaLioAutoSyncServiceFolder): sync: the patient's auto-sync asked for and run by the portal's worker, the patient synced to the portal; online: the patient changes e-mail and cell phone in the portal, the portal's changed patients downloaded; info: the patient's online information and a password reset)", args =>
             {
                 if (args.Length < 2 || args[0] == "online" && args.Length < 4) return 1;
                 if (Environment.GetEnvironmentVariable("JALTALIO_CRYPTO_KEY") == null) DefaultAppSettings("JaltaLio.CryptoKey=JaltaLio.Example");

@@ -63,7 +63,7 @@ namespace JaltaLio.Example
         // Aspire enrolment, CoverWell data.
         static void RegisterPayments()
         {
-            Job("db-payrix", "merchant NAME | card PATIENTID NUMBER MMYY CVV | pay PATIENTID PROCEDURE PRICE | terminal PATIENTID PROCEDURE PRICE [CARDNUMBER] | refund PAYMENTID AMOUNT | void PAYMENTID AMOUNT   (005: card payments through the Payrix stand-in)", args =>
+            Job("db-payrix", "merchant NAME | card PATIENTID NUMBER MMYY CVV | pay PATIENTID PROCEDURE PRICE | terminal PATIENTID PROCEDURE PRICE [CARDNUMBER] | refund PAYMENTID AMOUNT | void PAYMENTID AMOUNT   (card payments through the Payrix stand-in)", args =>
             {
                 if (args.Length < 2) return 1;
                 var service = StandIn(ref payrix, "PayrixApiUrl", a => new PartnerServices.PayrixService(a));
@@ -183,7 +183,7 @@ namespace JaltaLio.Example
                 return 1;
             });
 
-            Job("db-carecredit", "PATIENTID CELLPHONE MERCHANTNUMBER AMOUNT [INVOICEID]   (005: the practice's CareCredit account, a patient's application prefilled and pulled back, through the CareCredit stand-in)", args =>
+            Job("db-carecredit", "PATIENTID CELLPHONE MERCHANTNUMBER AMOUNT [INVOICEID]   (the practice's CareCredit account, a patient's application prefilled and pulled back, through the CareCredit stand-in)", args =>
             {
                 if (args.Length < 4) return 1;
                 DefaultAppSettings("CareCreditUserName=jaltalio", "CareCreditPassword=" + Guid.NewGuid().ToString("N"), "CareCreditPracticeCode=JALTALIO");
@@ -223,7 +223,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-walnut", "connect PROVIDERNAME WALNUTLOCATION LOCATION | bill PATIENTID CELLPHONE PROCEDURE PRICE | pay WALNUTBILLID CARDNUMBER | status WALNUTBILLID | cancel WALNUTBILLID | refund WALNUTBILLID AMOUNT REASON | disconnect   (005: pay-over-time bills through the Walnut stand-in)", args =>
+            Job("db-walnut", "connect PROVIDERNAME WALNUTLOCATION LOCATION | bill PATIENTID CELLPHONE PROCEDURE PRICE | pay WALNUTBILLID CARDNUMBER | status WALNUTBILLID | cancel WALNUTBILLID | refund WALNUTBILLID AMOUNT REASON | disconnect   (pay-over-time bills through the Walnut stand-in)", args =>
             {
                 if (args.Length < 1) return 1;
                 var service = StandIn(ref walnut, "WalnutApiUrl", a => new PartnerServices.WalnutService(a));
@@ -299,7 +299,7 @@ namespace JaltaLio.Example
                 return 1;
             });
 
-            Job("db-cherry", "pay PATIENTID CELLPHONE PROCEDURE PRICE CHERRYPAYMENTID | event FILE.json   (005: a bill paid through Cherry, and a Cherry webhook event applied to it)", args =>
+            Job("db-cherry", "pay PATIENTID CELLPHONE PROCEDURE PRICE CHERRYPAYMENTID | event FILE.json   (a bill paid through Cherry, and a Cherry webhook event applied to it)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())
@@ -358,7 +358,7 @@ namespace JaltaLio.Example
                 return 1;
             });
 
-            Job("db-receipt", "INVOICEID PATIENTID PRACTICEPHONE CELLPHONE [MESSAGE]   (005: an invoice's receipt token from the payments API stand-in, texted to the patient through the Twilio stand-in)", args =>
+            Job("db-receipt", "INVOICEID PATIENTID PRACTICEPHONE CELLPHONE [MESSAGE]   (an invoice's receipt token from the payments API stand-in, texted to the patient through the Twilio stand-in)", args =>
             {
                 if (args.Length < 4) return 1;
                 DefaultAppSettings("TwillioAccountSid=AC" + Guid.Empty.ToString("N"), "TwillioAuthToken=token", "TelnyxApiKey=KEY", "TelnyxWebhookUrl=http://127.0.0.1/telnyx",
@@ -390,7 +390,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-aspire", "PATIENTID   (005: the patient enrolled in Aspire rewards by e-mail through the Aspire stand-in, and the points kept)", args =>
+            Job("db-aspire", "PATIENTID   (the patient enrolled in Aspire rewards by e-mail through the Aspire stand-in, and the points kept)", args =>
             {
                 if (args.Length < 1) return 1;
                 DefaultAppSettings("AspireClientId=jaltalio", "AspireClientSecret=" + Guid.NewGuid().ToString("N"));
@@ -407,7 +407,7 @@ namespace JaltaLio.Example
                 }
             });
 
-            Job("db-coverwell", "INVOICEID EVENT [PERCENT]   (005: the coverage data of an invoice sent to the CoverWell stand-in, and the send logged)", args =>
+            Job("db-coverwell", "INVOICEID EVENT [PERCENT]   (the coverage data of an invoice sent to the CoverWell stand-in, and the send logged)", args =>
             {
                 if (args.Length < 2) return 1;
                 DefaultAppSettings("CoverWellApiKey=" + Guid.NewGuid().ToString("N"));

@@ -26,7 +26,7 @@ namespace JaltaLio.Example
         // on a sliding scale; the gratuity paid on an invoice is shared among the providers who earned it.
         static void RegisterPayroll()
         {
-            Job("db-timeclock", "rate USERNAME LOCATIONID RATE | in USERNAME LOCATIONID | out SESSIONID | list YYYY-MM-DD YYYY-MM-DD   (005: pay rates, clock-in and clock-out with the worked time and pay)", args =>
+            Job("db-timeclock", "rate USERNAME LOCATIONID RATE | in USERNAME LOCATIONID | out SESSIONID | list YYYY-MM-DD YYYY-MM-DD   (pay rates, clock-in and clock-out with the worked time and pay)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())
@@ -69,7 +69,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-commission", "USERNAME seller|provider PERCENT [FROM-TO=PERCENT...]   (005: a commission of the user on what they sell or provide, a flat percent or a sliding scale of the period's sales)", args =>
+            Job("db-commission", "USERNAME seller|provider PERCENT [FROM-TO=PERCENT...]   (a commission of the user on what they sell or provide, a flat percent or a sliding scale of the period's sales)", args =>
             {
                 if (args.Length < 3) return 1;
                 using (var client = OpenDatabase())
@@ -91,7 +91,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-gratuity", "PATIENTID PROCEDURE PRICE GRATUITY USERNAME=AMOUNT...   (005: an invoice paid with a gratuity, which is assigned to the providers of the users named)", args =>
+            Job("db-gratuity", "PATIENTID PROCEDURE PRICE GRATUITY USERNAME=AMOUNT...   (an invoice paid with a gratuity, which is assigned to the providers of the users named)", args =>
             {
                 if (args.Length < 5) return 1;
                 var patient = Int32.Parse(args[0]);

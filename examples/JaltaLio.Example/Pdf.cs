@@ -12,7 +12,7 @@ namespace JaltaLio.Example
         // CalvoTia.Pdf's PDF writer: a document with a user password, two metafile pages and an embedded file.
         static void RegisterPdf()
         {
-            Job("pdf-write", "OUT.pdf USERPASSWORD   (016: two metafile pages and an embedded file, encrypted)", args =>
+            Job("pdf-write", "OUT.pdf USERPASSWORD   (two metafile pages and an embedded file, encrypted)", args =>
             {
                 if (args.Length < 2) return 1;
                 // CalvoTia.SSL's licence check asks a licence address; here it points at this machine, where it is refused.

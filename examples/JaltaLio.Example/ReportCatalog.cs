@@ -24,7 +24,7 @@ namespace JaltaLio.Example
         // type. The SQL of the catalog's reports ships in JaltaLio.DataAccess.Database/sql/reports/.
         static void RegisterReportCatalog()
         {
-            Job("db-report-catalog", "NAME TYPE SUBTYPE SQLFILE YYYY-MM-DD YYYY-MM-DD [FILTER=VALUE...]   (005: a catalog report whose SQL is kept in storage, run over the period; TYPE and SUBTYPE as README numbers them)", args =>
+            Job("db-report-catalog", "NAME TYPE SUBTYPE SQLFILE YYYY-MM-DD YYYY-MM-DD [FILTER=VALUE...]   (a catalog report whose SQL is kept in storage, run over the period; TYPE and SUBTYPE as README numbers them)", args =>
             {
                 if (args.Length < 6) return 1;
                 using (var client = OpenDatabase())

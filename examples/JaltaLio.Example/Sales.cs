@@ -35,7 +35,7 @@ namespace JaltaLio.Example
         // JaltaLio.DataAccess.Database: sales and billing beyond one bill: quotes, memberships and prepaid packages.
         static void RegisterSales()
         {
-            Job("db-quote", "PATIENTID PROCEDURE PRICE PRODUCT PRICE [QUANTITY]   (005 job 23: a quote with a procedure and a product, calculated, read back with its details, then invoiced)", args =>
+            Job("db-quote", "PATIENTID PROCEDURE PRICE PRODUCT PRICE [QUANTITY]   (a quote with a procedure and a product, calculated, read back with its details, then invoiced)", args =>
             {
                 if (args.Length < 5) return 1;
                 var id = Int32.Parse(args[0]);
@@ -66,7 +66,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-membership", "PATIENTID PLAN MONTHLYCOST MONTHS [YYYY-MM-DD]   (005 job 23: a monthly membership plan given to the patient on a paid invoice, the monthly invoices due by the date added, the active plans read back)", args =>
+            Job("db-membership", "PATIENTID PLAN MONTHLYCOST MONTHS [YYYY-MM-DD]   (a monthly membership plan given to the patient on a paid invoice, the monthly invoices due by the date added, the active plans read back)", args =>
             {
                 if (args.Length < 4) return 1;
                 var id = Int32.Parse(args[0]);
@@ -94,7 +94,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-package", "sell PATIENTID PACKAGE PROCEDURE PRICE QUANTITY PRODUCT PRICE QUANTITY | redeem PATIENTID PRODUCTID QUANTITY   (005 job 23: a package of a procedure and a product sold on a paid prepaid invoice; a later invoice redeems some of the product)", args =>
+            Job("db-package", "sell PATIENTID PACKAGE PROCEDURE PRICE QUANTITY PRODUCT PRICE QUANTITY | redeem PATIENTID PRODUCTID QUANTITY   (a package of a procedure and a product sold on a paid prepaid invoice; a later invoice redeems some of the product)", args =>
             {
                 if (args.Length < 4) return 1;
                 var id = Int32.Parse(args[1]);
@@ -152,7 +152,7 @@ namespace JaltaLio.Example
         // Discounts and promotions.
         static void RegisterDiscounts()
         {
-            Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (005 job 23: a promotion of PERCENT off the procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
+            Job("db-discount", "PATIENTID PROCEDURE PRICE QUANTITY PROMOTION PERCENT Percent|Amount|AmountPerItem VALUE [REASON]   (a promotion of PERCENT off the procedure applied to a quote, the quote invoiced, a discount on the invoice line; totals)", args =>
             {
                 if (args.Length < 8) return 1;
                 var id = Int32.Parse(args[0]);
@@ -201,7 +201,7 @@ namespace JaltaLio.Example
         // Gift cards.
         static void RegisterGiftCards()
         {
-            Job("db-giftcard", "sell PATIENTID CARD AMOUNT | add PATIENTID CARD AMOUNT | use PATIENTID CARD PROCEDURE PRICE   (005 job 23: a gift card sold on a gift card invoice and activated by its cash payment, funds added to it, or an invoice paid with it; balance and history)", args =>
+            Job("db-giftcard", "sell PATIENTID CARD AMOUNT | add PATIENTID CARD AMOUNT | use PATIENTID CARD PROCEDURE PRICE   (a gift card sold on a gift card invoice and activated by its cash payment, funds added to it, or an invoice paid with it; balance and history)", args =>
             {
                 if (args.Length < 4) return 1;
                 var id = Int32.Parse(args[1]);
@@ -251,7 +251,7 @@ namespace JaltaLio.Example
         // Award points.
         static void RegisterAwardPoints()
         {
-            Job("db-awardpoints", "earn PATIENTID POINTS AMOUNT [DESCRIPTION] | use PATIENTID PROCEDURE PRICE AMOUNT   (005 job 23: award points worth AMOUNT given to the patient; or an invoice paid with AMOUNT of the patient's points; totals)", args =>
+            Job("db-awardpoints", "earn PATIENTID POINTS AMOUNT [DESCRIPTION] | use PATIENTID PROCEDURE PRICE AMOUNT   (award points worth AMOUNT given to the patient; or an invoice paid with AMOUNT of the patient's points; totals)", args =>
             {
                 if (args.Length < 4) return 1;
                 var id = Int32.Parse(args[1]);
@@ -289,7 +289,7 @@ namespace JaltaLio.Example
         // Refunds, write-offs, credits and the cash drawer of this machine.
         static void RegisterRefunds()
         {
-            Job("db-refund", "PATIENTID PROCEDURE PRICE PAID REFUND Cash|Credit WRITEOFF   (005 job 23: an invoice paid in cash and locked, REFUND of it given back in cash or as credit, WRITEOFF written off; the patient's credit balance)", args =>
+            Job("db-refund", "PATIENTID PROCEDURE PRICE PAID REFUND Cash|Credit WRITEOFF   (an invoice paid in cash and locked, REFUND of it given back in cash or as credit, WRITEOFF written off; the patient's credit balance)", args =>
             {
                 if (args.Length < 7) return 1;
                 var id = Int32.Parse(args[0]);
@@ -323,7 +323,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-cashdrawer", "open AMOUNT | close COUNTED   (005 job 23: this machine's cash drawer opened for invoice payments with AMOUNT, or closed with the cash COUNTED and the day reconciled)", args =>
+            Job("db-cashdrawer", "open AMOUNT | close COUNTED   (this machine's cash drawer opened for invoice payments with AMOUNT, or closed with the cash COUNTED and the day reconciled)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())

@@ -114,7 +114,7 @@ namespace JaltaLio.Example
         // telehealth visits and the calendar sync of a provider's appointments.
         static void RegisterSchedules()
         {
-            Job("db-schedule", "PROVIDER LOCATION YYYY-MM-DD PATIENTID [HH:MM...]   (005: the provider's working hours at the location (weekdays 9-17, lunch blocked 12-13), a staff meeting at 15:00 on the day, the patient on the waitlist, the conflicts at the times given and the day read back)", args =>
+            Job("db-schedule", "PROVIDER LOCATION YYYY-MM-DD PATIENTID [HH:MM...]   (the provider's working hours at the location (weekdays 9-17, lunch blocked 12-13), a staff meeting at 15:00 on the day, the patient on the waitlist, the conflicts at the times given and the day read back)", args =>
             {
                 if (args.Length < 4) return 1;
                 var day = ParseDate(args[2]).Date;
@@ -163,7 +163,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-frontdesk", "APPTID [confirm|checkin|checkout|noshow|clear-noshow ...]   (005: the front desk's steps on an appointment, in the order given; a check-in notifies the provider through the practice's SNS topic)", args =>
+            Job("db-frontdesk", "APPTID [confirm|checkin|checkout|noshow|clear-noshow ...]   (the front desk's steps on an appointment, in the order given; a check-in notifies the provider through the practice's SNS topic)", args =>
             {
                 if (args.Length < 1) return 1;
                 var apptId = Int32.Parse(args[0]);
@@ -218,7 +218,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-reminders", "APPTID   (005: a reminder step on the appointment's type, the appointments due a reminder (booked five minutes ago or more), the appointment's reminder recorded as sent with its confirmation token, and the trigger run that hands on the appointment's pending triggers (its creation first))", args =>
+            Job("db-reminders", "APPTID   (a reminder step on the appointment's type, the appointments due a reminder (booked five minutes ago or more), the appointment's reminder recorded as sent with its confirmation token, and the trigger run that hands on the appointment's pending triggers (its creation first))", args =>
             {
                 if (args.Length < 1) return 1;
                 var apptId = Int32.Parse(args[0]);
@@ -275,7 +275,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-booking", "PROVIDER LOCATION TYPE FIRST LAST YYYY-MM-DD CELL EMAIL [PRACTICEPHONE]   (005: online booking: the provider's available times for TYPE at LOCATION (see db-schedule), the first held for this device, the new patient, the appointment saved, and the online appointments of that day)", args =>
+            Job("db-booking", "PROVIDER LOCATION TYPE FIRST LAST YYYY-MM-DD CELL EMAIL [PRACTICEPHONE]   (online booking: the provider's available times for TYPE at LOCATION (see db-schedule), the first held for this device, the new patient, the appointment saved, and the online appointments of that day)", args =>
             {
                 if (args.Length < 8) return 1;
                 using (var client = OpenDatabase())
@@ -331,7 +331,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-telehealth", "book PROVIDER LOCATION PATIENTID \"YYYY-MM-DD HH:MM\" | start APPTID | cancel APPTID   (005: a telehealth visit: the provider enrolled with the meeting service and enabled, the visit booked with its meeting; the host link; the visit cancelled with its meeting)", args =>
+            Job("db-telehealth", "book PROVIDER LOCATION PATIENTID \"YYYY-MM-DD HH:MM\" | start APPTID | cancel APPTID   (a telehealth visit: the provider enrolled with the meeting service and enabled, the visit booked with its meeting; the host link; the visit cancelled with its meeting)", args =>
             {
                 if (args.Length < 2) return 1;
                 using (var client = OpenDatabase())
@@ -401,7 +401,7 @@ namespace JaltaLio.Example
                 return 0;
             });
 
-            Job("db-calendar", "PROVIDER GOOGLEADDRESS   (005: the provider's appointments and office appointments synced to the provider's Google calendar (stand-in, GoogleCalendarFolder), read back there, then removed)", args =>
+            Job("db-calendar", "PROVIDER GOOGLEADDRESS   (the provider's appointments and office appointments synced to the provider's Google calendar (stand-in, GoogleCalendarFolder), read back there, then removed)", args =>
             {
                 if (args.Length < 2) return 1;
                 DefaultAppSettings("GoogleServiceAccountEmail=calendar@jaltalio.test", "GoogleCertificateName=jaltalio-calendar.p12", "GoogleCertificatePassword=notasecret", "GoogleApplicationName=JaltaLio");

@@ -22,7 +22,7 @@ namespace JaltaLio.Example
         // practice's data.
         static void RegisterScorecards()
         {
-            Job("db-scorecards", "YYYY-MM-DD YYYY-MM-DD [YYYY-MM-DD YYYY-MM-DD]   (005: the practice scorecards over the period; the conversion scorecard over it and the second period, by default the same)", args =>
+            Job("db-scorecards", "YYYY-MM-DD YYYY-MM-DD [YYYY-MM-DD YYYY-MM-DD]   (the practice scorecards over the period; the conversion scorecard over it and the second period, by default the same)", args =>
             {
                 if (args.Length < 2) return 1;
                 DateTime start = ParseDate(args[0]), end = ParseDate(args[1]);

@@ -9,7 +9,7 @@ namespace JaltaLio.Example
         // CalvoTia.SSL's debug print helpers: StcDiskPrintf appends a stamped line to its log file.
         static void RegisterSsl()
         {
-            Job("debug-print", "TEXT...   (017: append TEXT to the debug log file)", args =>
+            Job("debug-print", "TEXT...   (append TEXT to the debug log file)", args =>
             {
                 if (!Ssl.StcDiskPrintf(args)) return 1;
                 Console.WriteLine("written to " + Path.GetFullPath("c:\\temp\\wpn.log"));

@@ -37,7 +37,7 @@ namespace JaltaLio.Example
         // JaltaLio.Storage: store, list, copy, fetch and remove a file, and make a thumbnail, on S3 or on local disk.
         static void RegisterStorage()
         {
-            Job("storage", "s3|local IMAGEFILE [PRACTICE]   (013: upload, list, copy, download, thumbnail and remove on the local S3 server or under ./storage)", args =>
+            Job("storage", "s3|local IMAGEFILE [PRACTICE]   (upload, list, copy, download, thumbnail and remove on the local S3 server or under ./storage)", args =>
             {
                 if (args.Length < 2) return 1;
                 Process server = null;

@@ -11,7 +11,7 @@ namespace JaltaLio.Example
         // call to the Database back end (OpenDatabase); the web client's BaseUrl points at it.
         static void RegisterWebJobs()
         {
-            Job("web-jobs", "PORT PASSWORD LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (job 12: sign in over HTTP as JALTALIO_USER of JALTALIO_PRACTICE, add, find and update a patient, book, list and cancel an appointment)", args =>
+            Job("web-jobs", "PORT PASSWORD LAST FIRST YYYY-MM-DD \"YYYY-MM-DD HH:MM\"   (sign in over HTTP as JALTALIO_USER of JALTALIO_PRACTICE, add, find and update a patient, book, list and cancel an appointment)", args =>
             {
                 if (args.Length < 6) return 1;
                 using (var database = OpenDatabase(false))
