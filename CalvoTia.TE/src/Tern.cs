@@ -1,7 +1,7 @@
 // Stand-in for the editor control Tern, whose own source is not in this repository. It is a plain
 // WinForms control that holds the text and formatting it is given (lines of characters with a font
 // id per character, font, paragraph, cell, table and picture tables), paints the lines simply, and
-// gives the members that the editor's helpers here (CDraw, CPrt, CRtfw), the HTML add-on (001) and
+// gives the members that the editor's helpers here (CDraw, CPrt, CRtfw), the HTML add-on (CalvoTia.HT) and
 // the full-text control of the database part call. It has no layout engine, ruler, toolbar, spell
 // checker, RTF reader or printing of its own.
 using System;
