@@ -435,7 +435,7 @@ namespace CalvoTia.HT
         {
             int fontAux;
             int k;
-            int max2;
+            int lineLen;
             string text;
             int[] aid;
             int ListType;
@@ -451,7 +451,7 @@ namespace CalvoTia.HT
             int pictFlags;
             int aux = 0;
             int aux2 = 0;
-            int style4;
+            int charStyle;
             string face = "";
             bool useStdFont;
             Rectangle rectangle;
@@ -524,14 +524,14 @@ namespace CalvoTia.HT
             // character's own face, size and aux size are then dropped.
             useStdFont = ((fontIndex >= 1) && (fontIndex <= 7)) || (fontIndex == 12);
             aux2 |= this.e.HtsFont[fontIndex].style;
-            max2 = this.tern.TerGetLine(line, out text, out aid);
+            lineLen = this.tern.TerGetLine(line, out text, out aid);
             prevFont = 0;
             pictFlags = 0;
             fontAux = 0;
             textColor = CalvoTia.TE.tc.CLR_BLACK;
             textBkColor = CalvoTia.TE.tc.CLR_WHITE;
             aux1 = fontsize = 0;
-            for (k = 0; k < max2; k++)
+            for (k = 0; k < lineLen; k++)
             {
                 // Per-font information is fetched again only when the font id changes from the
                 // previous character.
@@ -548,7 +548,7 @@ namespace CalvoTia.HT
                 {
                     continue;
                 }
-                style4 = 0;
+                charStyle = 0;
                 // The slot colour replaces the character colour only when the slot defines a
                 // colour other than black. The same applies to the background against white.
                 if (!IsSameColor(this.e.HtsFont[fontIndex].TextColor, CalvoTia.TE.tc.CLR_BLACK))
@@ -571,7 +571,7 @@ namespace CalvoTia.HT
                 // colour, whatever the paragraph type.
                 if ((fontAux >= 20) && (fontAux < 40))
                 {
-                    style4 = 0x4000 | this.e.LinkStyle;
+                    charStyle = 0x4000 | this.e.LinkStyle;
                     newTextColor = this.e.LinkColor;
                 }
                 else if (fontAux < 60)
@@ -586,9 +586,9 @@ namespace CalvoTia.HT
                         n = fontAux - 40;
                     }
                     int Flags3 = aux | this.e.HtsFont[n].style;
-                    style4 = pictFlags;
-                    hc.ResetUintFlag(ref style4, Flags3);
-                    style4 |= aux2;
+                    charStyle = pictFlags;
+                    hc.ResetUintFlag(ref charStyle, Flags3);
+                    charStyle |= aux2;
                     // For ordinary paragraphs the character keeps its own slot, so inline styles
                     // survive a type change.
                     if (!useStdFont)
@@ -600,7 +600,7 @@ namespace CalvoTia.HT
                 {
                     aux1 = fontsize = 0;
                 }
-                aid[k] = this.RetrieveFont(fontIndex, style4, newTextColor, newBkColor, fontAux >= 20, aux1, fontsize, useStdFont ? null : face, this.e.DocWinCharSet, 0);
+                aid[k] = this.RetrieveFont(fontIndex, charStyle, newTextColor, newBkColor, fontAux >= 20, aux1, fontsize, useStdFont ? null : face, this.e.DocWinCharSet, 0);
             }
             this.tern.TerSetLine(line, text, aid);
             return true;
@@ -655,11 +655,11 @@ namespace CalvoTia.HT
         {
             int fontAux = 0;
             int col;
-            int max3;
+            int lineLen;
             int fontIndex;
             int fid;
-            string text2;
-            int[] aid3 = null;
+            string text;
+            int[] aid = null;
             int prevFont;
             Color textColor = CalvoTia.TE.tc.CLR_BLACK;
             Color textBkColor = CalvoTia.TE.tc.CLR_WHITE;
@@ -683,7 +683,7 @@ namespace CalvoTia.HT
             string fieldcode = "";
             bool fn;
             int dummy;
-            Rectangle rectangle4;
+            Rectangle rect;
             if ((size == 0) || (size < -7) || (size > 7))
             {
                 size = this.HtsGetFontSize(out relative);
@@ -782,7 +782,7 @@ namespace CalvoTia.HT
                         fontIndex = 12;
                     }
                 }
-                max3 = this.tern.TerGetLine(line, out text2, out aid3);
+                lineLen = this.tern.TerGetLine(line, out text, out aid);
                 if (line == firstLine)
                 {
                     beginCol = firstCol;
@@ -799,14 +799,14 @@ namespace CalvoTia.HT
                 {
                     // Lines between the first and last take every character. The end column of the
                     // last line is exclusive.
-                    endCol = max3;
+                    endCol = lineLen;
                 }
                 prevFont = 0;
                 // With fn the loop runs until the break after TerSetEffectiveFont, whatever the
                 // column bounds are.
                 for (col = beginCol; (col < endCol) || fn; col++)
                 {
-                    if ((aid3[col] != prevFont) || (col == beginCol) || fn)
+                    if ((aid[col] != prevFont) || (col == beginCol) || fn)
                     {
                         int font;
                         if (fn)
@@ -815,9 +815,9 @@ namespace CalvoTia.HT
                         }
                         else
                         {
-                            font = aid3[col];
+                            font = aid[col];
                         }
-                        this.tern.TerGetPictInfo(font, out pictFlags, out rectangle4, out dummy, out fontAux);
+                        this.tern.TerGetPictInfo(font, out pictFlags, out rect, out dummy, out fontAux);
                         this.tern.TerGetTextColor(font, out textColor, out textBkColor);
                         this.tern.GetFontInfo(font, out face, out dummy, out dummy);
                         aux1 = this.tern.TerGetFontAux1Id(font);
@@ -891,9 +891,9 @@ namespace CalvoTia.HT
                         this.tern.TerSetEffectiveFont(fid);
                         break;
                     }
-                    aid3[col] = fid;
+                    aid[col] = fid;
                 }
-                this.tern.TerSetLine(line, text2, aid3);
+                this.tern.TerSetLine(line, text, aid);
             }
             // Caret-only changes alter no text, so no repaint is needed.
             if (repaint && !fn)
@@ -1021,11 +1021,11 @@ namespace CalvoTia.HT
             string path;
             int fontnbr;
             int pict = 0;
-            int num5;
+            int fontStyle;
             string str;
             int flags;
             int dummy;
-            int loc5;
+            int pictAlign;
             hc.ClsField fld;
             hc.ClsHtml h = null;
             hc.ClsHtmlGroup g = null;
@@ -1049,9 +1049,9 @@ namespace CalvoTia.HT
                 return 0;
             }
             fontnbr = f.font[f.CurCol];
-            this.tern.GetFontInfo(fontnbr, out str, out dummy, out num5);
+            this.tern.GetFontInfo(fontnbr, out str, out dummy, out fontStyle);
             // Inserting inside a font with style bit 0x40 is refused with a beep.
-            if (True(num5 & 0x40))
+            if (True(fontStyle & 0x40))
             {
                 MessageBeep(0);
                 return 0;
@@ -1093,20 +1093,20 @@ namespace CalvoTia.HT
                             break;
                     }
                 }
-                loc5 = align;
-                switch (loc5)
+                pictAlign = align;
+                switch (pictAlign)
                 {
                     case 2:
                     case 1:
                         break;
 
                     default:
-                        loc5 = 0;
+                        pictAlign = 0;
                         break;
                 }
                 // A failed load from the dialog path loops back to the dialog. A failed load from
                 // a caller-supplied file ends with an error.
-                if (0 != (pict = this.InsertHtmlPict(path, loc5)))
+                if (0 != (pict = this.InsertHtmlPict(path, pictAlign)))
                 {
                     break;
                 }
@@ -1120,15 +1120,15 @@ namespace CalvoTia.HT
             flags2 = 0x80;
             // Bit 0x4000 is carried over from the caret font or from the character before the
             // caret, and is always set for input fields.
-            if (True(num5 & 0x4000) || IsInput)
+            if (True(fontStyle & 0x4000) || IsInput)
             {
                 flags2 |= 0x4000;
             }
             else if (f.CurCol > 0)
             {
-                int flags3 = f.font[f.CurCol - 1];
+                int prevFont = f.font[f.CurCol - 1];
                 int prevStyle;
-                this.tern.GetFontInfo(flags3, out str, out dummy, out prevStyle);
+                this.tern.GetFontInfo(prevFont, out str, out dummy, out prevStyle);
                 if (True(prevStyle & 0x40))
                 {
                     flags2 |= 0x4000;
@@ -1521,7 +1521,7 @@ namespace CalvoTia.HT
             Color textColor;
             Color textBkColor;
             int pz;
-            Rectangle rectangle7;
+            Rectangle rect;
             if (!this.tern.GetTerFields(out fld))
             {
                 return false;
@@ -1536,7 +1536,7 @@ namespace CalvoTia.HT
                 return false;
             }
             font = this.tern.TerGetEffectiveFont();
-            this.tern.TerGetPictInfo(font, out pictFlags, out rectangle7, out pz, out fontAux);
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out fontAux);
             // Links cannot go inside pictures or fields with these bits, or inside a field with id
             // 14.
             if (True(pictFlags & 0x4040) || (14 == this.tern.TerGetFontFieldId(font)))
@@ -1662,7 +1662,7 @@ namespace CalvoTia.HT
             int pz;
             Color textColor;
             Color textBkColor;
-            Rectangle rectangle6;
+            Rectangle rect;
             // The caret must be inside a hyperlink. Both outputs are discarded.
             if (!this.tern.TerGetHypertextEx(out str, out str, false))
             {
@@ -1673,7 +1673,7 @@ namespace CalvoTia.HT
                 return false;
             }
             font = fld.font[fld.CurCol];
-            this.tern.TerGetPictInfo(font, out pictFlags, out rectangle6, out pz, out fontAux);
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out fontAux);
             mapId = this.tern.TerGetPictMapId(font);
             this.tern.TerGetTextColor(font, out textColor, out textBkColor);
             if (True(LinkHref) && (LinkHref.Length == 0))
@@ -1843,7 +1843,7 @@ namespace CalvoTia.HT
             int x;
             int y;
             int dummy;
-            Rectangle rectangle4;
+            Rectangle pictRect;
             bool readOnly;
             bool sameFile;
             int fontnbr;
@@ -1900,13 +1900,13 @@ namespace CalvoTia.HT
             col = fld.CurCol;
             this.tern.TerGetLine(line, out lineText, out aid);
             fontnbr = aid[col];
-            this.tern.TerGetPictInfo(fontnbr, out pictFlags, out rectangle4, out dummy, out pictAux);
+            this.tern.TerGetPictInfo(fontnbr, out pictFlags, out pictRect, out dummy, out pictAux);
             // A click on an image map or input picture uses coordinates relative to the picture's
             // top-left in window terms.
             if (True(pictFlags & 0x80))
             {
-                x = fld.MouseX - rectangle4.X - fld.TerWinRect.X;
-                y = fld.MouseY - rectangle4.Y - fld.TerWinRect.Y;
+                x = fld.MouseX - pictRect.X - fld.TerWinRect.X;
+                y = fld.MouseY - pictRect.Y - fld.TerWinRect.Y;
                 if (pictAux == 1)
                 {
                     // Server-side image maps append "?x,y" to the link.
@@ -2546,27 +2546,27 @@ namespace CalvoTia.HT
         /// </summary>
         public bool HtsGetParaAttrib(out int HdrLevel, out int ListType, out int ListLevel, out int ParaAuxId, out int MiscType)
         {
-            int num2;
-            int num3;
+            int auxId;
+            int dummy;
             CalvoTia.TE.tc.StrTerField fld;
-            MiscType = num3 = 0;
-            ParaAuxId = num3 = num3;
-            ListLevel = num3 = num3;
-            ListType = num3 = num3;
-            HdrLevel = num3;
+            MiscType = dummy = 0;
+            ParaAuxId = dummy = dummy;
+            ListLevel = dummy = dummy;
+            ListType = dummy = dummy;
+            HdrLevel = dummy;
             if (!this.tern.GetTerFields(out fld))
             {
                 return false;
             }
-            if (!this.tern.TerGetParaInfo(fld.CurLine, out num3, out num3, out num3, out num3, out num3, out num2, out num3, out num3, out num3, out num3, out num3, out num3))
+            if (!this.tern.TerGetParaInfo(fld.CurLine, out dummy, out dummy, out dummy, out dummy, out dummy, out auxId, out dummy, out dummy, out dummy, out dummy, out dummy, out dummy))
             {
                 return false;
             }
-            HdrLevel = this.GetFlagHdr(num2);
-            ListType = this.GetFlagListType(num2);
-            ListLevel = this.GetFlagListLevel(num2);
-            ParaAuxId = num2;
-            MiscType = this.GetFlagMisc(num2);
+            HdrLevel = this.GetFlagHdr(auxId);
+            ListType = this.GetFlagListType(auxId);
+            ListLevel = this.GetFlagListLevel(auxId);
+            ParaAuxId = auxId;
+            MiscType = this.GetFlagMisc(auxId);
             return true;
         }
 
@@ -3107,8 +3107,8 @@ namespace CalvoTia.HT
             int count;
             int anchor;
             hc.ClsSelectItem[] pItem;
-            ComboBox loc7 = null;
-            ListBox loc8 = null;
+            ComboBox combo = null;
+            ListBox listBox = null;
             if (CtlId < 0)
             {
                 for (i = 0; i < this.e.TotalFields; i++)
@@ -3180,21 +3180,21 @@ namespace CalvoTia.HT
             pItem = field.pItem;
             if (field.size == 1)
             {
-                loc7 = (ComboBox) field.ctl;
+                combo = (ComboBox) field.ctl;
             }
             else
             {
-                loc8 = (ListBox) field.ctl;
+                listBox = (ListBox) field.ctl;
             }
             if (insert)
             {
                 if (field.size == 1)
                 {
-                    anchor = loc7.SelectedIndex;
+                    anchor = combo.SelectedIndex;
                 }
                 else
                 {
-                    anchor = loc8.SelectedIndex;
+                    anchor = listBox.SelectedIndex;
                 }
                 // The insert position is clamped to 0..count-1, so with no selection the item goes
                 // first.
@@ -3208,11 +3208,11 @@ namespace CalvoTia.HT
                 }
                 if (field.size == 1)
                 {
-                    loc7.Items.Insert(anchor, text);
+                    combo.Items.Insert(anchor, text);
                 }
                 else
                 {
-                    loc8.Items.Insert(anchor, text);
+                    listBox.Items.Insert(anchor, text);
                 }
                 // Moves items up from the end so none is overwritten; pItem[count] receives the
                 // last one.
@@ -3226,22 +3226,22 @@ namespace CalvoTia.HT
                 anchor = count;
                 if (field.size == 1)
                 {
-                    loc7.Items.Add(text);
+                    combo.Items.Add(text);
                 }
                 else
                 {
-                    loc8.Items.Add(text);
+                    listBox.Items.Add(text);
                 }
             }
             if (selected)
             {
                 if (field.size == 1)
                 {
-                    loc7.SelectedIndex = anchor;
+                    combo.SelectedIndex = anchor;
                 }
                 else
                 {
-                    loc8.SelectedIndex = anchor;
+                    listBox.SelectedIndex = anchor;
                 }
             }
             pItem[anchor] = new hc.ClsSelectItem();
@@ -3266,12 +3266,12 @@ namespace CalvoTia.HT
             hc.ClsField field;
             int i;
             int j;
-            int num;
-            int num2;
-            int num3;
+            int itemCount;
+            int index;
+            int selCount;
             hc.ClsSelectItem[] pItem;
-            ComboBox loc5 = null;
-            ListBox loc6 = null;
+            ComboBox combo = null;
+            ListBox listBox = null;
             if (CtlId < 0)
             {
                 for (i = 0; i < this.e.TotalFields; i++)
@@ -3303,63 +3303,63 @@ namespace CalvoTia.HT
             }
             field = this.e.InField[i];
             pItem = field.pItem;
-            num = field.iData + 1;
-            if (num <= 0)
+            itemCount = field.iData + 1;
+            if (itemCount <= 0)
             {
                 return false;
             }
             if (field.size == 1)
             {
-                loc5 = (ComboBox) field.ctl;
+                combo = (ComboBox) field.ctl;
             }
             else
             {
-                loc6 = (ListBox) field.ctl;
+                listBox = (ListBox) field.ctl;
             }
             if ((field.size == 1) || !field.multiple)
             {
                 if (field.size == 1)
                 {
-                    num2 = loc5.SelectedIndex;
+                    index = combo.SelectedIndex;
                 }
                 else
                 {
-                    num2 = loc6.SelectedIndex;
+                    index = listBox.SelectedIndex;
                 }
-                if ((num2 >= 0) && (num2 < num))
+                if ((index >= 0) && (index < itemCount))
                 {
                     if (field.size == 1)
                     {
-                        loc5.Items.RemoveAt(num2);
+                        combo.Items.RemoveAt(index);
                     }
                     else
                     {
-                        loc6.Items.RemoveAt(num2);
+                        listBox.Items.RemoveAt(index);
                     }
-                    for (i = num2; i < (num - 1); i++)
+                    for (i = index; i < (itemCount - 1); i++)
                     {
                         pItem[i] = pItem[i + 1];
                     }
-                    num--;
+                    itemCount--;
                 }
             }
             else
             {
-                num3 = loc6.SelectedIndices.Count;
+                selCount = listBox.SelectedIndices.Count;
                 // Selected indices are removed from highest to lowest, so the indices still to be
                 // removed stay valid.
-                for (i = num3 - 1; i >= 0; i--)
+                for (i = selCount - 1; i >= 0; i--)
                 {
-                    num2 = loc6.SelectedIndices[i];
-                    loc6.Items.RemoveAt(num2);
-                    for (j = num2; j < (num - 1); j++)
+                    index = listBox.SelectedIndices[i];
+                    listBox.Items.RemoveAt(index);
+                    for (j = index; j < (itemCount - 1); j++)
                     {
                         pItem[j] = pItem[j + 1];
                     }
-                    num--;
+                    itemCount--;
                 }
             }
-            field.iData = num - 1;
+            field.iData = itemCount - 1;
             this.tern.TerSetModify(true);
             return true;
         }
@@ -3374,10 +3374,10 @@ namespace CalvoTia.HT
             CalvoTia.TE.tc.StrTerField field;
             int lineFlags;
             int pictFlags;
-            int font2;
+            int font;
             int anchor;
             int pz;
-            Rectangle rectangle2;
+            Rectangle rect;
             if (this.e.TotalForms == 0)
             {
                 if (this.e.TotalForms >= this.e.MaxForms)
@@ -3412,8 +3412,8 @@ namespace CalvoTia.HT
                 }
                 return false;
             }
-            font2 = field.font[field.CurCol];
-            this.tern.TerGetPictInfo(font2, out pictFlags, out rectangle2, out pz, out pz);
+            font = field.font[field.CurCol];
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out pz);
             if (True(pictFlags & 0x4040))
             {
                 if (msg)
@@ -3432,7 +3432,7 @@ namespace CalvoTia.HT
         public int HtsGetFormInfo(int FormNo, out string action, out string method)
         {
             int i;
-            int num2;
+            int count;
             action = method = "";
             if ((FormNo < 0) || (FormNo >= this.e.TotalForms))
             {
@@ -3447,15 +3447,15 @@ namespace CalvoTia.HT
             {
                 method = "POST";
             }
-            num2 = 0;
+            count = 0;
             for (i = 0; i < this.e.TotalFields; i++)
             {
                 if (this.e.InField[i].FormId == FormNo)
                 {
-                    num2++;
+                    count++;
                 }
             }
-            return num2;
+            return count;
         }
 
         /// <summary>
@@ -3466,8 +3466,8 @@ namespace CalvoTia.HT
         public int HtsGetFieldData(int FormNo, int FieldNo, out string name, out int IntData, out string TextData)
         {
             hc.ClsField field;
-            int num;
-            int num2;
+            int index;
+            int count;
             int i;
             name = TextData = "";
             IntData = 0;
@@ -3475,7 +3475,7 @@ namespace CalvoTia.HT
             {
                 // Fields sent from an input picture are read through SentField, which JumpLink
                 // sets.
-                num = this.e.SentField;
+                index = this.e.SentField;
             }
             else
             {
@@ -3487,24 +3487,24 @@ namespace CalvoTia.HT
                 {
                     return -1;
                 }
-                num2 = 0;
-                for (num = 0; num < this.e.TotalFields; num++)
+                count = 0;
+                for (index = 0; index < this.e.TotalFields; index++)
                 {
-                    if (this.e.InField[num].FormId == FormNo)
+                    if (this.e.InField[index].FormId == FormNo)
                     {
-                        if (FieldNo == num2)
+                        if (FieldNo == count)
                         {
                             break;
                         }
-                        num2++;
+                        count++;
                     }
                 }
             }
-            if ((num < 0) || (num >= this.e.TotalFields))
+            if ((index < 0) || (index >= this.e.TotalFields))
             {
                 return -1;
             }
-            field = this.e.InField[num];
+            field = this.e.InField[index];
             name = field.name;
             if ((field.type == 0) || (field.type == 7) || (field.type == 4))
             {
