@@ -56,7 +56,7 @@ namespace CalvoTia.TE {
         internal void PaintFrames(Graphics gr, int PaintLine) {
             int i, j, jj, ns, k, right, top, bottom, cur, ScrLeft,
                 ScrRight, ScrTop, ScrBottom, spacebot, fid,
-                scrline, foo1, oldpaintflag, ccoor, LineCount, SaveFrame, x = 0;
+                scrline, PassCount, oldpaintflag, ccoor, LineCount, SaveFrame, x = 0;
             bool above = false, below = false;
             bool OrgChanged;
             int absy, saveborder;
@@ -293,7 +293,7 @@ namespace CalvoTia.TE {
             // text frames, 1 for other frames that do not hold the caret, 2 for those that do, 3
             // for checkbox-flagged paragraph frames, and 4 for frames with flag bits 66016. Sorted
             // frames need only one pass.
-            foo1 = e.FramesSorted ? 1 : 5;
+            PassCount = e.FramesSorted ? 1 : 5;
             cur = 0;
             e.CommentsFound = false;
             e.FirstComment = e.LastComment = e.PrevComment = -1;
@@ -302,7 +302,7 @@ namespace CalvoTia.TE {
             // Border segments collect in ScrFrameBorder and are flushed whenever the pass, z-order
             // or paragraph frame changes, so borders draw above the frames below them but under
             // later layers.
-            for (ns = 0; ns < foo1; ns++) {
+            for (ns = 0; ns < PassCount; ns++) {
                 for (i = 0; i < e.TotalFrames; i++) {
                     k = e.frame[i].DispFrame;
                     if (True(e.frame[k].flags & 2097152))
