@@ -441,19 +441,19 @@ internal bool GetNestedStyles (hc.ClsHtml html, string import) {
         pName = pName.Substring (0, n+1);
         int CodeLen = 0;
         bool BrowseCreated;
-        char [] newbug = null;
+        char [] newbuf = null;
         if (LocatePicture (ref pName, out BrowseCreated))
-            newbug = tern.TerFileToMem (pName, out CodeLen);
+            newbuf = tern.TerFileToMem (pName, out CodeLen);
         // A temporary copy made while locating the file is removed whether or not it loaded.
         if (BrowseCreated)
         	System.IO.File.Delete (pName);
-        if (newbug == null)  return false;
+        if (newbuf == null)  return false;
         for (n=0; n < CodeLen; n++)  {
             // Line breaks and tabs become blanks, since the rule scanner only skips spaces and
             // tabs between rules.
-            if (newbug [n] == '\n' || newbug[n] == '\r' || newbug [n] == '\t') newbug [n] = ' ';
+            if (newbuf [n] == '\n' || newbuf[n] == '\r' || newbuf [n] == '\t') newbuf [n] = ' ';
         }
-        e.pStyleBuf = new string (newbug, 0, CodeLen);
+        e.pStyleBuf = new string (newbuf, 0, CodeLen);
         LoadStyle (html);
         e.pStyleBuf = hold;
         return true;
