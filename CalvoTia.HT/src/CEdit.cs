@@ -1206,17 +1206,17 @@ namespace CalvoTia.HT
             name = name + this.e.PictCount.ToString();
             // Format choice: EMF, BMP or JPEG when the matching flag is set. Otherwise JPEG is
             // tried first and PNG is used if that save reports failure.
-            if (True(this.e.HtsFlags & 0x200))
+            if (True(this.e.HtsFlags & HFLAG_SAVE_PICT_AS_WMF))
             {
                 name = name + ".EMF";
                 this.tern.TerSavePict(pict, name, ImageFormat.Emf);
             }
-            else if (True(this.e.HtsFlags2 & 0x800))
+            else if (True(this.e.HtsFlags2 & HFLAG2_SAVE_PICT_AS_BMP))
             {
                 name = name + ".BMP";
                 this.tern.TerSavePict(pict, name, ImageFormat.Bmp);
             }
-            else if (True(this.e.HtsFlags2 & 0x100000))
+            else if (True(this.e.HtsFlags2 & HFLAG2_SAVE_PICT_AS_JPG))
             {
                 name = name + ".JPG";
                 this.tern.TerSavePict(pict, name, ImageFormat.Jpeg);
@@ -1818,7 +1818,7 @@ namespace CalvoTia.HT
             {
                 str = this.e.DefTarget;
             }
-            if (False(this.e.HtsFlags & 0x400000))
+            if (False(this.e.HtsFlags & HFLAG_NO_XLATE_LINK))
             {
                 this.XlateHexChars(ref link.code);
                 this.XlateHexChars(ref str);
@@ -2722,7 +2722,7 @@ namespace CalvoTia.HT
                 }
                 if ((this.GetFlagMisc(paraId) != 3) && !readOnly)
                 {
-                    if (True(paraId & 0x1000) && False(this.e.HtsFlags & 0x20))
+                    if (True(paraId & 0x1000) && False(this.e.HtsFlags & HFLAG_NO_FORM_SHADING))
                     {
                         shading = FORM_SHADING;
                     }

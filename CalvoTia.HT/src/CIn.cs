@@ -189,7 +189,7 @@ namespace CalvoTia.HT {
                 if(e==e.TopHtn)
                         tern.Cursor=Cursors.Arrow;
 
-                if (!(True(e.HtsFlags & 128)))
+                if (!(True(e.HtsFlags & HFLAG_FIXED_VSCROLL)))
                     tern.TerSetFlags(true, 32768);
 
                 tern.TerSetFlags3(false, 65536);
@@ -282,7 +282,7 @@ namespace CalvoTia.HT {
             if(group.ListId!=0 && True(group.AuxFlags & 8192)) {
                 bullet=(group.ListType==2);
                 Style=(group.ListLevel==1 ? 1 : group.ListLevel==2 ? 2 : 3);
-                if(True(e.HtsFlags & 2048))
+                if(True(e.HtsFlags & HFLAG_ROUND_BULLET))
                     Style=1;
                 ListBulletId=tern.TerCreateListBulletId2(group.ListOrId,
                     group.ListLevel-1, (bullet && Style!=1 ? Style : -1));

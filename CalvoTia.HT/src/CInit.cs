@@ -471,7 +471,7 @@ namespace CalvoTia.HT
             // the width from being adjusted.
             if (tern.UseWindow)
             {   f=Win32.GetWindowLong(tern.Handle, -16);
-                if (True(f & 0x200000) && !True(e.HtsFlags & 128))
+                if (True(f & 0x200000) && !True(e.HtsFlags & HFLAG_FIXED_VSCROLL))
                     e.frame.width+=Win32.GetSystemMetrics(2);
                 if (True(f & 0x100000)) e.frame.height+=Win32.GetSystemMetrics(3);
             }
@@ -491,7 +491,7 @@ namespace CalvoTia.HT
 
             // HtsFlags bit 1024 turns scripting off. An engine is loaded only when the caller did
             // not pass a script object.
-            if (standalone && !True(e.HtsFlags & 1024))
+            if (standalone && !True(e.HtsFlags & HFLAG_NO_SCRIPT))
               {  // create scripting object & load styles so DOM can do its thing
                  if (e.ScriptObject==0)
                         LoadScriptEngine();

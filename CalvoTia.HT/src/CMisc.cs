@@ -742,7 +742,7 @@ namespace CalvoTia.HT
             // The thread hash code goes into the temp name so concurrent threads do not collide.
             int Thrd = System.Threading.Thread.CurrentThread.GetHashCode();
 
-            if (True(e.HtsFlags & 16384))
+            if (True(e.HtsFlags & HFLAG_NO_INTERNET))
                 return false;
 
             if (True(tern.TerSetFlags7(true, 0) & HFLAG_SET_CELL_SPACE))
