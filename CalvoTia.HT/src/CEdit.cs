@@ -475,17 +475,17 @@ namespace CalvoTia.HT
             else
             {
                 misc = this.GetFlagMisc(PreAuxId);
-                if (misc == 1)
+                if (misc == PARA_BLOCKQUOTE)
                 {
-                    fontIndex = 9;
+                    fontIndex = FONT_QUOTE;
                 }
-                else if (misc == 2)
+                else if (misc == PARA_ADDRESS)
                 {
-                    fontIndex = 8;
+                    fontIndex = FONT_ADDRESS;
                 }
-                else if (misc == 4)
+                else if (misc == PARA_PRE)
                 {
-                    fontIndex = 12;
+                    fontIndex = FONT_PRE;
                 }
             }
             aux |= this.e.HtsFont[fontIndex].style;
@@ -503,17 +503,17 @@ namespace CalvoTia.HT
             else
             {
                 misc = this.GetFlagMisc(NewAuxId);
-                if (misc == 1)
+                if (misc == PARA_BLOCKQUOTE)
                 {
-                    fontIndex = 9;
+                    fontIndex = FONT_QUOTE;
                 }
-                else if (misc == 2)
+                else if (misc == PARA_ADDRESS)
                 {
-                    fontIndex = 8;
+                    fontIndex = FONT_ADDRESS;
                 }
-                else if (misc == 4)
+                else if (misc == PARA_PRE)
                 {
-                    fontIndex = 12;
+                    fontIndex = FONT_PRE;
                 }
                 else if (NewAuxId == 0)
                 {
@@ -769,17 +769,17 @@ namespace CalvoTia.HT
                 }
                 else if ((misc = this.GetFlagMisc(auxId)) > 0)
                 {
-                    if (misc == 1)
+                    if (misc == PARA_BLOCKQUOTE)
                     {
-                        fontIndex = 9;
+                        fontIndex = FONT_QUOTE;
                     }
-                    else if (misc == 2)
+                    else if (misc == PARA_ADDRESS)
                     {
-                        fontIndex = 8;
+                        fontIndex = FONT_ADDRESS;
                     }
-                    else if (misc == 4)
+                    else if (misc == PARA_PRE)
                     {
-                        fontIndex = 12;
+                        fontIndex = FONT_PRE;
                     }
                 }
                 lineLen = this.tern.TerGetLine(line, out text, out aid);
