@@ -395,12 +395,12 @@ namespace CalvoTia.HT
         {
             int ParaFlags;
             int offset;
-            int count2;
+            int dummy;
             SpaceBefore = 0;
             SpaceAfter = 0;
             // Only the offset and line flags are used. The other outputs all go into the same
             // scratch variable.
-            if (!this.tern.TerGetLineInfo(line, out count2, out offset, out count2, out count2, out count2, out count2, out ParaFlags, out count2))
+            if (!this.tern.TerGetLineInfo(line, out dummy, out offset, out dummy, out dummy, out dummy, out dummy, out ParaFlags, out dummy))
             {
                 return false;
             }
@@ -1017,7 +1017,7 @@ namespace CalvoTia.HT
         public int HtsInsertPicture(string file, int align, bool IsMap, bool IsInput, bool repaint)
         {
             int lineFlags;
-            int flags2;
+            int pictFlags;
             string path;
             int fontnbr;
             int pict = 0;
@@ -1117,12 +1117,12 @@ namespace CalvoTia.HT
                 }
             }
             this.tern.TerPictLinkName(pict, false, ref path);
-            flags2 = 0x80;
+            pictFlags = 0x80;
             // Bit 0x4000 is carried over from the caret font or from the character before the
             // caret, and is always set for input fields.
             if (True(fontStyle & 0x4000) || IsInput)
             {
-                flags2 |= 0x4000;
+                pictFlags |= 0x4000;
             }
             else if (f.CurCol > 0)
             {
@@ -1131,7 +1131,7 @@ namespace CalvoTia.HT
                 this.tern.GetFontInfo(prevFont, out str, out dummy, out prevStyle);
                 if (True(prevStyle & 0x40))
                 {
-                    flags2 |= 0x4000;
+                    pictFlags |= 0x4000;
                 }
             }
             if (IsInput)
@@ -1153,7 +1153,7 @@ namespace CalvoTia.HT
                 // find the field when the picture is clicked.
                 flags = 2 + (this.e.TotalFields - 1);
             }
-            this.tern.TerSetPictInfo(pict, flags2, align, flags);
+            this.tern.TerSetPictInfo(pict, pictFlags, align, flags);
             if ((align == 3) || (align == 4))
             {
                 // Alignments 3 and 4 place the picture in a frame with background index 1 or 2.
@@ -1503,7 +1503,7 @@ namespace CalvoTia.HT
         /// </summary>
         public bool HtsInsertLink(string LinkText, string LinkPict, string LinkHref, string LinkName, bool IsMap, bool repaint)
         {
-            int flags2;
+            int lineFlags;
             CalvoTia.TE.tc.StrTerField fld;
             int line;
             int pictFlags;
@@ -1520,23 +1520,23 @@ namespace CalvoTia.HT
             string code;
             Color textColor;
             Color textBkColor;
-            int pz;
+            int dummy;
             Rectangle rect;
             if (!this.tern.GetTerFields(out fld))
             {
                 return false;
             }
             line = fld.CurLine;
-            if (!this.tern.TerGetLineInfo(line, out pz, out pz, out pz, out pz, out pz, out pz, out flags2, out pz))
+            if (!this.tern.TerGetLineInfo(line, out dummy, out dummy, out dummy, out dummy, out dummy, out dummy, out lineFlags, out dummy))
             {
                 return false;
             }
-            if (True(flags2 & 0x100))
+            if (True(lineFlags & 0x100))
             {
                 return false;
             }
             font = this.tern.TerGetEffectiveFont();
-            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out fontAux);
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out dummy, out fontAux);
             // Links cannot go inside pictures or fields with these bits, or inside a field with id
             // 14.
             if (True(pictFlags & 0x4040) || (14 == this.tern.TerGetFontFieldId(font)))
@@ -1659,7 +1659,7 @@ namespace CalvoTia.HT
             bool useDialog = false;
             bool result = false;
             bool writeComma = false;
-            int pz;
+            int dummy;
             Color textColor;
             Color textBkColor;
             Rectangle rect;
@@ -1673,7 +1673,7 @@ namespace CalvoTia.HT
                 return false;
             }
             font = fld.font[fld.CurCol];
-            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out fontAux);
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out dummy, out fontAux);
             mapId = this.tern.TerGetPictMapId(font);
             this.tern.TerGetTextColor(font, out textColor, out textBkColor);
             if (True(LinkHref) && (LinkHref.Length == 0))
@@ -1700,7 +1700,7 @@ namespace CalvoTia.HT
             {
                 if (mapId > 0)
                 {
-                    this.tern.TerGetImageMapRectInfo(mapId, -1, out this.e.DlgString4, out this.e.DlgString3, out this.e.DlgString5, out pz, out pz, out pz, out pz);
+                    this.tern.TerGetImageMapRectInfo(mapId, -1, out this.e.DlgString4, out this.e.DlgString3, out this.e.DlgString5, out dummy, out dummy, out dummy, out dummy);
                 }
                 else
                 {
@@ -3376,7 +3376,7 @@ namespace CalvoTia.HT
             int pictFlags;
             int font;
             int anchor;
-            int pz;
+            int dummy;
             Rectangle rect;
             if (this.e.TotalForms == 0)
             {
@@ -3392,7 +3392,7 @@ namespace CalvoTia.HT
             {
                 return false;
             }
-            if (!this.tern.TerGetLineInfo(field.CurLine, out pz, out pz, out pz, out pz, out pz, out pz, out lineFlags, out pz))
+            if (!this.tern.TerGetLineInfo(field.CurLine, out dummy, out dummy, out dummy, out dummy, out dummy, out dummy, out lineFlags, out dummy))
             {
                 return false;
             }
@@ -3400,7 +3400,7 @@ namespace CalvoTia.HT
             {
                 return false;
             }
-            if (!this.tern.TerGetParaInfo(field.CurLine, out pz, out pz, out pz, out pz, out pz, out anchor, out pz, out pz, out pz, out pz, out pz, out pz))
+            if (!this.tern.TerGetParaInfo(field.CurLine, out dummy, out dummy, out dummy, out dummy, out dummy, out anchor, out dummy, out dummy, out dummy, out dummy, out dummy, out dummy))
             {
                 return false;
             }
@@ -3413,7 +3413,7 @@ namespace CalvoTia.HT
                 return false;
             }
             font = field.font[field.CurCol];
-            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out pz, out pz);
+            this.tern.TerGetPictInfo(font, out pictFlags, out rect, out dummy, out dummy);
             if (True(pictFlags & 0x4040))
             {
                 if (msg)
