@@ -297,7 +297,7 @@ namespace JaltaLio.DataAccess.Database
 
             // Item costs and discounts are written after the main line so every procedure item
             // matches the latest group figures.
-            foreach (CostDetail x in lstItems) //#4851 - We need to update all the anesthesia costs after every procedure calculation
+            foreach (CostDetail x in lstItems) // We need to update all the anesthesia costs after every procedure calculation
             {
                 updateAnesthesiaCostDiscountById(x.Id, x.Cost, x.Discount);
             }
