@@ -1569,7 +1569,7 @@ namespace JaltaLio.DataAccess.Database
             // as changed to ''. strOldChartId must not be null.
             if (strOldChartId.CompareTo(strChartId) != 0)
             {
-                Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, (int)Actions.ActionEdit, "Chart Id changed from '" + strOldChartId + "' to '" + strChartId + "'");
+                Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionEdit, "Chart Id changed from '" + strOldChartId + "' to '" + strChartId + "'");
             }
 
             // Zero or a negative id means no primary care provider, so the relationship label is

@@ -32,7 +32,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<String, Object> equalConditions = new Dictionary<string, object>() { { "?printoutid", nPrintOutId } };
             Client.Execute(strSQL, equalConditions);
             // The audit entry is written after the delete, even when no row matched the id.
-            Client.ClinicalAuditTrail.Insert(nPatientId, 25, nPrintOutId, 3, "");
+            Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatientPrintouts, nPrintOutId, (int)Actions.ActionDelete, "");
         }
         public DataRow GetById(Int32 nPrintoutId)
 		{

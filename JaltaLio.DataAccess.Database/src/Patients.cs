@@ -1141,7 +1141,7 @@ namespace JaltaLio.DataAccess.Database
 			dataSet.AddDataTables(GetPriorSelectedPatient(strPriorSelectedPatientId), "PriorSelectedPatient");
 
 			//Insert the audit
-			Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, 1, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionView, "");
 			Client.PatientSelected.Insert(nPatientId, strSystem);
 
 			return dataSet;
@@ -2458,7 +2458,7 @@ namespace JaltaLio.DataAccess.Database
 			// Execute returns the new auto-increment id, and every following step uses it.
 			int nInsertedId = Client.Execute(strSQL, param);
 
-			Client.ClinicalAuditTrail.Insert(nInsertedId, 0, nInsertedId, 0, nUserId, "");
+			Client.ClinicalAuditTrail.Insert(nInsertedId, (int)Tables.TablePatients, nInsertedId, (int)Actions.ActionAdd, nUserId, "");
 
 			Client.PatientPersonalInfo.InsertIfNotExits(nInsertedId);
 			Client.PatientPresentAddress.InsertIfNotExits(nInsertedId);
@@ -2496,7 +2496,7 @@ namespace JaltaLio.DataAccess.Database
 
 			int nInsertedId = Client.Execute(strSQL, param);
 
-			Client.ClinicalAuditTrail.Insert(nInsertedId, 0, nInsertedId, 0, "");
+			Client.ClinicalAuditTrail.Insert(nInsertedId, (int)Tables.TablePatients, nInsertedId, (int)Actions.ActionAdd, "");
 
 			Client.PatientPersonalInfo.InsertIfNotExits(nInsertedId);
 			Client.PatientPresentAddress.InsertIfNotExits(nInsertedId);
@@ -2813,7 +2813,7 @@ namespace JaltaLio.DataAccess.Database
 				strFromFirstName = Convert.ToString(drFrom["firstname"]);
 			}
 
-			Client.ClinicalAuditTrail.Insert(nFromPatientId, 0, nFromPatientId, 2,
+			Client.ClinicalAuditTrail.Insert(nFromPatientId, (int)Tables.TablePatients, nFromPatientId, (int)Actions.ActionEdit,
 							"The patient '" +
 								strFromFirstName + " " + strFromLastName +
 								"' was merged with '" +
@@ -2894,7 +2894,7 @@ namespace JaltaLio.DataAccess.Database
 				// An old value of null skips the audit for that field.
 				if (strOldLastName != null && strOldLastName.CompareTo(strLastName) != 0)
 				{
-					Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, 2,
+					Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionEdit,
 									"Last Name changed from '" +
 									strOldLastName +
 									"' to '" +
@@ -2903,7 +2903,7 @@ namespace JaltaLio.DataAccess.Database
 
 				if (strOldFirstName != null && strOldFirstName.CompareTo(strFirstName) != 0)
 				{
-					Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, 2,
+					Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionEdit,
 									"First Name changed from '" +
 									strOldFirstName +
 									"' to '" +
@@ -2914,7 +2914,7 @@ namespace JaltaLio.DataAccess.Database
 				{
 					if (dtOldDOB.Value.CompareTo(dtDOB) != 0)
 					{
-						Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, 2,
+						Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionEdit,
 										"Date of Birth changed from '" +
 										dtOldDOB.Value.ToShortDateString() +
 										"' to '" +
@@ -2938,7 +2938,7 @@ namespace JaltaLio.DataAccess.Database
 
 			Client.Execute(strSQL, param);
 			Client.Triggers.PatientDeleted(nPatientId);
-			Client.ClinicalAuditTrail.Insert(nPatientId, 0, nPatientId, 3, "");
+			Client.ClinicalAuditTrail.Insert(nPatientId, (int)Tables.TablePatients, nPatientId, (int)Actions.ActionDelete, "");
 		}
 
 		/// <summary>
