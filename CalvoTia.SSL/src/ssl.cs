@@ -81,7 +81,7 @@ namespace CalvoTia.SSL
             int yy = res/100;
             int mm,mm2,expireMm;
 
-			mm = mm2 = res - (res / 100 * 100);  // pull off 2 low order digit mm
+			mm = mm2 = (int) (res - ((int) (res/100) * 100));  // pull off 2 low order digit mm
 
             
 			if(mm>=21 && mm<=32) // months 21-32 map to 1-12
@@ -98,7 +98,7 @@ namespace CalvoTia.SSL
 			int todayy = DateTime.Today.Year; // CLOCK
 			int todaym = DateTime.Today.Month;
 
-            int   today = (todayy - 2000) * 12 + todaym;
+            int   today = (int) (todayy-2000) * 12 + todaym;
 		    
 			if(today < expireMm)
 				return(true);
@@ -188,7 +188,7 @@ namespace CalvoTia.SSL
 				if(o != null) complete += o.ToString();
 				else complete += "null object";
 			}
-			return(Ssl.OurPrintf(complete, false));
+			return(Ssl.OurPrintf((object) complete,false));
 		}
 
         
@@ -200,7 +200,7 @@ namespace CalvoTia.SSL
 				if(o != null) complete += o.ToString();
 				else complete += "null object";
 			}
-			return(Ssl.OurPrintf(complete, true));
+			return(Ssl.OurPrintf((object) complete,true));
 		}
 
 		public bool DiskPrintf(params object[] msg)
@@ -216,7 +216,7 @@ namespace CalvoTia.SSL
 				if(o != null) complete += o.ToString();
 				else complete += "null object";
 			}
-			return(Ssl.OurPrintf(complete, true));
+			return(Ssl.OurPrintf((object) complete,true));
 		}
 
         
@@ -228,7 +228,7 @@ namespace CalvoTia.SSL
 				if(o != null) complete += o.ToString();
 				else complete += "null object";
 			}
-			return(Ssl.OurPrintf(complete, false));
+			return(Ssl.OurPrintf((object) complete,false));
 		}
 
         private static unsafe bool OurPrintf(object msg, bool LogIt)
@@ -271,7 +271,7 @@ namespace CalvoTia.SSL
 						int i;
 						for(i=0;i<len;i++)
 						{
-							if(msgs[i] < 32)
+							if((int) msgs[i] < 32)
 								break;
 						}
 						if(i<32)
@@ -281,13 +281,13 @@ namespace CalvoTia.SSL
 							msgs += "\r\n";
 						}
 						Win32.SendMessage(window, Win32.EM_SETSEL, (System.IntPtr) 0x7fff, (System.IntPtr) 0x7fff);
-						Win32.SendMessage(window, Win32.EM_REPLACESEL, (System.IntPtr) 0, msgs);
+						Win32.SendMessage(window, Win32.EM_REPLACESEL, (System.IntPtr) 0, (string) msgs);
 						Win32.SendMessage(window, Win32.EM_SCROLLCARET, (System.IntPtr) 0, (System.IntPtr) 0);
 						if(shortmsg)
 						{
 							msgs = "\r\n";
 							Win32.SendMessage(window, Win32.EM_SETSEL, (System.IntPtr) 0x7fff, (System.IntPtr) 0x7fff);
-							Win32.SendMessage(window, Win32.EM_REPLACESEL, (System.IntPtr) 0, msgs);
+							Win32.SendMessage(window, Win32.EM_REPLACESEL, (System.IntPtr) 0, (string) msgs);
 							Win32.SendMessage(window, Win32.EM_SCROLLCARET, (System.IntPtr) 0, (System.IntPtr) 0);
 						}
 					}
@@ -304,7 +304,7 @@ namespace CalvoTia.SSL
 		internal int MulDiv(int x,int y,int z)
 		{			
 			long tr,ro;
-			long tempx = x * (long) y;
+			long tempx = (long) x * (long) y;
 
 			tr = tempx / z;
 			ro = tempx % z;
