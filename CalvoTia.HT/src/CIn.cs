@@ -153,7 +153,7 @@ namespace CalvoTia.HT {
                 tern.TerSetFlags3(true, 65536);
 
                 if(e==e.TopHtn)
-                        tern.Cursor=Cursors.WaitCursor;
+                  tern.Cursor=Cursors.WaitCursor;
                 break;
 
             case 2:
@@ -187,7 +187,7 @@ namespace CalvoTia.HT {
                 }
 
                 if(e==e.TopHtn)
-                        tern.Cursor=Cursors.Arrow;
+                    tern.Cursor=Cursors.Arrow;
 
                 if (!(True(e.HtsFlags & HFLAG_FIXED_VSCROLL)))
                     tern.TerSetFlags(true, 32768);

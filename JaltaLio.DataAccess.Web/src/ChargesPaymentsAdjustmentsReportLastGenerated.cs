@@ -18,8 +18,8 @@ namespace JaltaLio.DataAccess.Web
 			return Client.GetDataRow(
 				"ChargesPaymentsAdjustmentsReportLastGenerated/Get", 
 				"GET",
-                null
-                );
+				null
+				);
 		}
    }
 }
