@@ -313,8 +313,8 @@ namespace CalvoTia.Pdf
                     ForceShort = true;
                 if (PropEmbedFonts)
                     ForceShort = true;
-                // The face-name test is true whenever the lowered name does not start with the
-                // given text, so in most cases ForceShort ends up false here.
+                // A font outside the modern, roman and swiss families takes the glyph path unless
+                // its face name contains arial, roman or courier.
                 if (!ForceShort && !ForceClipOff)
                 {
                     LogFont = GetLogFont();
@@ -324,11 +324,11 @@ namespace CalvoTia.Pdf
                         szFaceName = GetTextFace();
                         ForceShort = true;
                         szFaceName = szFaceName.ToLower();
-                        if (szFaceName.IndexOf("arial") != 0)
+                        if (szFaceName.IndexOf("arial") >= 0)
                             ForceShort = false;
-                        else if (szFaceName.IndexOf("roman") != 0)
+                        else if (szFaceName.IndexOf("roman") >= 0)
                             ForceShort = false;
-                        else if (szFaceName.IndexOf("courier") != 0)
+                        else if (szFaceName.IndexOf("courier") >= 0)
                             ForceShort = false;
                     }
                     // Charsets above 2 cannot be written as single-byte WinAnsi text.
