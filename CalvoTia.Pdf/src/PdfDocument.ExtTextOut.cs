@@ -447,7 +447,7 @@ namespace CalvoTia.Pdf
                         if (strcmpi(LogFont.lfFaceName, FontFile[RotFileId].lFont.lfFaceName) == 0 &&
                             LogFont.lfWeight > FW_REGULAR && !IsBold)
                         {
-                            if (!IsBold && LogFont.lfFaceName.IndexOf("Klavika") > 0)
+                            if (!IsBold && LogFont.lfFaceName.IndexOf("Klavika") >= 0)
                             {
                                 IsBold = true;
                                 TextExtH = 6;
