@@ -879,7 +879,7 @@ namespace JaltaLio.DataAccess.Web
 				{ "strPhone2", strPhone2 },
 				{ "strCanfieldId", strCanfieldId }
 			};
-			return Client.GetDataRow("Patients/AddOrUpdateFromCanfield", "GET", parameters);
+			return Client.GetDataRow("Patients/AddOrUpdateFromCanfield", "POST", parameters);
 		}
 
 		public DataRow GetDataForCherry(int nPatientId)

@@ -106,6 +106,18 @@ namespace JaltaLio.Tests.Web
         }
 
         [Fact]
+        public void APatientFromTheImagingIntegrationIsPostedWithItsDetailsInTheBody()
+        {
+            var web = new JaltaLio.DataAccess.Web.DataAccessClient { BaseUrl = client.BaseUrl, Version = "1.2" };
+            web.Login("clinic1", "user1", "pw");
+            answers.Enqueue(Tuple.Create(200, "{\"Result\":[{\"PatientId\":9,\"HasPicture\":false}]}"));
+
+            Assert.Equal(9, Convert.ToInt32(web.Patients.AddOrUpdateFromCanfield(0, "Doe", "Jane", "", new DateTime(1980, 2, 15), "F", "", "123-45-6789", true, false, "", "", "", "", "", "", "", "C1")["PatientId"]));
+            Assert.StartsWith("POST /api-1-2/Patients/AddOrUpdateFromCanfield Bearer t1 {", requests[1]);
+            Assert.Contains("\"strSSN\":\"123-45-6789\"", requests[1]);
+        }
+
+        [Fact]
         public void AContentUploadIsSentAgainWholeAfterA401()
         {
             answers.Enqueue(Tuple.Create(401, ""));
