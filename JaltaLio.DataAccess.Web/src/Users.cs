@@ -488,7 +488,7 @@ namespace JaltaLio.DataAccess.Web
             Dictionary<string, object> htParameters = new Dictionary<string, object>();
             htParameters["strPassword"] = strPassword;
 
-            bool bIsValidate = Client.Execute<bool>("Users/IsValidatePassword", "GET", htParameters);
+            bool bIsValidate = Client.Execute<bool>("Users/IsValidatePassword", "POST", htParameters);
             return bIsValidate;
         }
 

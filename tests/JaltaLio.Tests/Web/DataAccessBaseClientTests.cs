@@ -118,6 +118,17 @@ namespace JaltaLio.Tests.Web
         }
 
         [Fact]
+        public void APasswordCheckSendsThePasswordInTheBody()
+        {
+            var web = new JaltaLio.DataAccess.Web.DataAccessClient { BaseUrl = client.BaseUrl, Version = "1.2" };
+            web.Login("clinic1", "user1", "pw");
+            answers.Enqueue(Tuple.Create(200, "true"));
+
+            Assert.True(web.Users.IsPasswordValid("S3cret!"));
+            Assert.Equal("POST /api-1-2/Users/IsValidatePassword Bearer t1 {\"strPassword\":\"S3cret!\"}", requests[1]);
+        }
+
+        [Fact]
         public void AContentUploadIsSentAgainWholeAfterA401()
         {
             answers.Enqueue(Tuple.Create(401, ""));
