@@ -11,8 +11,8 @@ namespace JaltaLio.DataAccess.Web
     public class HL7OrderLabResults : DataAccessObject, IHL7OrderLabResults
     {
         /// <summary>
-        /// The method name says delete, but it issues a GET to "LabResultsHaveOrderLabResults" and
-        /// returns that bool. Callers get whatever that endpoint answers.
+        /// Removes the lab result from the task list when imported result rows belong to it, and
+        /// returns whether any did.
         /// </summary>
         public System.Boolean DeleteFromTaskListIfExists(
           System.Int32 nLabResultsId
@@ -21,7 +21,7 @@ namespace JaltaLio.DataAccess.Web
             var parameters = new Dictionary<string, dynamic>
       {          {"nLabResultsId", nLabResultsId}
       };
-            return Client.Execute<bool>("HL7OrderLabResults/LabResultsHaveOrderLabResults", "GET", parameters);
+            return Client.Execute<bool>("HL7OrderLabResults/DeleteFromTaskListIfExists", "PUT", parameters);
         }
 
         public DataSet GetByLabResultsId(

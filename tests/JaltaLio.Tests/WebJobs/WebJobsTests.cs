@@ -94,6 +94,17 @@ namespace JaltaLio.Tests.WebJobs
         }
 
         [Fact]
+        public void ALabResultWithImportedRowsLeavesTheTaskListThroughTheHttpBackEnd()
+        {
+            Database.Run("INSERT INTO LabResults (PatientId) VALUES (1); INSERT INTO Hl7OrderLabResults (LabResultsId) VALUES (LAST_INSERT_ID());", "t017_demo");
+            var web = Web();
+            web.Login("demo", "admin", "S3cret!");
+
+            Assert.True(web.HL7OrderLabResults.DeleteFromTaskListIfExists(1));
+            Assert.Equal(1, backEnd.GetValue<Int32>("SELECT DeletedFromTaskList FROM LabResults WHERE LabResultId = 1"));
+        }
+
+        [Fact]
         public void SignInMistakesAreRefusedAsTheClientSays()
         {
             Assert.Equal("Incorrect password", Assert.Throws<DataAccessLoginException>(() => Web().Login("demo", "admin", "wrong")).Message);
