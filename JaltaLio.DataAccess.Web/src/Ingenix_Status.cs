@@ -17,7 +17,7 @@ namespace JaltaLio.DataAccess.Web
 		#region IIngenix_Status Methods
 		public DataSet Get()
 		{			
-			DataSet retVal = Client.GetDataSetByName("Ingenix_RemIngenix_Statusittance");
+			DataSet retVal = Client.GetDataSetByName("Ingenix_Status");
 			return retVal;
 		}
 		#endregion

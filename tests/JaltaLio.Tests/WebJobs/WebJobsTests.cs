@@ -105,6 +105,16 @@ namespace JaltaLio.Tests.WebJobs
         }
 
         [Fact]
+        public void TheStatusListComesThroughTheHttpBackEnd()
+        {
+            Database.Run("CREATE TABLE Ingenix_Status (Code VARCHAR(10) NOT NULL, Description VARCHAR(100) NULL); INSERT INTO Ingenix_Status VALUES ('A', 'Accepted');", "t017_sharedtables");
+            var web = Web();
+            web.Login("demo", "admin", "S3cret!");
+
+            Assert.Equal("Accepted", web.Ingenix_Status.Get().Tables[0].Rows[0]["Description"]);
+        }
+
+        [Fact]
         public void SignInMistakesAreRefusedAsTheClientSays()
         {
             Assert.Equal("Incorrect password", Assert.Throws<DataAccessLoginException>(() => Web().Login("demo", "admin", "wrong")).Message);
