@@ -10,8 +10,7 @@ using JaltaLio.DataAccess.Web.Common;
 namespace JaltaLio.DataAccess.Web
 {
 	/// <summary>
-	/// Lab facilities list; these writes do not clear the "LabCorpFacilities" cache, so a cached
-	/// copy can stay stale until it is cleared elsewhere.
+	/// Lab facilities list; each write clears the "LabCorpFacilities" cache after the call returns.
 	/// </summary>
 	public class LabCorpFacilities : DataAccessObject, ILabCorpFacilities, IDataAccessObject, IDataAccessCacheObject
 	{
@@ -29,6 +28,7 @@ namespace JaltaLio.DataAccess.Web
 
 			// Returns the id the service gives the new facility.
 			int retVal = Client.Execute<int>("LabCorpFacilities", "POST", prms);
+			Client.CacheClient?.ClearCache("LabCorpFacilities");
 			return retVal;
 		}
 
@@ -39,6 +39,7 @@ namespace JaltaLio.DataAccess.Web
 			prms.Add("strFacility", strFacility);
 
 			Client.Execute("LabCorpFacilities", "PUT", prms);
+			Client.CacheClient?.ClearCache("LabCorpFacilities");
 		}
 
 		public void Delete(int nLabCorpFacilityId)
@@ -47,6 +48,7 @@ namespace JaltaLio.DataAccess.Web
 			prms.Add("nLabCorpFacilityId", nLabCorpFacilityId);
 
 			Client.Execute("LabCorpFacilities", "DELETE", prms);
+			Client.CacheClient?.ClearCache("LabCorpFacilities");
 		}
 		#endregion
 	}

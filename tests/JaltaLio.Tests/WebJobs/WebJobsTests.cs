@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using JaltaLio.DataAccess;
+using JaltaLio.DataAccess.Cache;
 using JaltaLio.Storage;
 using JaltaLio.WebApi;
 using Xunit;
@@ -112,6 +113,29 @@ namespace JaltaLio.Tests.WebJobs
             web.Login("demo", "admin", "S3cret!");
 
             Assert.Equal("Accepted", web.Ingenix_Status.Get().Tables[0].Rows[0]["Description"]);
+        }
+
+        [Fact]
+        public void AFacilityAddedThroughTheHttpBackEndShowsInTheCachedList()
+        {
+            Database.Run("CREATE TABLE LabCorpFacilities (LabCorpFacilityId INT NOT NULL AUTO_INCREMENT, Facility VARCHAR(100) NULL, PRIMARY KEY (LabCorpFacilityId));", "t017_demo");
+            var web = Web();
+            web.Login("demo", "admin", "S3cret!");
+            var name = "tests-" + Guid.NewGuid().ToString("N");
+            web.CacheClient = new CacheClient(web) { Name = name };
+            try
+            {
+                Assert.Empty(web.LabCorpFacilities.GetCacheDataTable().Rows);
+                web.LabCorpFacilities.Insert("North Lab");
+                Assert.Equal("North Lab", web.LabCorpFacilities.GetCacheDataTable().Rows[0]["Facility"]);
+            }
+            finally
+            {
+                web.CacheClient.Dispose();
+                var root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JaltaLio");
+                foreach (var directory in new[] { name, name + "_cache" })
+                    if (Directory.Exists(Path.Combine(root, directory))) Directory.Delete(Path.Combine(root, directory), true);
+            }
         }
 
         [Fact]
