@@ -29,14 +29,14 @@ namespace JaltaLio.DataAccess.Web
         }
 
         /// <summary>
-        /// Removal is sent as PUT, not DELETE, with the same two arguments as Insert.
+        /// Removal is sent as DELETE, with the same two arguments as Insert.
         /// </summary>
         public void Delete(int nUserFacilitiesID, int nServiceFacilityID)
         {
             Dictionary<string, object> args = new Dictionary<string, object>();
             args.Add("nUserFacilitiesID", nUserFacilitiesID);
             args.Add("nServiceFacilityID", nServiceFacilityID);
-            this.Client.Execute("UserFacilities", "PUT", args);
+            this.Client.Execute("UserFacilities", "DELETE", args);
 
             this.Client.CacheClient?.ClearCache("UserFacilities");
         }

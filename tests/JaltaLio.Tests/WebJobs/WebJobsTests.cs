@@ -139,6 +139,22 @@ namespace JaltaLio.Tests.WebJobs
         }
 
         [Fact]
+        public void AFacilityLinkRemovedThroughTheHttpBackEndIsGone()
+        {
+            Database.Run("CREATE TABLE UserFacilities (UserId INT NOT NULL DEFAULT 0, ServiceFacilityId INT NOT NULL DEFAULT 0);", "t017_demo");
+            var web = Web();
+            web.Login("demo", "admin", "S3cret!");
+
+            web.UserFacilities.Insert(1, 4);
+            web.UserFacilities.Insert(1, 5);
+            web.UserFacilities.Delete(1, 4);
+
+            var links = web.UserFacilities.Get().Tables[0].Rows;
+            Assert.Equal(1, links.Count);
+            Assert.Equal(5, Convert.ToInt32(links[0]["ServiceFacilityId"]));
+        }
+
+        [Fact]
         public void SignInMistakesAreRefusedAsTheClientSays()
         {
             Assert.Equal("Incorrect password", Assert.Throws<DataAccessLoginException>(() => Web().Login("demo", "admin", "wrong")).Message);
