@@ -67,7 +67,7 @@ namespace JaltaLio.DataAccess.Database
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
                 {"?startDate", dtStartDate},
-                {"?endDate", dtEndDate.AddDays(1)}
+                {"?endDate", dtEndDate}
             };
 
             return Client.GetDataSet(query, parameters);

@@ -51,6 +51,15 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void AHeldTimeIsNotReadForTheDayBefore()
+        {
+            var slot = client.Booking.GetAvailableApptTimes("demo", Device, location, type, new[] { provider }).ProviderSlots.Single().Slots.First();
+            Assert.False(client.Booking.BlockSlot("demo", Device, location, type, provider, slot, 10).Error);
+
+            Assert.Empty(client.OnlineAppointments.GetByRange(slot.Date.AddDays(-1), slot.Date.AddDays(-1), resource.ToString(), "").Tables[0].Rows);
+        }
+
+        [Fact]
         public void ALocationOrProviderTheTypeHasNotIsRefused()
         {
             var other = client.ServiceFacilities.Insert("Annex", "", "", "", "", "", "", "", "", false, false, "", "", "", "", "", "", "", "", "");
