@@ -38,13 +38,13 @@ namespace JaltaLio.DataAccess.Database
             payload.Business_CoverWellPercent = this.Client.Products.GetCoverWellPercentCharge();
 
             System.Data.DataRow drInvoice = this.Client.PatientBills.GetInformationCoverWellById(nBillId);
+            payload.Invoice_Totals = new CoverWellInvoiceTotals();
 
             if(drInvoice != null)
             {
                 payload.Patient_Id = Convert.ToInt32(drInvoice["PatientId"]);
                 payload.Invoice_Id = Convert.ToInt32(drInvoice["PatientBillId"]);
                 payload.Invoice_Date = Convert.ToDateTime(drInvoice["BillDate"]).ToString("yyyy-MM-dd");
-                payload.Invoice_Totals = new CoverWellInvoiceTotals();
                 payload.Invoice_Totals.TotalCost = Convert.ToDouble(drInvoice["TotalCost"]);
                 payload.Invoice_Totals.TotalPaid = Convert.ToDouble(drInvoice["TotalPaid"]);
                 payload.Invoice_Totals.BalanceDue = Convert.ToDouble(drInvoice["BalanceDue"]);                

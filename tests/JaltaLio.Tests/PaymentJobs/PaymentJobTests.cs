@@ -319,5 +319,17 @@ namespace JaltaLio.Tests.PaymentJobs
             Assert.False(client.PatientCoverWell.IsSentByPatientBillId(other));
             Assert.Equal("Forbidden: invalid API key", client.GetValue<String>("SELECT ErrorMessage FROM PatientBillCoverWell WHERE PatientBillId = ?bill", new Dictionary<String, Object> { { "?bill", other } }));
         }
+
+        [Fact]
+        public void CoverageOfABillWithoutInvoiceRowIsStillSentAndLogged()
+        {
+            coverWell.Key("t030p-key", practice);
+            client.Products.Insert(0, 0, 0, CoverWellInterface.CoverWellProductName, "", false, false, false, false, 0, 0, 0, "", "", false, 0, false, 0, 0, 0, "",
+                0, 1, "", 1, 0, "", false, false, client.LoggedUserId, new List<Tuple<Int32, Boolean>>(), new List<Tuple<Int32, Double, Double, Double>>(), "t030p", "t030p");
+            client.PatientCoverWell.SendData(999, "InitialPay");
+
+            Assert.Equal("Success: False, Error: missing Invoice_Id, patient name, e-mail or phone",
+                client.GetValue<String>("SELECT ErrorMessage FROM PatientBillCoverWell WHERE PatientBillId = ?bill", new Dictionary<String, Object> { { "?bill", 999 } }));
+        }
     }
 }
