@@ -547,13 +547,13 @@ namespace JaltaLio.DataAccess.Database {
 
         /// <summary>
         /// Turns a comma-separated id list into digits-only text that can be pasted into an IN
-        /// (...) clause. Null or empty input is returned unchanged, so callers see an empty string
-        /// and skip the filter. Tokens that do not parse as a long are dropped, and each kept id is
+        /// (...) clause. Null or empty input is returned as an empty string, so callers skip the
+        /// filter. Tokens that do not parse as a long are dropped, and each kept id is
         /// rewritten in invariant form: "3, x ,07" becomes "3,7".
         /// </summary>
         private static string ToSafeIdList(string strIds) {
             if (string.IsNullOrEmpty(strIds))
-                return strIds;
+                return "";
             List<string> ids = new List<string>();
             foreach (string strId in strIds.Split(',')) {
                 long nId;

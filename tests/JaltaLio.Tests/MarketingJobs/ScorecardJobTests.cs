@@ -97,6 +97,14 @@ namespace JaltaLio.Tests.MarketingJobs
         }
 
         [Fact]
+        public void InsuranceAmountWithoutProviderOrFacilityListIsNotFiltered()
+        {
+            InsuranceInvoice();
+
+            Assert.Equal(120, client.Reports.GetPracticeScoreCardInsuranceChargeAmount(DateTime.Today.AddDays(-1), DateTime.Today, null, null, true, true));
+        }
+
+        [Fact]
         public void TotalScorecardKeepsTheCentsOfPayments()
         {
             Invoice(100, 30.75);
