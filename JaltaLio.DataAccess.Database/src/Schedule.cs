@@ -163,12 +163,15 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Removes the schedule then its link rows; callers must not expect cascading to do the
-        /// second part.
+        /// Removes the link rows then the schedule; callers must not expect cascading to do the
+        /// first part.
         /// </summary>
         public void Delete(int nId)
         {
-            // Delete Schedule Facilities and Schedule ApptResources because foreign keys dont have delete cascade
+            // Delete Schedule Facilities and Schedule ApptResources first because foreign keys dont have delete cascade
+            Client.ScheduleFacilities.Delete(nId);
+            Client.ScheduleApptResources.Delete(nId);
+
             var query = "DELETE FROM schedule WHERE Id = ?scheduleid;";
             var dict = new Dictionary<string, object>()
             {
@@ -178,9 +181,6 @@ namespace JaltaLio.DataAccess.Database
 
             Client.DataSetCaching.Update("Schedule");
             Client.CacheClient?.ClearCache("Schedule");
-
-            Client.ScheduleFacilities.Delete(nId);
-            Client.ScheduleApptResources.Delete(nId);
         }
     }
 }

@@ -22,6 +22,20 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void AScheduleIsDeletedWithItsLocationAndResourceLinks()
+        {
+            // The link rows refer to their schedule by foreign keys that do not cascade.
+            Database.Run("ALTER TABLE ScheduleFacilities ADD FOREIGN KEY (ScheduleId) REFERENCES Schedule (Id); ALTER TABLE ScheduleApptResources ADD FOREIGN KEY (ScheduleId) REFERENCES Schedule (Id);", "t025s_demo");
+            var schedule = client.Schedule.Insert(Monday, Monday, false, new DateTime(1900, 1, 1, 9, 0, 0), new DateTime(1900, 1, 1, 12, 0, 0), (Int32)RecurrencePatternFrequency.Daily, (Int32)RecurrencePatternType.Explicit,
+                (Int32)RecurrencePatternDaysOfWeek.All, 0, 0, 0, 1, false, false, new List<Int32> { location }, new List<Int32> { resource });
+
+            client.Schedule.Delete(schedule);
+
+            var id = new Dictionary<String, Object> { { "?id", schedule } };
+            Assert.Equal(new[] { 0L, 0L, 0L }, new[] { "Schedule WHERE Id", "ScheduleFacilities WHERE ScheduleId", "ScheduleApptResources WHERE ScheduleId" }.Select(t => client.GetValue<Int64>("SELECT COUNT(*) FROM " + t + " = ?id", id)));
+        }
+
+        [Fact]
         public void TheDayIsReadWithItsHoursBlockOfficeAppointmentAndWaitlist()
         {
             var day = Monday;
