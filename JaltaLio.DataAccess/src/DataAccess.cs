@@ -5,11 +5,12 @@ using System.Data;
 namespace JaltaLio.DataAccess
 {
     /// <summary>
-    /// Passes a null builder to DataRow's protected constructor.
+    /// Takes the builder that DataTable.NewRow hands to an overridden NewRowFromBuilder, as
+    /// DataRow's protected constructor needs it.
     /// </summary>
     public class DataAccessRow : DataRow
     {
-        public DataAccessRow() : base(null)
+        public DataAccessRow(DataRowBuilder builder) : base(builder)
         {
         }
     }

@@ -52,5 +52,24 @@ namespace JaltaLio.Tests.DataAccess
             Assert.Empty(from.Tables);
             Assert.Equal(new[] { "First", "t1", "None" }, into.Tables.Cast<DataTable>().Select(t => t.TableName));
         }
+
+        class DataAccessTable : DataTable
+        {
+            protected override DataRow NewRowFromBuilder(DataRowBuilder builder) => new DataAccessRow(builder);
+        }
+
+        [Fact]
+        public void ATableMakesDataAccessRowsFromItsBuilder()
+        {
+            var table = new DataAccessTable();
+            table.Columns.Add("Id", typeof(int));
+
+            var row = table.NewRow();
+            row["Id"] = 5;
+            table.Rows.Add(row);
+
+            Assert.IsType<DataAccessRow>(table.Rows[0]);
+            Assert.Equal(5, table.Rows[0]["Id"]);
+        }
     }
 }
