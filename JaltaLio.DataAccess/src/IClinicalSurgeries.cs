@@ -56,7 +56,7 @@ namespace JaltaLio.DataAccess
         /// <summary>
         /// Inserts a new clinicalsurgery to a patient.
         /// </summary>
-        [TracingParameterSet( TracingParameter.CurrentClinicalRemindersDetailId )]
+        [TracingParameterSet( TracingParameter.CurrentClinicalSurgerieId )]
         [TracingParameterReplace( TracingParameter.CurrentPatientId, "nPatientId" )]
         int Insert
         (

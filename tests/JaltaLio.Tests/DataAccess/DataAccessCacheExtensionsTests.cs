@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using JaltaLio.DataAccess;
+using JaltaLio.Tracing;
 using Xunit;
 
 namespace JaltaLio.Tests.DataAccess
@@ -70,6 +72,14 @@ namespace JaltaLio.Tests.DataAccess
 
             Assert.IsType<DataAccessRow>(table.Rows[0]);
             Assert.Equal(5, table.Rows[0]["Id"]);
+        }
+
+        [Fact]
+        public void ClinicalSurgeryInsertTracesTheNewIdAsTheSurgery()
+        {
+            var set = typeof(IClinicalSurgeries).GetMethod("Insert").GetCustomAttribute<TracingParameterSetAttribute>();
+
+            Assert.Equal(TracingParameter.CurrentClinicalSurgerieId, set.TracingParameter);
         }
     }
 }
