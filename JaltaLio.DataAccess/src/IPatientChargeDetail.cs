@@ -12,10 +12,9 @@ namespace JaltaLio.DataAccess
     public interface IPatientChargeDetail : IDataAccessObject
     {
         /// <summary>
-        /// The replace attribute names a parameter the method does not declare; its only int id is
-        /// nPatientBillId.
+        /// The replace attribute traces nPatientBillId, the invoice the gift card is added to.
         /// </summary>
-        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillQuoteId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientBillQuoteId, "nPatientBillId")]
         void InsertGiftCard(int nPatientBillId, DateTime dtDate, string strGiftCardId, double dGiftCardAmount, int nGiftCardPatientIdFor, bool bAwardPointsForInsuranceInvoices, string strComputerName, string strComputerUserName);
 
         /// <summary>

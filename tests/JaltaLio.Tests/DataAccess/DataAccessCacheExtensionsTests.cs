@@ -81,5 +81,15 @@ namespace JaltaLio.Tests.DataAccess
 
             Assert.Equal(TracingParameter.CurrentClinicalSurgerieId, set.TracingParameter);
         }
+
+        [Theory]
+        [InlineData(typeof(IPatientChargeDetail), "InsertGiftCard")]
+        public void EachTracedParameterIsAParameterOfItsMethod(Type contract, string method)
+        {
+            var traced = contract.GetMethod(method);
+
+            foreach (var replace in traced.GetCustomAttributes<TracingParameterReplaceAttribute>())
+                Assert.Contains(replace.Parameter, traced.GetParameters().Select(p => p.Name));
+        }
     }
 }
