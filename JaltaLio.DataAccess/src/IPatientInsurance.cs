@@ -62,7 +62,7 @@ namespace JaltaLio.DataAccess
         void UpdateVerificationId(int PatientInsuranceId, int PatientInsuranceVerificationId);
 
 
-        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceId, "PatientInsuranceId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientInsuranceId, "nPatientInsuranceId")]
         [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
         void Delete(int nPatientId, int nPatientInsuranceId);
     }

@@ -84,6 +84,7 @@ namespace JaltaLio.Tests.DataAccess
 
         [Theory]
         [InlineData(typeof(IPatientChargeDetail), "InsertGiftCard")]
+        [InlineData(typeof(IPatientInsurance), "Delete")]
         public void EachTracedParameterIsAParameterOfItsMethod(Type contract, string method)
         {
             var traced = contract.GetMethod(method);
