@@ -16,7 +16,7 @@ namespace JaltaLio.DataAccess
         /// pre-certification, not to a patient id.
         /// </summary>
         [TracingParameterSet(TracingParameter.CurrentPatientPreCertificationCommunicationId)]
-        [TracingParameterReplace(TracingParameter.CurrentPatientId, "nPatientId")]
+        [TracingParameterReplace(TracingParameter.CurrentPatientPreCertificationId, "nPatientPreCertificationId")]
         int Insert(DateTime communitacionDate, string conversation, string spokeWith, string phoneNumber, int nPatientPreCertificationId);
 
         /// <summary>

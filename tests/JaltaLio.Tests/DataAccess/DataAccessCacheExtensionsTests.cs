@@ -85,6 +85,7 @@ namespace JaltaLio.Tests.DataAccess
         [Theory]
         [InlineData(typeof(IPatientChargeDetail), "InsertGiftCard")]
         [InlineData(typeof(IPatientInsurance), "Delete")]
+        [InlineData(typeof(IPatientPreCertificationCommunications), "Insert")]
         public void EachTracedParameterIsAParameterOfItsMethod(Type contract, string method)
         {
             var traced = contract.GetMethod(method);
