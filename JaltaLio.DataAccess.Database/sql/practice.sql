@@ -4288,6 +4288,7 @@ CREATE TABLE ClinicalFamilyHistory (
     familyhistorydescriptionID INT NOT NULL DEFAULT 0,
     patientid INT NOT NULL DEFAULT 0,
     deleteduserid INT NOT NULL DEFAULT 0,
+    deleteddate DATETIME NULL,
     PRIMARY KEY (clinicalfamilyhistoryid)
 );
 

@@ -235,12 +235,13 @@ namespace JaltaLio.DataAccess.Database
         {
             // The deleteduserid=0 condition makes a repeated delete affect no rows, but the audit
             // entry and messages are still written each time.
-            string query = "UPDATE clinicalfamilyhistory SET deleteduserid = 1, deleteddate = NOW() WHERE clinicalfamilyhistoryid = ?nClinicalfamilyhistoryid AND patientid = ?nPatientId AND deleteduserid = 0";
+            string query = "UPDATE clinicalfamilyhistory SET deleteduserid = ?nUserId, deleteddate = NOW() WHERE clinicalfamilyhistoryid = ?nClinicalfamilyhistoryid AND patientid = ?nPatientId AND deleteduserid = 0";
             
             Dictionary<string, object> parameters = new Dictionary<string, object>()
             {
                 {"?nPatientId", nPatientId},
-                {"?nClinicalfamilyhistoryid", nClinicalfamilyhistoryid}
+                {"?nClinicalfamilyhistoryid", nClinicalfamilyhistoryid},
+                {"?nUserId", Client.LoggedUserId}
             };
 
             Client.Execute(query, parameters);
