@@ -3632,6 +3632,17 @@ CREATE TABLE SmsReceivedImages (
     PRIMARY KEY (SmsReceivedImageId)
 );
 
+-- Text kept for reuse; SnippetCategory Sources (5) with CategoryObjectId 1 or 2 holds the prescription or order form.
+CREATE TABLE Snippets (
+    SnippetId INT NOT NULL AUTO_INCREMENT,
+    SnippetCategory INT NOT NULL DEFAULT 0,
+    CategoryObjectId INT NOT NULL DEFAULT 0,
+    SnippetName VARCHAR(100) NULL DEFAULT '',
+    SnippetText TEXT NULL,
+    InsertLineBreak TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (SnippetId)
+);
+
 -- The tests a lab panel (TestNames) reports one by one.
 CREATE TABLE SubTestNames (
     SubTestNameId INT NOT NULL AUTO_INCREMENT,

@@ -632,17 +632,16 @@ namespace JaltaLio.DataAccess.Database
                             }
                             fullTextControl.Replace("<orderinfo." + itemNumberName + ">", itemValue);
                         }
-                        // Unused service slots 1 to 8 are blanked only when at least one service
-                        // row exists. With no services, the <orderinfo.serviceN> placeholders stay
-                        // in the output.
-                        ilineNumberL = 0;
-                        ilineNumberL++;
-                        for (; ilineNumberL < 9; ilineNumberL++)
-                        {
-                            string itemNumberName = "service" + ilineNumberL;
-                            string itemValue = "";
-                            fullTextControl.Replace("<orderinfo." + itemNumberName + ">", itemValue);
-                        }
+                    }
+                    // Unused service slots 1 to 8 are blanked as the diagnosis slots are, also
+                    // when the order has no services.
+                    ilineNumberL = 0;
+                    ilineNumberL++;
+                    for (; ilineNumberL < 9; ilineNumberL++)
+                    {
+                        string itemNumberName = "service" + ilineNumberL;
+                        string itemValue = "";
+                        fullTextControl.Replace("<orderinfo." + itemNumberName + ">", itemValue);
                     }
                     bool isPhotoAttachedYes = false;
                     bool isPhotoAttachedNo = false;
