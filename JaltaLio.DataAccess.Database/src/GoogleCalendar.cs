@@ -24,6 +24,7 @@ namespace JaltaLio.DataAccess.Database
     {
         CalendarService calendarService;
         DataSet _dsAppointments;
+        List<DataRow> _lstQueuedInsertRows;
 
         public GoogleCalendar()
         {
@@ -167,6 +168,7 @@ namespace JaltaLio.DataAccess.Database
             // The DataSet is kept in a field so the batch callbacks can write results back into
             // it. Because of this, one instance must not run two batches at the same time.
             _dsAppointments = dsAppointments;
+            _lstQueuedInsertRows = new List<DataRow>();
             var batch = new BatchRequest(this.calendarService);
             BatchRequest.OnResponse<Event> callbackInsert = new BatchRequest.OnResponse<Event>(BatchInsertCallback);
             BatchRequest.OnResponse<string> callbackDelete = new BatchRequest.OnResponse<string>(BatchDeleteCallback);
@@ -211,6 +213,7 @@ namespace JaltaLio.DataAccess.Database
 
                         var insertRequest = this.calendarService.Events.Insert(googleEvent, Convert.ToString(drRow["GoogleCalendarId"]));
                         batch.Queue<Event>(insertRequest, callbackInsert);
+                        _lstQueuedInsertRows.Add(drRow);
                     }
                     catch (Exception exc)
                     {
@@ -246,16 +249,15 @@ namespace JaltaLio.DataAccess.Database
         {
             if (error != null)
             {
-                // The callback index is the position of the request in the batch. It matches the
-                // row index only while every earlier row was queued. A row that failed in
-                // ParseEvent is never queued, so the rows after it shift, and the result or error
-                // may land on the wrong row.
-                _dsAppointments.Tables["ApptsToInsert"].Rows[index]["ErrorMessage"] = (error.Message);
+                // The callback index is the position of the request in the batch, which is the
+                // position of its row among the queued rows: a row that failed in ParseEvent is
+                // never queued, so it takes no place there.
+                _lstQueuedInsertRows[index]["ErrorMessage"] = (error.Message);
                 return;
             }
             // Only successful inserts get an event id. A failed row keeps whatever
             // GoogleAppointmentId value it already had.
-            _dsAppointments.Tables["ApptsToInsert"].Rows[index]["GoogleAppointmentId"] = (content.Id);
+            _lstQueuedInsertRows[index]["GoogleAppointmentId"] = (content.Id);
         }
 
         /// <summary>

@@ -94,6 +94,38 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void AnAppointmentAfterASeriesThatCannotBeSyncedIsSyncedStill()
+        {
+            var appointment = client.PatientAppointments.InsertScheduled(7, "", Monday.AddHours(10), 30, "Dr Smith", "Consult", true, "test", "", "Main Office", type, location, 0);
+            client.PatientApptResources.Insert(appointment, resource);
+            client.Calendar.AddUpdateUser(user, "Dr Smith", "drsmith@example.test", "UTC", false, false);
+
+            // First a weekly meeting on Wednesdays that starts on the Monday and ends the next day, so it has no occurrence.
+            var appointments = new DataTable("Appointments");
+            foreach (var column in new[] { "UserId", "PatientAppointmentId", "OfficeAppointmentId", "StartDate", "Duration", "PatientId", "PatientFirstName", "PatientLastName", "PatientPhoneNumber", "Provider", "Facility", "Reason", "IsRecurring", "Deleted" })
+                appointments.Columns.Add(column, column == "StartDate" ? typeof(DateTime) : typeof(Object));
+            appointments.Rows.Add(user, 0, 41, Monday.AddHours(15), 30, 0, "", "", "", "Dr Smith", "Main Office", "Staff meeting", true, false);
+            appointments.Rows.Add(user, appointment, 0, Monday.AddHours(10), 30, 7, "Jane", "Doe", "", "Dr Smith", "Main Office", "Consult", false, false);
+            var ds = new DataSet();
+            ds.Tables.Add(appointments);
+            var recurrence = ds.Tables.Add("RecurrenceInfo");
+            foreach (var column in new[] { "OfficeAppointmentId", "StartDate", "EndDate", "RangeMaxOcurrences", "RangeLimit", "PatternFrequency", "PatternInterval", "PatternDaysOfWeek", "PatternDayOfMonth", "PatternMonthOfYear", "PatternOcurrenceInMonth", "PatternType" })
+                recurrence.Columns.Add(column, column.EndsWith("Date") ? typeof(DateTime) : typeof(Int32));
+            recurrence.Rows.Add(41, Monday.AddHours(15), Monday.AddDays(1), 0, 2, 1, 1, 32, 0, 0, 0, 1);
+            foreach (var name in new[] { "RecurrenceInfoExceptionDates", "RecurrenceInfoAdditionalDates" }) ds.Tables.Add(name).Columns.Add("OfficeAppointmentId", typeof(Int32));
+
+            var failed = client.Calendar.SyncAppointments(ds).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(41, Convert.ToInt32(failed["OfficeAppointmentId"]));
+            Assert.Contains("occurs after End Date", Convert.ToString(failed["ErrorMessage"]));
+            var calendarId = client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?user", new Dictionary<String, Object> { { "?user", user } }, null, true);
+            var eventId = client.GetValue<String>("SELECT GoogleAppointmentId FROM Calendar.Appointments WHERE UserId = ?user AND PatientAppointmentId = ?appointment",
+                new Dictionary<String, Object> { { "?user", user }, { "?appointment", appointment } }, null, true);
+            Assert.False(String.IsNullOrEmpty(eventId));
+            using (var calendar = new CalendarService(new Google.Apis.Services.BaseClientService.Initializer()))
+                Assert.Equal("Consult - Jane Doe", calendar.Events.Get(calendarId, eventId).Execute().Summary);
+        }
+
+        [Fact]
         public void ACalendarGoneAtTheServiceIsMadeAnew()
         {
             Func<String> calendarId = () => client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?user", new Dictionary<String, Object> { { "?user", user } }, null, true);
