@@ -14,11 +14,11 @@ namespace JaltaLio.DataAccess.Database
         }
 
         /// <summary>
-        /// Selects Code, not a description, for the given code.
+        /// Selects the description of the given code.
         /// </summary>
         public string GetDescriptionsByCode(string strCode)
         {
-            string query = @"SELECT Code 
+            string query = @"SELECT Description 
                             FROM {SharedTablesPrefix}Ingenix_Status
                             WHERE code = ?strCode";
 
