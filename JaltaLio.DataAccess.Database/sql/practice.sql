@@ -1545,6 +1545,29 @@ CREATE TABLE ORCost (
     PRIMARY KEY (ORCostId)
 );
 
+-- A package of document templates (PackageDocumentTemplates), mailed as one PDF attachment.
+CREATE TABLE Packages (
+    PackageId INT NOT NULL AUTO_INCREMENT,
+    PackageType INT NOT NULL DEFAULT 0,
+    PackageName VARCHAR(100) NULL DEFAULT '',
+    Description TEXT NULL,
+    UsePackageCosts TINYINT(1) NOT NULL DEFAULT 0,
+    ORCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    AnesthesiaCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    UsePackageORCosts TINYINT(1) NOT NULL DEFAULT 0,
+    UsePackageAnesthesiaCost TINYINT(1) NOT NULL DEFAULT 0,
+    PackageClass INT NOT NULL DEFAULT 0,
+    ProcedureCost DECIMAL(12,2) NOT NULL DEFAULT 0,
+    ProceduresInPackage INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PackageId)
+);
+
+CREATE TABLE PackageDocumentTemplates (
+    PackageId INT NOT NULL,
+    DocumentTemplateId INT NOT NULL,
+    PRIMARY KEY (PackageId, DocumentTemplateId)
+);
+
 -- The history of an appointment: a copy of its PatientAppointments row at each change.
 CREATE TABLE PatientAlertByPatient (
     PatientId INT NOT NULL,

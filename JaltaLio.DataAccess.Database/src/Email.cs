@@ -304,8 +304,8 @@ namespace JaltaLio.DataAccess.Database
                                 else if (nObjectType == 2 && nFileStorageId > 0)
                                 {
                                     var tiffBytes = Client.Storage.Download(nFileStorageId);
-                                    byte[] pdfBytes = Client.Storage.Download(nFileStorageId);
-                                    ExpertPDFInterface.convertTiffToPdf(tiffBytes, pdfBytes);
+                                    byte[] pdfBytes = null;
+                                    ExpertPDFInterface.convertTiffToPdf(tiffBytes, out pdfBytes);
                                     documentBytes = pdfBytes;
                                 }
 

@@ -240,7 +240,7 @@ namespace JaltaLio
             // Save pdf document to physical file
             doc.Save(strDestinationFile);
         }
-        public static void convertTiffToPdf(byte[] sourceBytes, byte[] destinationBytes)
+        public static void convertTiffToPdf(byte[] sourceBytes, out byte[] destinationBytes)
         {
             SetLicenseExpertPDF();
 

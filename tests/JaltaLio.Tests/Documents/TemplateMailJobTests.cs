@@ -69,6 +69,32 @@ namespace JaltaLio.Tests.Documents
         }
 
         [Fact]
+        public void AScannedImageOfAPackageIsMailedAsAPdfOfItsPage()
+        {
+            var scanId = client.DocumentTemplates.Insert(1, "scan", "Scan", "Image", "Letters", false, 0, 2, false, "", 0, "", "", "", 0, 0, false);
+            using (var bitmap = new System.Drawing.Bitmap(80, 40))
+            using (var tiff = new MemoryStream())
+            {
+                bitmap.Save(tiff, System.Drawing.Imaging.ImageFormat.Tiff);
+                client.Storage.Upload(client.DocumentTemplates.GetFileStorageIdById(scanId), tiff.ToArray());
+            }
+            var packageId = client.Packages.Insert(0, "Welcome");
+            client.PackageDocumentTemplates.Insert(packageId, scanId);
+            var letterId = client.DocumentTemplates.Insert(1, "letter", "Your letter", "Email", "Letters", false, 0, 0, false, "", 0, "", "", "", 0, 0, false);
+            client.Storage.UploadString(client.DocumentTemplates.GetTemplateRtfStorageIdById(letterId), File.ReadAllText(TemplateDocumentJobTests.Sample("letter.rtf")));
+            new Email(client).SendEmail(letterId, new List<Int32> { packageId }, false, "jane@example.test", "");
+
+            var attachment = Mails().Single().Attachments.OfType<MimePart>().Single();
+            Assert.Equal("Welcome.pdf", attachment.FileName);
+            using (var content = new MemoryStream())
+            {
+                attachment.Content.DecodeTo(content);
+                content.Position = 0;
+                Assert.Equal(1, PdfSharp.Pdf.IO.PdfReader.Open(content, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount);
+            }
+        }
+
+        [Fact]
         public void PathwayRecoveryFacilityIsFilled()
         {
             GiveDesignRights();
