@@ -264,10 +264,9 @@ internal bool ApplyStyle (hc.ClsHtml html, hc.ClsHtmlGroup pGroup, hc.ClsHtsStyl
         if (True (pStyle.PropUsed & 0x100000))   pGroup.SpaceBefore = pStyle.SpaceBefore;
         if (True (pStyle.PropUsed & 0x200000))  pGroup.SpaceAfter = pStyle.SpaceAfter;
         if (True (pStyle.PropUsed & 0x10000))  {
-            // Only the 0xC03 alignment bits are taken from the rule; the assignment then replaces
-            // the other ParaFlags bits as well.
+            // Only the 0xC03 alignment bits are taken from the rule; the other ParaFlags bits stay.
             hc.ResetUintFlag(ref pGroup.ParaFlags, 0xC03);
-            pGroup.ParaFlags = pStyle.ParaFlags & 0xC03; }
+            pGroup.ParaFlags |= pStyle.ParaFlags & 0xC03; }
         if (True (pStyle.PropUsed & 0x1000)) pGroup.sty.valign = pStyle.valign;
         if (True (pStyle.PropUsed & 0x80) && pStyle.TypeFace != null && pStyle.TypeFace.Length > 0) pGroup.FontFace = pStyle.TypeFace;
         if (True (pStyle.PropUsed & 0x8))  {
