@@ -70,8 +70,8 @@ namespace CalvoTia.HT
             internal const int SUPERSCRIPT = (int)MYF.SUP, SUBSCRIPT = (int)MYF.SUB, HIDDEN = (int)MYF.HIDDEN, CAPITALIZE = 0x10000, SMALLCAPS = 0x20000;
             // text direction (flow)
             internal const int NORMAL = 0, RIGHT2LEFT = 2;
-            // alignment values
-            internal const int LEFTALIGNED = 1, RIGHTALIGNED = 2, CENTERALIGNED = 3, JUSTIFIED = 4;
+            // alignment values: the ParaFlags alignment bits
+            internal const int LEFTALIGNED = (int)PF.LEFT, RIGHTALIGNED = (int)PF.RIGHT, CENTERALIGNED = (int)PF.CENTER, JUSTIFIED = (int)PF.JUSTIFY;
             internal const int TOPALIGN = VALIGN_TOP, BOTTOMALIGN = VALIGN_BOT, MIDDLEALIGN = VALIGN_MIDDLE, BASELINEALIGN = VALIGN_BASELINE;
         }
     }
