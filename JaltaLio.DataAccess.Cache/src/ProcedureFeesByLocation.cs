@@ -15,12 +15,12 @@ namespace JaltaLio.DataAccess.Cache
         /// <summary>
         /// Returns 0 when no row matches, so a missing entry reads the same as a zero fee.
         /// </summary>
-        public static int GetFeeToPatientByProcedureId(this IProcedureFeesByLocation obj, int nProcedureId)
+        public static double GetFeeToPatientByProcedureId(this IProcedureFeesByLocation obj, int nProcedureId)
         {
             var row = obj.GetByProcedureId(nProcedureId);
             if (row != null)
             {
-                return Convert.ToInt32(row["FeeToPatient"]);
+                return Convert.ToDouble(row["FeeToPatient"]);
             }
             return 0;
         }
@@ -70,7 +70,7 @@ namespace JaltaLio.DataAccess.Cache
                         (from a in obj.GetCacheDataRows().Select(row => new { row, procedureId = Convert.ToInt32(row["ProcedureId"]) })
                          select new { a, providerID = Convert.ToInt32(a.row["ProviderID"]) }
                         ).Select(a => new { a, serviceFacilityID = Convert.ToInt32(a.a.row["ServiceFacilityID"]) }
-                        ).Select(a => new { a, feeToPatient = Convert.ToInt32(a.a.a.row["FeeToPatient"]) }
+                        ).Select(a => new { a, feeToPatient = Convert.ToDouble(a.a.a.row["FeeToPatient"]) }
                         ).Where(a => a.a.a.a.procedureId == nProcedureId
                                      && (a.a.a.providerID == nProviderId || a.a.a.providerID == -1 || a.a.a.providerID == 0)
                                      && (a.a.serviceFacilityID == nServiceFaciliyId || a.a.serviceFacilityID == -1 || a.a.serviceFacilityID == 0) && a.feeToPatient > 0

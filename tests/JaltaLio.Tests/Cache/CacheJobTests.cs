@@ -71,6 +71,14 @@ namespace JaltaLio.Tests.Cache
         }
 
         [Fact]
+        public void AFeeWithCentsIsReadWithItsCents()
+        {
+            Database.Run("INSERT INTO ProcedureFeesByLocation (ProcedureId, ProviderId, ServiceFacilityId, FeeToPatient) VALUES (1, 0, 0, 12.5), (2, 5, 3, 0.4)", "t004_demo");
+            Assert.Equal(12.5, client.ProcedureFeesByLocation.GetFeeToPatientByProcedureId(1));
+            Assert.Equal(0.4, client.ProcedureFeesByLocation.GetFeeToPatientByLocation(2, 5, 3));
+        }
+
+        [Fact]
         public void AwardPointsChangedFromAFractionToItsRoundedValueAreStored()
         {
             Database.Run("UPDATE GlobalSettings SET AwardAnesthesiaPoints = 1.5", "t004_demo");
