@@ -156,7 +156,7 @@ namespace JaltaLio.DataAccess.Database
             ExistsResponse response = Client.DeploymentStorageClient.Exists(request);
             return response.Exists;
         }
-        public int GetSize(int nStorageId)
+        public long GetSize(int nStorageId)
         {
             string strPath = getPathByIdThrowException(nStorageId);
             GetSizeRequest request = new GetSizeRequest

@@ -532,8 +532,7 @@ namespace JaltaLio.Storage
         };
 
         GetObjectMetadataResponse response = client.GetObjectMetadata(metadataRequest);
-        // The cast to int overflows for objects of 2 GiB or more.
-        return new GetSizeResponse { Size = (int)response.ContentLength };
+        return new GetSizeResponse { Size = response.ContentLength };
       }
     }
 

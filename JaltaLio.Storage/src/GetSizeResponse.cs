@@ -5,6 +5,6 @@ namespace JaltaLio.Storage
     /// </summary>
     public class GetSizeResponse
     {
-        public int Size { get; set; }
+        public long Size { get; set; }
     }
 }

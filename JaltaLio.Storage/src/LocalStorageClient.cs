@@ -499,8 +499,7 @@ namespace JaltaLio.Storage
         {
             var localPath = getLocalPath(request.Path);
             var fi = new FileInfo(localPath);
-            // Casting to int overflows for files of 2 GB or more.
-            var size = (int)fi.Length;
+            var size = fi.Length;
 
             return new GetSizeResponse
             {

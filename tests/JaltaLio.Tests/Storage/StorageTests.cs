@@ -133,5 +133,14 @@ namespace JaltaLio.Tests.Storage
             client.Upload(new UploadRequest { Path = "notes/visit.txt", Bytes = new byte[] { 2 } });
             Assert.True(client.Exists(new ExistsRequest { Path = "notes/visit.txt_backup.txt" }).Exists);
         }
+
+        [Fact]
+        public void ABackupOfTwoGigabytesOrMoreHasItsWholeSizeOnLocalDisk()
+        {
+            var client = new LocalStorageClient { InitialPath = folder };
+            client.Upload(new UploadRequest { Path = "backups/demo.sql", Bytes = new byte[] { 1 } });
+            using (var file = File.OpenWrite(Directory.GetFiles(folder, "demo.sql", SearchOption.AllDirectories).Single())) file.SetLength(2L * 1024 * 1024 * 1024 + 1);
+            Assert.Equal(2L * 1024 * 1024 * 1024 + 1, client.GetSize(new GetSizeRequest { Path = "backups/demo.sql" }).Size);
+        }
     }
 }
