@@ -52,7 +52,10 @@ namespace CalvoTia.Pdf
 				MdPass(md,0x54);
 			}
 			MdEnd(md,key);
-			if (Context.UseAes) EncryptAes(str,ref StrLen,key, Context.EncKeyLen);
+			if (Context.UseAes)
+			{
+				if (!EncryptAes(str,ref StrLen,key, Context.EncKeyLen)) throw new CryptographicException("AES encryption failed");
+			}
 			else RC4(str,StrLen,key,Context.EncKeyLen >= 16 ? 16 : 10);
 		}
 
