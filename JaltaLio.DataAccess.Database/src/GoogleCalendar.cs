@@ -545,10 +545,10 @@ namespace JaltaLio.DataAccess.Database
                 //Daily
                 if (nPatternFrequency == 0)
                 {
-                    if (nPatternDaysOfWeek == 1023)
+                    if (nPatternDaysOfWeek != 1023)
                     {
-                        // The every-day mask has no single-day bits set, so the weekly search
-                        // finds no match and returns StartDate plus 7 days.
+                        // A pattern restricted to certain days becomes a weekly rule, so the
+                        // series starts on the first of those days on or after StartDate.
                         dtRes = getFirstOccurrenceOfWeek(dtStart, nPatternDaysOfWeek);
                     }
                     else

@@ -126,6 +126,35 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void ADailySeriesOnWeekdaysEnteredOnASaturdayStartsOnTheMonday()
+        {
+            Assert.Equal(Monday.AddDays(7).AddHours(15).ToString("yyyy-MM-dd'T'HH:mm:ss.fff"), SyncedSeriesStart(Monday.AddDays(5).AddHours(15), 0, 250, 0, 0));
+        }
+
+        /// <summary>The start of the event that a series of office appointments without an end, entered at START, is synced as.</summary>
+        String SyncedSeriesStart(DateTime start, Int32 frequency, Int32 daysOfWeek, Int32 monthOfYear, Int32 occurrenceInMonth)
+        {
+            client.Calendar.AddUpdateUser(user, "Dr Smith", "drsmith@example.test", "UTC", false, false);
+            var appointments = new DataTable("Appointments");
+            foreach (var column in new[] { "UserId", "PatientAppointmentId", "OfficeAppointmentId", "StartDate", "Duration", "PatientId", "PatientFirstName", "PatientLastName", "PatientPhoneNumber", "Provider", "Facility", "Reason", "IsRecurring", "Deleted" })
+                appointments.Columns.Add(column, column == "StartDate" ? typeof(DateTime) : typeof(Object));
+            appointments.Rows.Add(user, 0, 41, start, 30, 0, "", "", "", "Dr Smith", "Main Office", "Staff meeting", true, false);
+            var ds = new DataSet();
+            ds.Tables.Add(appointments);
+            var recurrence = ds.Tables.Add("RecurrenceInfo");
+            foreach (var column in new[] { "OfficeAppointmentId", "StartDate", "EndDate", "RangeMaxOcurrences", "RangeLimit", "PatternFrequency", "PatternInterval", "PatternDaysOfWeek", "PatternDayOfMonth", "PatternMonthOfYear", "PatternOcurrenceInMonth", "PatternType" })
+                recurrence.Columns.Add(column, column.EndsWith("Date") ? typeof(DateTime) : typeof(Int32));
+            recurrence.Rows.Add(41, start, start, 0, 0, frequency, 1, daysOfWeek, 0, monthOfYear, occurrenceInMonth, 0);
+            foreach (var name in new[] { "RecurrenceInfoExceptionDates", "RecurrenceInfoAdditionalDates" }) ds.Tables.Add(name).Columns.Add("OfficeAppointmentId", typeof(Int32));
+            Assert.Empty(client.Calendar.SyncAppointments(ds).Tables[0].Rows);
+
+            var calendarId = client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?user", new Dictionary<String, Object> { { "?user", user } }, null, true);
+            var eventId = client.GetValue<String>("SELECT GoogleAppointmentId FROM Calendar.Appointments WHERE UserId = ?user AND OfficeAppointmentId = 41", new Dictionary<String, Object> { { "?user", user } }, null, true);
+            using (var calendar = new CalendarService(new Google.Apis.Services.BaseClientService.Initializer()))
+                return calendar.Events.Get(calendarId, eventId).Execute().Start.DateTimeRaw;
+        }
+
+        [Fact]
         public void ACalendarGoneAtTheServiceIsMadeAnew()
         {
             Func<String> calendarId = () => client.GetValue<String>("SELECT GoogleCalendarId FROM Calendar.Users WHERE UserId = ?user", new Dictionary<String, Object> { { "?user", user } }, null, true);
