@@ -689,10 +689,9 @@ namespace JaltaLio.DataAccess.Database
                     }
                 }
 
-                // This is a full date-time comparison. An occurrence on StartDate's own day counts
-                // only if its midnight is not earlier than StartDate, so a start time after
-                // midnight pushes the search to the next month.
-                if (dtRes >= dtStart) break;
+                // Only the dates are compared, so an occurrence on StartDate's own day counts
+                // whatever the start time.
+                if (dtRes.Date >= dtStart.Date) break;
                 dtRes = new DateTime(dtStart.Year, dtStart.Month, 1);
                 dtRes = dtRes.AddMonths(i);
             }

@@ -131,6 +131,12 @@ namespace JaltaLio.Tests.Schedules
             Assert.Equal(Monday.AddDays(7).AddHours(15).ToString("yyyy-MM-dd'T'HH:mm:ss.fff"), SyncedSeriesStart(Monday.AddDays(5).AddHours(15), 0, 250, 0, 0));
         }
 
+        [Fact]
+        public void AMonthlySeriesEnteredOnOneOfItsMondaysStartsThatDay()
+        {
+            Assert.Equal(Monday.AddHours(15).ToString("yyyy-MM-dd'T'HH:mm:ss.fff"), SyncedSeriesStart(Monday.AddHours(15), 2, 8, 0, (Monday.Day - 1) / 7));
+        }
+
         /// <summary>The start of the event that a series of office appointments without an end, entered at START, is synced as.</summary>
         String SyncedSeriesStart(DateTime start, Int32 frequency, Int32 daysOfWeek, Int32 monthOfYear, Int32 occurrenceInMonth)
         {
