@@ -736,7 +736,7 @@ namespace JaltaLio.DataAccess.Database
                     }
                 }
 
-                if (dtRes >= dtStart) break;
+                if (dtRes.Date >= dtStart.Date) break;
                 dtRes = new DateTime(dtStart.Year, nPatternMonthOfYear, 1);
                 dtRes = dtRes.AddYears(i);
             }

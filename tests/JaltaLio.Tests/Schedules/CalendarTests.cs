@@ -137,6 +137,12 @@ namespace JaltaLio.Tests.Schedules
             Assert.Equal(Monday.AddHours(15).ToString("yyyy-MM-dd'T'HH:mm:ss.fff"), SyncedSeriesStart(Monday.AddHours(15), 2, 8, 0, (Monday.Day - 1) / 7));
         }
 
+        [Fact]
+        public void AYearlySeriesEnteredOnOneOfItsMondaysStartsThatDay()
+        {
+            Assert.Equal(Monday.AddHours(15).ToString("yyyy-MM-dd'T'HH:mm:ss.fff"), SyncedSeriesStart(Monday.AddHours(15), 3, 8, Monday.Month, (Monday.Day - 1) / 7));
+        }
+
         /// <summary>The start of the event that a series of office appointments without an end, entered at START, is synced as.</summary>
         String SyncedSeriesStart(DateTime start, Int32 frequency, Int32 daysOfWeek, Int32 monthOfYear, Int32 occurrenceInMonth)
         {
