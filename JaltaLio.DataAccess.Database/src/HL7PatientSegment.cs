@@ -201,8 +201,9 @@ namespace JaltaLio.DataAccess.Database
             string strPatientId = getHL7Field("PID", 2, 0);
             if (strPatientId.Length > 0)
             {
-                // A non-numeric PID-2 throws a FormatException here and aborts the whole parse.
-                int iPatientId = Convert.ToInt32(strPatientId);
+                // A non-numeric PID-2 is another system's identifier: it leaves the id 0, which
+                // matches no patient, so the lookups by chart number and name still run.
+                int.TryParse(strPatientId, out int iPatientId);
 
 
                 DataRow patientById = _dataAccessClient.Patients.GetByPatientId(iPatientId, false);

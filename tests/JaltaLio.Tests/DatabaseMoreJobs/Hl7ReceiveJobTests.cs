@@ -70,6 +70,16 @@ namespace JaltaLio.Tests.DatabaseMoreJobs
         }
 
         [Fact]
+        public void PatientWithAnotherSystemsIdIsFoundByName()
+        {
+            var patientId = client.Patients.Insert("DOE", "JOHN", new DateTime(1975, 7, 4), true, false);
+
+            var message = new HL7ADTData(Adt().Replace("PID|1|555|", "PID|1|EXT-555|"), new HL7MessageServerConfig { servicetype = 1 }, client);
+
+            Assert.Equal(patientId, Convert.ToInt32(message.Patient.PatientId.Value));
+        }
+
+        [Fact]
         public void MessageOfATypeTheInterfaceDoesNotTakeIsLoggedAsNotFiled()
         {
             partner.HL7.CreateMessage(Adt().Replace("ADT^A08", "ORU^R01"));
