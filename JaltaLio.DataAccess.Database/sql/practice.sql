@@ -2904,6 +2904,14 @@ CREATE TABLE PivotTables35 (
     PRIMARY KEY (PivotTableId)
 );
 
+-- The ids a third-party integration knows the practice's patients by.
+CREATE TABLE PNIntegrationsPatients (
+    PatientId INT NOT NULL,
+    ThirdPartyId VARCHAR(50) NOT NULL DEFAULT '',
+    ExternalId VARCHAR(100) NOT NULL DEFAULT '',
+    KEY (ThirdPartyId, ExternalId)
+);
+
 CREATE TABLE Problems (
     Problem VARCHAR(100) NULL DEFAULT '',
     ProblemId INT NOT NULL AUTO_INCREMENT,

@@ -468,7 +468,7 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// Resolution order: the mapped external id, then the given PatientId, then name plus DOB,
-        /// then name only, and finally insert. The first positive id wins.
+        /// then name only when the DOB is unknown, and finally insert. The first positive id wins.
         /// </summary>
         private int GetPatientId(string thirdPartyId, PatientIn patient, out bool created)
         {
@@ -511,9 +511,9 @@ namespace JaltaLio.DataAccess.Database
                 }
             }
 
-            // The name-only fallback can attach the update to any patient who shares the same
-            // first and last name.
-            if (patientId <= 0 && !string.IsNullOrEmpty(patient.LastName) && !string.IsNullOrEmpty(patient.FirstName))
+            // The name-only fallback is for a patient sent without a known DOB; one with a DOB that
+            // matched nobody is a new patient, not another patient of the same name.
+            if (patientId <= 0 && patient.DateOfBirth.Year <= 1900 && !string.IsNullOrEmpty(patient.LastName) && !string.IsNullOrEmpty(patient.FirstName))
             {
                 patientId = Client.PNIntegrationsPatients.GetIdByLastNameAndFirstName(thirdPartyId, patient.LastName, patient.FirstName);
             }

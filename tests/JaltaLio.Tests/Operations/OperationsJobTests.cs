@@ -230,6 +230,17 @@ namespace JaltaLio.Tests.Operations
         }
 
         [Fact]
+        public void IntegrationPatientWithAnotherBirthDateIsAddedBesideTheNamesake()
+        {
+            var namesakeId = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
+
+            client.PNIntegrations.UpdatePatient("demo", "T1", new PatientIn { LastName = "Doe", FirstName = "Jane", DateOfBirth = new DateTime(1991, 6, 1), MiddleName = "", Sex = "F", Email = "", ExternalId = "E1" });
+
+            Assert.Equal(new DateTime(1980, 2, 15), Convert.ToDateTime(client.Patients.GetByPatientId(namesakeId, false)["DOB"]));
+            Assert.NotEqual(namesakeId, client.PNIntegrationsPatients.GetPatientId("T1", "E1"));
+        }
+
+        [Fact]
         public void EditedPatientReachesTouchMDAsAnUpdate()
         {
             var config = client.HL7.GetConfig();
