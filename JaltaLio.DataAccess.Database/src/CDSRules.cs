@@ -641,7 +641,6 @@ namespace JaltaLio.DataAccess.Database
                         break;
                     case 14:
                         //Social History - Smoking status
-                        if (oRuleType == ClinicalDecisionSupportRuleType.Patient_List)
                         {
                             switch (nCompareType)
                             {
