@@ -2763,7 +2763,7 @@ namespace JaltaLio.DataAccess.Database
 
         /// <summary>
         /// The location is found by matching the facility name, so renaming a facility breaks the
-        /// link and LocationId comes back null.
+        /// link and LocationId comes back 0.
         /// </summary>
         public SchedulingOfficeAppointmentResponse GetOfficeAppointmentById(string practiceMembershipUserName, string user, Int32 AppointmentId)
         {
@@ -2784,7 +2784,7 @@ namespace JaltaLio.DataAccess.Database
                             OfficeAppointments.Reason,
                             OfficeAppointments.Comments,
                             OfficeAppointments.EventTypeId AS AppointmentTypeId,
-	                        ServiceFacilities.ServiceFacilityId AS LocationId,
+	                        IFNULL(ServiceFacilities.ServiceFacilityId, 0) AS LocationId,
                             IFNULL(GROUP_CONCAT(IF(ApptResources.ResourceType = 0, OfficeApptResources.apptresourceid, null) ORDER BY OfficeApptResources.apptresourceid), '') AS PeopleApptResourcesIds,
 	                        IFNULL(GROUP_CONCAT(IF(ApptResources.ResourceType = 1, OfficeApptResources.apptresourceid, null) ORDER BY OfficeApptResources.apptresourceid), '') AS RoomApptResourcesIds,
 	                        IFNULL(GROUP_CONCAT(IF(ApptResources.ResourceType = 2, OfficeApptResources.apptresourceid, null) ORDER BY OfficeApptResources.apptresourceid), '') AS EquipmentApptResourcesIds,

@@ -79,6 +79,16 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void AnOfficeAppointmentAtAFacilityNoLongerNamedIsReadWithoutItsLocation()
+        {
+            var meeting = client.OfficeAppointments.Insert("", Monday.AddHours(15), 30, "Staff meeting", "test", "", "Old Office", 0, false, Monday.AddHours(15), 30, Monday.AddHours(15), 0, 0, 0, 1, 0, 1, 1, 0, 0,
+                new List<Int32> { resource }, "pc", "tester");
+
+            var read = client.Scheduling.GetOfficeAppointmentById("demo", "admin", meeting);
+            Assert.Equal(new[] { 0, resource }, new[] { read.LocationId, read.PeopleApptResourceIds.Single() });
+        }
+
+        [Fact]
         public void AnAppointmentKeepsItsProviderAndTheRoomAssigned()
         {
             PracticeTimeZoneUtc("t025s");
