@@ -1886,7 +1886,7 @@ SELECT Label
                 return;
             }
 
-            if (!mergeTags.Where(m => m.StartsWith("ramp_lead_")).Any()) {
+            if (!mergeTags.Where(m => m.StartsWith("telehealth_")).Any()) {
                 return;
             }
 

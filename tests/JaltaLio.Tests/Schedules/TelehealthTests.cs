@@ -45,6 +45,18 @@ namespace JaltaLio.Tests.Schedules
         }
 
         [Fact]
+        public void AMergeTemplateGetsTheJoinLinkOfTheVisit()
+        {
+            client.Users.TelehealthEnroll(user, "drsmith@demo.test", "Dr", "Smith");
+            client.UsersGoToMeeting.UpdateToken(client.LoggedPracticeId, user, "token", DateTime.Now.AddYears(1));
+            client.Users.TelehealthEnable(user);
+            var appointment = Book(Monday.AddHours(10));
+
+            var tags = client.MergeTags.Get(new[] { "telehealth_appointment_join_url" }, 7, 0, appointment, 0, 0, 0, 0, DateTime.Today, 0, "", "", "", "", "", "", "");
+            Assert.Equal(Convert.ToString(client.PatientAppointmentTelehealth.GetByPatientAppointmentId(appointment)["JoinURL"]), tags.Telehealth?.AppointmentJoinURL);
+        }
+
+        [Fact]
         public void AVisitNeedsAnEnrolledProviderAndATimeToCome()
         {
             Assert.Equal("The selected provider is not enrolled in GoToMeeting", Assert.Throws<Exception>(() => Book(Monday.AddHours(10))).Message);
