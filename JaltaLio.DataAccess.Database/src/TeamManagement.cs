@@ -1027,8 +1027,8 @@ namespace JaltaLio.DataAccess.Database
                   AND UserCommissions.DateStart <= ?DateStart
                   AND UserCommissions.DateEnd   >= ?DateStart
                 ";
-            // An IN clause needs at least one value. With no category left, the list becomes (0)
-            // in place of an empty list.
+            // An IN clause needs at least one value. With no category left, the list becomes (-1)
+            // in place of an empty list, since 0 is Services.
             if (_categories.Length > 0)
             {
                 query += @"
@@ -1038,7 +1038,7 @@ namespace JaltaLio.DataAccess.Database
             else
             {
                 query += @"
-                  AND UserCommissions.Category IN (0)
+                  AND UserCommissions.Category IN (-1)
                 ";
             }
             Dictionary<string, object> parameters = new Dictionary<string, object>()

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using JaltaLio.DataAccess;
 using JaltaLio.DataAccess.Database;
+using JaltaLio.DataAccess.TeamManagement;
 using JaltaLio.Tests.DatabaseMoreJobs;
 using Xunit;
 
@@ -77,6 +78,22 @@ namespace JaltaLio.Tests.MarketingJobs
             Assert.Equal(new object[] { nurse, type, 2 }, new[] { client.UserCommissions.Get().Tables[0].Rows[0]["UserId"], client.UserCommissions.Get().Tables[0].Rows[0]["CommissionTypeId"], client.UserCommissions.Get().Tables[0].Rows[0]["Calc"] });
             Assert.Equal(new[] { "0-100 5", "100-100000 8" }, client.UserCommissionSliding.GetByUserCommissionId(commission).Tables[0].Rows.Cast<DataRow>()
                 .Select(r => Convert.ToDouble(r["SlidingStart"]) + "-" + Convert.ToDouble(r["SlidingEnd"]) + " " + Convert.ToDouble(r["Percent"])));
+        }
+
+        void Commission(String type, String costType, double percentage, params int[] procedures) => client.TeamManagement.InsertCommission(new InsertCommissionInputDto
+            { UserId = nurse, Category = "Services", CommissionType = type, CostType = costType, Percentage = percentage, Procedures = procedures.ToList() });
+
+        IEnumerable<String> Services() => client.TeamManagement.GetCommission(new GetCommissionInputDto { UserId = nurse, Category = "Services" }).Categories
+            .SelectMany(c => c.Items).Select(i => i.Name + " " + i.CostType + " " + i.Seller?.Percentage + " " + i.Provider?.Percentage);
+
+        int Procedure(String name) => client.Procedures.Insert(0, name, "", true, "", false, false, 0, 50, 0, 0, 0, "", false);
+
+        [Fact]
+        public void CommissionsOfServicesListOnlyTheServicesTheyCover()
+        {
+            Commission("Seller", null, 5, Procedure("Facial"));
+
+            Assert.Equal(new[] { "Facial Gross 5 " }, Services());
         }
 
         [Fact]
