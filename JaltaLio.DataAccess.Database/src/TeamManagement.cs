@@ -757,14 +757,12 @@ namespace JaltaLio.DataAccess.Database
                 if (oldCommissionOpposite != null)
                 {
                     int oldCommissionTypeId = Convert.ToInt32(oldCommissionOpposite["CommissionTypeId"]);
+                    // These ids are read before the update below, which sets DateEnd to yesterday
+                    // so the current-date lookup no longer returns them, and only from the other
+                    // type's rules in this category.
+                    var procedureIdsOld = getCommissionProceduresByUserId(userId).AsEnumerable().Where(r => Convert.ToInt32(r["Category"]) == (int)category && Convert.ToInt32(r["CommissionTypeId"]) == oldCommissionTypeId).Select(r => Convert.ToInt32(r["ItemId"]));
+                    var productIdsOld = getCommissionProductsByUserId(userId).AsEnumerable().Where(r => Convert.ToInt32(r["Category"]) == (int)category && Convert.ToInt32(r["CommissionTypeId"]) == oldCommissionTypeId).Select(r => Convert.ToInt32(r["ItemId"]));
                     updateDateEndCommissionByUserId(userId, category, oldCommissionTypeId);
-
-                    // These ids are read after the update above. Because the update only sets
-                    // DateEnd to yesterday, the current-date lookup no longer returns the rows
-                    // just ended. The ids may therefore differ from the item list that was in
-                    // force before.
-                    var procedureIdsOld = getCommissionProceduresByUserId(userId).AsEnumerable().Select(r => Convert.ToInt32(r["ItemId"]));
-                    var productIdsOld = getCommissionProductsByUserId(userId).AsEnumerable().Select(r => Convert.ToInt32(r["ItemId"]));
 
                     copyCommissionByUserId(userId, category, oldCommissionTypeId, from, oldCommissionOpposite, invoiceTypes, procedureIdsOld, productIdsOld);
                 }

@@ -97,6 +97,17 @@ namespace JaltaLio.Tests.MarketingJobs
         }
 
         [Fact]
+        public void CommissionOfTheOtherTypeKeepsItsItemsWhenItsCostBasisChanges()
+        {
+            int facial = Procedure("Facial"), peel = Procedure("Peel"), wax = Procedure("Wax");
+            Commission("Seller", "Gross", 5, facial);
+            Commission("Provider", "Gross", 10, peel);
+            Commission("Seller", "Net", 7, wax);
+
+            Assert.Equal(new[] { "Facial Gross 5 ", "Peel Net  10", "Wax Net 7 " }, Services());
+        }
+
+        [Fact]
         public void GratuityIsSharedOnlyAsPaid()
         {
             var patient = client.Patients.Insert("Doe", "Jane", new DateTime(1980, 2, 15), true, false);
