@@ -783,16 +783,16 @@ namespace JaltaLio.DataAccess.Database
                 switch (category)
                 {
                     case CommissionCategory.Services:
-                        getOldCommissionAction(userId, category, procedureIds, getCommissionProceduresByUserId, out endOldComm, out duplicateOldComm, out duplicateOldCommProcedures);
+                        getOldCommissionAction(userId, category, Convert.ToInt32(dataRow["CommissionTypeId"]), procedureIds, getCommissionProceduresByUserId, out endOldComm, out duplicateOldComm, out duplicateOldCommProcedures);
                         break;
                     case CommissionCategory.Products:
-                        getOldCommissionAction(userId, category, productIds, getCommissionProductsByUserId, out endOldComm, out duplicateOldComm, out duplicateOldCommProducts);
+                        getOldCommissionAction(userId, category, Convert.ToInt32(dataRow["CommissionTypeId"]), productIds, getCommissionProductsByUserId, out endOldComm, out duplicateOldComm, out duplicateOldCommProducts);
                         break;
                     case CommissionCategory.Memberships:
                     case CommissionCategory.Gift_Cards:
                         // The item arguments are null here. getOldCommissionAction never reads
                         // them for these two categories.
-                        getOldCommissionAction(userId, category, null, null, out endOldComm, out duplicateOldComm, out IEnumerable<int> temp);
+                        getOldCommissionAction(userId, category, Convert.ToInt32(dataRow["CommissionTypeId"]), null, null, out endOldComm, out duplicateOldComm, out IEnumerable<int> temp);
                         break;
                     default:
                         break;
@@ -800,7 +800,7 @@ namespace JaltaLio.DataAccess.Database
             }
         }
 
-        private void getOldCommissionAction(int userId, CommissionCategory category, IEnumerable<int> itemIds, Func<int, DataTable> getDataTableItems, out bool endOldComm, out bool duplicateOldComm, out IEnumerable<int> duplicateOldCommItems)
+        private void getOldCommissionAction(int userId, CommissionCategory category, int commissionTypeId, IEnumerable<int> itemIds, Func<int, DataTable> getDataTableItems, out bool endOldComm, out bool duplicateOldComm, out IEnumerable<int> duplicateOldCommItems)
         {
 
             endOldComm = false;
@@ -815,7 +815,8 @@ namespace JaltaLio.DataAccess.Database
             }
             else
             {
-                var itemIdsOld = getDataTableItems(userId).AsEnumerable().Select(r => Convert.ToInt32(r["ItemId"]));
+                // Only the items of this type's rules in this category are compared and kept.
+                var itemIdsOld = getDataTableItems(userId).AsEnumerable().Where(r => Convert.ToInt32(r["Category"]) == (int)category && Convert.ToInt32(r["CommissionTypeId"]) == commissionTypeId).Select(r => Convert.ToInt32(r["ItemId"]));
                 // The old rule is replaced only when it shares at least one item with the new one.
                 // Example: old {1,2,3} and new {3,4} give end = true and re-create old for {1,2}.
                 // Old {1,2} and new {3} leave the old rule untouched, and the two then run side by
@@ -824,9 +825,8 @@ namespace JaltaLio.DataAccess.Database
                 {
                     endOldComm = true;
                     duplicateOldComm = true;
-                    // Except is evaluated lazily. It is enumerated during the re-insert, after
-                    // updateDateEndCommissionByUserId has run, and itemIdsOld re-runs its query at
-                    // that point.
+                    // Except is evaluated lazily, during the re-insert, but over the rows read
+                    // above, so ending the old rule first does not change it.
                     duplicateOldCommItems = itemIdsOld.Except(itemIds);
                 }
             }

@@ -97,6 +97,17 @@ namespace JaltaLio.Tests.MarketingJobs
         }
 
         [Fact]
+        public void NewSellerCommissionLeavesTheProvidersItemsOutOfTheOldSellerRule()
+        {
+            int facial = Procedure("Facial"), peel = Procedure("Peel"), wax = Procedure("Wax");
+            Commission("Seller", null, 5, peel);
+            Commission("Provider", null, 10, facial, wax);
+            Commission("Seller", null, 7, facial);
+
+            Assert.Equal(new[] { "Facial Gross 7 10", "Peel Gross 5 ", "Wax Gross  10" }, Services());
+        }
+
+        [Fact]
         public void CommissionOfTheOtherTypeKeepsItsItemsWhenItsCostBasisChanges()
         {
             int facial = Procedure("Facial"), peel = Procedure("Peel"), wax = Procedure("Wax");
