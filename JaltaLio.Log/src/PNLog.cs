@@ -439,6 +439,10 @@ namespace JaltaLio.Log
 
     public static class NLogger
     {
+        // Every read, check and edit of the shared logging configuration runs under this lock, so
+        // threads asking for loggers at once neither corrupt the rule list nor add a target twice.
+        private static readonly Object lockConfig = new Object();
+
         /// <summary>
         /// The custom targets must be registered before NLog reads a configuration that names them.
         /// </summary>
@@ -465,21 +469,24 @@ namespace JaltaLio.Log
             // part of the stream prefix.
             strVersion = GetVersion(strVersion);
 
-            //Obtengo la configuración de los targets
-            LoggingConfiguration configLog = LogManager.Configuration;
-
-            //Busco el targe apropiado
-            Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
-            if (targetBase != null)
+            lock (lockConfig)
             {
-                bool bConfigChanged;
-                string strLogName = GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bConfigChanged);
-                if (strLogName != null)
-                {
-                    if (bConfigChanged)
-                        LogManager.Configuration = configLog;
+                //Obtengo la configuración de los targets
+                LoggingConfiguration configLog = LogManager.Configuration;
 
-                    return LogManager.GetLogger(strLogName);
+                //Busco el targe apropiado
+                Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
+                if (targetBase != null)
+                {
+                    bool bConfigChanged;
+                    string strLogName = GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bConfigChanged);
+                    if (strLogName != null)
+                    {
+                        if (bConfigChanged)
+                            LogManager.Configuration = configLog;
+
+                        return LogManager.GetLogger(strLogName);
+                    }
                 }
             }
 
@@ -497,28 +504,31 @@ namespace JaltaLio.Log
             //Obtengo la versión del assembly
             string strVersion = GetVersion(null);
 
-            //Obtengo la configuración de los targets
-            LoggingConfiguration configLog = LogManager.Configuration;
-            bool bConfigChanged = false;
-
-            //Busco el targe apropiado
-            Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
-            if (targetBase != null)
+            lock (lockConfig)
             {
-                foreach (string strPractice in strPractices)
-                    foreach (string strTaskOrUser in strTaskOrUsers)
-                    {
-                        bool bChanged;
+                //Obtengo la configuración de los targets
+                LoggingConfiguration configLog = LogManager.Configuration;
+                bool bConfigChanged = false;
 
-                        GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bChanged);
+                //Busco el targe apropiado
+                Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
+                if (targetBase != null)
+                {
+                    foreach (string strPractice in strPractices)
+                        foreach (string strTaskOrUser in strTaskOrUsers)
+                        {
+                            bool bChanged;
 
-                        if (bChanged)
-                            bConfigChanged = true;
-                    }
+                            GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bChanged);
+
+                            if (bChanged)
+                                bConfigChanged = true;
+                        }
+                }
+
+                if (bConfigChanged)
+                    LogManager.Configuration = configLog;
             }
-
-            if (bConfigChanged)
-                LogManager.Configuration = configLog;
         }
 
         private static string GetLogger(string strPractice, string strTaskOrUser, string strVersion, LoggingConfiguration configLog, JaltaLioAwsTarget awsTarget, out bool bConfigChanged)
@@ -573,71 +583,74 @@ namespace JaltaLio.Log
         {
             //Obtengo la versión del assembly
             string strVersion = GetVersion(null);
-            //Obtengo la configuración
-            LoggingConfiguration configLog = LogManager.Configuration;
-
-            //Elimino los targets y reglas que ya no son necearios
-            List<Target> targetsToDelete = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget) && ((JaltaLioAwsDbSequenceTarget)t).DynamicallyCreated && ((JaltaLioAwsDbSequenceTarget)t).LastWrite < DateTime.Now.AddMinutes(-30)).ToList();
-            if(targetsToDelete.Any())
+            lock (lockConfig)
             {
-                foreach (JaltaLioAwsDbSequenceTarget target in targetsToDelete)
+                //Obtengo la configuración
+                LoggingConfiguration configLog = LogManager.Configuration;
+
+                //Elimino los targets y reglas que ya no son necearios
+                List<Target> targetsToDelete = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget) && ((JaltaLioAwsDbSequenceTarget)t).DynamicallyCreated && ((JaltaLioAwsDbSequenceTarget)t).LastWrite < DateTime.Now.AddMinutes(-30)).ToList();
+                if(targetsToDelete.Any())
                 {
-                    foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(target)).ToList())
+                    foreach (JaltaLioAwsDbSequenceTarget target in targetsToDelete)
                     {
-                        configLog.LoggingRules.Remove(loggingRule);
-                    }
-                    configLog.RemoveTarget(target.Name);
-                }
-
-                LogManager.Configuration = configLog;
-            }
-
-            //Busco el targe apropiado
-            List<Target> targetBases = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget)).ToList();
-            if (targetBases.Any())
-            {
-                // The token goes into the target and logger names but not into the stream prefix,
-                // so tokens for the same practice and task share one stream prefix.
-                string strTargetName = string.IsNullOrEmpty(strPractice) ? "AWSTarget." + strTaskOrUser + "." + strToken : "AWSTarget." + strPractice + "." + strTaskOrUser + "." + strToken;
-                string strLoggerName = string.IsNullOrEmpty(strPractice) ? "AWSLogger." + strTaskOrUser + "." + strToken : "AWSLogger." + strPractice + "." + strTaskOrUser + "." + strToken;
-                string strLogStreamNamePreffix = string.IsNullOrEmpty(strPractice) ? strVersion + "/" + strTaskOrUser : strVersion + "/" + strPractice + "/" + strTaskOrUser;
-
-                foreach (JaltaLioAwsDbSequenceTarget targetBase in targetBases)
-                {
-                    //Verifico si ya existe el target
-                    JaltaLioAwsDbSequenceTarget target = (JaltaLioAwsDbSequenceTarget)configLog.FindTargetByName(strTargetName);
-                    if (target == null)
-                    {
-                        JaltaLioAwsDbSequenceTarget newTarget = new JaltaLioAwsDbSequenceTarget();
-
-                        newTarget.Name = strTargetName;
-                        newTarget.Layout = targetBase.Layout;
-                        newTarget.LogGroup = targetBase.LogGroup;
-                        newTarget.Region = targetBase.Region;
-                        newTarget.LogStreamNamePreffix = strLogStreamNamePreffix;
-                        newTarget.DynamicallyCreated = true;
-                        newTarget.LastWrite = DateTime.Now;
-
-                        target = newTarget;
-
-                        configLog.AddTarget(target);
-
-                        //Creo la regla de acuerdo con el target apropiado
-                        foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(targetBase)).ToList())
+                        foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(target)).ToList())
                         {
-                            LogLevel logLevel = GetMinLogLevel(loggingRule);
-
-                            //Creo la regla
-                            LoggingRule newRule = new LoggingRule(strLoggerName, logLevel, target);
-                            newRule.Final = false;
-                            configLog.LoggingRules.Add(newRule);
+                            configLog.LoggingRules.Remove(loggingRule);
                         }
-
-                        LogManager.Configuration = configLog;
+                        configLog.RemoveTarget(target.Name);
                     }
+
+                    LogManager.Configuration = configLog;
                 }
 
-                return LogManager.GetLogger(strLoggerName);
+                //Busco el targe apropiado
+                List<Target> targetBases = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget)).ToList();
+                if (targetBases.Any())
+                {
+                    // The token goes into the target and logger names but not into the stream prefix,
+                    // so tokens for the same practice and task share one stream prefix.
+                    string strTargetName = string.IsNullOrEmpty(strPractice) ? "AWSTarget." + strTaskOrUser + "." + strToken : "AWSTarget." + strPractice + "." + strTaskOrUser + "." + strToken;
+                    string strLoggerName = string.IsNullOrEmpty(strPractice) ? "AWSLogger." + strTaskOrUser + "." + strToken : "AWSLogger." + strPractice + "." + strTaskOrUser + "." + strToken;
+                    string strLogStreamNamePreffix = string.IsNullOrEmpty(strPractice) ? strVersion + "/" + strTaskOrUser : strVersion + "/" + strPractice + "/" + strTaskOrUser;
+
+                    foreach (JaltaLioAwsDbSequenceTarget targetBase in targetBases)
+                    {
+                        //Verifico si ya existe el target
+                        JaltaLioAwsDbSequenceTarget target = (JaltaLioAwsDbSequenceTarget)configLog.FindTargetByName(strTargetName);
+                        if (target == null)
+                        {
+                            JaltaLioAwsDbSequenceTarget newTarget = new JaltaLioAwsDbSequenceTarget();
+
+                            newTarget.Name = strTargetName;
+                            newTarget.Layout = targetBase.Layout;
+                            newTarget.LogGroup = targetBase.LogGroup;
+                            newTarget.Region = targetBase.Region;
+                            newTarget.LogStreamNamePreffix = strLogStreamNamePreffix;
+                            newTarget.DynamicallyCreated = true;
+                            newTarget.LastWrite = DateTime.Now;
+
+                            target = newTarget;
+
+                            configLog.AddTarget(target);
+
+                            //Creo la regla de acuerdo con el target apropiado
+                            foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(targetBase)).ToList())
+                            {
+                                LogLevel logLevel = GetMinLogLevel(loggingRule);
+
+                                //Creo la regla
+                                LoggingRule newRule = new LoggingRule(strLoggerName, logLevel, target);
+                                newRule.Final = false;
+                                configLog.LoggingRules.Add(newRule);
+                            }
+
+                            LogManager.Configuration = configLog;
+                        }
+                    }
+
+                    return LogManager.GetLogger(strLoggerName);
+                }
             }
 
             return LogManager.GetLogger(GetCallingClassFullName());

@@ -46,6 +46,21 @@ namespace JaltaLio.Tests.Log
         }
 
         [Fact]
+        public void ThreadsAskingForTheSameLoggerAtOnceGetOneTargetAndOneRule()
+        {
+            for (int round = 0; round < 20; round++)
+            {
+                var practice = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var start = new System.Threading.Barrier(8);
+                var threads = Enumerable.Range(0, 8).Select(i => System.Threading.Tasks.Task.Run(() => { start.SignalAndWait(); NLogger.GetLogger(practice, "kim", "1.0"); })).ToArray();
+                System.Threading.Tasks.Task.WaitAll(threads);
+
+                Assert.Single(LogManager.Configuration.LoggingRules, r => r.LoggerNamePattern == "AWSLogger." + practice + ".kim");
+                Assert.Single(LogManager.Configuration.AllTargets, t => t.Name == "AWSTarget." + practice + ".kim");
+            }
+        }
+
+        [Fact]
         public void AfterALostStreamANewStreamStartsWithoutAToken()
         {
             var practice = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
