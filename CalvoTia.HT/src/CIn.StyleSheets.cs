@@ -418,6 +418,9 @@ internal bool LoadStyle (hc.ClsHtml html)
 }	/* end of LoadStyle */
 
 ////////////////////////////////////////////////////////
+// The imports being read, outermost first, so a sheet that imports itself is not read again inside itself.
+internal System.Collections.Generic.List<string> ImportsOpen = new System.Collections.Generic.List<string> ();
+
 internal bool GetNestedStyles (hc.ClsHtml html, string import) {
         int n;
         string pName;
@@ -438,6 +441,8 @@ internal bool GetNestedStyles (hc.ClsHtml html, string import) {
         for (; n >= 0; n--)  if (pName[n] != ')' && pName[n] != ' ') break;      //trim from right
         if (n+1 == 0)  return false;
         pName = pName.Substring (0, n+1);
+        if (ImportsOpen.Contains (pName))  return true;     // already being read further out
+        string sheet = pName;
         int CodeLen = 0;
         bool BrowseCreated;
         char [] newbuf = null;
@@ -453,7 +458,9 @@ internal bool GetNestedStyles (hc.ClsHtml html, string import) {
             if (newbuf [n] == '\n' || newbuf[n] == '\r' || newbuf [n] == '\t') newbuf [n] = ' ';
         }
         e.pStyleBuf = new string (newbuf, 0, CodeLen);
+        ImportsOpen.Add (sheet);
         LoadStyle (html);
+        ImportsOpen.Remove (sheet);
         e.pStyleBuf = hold;
         return true;
 }	/* end of GetNestedStyles */
