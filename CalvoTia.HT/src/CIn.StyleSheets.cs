@@ -385,7 +385,7 @@ internal bool LoadStyle (hc.ClsHtml html)
             // read as an ordinary selector up to the next brace.
             if (ch == '@' && String.Compare (s.Substring (n+1), 0, "import", 0, 6) == 0)  {
                 string Import = "";
-                int istart = n+1;   n++;    // ch getting incr'd
+                int istart = n;   n++;    // ch getting incr'd
                 for (; n < CodeLen; n++)  if (s[n] == ';')  break;
                 if (n > istart)  {
                     Import = s.Substring (istart, n-istart);
