@@ -491,10 +491,10 @@ namespace CalvoTia
                 }
                 else
                 {
-                    // Without a height attribute, RowHeight is taken from the group's width field
-                    // when bit 262144 is set.
+                    // Without a height attribute, RowHeight is taken from the group's style sheet
+                    // height when bit 262144 is set.
                     if (True(groups[group].StyPropUsed & 262144))
-                        ptable.RowHeight = groups[group].width;
+                        ptable.RowHeight = groups[group].height;
                     else
                         ptable.RowHeight = 0;
                 }
