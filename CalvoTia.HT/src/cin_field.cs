@@ -289,7 +289,8 @@ namespace CalvoTia.HT
 
 			else if (fld.type==FTYPE_SELECT)
 			   {
-				pict=CreateListBox (group);
+				if ((pict=CreateListBox (group))==0)
+				   return false;
 			   }
 
 			else
