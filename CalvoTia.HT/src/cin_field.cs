@@ -370,6 +370,7 @@ namespace CalvoTia.HT
 			int i=0;
 			RadioButton radOther=(RadioButton) sender;
 			string name;
+			int form;
 
 			if (!radOther.Checked)
 			   return;
@@ -380,9 +381,9 @@ namespace CalvoTia.HT
 			if (i==e.TotalFields)
 			   return;
 
-			// Every other radio button with the same name is unchecked. Only name and type are
-			// compared here, not the form.
+			// Every other radio button with the same name in the same form is unchecked.
 			name=e.InField [i].name;
+			form=e.InField [i].FormId;
 			i=0;
 			while (i<e.TotalFields)
 			   {
@@ -392,6 +393,7 @@ namespace CalvoTia.HT
 					continue;
 					}
 				if (e.InField [i].name!=name ||
+					e.InField [i].FormId!=form ||
 					e.InField [i].type!=FTYPE_RADIO)
 					{
 					i++;
