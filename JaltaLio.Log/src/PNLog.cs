@@ -471,23 +471,23 @@ namespace JaltaLio.Log
 
             lock (lockConfig)
             {
-                //Obtengo la configuración de los targets
-                LoggingConfiguration configLog = LogManager.Configuration;
+            //Obtengo la configuración de los targets
+            LoggingConfiguration configLog = LogManager.Configuration;
 
-                //Busco el targe apropiado
-                Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
-                if (targetBase != null)
+            //Busco el targe apropiado
+            Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
+            if (targetBase != null)
+            {
+                bool bConfigChanged;
+                string strLogName = GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bConfigChanged);
+                if (strLogName != null)
                 {
-                    bool bConfigChanged;
-                    string strLogName = GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bConfigChanged);
-                    if (strLogName != null)
-                    {
-                        if (bConfigChanged)
-                            LogManager.Configuration = configLog;
+                    if (bConfigChanged)
+                        LogManager.Configuration = configLog;
 
-                        return LogManager.GetLogger(strLogName);
-                    }
+                    return LogManager.GetLogger(strLogName);
                 }
+            }
             }
 
             // With no template target, the logger is named after the first calling class outside
@@ -506,28 +506,28 @@ namespace JaltaLio.Log
 
             lock (lockConfig)
             {
-                //Obtengo la configuración de los targets
-                LoggingConfiguration configLog = LogManager.Configuration;
-                bool bConfigChanged = false;
+            //Obtengo la configuración de los targets
+            LoggingConfiguration configLog = LogManager.Configuration;
+            bool bConfigChanged = false;
 
-                //Busco el targe apropiado
-                Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
-                if (targetBase != null)
-                {
-                    foreach (string strPractice in strPractices)
-                        foreach (string strTaskOrUser in strTaskOrUsers)
-                        {
-                            bool bChanged;
+            //Busco el targe apropiado
+            Target targetBase = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsTarget)).FirstOrDefault();
+            if (targetBase != null)
+            {
+                foreach (string strPractice in strPractices)
+                    foreach (string strTaskOrUser in strTaskOrUsers)
+                    {
+                        bool bChanged;
 
-                            GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bChanged);
+                        GetLogger(strPractice, strTaskOrUser, strVersion, configLog, (JaltaLioAwsTarget)targetBase, out bChanged);
 
-                            if (bChanged)
-                                bConfigChanged = true;
-                        }
-                }
+                        if (bChanged)
+                            bConfigChanged = true;
+                    }
+            }
 
-                if (bConfigChanged)
-                    LogManager.Configuration = configLog;
+            if (bConfigChanged)
+                LogManager.Configuration = configLog;
             }
         }
 
@@ -585,72 +585,72 @@ namespace JaltaLio.Log
             string strVersion = GetVersion(null);
             lock (lockConfig)
             {
-                //Obtengo la configuración
-                LoggingConfiguration configLog = LogManager.Configuration;
+            //Obtengo la configuración
+            LoggingConfiguration configLog = LogManager.Configuration;
 
-                //Elimino los targets y reglas que ya no son necearios
-                List<Target> targetsToDelete = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget) && ((JaltaLioAwsDbSequenceTarget)t).DynamicallyCreated && ((JaltaLioAwsDbSequenceTarget)t).LastWrite < DateTime.Now.AddMinutes(-30)).ToList();
-                if(targetsToDelete.Any())
+            //Elimino los targets y reglas que ya no son necearios
+            List<Target> targetsToDelete = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget) && ((JaltaLioAwsDbSequenceTarget)t).DynamicallyCreated && ((JaltaLioAwsDbSequenceTarget)t).LastWrite < DateTime.Now.AddMinutes(-30)).ToList();
+            if(targetsToDelete.Any())
+            {
+                foreach (JaltaLioAwsDbSequenceTarget target in targetsToDelete)
                 {
-                    foreach (JaltaLioAwsDbSequenceTarget target in targetsToDelete)
+                    foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(target)).ToList())
                     {
-                        foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(target)).ToList())
-                        {
-                            configLog.LoggingRules.Remove(loggingRule);
-                        }
-                        configLog.RemoveTarget(target.Name);
+                        configLog.LoggingRules.Remove(loggingRule);
                     }
-
-                    LogManager.Configuration = configLog;
+                    configLog.RemoveTarget(target.Name);
                 }
 
-                //Busco el targe apropiado
-                List<Target> targetBases = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget)).ToList();
-                if (targetBases.Any())
+                LogManager.Configuration = configLog;
+            }
+
+            //Busco el targe apropiado
+            List<Target> targetBases = configLog.AllTargets.Where(t => t.GetType() == typeof(JaltaLioAwsDbSequenceTarget)).ToList();
+            if (targetBases.Any())
+            {
+                // The token goes into the target and logger names but not into the stream prefix,
+                // so tokens for the same practice and task share one stream prefix.
+                string strTargetName = string.IsNullOrEmpty(strPractice) ? "AWSTarget." + strTaskOrUser + "." + strToken : "AWSTarget." + strPractice + "." + strTaskOrUser + "." + strToken;
+                string strLoggerName = string.IsNullOrEmpty(strPractice) ? "AWSLogger." + strTaskOrUser + "." + strToken : "AWSLogger." + strPractice + "." + strTaskOrUser + "." + strToken;
+                string strLogStreamNamePreffix = string.IsNullOrEmpty(strPractice) ? strVersion + "/" + strTaskOrUser : strVersion + "/" + strPractice + "/" + strTaskOrUser;
+
+                foreach (JaltaLioAwsDbSequenceTarget targetBase in targetBases)
                 {
-                    // The token goes into the target and logger names but not into the stream prefix,
-                    // so tokens for the same practice and task share one stream prefix.
-                    string strTargetName = string.IsNullOrEmpty(strPractice) ? "AWSTarget." + strTaskOrUser + "." + strToken : "AWSTarget." + strPractice + "." + strTaskOrUser + "." + strToken;
-                    string strLoggerName = string.IsNullOrEmpty(strPractice) ? "AWSLogger." + strTaskOrUser + "." + strToken : "AWSLogger." + strPractice + "." + strTaskOrUser + "." + strToken;
-                    string strLogStreamNamePreffix = string.IsNullOrEmpty(strPractice) ? strVersion + "/" + strTaskOrUser : strVersion + "/" + strPractice + "/" + strTaskOrUser;
-
-                    foreach (JaltaLioAwsDbSequenceTarget targetBase in targetBases)
+                    //Verifico si ya existe el target
+                    JaltaLioAwsDbSequenceTarget target = (JaltaLioAwsDbSequenceTarget)configLog.FindTargetByName(strTargetName);
+                    if (target == null)
                     {
-                        //Verifico si ya existe el target
-                        JaltaLioAwsDbSequenceTarget target = (JaltaLioAwsDbSequenceTarget)configLog.FindTargetByName(strTargetName);
-                        if (target == null)
+                        JaltaLioAwsDbSequenceTarget newTarget = new JaltaLioAwsDbSequenceTarget();
+
+                        newTarget.Name = strTargetName;
+                        newTarget.Layout = targetBase.Layout;
+                        newTarget.LogGroup = targetBase.LogGroup;
+                        newTarget.Region = targetBase.Region;
+                        newTarget.LogStreamNamePreffix = strLogStreamNamePreffix;
+                        newTarget.DynamicallyCreated = true;
+                        newTarget.LastWrite = DateTime.Now;
+
+                        target = newTarget;
+
+                        configLog.AddTarget(target);
+
+                        //Creo la regla de acuerdo con el target apropiado
+                        foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(targetBase)).ToList())
                         {
-                            JaltaLioAwsDbSequenceTarget newTarget = new JaltaLioAwsDbSequenceTarget();
+                            LogLevel logLevel = GetMinLogLevel(loggingRule);
 
-                            newTarget.Name = strTargetName;
-                            newTarget.Layout = targetBase.Layout;
-                            newTarget.LogGroup = targetBase.LogGroup;
-                            newTarget.Region = targetBase.Region;
-                            newTarget.LogStreamNamePreffix = strLogStreamNamePreffix;
-                            newTarget.DynamicallyCreated = true;
-                            newTarget.LastWrite = DateTime.Now;
-
-                            target = newTarget;
-
-                            configLog.AddTarget(target);
-
-                            //Creo la regla de acuerdo con el target apropiado
-                            foreach (LoggingRule loggingRule in configLog.LoggingRules.Where(r => r.Targets.Contains(targetBase)).ToList())
-                            {
-                                LogLevel logLevel = GetMinLogLevel(loggingRule);
-
-                                //Creo la regla
-                                LoggingRule newRule = new LoggingRule(strLoggerName, logLevel, target);
-                                newRule.Final = false;
-                                configLog.LoggingRules.Add(newRule);
-                            }
-
-                            LogManager.Configuration = configLog;
+                            //Creo la regla
+                            LoggingRule newRule = new LoggingRule(strLoggerName, logLevel, target);
+                            newRule.Final = false;
+                            configLog.LoggingRules.Add(newRule);
                         }
-                    }
 
-                    return LogManager.GetLogger(strLoggerName);
+                        LogManager.Configuration = configLog;
+                    }
                 }
+
+                return LogManager.GetLogger(strLoggerName);
+            }
             }
 
             return LogManager.GetLogger(GetCallingClassFullName());
